@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// No members. It can still be added as a component.
+/// </summary>
+public class BasicAudioControl : MonoBehaviour {
+
+    
+}

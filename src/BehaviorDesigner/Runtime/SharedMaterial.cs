@@ -1,0 +1,11 @@
+using System;
+using UnityEngine;
+
+namespace BehaviorDesigner.Runtime {
+    [System.Serializable]
+    public class SharedMaterial : SharedVariable<Material>
+    {
+        public static implicit operator SharedMaterial(Material value) { return new SharedMaterial { mValue = value }; }
+        public override string ToString() { return mValue.ToString(); }
+    }
+}

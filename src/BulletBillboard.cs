@@ -1,0 +1,42 @@
+using UnityEngine;
+
+public class BulletBillboard : MonoBehaviour
+{
+	public bool X = true;
+	public bool Y = true;
+	public bool Z = true;
+	
+	public Camera BillboardTo;
+	
+	public bool RetainScaleByDistance;
+	public float RetainedScale;
+	
+	protected void Start ()
+	{
+		if (BillboardTo == null)
+		{
+			BillboardTo = Camera.main;
+		}
+	}
+
+	protected void Update ()
+	{
+		// Camera.main is looked up again each frame because the camera can be swapped or
+		// destroyed.
+		if (BillboardTo == null)
+		{
+			BillboardTo = Camera.main;
+		}
+
+		if (RetainScaleByDistance)
+		{
+			float dist = (StrafeMan_Controller.playerComponent.SmoothPosition - transform.position).magnitude;
+			
+			// Scaling by distance keeps the apparent on-screen size roughly constant.
+			transform.localScale = Vector3.one * dist * RetainedScale;
+		}
+		
+		// The X, Y and Z flags are never read, so all axes always face the camera.
+		transform.rotation = Quaternion.LookRotation (BillboardTo.transform.position - this.transform.position);
+	}
+}

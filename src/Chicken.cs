@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// A food pickup with no behaviour beyond FoodPickUp's.
+/// </summary>
+public class Chicken : FoodPickUp {
+
+
+
+}

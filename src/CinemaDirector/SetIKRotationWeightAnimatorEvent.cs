@@ -1,0 +1,24 @@
+using UnityEngine;
+
+namespace CinemaDirector
+{
+	[CutsceneItem("Animator", "Set IK Rotation Weight", CutsceneItemGenre.ActorItem)]
+	public class SetIKRotationWeightAnimatorEvent : CinemaActorEvent
+	{
+		public AvatarIKGoal Goal;
+		public float Value;
+
+		public override void Trigger(GameObject actor)
+		{
+			Animator animator = actor.GetComponent<Animator>();
+
+			if (animator == null)
+			{
+				return;
+			}
+
+			// A weight of 0 ignores the goal's IK rotation, and 1 applies it fully.
+			animator.SetIKRotationWeight(Goal, Value);
+		}
+	}
+}

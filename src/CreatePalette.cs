@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class CreatePalette : MonoBehaviour
+{
+	public int MixedColorCount;
+}

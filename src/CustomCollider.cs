@@ -1,0 +1,86 @@
+using UnityEngine;
+
+/// <summary>
+/// Overlap test for generation that uses only the attached box or sphere collider.
+/// </summary>
+public class CustomCollider : MonoBehaviour
+{
+    protected BoxCollider myCustomBoxCollider;
+    protected SphereCollider myCustomSphereCollider;
+
+    public BoxCollider MyBoxCollider
+    {
+        get
+        {
+            return myCustomBoxCollider;
+        }
+    }
+
+    /// <summary>
+    /// Both colliders are made triggers so overlap checks never push rooms physically.
+    /// </summary>
+    public void Initialize()
+    {
+        myCustomBoxCollider = GetComponent<BoxCollider>();
+        if (myCustomBoxCollider != null)
+        {
+            myCustomBoxCollider.isTrigger = true;
+        }
+
+        myCustomSphereCollider = GetComponent<SphereCollider>();
+        if (myCustomSphereCollider != null)
+        {
+            myCustomSphereCollider.isTrigger = true;
+        }
+    }
+
+    /// <summary>
+    /// Spheres are preferred when both sides have one. Mixed pairs fall back to an axis-aligned
+    /// bounds test. Returns false if either side has neither collider.
+    /// </summary>
+    public static bool Intersection(CustomCollider c1, CustomCollider c2)
+    {
+        if (c1.myCustomSphereCollider != null && c2.myCustomSphereCollider != null)
+        {
+            return IntersectionSpheres(c1.myCustomSphereCollider, c2.myCustomSphereCollider);
+        }
+        else if (c1.myCustomBoxCollider != null && c2.myCustomBoxCollider != null)
+        {
+            return IntersectionBounds(c1.myCustomBoxCollider, c2.myCustomBoxCollider);
+        }
+        else if (c1.myCustomSphereCollider != null && c2.myCustomBoxCollider != null)
+        {
+            return IntersectionBounds(c1.myCustomSphereCollider, c2.myCustomBoxCollider);
+        }
+        else if (c1.myCustomBoxCollider != null && c2.myCustomSphereCollider != null)
+        {
+            return IntersectionBounds(c1.myCustomBoxCollider, c2.myCustomSphereCollider);
+        }
+
+        return false;
+    }
+
+    protected static bool IntersectionSpheres(SphereCollider sc1, SphereCollider sc2)
+    {
+        // Compares local centers with no transform applied, so this is only meaningful for
+        // colliders that share a space.
+        float Distance = Vector3.Distance(sc1.center, sc2.center);
+        if (sc1.radius + sc2.radius > Distance)
+        {
+            return true;
+        }
+        return false;
+    }
+
+    public void OnDrawGizmos()
+    {
+        Gizmos.color = Color.green;
+        BoxCollider bc = GetComponent<BoxCollider>();
+        Gizmos.DrawCube(bc.bounds.center, bc.bounds.size);
+    }
+
+    protected static bool IntersectionBounds(Collider c1, Collider c2)
+    {
+        return c1.bounds.Intersects(c2.bounds);
+    }
+}

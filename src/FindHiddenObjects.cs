@@ -1,0 +1,15 @@
+using UnityEngine;
+
+
+public class FindHiddenObjects : MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+    
+    }
+}

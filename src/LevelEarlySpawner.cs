@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds no members, so it behaves exactly like LevelEnemySpawning.
+/// </summary>
+public class LevelEarlySpawner : LevelEnemySpawning {
+}

@@ -1,0 +1,40 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+
+[ExecuteInEditMode]
+public class LevelEnemySpawningCave : MonoBehaviour 
+{
+	public delegate void _PlacedEvent();
+	public static _PlacedEvent PlacedEvent;
+	
+	[Tooltip("Spawns objects top to bottom in these ranges")]
+	public List<SpawnTask> ToSpawnInLevel = new List<SpawnTask>();
+	
+	/// <summary>
+	/// Clamps each range so 0 &lt;= _Min &lt;= _Max; entries collected in Remove are only gathered
+	/// here, and the list itself is left unchanged.
+	/// </summary>
+	protected void VerifySpawnRangeIntegrity() 
+	{
+		List<SpawnTask> Remove = new List<SpawnTask>();
+		foreach (SpawnTask st in this.ToSpawnInLevel) 
+		{
+			if(st.Spawnable == null)
+				Remove.Add(st);
+			else if(st.Spawnable.GetComponent(typeof(ISpawnable))==null)
+				Remove.Add(st);
+            st._Min =Mathf.Clamp(st._Min, 0, int.MaxValue);
+            st._Max = Mathf.Clamp(st._Max, st._Min, int.MaxValue);
+			if(st.Min==0f)
+				Remove.Add(st);
+		}
+		return;
+	}
+	
+	protected void SendPlacedMessage() 
+	{
+		if (PlacedEvent != null)
+			PlacedEvent();
+	}
+}

@@ -1,0 +1,429 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using Pathfinding;
+using UnityEngine;
+
+/// <summary>
+/// Places room pieces into branches by snapping free doorways of equal size together, then rolls
+/// random break, flicker and off states for the level's lights.
+/// </summary>
+public class LevelGeoGenerator : MonoBehaviour {
+// Level Flow
+
+protected List<LevelNode1> NonPlacedNodes = new List<LevelNode1>();
+/// <summary>
+/// Room indices that may be drawn, filled by BuildValidNodeList.
+/// </summary>
+protected List<int> ValidNodes = new List<int>();
+protected List<DoorWay1> connectedDoorWays = new List<DoorWay1>();
+
+/// <summary>
+/// Keyed by object name, so several copies of one room share a list.
+/// </summary>
+protected Dictionary<string, List<LevelNode1>> NodeMap;
+/// <summary>
+/// Keyed by DoorID; doorways with the same ID from different rooms share a list.
+/// </summary>
+protected Dictionary<string, List<DoorWay1>> DoorMap;
+public List<List<LevelNode1>> PlacedNodes = new List<List<LevelNode1>>();
+public List<LevelNode1> UnAggroableNodes = new List<LevelNode1>();
+public int roomIndexStart;
+public int TotalRooms;
+protected int NumPlaced;
+
+public int startingNode;
+[HideInInspector]
+public int trueStartingNode = -1;
+public int endingNode;
+public int[] Skip;
+public int[] BonusRange;
+public int[] singleLevelAdditions; //for additions that should only be in their corresponding level.
+public int FirstPassCount = 5, SecondPassCount = 3;
+
+// Light Logic
+[Tooltip("Fixture + Area Lights")]
+public float ChanceLightOff;
+[Tooltip("Fixture Only")]
+public float ChanceLightBreak;
+[Tooltip("Fixture + Area Lights")]
+public float ChanceFlickering;
+public LevelNode1 StartNode;
+public LevelNode1 EndNode;
+
+/// <summary>
+/// Each entry of PlacedNodes is one branch, so this counts branches rather than rooms.
+/// </summary>
+public int BranchCount
+{
+    get
+    {
+        return PlacedNodes.Count;
+    }
+}
+
+/// <summary>
+/// Clears state for a fresh generation, swapping in new lists so earlier references keep their old
+/// contents; NodeMap, DoorMap and the Murder fields are left alone.
+/// </summary>
+public virtual void Reset() {
+    StartNode = null;
+    EndNode = null;
+    NumPlaced = 0;
+    NonPlacedNodes = new List<LevelNode1>();
+    connectedDoorWays = new List<DoorWay1>();
+    ValidNodes = new List<int>();
+    PlacedNodes = new List<List<LevelNode1>>();
+}
+
+protected AsyncOperation AO;
+public ScriptedMovement[] movements;
+protected int sceneIndex;
+
+public List<DoorWay1> ConnectedDoorWays
+{
+    get
+    {
+        return connectedDoorWays;
+    }
+}
+
+/// <summary>
+/// Read-only views wrap the live lists, so later placements still show through them.
+/// </summary>
+public ReadOnlyCollection<ReadOnlyCollection<LevelNode1>> GetAllBranches
+{
+    get
+    {
+        List<ReadOnlyCollection<LevelNode1>>
+            list = new List<ReadOnlyCollection<LevelNode1>>();
+        for (int i = 0; i < PlacedNodes.Count; i++) {
+            list.Add(PlacedNodes[i].AsReadOnly());
+        }
+        return list.AsReadOnly();
+    }
+}
+
+public ReadOnlyCollection<LevelNode1> GetBranch(int i)
+{
+    return PlacedNodes[i].AsReadOnly();
+}
+
+#region All Children Find
+
+public virtual List<LevelNode1> CurrentlyPlacedNodes
+{
+    get
+    {
+        List<LevelNode1> _levelNodes = new List<LevelNode1>();
+        for (int i = 0; i < PlacedNodes.Count; i++) {
+            _levelNodes.AddRange(PlacedNodes[i]);
+        }
+        // A room may sit in more than one branch, so duplicates and destroyed (null) entries are
+        // dropped.
+        return _levelNodes.Distinct().Where(n => n != null).ToList();
+    }
+}
+
+#endregion
+
+#region Generator
+
+/// <summary>
+/// Yields once before picking, so the lights are chosen a frame after the coroutine starts.
+/// </summary>
+public virtual IEnumerator Internal_LightPick()
+{
+    yield return new YieldInstruction();
+    DoLightPicks();
+}
+
+protected virtual void DoLightPicks() {
+    List<IBreakableLight> BreakableLights = new List<IBreakableLight>();
+    // FindObjectsOfType runs again on every pass and for every index, so the scene must not change
+    // during these loops.
+    for (int i = 0; i < FindObjectsOfType<AreaLightSwitch>().Length; i++) {
+        BreakableLights.Add(FindObjectsOfType<AreaLightSwitch>()[i]);
+    }
+    for (int i = 0; i < FindObjectsOfType<BrokenLight>().Length; i++) {
+        BreakableLights.Add(FindObjectsOfType<BrokenLight>()[i]);
+    }
+    for (int i = 0; i < FindObjectsOfType<CaveLightBreakable>().Length; i++) {
+        BreakableLights.Add(FindObjectsOfType<CaveLightBreakable>()[i]);
+    }
+
+    // Each light rolls all three chances on its own, so one light can end up broken, flickering
+    // and off together.
+    for (int i = 0; i < BreakableLights.Count; i++) {
+        if (LevelGenManager.Random.NextDouble() < ChanceLightBreak) {
+            BreakableLights[i].Break();
+        }
+        if (LevelGenManager.Random.NextDouble() < ChanceFlickering) {
+            BreakableLights[i].SetFlicker();
+        }
+        if (LevelGenManager.Random.NextDouble() < ChanceLightOff) {
+            BreakableLights[i].SetOff();
+        }
+    }
+}
+
+#region Validators
+
+/// <summary>
+/// Registers and returns only the first scene room of a class other than E that is not yet stored;
+/// null once every such room is already stored.
+/// </summary>
+protected virtual LevelNode1 FindAndStoreAndReturnNewLevelNode() {
+    LevelNode1[] l = FindObjectsOfType<LevelNode1>();
+    foreach (LevelNode1 i in l) {
+        if (!NonPlacedNodes.Contains(i)) {
+            if (i.nodeClass != LevelNode1.NodeClass.E) {
+                NonPlacedNodes.Add(i);
+
+                LevelGenManager.TheLevelGenManager.RecordLevelUseID(sceneIndex, i.name, i.nodeClass);
+
+                //If the doorway's parent has the size factor, we need to set it up so that collision logic works.
+                DoorWay1[] d = i.GetComponentsInChildren<DoorWay1>();
+                foreach (DoorWay1 door in d)
+                {
+                    // The parent name sets the doorway size; when it holds both "8x" and "20x",
+                    // the 20 check wins because it runs second.
+                    if (door.transform.parent.name.Contains("8x"))
+                    {
+                        door.Dimension = Vector2.one * 8f;
+                    }
+                    if (door.transform.parent.name.Contains("20x"))
+                    {
+                        door.Dimension = Vector2.one * 20f;
+                    }
+                }
+                return i;
+            }
+        }
+    }
+    return null;
+}
+
+/// <summary>
+/// Unlike FindAndStoreAndReturnNewLevelNode, this checks against placed rooms, so a room already in
+/// NonPlacedNodes can be added there a second time.
+/// </summary>
+protected virtual LevelNode1 FindNewLevelNodeAfterLevelGen() {
+    LevelNode1[] l = FindObjectsOfType<LevelNode1>();
+    foreach (LevelNode1 i in l) {
+        if (!CurrentlyPlacedNodes.Contains(i)) {
+            if (i.nodeClass != LevelNode1.NodeClass.E) {
+
+                NonPlacedNodes.Add(i);
+                LevelGenManager.TheLevelGenManager.RecordLevelUseID(sceneIndex, i.name, i.nodeClass);
+
+                //If the doorway's parent has the size factor, we need to set it up so that collision logic works.
+                DoorWay1[] d = i.GetComponentsInChildren<DoorWay1>();
+                foreach (DoorWay1 door in d) {
+                    if (door.transform.parent.name.Contains("8x")) {
+                        door.Dimension = Vector2.one * 8f;
+                    }
+                    if (door.transform.parent.name.Contains("20x")) {
+                        door.Dimension = Vector2.one * 20f;
+                    }
+                }
+                return i;
+            }
+        }
+    }
+    return null;
+}
+
+public virtual LevelNode1 GetNewRoomAfterLevelGen() {
+    return FindNewLevelNodeAfterLevelGen();
+}
+
+#endregion
+
+#region Node/DoorWay Validation and Manipulation
+
+protected void BuildDoorMap(LevelNode1[] nodes)
+{
+    DoorMap = new Dictionary<string, List<DoorWay1>>();
+    foreach (LevelNode1 n in nodes) {
+        foreach (DoorWay1 d in n.readonlyDoors) {
+            if (!DoorMap.ContainsKey(d.DoorID)) {
+                List<DoorWay1>
+                    doors = new List<DoorWay1>();
+                doors.Add(d);
+                DoorMap.Add(d.DoorID, doors);
+            }
+            else {
+                DoorMap[d.DoorID].Add(d);
+            }
+        }
+    }
+}
+
+/// <summary>
+/// Valid indices run from roomIndexStart to roomIndexStart + TotalRooms - 1, leaving out the start
+/// and end rooms; with roomIndexStart 2 and TotalRooms 4 that is 2 to 5.
+/// </summary>
+protected virtual void BuildValidNodeList() {
+    for (int i = roomIndexStart; i < roomIndexStart + TotalRooms; i++) {
+        if (i != startingNode && i != endingNode) {
+            // A null Skip adds no range rooms, additions or bonus rooms at all.
+            if (Skip != null &&
+                 !Skip.Contains(i)) {
+                ValidNodes.Add(i);
+            }
+        }
+    }
+    if (singleLevelAdditions != null) {
+        for (int i = 0; i < singleLevelAdditions.Length; i++) {
+            if (Skip == null ||
+                 Skip.Contains(singleLevelAdditions[i])) {
+                continue;
+            }
+            ValidNodes.Add(singleLevelAdditions[i]);
+        }
+    }
+    if (BonusRange != null) {
+        for (int i = 0; i < BonusRange.Length; i++) {
+            if (Skip == null ||
+                 Skip.Contains(BonusRange[i])) {
+                continue;
+            }
+            ValidNodes.Add(BonusRange[i]);
+        }
+    }
+    // With FirstPassCount 5, SecondPassCount 3 and three bonus entries, AdjustValidNodes is asked
+    // for 11.
+    int addedBonus = BonusRange == null ? 0 : BonusRange.Length;
+    ValidNodes = LevelGenManager.TheLevelGenManager.AdjustValidNodes(ValidNodes,
+        FirstPassCount + SecondPassCount + addedBonus);
+}
+
+protected void BuildNodeMap(LevelNode1[] nodes)
+{
+    NodeMap = new Dictionary<string, List<LevelNode1>>();
+    foreach (LevelNode1 n in nodes) {
+        string name = n.name;
+
+        if (!NodeMap.ContainsKey(name)) {
+            List<LevelNode1>
+                nodesForMap = new List<LevelNode1>();
+            nodesForMap.Add(n);
+            NodeMap.Add(name, nodesForMap);
+        }
+        else {
+            NodeMap[name].Add(n);
+        }
+    }
+}
+
+protected DoorWay1 GetUseableNodeFromMap(string doorname)
+{
+    if (DoorMap == null) {
+        return null;
+    }
+    if (DoorMap.ContainsKey(doorname)) {
+        List<DoorWay1>
+            d = DoorMap[doorname];
+        // First() throws when every doorway under this ID is attached.
+        return d.Where(dw => dw.attached == false).First();
+    }
+    return null;
+}
+
+protected LevelNode1 GetUnusedNodeFromMap(string nodename)
+{
+    if (NodeMap == null) {
+        return null;
+    }
+    if (NodeMap.ContainsKey(nodename)) {
+        List<LevelNode1>
+            n = NodeMap[nodename];
+        // First() throws when every room with this name is connected.
+        return n.Where(node => node.isConnected == false).First();
+    }
+    return null;
+}
+
+/// <summary>
+/// Tries door sizes from widest to narrowest, pairing free doorways at random until one snap
+/// succeeds; only node1's doorway gets recorded as connected.
+/// </summary>
+protected virtual bool TryExhuastAllPermutations(LevelNode1 node1, LevelNode1 node2, List<LevelNode1>
+    RelevantRoomsForCollision = null)
+{
+    List<DoorWay1> doors1 = node1.readonlyDoors.ToList();
+    List<DoorWay1> doors2 = node2.readonlyDoors.ToList();
+    // One doorway per distinct size acts as that size's key.
+    List<DoorWay1> groupedDw1 = doors1.GroupBy(n => n.Dimension).Select(n => n.First()).ToList();
+    groupedDw1 = groupedDw1.OrderByDescending(d => d.Dimension.x).ToList();
+
+    foreach (DoorWay1 Dimension in groupedDw1) {
+        List<DoorWay1>
+            grp1 = doors1.Where(d => d.Dimension == Dimension.Dimension && d.attached == false).ToList();
+
+        List<DoorWay1>
+            grp2 = doors2.Where(d => d.Dimension == Dimension.Dimension && d.attached == false).ToList();
+
+        if (grp1.Count < 1 || grp2.Count < 1) {
+            continue;
+        }
+
+        // Copied once per size; after every doorway in grp1 has failed against it, the copy is
+        // empty and later grp1 picks try nothing.
+        List<DoorWay1> doors2Clone = new List<DoorWay1>(grp2);
+
+        while (grp1.Count > 0) {
+            DoorWay1 newPermutation1 = grp1[LevelGenManager.Random.Next(0, grp1.Count)];
+
+            while (doors2Clone.Count > 0) {
+                DoorWay1 newPermutation2 = doors2Clone[LevelGenManager.Random.Next(0, doors2Clone.Count)];
+
+                //Nullref fix
+                if (RelevantRoomsForCollision == null) RelevantRoomsForCollision = PlacedNodes[0];
+
+                if (node1.SnapToMyDoor(newPermutation1, node2, newPermutation2, RelevantRoomsForCollision.ToArray(), true)) {
+                    connectedDoorWays.Add(newPermutation1);
+                    return true;
+                }
+                doors2Clone.Remove(newPermutation2);
+            }
+            grp1.Remove(newPermutation1);
+        }
+    }
+    return false;
+}
+
+protected bool CanConnect(LevelNode1 room1, LevelNode1 room2)
+{
+    return true;
+}
+
+#endregion
+
+#region Restart
+
+/// <summary>
+/// Detaches every room except class E and leaves one empty branch ready for placement to start
+/// again.
+/// </summary>
+protected virtual void Restart() {
+
+    LevelNode1[] levelNodes = FindObjectsOfType<LevelNode1>();
+    for (int i = 0; i < levelNodes.Length; i++) {
+        LevelNode1 node = levelNodes[i];
+        if (node.nodeClass == LevelNode1.NodeClass.E) continue;
+
+        node.DetachFromAll();
+    }
+    PlacedNodes = new List<List<LevelNode1>>();
+    PlacedNodes.Add(new List<LevelNode1>());
+    NonPlacedNodes.Clear();
+    NonPlacedNodes.AddRange(levelNodes.ToList().Where(s => s.nodeClass != LevelNode1.NodeClass.E).ToList());
+    connectedDoorWays.Clear();
+}
+
+#endregion
+#endregion
+}

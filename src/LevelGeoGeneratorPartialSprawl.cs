@@ -1,0 +1,8 @@
+using Pathfinding;
+using UnityEngine;
+
+/// <summary>
+/// Uses the base generator's behaviour unchanged.
+/// </summary>
+public class LevelGeoGeneratorPartialSprawl : LevelGeoGenerator {
+}

@@ -1,0 +1,172 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+public class LevelGeoGeneratorSprawl : LevelGeoGenerator
+{
+	public bool turnAllOff;
+
+	public bool turnAllOn;
+
+	public LevelGeoGeneratorSprawl()
+	{
+	}
+
+	public void Update()
+	{
+		if (this.turnAllOff)
+		{
+			this.turnAllOff = false;
+			LevelNode[] levelNodeArray = UnityEngine.Object.FindObjectsOfType<LevelNode>();
+			for (int i = 0; i < levelNodeArray.Length; i++)
+			{
+				LevelNode levelNode = levelNodeArray[i];
+				// The start node stays active so a spread can begin from it.
+				if (levelNode != this.StartNode)
+				{
+					levelNode.gameObject.SetActive(false);
+				}
+			}
+		}
+		if (this.turnAllOn)
+		{
+			this.turnAllOn = false;
+			base.StartCoroutine(this.Sprawl());
+		}
+	}
+
+	public IEnumerator Sprawl()
+	{
+		BFS.getPathTo(this.StartNode, null);
+		yield return new WaitForEndOfFrame();
+	}
+
+	public override IEnumerator Internal_LightPick()
+	{
+		// Light picks run only after the coroutine has yielded once.
+		yield return new YieldInstruction();
+		this.DoLightPicks();
+	}
+
+	protected override void DoLightPicks()
+	{
+		List<IBreakableLight> breakableLights = new List<IBreakableLight>();
+		AreaLightSwitch[] areaLightSwitchArray = UnityEngine.Object.FindObjectsOfType<AreaLightSwitch>();
+		BrokenLight[] brokenLightArray = UnityEngine.Object.FindObjectsOfType<BrokenLight>();
+		CaveLightBreakable[] caveLightBreakableArray = UnityEngine.Object.FindObjectsOfType<CaveLightBreakable>();
+		for (int i = 0; i < areaLightSwitchArray.Length; i++)
+		{
+			breakableLights.Add(areaLightSwitchArray[i]);
+		}
+		for (int j = 0; j < brokenLightArray.Length; j++)
+		{
+			breakableLights.Add(brokenLightArray[j]);
+		}
+		for (int k = 0; k < caveLightBreakableArray.Length; k++)
+		{
+			breakableLights.Add(caveLightBreakableArray[k]);
+		}
+		for (int l = 0; l < breakableLights.Count; l++)
+		{
+			// Three independent rolls per light, so one light can be broken, flickering and off at
+			// once. NextDouble is in [0,1), so a chance of 0 never triggers and 1 always does.
+			if (LevelGenManager.Random.NextDouble() < this.ChanceLightBreak)
+			{
+				breakableLights[l].Break();
+			}
+			if (LevelGenManager.Random.NextDouble() < this.ChanceFlickering)
+			{
+				breakableLights[l].SetFlicker();
+			}
+			if (LevelGenManager.Random.NextDouble() < this.ChanceLightOff)
+			{
+				breakableLights[l].SetOff();
+			}
+		}
+	}
+
+	protected override LevelNode FindAndStoreAndReturnNewLevelNode()
+	{
+		LevelNode[] levelNodeArray = UnityEngine.Object.FindObjectsOfType<LevelNode>();
+		for (int i = 0; i < levelNodeArray.Length; i++)
+		{
+			LevelNode levelNode = levelNodeArray[i];
+			// Returns the first scene node not yet in NonPlacedNodes and records its use; returns
+			// null once every node is listed.
+			if (!this.NonPlacedNodes.Contains(levelNode))
+			{
+				this.NonPlacedNodes.Add(levelNode);
+				LevelGenManager.TheLevelGenManager.RecordLevelUseID(this.sceneIndex, levelNode.name, levelNode.nodeClass);
+				return levelNode;
+			}
+		}
+		return null;
+	}
+
+	protected override void BuildValidNodeList()
+	{
+		for (int i = this.roomIndexStart; i < this.roomIndexStart + this.TotalRooms; i++)
+		{
+			// Start, end and skipped indices are excluded; with Skip null no index is added.
+			if (i != this.startingNode && i != this.endingNode && (this.Skip != null && !Enumerable.Contains<int>(this.Skip, i)))
+			{
+				this.ValidNodes.Add(i);
+			}
+		}
+		// The list is handed on with the combined count of both passes.
+		this.ValidNodes = LevelGenManager.TheLevelGenManager.AdjustValidNodes(this.ValidNodes, (this.FirstPassCount + this.SecondPassCount));
+	}
+
+	protected override bool TryExhuastAllPermutations(LevelNode node1, LevelNode node2, List<LevelNode> RelevantRoomsForCollision = null)
+	{
+		List<DoorWay> list = Enumerable.ToList<DoorWay>(node1.readonlyDoors);
+		List<DoorWay> doorWays = Enumerable.ToList<DoorWay>(node2.readonlyDoors);
+		// One representative door per distinct Dimension, tried widest first; doors sized (2,3),
+		// (2,3), (4,3) give two sizes, with 4 tried before 2.
+		List<DoorWay> Dimension = Enumerable.ToList<DoorWay>(Enumerable.Select<IGrouping<Vector2, DoorWay>, DoorWay>(Enumerable.GroupBy<DoorWay, Vector2>(list, (DoorWay n) => n.Dimension), (IGrouping<Vector2, DoorWay> n) => Enumerable.First<DoorWay>(n)));
+		Dimension = Enumerable.ToList<DoorWay>(Enumerable.OrderByDescending<DoorWay, float>(Dimension, (DoorWay d) => d.Dimension.x));
+		List<DoorWay>.Enumerator enumerator = Dimension.GetEnumerator();
+		while (enumerator.MoveNext())
+		{
+			DoorWay current = enumerator.Current;
+			// Only node1's unattached doors of the current size are candidates, and likewise for
+			// node2 below.
+			List<DoorWay> list1 = Enumerable.ToList<DoorWay>(Enumerable.Where<DoorWay>(list, (DoorWay d) => (d.Dimension != current.Dimension ? false : !d.attached)));
+			List<DoorWay> doorWays1 = Enumerable.ToList<DoorWay>(Enumerable.Where<DoorWay>(doorWays, (DoorWay d) => (d.Dimension != current.Dimension ? false : !d.attached)));
+			// A size is skipped when either room has no free door of it.
+			if (list1.Count < 1 || doorWays1.Count < 1)
+			{
+				continue;
+			}
+			List<DoorWay> doorWays2 = new List<DoorWay>(doorWays1);
+			while (list1.Count > 0)
+			{
+				DoorWay item = list1[LevelGenManager.Random.Next(0, list1.Count)];
+				while (doorWays2.Count > 0)
+				{
+					DoorWay doorWay = doorWays2[LevelGenManager.Random.Next(0, doorWays2.Count)];
+					if (RelevantRoomsForCollision == null)
+					{
+						RelevantRoomsForCollision = this.PlacedNodes[0];
+					}
+					RelevantRoomsForCollision = RelevantRoomsForCollision.GetRange(0, 1);
+					// On a failed snap the node2 door is dropped so it is not tried again; the
+					// first successful snap records node1's door and ends the search.
+					if (!node1.SnapToMyDoor(item, node2, doorWay, RelevantRoomsForCollision.ToArray(), true))
+					{
+						doorWays2.Remove(doorWay);
+					}
+					else
+					{
+						this.connectedDoorWays.Add(item);
+						return true;
+					}
+				}
+				list1.Remove(item);
+			}
+		}
+		return false;
+	}
+}

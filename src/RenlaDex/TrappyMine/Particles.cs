@@ -1,0 +1,24 @@
+using UnityEngine;
+using System.Collections;
+
+namespace RenlaDex.TrappyMine
+{
+	public class Particles : MonoBehaviour
+	{
+		[SerializeField]
+		private float lifespan = 2f;
+		private WaitForSeconds lifespanWait;
+
+		private IEnumerator Start()
+		{	
+			// The wait object is created once and reused when a pooled instance starts again.
+			if(lifespanWait == null)
+				lifespanWait = new WaitForSeconds(lifespan);
+			
+			yield return lifespanWait;
+		
+			// The particles go back to the pool rather than being destroyed.
+			ObjectPoolController.Destroy(gameObject);
+		}	
+	}
+}
