@@ -1,0 +1,129 @@
+// Stand-in for UnityEngine.SceneManagement (Unity engine): scenes are what the host says they hold.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine.SceneManagement
+{
+    public enum LoadSceneMode { Single = 0, Additive = 1 }
+
+    public struct Scene
+    {
+        internal int m_Handle;
+        internal static readonly Scene DontDestroy = new Scene { m_Handle = -2 };
+        public string name { get { return m_Handle == -2 ? "DontDestroyOnLoad" : SceneManager.NameOf(m_Handle - 1); } }
+        public int buildIndex { get { return m_Handle - 1; } }
+        public string path { get { return "Assets/" + name + ".unity"; } }
+        public bool isLoaded { get { return SceneManager.s_Loaded.Contains(m_Handle); } }
+        public bool IsValid() { return m_Handle != 0; }
+        public int rootCount { get { return GetRootGameObjects().Length; } }
+        public GameObject[] GetRootGameObjects()
+        {
+            int h = m_Handle;
+            return Engine.Roots().Where(g => g.m_Scene.m_Handle == h).ToArray();
+        }
+        public static bool operator ==(Scene a, Scene b) { return a.m_Handle == b.m_Handle; }
+        public static bool operator !=(Scene a, Scene b) { return a.m_Handle != b.m_Handle; }
+        public override bool Equals(object o) { return o is Scene s && s == this; }
+        public override int GetHashCode() { return m_Handle; }
+    }
+
+    public static class SceneManager
+    {
+        // The build's scene list, and for each scene what the host puts in it when it loads.
+        public static readonly List<string> BuildScenes = new List<string>();
+        public static readonly Dictionary<string, Action> SceneBuilders = new Dictionary<string, Action>();
+        internal static readonly List<int> s_Loaded = new List<int>();
+        static int s_Active;
+        static readonly List<KeyValuePair<Scene, LoadSceneMode>> s_Pending = new List<KeyValuePair<Scene, LoadSceneMode>>();
+        static readonly List<AsyncOperation> s_PendingOps = new List<AsyncOperation>();
+
+        public static event Action<Scene, LoadSceneMode> sceneLoaded;
+        public static event Action<Scene> sceneUnloaded;
+        public static event Action<Scene, Scene> activeSceneChanged;
+
+        internal static string NameOf(int index) { return index >= 0 && index < BuildScenes.Count ? BuildScenes[index] : ""; }
+        static Scene ByIndex(int index) { return new Scene { m_Handle = index + 1 }; }
+        static Scene ByName(string name)
+        {
+            int i = BuildScenes.IndexOf(name);
+            if (i < 0) { i = BuildScenes.FindIndex(n => n.EndsWith("/" + name)); }
+            if (i < 0) { BuildScenes.Add(name); i = BuildScenes.Count - 1; }
+            return ByIndex(i);
+        }
+
+        public static int sceneCount { get { return s_Loaded.Count; } }
+        public static int sceneCountInBuildSettings { get { return BuildScenes.Count; } }
+        public static Scene GetActiveScene() { return new Scene { m_Handle = s_Active }; }
+        public static bool SetActiveScene(Scene scene)
+        {
+            if (!scene.isLoaded) return false;
+            var old = GetActiveScene();
+            s_Active = scene.m_Handle;
+            activeSceneChanged?.Invoke(old, scene);
+            return true;
+        }
+        public static Scene GetSceneAt(int index) { return new Scene { m_Handle = s_Loaded[index] }; }
+        public static Scene GetSceneByName(string name)
+        {
+            int i = BuildScenes.IndexOf(name);
+            return i >= 0 && s_Loaded.Contains(i + 1) ? ByIndex(i) : default(Scene);
+        }
+        public static Scene GetSceneByBuildIndex(int index) { return s_Loaded.Contains(index + 1) ? ByIndex(index) : default(Scene); }
+        public static void MoveGameObjectToScene(GameObject go, Scene scene) { go.transform.root.gameObject.m_Scene = scene; }
+
+        // Unity loads a scene at the end of the frame; outside the frame loop it is done at once.
+        public static void LoadScene(int index) { LoadScene(index, LoadSceneMode.Single); }
+        public static void LoadScene(string name) { LoadScene(name, LoadSceneMode.Single); }
+        public static void LoadScene(int index, LoadSceneMode mode) { s_Pending.Add(new KeyValuePair<Scene, LoadSceneMode>(ByIndex(index), mode)); }
+        public static void LoadScene(string name, LoadSceneMode mode) { s_Pending.Add(new KeyValuePair<Scene, LoadSceneMode>(ByName(name), mode)); }
+        public static AsyncOperation LoadSceneAsync(int index, LoadSceneMode mode = LoadSceneMode.Single) { LoadScene(index, mode); return PendingOp(); }
+        public static AsyncOperation LoadSceneAsync(string name, LoadSceneMode mode = LoadSceneMode.Single) { LoadScene(name, mode); return PendingOp(); }
+        static AsyncOperation PendingOp() { var op = new AsyncOperation(); s_PendingOps.Add(op); return op; }
+        public static bool UnloadScene(int index) { return Unload(ByIndex(index)); }
+        public static bool UnloadScene(string name) { return Unload(ByName(name)); }
+        public static bool UnloadScene(Scene scene) { return Unload(scene); }
+        public static AsyncOperation UnloadSceneAsync(Scene scene) { Unload(scene); var op = new AsyncOperation(); op.Complete(); return op; }
+        public static AsyncOperation UnloadSceneAsync(string name) { return UnloadSceneAsync(ByName(name)); }
+        public static AsyncOperation UnloadSceneAsync(int index) { return UnloadSceneAsync(ByIndex(index)); }
+
+        static bool Unload(Scene scene)
+        {
+            if (!s_Loaded.Remove(scene.m_Handle)) return false;
+            foreach (var g in scene.GetRootGameObjects()) Engine.DestroyNow(g);
+            if (s_Active == scene.m_Handle) s_Active = s_Loaded.Count > 0 ? s_Loaded[0] : 0;
+            sceneUnloaded?.Invoke(scene);
+            return true;
+        }
+
+        // Loads the scenes asked for since the last call: called by the frame loop, and by the host to load the first scene.
+        public static void ProcessPendingLoads()
+        {
+            while (s_Pending.Count > 0)
+            {
+                var p = s_Pending[0];
+                s_Pending.RemoveAt(0);
+                var scene = p.Key;
+                int previous = s_Active;
+                if (p.Value == LoadSceneMode.Single)
+                {
+                    foreach (var h in s_Loaded.ToArray()) Unload(new Scene { m_Handle = h });
+                    Time.LevelLoaded();
+                }
+                if (!s_Loaded.Contains(scene.m_Handle)) s_Loaded.Add(scene.m_Handle);
+                s_Active = scene.m_Handle;
+                if (SceneBuilders.TryGetValue(scene.name, out var build)) build();
+                else Debug.Log("Loaded scene '" + scene.name + "' (the host holds nothing for it)");
+                if (p.Value == LoadSceneMode.Additive && previous != 0) s_Active = previous;
+                sceneLoaded?.Invoke(scene, p.Value);
+            }
+            foreach (var op in s_PendingOps.ToArray()) { s_PendingOps.Remove(op); op.Complete(); }
+        }
+
+        internal static void Reset()
+        {
+            s_Loaded.Clear(); s_Pending.Clear(); s_PendingOps.Clear(); s_Active = 0;
+            sceneLoaded = null; sceneUnloaded = null; activeSceneChanged = null;
+        }
+    }
+}
