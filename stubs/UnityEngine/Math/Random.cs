@@ -16,7 +16,7 @@ namespace UnityEngine
 
         public const int DefaultSeed = 0;
 
-        static Random() { InitState(DefaultSeed); }
+        static Random() { InitState(DefaultSeed); Engine.ResetHooks += () => InitState(DefaultSeed); }
 
         public static void InitState(int seed)
         {
