@@ -32,7 +32,7 @@ namespace UnityEngine
     }
 
     [Serializable]
-    public class AnimationCurve : IEquatable<AnimationCurve>
+    public class AnimationCurve
     {
         readonly List<Keyframe> m_Keys = new List<Keyframe>();
 
@@ -62,12 +62,6 @@ namespace UnityEngine
             while (i < m_Keys.Count && m_Keys[i].time < key.time) i++;
             if (i < m_Keys.Count && m_Keys[i].time == key.time) return -1;
             m_Keys.Insert(i, key);
-            return i;
-        }
-        public int MoveKey(int index, Keyframe key)
-        {
-            m_Keys.RemoveAt(index);
-            int i = AddKey(key);
             return i;
         }
         public void RemoveKey(int index) { m_Keys.RemoveAt(index); }
@@ -116,15 +110,5 @@ namespace UnityEngine
             return new AnimationCurve(new Keyframe(timeStart, value, 0f, 0f), new Keyframe(timeEnd, value, 0f, 0f));
         }
 
-        public bool Equals(AnimationCurve other)
-        {
-            if (ReferenceEquals(other, null)) return false;
-            if (ReferenceEquals(this, other)) return true;
-            if (other.m_Keys.Count != m_Keys.Count || other.preWrapMode != preWrapMode || other.postWrapMode != postWrapMode) return false;
-            for (int i = 0; i < m_Keys.Count; i++) if (!m_Keys[i].Equals(other.m_Keys[i])) return false;
-            return true;
-        }
-        public override bool Equals(object o) { return Equals(o as AnimationCurve); }
-        public override int GetHashCode() { return m_Keys.Count; }
     }
 }

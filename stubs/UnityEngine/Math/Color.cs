@@ -31,7 +31,6 @@ namespace UnityEngine
         public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
 
         public float grayscale { get { return 0.299f * r + 0.587f * g + 0.114f * b; } }
-        public float maxColorComponent { get { return Math.Max(Math.Max(r, g), b); } }
         public Color linear { get { return new Color(Mathf.GammaToLinearSpace(r), Mathf.GammaToLinearSpace(g), Mathf.GammaToLinearSpace(b), a); } }
         public Color gamma { get { return new Color(Mathf.LinearToGammaSpace(r), Mathf.LinearToGammaSpace(g), Mathf.LinearToGammaSpace(b), a); } }
 

@@ -98,14 +98,6 @@ namespace UnityEngine
             t = -2f * t * t * t + 3f * t * t;
             return to * t + from * (1f - t);
         }
-        public static float Gamma(float value, float absmax, float gamma)
-        {
-            bool neg = value < 0f;
-            float a = Math.Abs(value);
-            if (a > absmax) return neg ? -a : a;
-            float r = Pow(a / absmax, gamma) * absmax;
-            return neg ? -r : r;
-        }
 
         public static bool Approximately(float a, float b)
         {

@@ -5,11 +5,7 @@ namespace UnityEngine
 {
     public static class Random
     {
-        [Serializable]
-        public struct State
-        {
-            internal uint s0, s1, s2, s3;
-        }
+        struct State { public uint s0, s1, s2, s3; }
 
         static State st;
         static int lastSeed;
@@ -29,8 +25,6 @@ namespace UnityEngine
 
         [Obsolete("Deprecated. Use InitState() function or Random.state property instead.")]
         public static int seed { get { return lastSeed; } set { InitState(value); } }
-
-        public static State state { get { return st; } set { st = value; } }
 
         static uint NextUInt()
         {
@@ -77,7 +71,7 @@ namespace UnityEngine
             }
         }
 
-        public static Quaternion rotationUniform
+        public static Quaternion rotation
         {
             get
             {
@@ -86,8 +80,6 @@ namespace UnityEngine
                 return Quaternion.Normalize(new Quaternion(a * (float)Math.Sin(u2), a * (float)Math.Cos(u2), b * (float)Math.Sin(u3), b * (float)Math.Cos(u3)));
             }
         }
-
-        public static Quaternion rotation { get { return rotationUniform; } }
 
         public static Color ColorHSV() { return ColorHSV(0f, 1f, 0f, 1f, 0f, 1f, 1f, 1f); }
         public static Color ColorHSV(float hueMin, float hueMax, float saturationMin, float saturationMax, float valueMin, float valueMax, float alphaMin, float alphaMax)

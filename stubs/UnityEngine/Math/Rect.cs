@@ -37,28 +37,7 @@ namespace UnityEngine
 
         public bool Contains(Vector2 p) { return p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax; }
         public bool Contains(Vector3 p) { return Contains(new Vector2(p.x, p.y)); }
-        public bool Contains(Vector3 p, bool allowInverse)
-        {
-            if (!allowInverse) return Contains(p);
-            bool xIn = (width < 0f && p.x <= xMin && p.x > xMax) || (width >= 0f && p.x >= xMin && p.x < xMax);
-            bool yIn = (height < 0f && p.y <= yMin && p.y > yMax) || (height >= 0f && p.y >= yMin && p.y < yMax);
-            return xIn && yIn;
-        }
-        static Rect OrderMinMax(Rect r)
-        {
-            if (r.xMin > r.xMax) { float t = r.xMin; r.xMin = r.xMax; r.xMax = t; }
-            if (r.yMin > r.yMax) { float t = r.yMin; r.yMin = r.yMax; r.yMax = t; }
-            return r;
-        }
         public bool Overlaps(Rect other) { return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax; }
-        public bool Overlaps(Rect other, bool allowInverse)
-        {
-            Rect s = this;
-            if (allowInverse) { s = OrderMinMax(s); other = OrderMinMax(other); }
-            return s.Overlaps(other);
-        }
-        public static Vector2 NormalizedToPoint(Rect r, Vector2 n) { return new Vector2(Mathf.Lerp(r.x, r.xMax, n.x), Mathf.Lerp(r.y, r.yMax, n.y)); }
-        public static Vector2 PointToNormalized(Rect r, Vector2 p) { return new Vector2(Mathf.InverseLerp(r.x, r.xMax, p.x), Mathf.InverseLerp(r.y, r.yMax, p.y)); }
 
         public static bool operator ==(Rect a, Rect b) { return a.Equals(b); }
         public static bool operator !=(Rect a, Rect b) { return !a.Equals(b); }
