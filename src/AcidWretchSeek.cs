@@ -7,7 +7,7 @@ using Pathfinding;
 /// kept below any ceiling.
 /// </summary>
 [TaskCategory("Basic Enemy/Acid Wretch")]
-public class AcidWretchSeek : Action {
+public class AcidWretchSeek : Action, OnControllerColliderHitHackFix {
 
 	public SharedEnemyController Controller;
 	public BehaviorDesigner.Runtime.SharedFloat SafeDistanceFromPlayer;

@@ -598,7 +598,7 @@ public class Carrier_Controller : Enemy_Controller, ISpawnable {
 		}
 	}
 	public bool AcceptableSpawntype(SpawnType type) {
-		return (type == SpawnType.Floor || type == SpawnType.Wall);
+		return (type == SpawnType.Ground || type == SpawnType.Wall);
 	}
 	public ValidSpawn BakedPlacementTest(Vector3 Position, RaycastHit Hit, LevelNode1 Node, Spawner1 Spawner) {
 		Vector3 NormalFromSpawnPointToBasePoint = (Hit.point - Position).normalized;
@@ -629,7 +629,7 @@ public class Carrier_Controller : Enemy_Controller, ISpawnable {
 				return null;
 			}
 		}
-		if (type == SpawnType.Floor) {
+		if (type == SpawnType.Ground) {
 			// Random.value * 361 gives a yaw of 0 up to 361 degrees.
 			return new ValidSpawn(gameObject,
 						(Quaternion.identity * Quaternion.AngleAxis((Random.value * 361), Vector3.up)),

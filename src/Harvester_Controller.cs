@@ -272,7 +272,7 @@ public class Harvester_Controller : Enemy_Controller, IHandlesHealth, ISpawnable
 
 	
 
-	public override void OnStartSeek (Enemy_Controller.SeekType seekType) {
+	public override void OnStartSeek (SeekType seekType) {
 		base.OnStartSeek(seekType);
 
 		if (SeekSound) {
@@ -284,7 +284,7 @@ public class Harvester_Controller : Enemy_Controller, IHandlesHealth, ISpawnable
 	}
 
 
-	public override void OnEndSeek (Enemy_Controller.SeekType seekType, bool success) {
+	public override void OnEndSeek (SeekType seekType, bool success) {
 		base.OnEndSeek (seekType, success);
 
 		AudioSource source = GetComponent<AudioSource>();

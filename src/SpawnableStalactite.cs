@@ -12,7 +12,7 @@ public class SpawnableStalactite : MonoBehaviour, ISpawnable
 
     public bool AcceptableSpawntype(SpawnType type)
     {
-        if(type == SpawnType.Ceiling)
+        if(type == SpawnType.Ceil)
         {
             return true;
         }

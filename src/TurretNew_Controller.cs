@@ -228,8 +228,8 @@ public class TurretNew_Controller : Enemy_Controller, IHandlesHealth, ISpawnable
 		}
 	}
 
-	public bool AcceptableSpawntype(Spawner1.SpawnType type) {
-		if (type == Spawner1.SpawnType.Ground) {
+	public bool AcceptableSpawntype(SpawnType type) {
+		if (type == SpawnType.Ground) {
 			return true;
 		}
 		return false;
