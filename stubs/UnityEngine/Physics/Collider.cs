@@ -1,0 +1,56 @@
+// Stand-in for UnityEngine.Collider, BoxCollider, SphereCollider, CapsuleCollider and MeshCollider (Unity engine): world bounds from their shape and transform.
+namespace UnityEngine
+{
+    public class Collider : Component
+    {
+        public bool enabled { get; set; } = true;
+        public bool isTrigger { get; set; }
+        public float contactOffset { get; set; } = 0.01f;
+        public Rigidbody attachedRigidbody { get { return gameObject == null ? null : GetComponentInParent<Rigidbody>(); } }
+        public Bounds bounds { get { Vector3 c, e; LocalBox(out c, out e); return PhysicsWorld.WorldBox(transform, c, e); } }
+        public Vector3 ClosestPoint(Vector3 position) { return bounds.ClosestPoint(position); }
+        public Vector3 ClosestPointOnBounds(Vector3 position) { return bounds.ClosestPoint(position); }
+
+        // Box in the transform's local space (centre and half-size) that this shape occupies.
+        internal virtual void LocalBox(out Vector3 center, out Vector3 extents) { center = Vector3.zero; extents = Vector3.one * 0.5f; }
+        internal bool Usable { get { return this != null && enabled && gameObject != null && gameObject.activeInHierarchy; } }
+
+        internal void Awake() { PhysicsWorld.Colliders.Add(this); }
+        internal void OnDestroy() { PhysicsWorld.Colliders.Remove(this); }
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public Vector3 size { get; set; } = Vector3.one;
+        internal override void LocalBox(out Vector3 c, out Vector3 e) { c = center; e = size * 0.5f; }
+    }
+
+    public class SphereCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public float radius { get; set; } = 0.5f;
+        internal override void LocalBox(out Vector3 c, out Vector3 e) { c = center; e = Vector3.one * radius; }
+    }
+
+    public class CapsuleCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public float radius { get; set; } = 0.5f;
+        public float height { get; set; } = 2f;
+        public int direction { get; set; } = 1;
+        internal override void LocalBox(out Vector3 c, out Vector3 e) { c = center; e = PhysicsWorld.CapsuleExtents(radius, height, direction); }
+    }
+
+    public class MeshCollider : Collider
+    {
+        public Mesh sharedMesh { get; set; }
+        public bool convex { get; set; }
+        internal override void LocalBox(out Vector3 c, out Vector3 e)
+        {
+            if (sharedMesh == null) { base.LocalBox(out c, out e); return; }
+            Bounds b = sharedMesh.bounds;
+            c = b.center; e = b.extents;
+        }
+    }
+}
