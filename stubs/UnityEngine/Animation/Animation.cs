@@ -1,0 +1,118 @@
+// Stand-in for UnityEngine.Animation, AnimationState, AnimationClip, PlayMode, QueueMode (Unity engine, legacy animation): states keep and advance their times, nothing is posed.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+    public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
+
+    public class AnimationClip : Object
+    {
+        public float length { get; set; } = 1f;
+        public float frameRate { get; set; } = 60f;
+        public bool legacy { get; set; } = true;
+        public WrapMode wrapMode { get; set; }
+        public void SampleAnimation(GameObject go, float time) { }
+    }
+
+    public class AnimationState
+    {
+        internal Animation owner;
+        internal bool queued;
+        public string name { get; set; }
+        public AnimationClip clip { get; internal set; }
+        public bool enabled { get; set; }
+        public float weight { get; set; }
+        public float speed { get; set; } = 1f;
+        public float time { get; set; }
+        public WrapMode wrapMode { get; set; }
+        public int layer { get; set; }
+        public float length { get { return clip != null ? clip.length : 0f; } }
+        public float normalizedTime
+        {
+            get { float l = length; return l > 0f ? time / l : 0f; }
+            set { time = value * length; }
+        }
+    }
+
+    public sealed class Animation : Behaviour, IEnumerable
+    {
+        readonly List<AnimationState> states = new List<AnimationState>();
+        AnimationClip m_Clip;
+
+        public bool playAutomatically { get; set; } = true;
+        public WrapMode wrapMode { get; set; }
+
+        public AnimationClip clip
+        {
+            get { return m_Clip; }
+            set { m_Clip = value; if (value != null && this[value.name] == null) AddClip(value, value.name); }
+        }
+
+        public AnimationState this[string name]
+        {
+            get { foreach (var s in states) if (s.name == name) return s; return null; }
+        }
+
+        public bool isPlaying { get { foreach (var s in states) if (s.enabled) return true; return false; } }
+        public bool IsPlaying(string name) { var s = this[name]; return s != null && s.enabled; }
+        public int GetClipCount() { return states.Count; }
+        public IEnumerator GetEnumerator() { return states.ToArray().GetEnumerator(); }
+
+        public void AddClip(AnimationClip clip, string newName)
+        {
+            var s = this[newName];
+            if (s == null) { s = new AnimationState { owner = this, name = newName }; states.Add(s); }
+            s.clip = clip;
+            s.wrapMode = clip.wrapMode;
+        }
+
+        public bool Play() { return m_Clip != null && Play(m_Clip.name); }
+        public bool Play(PlayMode mode) { return Play(); }
+        public bool Play(string animation, PlayMode mode = PlayMode.StopSameLayer)
+        {
+            var s = this[animation];
+            if (s == null) return false;
+            foreach (var o in states) if (o != s && (mode == PlayMode.StopAll || o.layer == s.layer)) Stop(o);
+            if (!s.enabled) s.time = 0f;
+            s.enabled = true; s.weight = 1f; s.queued = false;
+            return true;
+        }
+
+        public void CrossFade(string animation, float fadeLength = 0.3f, PlayMode mode = PlayMode.StopSameLayer) { Play(animation, mode); }
+
+        public AnimationState PlayQueued(string animation, QueueMode queue = QueueMode.CompleteOthers, PlayMode mode = PlayMode.StopSameLayer)
+        {
+            var s = this[animation];
+            if (s == null) return null;
+            if (queue == QueueMode.PlayNow || !isPlaying) Play(animation, mode);
+            else s.queued = true;
+            return s;
+        }
+
+        public void Stop() { foreach (var s in states) Stop(s); }
+        public void Stop(string name) { var s = this[name]; if (s != null) Stop(s); }
+        static void Stop(AnimationState s) { s.enabled = false; s.time = 0f; s.weight = 0f; s.queued = false; }
+
+        public void Rewind() { foreach (var s in states) s.time = 0f; }
+        public void Rewind(string name) { var s = this[name]; if (s != null) s.time = 0f; }
+        public void Sample() { }
+
+        void OnEnable() { if (playAutomatically && m_Clip != null && !isPlaying) Play(); }
+
+        void Update()
+        {
+            bool any = false;
+            foreach (var s in states)
+            {
+                if (!s.enabled) continue;
+                s.time += Time.deltaTime * s.speed;
+                var mode = s.wrapMode == WrapMode.Default ? wrapMode : s.wrapMode;
+                if (s.time >= s.length && mode != WrapMode.Loop && mode != WrapMode.PingPong && mode != WrapMode.ClampForever) Stop(s);
+                any |= s.enabled;
+            }
+            if (!any) foreach (var s in states) if (s.queued) { Play(s.name); break; }
+        }
+    }
+}

@@ -1,0 +1,141 @@
+// Stand-in for UnityEngine.Animator, AnimatorStateInfo, AnimatorClipInfo, StateMachineBehaviour and IK enums (Unity engine): parameters and states kept, nothing animated.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum AvatarIKGoal { LeftFoot, RightFoot, LeftHand, RightHand }
+    public enum AvatarTarget { Root, Body, LeftFoot, RightFoot, LeftHand, RightHand }
+
+    public struct MatchTargetWeightMask
+    {
+        public MatchTargetWeightMask(Vector3 positionXYZWeight, float rotationWeight) { this.positionXYZWeight = positionXYZWeight; this.rotationWeight = rotationWeight; }
+        public Vector3 positionXYZWeight { get; set; }
+        public float rotationWeight { get; set; }
+    }
+
+    public struct AnimatorStateInfo
+    {
+        internal int m_Name, m_Path, m_Tag;
+        internal float m_Time, m_Speed;
+        public bool IsName(string name) { int h = Animator.StringToHash(name); return h == m_Name || h == m_Path; }
+        public bool IsTag(string tag) { return Animator.StringToHash(tag) == m_Tag; }
+        public int fullPathHash { get { return m_Path; } }
+        public int shortNameHash { get { return m_Name; } }
+        public int nameHash { get { return m_Path; } }
+        public int tagHash { get { return m_Tag; } }
+        public float normalizedTime { get { return m_Time; } }
+        public float length { get { return 1f; } }
+        public float speed { get { return m_Speed; } }
+        public bool loop { get { return false; } }
+    }
+
+    public struct AnimatorClipInfo
+    {
+        internal AnimationClip m_Clip;
+        public AnimationClip clip { get { return m_Clip; } }
+        public float weight { get { return 1f; } }
+    }
+
+    public class Animator : Behaviour
+    {
+        static readonly Dictionary<int, string> names = new Dictionary<int, string>();
+        readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
+        readonly Vector3[] ikPos = new Vector3[4];
+        readonly Quaternion[] ikRot = new Quaternion[4];
+        readonly float[] ikPosWeight = new float[4], ikRotWeight = new float[4];
+        string m_State = "";
+        float m_Time;
+        AnimationClip m_StateClip;
+
+        public float speed { get; set; } = 1f;
+        public Vector3 lookAtPosition { get; private set; }
+
+        public static int StringToHash(string name)
+        {
+            // FNV-1a: a stable per-name id (Unity uses CRC32; callers only compare ids).
+            unchecked
+            {
+                uint h = 2166136261;
+                foreach (char c in name ?? "") { h ^= c; h *= 16777619; }
+                int id = (int)h;
+                lock (names) names[id] = name;
+                return id;
+            }
+        }
+
+        public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
+        public void SetTrigger(int id) { parameters[id] = true; }
+        public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
+        public void ResetTrigger(int id) { parameters[id] = false; }
+        public void SetBool(string name, bool value) { parameters[StringToHash(name)] = value; }
+        public void SetBool(int id, bool value) { parameters[id] = value; }
+        public void SetFloat(string name, float value) { parameters[StringToHash(name)] = value; }
+        public void SetFloat(int id, float value) { parameters[id] = value; }
+        public void SetFloat(string name, float value, float dampTime, float deltaTime) { SetFloat(name, value); }
+        public void SetFloat(int id, float value, float dampTime, float deltaTime) { SetFloat(id, value); }
+        public void SetInteger(string name, int value) { parameters[StringToHash(name)] = value; }
+        public void SetInteger(int id, int value) { parameters[id] = value; }
+        public bool GetBool(string name) { return GetBool(StringToHash(name)); }
+        public bool GetBool(int id) { object v; return parameters.TryGetValue(id, out v) && v is bool && (bool)v; }
+        public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
+        public float GetFloat(int id) { object v; return parameters.TryGetValue(id, out v) ? System.Convert.ToSingle(v) : 0f; }
+        public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
+        public int GetInteger(int id) { object v; return parameters.TryGetValue(id, out v) ? System.Convert.ToInt32(v) : 0; }
+
+        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { Play(StringToHash(stateName), layer, normalizedTime); }
+        public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
+        {
+            string n;
+            lock (names) names.TryGetValue(stateNameHash, out n);
+            EnterState(n ?? stateNameHash.ToString(), float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime);
+        }
+        public void CrossFade(string stateName, float transitionDuration, int layer = -1, float normalizedTime = float.NegativeInfinity) { Play(stateName, layer, normalizedTime); }
+        public void CrossFade(int stateNameHash, float transitionDuration, int layer = -1, float normalizedTime = float.NegativeInfinity) { Play(stateNameHash, layer, normalizedTime); }
+
+        void EnterState(string name, float t)
+        {
+            if (name.StartsWith("Base Layer.")) name = name.Substring(11);
+            m_State = name; m_Time = t; m_StateClip = null;
+        }
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            int h = StringToHash(m_State);
+            return new AnimatorStateInfo { m_Name = h, m_Path = StringToHash("Base Layer." + m_State), m_Tag = h, m_Time = m_Time, m_Speed = speed };
+        }
+
+        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
+        {
+            if (m_StateClip == null) m_StateClip = new AnimationClip { name = m_State };
+            return new[] { new AnimatorClipInfo { m_Clip = m_StateClip } };
+        }
+
+        public bool IsInTransition(int layerIndex) { return false; }
+
+        public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) { ikPos[(int)goal] = goalPosition; }
+        public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation) { ikRot[(int)goal] = goalRotation; }
+        public void SetIKPositionWeight(AvatarIKGoal goal, float value) { ikPosWeight[(int)goal] = value; }
+        public void SetIKRotationWeight(AvatarIKGoal goal, float value) { ikRotWeight[(int)goal] = value; }
+        public Vector3 GetIKPosition(AvatarIKGoal goal) { return ikPos[(int)goal]; }
+        public Quaternion GetIKRotation(AvatarIKGoal goal) { return ikRot[(int)goal]; }
+        public float GetIKPositionWeight(AvatarIKGoal goal) { return ikPosWeight[(int)goal]; }
+        public float GetIKRotationWeight(AvatarIKGoal goal) { return ikRotWeight[(int)goal]; }
+        public void SetLookAtPosition(Vector3 lookAtPosition) { this.lookAtPosition = lookAtPosition; }
+        public void SetTarget(AvatarTarget targetIndex, float targetNormalizedTime) { }
+
+        public void MatchTarget(Vector3 matchPosition, Quaternion matchRotation, AvatarTarget targetBodyPart, MatchTargetWeightMask weightMask, float startNormalizedTime, float targetNormalizedTime = 1f)
+        {
+        }
+
+        void Update() { m_Time += Time.deltaTime * speed; }
+    }
+
+    public abstract class StateMachineBehaviour : ScriptableObject
+    {
+        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateMove(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateIK(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+    }
+}
