@@ -13,6 +13,9 @@ using System.Collections;
 /// it triggers on death
 /// </summary>
 public class HealthHandler : MonoBehaviour {
+	// Priorities for declareInterest: lower runs first.
+	public static class InterestType { public const int Everything = 0; }
+	public static class InterestFlags { public const int damage = 0; }
 
     /// <summary>
     /// Listeners get the info by ref, so any of them may change Damage or Source before it is
