@@ -7,7 +7,8 @@ namespace UnityEngine
         public bool isTrigger { get; set; }
         public float contactOffset { get; set; } = 0.01f;
         public Rigidbody attachedRigidbody { get { return gameObject == null ? null : GetComponentInParent<Rigidbody>(); } }
-        public Bounds bounds { get { Vector3 c, e; LocalBox(out c, out e); return PhysicsWorld.WorldBox(transform, c, e); } }
+        public Bounds bounds { get { Vector3 c, e; LocalBox(out c, out e); return PhysicsWorld.WorldBox(this, ref m_Box, c, e); } }
+        PhysicsWorld.BoxCache m_Box;
         public Vector3 ClosestPoint(Vector3 position) { return bounds.ClosestPoint(position); }
         public Vector3 ClosestPointOnBounds(Vector3 position) { return bounds.ClosestPoint(position); }
 

@@ -71,7 +71,8 @@ namespace UnityEngine
         public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
         public Rigidbody2D attachedRigidbody { get { return gameObject == null ? null : GetComponentInParent<Rigidbody2D>(); } }
-        public Bounds bounds { get { Vector2 e = LocalExtents(); return PhysicsWorld.WorldBox(transform, offset, new Vector3(e.x, e.y, 0f)); } }
+        public Bounds bounds { get { Vector2 e = LocalExtents(); return PhysicsWorld.WorldBox(this, ref m_Box, offset, new Vector3(e.x, e.y, 0f)); } }
+        PhysicsWorld.BoxCache m_Box;
         internal virtual Vector2 LocalExtents() { return new Vector2(0.5f, 0.5f); }
         internal bool Usable { get { return this != null && enabled && gameObject != null && gameObject.activeInHierarchy; } }
         internal void Awake() { Physics2DWorld.Colliders.Add(this); }

@@ -22,6 +22,20 @@ namespace UnityEngine
             Engine.ResetHooks += Reset;
             Engine.FixedStepHooks += Physics2DWorld.Step;
             Engine.ResetHooks += Physics2DWorld.Reset;
+            Engine.PrimitiveCreated += AddPrimitiveCollider;
+        }
+
+        // Unity's primitives come with their collider: Plane and Quad get a thin box here, as their meshes are flat.
+        static void AddPrimitiveCollider(GameObject go, PrimitiveType type)
+        {
+            switch (type)
+            {
+                case PrimitiveType.Sphere: go.AddComponent<SphereCollider>(); break;
+                case PrimitiveType.Capsule: case PrimitiveType.Cylinder: go.AddComponent<CapsuleCollider>(); break;
+                case PrimitiveType.Cube: go.AddComponent<BoxCollider>(); break;
+                case PrimitiveType.Plane: go.AddComponent<BoxCollider>().size = new Vector3(10f, 0f, 10f); break;
+                default: go.AddComponent<BoxCollider>().size = new Vector3(1f, 1f, 0f); break;
+            }
         }
 
         static void Reset()
@@ -42,14 +56,37 @@ namespace UnityEngine
         internal static float Axis(Vector3 v, int i) { return i == 0 ? v.x : i == 1 ? v.y : v.z; }
         internal static Vector3 Unit(int i, float s) { return i == 0 ? new Vector3(s, 0, 0) : i == 1 ? new Vector3(0, s, 0) : new Vector3(0, 0, s); }
 
-        internal static Bounds WorldBox(Transform t, Vector3 c, Vector3 e)
+        // World bounds are kept per shape and reused while its local box and transform chain hold the same values.
+        internal sealed class BoxCache { public Component owner; public Transform[] chain = new Transform[0]; public float[] values = new float[0]; public Bounds result; }
+
+        static bool Same(float[] v, ref int k, float x) { bool same = v[k] == x; v[k++] = x; return same; }
+
+        internal static Bounds WorldBox(Component owner, ref BoxCache cache, Vector3 c, Vector3 e)
         {
+            if (cache == null || cache.owner != (object)owner) cache = new BoxCache { owner = owner };
+            Transform t = owner.transform;
+            int depth = 0;
+            for (var p = t; p != null; p = p.m_Parent) depth++;
+            bool same = cache.chain.Length == depth;
+            if (!same) { cache.chain = new Transform[depth]; cache.values = new float[6 + depth * 10]; }
+            float[] v = cache.values;
+            int k = 0, i = 0;
+            same &= Same(v, ref k, c.x) & Same(v, ref k, c.y) & Same(v, ref k, c.z) & Same(v, ref k, e.x) & Same(v, ref k, e.y) & Same(v, ref k, e.z);
+            for (var p = t; p != null; p = p.m_Parent, i++)
+            {
+                if (cache.chain[i] != (object)p) { cache.chain[i] = p; same = false; }
+                Vector3 a = p.m_LocalPosition, s = p.m_LocalScale; Quaternion q = p.m_LocalRotation;
+                same &= Same(v, ref k, a.x) & Same(v, ref k, a.y) & Same(v, ref k, a.z) & Same(v, ref k, s.x) & Same(v, ref k, s.y) & Same(v, ref k, s.z)
+                    & Same(v, ref k, q.x) & Same(v, ref k, q.y) & Same(v, ref k, q.z) & Same(v, ref k, q.w);
+            }
+            if (same) return cache.result;
             Matrix4x4 m = t.localToWorldMatrix;
             Vector3 we = new Vector3(
                 Math.Abs(m.m00) * e.x + Math.Abs(m.m01) * e.y + Math.Abs(m.m02) * e.z,
                 Math.Abs(m.m10) * e.x + Math.Abs(m.m11) * e.y + Math.Abs(m.m12) * e.z,
                 Math.Abs(m.m20) * e.x + Math.Abs(m.m21) * e.y + Math.Abs(m.m22) * e.z);
-            return new Bounds(m.MultiplyPoint3x4(c), we * 2f);
+            cache.result = new Bounds(m.MultiplyPoint3x4(c), we * 2f);
+            return cache.result;
         }
 
         internal static Vector3 CapsuleExtents(float radius, float height, int direction)
