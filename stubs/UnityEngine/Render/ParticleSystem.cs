@@ -17,6 +17,7 @@ namespace UnityEngine
         public Vector3 normal { get { return m_Normal; } }
         public Vector3 velocity { get { return m_Velocity; } }
         public Component colliderComponent { get { return m_Collider; } }
+        public Component collider { get { return m_Collider; } }
     }
 
     public sealed class ParticleSystemRenderer : Renderer

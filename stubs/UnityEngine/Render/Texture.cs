@@ -110,11 +110,16 @@ namespace UnityEngine
 
     public sealed class MovieTexture : Texture
     {
+        bool m_Playing;
+        float m_Start, m_Played;
+        public AudioClip audioClip { get; internal set; }
+        public float duration { get { return audioClip != null ? audioClip.length : 0f; } }
         public bool loop { get; set; }
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; }
-        public void Pause() { isPlaying = false; }
-        public void Stop() { isPlaying = false; }
+        // Plays for its duration (from its sound track), or on and on when it loops.
+        public bool isPlaying { get { return m_Playing && (loop || m_Played + Time.time - m_Start < duration); } }
+        public void Play() { if (!isPlaying) { if (!m_Playing && m_Played >= duration) m_Played = 0f; m_Start = Time.time; m_Playing = true; } }
+        public void Pause() { if (m_Playing) m_Played += Time.time - m_Start; m_Playing = false; }
+        public void Stop() { m_Playing = false; m_Played = 0f; }
     }
 
     public sealed class Sprite : Object
