@@ -25,13 +25,10 @@ namespace UnityEngine.EventSystems
             public TriggerEvent callback = new TriggerEvent();
         }
 
-        [SerializeField] private List<Entry> m_Delegates;
+        // Read-only, so a copy made by Instantiate starts without the original's runtime listeners.
+        private readonly List<Entry> m_Delegates = new List<Entry>();
 
-        public List<Entry> triggers
-        {
-            get { if (m_Delegates == null) m_Delegates = new List<Entry>(); return m_Delegates; }
-            set { m_Delegates = value; }
-        }
+        public List<Entry> triggers { get { return m_Delegates; } }
 
         private void Execute(EventTriggerType id, BaseEventData eventData)
         {

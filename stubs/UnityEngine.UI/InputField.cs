@@ -12,12 +12,13 @@ namespace UnityEngine.UI
 
         [SerializeField] protected string m_Text = string.Empty;
         [SerializeField] private int m_CharacterLimit;
-        [SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
-        [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
+        // Read-only, so a copy made by Instantiate gets its own events without the original's runtime listeners.
+        private readonly SubmitEvent m_OnEndEdit = new SubmitEvent();
+        private readonly OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         private bool m_AllowInput;
 
-        public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
-        public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
+        public SubmitEvent onEndEdit { get { return m_OnEndEdit; } }
+        public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } }
         public bool isFocused { get { return m_AllowInput; } }
 
         public int characterLimit
@@ -35,7 +36,7 @@ namespace UnityEngine.UI
                 if (m_CharacterLimit > 0 && v.Length > m_CharacterLimit) v = v.Substring(0, m_CharacterLimit);
                 if (v == m_Text) return;
                 m_Text = v;
-                if (m_OnValueChanged != null) m_OnValueChanged.Invoke(m_Text);
+                m_OnValueChanged.Invoke(m_Text);
             }
         }
 
@@ -48,7 +49,7 @@ namespace UnityEngine.UI
         {
             if (!m_AllowInput) return;
             m_AllowInput = false;
-            if (m_OnEndEdit != null) m_OnEndEdit.Invoke(m_Text);
+            m_OnEndEdit.Invoke(m_Text);
         }
 
         public override void OnSelect(BaseEventData eventData) { base.OnSelect(eventData); ActivateInputField(); }
