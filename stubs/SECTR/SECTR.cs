@@ -232,7 +232,8 @@ public class SECTR_CullingCamera : MonoBehaviour
 {
     // The game's additions.
     public static readonly List<SECTR_Sector> LockedSectr = new List<SECTR_Sector>();
-    public static readonly Dictionary<Renderer, SectrSpawner> RendererToSectrSpawner = new Dictionary<Renderer, SectrSpawner>();
+    // Values are the game's SectrSpawner components (a game type, so held here as MonoBehaviour).
+    public static readonly Dictionary<Renderer, MonoBehaviour> RendererToSectrSpawner = new Dictionary<Renderer, MonoBehaviour>();
     readonly HashSet<SECTR_Member> culledLastFrame = new HashSet<SECTR_Member>();
 
     public void ClearPrev() { culledLastFrame.Clear(); }
