@@ -311,7 +311,7 @@ public class Barrel : MonoBehaviour, IHandlesHealth {
             return;
         }
 
-		if (BarrelRef.MyType == BarrelRef.BarrelType.Normal) 
+		if (BarrelRef.MyType == BarrelRef.BarrelType.Barrel) 
 		{
 			// Impulse divided by the fixed step gives the average contact force. Normal barrels
 			// explode above 50000.

@@ -343,7 +343,7 @@ public class Bench : MonoBehaviour, ISpawnable
             if(StrafeMan_Controller.playerComponent.PrimaryWeapon == StrafeMan_Controller.primaryGun.Machinegun){
               StrafeMan_Controller.playerComponent.MyDescriptionText.ShowText("0003", false);
             }
-            if(StrafeMan_Controller.playerComponent.PrimaryWeapon == StrafeMan_Controller.primaryGun.Shotties){
+            if(StrafeMan_Controller.playerComponent.PrimaryWeapon == StrafeMan_Controller.primaryGun.Shotgun){
               StrafeMan_Controller.playerComponent.MyDescriptionText.ShowText("0004", false);
             }
             if(StrafeMan_Controller.playerComponent.PrimaryWeapon == StrafeMan_Controller.primaryGun.Railgun){
@@ -356,7 +356,7 @@ public class Bench : MonoBehaviour, ISpawnable
             if(StrafeMan_Controller.playerComponent.PrimaryWeapon == StrafeMan_Controller.primaryGun.Machinegun){
               StrafeMan_Controller.playerComponent.MyDescriptionText.StopShowingMyText("0003");
             }
-            if(StrafeMan_Controller.playerComponent.PrimaryWeapon == StrafeMan_Controller.primaryGun.Shotties){
+            if(StrafeMan_Controller.playerComponent.PrimaryWeapon == StrafeMan_Controller.primaryGun.Shotgun){
               StrafeMan_Controller.playerComponent.MyDescriptionText.StopShowingMyText("0004");
             }
             if(StrafeMan_Controller.playerComponent.PrimaryWeapon == StrafeMan_Controller.primaryGun.Railgun){
@@ -383,7 +383,7 @@ public class Bench : MonoBehaviour, ISpawnable
           if(StrafeMan_Controller.playerComponent.PrimaryWeapon == StrafeMan_Controller.primaryGun.Machinegun){
             StrafeMan_Controller.playerComponent.MyDescriptionText.StopShowingMyText("0003");
           }
-          if(StrafeMan_Controller.playerComponent.PrimaryWeapon == StrafeMan_Controller.primaryGun.Shotties){
+          if(StrafeMan_Controller.playerComponent.PrimaryWeapon == StrafeMan_Controller.primaryGun.Shotgun){
             StrafeMan_Controller.playerComponent.MyDescriptionText.StopShowingMyText("0004");
           }
           if(StrafeMan_Controller.playerComponent.PrimaryWeapon == StrafeMan_Controller.primaryGun.Railgun){

@@ -19,7 +19,7 @@ public class BossHealthHandler : HealthHandler {
 			
 			hasDied = true;
 			sendDeathCallBacks();
-			if (OnDeath != null) OnDeath();
+			if (OnDeath != null) OnDeath.Invoke();
 		}
 	
 		// Health is always the sum of the cog healths, clamped at zero. The incoming damage itself
@@ -41,7 +41,7 @@ public class BossHealthHandler : HealthHandler {
 			
 			hasDied = true;
 			sendDeathCallBacks();
-			if (OnDeath != null) OnDeath();
+			if (OnDeath != null) OnDeath.Invoke();
 		}
 	}
 

@@ -378,12 +378,11 @@ public class Carrier_Controller : Enemy_Controller, ISpawnable {
 			if(!wasDead) {
 				AudioSource s = Strafe_Utils.PlayAudioAt(
 					DeathSound, transform.position,
-					volume: 1.0f, Range: 10f,
-					priority: 0.0f,
+					Volume: 1.0f, MinDist: 10f,
+					Spread: 0.0f,
 					mixer: Mixer,
-					RandomPitch: true,
-					PitchMin: 0.9f,
-					PitchMax: 1.1f
+					pitchRandMin: 0.9f,
+					pitchRandMax: 1.1f
 				);
 				if(s != null && s.enabled) {
 					s.maxDistance = 200;
@@ -430,12 +429,11 @@ public class Carrier_Controller : Enemy_Controller, ISpawnable {
 
         AudioSource s = Strafe_Utils.PlayAudioAt(
             LandingSound, transform.position,
-            volume: 1.0f, Range: 10f,
-            priority: 0.0f,
+            Volume: 1.0f, MinDist: 10f,
+            Spread: 0.0f,
             mixer: Mixer,
-            RandomPitch: true,
-            PitchMin: 0.9f,
-            PitchMax: 1.1f
+            pitchRandMin: 0.9f,
+            pitchRandMax: 1.1f
         );
         if (s != null && s.enabled)
         {
@@ -593,7 +591,7 @@ public class Carrier_Controller : Enemy_Controller, ISpawnable {
 			Strafe_Utils.PlayAudioAt(SwingSounds[UnityEngine.Random.Range(0, SwingSounds.Length)],
 			transform.position, 1.0f, 1.50f, 0.0f,
 			mixer: SwingMixer,
-			RandomPitch: true, PitchMin:1.0f, PitchMax:1.01f);
+			pitchRandMin: 1.0f, pitchRandMax:1.01f);
 
 		}
 	}

@@ -492,6 +492,7 @@ public class GibSpawner : MonoBehaviour
         prms.AngleSpread = MaxStickyGibAngle;
         prms.SpawnVelocityRange.x = MinStickyGibVelocity;
         prms.SpawnVelocityRange.y = MaxStickyGibVelocity;
+        prms.Prefabs = StickyGibPrefabs;
         UberGoreUtil.SpawnChunks(ref prms);
     }
 

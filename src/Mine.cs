@@ -36,7 +36,7 @@ public class Mine : C4 {
 		if (life > minLifeTime && !myLight.enabled) {
 			myLight.enabled = true;
 			myLight.gameObject.transform.parent.GetComponent<Renderer>().material = EnabledMat;
-			Strafe_Utils.PlayAudioAt(mineArm, transform.position, 1f, 8f, playerCrouching: true, otherMixerGroup: group, pitchMin: 1.0f, pitchMax: 1.01f);
+			Strafe_Utils.PlayAudioAt(mineArm, transform.position, 1f, 8f, mixer: group, pitchRandMin: 1.0f, pitchRandMax: 1.01f);
 		}
 
 		if (Input.GetButtonUp("Secondary")) {
@@ -77,7 +77,7 @@ public class Mine : C4 {
 		if (col.gameObject.layer == 14 || col.gameObject.layer == 15)
 			return;
 		base.OnCollisionEnter(col);
-		Strafe_Utils.PlayAudioAt(mineMount, transform.position, 1f, 8f, playerCrouching: true, otherMixerGroup: group, pitchMin: 1.0f, pitchMax: 1.01f);
+		Strafe_Utils.PlayAudioAt(mineMount, transform.position, 1f, 8f, mixer: group, pitchRandMin: 1.0f, pitchRandMax: 1.01f);
 	}
 
 	protected override void Explode() {

@@ -89,7 +89,7 @@ public class Mitch_Controller : Enemy_Controller, ISpawnable
 		{
 			// Played one unit below the origin so the sound comes from the feet. Each of the three
 			// sound methods does nothing when its clip array is null or empty.
-			Strafe.Strafe_Utils.PlayAudioAt(StepSounds[UnityEngine.Random.Range(0,StepSounds.Length)],transform.position + Vector3.down,1f,2.5f,0f,SFXMixer,true);
+			Strafe_Utils.PlayAudioAt(StepSounds[UnityEngine.Random.Range(0,StepSounds.Length)],transform.position + Vector3.down,1f,2.5f,0f,SFXMixer,true);
 		}
 	}
 	
@@ -97,7 +97,7 @@ public class Mitch_Controller : Enemy_Controller, ISpawnable
 	{
 		if(ShotSounds != null && ShotSounds.Length > 0)
 		{
-			Strafe.Strafe_Utils.PlayAudioAt(ShotSounds[UnityEngine.Random.Range(0,ShotSounds.Length)],transform.position,1f,4f,0f,SFXMixer,true);
+			Strafe_Utils.PlayAudioAt(ShotSounds[UnityEngine.Random.Range(0,ShotSounds.Length)],transform.position,1f,4f,0f,SFXMixer,true);
 		}
 	}
 	
@@ -105,7 +105,7 @@ public class Mitch_Controller : Enemy_Controller, ISpawnable
 	{
 		if(MeleeSounds != null && MeleeSounds.Length > 0)
 		{
-			Strafe.Strafe_Utils.PlayAudioAt(MeleeSounds[UnityEngine.Random.Range(0,MeleeSounds.Length)],transform.position,1f,4f,0f,SFXMixer,true);
+			Strafe_Utils.PlayAudioAt(MeleeSounds[UnityEngine.Random.Range(0,MeleeSounds.Length)],transform.position,1f,4f,0f,SFXMixer,true);
 		}
 	}
 	
@@ -161,9 +161,8 @@ public class Mitch_Controller : Enemy_Controller, ISpawnable
 	{
 		//Set the BT var HasBullets
 		BehaviorTree BT = GetComponent<BehaviorTree>();
-		// If Next() returns an integer, this is true for any value except 0, so nearly every
-		// placed enemy has bullets.
-		BT.SetVariable("HasBullets",(SharedBool)(strafe.LevelGen.LevelGenManager.Random.Next() > .3f));
+		// About 70% of placed enemies carry bullets.
+		BT.SetVariable("HasBullets",(SharedBool)(LevelGenManager.Random.NextDouble() > .3f));
 		BehaviorManager.instance.RestartBehavior(BT);
 		
 	}

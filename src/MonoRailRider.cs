@@ -73,7 +73,7 @@ public class MonoRailRider : MonoBehaviour {
 		if(MovementAudio == null)
 		{
 			// The clip starts at zero volume, and LateUpdate raises the volume in step with speed.
-			MovementAudio = Strafe_Utils.PlayAudioAt(Movement,transform.position,0,1f,0, strafe.gameplay.StrafeMan_Controller.playerComponent.sounds.AmbienceMixer,true);
+			MovementAudio = Strafe_Utils.PlayAudioAt(Movement,transform.position,0,1f,0, StrafeMan_Controller.playerComponent.sounds.AmbienceMixer,true);
 			MovementAudio.loop = true;
 		}
 		

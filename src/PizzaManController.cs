@@ -433,7 +433,7 @@ public class PizzaManController : vp_FPController, IHandlesHealth
             if (Hunger == 0f && ThePizzaMan.Bags > 0f)
             {
                 Bags -= 1;
-                Strafe_Utils.PlayAudioAt("T_EatBag", transform.position, pitch: 1f, volume: 100f, Spatialblend: 1f, mixer: PlayerMixer);
+                Strafe_Utils.PlayAudioAt("T_EatBag", transform.position, Volume: 100f, mixer: PlayerMixer);
                 ConsumeRolls();
             }
 
@@ -479,7 +479,7 @@ public class PizzaManController : vp_FPController, IHandlesHealth
         {
             // Switch and weapon sounds are forced to 2D so they play at full volume whichever way
             // the camera faces.
-            AudioSource Audio = Strafe_Utils.PlayAudioAt(SFX_WeaponSwitched.GetSeededRandom(UnityEngine.Random.value), transform.position, pitch: 1f, volume: 3f, Spatialblend: 0f, mixer: WeaponMixer);
+            AudioSource Audio = Strafe_Utils.PlayAudioAt(SFX_WeaponSwitched.GetSeededRandom(UnityEngine.Random.value), transform.position, Volume: 3f, mixer: WeaponMixer);
             Audio.spatialBlend = 0f;
         }
     }
@@ -492,7 +492,7 @@ public class PizzaManController : vp_FPController, IHandlesHealth
         {
             if (!SFX_ShotgunFire.isEmptyOrNull())
             {
-                AudioSource Audio = Strafe_Utils.PlayAudioAt(SFX_ShotgunFire.GetSeededRandom(UnityEngine.Random.value), transform.position, pitch: 1f, volume: 3f, Spatialblend: 0f, mixer: WeaponMixer);
+                AudioSource Audio = Strafe_Utils.PlayAudioAt(SFX_ShotgunFire.GetSeededRandom(UnityEngine.Random.value), transform.position, Volume: 3f, mixer: WeaponMixer);
                 Audio.spatialBlend = 0f;
             }
             // Eight pellets are cast for decals only. The integer overload of Random.Range
@@ -523,12 +523,12 @@ public class PizzaManController : vp_FPController, IHandlesHealth
 
         if (Events.CurrentWeaponName.Get() == "Machinegun" && !SFX_MachinegunFire.isEmptyOrNull())
         {
-            AudioSource Audio = Strafe_Utils.PlayAudioAt(SFX_MachinegunFire.GetSeededRandom(UnityEngine.Random.value), transform.position, pitch: 1f, volume: 3f, Spatialblend: 0f, mixer: WeaponMixer);
+            AudioSource Audio = Strafe_Utils.PlayAudioAt(SFX_MachinegunFire.GetSeededRandom(UnityEngine.Random.value), transform.position, Volume: 3f, mixer: WeaponMixer);
             Audio.spatialBlend = 0f;
         }
         if (Events.CurrentWeaponName.Get() == "PizzaCutter" && !SFX_Swing.isEmptyOrNull())
         {
-            AudioSource Audio = Strafe_Utils.PlayAudioAt(SFX_Swing.GetSeededRandom(UnityEngine.Random.value), transform.position, pitch: 1f, volume: 3f, Spatialblend: 0f, mixer: WeaponMixer);
+            AudioSource Audio = Strafe_Utils.PlayAudioAt(SFX_Swing.GetSeededRandom(UnityEngine.Random.value), transform.position, Volume: 3f, mixer: WeaponMixer);
             Audio.spatialBlend = 0f;
         }
 
@@ -669,7 +669,7 @@ public class PizzaManController : vp_FPController, IHandlesHealth
                         {
                             if (!SFX_MiningHits.isEmptyOrNull())
                             {
-                                AudioSource Audio = Strafe_Utils.PlayAudioAt(SFX_MiningHits.GetSeededRandom(UnityEngine.Random.value), transform.position, pitch: 1f, volume: 3f, Spatialblend: 0f, mixer: WeaponMixer);
+                                AudioSource Audio = Strafe_Utils.PlayAudioAt(SFX_MiningHits.GetSeededRandom(UnityEngine.Random.value), transform.position, Volume: 3f, mixer: WeaponMixer);
                                 Audio.spatialBlend = 0f;
                             }
                         }
@@ -697,7 +697,7 @@ public class PizzaManController : vp_FPController, IHandlesHealth
 
                             if (!SFX_MiningBreaks.isEmptyOrNull())
                             {
-                                AudioSource Audio = Strafe_Utils.PlayAudioAt(SFX_MiningBreaks[sounder], transform.position, pitch: 1f, volume: 3f, Spatialblend: 0f, mixer: WeaponMixer);
+                                AudioSource Audio = Strafe_Utils.PlayAudioAt(SFX_MiningBreaks[sounder], transform.position, Volume: 3f, mixer: WeaponMixer);
                                 Audio.spatialBlend = 0f;
                             }
                         }
@@ -758,7 +758,7 @@ public class PizzaManController : vp_FPController, IHandlesHealth
         {
             if (!SFX_PlayerDeath.isEmptyOrNull())
             {
-                AudioSource Audio = Strafe_Utils.PlayAudioAt(SFX_PlayerDeath.GetSeededRandom(UnityEngine.Random.value), transform.position, pitch: 1f, volume: 3f, Spatialblend: 0f, mixer: PlayerMixer);
+                AudioSource Audio = Strafe_Utils.PlayAudioAt(SFX_PlayerDeath.GetSeededRandom(UnityEngine.Random.value), transform.position, Volume: 3f, mixer: PlayerMixer);
                 Audio.spatialBlend = 0f;
             }
             MyHealth.health = 0f;
@@ -778,7 +778,7 @@ public class PizzaManController : vp_FPController, IHandlesHealth
         {
             if (!SFX_PlayerHit.isEmptyOrNull())
             {
-                AudioSource Audio = Strafe_Utils.PlayAudioAt(SFX_PlayerHit.GetSeededRandom(UnityEngine.Random.value), transform.position, pitch: 1f, volume: 3f, Spatialblend: 0f, mixer: PlayerMixer);
+                AudioSource Audio = Strafe_Utils.PlayAudioAt(SFX_PlayerHit.GetSeededRandom(UnityEngine.Random.value), transform.position, Volume: 3f, mixer: PlayerMixer);
                 Audio.spatialBlend = 0f;
             }
         }
@@ -803,7 +803,7 @@ public class PizzaManController : vp_FPController, IHandlesHealth
         GameOverScreen.sprite = WinScreen;
         // "T_WinJingle" is forced to 2D after playing, even though it is requested with spatial
         // blend 1.
-        AudioSource Audio = Strafe_Utils.PlayAudioAt("T_WinJingle", transform.position, pitch: 1f, volume: 100f, Spatialblend: 1f, mixer: PlayerMixer);
+        AudioSource Audio = Strafe_Utils.PlayAudioAt("T_WinJingle", transform.position, Volume: 100f, mixer: PlayerMixer);
         Audio.spatialBlend = 0f;
         StartCoroutine(GameOver(1000f));
         // The win flag is set before leaving, so the main game can read it when this mini-game
@@ -816,7 +816,7 @@ public class PizzaManController : vp_FPController, IHandlesHealth
     public void LoseGame()
     {
         GameOverScreen.sprite = LoseScreen;
-        AudioSource Audio = Strafe_Utils.PlayAudioAt("T_LoseJingle", transform.position, pitch: 1f, volume: 100f, Spatialblend: 1f, mixer: PlayerMixer);
+        AudioSource Audio = Strafe_Utils.PlayAudioAt("T_LoseJingle", transform.position, Volume: 100f, mixer: PlayerMixer);
         Audio.spatialBlend = 0f;
         StartCoroutine(GameOver(1000f));
         vp_Timer.In(5f, delegate {

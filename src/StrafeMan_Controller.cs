@@ -3136,7 +3136,7 @@ public class StrafeMan_Controller : vp_FPController, IHandlesHealth
 				_acidTimer = 0;
 				try
 				{
-					var inBlood = BloodMapUtil.GetBloodMapPixel(transform, 0.25f, null);
+					var inBlood = BloodMapUtil.GetBloodMapPixel(transform, 0.25f);
 					// unlikely to support toxic in the future, but maybe.
 					if ((inBlood == BloodMapPixel.Acid) || (inBlood == BloodMapPixel.Toxic))
 					{
