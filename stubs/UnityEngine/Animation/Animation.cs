@@ -29,6 +29,7 @@ namespace UnityEngine
         public WrapMode wrapMode { get; set; }
         public int layer { get; set; }
         public float length { get { return clip != null ? clip.length : 0f; } }
+        internal object Clone() { return MemberwiseClone(); }
         public float normalizedTime
         {
             get { float l = length; return l > 0f ? time / l : 0f; }
@@ -38,8 +39,26 @@ namespace UnityEngine
 
     public sealed class Animation : Behaviour, IEnumerable
     {
-        readonly List<AnimationState> states = new List<AnimationState>();
+        List<AnimationState> m_States = new List<AnimationState>();
+        int m_Owner; // instance id: a clone has another, so it makes its own store
         AnimationClip m_Clip;
+
+        public Animation() { m_Owner = GetInstanceID(); }
+
+        // A clone made by Instantiate copies the original's states on first use.
+        List<AnimationState> states
+        {
+            get
+            {
+                if (m_Owner != GetInstanceID())
+                {
+                    var copy = new List<AnimationState>();
+                    foreach (var s in m_States) { var c = (AnimationState)s.Clone(); c.owner = this; copy.Add(c); }
+                    m_States = copy; m_Owner = GetInstanceID();
+                }
+                return m_States;
+            }
+        }
 
         public bool playAutomatically { get; set; } = true;
         public WrapMode wrapMode { get; set; }

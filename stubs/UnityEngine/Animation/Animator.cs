@@ -39,10 +39,29 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         static readonly Dictionary<int, string> names = new Dictionary<int, string>();
-        readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
-        readonly Vector3[] ikPos = new Vector3[4];
-        readonly Quaternion[] ikRot = new Quaternion[4];
-        readonly float[] ikPosWeight = new float[4], ikRotWeight = new float[4];
+        Dictionary<int, object> m_Params = new Dictionary<int, object>();
+        int m_Owner; // instance id: a clone has another, so it makes its own store
+        Vector3[] ikPos = new Vector3[4];
+        Quaternion[] ikRot = new Quaternion[4];
+        float[] ikPosWeight = new float[4], ikRotWeight = new float[4];
+
+        public Animator() { m_Owner = GetInstanceID(); }
+
+        // A clone made by Instantiate keeps the original's values but gets its own store on first use.
+        Dictionary<int, object> parameters
+        {
+            get
+            {
+                if (m_Owner != GetInstanceID())
+                {
+                    m_Params = new Dictionary<int, object>(m_Params);
+                    ikPos = (Vector3[])ikPos.Clone(); ikRot = (Quaternion[])ikRot.Clone();
+                    ikPosWeight = (float[])ikPosWeight.Clone(); ikRotWeight = (float[])ikRotWeight.Clone();
+                    m_Owner = GetInstanceID();
+                }
+                return m_Params;
+            }
+        }
         string m_State = "";
         float m_Time;
         AnimationClip m_StateClip;
@@ -112,10 +131,10 @@ namespace UnityEngine
 
         public bool IsInTransition(int layerIndex) { return false; }
 
-        public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) { ikPos[(int)goal] = goalPosition; }
-        public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation) { ikRot[(int)goal] = goalRotation; }
-        public void SetIKPositionWeight(AvatarIKGoal goal, float value) { ikPosWeight[(int)goal] = value; }
-        public void SetIKRotationWeight(AvatarIKGoal goal, float value) { ikRotWeight[(int)goal] = value; }
+        public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) { var _ = parameters; ikPos[(int)goal] = goalPosition; }
+        public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation) { var _ = parameters; ikRot[(int)goal] = goalRotation; }
+        public void SetIKPositionWeight(AvatarIKGoal goal, float value) { var _ = parameters; ikPosWeight[(int)goal] = value; }
+        public void SetIKRotationWeight(AvatarIKGoal goal, float value) { var _ = parameters; ikRotWeight[(int)goal] = value; }
         public Vector3 GetIKPosition(AvatarIKGoal goal) { return ikPos[(int)goal]; }
         public Quaternion GetIKRotation(AvatarIKGoal goal) { return ikRot[(int)goal]; }
         public float GetIKPositionWeight(AvatarIKGoal goal) { return ikPosWeight[(int)goal]; }

@@ -19,13 +19,13 @@ namespace UnityEngine
     public class ParticleEmitter : Component
     {
         List<Particle> m_Particles = new List<Particle>();
-        object m_Owner;
+        int m_Owner; // instance id: a clone has another, so it makes its own store
         readonly System.Random m_Random = new System.Random();
         float m_Accumulator;
 
-        public ParticleEmitter() { m_Owner = this; }
+        public ParticleEmitter() { m_Owner = GetInstanceID(); }
 
-        List<Particle> List { get { if (!ReferenceEquals(m_Owner, this)) { m_Particles = new List<Particle>(m_Particles); m_Owner = this; } return m_Particles; } }
+        List<Particle> List { get { if (m_Owner != GetInstanceID()) { m_Particles = new List<Particle>(m_Particles); m_Owner = GetInstanceID(); } return m_Particles; } }
 
         public bool enabled { get; set; } = true;
         public bool emit { get; set; } = true;
@@ -40,7 +40,7 @@ namespace UnityEngine
         public Vector3 rndVelocity { get; set; }
         public bool useWorldSpace { get; set; } = true;
         public int particleCount { get { return List.Count; } }
-        public Particle[] particles { get { return List.ToArray(); } set { m_Particles = new List<Particle>(value ?? new Particle[0]); m_Owner = this; } }
+        public Particle[] particles { get { return List.ToArray(); } set { m_Particles = new List<Particle>(value ?? new Particle[0]); m_Owner = GetInstanceID(); } }
 
         float Range(float a, float b) { return a + (float)m_Random.NextDouble() * (b - a); }
         internal virtual Vector3 SpawnOffset(Func<float, float, float> range) { return Vector3.zero; }

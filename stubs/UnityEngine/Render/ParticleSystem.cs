@@ -165,25 +165,25 @@ namespace UnityEngine
         }
 
         Settings m_Settings = new Settings();
-        object m_Owner;
+        int m_Owner; // instance id: a clone has another, so it makes its own store
         List<Particle> m_Particles = new List<Particle>();
         internal List<ParticleCollisionEvent> m_Events = new List<ParticleCollisionEvent>();
         System.Random m_Random = new System.Random();
         float m_Time, m_EmitAccumulator, m_DelayLeft;
         bool m_Playing, m_Paused, m_Emitting;
 
-        public ParticleSystem() { m_Owner = this; }
+        public ParticleSystem() { m_Owner = GetInstanceID(); }
 
         // A clone made by Instantiate shares the original's values until it first touches them.
         internal Settings S { get { Own(); return m_Settings; } }
         void Own()
         {
-            if (ReferenceEquals(m_Owner, this)) return;
+            if (m_Owner == GetInstanceID()) return;
             m_Settings = m_Settings.Clone();
             m_Particles = new List<Particle>(m_Particles);
             m_Events = new List<ParticleCollisionEvent>();
             m_Random = new System.Random();
-            m_Owner = this;
+            m_Owner = GetInstanceID();
         }
 
         public MainModule main { get { return new MainModule { ps = this }; } }

@@ -6,7 +6,7 @@ namespace UnityEngine
     public class Renderer : Component
     {
         Material[] m_Materials = new Material[0];
-        object m_InstancedFor;
+        int m_InstancedFor; // instance id of the renderer whose copies the materials are
         MaterialPropertyBlock m_Block;
 
         public Renderer() { }
@@ -25,31 +25,31 @@ namespace UnityEngine
         public Material sharedMaterial
         {
             get { return m_Materials.Length > 0 ? m_Materials[0] : null; }
-            set { var a = (Material[])m_Materials.Clone(); if (a.Length == 0) a = new Material[1]; a[0] = value; m_Materials = a; m_InstancedFor = null; }
+            set { var a = (Material[])m_Materials.Clone(); if (a.Length == 0) a = new Material[1]; a[0] = value; m_Materials = a; m_InstancedFor = 0; }
         }
 
         public Material[] sharedMaterials
         {
             get { return (Material[])m_Materials.Clone(); }
-            set { m_Materials = value == null ? new Material[0] : (Material[])value.Clone(); m_InstancedFor = null; }
+            set { m_Materials = value == null ? new Material[0] : (Material[])value.Clone(); m_InstancedFor = 0; }
         }
 
         // As Unity: reading material(s) gives this renderer its own copies, made once.
         public Material material
         {
             get { Instance(); return m_Materials.Length > 0 ? m_Materials[0] : null; }
-            set { sharedMaterial = value; m_InstancedFor = this; }
+            set { sharedMaterial = value; m_InstancedFor = GetInstanceID(); }
         }
 
         public Material[] materials
         {
             get { Instance(); return (Material[])m_Materials.Clone(); }
-            set { sharedMaterials = value; m_InstancedFor = this; }
+            set { sharedMaterials = value; m_InstancedFor = GetInstanceID(); }
         }
 
         void Instance()
         {
-            if (ReferenceEquals(m_InstancedFor, this)) return;
+            if (m_InstancedFor == GetInstanceID()) return;
             var a = new Material[Math.Max(1, m_Materials.Length)];
             for (int i = 0; i < a.Length; i++)
             {
@@ -58,7 +58,7 @@ namespace UnityEngine
                                    : new Material(Shader.Find("Standard")) { name = "Default-Material (Instance)" };
             }
             m_Materials = a;
-            m_InstancedFor = this;
+            m_InstancedFor = GetInstanceID();
         }
 
         public void GetPropertyBlock(MaterialPropertyBlock dest) { if (m_Block != null) m_Block.CopyTo(dest); else dest.Clear(); }
