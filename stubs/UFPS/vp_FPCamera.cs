@@ -29,6 +29,10 @@ public class vp_FPCamera : vp_Component
 	public float BobMaxInputVelocity = 100;
 	public bool BobRequireGroundContact = true;
 
+	public delegate void BobStepDelegate();
+	public BobStepDelegate BobStepCallback;
+	protected float m_LastBobStep;
+
 	protected float m_Pitch, m_Yaw;
 	protected Vector2 m_InitialRotation = Vector2.zero;
 	protected Vector3 m_Shake = Vector3.zero;
@@ -131,6 +135,9 @@ public class vp_FPCamera : vp_Component
 		float t = Time.time;
 		Vector3 bob = new Vector3(Mathf.Cos(t * BobRate.x * 10) * m_CurrentBobAmp.x, Mathf.Cos(t * BobRate.y * 10) * m_CurrentBobAmp.y, Mathf.Cos(t * BobRate.z * 10) * m_CurrentBobAmp.z);
 		m_PositionSpring.AddForce(bob * 0.01f);
+		float step = Mathf.Cos(t * BobRate.y * 10);
+		if (BobStepCallback != null && m_BobSpeed > 0.1f && m_LastBobStep >= 0 && step < 0) BobStepCallback();
+		m_LastBobStep = step;
 		m_RotationSpring.AddForce(Vector3.forward * Mathf.Cos(t * BobRate.w * 10) * m_CurrentBobAmp.w * 0.01f);
 	}
 

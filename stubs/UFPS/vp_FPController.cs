@@ -401,6 +401,15 @@ public class vp_FPController : vp_Component
 		m_PredictedPos = position;
 	}
 
+	// pushes the rigidbodies the controller walks into
+	public virtual void OnControllerColliderHit(ControllerColliderHit hit)
+	{
+		Rigidbody body = hit.collider != null ? hit.collider.attachedRigidbody : null;
+		if (body == null || body.isKinematic || hit.moveDirection.y < -0.3f) return;
+		Vector3 push = new Vector3(hit.moveDirection.x, 0, hit.moveDirection.z);
+		body.AddForce(push * (PhysicsPushForce / Mathf.Max(body.mass, 0.0001f)), ForceMode.VelocityChange);
+	}
+
 	// activities and values of the player's event handler
 	protected virtual bool CanStart_Jump()
 	{

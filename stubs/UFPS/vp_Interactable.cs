@@ -24,6 +24,9 @@ public abstract class vp_Interactable : MonoBehaviour
 		if (RecipientTags.Count == 0) RecipientTags.Add("Player");
 	}
 
+	protected virtual void OnEnable() { }
+	protected virtual void OnDisable() { }
+
 	protected void SetPlayer(vp_FPPlayerEventHandler player)
 	{
 		m_Player = player;
