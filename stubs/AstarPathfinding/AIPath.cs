@@ -1,11 +1,10 @@
-// Stand-in for Pathfinding.AIPath (A* Pathfinding Project 3.x): repaths towards a target with its Seeker and steers along the path.
+// Stand-in for AIPath (A* Pathfinding Project 3.x, global namespace): repaths towards a target with its Seeker and steers along the path.
 using System.Collections;
 using System.Collections.Generic;
+using Pathfinding;
 using Pathfinding.RVO;
 using UnityEngine;
 
-namespace Pathfinding
-{
     [RequireComponent(typeof(Seeker))]
     public class AIPath : MonoBehaviour
     {
@@ -222,4 +221,3 @@ namespace Pathfinding
             return (b - a) * offset + a;
         }
     }
-}

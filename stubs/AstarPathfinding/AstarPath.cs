@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using Pathfinding;
 using UnityEngine;
 
 namespace Pathfinding
@@ -271,115 +272,6 @@ namespace Pathfinding
         public int randomStep = 10;
     }
 
-    public class AstarPath : MonoBehaviour
-    {
-        public static AstarPath active;
-        public static readonly string Version = "3.8";
-        public NavGraph[] graphs = new NavGraph[0];
-        public bool scanOnStartup = true;
-        public bool showNavGraphs = true;
-        public bool isScanning { get; private set; }
-        public static Action<Progress> OnScanStatus;
-        public static event Action<AstarPath> OnGraphsUpdated;
-
-        void Awake()
-        {
-            active = this;
-        }
-
-        void Start()
-        {
-            if (scanOnStartup) Scan();
-        }
-
-        void OnDestroy() { if (active == this) active = null; }
-
-        void PrepareGraphs()
-        {
-            for (int i = 0; i < graphs.Length; i++)
-            {
-                if (graphs[i] == null) continue;
-                graphs[i].active = this;
-                graphs[i].graphIndex = (uint)i;
-            }
-        }
-
-        public void Scan()
-        {
-            var it = ScanLoopForGenerator();
-            while (it.MoveNext()) { }
-        }
-
-        // Added by the game: a scan that may run on a worker thread (touches no scene objects).
-        public void ScanLoopThreadSafe()
-        {
-            isScanning = true;
-            PrepareGraphs();
-            for (int i = 0; i < graphs.Length; i++) if (graphs[i] != null) graphs[i].ScanInternal();
-            isScanning = false;
-        }
-
-        // Added by the game: the scan spread over frames for the level generator, one graph a step.
-        public IEnumerator ScanLoopForGenerator()
-        {
-            isScanning = true;
-            PrepareGraphs();
-            for (int i = 0; i < graphs.Length; i++)
-            {
-                if (graphs[i] == null) continue;
-                if (OnScanStatus != null) OnScanStatus(new Progress((float)i / graphs.Length, "Scanning graph " + (i + 1) + " of " + graphs.Length));
-                graphs[i].ScanInternal();
-                yield return null;
-            }
-            isScanning = false;
-            if (OnGraphsUpdated != null) OnGraphsUpdated(this);
-        }
-
-        // Added by the game: drops every queued path and the graphs' nodes, ready for a new level.
-        public void DangerouslyResetAllPathing()
-        {
-            PathProcessor.Clear();
-            foreach (var g in graphs)
-            {
-                var pg = g as PointGraph;
-                if (pg != null) pg.nodes = new PointNode[0];
-            }
-        }
-
-        public void UpdateGraphs(GraphUpdateObject ob)
-        {
-            foreach (var g in graphs)
-            {
-                if (g == null) continue;
-                foreach (var n in g.Nodes())
-                {
-                    Vector3 p = n.worldPosition;
-                    if (ob.bounds.Contains(p)) ob.Apply(n);
-                }
-            }
-            if (OnGraphsUpdated != null) OnGraphsUpdated(this);
-        }
-
-        public void UpdateGraphs(Bounds bounds) { UpdateGraphs(new GraphUpdateObject(bounds)); }
-
-        public NNInfo GetNearest(Vector3 position) { return GetNearest(position, NNConstraint.None); }
-
-        public NNInfo GetNearest(Vector3 position, NNConstraint constraint)
-        {
-            NNInfo best = new NNInfo(null, position);
-            float bestDist = float.PositiveInfinity;
-            for (int i = 0; i < graphs.Length; i++)
-            {
-                if (graphs[i] == null || (constraint != null && !constraint.SuitableGraph(i, graphs[i]))) continue;
-                var info = graphs[i].GetNearest(position, constraint);
-                if (info.node == null) continue;
-                float d = (info.position - position).sqrMagnitude;
-                if (d < bestDist) { bestDist = d; best = info; }
-            }
-            return best;
-        }
-    }
-
     public static class VectorMath
     {
         public static float ClosestPointOnLineFactor(Vector3 lineStart, Vector3 lineEnd, Vector3 point)
@@ -421,5 +313,114 @@ namespace Pathfinding.Util
         public static List<T> Claim() { lock (pool) return pool.Count > 0 ? pool.Pop() : new List<T>(); }
         public static List<T> Claim(int capacity) { var l = Claim(); if (l.Capacity < capacity) l.Capacity = capacity; return l; }
         public static void Release(List<T> list) { list.Clear(); lock (pool) pool.Push(list); }
+    }
+}
+
+public class AstarPath : MonoBehaviour
+{
+    public static AstarPath active;
+    public static readonly string Version = "3.8";
+    public NavGraph[] graphs = new NavGraph[0];
+    public bool scanOnStartup = true;
+    public bool showNavGraphs = true;
+    public bool isScanning { get; private set; }
+    public static Action<Progress> OnScanStatus;
+    public static event Action<AstarPath> OnGraphsUpdated;
+
+    void Awake()
+    {
+        active = this;
+    }
+
+    void Start()
+    {
+        if (scanOnStartup) Scan();
+    }
+
+    void OnDestroy() { if (active == this) active = null; }
+
+    void PrepareGraphs()
+    {
+        for (int i = 0; i < graphs.Length; i++)
+        {
+            if (graphs[i] == null) continue;
+            graphs[i].active = this;
+            graphs[i].graphIndex = (uint)i;
+        }
+    }
+
+    public void Scan()
+    {
+        var it = ScanLoopForGenerator();
+        while (it.MoveNext()) { }
+    }
+
+    // Added by the game: a scan that may run on a worker thread (touches no scene objects).
+    public void ScanLoopThreadSafe()
+    {
+        isScanning = true;
+        PrepareGraphs();
+        for (int i = 0; i < graphs.Length; i++) if (graphs[i] != null) graphs[i].ScanInternal();
+        isScanning = false;
+    }
+
+    // Added by the game: the scan spread over frames for the level generator, one graph a step.
+    public IEnumerator ScanLoopForGenerator()
+    {
+        isScanning = true;
+        PrepareGraphs();
+        for (int i = 0; i < graphs.Length; i++)
+        {
+            if (graphs[i] == null) continue;
+            if (OnScanStatus != null) OnScanStatus(new Progress((float)i / graphs.Length, "Scanning graph " + (i + 1) + " of " + graphs.Length));
+            graphs[i].ScanInternal();
+            yield return null;
+        }
+        isScanning = false;
+        if (OnGraphsUpdated != null) OnGraphsUpdated(this);
+    }
+
+    // Added by the game: drops every queued path and the graphs' nodes, ready for a new level.
+    public void DangerouslyResetAllPathing()
+    {
+        PathProcessor.Clear();
+        foreach (var g in graphs)
+        {
+            var pg = g as PointGraph;
+            if (pg != null) pg.nodes = new PointNode[0];
+        }
+    }
+
+    public void UpdateGraphs(GraphUpdateObject ob)
+    {
+        foreach (var g in graphs)
+        {
+            if (g == null) continue;
+            foreach (var n in g.Nodes())
+            {
+                Vector3 p = n.worldPosition;
+                if (ob.bounds.Contains(p)) ob.Apply(n);
+            }
+        }
+        if (OnGraphsUpdated != null) OnGraphsUpdated(this);
+    }
+
+    public void UpdateGraphs(Bounds bounds) { UpdateGraphs(new GraphUpdateObject(bounds)); }
+
+    public NNInfo GetNearest(Vector3 position) { return GetNearest(position, NNConstraint.None); }
+
+    public NNInfo GetNearest(Vector3 position, NNConstraint constraint)
+    {
+        NNInfo best = new NNInfo(null, position);
+        float bestDist = float.PositiveInfinity;
+        for (int i = 0; i < graphs.Length; i++)
+        {
+            if (graphs[i] == null || (constraint != null && !constraint.SuitableGraph(i, graphs[i]))) continue;
+            var info = graphs[i].GetNearest(position, constraint);
+            if (info.node == null) continue;
+            float d = (info.position - position).sqrMagnitude;
+            if (d < bestDist) { bestDist = d; best = info; }
+        }
+        return best;
     }
 }
