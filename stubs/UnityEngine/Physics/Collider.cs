@@ -5,7 +5,6 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
-        public float contactOffset { get; set; } = 0.01f;
         public Rigidbody attachedRigidbody { get { return gameObject == null ? null : GetComponentInParent<Rigidbody>(); } }
         public Bounds bounds { get { Vector3 c, e; LocalBox(out c, out e); return PhysicsWorld.WorldBox(this, ref m_Box, c, e); } }
         PhysicsWorld.BoxCache m_Box;

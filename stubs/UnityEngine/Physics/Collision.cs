@@ -18,11 +18,9 @@ namespace UnityEngine
 
     public struct ContactPoint
     {
-        internal Collider m_This, m_Other;
+        internal Collider m_Other;
         public Vector3 point { get; internal set; }
         public Vector3 normal { get; internal set; }
-        public float separation { get; internal set; }
-        public Collider thisCollider { get { return m_This; } }
         public Collider otherCollider { get { return m_Other; } }
     }
 }

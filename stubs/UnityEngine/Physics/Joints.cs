@@ -4,21 +4,10 @@ namespace UnityEngine
     public class Joint : Component
     {
         public Rigidbody connectedBody { get; set; }
-        public float breakForce { get; set; } = float.PositiveInfinity;
-        public float breakTorque { get; set; } = float.PositiveInfinity;
         public bool enableCollision { get; set; }
-        public Vector3 anchor { get; set; }
-        public Vector3 connectedAnchor { get; set; }
-        public Vector3 axis { get; set; } = Vector3.right;
     }
 
-    public class SpringJoint : Joint
-    {
-        public float spring { get; set; } = 10f;
-        public float damper { get; set; } = 0.2f;
-        public float minDistance { get; set; }
-        public float maxDistance { get; set; }
-    }
+    public class SpringJoint : Joint { }
 
     public class CharacterJoint : Joint { }
     public class FixedJoint : Joint { }

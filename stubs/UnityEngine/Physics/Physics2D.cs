@@ -42,10 +42,7 @@ namespace UnityEngine
         public Vector2 point { get; set; }
         public Vector2 normal { get; set; }
         public float distance { get; set; }
-        public float fraction { get; set; }
         public Collider2D collider { get { return m_Collider; } }
-        public Rigidbody2D rigidbody { get { return m_Collider != null ? m_Collider.attachedRigidbody : null; } }
-        public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
         public static implicit operator bool(RaycastHit2D hit) { return hit.m_Collider != null; }
     }
 
@@ -55,7 +52,6 @@ namespace UnityEngine
         public float mass { get; set; } = 1f;
         public float gravityScale { get; set; } = 1f;
         public bool isKinematic { get; set; }
-        public Vector2 position { get { return transform.position; } set { transform.position = new Vector3(value.x, value.y, transform.position.z); } }
         public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
         {
             if (isKinematic) return;
@@ -128,7 +124,7 @@ namespace UnityEngine
                 float t; Vector3 n; bool inside;
                 if (!PhysicsWorld.RayBox(origin, d, b.min - g, b.max + g, 2, out t, out n, out inside) || t > distance) continue;
                 Vector3 p = b.ClosestPoint(origin + d * t);
-                hits.Add(new RaycastHit2D { m_Collider = c, point = p, normal = n, distance = t, fraction = distance > 0f && !float.IsInfinity(distance) ? t / distance : 0f });
+                hits.Add(new RaycastHit2D { m_Collider = c, point = p, normal = n, distance = t });
             }
             hits.Sort((x, y) => x.distance.CompareTo(y.distance));
             return hits;

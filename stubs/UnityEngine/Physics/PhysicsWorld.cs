@@ -377,7 +377,7 @@ namespace UnityEngine
             int axis = 0; float least = float.MaxValue;
             for (int i = 0; i < 3; i++) { float o = Axis(hi, i) - Axis(lo, i); if (o < least) { least = o; axis = i; } }
             float s = Axis(a.center, axis) >= Axis(b.center, axis) ? 1f : -1f;
-            col.m_Contacts = new[] { new ContactPoint { m_This = self, m_Other = other, point = (lo + hi) * 0.5f, normal = Unit(axis, s), separation = Math.Min(0f, -least) } };
+            col.m_Contacts = new[] { new ContactPoint { m_Other = other, point = (lo + hi) * 0.5f, normal = Unit(axis, s) } };
             return col;
         }
     }
