@@ -1095,7 +1095,7 @@ public class Enemy_Controller : vp_FPController, IEnemyStatsDescriptors {
 		enabled = false;
 		m_CharacterController.enabled = false;
 		Destroy(gameObject.GetComponent<Enemy_Path>());
-		Destroy(gameObject.GetComponent<Pathfinding.Seeker>());
+		Destroy(gameObject.GetComponent<Seeker>());
 		
 		foreach (Rigidbody RB in myRBs) {
 			if (RB == null) {

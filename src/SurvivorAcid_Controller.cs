@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using BehaviorDesigner.Runtime;
 
 public class SurvivorAcid_Controller : Enemy_Controller, ISpawnable {
 

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using BehaviorDesigner.Runtime;
 using Tilde;
 
 public class SurvivorRanged_Controller : Enemy_Controller, ISpawnable {

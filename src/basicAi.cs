@@ -1,4 +1,5 @@
 using UnityEngine;
+using Pathfinding;
 
 /// <summary>
 /// AIPath mover with its own gravity and jumping that keeps its last direction while airborne.
