@@ -75,6 +75,29 @@ namespace UnityEngine
                 }
             }
         }
+        // A fresh script's serialized fields as Unity's serializer leaves them: arrays, lists, strings and
+        // serializable classes are never null.
+        internal static void InitSerialized(object o, int depth = 0)
+        {
+            if (depth > 7 || o.GetType().Assembly == typeof(CloneTool).Assembly) return;
+            for (var t = o.GetType(); t != null && t != typeof(object) && t.Assembly != typeof(CloneTool).Assembly; t = t.BaseType)
+                foreach (var f in t.GetFields(Fields))
+                {
+                    if (f.IsInitOnly || f.IsLiteral || !Serialized(f) || f.GetValue(o) != null) continue;
+                    var ft = f.FieldType;
+                    object v = null;
+                    if (ft == typeof(string)) v = "";
+                    else if (ft.IsArray) v = Array.CreateInstance(ft.GetElementType(), 0);
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(ft);
+                    else if (!ft.IsValueType && !typeof(Object).IsAssignableFrom(ft) && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                    {
+                        v = Activator.CreateInstance(ft, true);
+                        InitSerialized(v, depth + 1);
+                    }
+                    if (v != null) f.SetValue(o, v);
+                }
+        }
+
         static bool Serialized(FieldInfo f)
         {
             if (f.IsDefined(typeof(NonSerializedAttribute), false)) return false;

@@ -81,6 +81,7 @@ namespace UnityEngine
                 foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
                     if (req != null && GetComponent(req) == null) AddComponent(req);
             var c = (Component)Activator.CreateInstance(type, true);
+            CloneTool.InitSerialized(c);
             c.m_GameObject = this;
             m_Components.Add(c);
             Engine.ComponentAdded(c);
