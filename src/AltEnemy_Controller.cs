@@ -942,8 +942,8 @@ public class AltEnemy_Controller : vp_EnemyController, IEnemyStatsDescriptors
 	protected int currentRangedAttackType = -1;
 	protected Transform currentRangedAttackTarget = null;
 	
-	public Action OnAsyncSeekFixedUpdate;
-	public Action OnAsyncSeekUpdate;
+	public System.Action OnAsyncSeekFixedUpdate;
+	public System.Action OnAsyncSeekUpdate;
 	
 	public SeekType CurrentSeekType { get; protected set; }
 	public Transform CurrentTarget { get; set; }

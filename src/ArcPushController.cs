@@ -34,30 +34,5 @@ public class ArcPushController : MonoBehaviour {
                 }
             }
         }
-
-        // Repeats the toggle outside the null check, so a null sideAnimator throws here.
-        if (sideAnimator.SecondaryPercent == 1f)
-        {
-            if (!ArcsToControl[0].activeSelf)
-            {
-                ArcsToControl[0].SetActive(true);
-
-                if (ArcsToControl.Length > 1)
-                {
-                    ArcsToControl[1].SetActive(true);
-                }
-            }
-        }
-        else
-        {
-            if (ArcsToControl[0].activeSelf)
-            {
-                ArcsToControl[0].SetActive(false);
-                if (ArcsToControl.Length > 1)
-                {
-                    ArcsToControl[1].SetActive(false);
-                }
-            }
-        }
     }
 }

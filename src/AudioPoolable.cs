@@ -44,10 +44,11 @@ public class AudioPoolable : MonoBehaviour
         PooledSource.spread = spread;
         PooledSource.spatialBlend = spatialBlend;
         PooledSource.pitch = pitch;
+        // The delay is in samples, as AudioSource.Play(ulong) takes it, at the 44.1 kHz output rate.
+        float delaySeconds = PlayDelayed / 44100f;
         if (PlayDelayed != 0)
         {
-            // The whole-second ulong is passed as a delay in seconds.
-            PooledSource.PlayDelayed((float)PlayDelayed);
+            PooledSource.PlayDelayed(delaySeconds);
         }
         if (outputAudioMixerGroup == null)
         {
@@ -61,11 +62,11 @@ public class AudioPoolable : MonoBehaviour
 		{
             // The 0.1 s margin lets playback finish first; this needs a clip, since clip.length is
             // read here.
-            StartCoroutine(AutoDestroyRoutine(clip.length+0.1f));
+            StartCoroutine(AutoDestroyRoutine(delaySeconds+clip.length+0.1f));
 		}
 
 
-        if (!skip)
+        if (!skip && PlayDelayed == 0)
         {
             PooledSource.Play();
             

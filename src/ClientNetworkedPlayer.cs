@@ -35,6 +35,24 @@ public class ClientNetworkedPlayer : Bolt.EntityBehaviour<IClientPlayerState>
         fpCamera = this.GetComponentInChildren<vp_FPCamera>();
         myCamera = fpCamera.mainCamera;
         fpInput = this.GetComponent<vp_FPInput>();
+        characterController = GetComponent<CharacterController>();
+        eventHandler = GetComponent<vp_FPPlayerEventHandler>();
+        beenInRoom = GetComponentInChildren<beenInRoom>();
+        playerSounds = GetComponentInChildren<PlayerSounds>();
+        simpleInventory = GetComponent<vp_SimpleInventory>();
+        weaponHandler = GetComponent<vp_FPWeaponHandler>();
+        interactHandler = GetComponent<vp_FPInteractManager>();
+        healthHandler = GetComponent<HealthHandler>();
+        tempHealthAnimator = GetComponentInChildren<TempHealthAnimator>();
+        basicAudioController = GetComponentInChildren<BasicAudioControl>();
+        pkShield = GetComponentInChildren<PkShield>();
+        powerups = GetComponentInChildren<powerups>();
+        customResolution = GetComponentInChildren<CustomResolution>();
+        myRigidbody = GetComponent<Rigidbody>();
+        strafeManController = GetComponent<StrafeMan_Controller>();
+        footstepManager = GetComponentInChildren<vp_FootstepManager>();
+        e3MusicController = GetComponentInChildren<e3MusicController>();
+        statTracking = GetComponentInChildren<StatTracking>();
 
         fpCamera.enabled = true;
         myCamera.enabled = true;

@@ -28,7 +28,7 @@ public class ContextStoreItem : MonoBehaviour {
 				if (i.name == "Steroids" || i.name == "DoubleJumpBoots") return;
 			}
 
-			if (zone == StrafeMan_Controller.Zone.MainZone && i.CanSpawnInIcarus || zone == StrafeMan_Controller.Zone.Canyon && i.CanSpawnInCanyon || 
+			if (zone == StrafeMan_Controller.Zone.Icarus && i.CanSpawnInIcarus || zone == StrafeMan_Controller.Zone.Canyon && i.CanSpawnInCanyon || 
 				zone == StrafeMan_Controller.Zone.Cave && i.CanSpawnInBurbs || zone == StrafeMan_Controller.Zone.Complex && i.CanSpawnInComplex) {
 				if (!i.alreadyOwned) {
 					if(i.CanSpawnInBoxes)

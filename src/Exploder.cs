@@ -115,7 +115,7 @@ public class Exploder : MonoBehaviour, ISecondaryDamageUpgrades {
 				                                ExplosionPos - StrafeMan_Controller.playerComponent.CameraForward * .2f, Quaternion.identity) as GameObject;
 			}
 		}
-		Strafe_Utils.applyAudioAggro(ExplosionPos, 40f, 3f);
+		Strafe_Utils.applyAudioAggro(ExplosionPos, AggroTravelDistance, AggroVolume);
 
 		// Gathers colliders out to the larger of the two radii so one query serves both damage and
 		// force.

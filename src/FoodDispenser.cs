@@ -68,7 +68,7 @@ public class FoodDispenser : MonoBehaviour, ISpawnable
 			else{
 				// Zone One rolls 2 to 5 items; other zones roll 1 to 4, since NextDouble()*4
 				// truncates to 0 to 3.
-				if (LevelGenManager.CurrentZone == LevelGenManager.ZoneLevel.One)
+				if (LevelGenManager.zoneLevel == 1)
 					startCount = (int)(newRandom.NextDouble()*4) + 2;
 				
 				else

@@ -63,10 +63,10 @@ public class Glutton2_Controller : Enemy_Controller, IClimbableActor, ISpawnable
 
     public float ArmorSpawnRate {
         get {
-            // A level reads the entry one below its number, so with three rates levels 1 and 2
-            // read entries 0 and 1. Any level at or past the array length gets a rate of 0 and
+            // A level reads the entry one below its number, so with three rates levels 1 to 3
+            // read entries 0 to 2. Any level past the array length gets a rate of 0 and
             // spawns no armor.
-            if (ArmorSpawnRatesByLevel.Length <= LevelGenManager.CurrentLevel)
+            if (ArmorSpawnRatesByLevel.Length < LevelGenManager.CurrentLevel)
             {
                 return 0;
             } else

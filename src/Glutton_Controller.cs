@@ -60,12 +60,12 @@ public class Glutton_Controller : Enemy_Controller, ISpawnable {
 
 	/// <summary>
 	/// Indexed by level number starting at 1; reads slot CurrentLevel - 1 and returns 0 once
-	/// CurrentLevel reaches the array length.
+	/// CurrentLevel is past the array length.
 	/// </summary>
 	public float[] ArmorSpawnRatesByLevel;
 	public float ArmorSpawnRate {
 		get {
-			if (ArmorSpawnRatesByLevel.Length <= LevelGenManager.CurrentLevel) {
+			if (ArmorSpawnRatesByLevel.Length < LevelGenManager.CurrentLevel) {
 				return 0;
 			}
 			return ArmorSpawnRatesByLevel[LevelGenManager.CurrentLevel - 1];

@@ -14,8 +14,8 @@ public class IcarusGroans : MonoBehaviour {
 
 	void Update () {
 				
-		if( StrafeMan_Controller.CurrentZone == StrafeMan_Controller.ShipZone.YourShip ){
-			if( MusicController.TheMusicController.CurrentTrackZone != StrafeMan_Controller.ShipZone.YourShip ){
+		if( StrafeMan_Controller.CurrentZone == StrafeMan_Controller.Zone.Icarus ){
+			if( MusicController.TheMusicController.CurrentTrackZone != MusicController.Zone.Icarus ){
 				// The flag stops a new Invoke from being queued every frame while one is pending;
 				// playClip clears it.
 				if( !betweenClips ){

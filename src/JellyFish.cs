@@ -5,7 +5,7 @@ using UnityEngine.Audio;
 /// Floating enemy that steers toward the player, speeds up once angry and explodes on contact,
 /// proximity or zero health.
 /// </summary>
-public class JellyFish : MonoBehaviour {
+public class JellyFish : MonoBehaviour, IEnemyStatsDescriptors {
     [SerializeField] public string EnemyName = "JELLY FISH";
     [SerializeField] public string[] MeleeDeathDescriptions = { "SPLATTERED", "SPLASHED", "SPLOOSHED", "JUICED" };
 

@@ -90,9 +90,7 @@ public class KillPursue : MonoBehaviour
 
 			for (int i = 0; i < cols.Length; i++)
 			{
-				// The ray is built with the enemy's position as its direction, not as the offset
-				// to the enemy.
-				if (Physics.Raycast (new Ray (transform.position, cols [i].transform.position)))
+				if (Physics.Raycast (new Ray (transform.position, cols [i].transform.position - transform.position)))
 				{
 					Enemy_Controller ec = cols [i].GetComponent<Enemy_Controller> ();
 					if (ec != null && ec.enabled)

@@ -142,8 +142,8 @@ public class RandomGunPickUp : MonoBehaviour {
             for (int i = 0; i < ZoneGatedDrops.Length; i++)
             {
                 // This sets weights rather than adding, applying every entry gated at or below
-                // Z03_CLOSETWEAPON whatever the current zone.
-                if (LevelGenManager.eCurrentZone.Z03_CLOSETWEAPON >= ZoneGatedDrops[i].Zone)
+                // Complex (the third zone) whatever the current zone.
+                if (LevelGenManager.eCurrentZone.Complex >= ZoneGatedDrops[i].Zone)
                     random.PossibleObjects[ZoneGatedDrops[i].ItemIndex].Weight = ZoneGatedDrops[i].Weight;
             }
         Possiblities.Clear();

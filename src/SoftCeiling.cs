@@ -28,7 +28,7 @@ public class SoftCeiling : MonoBehaviour
 		gameObject.transform.position = base.gameObject.transform.position;
 		gameObject.transform.parent = base.gameObject.transform.parent;
 		BoxCollider boxCollider = gameObject.AddComponent<BoxCollider>();
-		BoxCollider boxCollider2 = base.gameObject.AddComponent<BoxCollider>();
+		BoxCollider boxCollider2 = base.gameObject.GetComponent<BoxCollider>();
 		boxCollider.center = boxCollider2.center;
 		boxCollider.center += Vector3.up * 20f;
 		boxCollider.size = boxCollider2.size;

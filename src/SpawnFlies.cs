@@ -49,8 +49,8 @@ public class SpawnFlies : MonoBehaviour {
                 if (MyAudio != null)
                 {
                     MyAudio.loop = true;
+                    MyAudio.transform.parent = transform;
                 }
-                transform.parent = transform;
             }
         }
 	}

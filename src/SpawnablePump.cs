@@ -85,7 +85,7 @@ public class SpawnablePump : MonoBehaviour, ISpawnable
                 RaycastHit SpotHit;
                 if(Physics.Raycast(Spot, out SpotHit))
                 {
-                    if ( CanyonSpawnHelper.MaterialFromRayHit(Hit) == PizzaSauce)
+                    if ( CanyonSpawnHelper.MaterialFromRayHit(SpotHit) == PizzaSauce)
                     {
                         // Both lerp ends sit 1 above the hit, so 1.96 lower puts the pump 0.96
                         // below hit height. It faces the sauce, turned -45 degrees about Y.

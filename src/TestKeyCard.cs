@@ -466,10 +466,9 @@ public class TestKeyCard : MonoBehaviour, ISpawnable
         {
             LevelNode1 TargetNode = LGG.PlacedNodes[1][LGG.PlacedNodes[1].Count - 1];
 
-            // First() throws if nothing matches, so the null check below never fires; this lookup
-            // also skips rooms with no spawns.
+            // This lookup skips rooms with no spawns.
             RoomWithRelevantSpawner SuitableSpawner = Spawns.Where(s => (s.MySpawns != null && s.MySpawns.Count > 0 &&
-                                            (s.MySpawns[0].MyNode == TargetNode))).First();
+                                            (s.MySpawns[0].MyNode == TargetNode))).FirstOrDefault();
 
             if (SuitableSpawner == null)
             {
@@ -543,8 +542,7 @@ public class TestKeyCard : MonoBehaviour, ISpawnable
             Strafe_Utils.PlayAudioAt(pickup, (transform.position), 2, 10, 0, group);
             AudioSource DistantDoorSound = Strafe_Utils.PlayAudioAt(distantDoor, (transform.position), 0.6f, 10, 0, group, true, 0.8f, 0.9f, 5000);
 
-            // Random.Range with ints returns -1 or 0 only, since the upper bound is exclusive.
-            DistantDoorSound.panStereo = UnityEngine.Random.Range(-1, 1);
+            DistantDoorSound.panStereo = UnityEngine.Random.Range(-1f, 1f);
 
             KeyDoor Door1 = GameObject.Find("Blocker").GetComponent<KeyDoor>();
 

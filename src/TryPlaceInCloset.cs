@@ -52,12 +52,12 @@ public class TryPlaceInCloset : MonoBehaviour {
 			if (Physics.CheckCapsule(transform.position+transform.right*3.5f, transform.position-transform.right*3.5f, 0.2f)) {
 				small[Random.Range(0,small.Length)].SetActive(true);
 			} else {
-				large[Random.Range(0,small.Length)].SetActive(true);
+				large[Random.Range(0,large.Length)].SetActive(true);
 			}
 			if (largeOverride) {
 				small[0].SetActive(false);
 				small[1].SetActive(false);
-				large[Random.Range(0,small.Length)].SetActive(false);
+				large[Random.Range(0,large.Length)].SetActive(false);
 				transform.rotation *= Quaternion.AngleAxis(90, Vector3.up);
 			}	
 			Ray ray = new Ray(transform.position, Vector3.down);

@@ -42,9 +42,10 @@ public class RVO_Strafe : RVOController {
 					Vector3 p1 = ob.position;
 					Vector3 p2 = ob.next.position;
 					// Holds the vector from the nearest point on the obstacle edge to the agent,
-					// not the point itself.
-					Vector3 closestPointInSegment = position-VectorMath.ClosestPointOnSegment(p1,p2,position);
-					if(closestPointInSegment == p1 || closestPointInSegment == p2) {continue;}
+					// not the point itself; an edge whose nearest point is an end is skipped.
+					Vector3 closestPoint = VectorMath.ClosestPointOnSegment(p1,p2,position);
+					if(closestPoint == p1 || closestPoint == p2) {continue;}
+					Vector3 closestPointInSegment = position-closestPoint;
 					float distSquared = closestPointInSegment.sqrMagnitude;
 					// Dividing by the squared length leaves a push of size 1/(distance*falloff)
 					// pointing away from the wall: at distance 2 with falloff 1 the push is 0.5.
