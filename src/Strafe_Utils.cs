@@ -54,6 +54,10 @@ public class Strafe_Utils {
 	}
 		
 	////---------------------------  LAYER MASK FUNCTIONS  --------------------////
+	public const int LayerStatic = LayerNumber.Static;
+	public const int LayerNoBulletCollide = LayerNumber.DebrisBouncer;
+	public const int LayerMonsters = LayerNumber.Enemies;
+
 	public static int OnlyTheseLayers( params int[] layers ) { //returns an integer set the the layermask containted within the function,useful if // you need to press more than 32 layers into a single function.
 		// Builds a bitmask with one bit per layer index. The & 31 wraps indices into 0..31, so
 		// layer 33 sets the same bit as layer 1. Example: layers 0 and 14 give 1 | 16384 = 16385.
