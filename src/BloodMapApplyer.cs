@@ -143,6 +143,25 @@ public class BloodMapUVHelper : MonoBehaviour
 
     private Vector3[] _vertices;
 
+    public BloodMapUVHelper()
+    {
+    }
+
+    // Reads a mesh that is not on a helper component: its UVs, triangles, vertices and the
+    // normal of each triangle.
+    public BloodMapUVHelper(Mesh mesh)
+    {
+        UVs = mesh.uv;
+        Triangles = mesh.triangles;
+        _vertices = mesh.vertices;
+        NormalsPerTriangle = new Vector3[Triangles.Length / 3];
+        for (int i = 0; i < NormalsPerTriangle.Length; i++)
+        {
+            Vector3 a = _vertices[Triangles[i * 3]], b = _vertices[Triangles[i * 3 + 1]], c = _vertices[Triangles[i * 3 + 2]];
+            NormalsPerTriangle[i] = Vector3.Cross(b - a, c - a).normalized;
+        }
+    }
+
     /// <summary>
     /// Loads mesh vertices lazily. This returns null when there is no MeshFilter or shared mesh.
     /// </summary>

@@ -78,7 +78,7 @@ public class FirstMerchantSpawn : MonoBehaviour
 	{
 		// Kept only in Icarus level 2 or when no level generator exists; destroyed everywhere
 		// else.
-		if (LevelGenManager.CurrentZone == LevelGenManager.Zone.Icarus && LevelGenManager.CurrentLevel == 2)
+		if (LevelGenManager.CurrentZone == LevelGenManager.eCurrentZone.Icarus && LevelGenManager.CurrentLevel == 2)
 		{
 			return;
 		}

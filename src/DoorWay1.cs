@@ -77,6 +77,20 @@ public class DoorWay1 : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Builds a room from a prefab at this doorway, facing out of it, indexed and ready to place.
+    /// </summary>
+    public LevelNode1 LevelNodeInstanceFabric(GameObject nodePrefab)
+    {
+        GameObject go = (GameObject)Instantiate(nodePrefab, transform.position, Quaternion.LookRotation(-transform.forward));
+        LevelNode1 node = go.GetComponent<LevelNode1>();
+        if (node != null && !node.isIndexed)
+        {
+            node.indexSelf();
+        }
+        return node;
+    }
+
     public virtual bool attachTo(DoorWay1 otherDoor)
     {
         return attachTo(otherDoor, true);

@@ -9,6 +9,17 @@ public class EscapePodSpawnable : MonoBehaviour {
 	public Transform FoodPosition;
 	public GameObject BenchPrefab;
 	public GameObject FoodPrefab;
+	// Pods the generator chose for this level; SpawnAllPods fills each with a bench and food.
+	public static readonly System.Collections.Generic.List<EscapePodSpawnable> ChosenPods = new System.Collections.Generic.List<EscapePodSpawnable>();
+
+	public static void SpawnAllPods(){
+		foreach(EscapePodSpawnable pod in ChosenPods){
+			if(pod == null) continue;
+			pod.SpawnBench();
+			pod.SpawnFood();
+		}
+		ChosenPods.Clear();
+	}
 	// Use this for initialization
 	public void Start () {
 		if(BenchPosition != null)

@@ -73,7 +73,7 @@ public class LevelBloodMapGenerator : MonoBehaviour
 			yield break;	
 		}
 		
-		ScriptedMovement[] movements = LevelGenManager.TheLevelGenManager.TheLevelGeoGenerator.MakeThingsResetPosition;
+		ScriptedMovement[] movements = LevelGenManager.TheLevelGenManager.CurrentGeoGenerator.movements;
 
 		for( int i = 0; i < movements.Length; i++ )
 		{
@@ -100,8 +100,8 @@ public class LevelBloodMapGenerator : MonoBehaviour
 			}
 		}
 		
-		List<LevelNode1> nodes = null;
-		LevelGeoGenerator generator = LevelGenManager.TheLevelGenManager.TheLevelGeoGenerator;
+		LevelGeoGenerator generator = LevelGenManager.TheLevelGenManager.CurrentGeoGenerator;
+		List<LevelNode1> nodes = generator.CurrentlyPlacedNodes;
 		
 		foreach( LevelNode1 node in nodes )
 		{

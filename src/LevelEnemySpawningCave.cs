@@ -12,7 +12,7 @@ public class LevelEnemySpawningCave : MonoBehaviour
 	public List<SpawnTask> ToSpawnInLevel = new List<SpawnTask>();
 	
 	/// <summary>
-	/// Clamps each range so 0 &lt;= _Min &lt;= _Max; entries collected in Remove are only gathered
+	/// Clamps each range so 0 &lt;= Min &lt;= Max; entries collected in Remove are only gathered
 	/// here, and the list itself is left unchanged.
 	/// </summary>
 	protected void VerifySpawnRangeIntegrity() 
@@ -24,8 +24,8 @@ public class LevelEnemySpawningCave : MonoBehaviour
 				Remove.Add(st);
 			else if(st.Spawnable.GetComponent(typeof(ISpawnable))==null)
 				Remove.Add(st);
-            st._Min =Mathf.Clamp(st._Min, 0, int.MaxValue);
-            st._Max = Mathf.Clamp(st._Max, st._Min, int.MaxValue);
+            st.Min =Mathf.Clamp(st.Min, 0, int.MaxValue);
+            st.Max = Mathf.Clamp(st.Max, st.Min, int.MaxValue);
 			if(st.Min==0f)
 				Remove.Add(st);
 		}

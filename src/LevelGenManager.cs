@@ -22,6 +22,25 @@ public class LevelGenManager : MonoBehaviour
     public static bool AllowDos = true;
     protected static bool _lowPerf = false;
     public static FastRandom Random;
+    // Generation passes made for the current level; generators start over every fifth one.
+    public int AttemptsAtCurrentGeneration;
+    public Difficulty DifficultyOfGenerator = Difficulty.Normal;
+    // The room the key-card generators grow their first stage from (null: any placed room).
+    public LevelGridLayout gridLyout = new LevelGridLayout();
+    // Where the player starts: "FREE_SPAWN" at the named room, else the default spawn.
+    public string playerStart = string.Empty;
+    public string playerStartNode = string.Empty;
+
+    public class LevelGridLayout
+    {
+        public LevelNode1 TopNode;
+    }
+
+    // A pick from the seeded level random, so the same seed picks the same item.
+    public static T PickRandomFromList<T>(List<T> list)
+    {
+        return list[Random.Next(0, list.Count)];
+    }
     
 
     public int[] BulletTimeLengths = { 120, 110, 100, 90, 80, 70, 60, 50, 40, 30, 30, 30, 30 };
@@ -1291,7 +1310,7 @@ public class LevelGenManager : MonoBehaviour
         }
         // Snapshot of room usage before this level adds to it, so a mid-level save can restore the
         // counts as they were at level start.
-        BackUpOfLevelsUsedForMidSave = LevelsUsed.CloneList();
+        BackUpOfLevelsUsedForMidSave = Strafe_Utils.CloneList(LevelsUsed);
 
         // Exactly one of the following zone blocks matches, because CurrentZone is a single value.
         // Step order matters: geometry first, then the point graph before the graph scan, and
@@ -2488,7 +2507,7 @@ public class LevelGenManager : MonoBehaviour
     /// Mirrors the positions in SpawnLoadTube. It returns null for zones and zone levels without a
     /// load tube, including Icarus zone level 1.
     /// </summary>
-    public Tuple<Vector3, Quaternion> getLoadTubePosition()
+    public System.Tuple<Vector3, Quaternion> getLoadTubePosition()
     {
         if (CurrentZone == eCurrentZone.Icarus)
         {
@@ -2496,13 +2515,13 @@ public class LevelGenManager : MonoBehaviour
             {
                 Vector3 pos = new Vector3(11.07f, -2f, -43.7f);
                 Quaternion rot = Quaternion.Euler(0, 90, 0);
-                return new Tuple<Vector3, Quaternion>(pos, rot);
+                return new System.Tuple<Vector3, Quaternion>(pos, rot);
             }
             if (zoneLevel == 3)
             {
                 Vector3 pos = new Vector3(-10.5f, 6f, 23.75f);
                 Quaternion rot = Quaternion.Euler(0, 270, 0);
-                return new Tuple<Vector3, Quaternion>(pos, rot);
+                return new System.Tuple<Vector3, Quaternion>(pos, rot);
             }
 
         }
@@ -2512,19 +2531,19 @@ public class LevelGenManager : MonoBehaviour
             {
                 Vector3 pos = new Vector3(-27.18f, -11.6f, -34.2f);
                 Quaternion rot = Quaternion.Euler(354.92f, 171.1f, 2.2f);
-                return new Tuple<Vector3, Quaternion>(pos, rot);
+                return new System.Tuple<Vector3, Quaternion>(pos, rot);
             }
             if (zoneLevel == 2)
             {
                 Vector3 pos = new Vector3(2.1f, -10.5f, -18.85f);
                 Quaternion rot = Quaternion.Euler(352.263f, 0, 0);
-                return new Tuple<Vector3, Quaternion>(pos, rot);
+                return new System.Tuple<Vector3, Quaternion>(pos, rot);
             }
             if (zoneLevel == 3)
             {
                 Vector3 pos = new Vector3(-12.203f, 14.718f, -4.28f);
                 Quaternion rot = Quaternion.Euler(0, 180, 0);
-                return new Tuple<Vector3, Quaternion>(pos, rot);
+                return new System.Tuple<Vector3, Quaternion>(pos, rot);
             }
         }
         if (CurrentZone == eCurrentZone.Cave)
@@ -2533,19 +2552,19 @@ public class LevelGenManager : MonoBehaviour
             {
                 Vector3 pos = new Vector3(36.27f, -11.5f, -37.2f);
                 Quaternion rot = Quaternion.Euler(0, 0, 0);
-                return new Tuple<Vector3, Quaternion>(pos, rot);
+                return new System.Tuple<Vector3, Quaternion>(pos, rot);
             }
             if (zoneLevel == 2)
             {
                 Vector3 pos = new Vector3(1.04f, 7.98f, 60f);
                 Quaternion rot = Quaternion.Euler(0, 180, 0);
-                return new Tuple<Vector3, Quaternion>(pos, rot);
+                return new System.Tuple<Vector3, Quaternion>(pos, rot);
             }
             if (zoneLevel == 3)
             {
                 Vector3 pos = new Vector3(19.75f, 5.25f, 10.25f);
                 Quaternion rot = Quaternion.Euler(0, 270, 0);
-                return new Tuple<Vector3, Quaternion>(pos, rot);
+                return new System.Tuple<Vector3, Quaternion>(pos, rot);
             }
         }
         if (CurrentZone == eCurrentZone.Complex)
@@ -2554,19 +2573,19 @@ public class LevelGenManager : MonoBehaviour
             {
                 Vector3 pos = new Vector3(4.854f, 2.5f, -14.03f);
                 Quaternion rot = Quaternion.Euler(0, 0, 0);
-                return new Tuple<Vector3, Quaternion>(pos, rot);
+                return new System.Tuple<Vector3, Quaternion>(pos, rot);
             }
             if (zoneLevel == 2)
             {
                 Vector3 pos = new Vector3(79.98f, 20.16f, -115f);
                 Quaternion rot = Quaternion.Euler(0, 0, 0);
-                return new Tuple<Vector3, Quaternion>(pos, rot);
+                return new System.Tuple<Vector3, Quaternion>(pos, rot);
             }
             if (zoneLevel == 3)
             {
                 Vector3 pos = new Vector3(25.8f, -4.5f, 16.7f);
                 Quaternion rot = Quaternion.Euler(0, 0, 0);
-                return new Tuple<Vector3, Quaternion>(pos, rot);
+                return new System.Tuple<Vector3, Quaternion>(pos, rot);
             }
         }
         return null;

@@ -402,6 +402,361 @@ protected bool CanConnect(LevelNode1 room1, LevelNode1 room2)
 
 #endregion
 
+#region Generation
+
+public int MinNumOfNodes = 1;
+// Room prefabs that are built straight onto a doorway (DoorWay1.LevelNodeInstanceFabric).
+public List<GameObject> VendorNodes = new List<GameObject>();
+public List<GameObject> EndNodes = new List<GameObject>();
+public LevelNode1 ClosingKeyNode { get; protected set; }
+// How many rooms the random placers (Pizza) lay.
+public int RoomMin = 1, RoomMax = 1;
+// The start and end rooms of the scenes loaded for this level; null again once unloaded.
+protected LevelNode1 loadedStart, loadedEnd;
+
+/// <summary>
+/// The generation of the plain generators: loads the start, end and candidate room scenes one at
+/// a time, then lays a main branch of FirstPassCount rooms from the start room to the end room
+/// and a side branch of SecondPassCount rooms, retrying from a clean layout when a pass fails.
+/// </summary>
+public virtual IEnumerator Internal_GenerateLevelGEO()
+{
+    yield return new YieldInstruction();
+    if (loadedStart == null)
+    {
+        BuildValidNodeList();
+        List<int> scenes = new List<int>();
+        scenes.Add(startingNode);
+        if (endingNode != startingNode) scenes.Add(endingNode);
+        scenes.AddRange(ValidNodes.Distinct().Where(i => !scenes.Contains(i)));
+        foreach (int index in scenes)
+        {
+            sceneIndex = index;
+            AO = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(index, UnityEngine.SceneManagement.LoadSceneMode.Additive);
+            while (AO != null && !AO.isDone)
+            {
+                yield return new YieldInstruction();
+            }
+            AO = null;
+            LevelNode1 node;
+            while ((node = FindAndStoreAndReturnNewLevelNode()) != null)
+            {
+                node.indexSelf();
+                if (index == startingNode && StartNode == null) StartNode = node;
+                else if (index == endingNode && EndNode == null) EndNode = node;
+            }
+        }
+        loadedStart = StartNode;
+        loadedEnd = EndNode;
+        trueStartingNode = startingNode;
+        LevelNode1[] loaded = FindObjectsOfType<LevelNode1>();
+        BuildNodeMap(loaded);
+        BuildDoorMap(loaded);
+    }
+    else
+    {
+        StartNode = loadedStart;
+        EndNode = loadedEnd;
+    }
+    if (StartNode == null)
+    {
+        Debug.LogError("No start room in scene " + startingNode);
+        yield break;
+    }
+    LevelGenManager.TheLevelGenManager.AttemptsAtCurrentGeneration = 0;
+    while (!GenerateRandomLevelNode() || !SpecialPlaceNodes())
+    {
+        LevelGenManager.TheLevelGenManager.AttemptsAtCurrentGeneration++;
+        if (LevelGenManager.TheLevelGenManager.AttemptsAtCurrentGeneration > 50)
+        {
+            Strafe_Utils.RestartLevel();
+            yield break;
+        }
+        yield return new YieldInstruction();
+    }
+    ChangeNonPlaceNodesList();
+    SpecialConnect();
+    // Rooms that found no place are taken out of the level, as their scenes would be unloaded.
+    foreach (LevelNode1 unused in NonPlacedNodes)
+    {
+        if (unused != null) unused.gameObject.SetActive(false);
+    }
+    foreach (LevelNode1 placed in CurrentlyPlacedNodes)
+    {
+        placed.FinalizePlacement();
+        yield return new YieldInstruction();
+    }
+}
+
+/// <summary>
+/// Lays the main branch from a clean layout: start room, FirstPassCount rooms in a chain, then
+/// the end room on the last one. False when the chain or the end room can't be placed.
+/// </summary>
+protected virtual bool GenerateRandomLevelNode()
+{
+    Restart();
+    NonPlacedNodes.Remove(StartNode);
+    NonPlacedNodes.Remove(EndNode);
+    PlacedNodes[0].Add(StartNode);
+    NumPlaced = 1;
+    if (PlaceNodes(0, true) < Mathf.Min(FirstPassCount, MinNumOfNodes))
+    {
+        return false;
+    }
+    if (EndNode != null)
+    {
+        if (!TryExhuastAllPermutations(PlacedNodes[0].Last(), EndNode, CurrentlyPlacedNodes))
+        {
+            return false;
+        }
+        PlacedNodes[0].Add(EndNode);
+        NumPlaced++;
+    }
+    return PlacedNodes[0].Count >= MinNumOfNodes;
+}
+
+/// <summary>
+/// Grows one side branch of SecondPassCount rooms off a main-branch room between the start and
+/// end rooms. A level without side rooms asked for always succeeds.
+/// </summary>
+protected virtual bool SpecialPlaceNodes()
+{
+    if (SecondPassCount <= 0 || NonPlacedNodes.Count == 0)
+    {
+        return true;
+    }
+    while (PlacedNodes.Count < 2) PlacedNodes.Add(new List<LevelNode1>());
+    return PlaceNodes(1, true) > 0;
+}
+
+/// <summary>
+/// Places rooms into branch <paramref name="branch"/>: FirstPassCount for the main branch,
+/// SecondPassCount for the others. An empty branch roots on a free doorway of another branch's
+/// room; chained rooms attach to the branch's last room, the others to any of its rooms.
+/// Returns how many rooms it placed.
+/// </summary>
+protected virtual int PlaceNodes(int branch, bool chain)
+{
+    while (PlacedNodes.Count <= branch) PlacedNodes.Add(new List<LevelNode1>());
+    List<LevelNode1> list = PlacedNodes[branch];
+    int wanted = branch == 0 ? FirstPassCount : SecondPassCount;
+    int placed = 0;
+    while (placed < wanted && NonPlacedNodes.Count > 0)
+    {
+        List<LevelNode1> anchors;
+        if (list.Count == 0)
+        {
+            anchors = CurrentlyPlacedNodes.Where(n => n != StartNode && n != EndNode && n.HasAnyUnAttachedandEnabledDoorWays()).ToList();
+        }
+        else if (chain)
+        {
+            anchors = new List<LevelNode1> { list.Last() };
+        }
+        else
+        {
+            anchors = list.Where(n => n.HasAnyUnAttachedandEnabledDoorWays()).ToList();
+        }
+        if (anchors.Count == 0)
+        {
+            break;
+        }
+        LevelNode1 anchor = anchors[LevelGenManager.Random.Next(0, anchors.Count)];
+        List<LevelNode1> candidates = new List<LevelNode1>(NonPlacedNodes);
+        LevelNode1 fitted = null;
+        while (candidates.Count > 0 && fitted == null)
+        {
+            LevelNode1 candidate = candidates[LevelGenManager.Random.Next(0, candidates.Count)];
+            candidates.Remove(candidate);
+            if (CanConnect(anchor, candidate) && TryExhuastAllPermutations(anchor, candidate, CurrentlyPlacedNodes))
+            {
+                fitted = candidate;
+            }
+        }
+        if (fitted == null)
+        {
+            break;
+        }
+        NonPlacedNodes.Remove(fitted);
+        list.Add(fitted);
+        NumPlaced++;
+        placed++;
+    }
+    return placed;
+}
+
+/// <summary>
+/// Keeps in the unplaced pool only rooms that no branch holds.
+/// </summary>
+protected virtual void ChangeNonPlaceNodesList()
+{
+    List<LevelNode1> placed = CurrentlyPlacedNodes;
+    NonPlacedNodes = NonPlacedNodes.Where(n => n != null && !placed.Contains(n)).ToList();
+}
+
+/// <summary>
+/// Joins free doorways of placed rooms that ended up on the same spot, same size and facing each
+/// other, so loops in the layout open up.
+/// </summary>
+protected virtual void SpecialConnect()
+{
+    List<DoorWay1> free = CurrentlyPlacedNodes.SelectMany(n => n.readonlyDoors).Where(d => d != null && !d.attached && d.enabled).ToList();
+    for (int i = 0; i < free.Count; i++)
+    {
+        for (int j = i + 1; j < free.Count; j++)
+        {
+            DoorWay1 a = free[i], b = free[j];
+            if (a.attached || b.attached || a.myLevelNode == b.myLevelNode || a.Dimension != b.Dimension) continue;
+            if (Vector3.Distance(a.transform.position, b.transform.position) > 0.5f) continue;
+            if (Vector3.Dot(a.transform.forward, b.transform.forward) > -0.9f) continue;
+            if (a.attachTo(b))
+            {
+                connectedDoorWays.Add(a);
+            }
+        }
+    }
+}
+
+/// <summary>
+/// Snaps <paramref name="node"/> onto a free, enabled doorway of <paramref name="target"/> (or of
+/// any placed room when target is null) and adds it to the last branch; null when it fits nowhere.
+/// </summary>
+protected virtual LevelNode1 DragNewNodeOntoOpenDoor(LevelNode1 node, LevelNode1 target)
+{
+    return DragNewNodeOntoDoor(node, target, false);
+}
+
+/// <summary>
+/// As DragNewNodeOntoOpenDoor, but onto a locked doorway of the target room first.
+/// </summary>
+protected virtual LevelNode1 DragNewNodeOntoClosedDoor(LevelNode1 node, LevelNode1 target)
+{
+    return DragNewNodeOntoDoor(node, target, true);
+}
+
+protected LevelNode1 DragNewNodeOntoDoor(LevelNode1 node, LevelNode1 target, bool locked)
+{
+    if (node == null) return null;
+    if (PlacedNodes.Count == 0) PlacedNodes.Add(new List<LevelNode1>());
+    if (!node.isIndexed) node.indexSelf();
+    List<LevelNode1> anchors = target != null ? new List<LevelNode1> { target } : CurrentlyPlacedNodes;
+    if (PlacedNodes.All(b => b.Count == 0) && target == null)
+    {
+        PlacedNodes.Last().Add(node);
+        NonPlacedNodes.Remove(node);
+        ClosingKeyNode = node;
+        return node;
+    }
+    foreach (LevelNode1 anchor in anchors.OrderBy(a => LevelGenManager.Random.Next()))
+    {
+        if (!anchor.isIndexed) anchor.indexSelf();
+        foreach (DoorWay1 door in anchor.readonlyDoors.Where(d => !d.attached && d.enabled && d.Locked == locked))
+        {
+            DoorWay1 mine = node.readonlyDoors.FirstOrDefault(d => !d.attached && d.Dimension == door.Dimension);
+            if (mine != null && anchor.SnapToMyDoor(door, node, mine, CurrentlyPlacedNodes.ToArray(), true))
+            {
+                connectedDoorWays.Add(door);
+                if (!PlacedNodes.Any(b => b.Contains(anchor)) ) PlacedNodes.Last().Add(anchor);
+                PlacedNodes.Last().Add(node);
+                NonPlacedNodes.Remove(node);
+                ClosingKeyNode = node;
+                return node;
+            }
+        }
+    }
+    return locked ? DragNewNodeOntoDoor(node, target, false) : null;
+}
+
+/// <summary>
+/// Takes the closing key room off the layout and snaps it again onto another free doorway.
+/// </summary>
+protected virtual void RebuildClosingKey()
+{
+    LevelNode1 key = ClosingKeyNode;
+    if (key == null) return;
+    key.DetachFromAll();
+    foreach (List<LevelNode1> branch in PlacedNodes) branch.Remove(key);
+    NonPlacedNodes.Add(key);
+    DragNewNodeOntoOpenDoor(key, null);
+}
+
+/// <summary>
+/// Fills free doorways of the placed rooms with unplaced rooms, trying
+/// <paramref name="attemptsForHoles"/>(number of holes) times. True once no hole is left or no
+/// unplaced room fits any; false while a pass still placed rooms but holes remain.
+/// </summary>
+protected virtual bool FillHoles(System.Func<int, int> attemptsForHoles)
+{
+    List<DoorWay1> holes = CurrentlyPlacedNodes.SelectMany(n => n.readonlyDoors).Where(d => !d.attached && d.enabled && !d.Locked).ToList();
+    int attempts = attemptsForHoles(holes.Count);
+    bool progress = false;
+    for (int i = 0; i < attempts && holes.Count > 0 && NonPlacedNodes.Count > 0; i++)
+    {
+        DoorWay1 hole = holes[LevelGenManager.Random.Next(0, holes.Count)];
+        LevelNode1 candidate = NonPlacedNodes[LevelGenManager.Random.Next(0, NonPlacedNodes.Count)];
+        if (TryExhuastAllPermutations(hole.myLevelNode, candidate, CurrentlyPlacedNodes))
+        {
+            NonPlacedNodes.Remove(candidate);
+            PlacedNodes.Last().Add(candidate);
+            progress = true;
+        }
+        holes = holes.Where(d => !d.attached).ToList();
+    }
+    return holes.Count == 0 || NonPlacedNodes.Count == 0 || !progress;
+}
+
+/// <summary>
+/// Makes the generator start from a clean layout on its next pass.
+/// </summary>
+protected virtual void StartOver()
+{
+    Restart();
+    NonPlacedNodes.Remove(StartNode);
+    if (StartNode != null && PlacedNodes.Count > 0 && !PlacedNodes[0].Contains(StartNode))
+    {
+        PlacedNodes[0].Add(StartNode);
+    }
+}
+
+/// <summary>
+/// Gives up on this generation and builds the level again from the start.
+/// </summary>
+protected virtual void RestartImmediate()
+{
+    LevelGenManager.TheLevelGenManager.AttemptsAtCurrentGeneration++;
+    Strafe_Utils.RestartLevel();
+}
+
+/// <summary>
+/// Seals the tower room: its free, enabled doorways are locked so no room is built onto them, one
+/// per frame; the rooms of interest (the main path but the tower's neighbours) stay aggroable.
+/// </summary>
+protected virtual IEnumerator MakeLaserTower(LevelNode1 room, List<LevelNode1> nodesOfInterest)
+{
+    if (room == null) yield break;
+    foreach (DoorWay1 door in room.readonlyDoors.Where(d => !d.attached && d.enabled).ToList())
+    {
+        door.Locked = true;
+        yield return new YieldInstruction();
+    }
+    UnAggroableNodes.RemoveAll(n => nodesOfInterest.Contains(n));
+}
+
+/// <summary>
+/// Joins the blood-map UVs of a room with those of the room placed before it, so a stain that
+/// crosses their shared doorway lands on both meshes; yields once per mesh.
+/// </summary>
+public virtual IEnumerator StitchUVsWithLastMesh(LevelNode1 node)
+{
+    if (node == null) yield break;
+    foreach (BloodMapUVHelper helper in node.GetComponentsInChildren<BloodMapUVHelper>())
+    {
+        helper.InitializeVertices();
+        yield return new YieldInstruction();
+    }
+}
+
+#endregion
+
 #region Restart
 
 /// <summary>

@@ -199,7 +199,7 @@ public class LevelGeoGeneratorCanyonBlockade : LevelGeoGenerator
                         }
                         // A room with no attached neighbours did not join the layout, so the pass
                         // retries from termination.
-                        if (node.attachedNodes.Count == 0)
+                        if (node.getNeighbors.Count == 0)
                         {
                             if (StrafeDeviceRunner.TheRunner.previousSaveManager.DebugText)
                             {
@@ -244,7 +244,12 @@ public class LevelGeoGeneratorCanyonBlockade : LevelGeoGenerator
                 
                 for (int i = 0; i < podNumbersToSpawn.Count; i++)
                 {
-                    RoomsToRandomlyPlace[podNumbersToSpawn[i]].GetComponentInChildren<EscapePodSpawnable>();
+                    EscapePodSpawnable pod = RoomsToRandomlyPlace[podNumbersToSpawn[i]].GetComponentInChildren<EscapePodSpawnable>();
+                    if (pod != null)
+                    {
+                        ChoosenPods.Add(pod);
+                        EscapePodSpawnable.ChosenPods.Add(pod);
+                    }
                 }
 
                 EscapePodSpawnable.SpawnAllPods();
@@ -281,10 +286,10 @@ public class LevelGeoGeneratorCanyonBlockade : LevelGeoGenerator
                         {
                             // A neighbour of the blockade room moves to the second branch only
                             // when neither door of their link is an end door.
-                            if (node.attachedNodes.Exists(x => x.attachedNode == RoomsToRandomlyPlace[blockadeNumber]))
+                            if (node.getNeighbors.Any(x => x.neighborNode == RoomsToRandomlyPlace[blockadeNumber]))
                             {
-                                LevelNodeLink link = node.attachedNodes.Find(x => x.attachedNode == RoomsToRandomlyPlace[blockadeNumber]);
-                                if (link.doorInLink.GetComponent<Doorway1_EndDoor>() == null && link.doorOutLink.GetComponent<Doorway1_EndDoor>() == null)
+                                LevelNodeLink link = node.getNeighbors.FirstOrDefault(x => x.neighborNode == RoomsToRandomlyPlace[blockadeNumber]);
+                                if (link.neighborDoor.GetComponent<Doorway1_EndDoor>() == null && link.neighborDoor.attachedTo.GetComponent<Doorway1_EndDoor>() == null)
                                 {
                                     toRemoveFirstBranch.Add(node);
                                 }

@@ -151,7 +151,7 @@ public class LevelGeoGeneratorCave : LevelGeoGenerator
                 CaveSign sign = go.GetComponent<CaveSign>();
 
 
-                sign.SetSign(0, topSign);
+                sign.SetSign(0, topSign, true);
                 
                 if(BottomIsOpposite)
                 {

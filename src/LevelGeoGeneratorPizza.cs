@@ -116,7 +116,7 @@ public class LevelGeoGeneratorPizza : LevelGeoGenerator {
                         break;
                     }
                 }
-                if (node.attachedNodes.Count == 0)
+                if (node.getNeighbors.Count == 0)
                 {
                     if (StrafeDeviceRunner.TheRunner.previousSaveManager.DebugText)
                     {
@@ -160,10 +160,10 @@ public class LevelGeoGeneratorPizza : LevelGeoGenerator {
                 List<LevelNode1> toRemoveFirstBranch = new List<LevelNode1>();
                 foreach (LevelNode1 node in PlacedNodes[0])
                 {
-                    if (node.attachedNodes.Exists(x => x.attachedNode == RoomsToRandomlyPlace[0]))
+                    if (node.getNeighbors.Any(x => x.neighborNode == RoomsToRandomlyPlace[0]))
                     {
-                        LevelNodeLink link = node.attachedNodes.Find(x => x.attachedNode == RoomsToRandomlyPlace[0]);
-                        if (link.doorInLink.GetComponent<Doorway1_EndDoor>() == null && link.doorOutLink.GetComponent<Doorway1_EndDoor>() == null)
+                        LevelNodeLink link = node.getNeighbors.FirstOrDefault(x => x.neighborNode == RoomsToRandomlyPlace[0]);
+                        if (link.neighborDoor.GetComponent<Doorway1_EndDoor>() == null && link.neighborDoor.attachedTo.GetComponent<Doorway1_EndDoor>() == null)
                         {
                             toRemoveFirstBranch.Add(node);
                         }

@@ -11,7 +11,7 @@ public class LevelMonsterClosetSpawner : MonoBehaviour
 	public int maxSpawn = 5;	
 
 	
-	public enum ClosetTypes {None=0, DeathOrPickup = 1, BackTracking = 2, PreviousRoom = 3, DeadEndReturn=4 };
+	public enum ClosetTypes {None=0, DeathOrPickup = 1, BackTracking = 2, PreviousRoom = 3, DeadEndReturn=4, Motion = 5 };
 	[Serializable]
 	public class TypeRate
 	{

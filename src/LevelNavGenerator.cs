@@ -45,22 +45,22 @@ public class LevelNavGenerator : MonoBehaviour {
             invokePump.Update();
             
             // Once the scan thread ends, the component disables itself and rethrows any exception
-            // from the thread on the main thread. If the scan ended cleanly this exception is
-            // null.
+            // from the thread on the main thread.
             if (scanLevelThread != null && !scanLevelThread.IsAlive) {
                 scanLevelThread = null;
                 this.enabled = false;
-                throw threadExitException;
+                if (threadExitException != null)
+                    throw threadExitException;
             }
         }
     }
 
     /// <summary>
-    /// Aborting the scan keeps it from running on after the component is disabled.
+    /// Waiting for the scan to end keeps it from running on after the component is disabled.
     /// </summary>
     void OnDisable() {
         if (scanLevelThread != null) {
-            scanLevelThread.Abort();
+            scanLevelThread.Join();
             scanLevelThread = null;
         }
     }

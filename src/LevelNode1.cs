@@ -552,6 +552,15 @@ public class LevelNode1 : MonoBehaviour
         // The list is keyed by the spawnable's runtime type, and the stored item is the object in
         // its SpawnableType field.
         RuntimeSpawnables[spawnable.GetType()].Add(spawnable.SpawnableType);
+        AddToOctree(spawnable.SpawnableType);
+    }
+    // Spawned objects go into the room's octree, so HasSufficientSpace sees its neighbours.
+    protected void AddToOctree(GameObject go)
+    {
+        if (myOctree != null && go != null)
+        {
+            myOctree.Add(go, go.transform.position);
+        }
     }
     public virtual void giveOwner(System.Type T, GameObject go)
     {
@@ -560,6 +569,7 @@ public class LevelNode1 : MonoBehaviour
             RuntimeSpawnables.Add(T, new List<GameObject>());
         }
         RuntimeSpawnables[T].Add(go);
+        AddToOctree(go);
     }
 
     public virtual void findManager()
@@ -607,7 +617,7 @@ public class LevelNode1 : MonoBehaviour
             if (sectrPortal != null)
             {
                 sectrPortal.BackSector = mySector;
-                if (LevelGenManager.CurrentZone == LevelGenManager.eCurrentZone.MainZone || (LevelGenManager.CurrentZone == LevelGenManager.eCurrentZone.Murderzone && MurderZoneMenuController.SavedCurrentZone == LevelGenManager.eCurrentZone.MainZone))
+                if (LevelGenManager.CurrentZone == LevelGenManager.eCurrentZone.Icarus || (LevelGenManager.CurrentZone == LevelGenManager.eCurrentZone.Murderzone && MurderZoneMenuController.SavedCurrentZone == LevelGenManager.eCurrentZone.Icarus))
                 {
                     // In the main zone, doors 4 wide get the normal plug hull and all other widths
                     // get the tile plug hull.
@@ -1010,6 +1020,57 @@ public class LevelNode1 : MonoBehaviour
             }
         }
     }
+    public enum NodeType
+    {
+        Start,
+        Room,
+        End
+    }
+
+    // Start and End are the current generator's start and end rooms; every other room is a Room.
+    public NodeType Type
+    {
+        get
+        {
+            LevelGeoGenerator gen = LevelGenManager.TheLevelGenManager != null ? LevelGenManager.TheLevelGenManager.CurrentGeoGenerator : null;
+            if (gen != null && gen.StartNode == this) return NodeType.Start;
+            if (gen != null && gen.EndNode == this) return NodeType.End;
+            return NodeType.Room;
+        }
+    }
+
+    // The object that holds the room's geometry and blood-map meshes: the room itself.
+    public GameObject FolderObject
+    {
+        get { return gameObject; }
+    }
+
+    // A doorway that another room may still be built onto: free, enabled and not locked.
+    public bool HasAnyUnAttachedandEnabledDoorWays()
+    {
+        return myDoors.Any(d => d != null && !d.attached && d.enabled && !d.Locked);
+    }
+
+    // A doorway that leads nowhere yet, locked or not.
+    public bool HasAnyUnConnectedandEnabledDoorWays()
+    {
+        return myDoors.Any(d => d != null && d.attachedTo == null && d.enabled);
+    }
+
+    // Shuffles the order in which the doorways are offered, from the generator's seeded random,
+    // so the same seed tries the same doorways first.
+    public void Randomize(SharpNeat.Utility.FastRandom random)
+    {
+        if (!isIndexed) indexSelf();
+        for (int i = myDoors.Count - 1; i > 0; i--)
+        {
+            int j = random.Next(0, i + 1);
+            DoorWay1 d = myDoors[i];
+            myDoors[i] = myDoors[j];
+            myDoors[j] = d;
+        }
+    }
+
     public enum NodeClass
     {
         A,

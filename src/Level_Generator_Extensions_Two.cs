@@ -169,6 +169,9 @@ public class DoorWay1_CanyonSpecial : DoorWay1
 }
 public class Doorway1_EndDoor : DoorWay1
 {
+    // The end door's blocking collider, switched on once its room is placed, and its bounds then.
+    public Collider ColliderReference;
+    public Bounds readOnlyLocalBounds;
 
 }
 public class Doorway1_StartDoor : DoorWay1

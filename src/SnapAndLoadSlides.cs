@@ -87,8 +87,8 @@ public class SnapAndLoadSlides : MonoBehaviour
 		Vector3 position = LowestSlide.transform.InverseTransformPoint(component.transform.position);
 		Quaternion rotation = LowestSlide.transform.rotation;
 		Debug.Log(LowestSlide.name);
-		DoorWay1 doorWay = levelNode.getRandomUnattachedDoorOfTypeUnDeterministic();
-		levelNode.SnapToMyDoor(doorWay, LowestSlide.GetComponent<LevelNode1>(), LowestSlide.GetComponent<LevelNode1>().getRandomUnattachedDoorOfTypeUnDeterministic());
+		DoorWay1 doorWay = levelNode.getRandomUnattachedDoorOfTypeUnDeterministic(1, 1);
+		levelNode.SnapToMyDoor(doorWay, LowestSlide.GetComponent<LevelNode1>(), LowestSlide.GetComponent<LevelNode1>().getRandomUnattachedDoorOfTypeUnDeterministic(1, 1));
 		RunningTrackDataTotal.TrackPoints.AddRange(GetLocalPoints(doorWay.GetComponentInParent<TrackData>()));
 		componentInChildren.transform.parent = originalParent;
 		Quaternion quaternion = rotation * Quaternion.Inverse(base.transform.rotation);

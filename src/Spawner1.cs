@@ -3,7 +3,6 @@ using System.Collections;
 using System.Linq;
 using System.Collections.Generic;
 using System;
-using BFS = BFSElevated;
 
 public partial class Spawner1 : MonoBehaviour {
 
@@ -181,7 +180,7 @@ public partial class Spawner1 : MonoBehaviour {
 			if (sec.CubeSet == null) {
 				continue;
 			}
-			if (sec.CubeSet.Contains(new BFSElevated.FloodFillCube(ExampleSpawn.GetPositionInRoom()+ExampleSpawn.Rotation*(Vector3.forward *.51f)+ExampleSpawn.Rotation*(Vector3.up*.51f)))){
+			if (sec.CubeSet.Contains(new BFS.FloodFillCube(ExampleSpawn.GetPositionInRoom()+ExampleSpawn.Rotation*(Vector3.forward *.51f)+ExampleSpawn.Rotation*(Vector3.up*.51f)))){
 				return sec.MyType;
 			}
 		}
@@ -268,7 +267,7 @@ public partial class Spawner1 : MonoBehaviour {
 	/// Same check for any surface: four rays parallel to the middle ray, offset across the surface,
 	/// must hit within varianceThreshold of the plane through the middle hit.
 	/// </summary>
-	public static bool DoesSurfaceBreakHeightVariance(RaycastHit middleHit,Vector3 firePos,float radius,float varianceThreshold){
+	public static bool DoesSurfaceBreakHeightVariance(RaycastHit middleHit,Vector3 firePos,float radius = 1f,float varianceThreshold = .5f){
 		Vector3 dirToStart=(middleHit.point-firePos).normalized;
 		Quaternion localRotation = Quaternion.LookRotation (middleHit.normal,Vector3.up);
 		Vector3 radialIndependant = localRotation *Vector3.up;

@@ -407,6 +407,24 @@ public class Strafe_Utils {
 	/// <returns>The list.</returns>
 	/// <param name="oldList">Old list.</param>
 	/// <typeparam name="T">The 1st type parameter.</typeparam>
+	/// <summary>
+	/// Gives up on the level being generated and builds it again from the start, a frame later so
+	/// the running generation step can end first.
+	/// </summary>
+	public static void RestartLevel()
+	{
+		LevelGenManager gen = LevelGenManager.TheLevelGenManager;
+		if (gen == null) return;
+		gen.ForceStopLevelGen();
+		gen.StartCoroutine(RebuildNextFrame(gen));
+	}
+
+	static IEnumerator RebuildNextFrame(LevelGenManager gen)
+	{
+		yield return null;
+		gen.RebuildLevel();
+	}
+
 	public static List<T> CloneList<T>(List<T> oldList)  
 	{
 	    BinaryFormatter formatter = new BinaryFormatter ();

@@ -398,7 +398,7 @@ public class TravelingMerchant : MonoBehaviour, IHandlesHealth, ISpawnable
         }
         if (myOctree != null)
         {
-            if (!Spawn.Owner.HasSufficientSpace(newPos, new System.Type[] { typeof(WoodenCrate), typeof(BarrelSpawn), typeof(UpgradeSpawnable), typeof(Bench) }, 5, 5, 5, 5))
+            if (!Spawn.Owner.HasSufficientSpace(newPos, new System.Type[] { typeof(WoodenCrate), typeof(BarrelSpawn), typeof(UpgradeSpawnable), typeof(Bench) }, new float[] { 5, 5, 5, 5 }))
             {
                 return false;
             }

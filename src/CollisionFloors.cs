@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Marks the object that holds a moving piece's floors colliders, switched off while blood maps are built.
+/// </summary>
+public class CollisionFloors : MonoBehaviour
+{
+}
