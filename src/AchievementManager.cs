@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Static entry points for achievements. In the shown code they return false or do nothing and make
-/// no call into m_implementation.
+/// Static entry points for achievements; they forward to the platform implementation, and answer
+/// false or do nothing while no manager is awake.
 /// </summary>
 public class AchievementManager : MonoBehaviour
 {
@@ -61,12 +61,13 @@ public class AchievementManager : MonoBehaviour
 
     public static bool HasUnlockedAchievement(AchievementId id)
     {
-        return false;
+        return Instance != null && Instance.m_implementation.HasUnlockedAchievement(id);
     }
 
     public static void UnlockAchievement(AchievementId id)
     {
-
+        if (Instance != null)
+            Instance.m_implementation.UnlockAchievement(id);
     }
 
     void Awake()
@@ -77,12 +78,19 @@ public class AchievementManager : MonoBehaviour
             Destroy(this);
             return;
         }
+        Instance = this;
+        m_implementation = new SteamAchievmentManager();
+    }
 
+    void OnDestroy()
+    {
+        if (Instance == this)
+            Instance = null;
     }
 
     private void Update()
     {
-
+        m_implementation.Update();
     }
 
     /// <summary>

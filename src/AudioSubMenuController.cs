@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using GUI_Objects;
 
 public class AudioSubMenuController : SubFullOptionsMenuController
 {

@@ -43,7 +43,7 @@ public class BaseMenuController : MonoBehaviour
                     EventSystem.SetSelectedGameObject(h.gameObject);
                     if (h.OnSubmit != null)
                     {
-                        h.OnSubmit();
+                        h.OnSubmit.Invoke();
                     }
                     break;
                 }

@@ -60,7 +60,7 @@ public class CanyonLoader : MonoBehaviour {
                 // this handler again.
                 StrafeMan_Controller.OriginalStrafeman.onEnableCallBack += this.StartUnloadingLoading;
                 removeOnEnableDelegate = true;
-                StrafeMan_Controller.OriginalStrafeman.DisablePlayerForSecret();
+                StrafeMan_Controller.OriginalStrafeman.DisablePlayerForSecret(null);
                 StrafeMan_Controller.OriginalStrafeman.ActiveScene = SceneManager.GetActiveScene ();
                 LightingSceneAdjuster.TheLightingSceneAdjuster.CurrentDirectional.enabled = false;
 

@@ -72,7 +72,8 @@ public class CenterTextController : MonoBehaviour
 
     public CenterTextHandle GetTextHandle()
     {
-        var textHandle = new CenterTextHandle(linesGiven++, lineTexts[linesGiven], strikeThroughTransforms[linesGiven], strikeThroughImages[linesGiven]);
+        int index = linesGiven++;
+        var textHandle = new CenterTextHandle(index, lineTexts[index], strikeThroughTransforms[index], strikeThroughImages[index]);
         currentLineHandles.Add(textHandle);
         return textHandle;
     }

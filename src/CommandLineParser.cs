@@ -17,11 +17,11 @@ public class CommandLineParser
     {
         get
         {
-            // initialized is never set to true, so every read of Seed parses the arguments again
-            // and replaces mod with a fresh ModSet.
+            // Parsed once; later reads keep the same seed and mod.
             if(!initialized)
             {
                 ProcessCommandLine();
+                initialized = true;
             }
             return seed;
         }

@@ -3,6 +3,7 @@ using System.Linq;
 using System;
 using UnityEngine.UI;
 using System.Collections.Generic;
+using GUI_Objects;
 
 //This script handles the option for changing controls
 

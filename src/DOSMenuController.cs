@@ -8,6 +8,7 @@ using ProBuilder2.Common;
 using System.Collections.Generic;
 using UnityEngine.Analytics;
 using UnityEngine.Networking;
+using GUI_Objects;
 
 
 /// <summary>
@@ -120,7 +121,7 @@ public class DOSMenuController : SubFullOptionsMenuController
 			if(i.DisabledOnPS4)
 				temp.Add(i);
 		foreach(Lines i in temp)
-			pbUtil.Remove(lines, i);
+			lines = pbUtil.Remove(lines, i);
 	}
 
 	void OnEnable()

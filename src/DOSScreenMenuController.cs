@@ -253,23 +253,71 @@ public class DOSScreenMenuController : BaseMenuController
         EventSystem.SetSelectedGameObject(DeselectProxy);
         return true;
     }
+    // The mini games start the way their in-world entries start them.
     public void GoToLuftenstein()
     {
+        ReturnToMainMenu();
+        StartCoroutine(EnterLuftenstein());
     }
+    // As the arcade cabinet: the player steps out, the Luftenstein scene comes in beside the level
+    // and its LuftMan takes over.
+    System.Collections.IEnumerator EnterLuftenstein()
+    {
+        Enemy_Controller.Freeze();
+        StrafeMan_Controller.playerComponent.DisablePlayerForSecret(null);
+        Application.LoadLevelAdditive("Luftenstein");
+        SceneNodeManager nodes = null;
+        while ((nodes = FindObjectOfType<SceneNodeManager>()) == null || nodes.LuftMan == null)
+        {
+            yield return null;
+        }
+        nodes.LuftMan.gameObject.SetActive(true);
+    }
+    // The crossover has no load path in the game to start it by.
     public void GoToGungeon()
     {
     }
     public void GoToRatsMap()
     {
+        ReturnToMainMenu();
+        StartCoroutine(EnterSecretScene("RatsMap", "RatsMap"));
     }
+    // As picking up the Gameboy with a battery: it is wielded and powers up the mine game.
     public void GoToTrappyMine()
     {
+        ReturnToMainMenu();
+        vp_FPPlayerEventHandler events = StrafeMan_Controller.playerComponent.myEventHandler;
+        StrafeMan_Controller.playerComponent.previousWeapon = events.CurrentWeaponID.Get();
+        events.AddItem.Try("Gameboy", 1);
+        events.SetWeaponByName.Try("Gameboy");
     }
     public void GoToGoingHome()
     {
+        ReturnToMainMenu();
+        StartCoroutine(EnterSecretScene("Going Home", "GoingHome"));
     }
     public void GoToJumpMap()
     {
+        ReturnToMainMenu();
+        StrafeMan_Controller.playerComponent.GoToJumpZone();
+    }
+    // As LoadGoingHome and the Glutton wizard: the scene is loaded beside the level, and the first
+    // child of its root, the scene's own player, is set free and takes over.
+    System.Collections.IEnumerator EnterSecretScene(string sceneName, string rootName)
+    {
+        StrafeMan_Controller.OriginalStrafeman.ActiveScene = SceneManager.GetActiveScene();
+        SceneManager.LoadScene(sceneName, LoadSceneMode.Additive);
+        GameObject root = null;
+        while ((root = GameObject.Find(rootName)) == null)
+        {
+            yield return null;
+        }
+        Enemy_Controller.Freeze();
+        StrafeMan_Controller.OriginalStrafeman.DisablePlayerForSecret(null);
+        Transform secretPlayer = root.transform.GetChild(0);
+        secretPlayer.parent = null;
+        SceneManager.SetActiveScene(SceneManager.GetSceneByName(sceneName));
+        secretPlayer.gameObject.SetActive(true);
     }
     public void UnlockTP()
     {

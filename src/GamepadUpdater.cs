@@ -73,7 +73,7 @@ public class GamepadUpdater : MonoBehaviour {
 
                     ActionElementMap[] L3Ids = controller.GetElementMapsWithAction(46);
                     for (int i = 0; i < L3Ids.Length; i++) {
-                        R3Identifier = L3Ids[i].elementIdentifierId;
+                        L3Identifier = L3Ids[i].elementIdentifierId;
                     }
 
                     // These action IDs are read before anything is deleted, since they name every

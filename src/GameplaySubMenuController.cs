@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using SmartLocalization;
+using GUI_Objects;
 
 public class GameplaySubMenuController : SubFullOptionsMenuController {
     [SerializeField] LoFiSlider HUDSizeSlider;

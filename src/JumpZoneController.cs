@@ -69,7 +69,7 @@ public class JumpZoneController : MonoBehaviour
             previousRandomIndex = Random.Range(0, AdjectiveList.Length);
             // Other languages get the short "count: adjective" form. English appends a separate
             // word and "!".
-            if (SettingsController.Language != LanguageCode.ENGLISH)
+            if (SettingsController.Language != 0)
             {
                 centerTextHandle.text = timesJumped.ToString() + ": " + SmartLocalization.LanguageManager.Instance.GetTextValue(AdjectiveList[previousRandomIndex]);
             }
@@ -91,7 +91,7 @@ public class JumpZoneController : MonoBehaviour
             }
             previousRandomIndex = randomIndex;
 
-            if (SettingsController.Language != LanguageCode.ENGLISH)
+            if (SettingsController.Language != 0)
             {
                 centerTextHandle.text = timesJumped.ToString() + ": " + SmartLocalization.LanguageManager.Instance.GetTextValue(AdjectiveList[previousRandomIndex]);
             }

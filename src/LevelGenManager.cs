@@ -1178,7 +1178,7 @@ public class LevelGenManager : MonoBehaviour
         //Used for debugging or friend challenges, just types the seeds you want to play into ".\blackbox\data\Seedlist.txt"
         if (string.IsNullOrEmpty(Seed) && CommandLineParser.Seed != null) Seed = CommandLineParser.Seed.Value.ToString();
         else if (SeedFileList.DoesSeedFileExist) Seed = SeedFileList.RandomSeedFromList;
-        if (CommandLineParser.mod != null && CommandLineParser.mod.modset != ModSet.Modifiers.None)
+        if (CommandLineParser.mod != null && CommandLineParser.mod.modset != 0)
         {
             CurrentMod = CommandLineParser.mod;
         }

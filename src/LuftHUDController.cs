@@ -16,11 +16,15 @@ public class LuftHUDController : MonoBehaviour {
     // Use this for initialization
     void Start () {
         luftPlayer = GameObject.Find("LuftMan").GetComponentInChildren<vp_FPPlayerEventHandler>();
+        // The score readout is the child GUIText named "Points".
+        foreach (GUIText text in GetComponentsInChildren<GUIText>(true)) {
+            if (text.name == "Points") Points = text;
+        }
     }
 	
 	// Update is called once per frame
 	void Update () {
         int points = 420;
-        Points.text = "0" + points.ToString();
+        if (Points != null) Points.text = "0" + points.ToString();
 	}
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using GUI_Objects;
 
 public class MenuManager : MonoBehaviour {
 	private static MenuManager instance;

@@ -314,7 +314,7 @@ public class MerchantTriggers : MonoBehaviour {
         track = MusicController.TheMusicController.CurrentTrack;
         SongTime = MusicController.TheMusicController.CurrentSamples;
         MusicController.TheMusicController.FadeOut(1.0f);
-        MusicController.TheMusicController.FadeTo(MusicController.Zone.Shop, 0, 1);
+        MusicController.TheMusicController.FadeTo(MusicController.Zone.Shop, 0, 1, true);
     }
     public void ReturnMusic()
     {

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using GUI_Objects;
 
 /// <summary>
 /// Plays a fresh transition animation each time the menu is shown, then moves on to the murder

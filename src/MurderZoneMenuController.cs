@@ -3,6 +3,7 @@ using System.Collections;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using SmartLocalization;
+using GUI_Objects;
 
 public class MurderZoneMenuController : SubFullOptionsMenuController {
 	public static MurderZoneMenuController Self;

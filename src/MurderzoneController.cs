@@ -278,12 +278,12 @@ public class MurderzoneController : MonoBehaviour
 
         if (JukeboxControl.Jukebox.StartingZone == 2)
         {
-            MusicController.TheMusicController.PlayAmbience(MusicController.Zone.Cave);
+            MusicController.TheMusicController.PlayAmbience(MusicController.Zone.Cave, 0);
         }
 
         if (JukeboxControl.Jukebox.StartingZone == 3)
         {
-            MusicController.TheMusicController.PlayAmbience(MusicController.Zone.Complex);
+            MusicController.TheMusicController.PlayAmbience(MusicController.Zone.Complex, 0);
         }
 
         yield return new WaitForSeconds(1);
@@ -753,7 +753,7 @@ public class MurderzoneController : MonoBehaviour
         foreach (var item in StrafeMan_Controller.itemPool.storeItems)
         {
             if (item.CanSpawnInMurderzone && !item.alreadyOwned && !item.OnlySpawnsInBoxes &&
-                item.teleporterPart == ItemsPool.StoreItems.TeleporterPart.NotATeleporterPart)
+                item.teleporterPart == 0)
             {
                 spawnable.Add(item);
             }

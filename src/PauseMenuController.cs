@@ -272,7 +272,7 @@ public class PauseMenuController : BaseMenuController {
 				MurderzoneEndScreenController.Self.SendingFromMurderzone = false;
 				// Level geometry inside the Hub bounds is kept while the rest is unloaded.
 				LevelGenManager.ForceStayWhenUnloadingBounds = GameObject.Find("Hub").transform.GetComponent<BoxCollider>().bounds;
-				LevelGenManager.TheLevelGenManager.UnloadLevelForTeleport (forceReset: true);
+				LevelGenManager.TheLevelGenManager.UnloadLevelForTeleport (aggressive: true);
 				LevelGenManager.TheLevelGenManager.ResetPool ();
 				// Blood collected this run is banked as EXP before stats are saved and the player
 				// is reset.

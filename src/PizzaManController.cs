@@ -222,7 +222,7 @@ public class PizzaManController : vp_FPController, IHandlesHealth
         if (!LightingSet && LightingSceneAdjuster.TheLightingSceneAdjuster != null)
         {
             LightingSet = true;
-            LightingSceneAdjuster.TheLightingSceneAdjuster.StartSwitch(LightingSceneAdjuster.TheLightingSceneAdjuster.SavingPeteRenderSettings);
+            LightingSceneAdjuster.TheLightingSceneAdjuster.StartSwitch(LightingSceneAdjuster.TheLightingSceneAdjuster.SavingPeteRenderSettings, 0);
         }
 
         // Every frame the player emits audio aggro around its position, so nearby enemies notice
@@ -433,7 +433,7 @@ public class PizzaManController : vp_FPController, IHandlesHealth
             if (Hunger == 0f && ThePizzaMan.Bags > 0f)
             {
                 Bags -= 1;
-                Strafe_Utils.PlayAudioAt("T_EatBag", transform.position, pitch: 1f, volume: 100f, Spatialblend: 1f, mixer: PlayerMixer);
+                Strafe_Utils.PlayAudioAt("T_EatBag", transform.position, Volume: 100f, mixer: PlayerMixer);
                 ConsumeRolls();
             }
 
@@ -479,7 +479,7 @@ public class PizzaManController : vp_FPController, IHandlesHealth
         {
             // Switch and weapon sounds are forced to 2D so they play at full volume whichever way
             // the camera faces.
-            AudioSource Audio = Strafe_Utils.PlayAudioAt(SFX_WeaponSwitched.GetSeededRandom(UnityEngine.Random.value), transform.position, pitch: 1f, volume: 3f, Spatialblend: 0f, mixer: WeaponMixer);
+            AudioSource Audio = Strafe_Utils.PlayAudioAt(SFX_WeaponSwitched.GetSeededRandom(UnityEngine.Random.value), transform.position, Volume: 3f, mixer: WeaponMixer);
             Audio.spatialBlend = 0f;
         }
     }
@@ -492,7 +492,7 @@ public class PizzaManController : vp_FPController, IHandlesHealth
         {
             if (!SFX_ShotgunFire.isEmptyOrNull())
             {
-                AudioSource Audio = Strafe_Utils.PlayAudioAt(SFX_ShotgunFire.GetSeededRandom(UnityEngine.Random.value), transform.position, pitch: 1f, volume: 3f, Spatialblend: 0f, mixer: WeaponMixer);
+                AudioSource Audio = Strafe_Utils.PlayAudioAt(SFX_ShotgunFire.GetSeededRandom(UnityEngine.Random.value), transform.position, Volume: 3f, mixer: WeaponMixer);
                 Audio.spatialBlend = 0f;
             }
             // Eight pellets are cast for decals only. The integer overload of Random.Range
@@ -523,12 +523,12 @@ public class PizzaManController : vp_FPController, IHandlesHealth
 
         if (Events.CurrentWeaponName.Get() == "Machinegun" && !SFX_MachinegunFire.isEmptyOrNull())
         {
-            AudioSource Audio = Strafe_Utils.PlayAudioAt(SFX_MachinegunFire.GetSeededRandom(UnityEngine.Random.value), transform.position, pitch: 1f, volume: 3f, Spatialblend: 0f, mixer: WeaponMixer);
+            AudioSource Audio = Strafe_Utils.PlayAudioAt(SFX_MachinegunFire.GetSeededRandom(UnityEngine.Random.value), transform.position, Volume: 3f, mixer: WeaponMixer);
             Audio.spatialBlend = 0f;
         }
         if (Events.CurrentWeaponName.Get() == "PizzaCutter" && !SFX_Swing.isEmptyOrNull())
         {
-            AudioSource Audio = Strafe_Utils.PlayAudioAt(SFX_Swing.GetSeededRandom(UnityEngine.Random.value), transform.position, pitch: 1f, volume: 3f, Spatialblend: 0f, mixer: WeaponMixer);
+            AudioSource Audio = Strafe_Utils.PlayAudioAt(SFX_Swing.GetSeededRandom(UnityEngine.Random.value), transform.position, Volume: 3f, mixer: WeaponMixer);
             Audio.spatialBlend = 0f;
         }
 
@@ -557,7 +557,7 @@ public class PizzaManController : vp_FPController, IHandlesHealth
 
             if (enemy != null)
             {
-                enemy.sendAudioAggro();
+                enemy.sendAudioAggro(100);
             }
 
             // Ranged weapons pass over ingredient deposits here, so only the cutter can harvest.
@@ -669,7 +669,7 @@ public class PizzaManController : vp_FPController, IHandlesHealth
                         {
                             if (!SFX_MiningHits.isEmptyOrNull())
                             {
-                                AudioSource Audio = Strafe_Utils.PlayAudioAt(SFX_MiningHits.GetSeededRandom(UnityEngine.Random.value), transform.position, pitch: 1f, volume: 3f, Spatialblend: 0f, mixer: WeaponMixer);
+                                AudioSource Audio = Strafe_Utils.PlayAudioAt(SFX_MiningHits.GetSeededRandom(UnityEngine.Random.value), transform.position, Volume: 3f, mixer: WeaponMixer);
                                 Audio.spatialBlend = 0f;
                             }
                         }
@@ -697,7 +697,7 @@ public class PizzaManController : vp_FPController, IHandlesHealth
 
                             if (!SFX_MiningBreaks.isEmptyOrNull())
                             {
-                                AudioSource Audio = Strafe_Utils.PlayAudioAt(SFX_MiningBreaks[sounder], transform.position, pitch: 1f, volume: 3f, Spatialblend: 0f, mixer: WeaponMixer);
+                                AudioSource Audio = Strafe_Utils.PlayAudioAt(SFX_MiningBreaks[sounder], transform.position, Volume: 3f, mixer: WeaponMixer);
                                 Audio.spatialBlend = 0f;
                             }
                         }
@@ -758,7 +758,7 @@ public class PizzaManController : vp_FPController, IHandlesHealth
         {
             if (!SFX_PlayerDeath.isEmptyOrNull())
             {
-                AudioSource Audio = Strafe_Utils.PlayAudioAt(SFX_PlayerDeath.GetSeededRandom(UnityEngine.Random.value), transform.position, pitch: 1f, volume: 3f, Spatialblend: 0f, mixer: PlayerMixer);
+                AudioSource Audio = Strafe_Utils.PlayAudioAt(SFX_PlayerDeath.GetSeededRandom(UnityEngine.Random.value), transform.position, Volume: 3f, mixer: PlayerMixer);
                 Audio.spatialBlend = 0f;
             }
             MyHealth.health = 0f;
@@ -778,7 +778,7 @@ public class PizzaManController : vp_FPController, IHandlesHealth
         {
             if (!SFX_PlayerHit.isEmptyOrNull())
             {
-                AudioSource Audio = Strafe_Utils.PlayAudioAt(SFX_PlayerHit.GetSeededRandom(UnityEngine.Random.value), transform.position, pitch: 1f, volume: 3f, Spatialblend: 0f, mixer: PlayerMixer);
+                AudioSource Audio = Strafe_Utils.PlayAudioAt(SFX_PlayerHit.GetSeededRandom(UnityEngine.Random.value), transform.position, Volume: 3f, mixer: PlayerMixer);
                 Audio.spatialBlend = 0f;
             }
         }
@@ -801,9 +801,8 @@ public class PizzaManController : vp_FPController, IHandlesHealth
     public void WinGame()
     {
         GameOverScreen.sprite = WinScreen;
-        // "T_WinJingle" is forced to 2D after playing, even though it is requested with spatial
-        // blend 1.
-        AudioSource Audio = Strafe_Utils.PlayAudioAt("T_WinJingle", transform.position, pitch: 1f, volume: 100f, Spatialblend: 1f, mixer: PlayerMixer);
+        // "T_WinJingle" is set to 2D right after it starts.
+        AudioSource Audio = Strafe_Utils.PlayAudioAt("T_WinJingle", transform.position, Volume: 100f, mixer: PlayerMixer);
         Audio.spatialBlend = 0f;
         StartCoroutine(GameOver(1000f));
         // The win flag is set before leaving, so the main game can read it when this mini-game
@@ -816,7 +815,7 @@ public class PizzaManController : vp_FPController, IHandlesHealth
     public void LoseGame()
     {
         GameOverScreen.sprite = LoseScreen;
-        AudioSource Audio = Strafe_Utils.PlayAudioAt("T_LoseJingle", transform.position, pitch: 1f, volume: 100f, Spatialblend: 1f, mixer: PlayerMixer);
+        AudioSource Audio = Strafe_Utils.PlayAudioAt("T_LoseJingle", transform.position, Volume: 100f, mixer: PlayerMixer);
         Audio.spatialBlend = 0f;
         StartCoroutine(GameOver(1000f));
         vp_Timer.In(5f, delegate {

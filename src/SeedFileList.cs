@@ -35,9 +35,8 @@ public class SeedFileList
             {
                 usedSeeds = new HashSet<string>();
             }
-            // A reroll happens only while the pick is 2 characters or shorter and has not been
-            // used yet.
-            while(bestSeed.Length <= 2 && !usedSeeds.Contains(bestSeed))
+            // Rerolls while the pick is 2 characters or shorter or has been used already.
+            while(bestSeed.Length <= 2 || usedSeeds.Contains(bestSeed))
             {
                 bestSeed = seeds[UnityEngine.Random.Range(0,seeds.Length)];
             }

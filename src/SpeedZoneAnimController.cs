@@ -1,4 +1,5 @@
 using UnityEngine;
+using GUI_Objects;
 
 /// <summary>
 /// Plays a menu animation and switches the DOS screen to the chosen zone once the animation reaches

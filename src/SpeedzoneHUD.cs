@@ -1,5 +1,5 @@
 using UnityEngine;
-using Strafe_Utils;
+using static Strafe_Utils;
 
 /// <summary>
 /// Shows completion percentage and elapsed time as digit sprites, and redraws only when the

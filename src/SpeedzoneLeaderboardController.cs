@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Steamworks;
 using SmartLocalization;
 using System.Linq;
-using STRAFE_Leaderboard;
+using static STRAFE_Leaderboard;
 using System;
 
 
@@ -101,7 +101,7 @@ public class SpeedzoneLeaderboardController : MonoBehaviour {
 	{
 		StrafeMan_Controller.playerComponent.myEventHandler.KillsThisLevel.Set(0);
 		StrafeMan_Controller.playerComponent.myEventHandler.CurrentLevelHeadshots.Set(0);
-		StrafeMan_Controller.playerComponent.myEventHandler.CurrentLevelHeadshots.Set(0);
+		StrafeMan_Controller.playerComponent.myEventHandler.HitsThisLevel.Set(0);
 		StrafeMan_Controller.playerComponent.myEventHandler.BulletsShotThisLevel.Set(0);
 		BloodMapUtil._GallonsOfBloodSpilled = 0;
 	}

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using SmartLocalization;
+using GUI_Objects;
 
 public class StatsMenuController : SubFullOptionsMenuController {
 

@@ -209,7 +209,7 @@ public class StrafeButton : MonoBehaviour
     {
         disabled = true;
 
-        if (player.selectedButton == this)
+        if (player.selectedButton == gameObject)
             player.selectedButton = null;
 
         mainLayer.SetActive(false);

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using SmartLocalization;
 using UnityEngine.UI;
+using GUI_Objects;
 
 /// <summary>
 /// Daily-challenge menu: shows a first-visit tutorial popup, the player's rank and EXP bars, and up

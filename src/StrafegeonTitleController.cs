@@ -39,7 +39,7 @@ public class StrafegeonTitleController : MonoBehaviour
         StrafeMan_Controller.playerComponent.MainAudioListener.enabled = false;
         Listener.enabled = true;
 
-        FindObjectOfType<GameStrafeUIHeartController>().FadeToBlack(0f, invert: false);
+        FindObjectOfType<GameStrafeUIHeartController>().FadeToBlack(0f, reverse: false);
         // Bobbing waits until dungeon generation has finished.
         while (Dungeonator.Dungeon.IsGenerating)
         {
@@ -101,7 +101,7 @@ public class StrafegeonTitleController : MonoBehaviour
                 foreach(Image image in AdditionalFadeImagesForTitle) { StartCoroutine(this.FadeImage(image, 0.25f)); }
                 GameManager.Instance.Unpause();
                 GameManager.Instance.CurrentState = GameManager.StrafegeonState.GAMEPLAY;
-                FindObjectOfType<GameStrafeUIHeartController>().FadeToBlack(0.5f, invert: true);
+                FindObjectOfType<GameStrafeUIHeartController>().FadeToBlack(0.5f, reverse: true);
             }
         }
     }
@@ -123,7 +123,7 @@ public class StrafegeonTitleController : MonoBehaviour
             yield return null;
         }
 
-        FindObjectOfType<GameStrafeUIHeartController>().FadeToBlack(1f, invert: false);
+        FindObjectOfType<GameStrafeUIHeartController>().FadeToBlack(1f, reverse: false);
         GameManager.Instance.CurrentState = GameManager.StrafegeonState.GAME_OVER;
         elapsed = 0f;
         while (elapsed < 1f)

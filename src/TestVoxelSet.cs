@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using BFS;
+using static BFS;
 
 /// <summary>
 /// Runs in the editor so the inspector bools below act as buttons without entering play mode.

@@ -92,9 +92,8 @@ public class TutorialMovieController : MonoBehaviour
         MovieRenderer.sharedMaterial.color = Color.white;
         if (m_fadeOutTime > 0.0f)
         {
-            // Arguments are swapped against the parameter names: the fade waits duration minus
-            // fadeOutTime and then fades over fadeOutTime.
-            StartCoroutine(FadeOut(m_fadeOutTime, m_movie.GetDuration() - m_fadeOutTime));
+            // The fade waits duration minus fadeOutTime and then fades over fadeOutTime.
+            StartCoroutine(FadeOut(m_movie.GetDuration() - m_fadeOutTime, m_fadeOutTime));
         }
     }
 

@@ -26,7 +26,7 @@ public class TutorialVideoTranslation : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		if (used && SettingsController.Language == SettingsController.SetLanguage.English)
+		if (used && SettingsController.Language == 0)
 		{
 			for (int i = 0; i < MyImages.Length; i++)
 			{
@@ -39,7 +39,7 @@ public class TutorialVideoTranslation : MonoBehaviour {
 			used = false;
 		}
 		
-		if (!used && SettingsController.Language != SettingsController.SetLanguage.English)
+		if (!used && SettingsController.Language != 0)
 		{
 			for (int i = 0; i < MyImages.Length; i++)
 			{

@@ -1,0 +1,10 @@
+namespace RenlaDex.TrappyMine
+{
+	public enum DamageType
+	{
+		Pickaxe,
+		Crush,
+		Fall,
+		Explosion
+	}
+}

@@ -1,0 +1,11 @@
+namespace RenlaDex.TrappyMine
+{
+	public enum GameOverType
+	{
+		Exploded,
+		Squished,
+		TimeUp,
+		OutOfBounds,
+		Win
+	}
+}

@@ -1,0 +1,9 @@
+namespace RenlaDex.TrappyMine
+{
+	public enum LootType
+	{
+		Diamond,
+		Coal,
+		Coin
+	}
+}
