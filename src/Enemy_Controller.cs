@@ -10,9 +10,9 @@ public class Enemy_Controller : vp_FPController, IEnemyStatsDescriptors {
 	public Vector3 GallonsTextPosition = Vector3.one * -1000.0f;
 
 	#endregion
-	public enum SkinType { Normal, Canyon, Burbs, Athena }
+	public enum SkinType { Normal, Canyon, Burbs, Athena, DontOverride }
 
-	public enum StartState {NotMoving, Wandering, Seeking, Idle}
+	public enum StartState {NotMoving, Wandering, Seeking, Idle, NoAI, STAND, Lurking}
 
 	public delegate void OnEnemyDeath(Enemy_Controller enemy);
 	public delegate void OnMeleeAttackCallback();
@@ -363,7 +363,7 @@ public class Enemy_Controller : vp_FPController, IEnemyStatsDescriptors {
 	}
 
 	public virtual void SetSkin() {
-		if (Skin != SkinType.Normal) {
+		if (Skin != SkinType.Normal && Skin != SkinType.DontOverride) {
 			if (GetComponentInChildren<SkinnedMeshRenderer>() == null)
 				return;
 			SkinnedMeshRenderer[] smrs = GetComponentsInChildren<SkinnedMeshRenderer>();
@@ -1380,14 +1380,14 @@ public class Enemy_Controller : vp_FPController, IEnemyStatsDescriptors {
 
 		// Movement is scaled by lastDelta * 60, so forces are tuned per 60fps frame. At a
 		// lastDelta of 1/30 s every force moves twice as far as it would in one 60fps frame.
-		m_PredictedPos = Transform.position + (m_MoveDirection * lastDelta * 60 * Time.timeScale).NaNSafeVector3();
+		m_PredictedPos = Transform.position + vp_Utility.NaNSafeVector3(m_MoveDirection * lastDelta * 60 * Time.timeScale);
 
 		Vector3 playerPos = Vector3.zero;
 		if (m_Platform != null && m_PositionOnPlatform != Vector3.zero) {
-			playerPos += (m_Platform.TransformPoint(m_PositionOnPlatform) - m_Transform.position).NaNSafeVector3();
+			playerPos += vp_Utility.NaNSafeVector3(m_Platform.TransformPoint(m_PositionOnPlatform) - m_Transform.position);
 		}
 		if (m_MoveDirection != Vector3.zero) {
-			playerPos += (m_MoveDirection * lastDelta * 60 * Time.timeScale).NaNSafeVector3();
+			playerPos += vp_Utility.NaNSafeVector3(m_MoveDirection * lastDelta * 60 * Time.timeScale);
 		}
 
 		movementRay.origin = Transform.position + playerPos + Vector3.up;
