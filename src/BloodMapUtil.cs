@@ -300,30 +300,30 @@ public class BloodMapUtil
 		"Default_Prototype"
 	};
 	
-	[ConsoleVariableAttribute]
+	[ConsoleVariable]
 	public static bool bm_useRefactoredStamping = true;
 
-	[ConsoleVariableAttribute]
+	[ConsoleVariable]
 	public static float	bm_orthographicStampProjectionHalfDepth = 1f;
 	
-	[ConsoleVariableAttribute]
+	[ConsoleVariable]
 	public static bool	bm_bruteForceOffMeshStampChecking = true;
 	
-	[ConsoleVariableAttribute]
+	[ConsoleVariable]
 	public static float	bm_bruteForceOffMeshHalfDepthCheck = 0.3f;
 	
-	[ConsoleVariableAttribute]
+	[ConsoleVariable]
 	public static float bm_dripThroughHeightOffset = 0.035f;
-	[ConsoleVariableAttribute]
+	[ConsoleVariable]
 	public static float bm_ceilingDripRateScale = 0.4f;
-	[ConsoleVariableAttribute]
+	[ConsoleVariable]
 	public static float bm_ceilingDripRadiusScale = 0.75f;
 	
-	[ConsoleVariableAttribute]
+	[ConsoleVariable]
 	public static bool		bm_nativeTestAgainstManaged = false; // Do the managed stamping, then do native and test for equality
-	[ConsoleVariableAttribute]
+	[ConsoleVariable]
 	public static int 		bm_wBias = 1;
-	[ConsoleVariableAttribute]
+	[ConsoleVariable]
 	public static int		bm_triExpansionPixelOffset = 1;
 
 	[DllImport ("PTNative", EntryPoint="RasterStampTriSIMD")]	

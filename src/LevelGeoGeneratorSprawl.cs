@@ -19,10 +19,10 @@ public class LevelGeoGeneratorSprawl : LevelGeoGenerator
 		if (this.turnAllOff)
 		{
 			this.turnAllOff = false;
-			LevelNode[] levelNodeArray = UnityEngine.Object.FindObjectsOfType<LevelNode>();
+			LevelNode1[] levelNodeArray = UnityEngine.Object.FindObjectsOfType<LevelNode1>();
 			for (int i = 0; i < levelNodeArray.Length; i++)
 			{
-				LevelNode levelNode = levelNodeArray[i];
+				LevelNode1 levelNode = levelNodeArray[i];
 				// The start node stays active so a spread can begin from it.
 				if (levelNode != this.StartNode)
 				{
@@ -87,12 +87,12 @@ public class LevelGeoGeneratorSprawl : LevelGeoGenerator
 		}
 	}
 
-	protected override LevelNode FindAndStoreAndReturnNewLevelNode()
+	protected override LevelNode1 FindAndStoreAndReturnNewLevelNode()
 	{
-		LevelNode[] levelNodeArray = UnityEngine.Object.FindObjectsOfType<LevelNode>();
+		LevelNode1[] levelNodeArray = UnityEngine.Object.FindObjectsOfType<LevelNode1>();
 		for (int i = 0; i < levelNodeArray.Length; i++)
 		{
-			LevelNode levelNode = levelNodeArray[i];
+			LevelNode1 levelNode = levelNodeArray[i];
 			// Returns the first scene node not yet in NonPlacedNodes and records its use; returns
 			// null once every node is listed.
 			if (!this.NonPlacedNodes.Contains(levelNode))
@@ -119,34 +119,34 @@ public class LevelGeoGeneratorSprawl : LevelGeoGenerator
 		this.ValidNodes = LevelGenManager.TheLevelGenManager.AdjustValidNodes(this.ValidNodes, (this.FirstPassCount + this.SecondPassCount));
 	}
 
-	protected override bool TryExhuastAllPermutations(LevelNode node1, LevelNode node2, List<LevelNode> RelevantRoomsForCollision = null)
+	protected override bool TryExhuastAllPermutations(LevelNode1 node1, LevelNode1 node2, List<LevelNode1> RelevantRoomsForCollision = null)
 	{
-		List<DoorWay> list = Enumerable.ToList<DoorWay>(node1.readonlyDoors);
-		List<DoorWay> doorWays = Enumerable.ToList<DoorWay>(node2.readonlyDoors);
+		List<DoorWay1> list = Enumerable.ToList<DoorWay1>(node1.readonlyDoors);
+		List<DoorWay1> doorWays = Enumerable.ToList<DoorWay1>(node2.readonlyDoors);
 		// One representative door per distinct Dimension, tried widest first; doors sized (2,3),
 		// (2,3), (4,3) give two sizes, with 4 tried before 2.
-		List<DoorWay> Dimension = Enumerable.ToList<DoorWay>(Enumerable.Select<IGrouping<Vector2, DoorWay>, DoorWay>(Enumerable.GroupBy<DoorWay, Vector2>(list, (DoorWay n) => n.Dimension), (IGrouping<Vector2, DoorWay> n) => Enumerable.First<DoorWay>(n)));
-		Dimension = Enumerable.ToList<DoorWay>(Enumerable.OrderByDescending<DoorWay, float>(Dimension, (DoorWay d) => d.Dimension.x));
-		List<DoorWay>.Enumerator enumerator = Dimension.GetEnumerator();
+		List<DoorWay1> Dimension = Enumerable.ToList<DoorWay1>(Enumerable.Select<IGrouping<Vector2, DoorWay1>, DoorWay1>(Enumerable.GroupBy<DoorWay1, Vector2>(list, (DoorWay1 n) => n.Dimension), (IGrouping<Vector2, DoorWay1> n) => Enumerable.First<DoorWay1>(n)));
+		Dimension = Enumerable.ToList<DoorWay1>(Enumerable.OrderByDescending<DoorWay1, float>(Dimension, (DoorWay1 d) => d.Dimension.x));
+		List<DoorWay1>.Enumerator enumerator = Dimension.GetEnumerator();
 		while (enumerator.MoveNext())
 		{
-			DoorWay current = enumerator.Current;
+			DoorWay1 current = enumerator.Current;
 			// Only node1's unattached doors of the current size are candidates, and likewise for
 			// node2 below.
-			List<DoorWay> list1 = Enumerable.ToList<DoorWay>(Enumerable.Where<DoorWay>(list, (DoorWay d) => (d.Dimension != current.Dimension ? false : !d.attached)));
-			List<DoorWay> doorWays1 = Enumerable.ToList<DoorWay>(Enumerable.Where<DoorWay>(doorWays, (DoorWay d) => (d.Dimension != current.Dimension ? false : !d.attached)));
+			List<DoorWay1> list1 = Enumerable.ToList<DoorWay1>(Enumerable.Where<DoorWay1>(list, (DoorWay1 d) => (d.Dimension != current.Dimension ? false : !d.attached)));
+			List<DoorWay1> doorWays1 = Enumerable.ToList<DoorWay1>(Enumerable.Where<DoorWay1>(doorWays, (DoorWay1 d) => (d.Dimension != current.Dimension ? false : !d.attached)));
 			// A size is skipped when either room has no free door of it.
 			if (list1.Count < 1 || doorWays1.Count < 1)
 			{
 				continue;
 			}
-			List<DoorWay> doorWays2 = new List<DoorWay>(doorWays1);
+			List<DoorWay1> doorWays2 = new List<DoorWay1>(doorWays1);
 			while (list1.Count > 0)
 			{
-				DoorWay item = list1[LevelGenManager.Random.Next(0, list1.Count)];
+				DoorWay1 item = list1[LevelGenManager.Random.Next(0, list1.Count)];
 				while (doorWays2.Count > 0)
 				{
-					DoorWay doorWay = doorWays2[LevelGenManager.Random.Next(0, doorWays2.Count)];
+					DoorWay1 doorWay = doorWays2[LevelGenManager.Random.Next(0, doorWays2.Count)];
 					if (RelevantRoomsForCollision == null)
 					{
 						RelevantRoomsForCollision = this.PlacedNodes[0];

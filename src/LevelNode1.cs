@@ -617,7 +617,7 @@ public class LevelNode1 : MonoBehaviour
             if (sectrPortal != null)
             {
                 sectrPortal.BackSector = mySector;
-                if (LevelGenManager.CurrentZone == LevelGenManager.eCurrentZone.Icarus || (LevelGenManager.CurrentZone == LevelGenManager.eCurrentZone.Murderzone && MurderZoneMenuController.SavedCurrentZone == LevelGenManager.eCurrentZone.Icarus))
+                if (LevelGenManager.CurrentZone == LevelGenManager.eCurrentZone.Icarus || (LevelGenManager.CurrentZone == LevelGenManager.eCurrentZone.Murderzone && MurderZoneMenuController.SavedCurrentZone == (int)LevelGenManager.eCurrentZone.Icarus))
                 {
                     // In the main zone, doors 4 wide get the normal plug hull and all other widths
                     // get the tile plug hull.

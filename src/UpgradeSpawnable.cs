@@ -597,8 +597,10 @@ public class UpgradeSpawnable : MonoBehaviour, ISpawnable
 				prevPick.Add(OutSecondary);
 			}
 		} else if (PrevMachine == -1) {
-			// With three modes per side, this loop spins forever once all three of that side are
-			// in prevPick, as happens on the fourth machine of that side in a level.
+			// Once all three modes of a side were offered, that side's picks start over, so the
+			// fourth machine of a side in a level can still draw one.
+			if (prevPick.Contains(1) && prevPick.Contains(2) && prevPick.Contains(3))
+				prevPick.RemoveAll(p => p < 4);
 			do {
 				OutPrimary = LevelGenManager.Random.Next(1, 4);
 			} while (prevPick.Contains(OutPrimary));
@@ -606,6 +608,8 @@ public class UpgradeSpawnable : MonoBehaviour, ISpawnable
 			transform.GetChild(1).gameObject.SetActive(false);
 			PrevMachine = 1;
 		} else if (PrevMachine == 1) {
+			if (prevPick.Contains(5) && prevPick.Contains(6) && prevPick.Contains(7))
+				prevPick.RemoveAll(p => p > 4);
 			do {
 				OutSecondary = LevelGenManager.Random.Next(1, 4);
 				OutSecondary = OutSecondary + 4;
