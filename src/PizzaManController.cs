@@ -222,7 +222,7 @@ public class PizzaManController : vp_FPController, IHandlesHealth
         if (!LightingSet && LightingSceneAdjuster.TheLightingSceneAdjuster != null)
         {
             LightingSet = true;
-            LightingSceneAdjuster.TheLightingSceneAdjuster.StartSwitch(LightingSceneAdjuster.TheLightingSceneAdjuster.SavingPeteRenderSettings);
+            LightingSceneAdjuster.TheLightingSceneAdjuster.StartSwitch(LightingSceneAdjuster.TheLightingSceneAdjuster.SavingPeteRenderSettings, 0);
         }
 
         // Every frame the player emits audio aggro around its position, so nearby enemies notice
@@ -557,7 +557,7 @@ public class PizzaManController : vp_FPController, IHandlesHealth
 
             if (enemy != null)
             {
-                enemy.sendAudioAggro();
+                enemy.sendAudioAggro(100);
             }
 
             // Ranged weapons pass over ingredient deposits here, so only the cutter can harvest.
