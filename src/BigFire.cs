@@ -127,9 +127,9 @@ public class BigFire : MonoBehaviour, ISpawnable {
         // and crates already in the octree.
         if (customOctree != null &&
             !Spawn.Owner.HasSufficientSpace(
-                position: Position,
-                types: new System.Type[] { typeof(BigFire), typeof(Bench), typeof(UpgradeSpawnable), typeof(FoodDispenser), typeof(PowerUpCrate) },
-                distances: new float[] { 5, 5, 5, 5, 5 }
+                Position,
+                new System.Type[] { typeof(BigFire), typeof(Bench), typeof(UpgradeSpawnable), typeof(FoodDispenser), typeof(PowerUpCrate) },
+                new float[] { 5, 5, 5, 5, 5 }
             )
         ) {
             return false;

@@ -199,7 +199,7 @@ public class BloodMapUtil
 	/// </summary>
 	/// <param name="ray">Ray.</param>
 	/// <param name="splatSize">Splat size.</param>
-	public static void PlaceStampAtRay(Ray ray, SplatSize splatSize, BloodMapPixel pixelType)
+	public static void PlaceStampAtRay(Ray ray, SplatSize splatSize, BloodMapPixel pixelType = BloodMapPixel.Blood)
 	{
 		Matrix4x4 mat = Matrix4x4.identity;
 		

@@ -12,7 +12,7 @@ public class Enemy_Controller : vp_FPController, IEnemyStatsDescriptors {
 	#endregion
 	public enum SkinType { Normal, Canyon, Burbs, Athena, DontOverride }
 
-	public enum StartState {NotMoving, Wandering, Seeking, Idle, NoAI, STAND, Lurking}
+	public enum StartState {NotMoving, Wandering, Seeking, Idle, NoAI, STAND, Lurking, Patrol}
 
 	public delegate void OnEnemyDeath(Enemy_Controller enemy);
 	public delegate void OnMeleeAttackCallback();

@@ -98,7 +98,7 @@ public class JobyBossController : MonoBehaviour
 
 			if ( BossController.OnStage4 != null )
 			{
-				BossController.OnStage4();
+				BossController.OnStage4.Invoke();
 			}
 		}
 		
