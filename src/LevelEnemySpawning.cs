@@ -22,7 +22,7 @@ public class LevelEnemySpawning : MonoBehaviour
     protected Dictionary<GameObject, List<RebuildSpawnable>> SpawnableToRebuildSet;
     protected List<List<RebuildSpawnable>> ToRebuild;
 
-    protected List<System.Tuple<string, Vector3>> DebugPositions;
+    protected List<Tuple<string, Vector3>> DebugPositions;
     public bool SuperDebugLog = false;
 
     public delegate void _PlacedEvent();

@@ -2507,7 +2507,7 @@ public class LevelGenManager : MonoBehaviour
     /// Mirrors the positions in SpawnLoadTube. It returns null for zones and zone levels without a
     /// load tube, including Icarus zone level 1.
     /// </summary>
-    public System.Tuple<Vector3, Quaternion> getLoadTubePosition()
+    public Tuple<Vector3, Quaternion> getLoadTubePosition()
     {
         if (CurrentZone == eCurrentZone.Icarus)
         {
@@ -2515,13 +2515,13 @@ public class LevelGenManager : MonoBehaviour
             {
                 Vector3 pos = new Vector3(11.07f, -2f, -43.7f);
                 Quaternion rot = Quaternion.Euler(0, 90, 0);
-                return new System.Tuple<Vector3, Quaternion>(pos, rot);
+                return new Tuple<Vector3, Quaternion>(pos, rot);
             }
             if (zoneLevel == 3)
             {
                 Vector3 pos = new Vector3(-10.5f, 6f, 23.75f);
                 Quaternion rot = Quaternion.Euler(0, 270, 0);
-                return new System.Tuple<Vector3, Quaternion>(pos, rot);
+                return new Tuple<Vector3, Quaternion>(pos, rot);
             }
 
         }
@@ -2531,19 +2531,19 @@ public class LevelGenManager : MonoBehaviour
             {
                 Vector3 pos = new Vector3(-27.18f, -11.6f, -34.2f);
                 Quaternion rot = Quaternion.Euler(354.92f, 171.1f, 2.2f);
-                return new System.Tuple<Vector3, Quaternion>(pos, rot);
+                return new Tuple<Vector3, Quaternion>(pos, rot);
             }
             if (zoneLevel == 2)
             {
                 Vector3 pos = new Vector3(2.1f, -10.5f, -18.85f);
                 Quaternion rot = Quaternion.Euler(352.263f, 0, 0);
-                return new System.Tuple<Vector3, Quaternion>(pos, rot);
+                return new Tuple<Vector3, Quaternion>(pos, rot);
             }
             if (zoneLevel == 3)
             {
                 Vector3 pos = new Vector3(-12.203f, 14.718f, -4.28f);
                 Quaternion rot = Quaternion.Euler(0, 180, 0);
-                return new System.Tuple<Vector3, Quaternion>(pos, rot);
+                return new Tuple<Vector3, Quaternion>(pos, rot);
             }
         }
         if (CurrentZone == eCurrentZone.Cave)
@@ -2552,19 +2552,19 @@ public class LevelGenManager : MonoBehaviour
             {
                 Vector3 pos = new Vector3(36.27f, -11.5f, -37.2f);
                 Quaternion rot = Quaternion.Euler(0, 0, 0);
-                return new System.Tuple<Vector3, Quaternion>(pos, rot);
+                return new Tuple<Vector3, Quaternion>(pos, rot);
             }
             if (zoneLevel == 2)
             {
                 Vector3 pos = new Vector3(1.04f, 7.98f, 60f);
                 Quaternion rot = Quaternion.Euler(0, 180, 0);
-                return new System.Tuple<Vector3, Quaternion>(pos, rot);
+                return new Tuple<Vector3, Quaternion>(pos, rot);
             }
             if (zoneLevel == 3)
             {
                 Vector3 pos = new Vector3(19.75f, 5.25f, 10.25f);
                 Quaternion rot = Quaternion.Euler(0, 270, 0);
-                return new System.Tuple<Vector3, Quaternion>(pos, rot);
+                return new Tuple<Vector3, Quaternion>(pos, rot);
             }
         }
         if (CurrentZone == eCurrentZone.Complex)
@@ -2573,19 +2573,19 @@ public class LevelGenManager : MonoBehaviour
             {
                 Vector3 pos = new Vector3(4.854f, 2.5f, -14.03f);
                 Quaternion rot = Quaternion.Euler(0, 0, 0);
-                return new System.Tuple<Vector3, Quaternion>(pos, rot);
+                return new Tuple<Vector3, Quaternion>(pos, rot);
             }
             if (zoneLevel == 2)
             {
                 Vector3 pos = new Vector3(79.98f, 20.16f, -115f);
                 Quaternion rot = Quaternion.Euler(0, 0, 0);
-                return new System.Tuple<Vector3, Quaternion>(pos, rot);
+                return new Tuple<Vector3, Quaternion>(pos, rot);
             }
             if (zoneLevel == 3)
             {
                 Vector3 pos = new Vector3(25.8f, -4.5f, 16.7f);
                 Quaternion rot = Quaternion.Euler(0, 0, 0);
-                return new System.Tuple<Vector3, Quaternion>(pos, rot);
+                return new Tuple<Vector3, Quaternion>(pos, rot);
             }
         }
         return null;

@@ -28,3 +28,13 @@ namespace UnityEngine
         public static void Assert(bool condition, object message) { if (!condition) LogError(message); }
     }
 }
+
+namespace UnityEngine
+{
+    // Stand-in for UnityEngine.UnityException (Unity engine).
+    public class UnityException : System.Exception
+    {
+        public UnityException() { }
+        public UnityException(string message) : base(message) { }
+    }
+}
