@@ -1466,8 +1466,8 @@ public class StrafeMan_Controller : vp_FPController, IHandlesHealth
 		if (transform.position.y < -10000 && !(LevelGenManager.TheLevelGenManager.isGenerating))
 		{
 			Tuple<Vector3, Quaternion> loadPosition = LevelGenManager.TheLevelGenManager.getLoadTubePosition();
-			transform.position = LevelGenManager.TheLevelGenManager.CurrentGeoGenerator.StartNode.transform.TransformPoint(loadPosition.Item1);
-			transform.rotation = LevelGenManager.TheLevelGenManager.CurrentGeoGenerator.StartNode.transform.rotation * loadPosition.Item2;
+			transform.position = LevelGenManager.TheLevelGenManager.CurrentGeoGenerator.StartNode.transform.TransformPoint(loadPosition.First);
+			transform.rotation = LevelGenManager.TheLevelGenManager.CurrentGeoGenerator.StartNode.transform.rotation * loadPosition.Second;
 		}
 
 		if (!CheckTurn())
@@ -4093,10 +4093,10 @@ public class StrafeMan_Controller : vp_FPController, IHandlesHealth
 
 		foreach (var it in tuple)
 		{
-			if (dir == it.Item1)
+			if (dir == it.First)
 				continue;
 
-			if (Input.GetButton(it.Item2))
+			if (Input.GetButton(it.Second))
 				return true;
 		}
 
