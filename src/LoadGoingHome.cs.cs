@@ -94,7 +94,7 @@ public class LoadGoingHome : MonoBehaviour {
 
 				yield return new WaitForEndOfFrame ();
 
-				StrafeMan_Controller.OriginalStrafeman.DisablePlayerForSecret ();
+				StrafeMan_Controller.OriginalStrafeman.DisablePlayerForSecret (null);
 
 				// The secret level's first child under its root is taken to be its own player,
 				// detached before the scene becomes active.

@@ -30,13 +30,13 @@ public class SeedFileList
             UnityEngine.Random.seed = System.DateTime.Now.Millisecond;
             string bestSeed = seeds[UnityEngine.Random.Range(0,seeds.Length)];
             Debug.Log(usedSeeds.Count+"seeds used");
-            // Once the used set holds one more seed than the file has lines, history is cleared.
-            if(usedSeeds.Count-1>=seeds.Length)
+            // History is cleared once every usable seed (longer than 2 characters) has been used.
+            if(!seeds.Any(x => x.Length > 2 && !usedSeeds.Contains(x)))
             {
                 usedSeeds = new HashSet<string>();
             }
             // Rerolls while the pick is 2 characters or shorter or has been used already.
-            while(bestSeed.Length <= 2 || usedSeeds.Contains(bestSeed))
+            while(seeds.Any(x => x.Length > 2) && (bestSeed.Length <= 2 || usedSeeds.Contains(bestSeed)))
             {
                 bestSeed = seeds[UnityEngine.Random.Range(0,seeds.Length)];
             }
