@@ -801,7 +801,8 @@ public class PizzaManController : vp_FPController, IHandlesHealth
     public void WinGame()
     {
         GameOverScreen.sprite = WinScreen;
-        // "T_WinJingle" is set to 2D right after it starts.
+        // "T_WinJingle" is forced to 2D after playing, even though it is requested with spatial
+        // blend 1.
         AudioSource Audio = Strafe_Utils.PlayAudioAt("T_WinJingle", transform.position, Volume: 100f, mixer: PlayerMixer);
         Audio.spatialBlend = 0f;
         StartCoroutine(GameOver(1000f));
