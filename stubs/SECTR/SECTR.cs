@@ -28,6 +28,8 @@ public class SECTR_Member : MonoBehaviour
 
     public List<SECTR_Sector> Sectors { get { return sectors; } }
     public Bounds TotalBounds { get { return totalBounds; } }
+    public Bounds RenderBounds { get { return totalBounds; } }
+    public Light DirShadowCaster;
     public bool IsSector { get { return this is SECTR_Sector; } }
 
     protected virtual void OnEnable()

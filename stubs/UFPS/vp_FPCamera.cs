@@ -50,6 +50,10 @@ public class vp_FPCamera : vp_Component
 	public float Yaw { get { return m_Yaw; } set { m_Yaw = value; } }
 	public Vector2 Angle { get { return new Vector2(m_Pitch, m_Yaw); } set { Pitch = value.x; Yaw = value.y; } }
 	public Vector3 Forward { get { return transform.forward; } }
+	// the game's own: the weapon camera, mouse look on or off, and a zoom without easing
+	public Camera weaponCamera;
+	public bool AllowMouseLook = true;
+	public void SnapZoom() { if (mainCamera != null) mainCamera.fieldOfView = RenderingFieldOfView; }
 
 	protected override void Awake()
 	{
@@ -117,7 +121,7 @@ public class vp_FPCamera : vp_Component
 
 	protected virtual void UpdateInput()
 	{
-		if (Player == null) return;
+		if (Player == null || !AllowMouseLook) return;
 		Vector2 look = Player.InputSmoothLook.Get();
 		m_Yaw += look.x * MouseSensitivity.x / 5.0f;
 		m_Pitch += look.y * MouseSensitivity.y / 5.0f;

@@ -7,8 +7,9 @@ public class vp_FPController : vp_Component
 	protected CharacterController m_CharacterController;
 	public CharacterController CharacterController { get { if (m_CharacterController == null) m_CharacterController = GetComponent<CharacterController>(); return m_CharacterController; } }
 
-	protected vp_FPPlayerEventHandler m_Player;
-	public vp_FPPlayerEventHandler Player { get { if (m_Player == null && EventHandler != null) m_Player = EventHandler as vp_FPPlayerEventHandler; return m_Player; } }
+	// the game's copy keeps the handler as its base type, so enemies can hold their own kind of handler here
+	protected vp_StateEventHandler m_Player;
+	public vp_FPPlayerEventHandler Player { get { if (m_Player == null && EventHandler != null) m_Player = EventHandler as vp_StateEventHandler; return m_Player as vp_FPPlayerEventHandler; } }
 
 	// motor
 	public float MotorAcceleration = 0.18f;
@@ -34,8 +35,13 @@ public class vp_FPController : vp_Component
 	public bool PhysicsHasCollisionTrigger = true;
 	public float PhysicsCrouchHeightModifier = 0.5f;
 
-	// the game's own: fall collisions can be switched off (falls don't raise impacts)
-	public bool IgnoreFallCollisions = false;
+	// the game's own: fall impacts are ignored for a while (IgnoreFallCollisions(seconds))
+	protected float m_IgnoreFallCollisionsUntil = -1f;
+	public void IgnoreFallCollisions(float seconds) { m_IgnoreFallCollisionsUntil = Time.time + seconds; }
+	public Vector3 MotorThrottle { get { return m_MotorThrottle; } set { m_MotorThrottle = value; } }
+	public Vector3 ExternalForces { get { return m_ExternalForce; } set { m_ExternalForce = value; } }
+	public Vector3 SmoothPosition { get { return m_SmoothPosition; } }
+	protected Vector3 CapsuleBottom, CapsuleTop, m_NewDir, m_PrevDir;
 
 	public Vector3 m_MotorThrottle = Vector3.zero;
 	public Vector2 m_MoveVector = Vector2.zero;
@@ -79,7 +85,7 @@ public class vp_FPController : vp_Component
 	public float m_LastPlatformAngle;
 	public float m_NormalHeight, m_CrouchHeight;
 	public Vector3 m_NormalCenter, m_CrouchCenter;
-	public Collider m_Trigger;
+	public GameObject m_Trigger;
 
 	public bool Grounded { get { return m_Grounded; } }
 	public bool HeadContact { get { return m_HeadContact; } }
@@ -99,7 +105,7 @@ public class vp_FPController : vp_Component
 	{
 		base.Awake();
 		m_CharacterController = GetComponent<CharacterController>();
-		m_Player = EventHandler as vp_FPPlayerEventHandler;
+		m_Player = EventHandler as vp_StateEventHandler;
 		if (m_CharacterController != null)
 		{
 			m_NormalHeight = m_CharacterController.height;
@@ -297,7 +303,7 @@ public class vp_FPController : vp_Component
 			m_SmoothPosition.y = Transform.position.y;
 			m_FallImpact = MotorFreeFly ? -(CharacterController.velocity.y * 0.01f) * Time.timeScale : -m_HighestFallSpeed * Time.timeScale;
 			m_HighestFallSpeed = 0.0f;
-			if (!IgnoreFallCollisions && Player != null) Player.FallImpact.Send(m_FallImpact);
+			if (Time.time >= m_IgnoreFallCollisionsUntil && Player != null) Player.FallImpact.Send(m_FallImpact);
 			m_MotorThrottle.y = 0.0f;
 			m_MotorJumpForceAcc = 0.0f;
 			m_MotorJumpForceHoldSkipFrames = 0;

@@ -27,8 +27,8 @@ public class vp_FPWeapon : vp_Weapon
 	protected vp_Spring m_PositionSpring, m_PositionSpring2, m_RotationSpring, m_RotationSpring2;
 	protected GameObject m_WeaponCamera;
 	protected vp_FPController m_Controller;
-	protected vp_FPPlayerEventHandler m_FPPlayer;
-	protected vp_FPPlayerEventHandler FPPlayer { get { if (m_FPPlayer == null && EventHandler != null) m_FPPlayer = EventHandler as vp_FPPlayerEventHandler; return m_FPPlayer; } }
+	protected vp_FPPlayerEventHandler m_Player;
+	protected vp_FPPlayerEventHandler Player { get { if (m_Player == null && EventHandler != null) m_Player = EventHandler as vp_FPPlayerEventHandler; return m_Player; } }
 
 	protected override void Awake()
 	{
@@ -78,10 +78,10 @@ public class vp_FPWeapon : vp_Weapon
 
 	protected virtual void UpdateSwaying()
 	{
-		if (!shouldUpdateMouse || FPPlayer == null) return;
-		Vector2 look = FPPlayer.InputRawLook.Get();
+		if (!shouldUpdateMouse || Player == null) return;
+		Vector2 look = Player.InputRawLook.Get();
 		m_RotationSpring.AddForce(new Vector3(look.y * -0.05f, look.x * 0.05f, 0.0f));
-		Vector3 v = useForcedVelocity ? forcedVelocity : (m_Controller != null ? m_Controller.Velocity : Vector3.zero);
+		Vector3 v = useForcedVelocity ? ForcedVelocity : (m_Controller != null ? m_Controller.Velocity : Vector3.zero);
 		m_PositionSpring.AddForce(transform.InverseTransformDirection(v) * -0.00002f);
 	}
 

@@ -144,5 +144,5 @@ public class vp_FPWeaponHandler : MonoBehaviour
 	protected virtual int OnValue_CurrentWeaponID { get { return m_CurrentWeaponID; } }
 	protected virtual string OnValue_CurrentWeaponName { get { return m_CurrentWeapon == null ? "" : m_CurrentWeapon.name; } }
 	protected virtual bool OnValue_CurrentWeaponWielded { get { return m_CurrentWeapon != null && m_CurrentWeapon.Wielded; } }
-	protected virtual vp_Weapon OnValue_CurrentWeapon { get { return m_CurrentWeapon; } }
+	protected virtual vp_FPWeapon OnValue_CurrentWeapon { get { return m_CurrentWeapon; } }
 }

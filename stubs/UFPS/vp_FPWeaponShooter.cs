@@ -27,6 +27,11 @@ public class vp_FPWeaponShooter : vp_Shooter
 	public float delayBetweenShots = 0.0f;
 	public AudioClip betweenShots;
 	public float betweenShotsVolume = 1.0f;
+	public int AmmoUse = 1;
+	public float SpreadDecreasePer;
+	public AudioClip[] SoundFireMultiple;
+	public AudioClip SoundFireFemale;
+	public UnityEngine.Audio.AudioMixerGroup group;
 	// the game's ScreenShakeParams (a src type, which the stand-ins can't name): read and written by member name
 	public dynamic ScreenShakeSettings;
 
@@ -64,7 +69,7 @@ public class vp_FPWeaponShooter : vp_Shooter
 		if (Player == null) return;
 		if (Player.SetWeapon.Active) return;
 		if (m_FPSWeapon != null && !m_FPSWeapon.Wielded) return;
-		if (Player.CurrentWeaponAmmoCount.Get() <= 0)
+		if (Player.CurrentWeaponAmmoCount.Get() <= 0 || Player.CurrentWeaponAmmoCount.Get() < AmmoUse)
 		{
 			DryFire();
 			return;
@@ -89,7 +94,7 @@ public class vp_FPWeaponShooter : vp_Shooter
 
 	protected override void Fire()
 	{
-		if (Player != null) Player.CurrentWeaponAmmoCount.Set(Player.CurrentWeaponAmmoCount.Get() - 1);
+		if (Player != null) Player.CurrentWeaponAmmoCount.Set(Player.CurrentWeaponAmmoCount.Get() - AmmoUse);
 		m_LastFireTime = Time.time;
 		lastFireRate = ProjectileFiringRate;
 		if (AnimationFire != null && m_FPSWeapon != null && m_FPSWeapon.WeaponModel != null)

@@ -44,7 +44,7 @@ public class vp_PlayerEventHandler : vp_StateEventHandler
 	public vp_Value<int> CurrentWeaponID;
 	public vp_Value<string> CurrentWeaponName;
 	public vp_Value<bool> CurrentWeaponWielded;
-	public vp_Value<vp_Weapon> CurrentWeapon;
+	public vp_Value<vp_FPWeapon> CurrentWeapon;
 	public vp_Value<int> CurrentWeaponAmmoCount;
 	public vp_Value<int> CurrentWeaponMaxAmmoCount;
 	public vp_Value<int> CurrentWeaponClipCount;

@@ -129,7 +129,7 @@ public class vp_Shooter : vp_Component
 		}
 	}
 
-	protected virtual void ShowMuzzleFlash()
+	public virtual void ShowMuzzleFlash()
 	{
 		if (m_MuzzleFlash == null) return;
 		vp_MuzzleFlash mf = m_MuzzleFlash.GetComponent<vp_MuzzleFlash>();

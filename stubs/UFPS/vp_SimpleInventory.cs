@@ -24,6 +24,7 @@ public class vp_SimpleInventory : MonoBehaviour
 
 	public List<InventoryItemStatus> m_ItemTypes = new List<InventoryItemStatus>();
 	public List<InventoryWeaponStatus> m_WeaponTypes = new List<InventoryWeaponStatus>();
+	public List<InventoryWeaponStatus> Weapons { get { return m_WeaponTypes; } }
 
 	Dictionary<string, InventoryItemStatus> m_ItemStatus;
 	// rebuilt from the two lists whenever it is cleared (the game sets it to null after loading a save)

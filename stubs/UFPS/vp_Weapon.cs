@@ -9,7 +9,7 @@ public class vp_Weapon : vp_Component
 	public int AnimationGrip = 1;
 	// the game's own: the weapon sways by a velocity given from outside (track riding)
 	public bool useForcedVelocity = false;
-	public Vector3 forcedVelocity = Vector3.zero;
+	public Vector3 ForcedVelocity = Vector3.zero;
 
 	protected bool m_Wielded = true;
 	public bool Wielded { get { return m_Wielded && enabled && gameObject.activeInHierarchy; } }

@@ -129,6 +129,9 @@ namespace UnityEngine
             return new[] { new AnimatorClipInfo { m_Clip = m_StateClip } };
         }
 
+        // No transitions run, so there is no next state.
+        public AnimatorClipInfo[] GetNextAnimatorClipInfo(int layerIndex) { return new AnimatorClipInfo[0]; }
+
         public bool IsInTransition(int layerIndex) { return false; }
 
         public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) { var _ = parameters; ikPos[(int)goal] = goalPosition; }

@@ -6,6 +6,16 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
         public Rigidbody attachedRigidbody { get { return gameObject == null ? null : GetComponentInParent<Rigidbody>(); } }
+        // This collider alone against a ray (ignores layers and triggers, as Unity's Collider.Raycast).
+        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+        {
+            hitInfo = default(RaycastHit);
+            Bounds b = bounds;
+            float t; Vector3 n; bool inside;
+            if (!enabled || !PhysicsWorld.RayBox(ray.origin, ray.direction.normalized, b.min, b.max, 3, out t, out n, out inside) || inside || t > maxDistance) return false;
+            hitInfo = new RaycastHit { m_Collider = this, point = ray.origin + ray.direction.normalized * t, normal = n, distance = t };
+            return true;
+        }
         public Bounds bounds { get { Vector3 c, e; LocalBox(out c, out e); return PhysicsWorld.WorldBox(this, ref m_Box, c, e); } }
         PhysicsWorld.BoxCache m_Box;
         public Vector3 ClosestPoint(Vector3 position) { return bounds.ClosestPoint(position); }

@@ -75,3 +75,12 @@ namespace UnityEngine
         public static bool supportsImageEffects { get { return true; } }
     }
 }
+
+namespace UnityEngine
+{
+    // Stand-in for UnityEngine.StaticBatchingUtility (Unity engine): nothing is drawn, so combining does nothing.
+    public static class StaticBatchingUtility
+    {
+        public static void Combine(GameObject staticBatchRoot) { }
+    }
+}
