@@ -1424,12 +1424,12 @@ public class StampTest : MonoBehaviour {
                         Vector2 clipCenter = (clipUV0 + clipUV1 + clipUV2) / 3;
                         Vector2 clipEdgeCenter = (clipUV0 + clipUV1) * 0.5f;
 
-                        Vector2 clipCenterToEdge = clipCenter - clipEdgeCenter;
+                        Vector2 clipCenterToClipEdge = clipCenter - clipEdgeCenter;
                         Vector2 clipEdgeNormal = (clipUV1 - clipUV0);
                         area = clipEdgeNormal.x;
                         clipEdgeNormal.x = clipEdgeNormal.y;
                         clipEdgeNormal.y = -area;
-                        clipEdgeNormal *= Mathf.Sign(Vector2.Dot(clipEdgeNormal, clipCenterToEdge));
+                        clipEdgeNormal *= Mathf.Sign(Vector2.Dot(clipEdgeNormal, clipCenterToClipEdge));
                         clipEdgeNormal.Normalize();
 
                         // Rotate based on error in direction
@@ -1491,7 +1491,7 @@ public class StampTest : MonoBehaviour {
                     Debug.LogWarning("\tPossilbe cases:\n\n\t\tA UV Seam was touched but we didn't visit across toward it\n\t\ta Clip glitched out!");
                     Debug.LogError("Colliding with triangles UV coordinates: (" + bloodMapBlock.UVs[bloodMapBlock.Triangles[currentBTri * 3]]
                         + "), (" + bloodMapBlock.UVs[bloodMapBlock.Triangles[currentBTri * 3 + 1]] + "), (" + bloodMapBlock.UVs[bloodMapBlock.Triangles[currentBTri * 3 + 2]]
-                        + "); Island Min UV: " + island.MinUV + "; Max UV: " + island.MaxUV);
+                        + "); Island Min UV: " + island.UVBounds.min + "; Max UV: " + island.UVBounds.max);
                     hasSeamCutout = true;
                     break;
                 }

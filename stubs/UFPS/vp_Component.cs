@@ -31,14 +31,21 @@ public class vp_Component : MonoBehaviour
 	public float Delta { get { return Time.deltaTime * 60.0f; } }
 	public float SDelta { get { return Time.smoothDeltaTime * 60.0f; } }
 
+	// the game's own: a component can keep its states through Awake and Start
+	protected bool ResetsState = true;
+	protected bool DefaultSetStateOnAwake = true;
+
 	protected virtual void Awake()
 	{
 		m_Transform = transform;
 		m_Parent = transform.parent;
 		m_Root = transform.root;
 		m_Audio = GetComponent<AudioSource>();
-		m_EnabledStates.Clear();
-		m_EnabledStates.Add("Default");
+		if (DefaultSetStateOnAwake)
+		{
+			m_EnabledStates.Clear();
+			m_EnabledStates.Add("Default");
+		}
 		if (m_EventHandler == null)
 		{
 			m_EventHandler = GetComponentInParent<vp_EventHandler>();
@@ -54,7 +61,7 @@ public class vp_Component : MonoBehaviour
 			if (c != this && c.transform.parent == transform) m_Children.Add(c);
 	}
 
-	protected virtual void Start() { ResetState(); }
+	protected virtual void Start() { if (ResetsState) ResetState(); }
 	protected virtual void Init() { }
 
 	protected virtual void OnEnable() { if (m_EventHandler != null) m_EventHandler.Register(this); }
