@@ -1,6 +1,7 @@
 // The player as the game's prefab holds it, built by the host from the real classes: motor, events, input, inventory, health, shield, camera, HUD and the primary weapons with their bullets.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -16,6 +17,8 @@ public static class PlayerRig
     // Builds the player at position (feet) and returns its root; its Awake/OnEnable run as the prefab's do when spawned.
     public static GameObject Build(Vector3 position)
     {
+        RegisterAssets();
+        if (UnityEngine.Object.FindObjectOfType<InputController>() == null) new GameObject("InputController").AddComponent<InputController>();
         var root = new GameObject("StrafeMan") { tag = "Player", layer = LayerNumber.Player };
         root.SetActive(false);
         root.transform.position = position;
@@ -57,6 +60,7 @@ public static class PlayerRig
         var animator = root.AddComponent<TempHealthAnimator>();
         animator.screenEffects = overlays.ToArray();
         animator.groundPainSources = new[] { "OrangeFloor", "Fire", "Spikes" };
+        Fill(animator);
         Fill(root.AddComponent<PlayerSounds>());
 
         var player = root.AddComponent<StrafeMan_Controller>();
@@ -114,13 +118,33 @@ public static class PlayerRig
         return go;
     }
 
-    // A prefab asset that the project doesn't hold: an inactive object with n empty children.
+    // A prefab asset that the project doesn't hold: kept under an inactive root, so only its copies live in the scene; n empty children.
     public static GameObject Placeholder(string name, int children)
     {
+        var holder = Engine.AllObjects.OfType<GameObject>().FirstOrDefault(g => g.name == "[prefabs]" && g.transform.parent == null);
+        if (holder == null) { holder = new GameObject("[prefabs]"); holder.SetActive(false); }
         var go = new GameObject(name);
-        go.SetActive(false);
+        go.transform.SetParent(holder.transform, false);
         for (int i = 0; i < children; i++) Child(go, name + i, new Vector3(i % 2 == 0 ? 1 : -1, i < 2 ? 1 : -1, 0) * 0.01f);
         return go;
+    }
+
+    // The Resources assets the player's code loads by path.
+    public static void RegisterAssets()
+    {
+        Resources.HostAssets["Audio/Strafe_UtilAudio"] = () =>
+        {
+            var go = Placeholder("Strafe_UtilAudio", 0);
+            go.AddComponent<AudioPoolable>().PooledSource = go.AddComponent<AudioSource>();
+            return go;
+        };
+        Resources.HostAssets["CurveSettings"] = () =>
+        {
+            var go = Placeholder("CurveSettings", 0);
+            go.AddComponent<CurveSettings>().ControllerCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+            return go;
+        };
+        Resources.HostAssets["Weapons/GunSmoke"] = () => Placeholder("GunSmoke", 0);
     }
 
     // The prefab's sounds: each empty clip, clip list or source field gets a silent clip or a source of its own.

@@ -290,7 +290,6 @@ public class vp_FPController : vp_Component
 
 	protected virtual void StoreGroundInfo()
 	{
-		m_LastGroundHit = m_GroundHit;
 		m_GroundHitRay = new Ray(Transform.position + Vector3.up * CharacterController.radius, Vector3.down);
 		Physics.SphereCast(m_GroundHitRay, CharacterController.radius, out m_GroundHit, m_SkinWidth + 0.001f);
 		m_Grounded = m_GroundHit.collider != null || (CharacterController.collisionFlags & CollisionFlags.Below) != 0;
@@ -323,6 +322,8 @@ public class vp_FPController : vp_Component
 		if ((predictedFlat - flat).sqrMagnitude > 0.0001f && (CharacterController.collisionFlags & CollisionFlags.Sides) != 0)
 			DeflectHorizontalForce();
 		if (m_Grounded && m_FallSpeed < 0 && m_ExternalForce.y < 0) DeflectUpForce();
+		// this step's ground is the next step's last ground (a motor with its own FixedMove reads it there too)
+		m_LastGroundHit = m_GroundHit;
 	}
 
 	protected virtual void UpdatePlatformMove()

@@ -62,7 +62,8 @@ namespace UnityEngine
                         transform.position += Vector3.up * (b.max.y - me.min.y + Eps);
                         continue;
                     }
-                    allowed = gap; blocker = o;
+                    // stops a hair short of the blocker (a contact offset), so a cast from the resting controller still finds it
+                    allowed = gap - Math.Sign(amount) * Eps; blocker = o;
                 }
                 transform.position += PhysicsWorld.Unit(axis, allowed);
                 if (blocker != null)
