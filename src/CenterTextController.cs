@@ -79,8 +79,8 @@ public class CenterTextController : MonoBehaviour
     }
 
     /// <summary>
-    /// Every later handle moves up one line and keeps its text. The last slot is removed, and the
-    /// returned handle's line is cleared and hidden.
+    /// Every later handle moves up one line and keeps its text. The last slot is removed, and that
+    /// freed line is cleared and hidden.
     /// </summary>
     public void ReturnTextHandle(CenterTextHandle handle)
     {
@@ -95,7 +95,8 @@ public class CenterTextController : MonoBehaviour
         }
 
         currentLineHandles.RemoveAt(--linesGiven);
-        
+        // The returned handle takes the freed last line, so clearing it does not blank a line a later handle moved into.
+        handle.TransferHandleMembers(linesGiven, lineTexts[linesGiven], strikeThroughTransforms[linesGiven], strikeThroughImages[linesGiven]);
         handle.SetReturned();
     }
 
