@@ -1,0 +1,205 @@
+// The level's room scenes and the level generator object as the game's scenes would hold them, built from the real classes.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Pathfinding;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class LevelRooms
+{
+    public const float DoorSize = 4f, Height = 6f;
+
+    // One room a scene, as the generator loads them by build index: name, size (x, z), class, doors on the walls N/S/E/W.
+    sealed class Spec { public string Name; public float X, Z; public LevelNode1.NodeClass Class; public string Doors; }
+    static readonly Spec[] Specs =
+    {
+        new Spec { Name = "Start", X = 12, Z = 12, Doors = "N" },
+        new Spec { Name = "End", X = 12, Z = 12, Doors = "S" },
+        new Spec { Name = "Hall", X = 8, Z = 16, Doors = "SN" },
+        new Spec { Name = "Long Hall", X = 8, Z = 24, Doors = "SN" },
+        new Spec { Name = "Corner Left", X = 12, Z = 12, Doors = "SW" },
+        new Spec { Name = "Corner Right", X = 12, Z = 12, Doors = "SE" },
+        new Spec { Name = "Tee", X = 12, Z = 12, Doors = "SEW" },
+        new Spec { Name = "Cross", X = 16, Z = 16, Doors = "SNEW" },
+        new Spec { Name = "Big Room", X = 20, Z = 20, Doors = "SNE" },
+        new Spec { Name = "Closet", X = 8, Z = 8, Class = LevelNode1.NodeClass.B, Doors = "S" },
+    };
+
+    // Build index of the start room's scene; the end room follows, then the other rooms in a row.
+    public static int StartScene { get { return SceneManager.BuildScenes.IndexOf(SceneName(Specs[0])); } }
+    public static int EndScene { get { return StartScene + 1; } }
+    public static int FirstRoomScene { get { return StartScene + 2; } }
+    public static int RoomCount { get { return Specs.Length - 2; } }
+
+    // The experimental weapon's room scene: its room is art the project doesn't hold, so the scene loads empty.
+    public const string WeaponRoomScene = "Experimental Weapon Room";
+
+    static string SceneName(Spec s) { return "Room " + s.Name; }
+
+    // Adds the room scenes to the build's scene list (after any scenes already there) and says what each holds.
+    public static void Register()
+    {
+        if (StartScene < 0)
+            foreach (var s in Specs) SceneManager.BuildScenes.Add(SceneName(s));
+        if (!SceneManager.BuildScenes.Contains(WeaponRoomScene)) SceneManager.BuildScenes.Add(WeaponRoomScene);
+        foreach (var s in Specs)
+        {
+            var spec = s;
+            SceneManager.SceneBuilders[SceneName(s)] = () => BuildRoom(spec.Name);
+        }
+        Resources.HostAssets["UFPS Pool"] = () => Prefab("UFPS Pool", go => go.AddComponent<vp_PoolManager>());
+    }
+
+    // A room as its prefab holds it: LevelNode1 with its bounds and sector, floor, walls and ceiling, a custom collider
+    // for the overlap test, and per door a plug group with a DoorWay1 and its portal, facing out of the room.
+    public static LevelNode1 BuildRoom(string name)
+    {
+        var s = Specs.First(r => r.Name == name);
+        var root = new GameObject(s.Name);
+        root.SetActive(false);
+        var bounds = root.AddComponent<BoxCollider>();
+        bounds.center = new Vector3(0, Height / 2, 0);
+        bounds.size = new Vector3(s.X, Height, s.Z);
+        root.AddComponent<SECTR_Sector>();
+        var node = root.AddComponent<LevelNode1>();
+        node.nodeClass = s.Class;
+
+        Box(root, "Floor", new Vector3(0, -0.25f, 0), new Vector3(s.X, 0.5f, s.Z));
+        Box(root, "Ceiling", new Vector3(0, Height + 0.25f, 0), new Vector3(s.X, 0.5f, s.Z));
+        var overlap = Box(root, "Overlap", bounds.center, bounds.size - Vector3.one * 0.5f);
+        overlap.gameObject.AddComponent<CustomCollider>();
+
+        int n = 0;
+        foreach (char side in "NSEW")
+        {
+            bool alongX = side == 'N' || side == 'S';
+            float half = alongX ? s.Z / 2 : s.X / 2, length = alongX ? s.X : s.Z;
+            Vector3 outward = side == 'N' ? Vector3.forward : side == 'S' ? Vector3.back : side == 'E' ? Vector3.right : Vector3.left;
+            Vector3 along = alongX ? Vector3.right : Vector3.forward;
+            Vector3 wallCenter = outward * half + Vector3.up * (Height / 2);
+            if (s.Doors.IndexOf(side) < 0)
+            {
+                Box(root, "Wall " + side, wallCenter, Abs(along * length + outward * 0.5f + Vector3.up * Height));
+                continue;
+            }
+            float sideLength = (length - DoorSize) / 2;
+            foreach (int sign in new[] { -1, 1 })
+                Box(root, "Wall " + side + sign, wallCenter + along * sign * (DoorSize + sideLength) / 2, Abs(along * sideLength + outward * 0.5f + Vector3.up * Height));
+            Box(root, "Lintel " + side, outward * half + Vector3.up * (DoorSize + Height) / 2, Abs(along * DoorSize + outward * 0.5f + Vector3.up * (Height - DoorSize)));
+
+            var group = new GameObject("Door 4x4 " + side);
+            group.transform.SetParent(root.transform, false);
+            group.transform.localPosition = outward * half;
+            group.transform.localRotation = Quaternion.LookRotation(outward);
+            var plug = group.AddComponent<BoxCollider>();
+            plug.center = new Vector3(0, DoorSize / 2, 0);
+            plug.size = new Vector3(DoorSize, DoorSize, 0.5f);
+            var doorway = new GameObject("DoorWay");
+            doorway.transform.SetParent(group.transform, false);
+            var door = doorway.AddComponent<DoorWay1>();
+            door.Dimension = new Vector2(DoorSize, DoorSize);
+            door.DoorID = s.Name + "$" + n++;
+            doorway.AddComponent<SECTR_Portal>();
+        }
+        root.SetActive(true);
+        return node;
+    }
+
+    static Vector3 Abs(Vector3 v) { return new Vector3(Mathf.Abs(v.x), Mathf.Abs(v.y), Mathf.Abs(v.z)); }
+
+    static BoxCollider Box(GameObject parent, string name, Vector3 center, Vector3 size)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        go.transform.localPosition = center;
+        var box = go.AddComponent<BoxCollider>();
+        box.size = size;
+        return box;
+    }
+
+    // A prefab the project's assets would hold: kept under an inactive root, so only its copies live in the scene.
+    static readonly Dictionary<string, GameObject> Prefabs = new Dictionary<string, GameObject>();
+    public static GameObject Prefab(string name, Action<GameObject> build)
+    {
+        GameObject p;
+        if (Prefabs.TryGetValue(name, out p) && p != null) return p;
+        var holder = GameObject.Find("[prefabs]") ?? Engine.AllObjects.OfType<GameObject>().FirstOrDefault(g => g.name == "[prefabs]" && g.transform.parent == null);
+        if (holder == null) { holder = new GameObject("[prefabs]"); holder.SetActive(false); }
+        p = new GameObject(name);
+        p.transform.SetParent(holder.transform, false);
+        build(p);
+        return Prefabs[name] = p;
+    }
+
+    // The level generator object of the game scene: the manager with a geometry generator per level laying these rooms
+    // (FirstPassCount rooms from the start room to the end room, SecondPassCount on a side branch), the zone roots,
+    // the navigation graphs (recast graph 0, point graph 2), and the seed text the manager writes to.
+    public static LevelGenManager BuildGenerator(string seed = "", int startLevel = 1, int firstPass = 3, int secondPass = 1)
+    {
+        Register();
+        var seedText = new GameObject("Seedtext");
+        seedText.AddComponent<GUIText>();
+
+        var root = new GameObject("LevelGenManager");
+        root.SetActive(false);
+        var astar = root.AddComponent<AstarPath>();
+        astar.scanOnStartup = false;
+        astar.graphs = new NavGraph[] { new RecastGraph(), new RecastGraph(), new PointGraph() };
+
+        var zones = Enum.GetNames(typeof(LevelGenManager.eCurrentZone)).Select(z =>
+        {
+            var zone = new GameObject(z);
+            zone.transform.SetParent(root.transform, false);
+            zone.AddComponent<PathSettings>().RecastGraphSettings = new RecastGraph();
+            return zone;
+        }).ToArray();
+
+        const int levels = 26;
+        var geo = new LevelGeoGenerator[levels];
+        var nav = new LevelNavGenerator[levels];
+        var enemies = new LevelEnemySpawning[levels];
+        var early = new LevelEarlySpawner[levels];
+        var closets = new LevelMonsterClosetSpawner[levels];
+        for (int i = 0; i < levels; i++)
+        {
+            var level = new GameObject("Level " + (i + 1));
+            level.transform.SetParent(root.transform, false);
+            geo[i] = level.AddComponent<LevelGeoGenerator>();
+            geo[i].startingNode = StartScene;
+            geo[i].endingNode = EndScene;
+            geo[i].roomIndexStart = FirstRoomScene;
+            geo[i].TotalRooms = RoomCount;
+            geo[i].Skip = new int[0];
+            geo[i].FirstPassCount = firstPass;
+            geo[i].SecondPassCount = secondPass;
+            geo[i].MinNumOfNodes = firstPass;
+            nav[i] = level.AddComponent<LevelNavGenerator>();
+            nav[i].AStarPath = astar;
+            enemies[i] = level.AddComponent<LevelEnemySpawning>();
+            early[i] = level.AddComponent<LevelEarlySpawner>();
+            closets[i] = level.AddComponent<LevelMonsterClosetSpawner>();
+        }
+        var guns = zones.Select(z =>
+        {
+            var gun = z.AddComponent<ExperimentalGunGenerator>();
+            gun.buildIndex = SceneManager.BuildScenes.IndexOf(WeaponRoomScene);
+            return gun;
+        }).ToArray();
+
+        var manager = root.AddComponent<LevelGenManager>();
+        manager.Seed = seed;
+        manager.StartLevel = startLevel;
+        manager.GeoGenerator = geo;
+        manager.NavGenerator = nav;
+        manager.PathFinding = Enumerable.Repeat(astar, levels).ToArray();
+        manager.ZoneGameObjects = zones;
+        manager.EnemySpawner = enemies;
+        manager.EarlySpawnablesForPathing = early;
+        manager.MonsterClosetGenerator = closets;
+        manager.ZoneGunGenerators = guns;
+        manager.BloodGenerator = root.AddComponent<LevelBloodMapGenerator>();
+        root.SetActive(true);
+        return manager;
+    }
+}
