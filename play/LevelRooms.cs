@@ -49,6 +49,9 @@ public static class LevelRooms
             SceneManager.SceneBuilders[SceneName(s)] = () => BuildRoom(spec.Name);
         }
         Resources.HostAssets["UFPS Pool"] = () => Prefab("UFPS Pool", go => go.AddComponent<vp_PoolManager>());
+        Resources.HostAssets["Save Tube/save_tube"] = () => Prefab("save_tube", go => go.AddComponent<SaveTubeController>());
+        foreach (var terminal in new[] { "save_terminal", "save_terminal1" })
+            Resources.HostAssets["Save Tube/" + terminal] = () => Prefab(terminal, go => go.AddComponent<StrafeButton>());
     }
 
     // A room as its prefab holds it: LevelNode1 with its bounds and sector, floor, walls and ceiling, a custom collider
@@ -179,6 +182,7 @@ public static class LevelRooms
             enemies[i] = level.AddComponent<LevelEnemySpawning>();
             early[i] = level.AddComponent<LevelEarlySpawner>();
             closets[i] = level.AddComponent<LevelMonsterClosetSpawner>();
+            closets[i].Types.Add(new LevelMonsterClosetSpawner.TypeRate { type = LevelMonsterClosetSpawner.ClosetTypes.DeathOrPickup });
         }
         var guns = zones.Select(z =>
         {

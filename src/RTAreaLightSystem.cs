@@ -15,11 +15,8 @@ public class RTAreaLightSystem {
     }
   }
 
-  /// <summary>
-  /// Uses the instance field directly, so it needs an instance to exist already.
-  /// </summary>
   public static void DangerousForceClear() {
-    instance.m_Lights.Clear();
+    Instance.m_Lights.Clear();
   }
 
   /// <summary>

@@ -1,24 +1,22 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Game.Tests
 {
     public class LevelGenerationTests : SceneTest
     {
-        readonly ITestOutputHelper output;
-        public LevelGenerationTests(ITestOutputHelper output) { this.output = output; }
-
-        // The player the level's code reads: its controller and event handler (the rig itself is not needed here).
+        // The player the level's code reads: its controller, event handler and head lamp (the full rig is not needed here).
         static StrafeMan_Controller Player()
         {
             var go = new GameObject("Player");
             go.SetActive(false);
-            var handler = go.AddComponent<vp_FPPlayerEventHandler>();
             var player = go.AddComponent<StrafeMan_Controller>();
-            player.myEventHandler = handler;
+            player.myEventHandler = go.AddComponent<vp_FPPlayerEventHandler>();
+            player.HeadLamp = new GameObject("HeadLamp");
+            player.HeadLamp.transform.SetParent(go.transform);
             StrafeMan_Controller.OriginalStrafeman = player;
             StrafeMan_Controller.playerComponent = player;
             return player;
@@ -35,23 +33,72 @@ namespace Game.Tests
             return manager;
         }
 
-        static void RunWhile(Func<bool> busy, int frames = 2000)
+        // Frames until every generation step has run (the last, FinalizeLevel, also needs the player's full rig).
+        static void RunSteps(LevelGenManager manager)
         {
-            for (int i = 0; i < frames && busy(); i++) Engine.RunFrames(1);
-            Assert.False(busy(), "still busy after " + frames + " frames");
+            for (int i = 0; i < 3000 && manager.GetCurrentStep < manager.GetTotalSteps; i++) Engine.RunFrames(1);
+            Assert.Equal(manager.GetTotalSteps, manager.GetCurrentStep);
+        }
+
+        static List<string> Layout(LevelGeoGenerator geo)
+        {
+            return geo.PlacedNodes.SelectMany(b => b).Select(n => n.name + " " + n.transform.position + " " + n.transform.eulerAngles + " " + n.transform.localScale).ToList();
+        }
+
+        static List<string> Generate(string seed, int level)
+        {
+            var manager = NewManager(seed, level);
+            manager.GenerateLevel();
+            RunSteps(manager);
+            return Layout(manager.CurrentGeoGenerator);
+        }
+
+        [Theory]
+        [InlineData(1)]
+        [InlineData(4)]
+        [InlineData(7)]
+        [InlineData(10)]
+        public void SeededLevelChainsRoomsFromStartToEndThroughJoinedDoors(int level)
+        {
+            var manager = NewManager("1234", level);
+            manager.GenerateLevel();
+            RunSteps(manager);
+
+            var geo = manager.CurrentGeoGenerator;
+            var main = geo.PlacedNodes[0];
+            Assert.Equal(2 + 3, main.Count);
+            Assert.Same(geo.StartNode, main[0]);
+            Assert.Same(geo.EndNode, main[main.Count - 1]);
+            Assert.Single(geo.PlacedNodes[1]);
+            for (int i = 1; i < main.Count; i++)
+            {
+                var link = main[i - 1].getNeighbors.Single(l => l.neighborNode == main[i]);
+                var door = link.neighborDoor;
+                Assert.Same(main[i - 1], door.attachedTo.myLevelNode);
+                Assert.True(Vector3.Distance(door.transform.position, door.attachedTo.transform.position) < 0.01f);
+                Assert.True(Vector3.Dot(door.transform.forward, door.attachedTo.transform.forward) < -0.99f);
+            }
+            var placed = geo.CurrentlyPlacedNodes;
+            var overlaps = placed.Select(n => n.transform.Find("Overlap").GetComponent<BoxCollider>().bounds).ToList();
+            for (int i = 0; i < overlaps.Count; i++)
+                for (int j = i + 1; j < overlaps.Count; j++)
+                    Assert.False(overlaps[i].Intersects(overlaps[j]), placed[i].name + " overlaps " + placed[j].name);
+            Assert.All(FindUnplaced(placed), n => Assert.False(n.gameObject.activeSelf));
+        }
+
+        static IEnumerable<LevelNode1> FindUnplaced(List<LevelNode1> placed)
+        {
+            return Resources.FindObjectsOfTypeAll<LevelNode1>().Where(n => !placed.Contains(n));
         }
 
         [Fact]
-        public void SeededLevelLaysAChainOfRoomsFromStartToEnd()
+        public void SameSeedGivesSameLevelAndOtherSeedAnother()
         {
-            var manager = NewManager("1234");
-            manager.GenerateLevel();
-            RunWhile(() => manager.isGenerating);
-            var geo = manager.CurrentGeoGenerator;
-            var main = geo.PlacedNodes[0];
-            output.WriteLine(string.Join(", ", main.Select(n => n.name + " " + n.transform.position)));
-            Assert.Same(geo.StartNode, main[0]);
-            Assert.Same(geo.EndNode, main[main.Count - 1]);
+            var first = Generate("1234", 1);
+            Engine.Reset();
+            Assert.Equal(first, Generate("1234", 1));
+            Engine.Reset();
+            Assert.NotEqual(first, Generate("98765", 1));
         }
     }
 }

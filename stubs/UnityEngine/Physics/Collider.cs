@@ -33,7 +33,8 @@ namespace UnityEngine
     {
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
-        internal override void LocalBox(out Vector3 c, out Vector3 e) { c = center; e = size * 0.5f; }
+        // A negative size works as its absolute value, as in Unity (which warns and forces the box positive).
+        internal override void LocalBox(out Vector3 c, out Vector3 e) { c = center; e = new Vector3(Mathf.Abs(size.x), Mathf.Abs(size.y), Mathf.Abs(size.z)) * 0.5f; }
     }
 
     public class SphereCollider : Collider
