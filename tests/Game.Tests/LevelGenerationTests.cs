@@ -17,6 +17,7 @@ namespace Game.Tests
             player.myEventHandler = go.AddComponent<vp_FPPlayerEventHandler>();
             player.HeadLamp = new GameObject("HeadLamp");
             player.HeadLamp.transform.SetParent(go.transform);
+            player.LoadingBars = LevelRooms.Prefab("LoadingBars", bars => new GameObject("Tip").transform.SetParent(bars.transform));
             StrafeMan_Controller.OriginalStrafeman = player;
             StrafeMan_Controller.playerComponent = player;
             return player;
@@ -99,6 +100,35 @@ namespace Game.Tests
             Assert.Equal(first, Generate("1234", 1));
             Engine.Reset();
             Assert.NotEqual(first, Generate("98765", 1));
+        }
+    
+        [Fact]
+        public void StepSubscribersRunAndNextLevelReplacesTheUnloadedOne()
+        {
+            var manager = NewManager("4242");
+            int geoDone = 0;
+            LevelGenManager.SubscribeToStep("Generate Geo", () => geoDone++);
+            LevelGenManager.SubscribeToStep("No Such Step", () => geoDone += 100);
+            manager.GenerateLevel();
+            RunSteps(manager);
+            Assert.Equal(1, geoDone);
+
+            var oldRooms = manager.CurrentGeoGenerator.CurrentlyPlacedNodes;
+            var oldEnd = manager.CurrentGeoGenerator.EndNode.gameObject;
+            manager.UnloadLevel();
+            for (int i = 0; i < 3000 && manager.isUnloading; i++) Engine.RunFrames(1);
+            Assert.False(manager.isUnloading);
+            Assert.All(oldRooms.Where(n => n.gameObject != oldEnd), n => Assert.True(n == null));
+            Assert.True(oldEnd != null && oldEnd.GetComponent<LevelNode1>() == null);
+            Assert.True(StrafeMan_Controller.playerComponent != null && GameObject.Find("Seedtext") != null);
+
+            manager.BuildNextLevel();
+            Assert.Equal(2, LevelGenManager.CurrentLevel);
+            RunSteps(manager);
+            var geo = manager.CurrentGeoGenerator;
+            Assert.Same(manager.GeoGenerator[1], geo);
+            Assert.Equal(5, geo.PlacedNodes[0].Count);
+            Assert.Equal(geo.CurrentlyPlacedNodes.Count, UnityEngine.Object.FindObjectsOfType<LevelNode1>().Length);
         }
     }
 }
