@@ -51,23 +51,29 @@ namespace Tilde
 			s_commands = new Dictionary<string, MethodInfo>(StringComparer.OrdinalIgnoreCase);
 			s_variables = new Dictionary<string, FieldInfo>(StringComparer.OrdinalIgnoreCase);
 			const BindingFlags flags = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+			// only the assemblies that can carry the game's attributes (the one defining them, and those that reference it)
+			Type command = null, variable = null;
+			foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
+				if (command == null) { command = asm.GetType("Tilde.ConsoleCommand", false); variable = asm.GetType("Tilde.ConsoleVariable", false); }
+			if (command == null) return;
+			string home = command.Assembly.GetName().Name;
 			foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
 			{
+				if (asm != command.Assembly && Array.TrueForAll(asm.GetReferencedAssemblies(), r => r.Name != home)) continue;
 				Type[] types;
 				try { types = asm.GetTypes(); }
 				catch (ReflectionTypeLoadException e) { types = Array.FindAll(e.Types, t => t != null); }
 				foreach (Type t in types)
 				{
 					foreach (MethodInfo m in t.GetMethods(flags))
-						foreach (object a in m.GetCustomAttributes(false))
-							if (a.GetType().FullName == "Tilde.ConsoleCommand")
-							{
-								string named = a.GetType().GetField("commandName").GetValue(a) as string;
-								s_commands[named ?? m.Name] = m;
-							}
-					foreach (FieldInfo f in t.GetFields(flags))
-						foreach (object a in f.GetCustomAttributes(false))
-							if (a.GetType().FullName == "Tilde.ConsoleVariable") s_variables[f.Name] = f;
+						foreach (object a in m.GetCustomAttributes(command, false))
+						{
+							string named = command.GetField("commandName").GetValue(a) as string;
+							s_commands[named ?? m.Name] = m;
+						}
+					if (variable != null)
+						foreach (FieldInfo f in t.GetFields(flags))
+							if (f.IsDefined(variable, false)) s_variables[f.Name] = f;
 				}
 			}
 		}

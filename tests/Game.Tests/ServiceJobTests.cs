@@ -1,0 +1,139 @@
+using System;
+using System.IO;
+using com.shephertz.app42.paas.sdk.csharp;
+using SmartLocalization;
+using SmartLocalization.Editor;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class ServiceJobTests : SceneTest, IDisposable
+    {
+        void IDisposable.Dispose() { PluginsPlayer.Clear(); Dispose(); }
+
+        static string CaptureLog(Action run)
+        {
+            var before = Console.Out;
+            var log = new StringWriter();
+            Console.SetOut(log);
+            try { run(); } finally { Console.SetOut(before); }
+            return log.ToString();
+        }
+
+        // A kill by a bullet that was reflected back unlocks BACK_AT_YA, through AchievementManager and Steam's stats.
+        [Fact]
+        public void KillWithAReflectedBulletUnlocksItsSteamAchievement()
+        {
+            PluginsPlayer.Make(Vector3.zero);
+            new GameObject("Achievements").AddComponent<AchievementManager>();
+            var target = new GameObject("Enemy").AddComponent<HealthHandler>();
+            var bullet = new GameObject("Bullet").AddComponent<NeedlerBullet>();
+            Engine.RunFrames(1);
+            Assert.False(AchievementManager.HasUnlockedAchievement(AchievementManager.AchievementId.BACK_AT_YA));
+
+            bullet.reflected = true;
+            target.sendDamage(bullet.gameObject, target, "Needle", 200f);
+
+            Assert.True(AchievementManager.HasUnlockedAchievement(AchievementManager.AchievementId.BACK_AT_YA));
+            Assert.False(AchievementManager.HasUnlockedAchievement(AchievementManager.AchievementId.ART_CRITIC));
+        }
+
+        [Fact]
+        public void WinGunStaysLockedWithoutOwnershipOrMarkerFile()
+        {
+            var lever = new GameObject("Lever");
+            lever.SetActive(false);
+            var grant = new GameObject("WinGun").AddComponent<GrantWinGun>();
+            grant.Lever = lever;
+            Engine.RunFrames(1);
+            grant.TryGrantGun();
+            Assert.False(lever.activeSelf);
+            Assert.True(grant.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void App42TestScriptSavesAScoreThatTheBoardThenRanks()
+        {
+            string log = CaptureLog(() =>
+            {
+                new GameObject("App42Test").AddComponent<testApp43>();
+                Engine.RunFrames(1);
+            });
+            Assert.Contains("success", log);
+            Assert.DoesNotContain("fail", log);
+
+            var ranked = new RankingReader();
+            App42API.BuildScoreBoardService().GetTopNRankings("STRAFE", 10, ranked);
+            var score = Assert.Single(ranked.Scores);
+            Assert.StartsWith("Test", score.GetUserName());
+            Assert.InRange(score.GetValue(), 0, 9000);
+        }
+
+        sealed class RankingReader : com.shephertz.app42.paas.sdk.csharp.App42CallBack
+        {
+            public System.Collections.Generic.IList<com.shephertz.app42.paas.sdk.csharp.game.Game.Score> Scores;
+            public void OnSuccess(object response) { Scores = ((com.shephertz.app42.paas.sdk.csharp.game.Game)response).GetScoreList(); }
+            public void OnException(Exception ex) { throw ex; }
+        }
+
+        [Fact]
+        public void LocalizedLabelShowsItsKeysTextAndFollowsLanguageChanges()
+        {
+            var label = new GameObject("Label");
+            var text = label.AddComponent<Text>();
+            label.AddComponent<LocalizedText>().localizedKey = "0164";
+            Engine.RunFrames(1);
+            Assert.Equal(LanguageManager.Instance.GetTextValue("0164"), text.text);
+
+            text.text = "";
+            LanguageManager.Instance.ChangeLanguage("fr");
+            Assert.Equal(LanguageManager.Instance.GetTextValue("0164"), text.text);
+            UnityEngine.Object.Destroy(label);
+            Engine.RunFrames(1);
+            LanguageManager.Instance.ChangeLanguage("en");
+        }
+
+        [Fact]
+        public void TranslatorFileIsReadOnceByTheLanguageHelper()
+        {
+            string dataDir = Path.Combine(DataPath, "Data");
+            Directory.CreateDirectory(dataDir);
+            Environment.SetEnvironmentVariable("UNITY_DATA_PATH", dataDir);
+            try
+            {
+                var file = new TextTranslator { TextData = new[] { new TranslatedText { English = "Start", German = "Los" } } };
+                file.Save(Path.Combine(dataDir, "Language.xml"));
+                Assert.Equal("Los", TextTranslator.Load(Path.Combine(dataDir, "Language.xml")).TextData[0].German);
+                Assert.Equal("Start", PelvaVio.MultiLanguage.ToLanguage("Start"));
+            }
+            finally { Environment.SetEnvironmentVariable("UNITY_DATA_PATH", null); }
+        }
+
+        sealed class ShieldProbe : PkShield { public static float GodModeModifier { get { return Modifier; } set { Modifier = value; } } }
+
+        [Fact]
+        public void ConsoleRunsTheGamesCommandsAndVariables()
+        {
+            int level = LevelGenManager.forcedLevel;
+            try
+            {
+                Tilde.DebugConsole.RunCommand("godMode 1");
+                Assert.Equal(0f, ShieldProbe.GodModeModifier);
+                Tilde.DebugConsole.RunCommand("godMode 0");
+                Assert.Equal(1f, ShieldProbe.GodModeModifier);
+
+                Tilde.DebugConsole.RunCommand("setLevel 5");
+                Assert.Equal(5, LevelGenManager.forcedLevel);
+                string bad = CaptureLog(() => Tilde.DebugConsole.RunCommand("setLevel five"));
+                Assert.Contains("invalid arg", bad);
+                Assert.Equal(5, LevelGenManager.forcedLevel);
+
+                Tilde.DebugConsole.RunCommand("bm_wBias 3");
+                Assert.Equal(3, BloodMapUtil.bm_wBias);
+            }
+            finally { ShieldProbe.GodModeModifier = 1f; LevelGenManager.forcedLevel = level; BloodMapUtil.bm_wBias = 1; }
+        }
+    }
+}
