@@ -26,6 +26,7 @@ namespace Game.Tests
             player.myEventHandler = events;
             player.hh = health;
             player.myCameraComponent = cam.AddComponent<Camera>();
+            StrafeMan_Controller.OriginalStrafeman = player;
             StrafeMan_Controller.playerComponent = player;
             StrafeMan_Controller.playerGameObject = root;
             return player;
@@ -33,6 +34,7 @@ namespace Game.Tests
 
         public static void Clear()
         {
+            StrafeMan_Controller.OriginalStrafeman = null;
             StrafeMan_Controller.playerComponent = null;
             StrafeMan_Controller.playerGameObject = null;
         }

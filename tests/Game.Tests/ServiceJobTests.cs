@@ -29,7 +29,9 @@ namespace Game.Tests
             PluginsPlayer.Make(Vector3.zero);
             new GameObject("Achievements").AddComponent<AchievementManager>();
             var target = new GameObject("Enemy").AddComponent<HealthHandler>();
-            var bullet = new GameObject("Bullet").AddComponent<NeedlerBullet>();
+            var spent = new GameObject("Bullet");
+            spent.SetActive(false);
+            var bullet = spent.AddComponent<NeedlerBullet>();
             Engine.RunFrames(1);
             Assert.False(AchievementManager.HasUnlockedAchievement(AchievementManager.AchievementId.BACK_AT_YA));
 
