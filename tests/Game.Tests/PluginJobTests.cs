@@ -191,5 +191,26 @@ namespace Game.Tests
             Engine.RunFrames(2);
             Assert.False(StrafeManager.IsPlayerWithinSector(sector));
         }
+
+        // The room's octree (made as FinalizePlacement makes it) answers the spawn spacing checks of the enemies' spawn tests.
+        [Fact]
+        public void RoomOctreeKeepsSpawnsApartByTheirTypesDistance()
+        {
+            var roomObject = new GameObject("Room");
+            roomObject.SetActive(false);
+            var room = roomObject.AddComponent<LevelNode1>();
+            room.RuntimeSpawnables = new System.Collections.Generic.Dictionary<Type, System.Collections.Generic.List<GameObject>>();
+            room.myOctree = new PointOctree<GameObject>(30f, Vector3.zero, 0.5f);
+            var turret = new GameObject("Turret");
+            turret.SetActive(false);
+            turret.transform.position = new Vector3(4, 0, 4);
+            turret.AddComponent<Turret_Controller>();
+            room.giveOwner(typeof(Turret_Controller), turret);
+
+            var types = new[] { typeof(Turret_Controller), typeof(Glutton_Controller) };
+            Assert.False(room.HasSufficientSpace(new Vector3(5, 0, 5), types, new[] { 3f, 1f }));
+            Assert.True(room.HasSufficientSpace(new Vector3(5, 0, 5), types, new[] { 1f, 3f }));
+            Assert.True(room.HasSufficientSpace(new Vector3(-8, 0, -8), types, new[] { 3f, 3f }));
+        }
     }
 }
