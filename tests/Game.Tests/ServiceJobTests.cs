@@ -4,6 +4,7 @@ using com.shephertz.app42.paas.sdk.csharp;
 using SmartLocalization;
 using SmartLocalization.Editor;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -136,6 +137,67 @@ namespace Game.Tests
                 Assert.Equal(3, BloodMapUtil.bm_wBias);
             }
             finally { ShieldProbe.GodModeModifier = 1f; LevelGenManager.forcedLevel = level; BloodMapUtil.bm_wBias = 1; }
+        }
+
+        // The networked player as its Bolt prefab holds it: camera rig, input, health, and its own and replicated parts.
+        sealed class PlayerPrefabs : Bolt.IPrefabPool
+        {
+            public GameObject LoadPrefab(PrefabId id) { return null; }
+            public void Destroy(GameObject go) { UnityEngine.Object.Destroy(go); }
+            public GameObject Instantiate(PrefabId id, Vector3 position, Quaternion rotation)
+            {
+                var root = new GameObject("StrafeMan");
+                root.SetActive(false);
+                root.transform.SetPositionAndRotation(position, rotation);
+                var head = new GameObject("Head");
+                head.transform.SetParent(root.transform, false);
+                head.AddComponent<vp_FPCamera>().mainCamera = head.AddComponent<Camera>();
+                root.AddComponent<vp_FPInput>();
+                root.AddComponent<HealthHandler>();
+                var own = new GameObject("Arms");
+                own.transform.SetParent(root.transform, false);
+                var replica = new GameObject("Body");
+                replica.transform.SetParent(root.transform, false);
+                var player = root.AddComponent<ClientNetworkedPlayer>();
+                player.ControllerObjects = new[] { own };
+                player.ReplicatedObjects = new[] { replica };
+                root.AddComponent<BoltEntity>();
+                root.SetActive(true);
+                return root;
+            }
+        }
+
+        [Fact]
+        public void MultiplayerTestSpawnsTheOwnedPlayerAtTheSpawnOnALocalHost()
+        {
+            SceneManager.BuildScenes.Add("MPTest");
+            SceneManager.SceneBuilders["MPTest"] = () => new GameObject("PlayerSpawn").transform.position = new Vector3(3, 0, 7);
+            try
+            {
+                BoltLauncher.StartServer();
+                BoltNetwork.SetPrefabPool(new PlayerPrefabs());
+                BoltNetwork.LoadScene("MPTest");
+                Engine.RunFrames(2);
+
+                var entity = MPTestCallbacks.PlayerEntity;
+                Assert.NotNull(entity);
+                Assert.True(entity.isOwner);
+                Assert.Equal(new Vector3(3, 0, 7), entity.transform.position);
+                var player = entity.GetComponent<ClientNetworkedPlayer>();
+                Assert.True(player.ControllerObjects[0].activeSelf);
+                Assert.False(player.ReplicatedObjects[0].activeSelf);
+
+                var health = entity.GetComponent<HealthHandler>();
+                health.ForceDeath();
+                Assert.True(entity.GetState<IClientPlayerState>().Died);
+            }
+            finally
+            {
+                BoltLauncher.Shutdown();
+                MPTestCallbacks.PlayerEntity = null;
+                SceneManager.BuildScenes.Remove("MPTest");
+                SceneManager.SceneBuilders.Remove("MPTest");
+            }
         }
     }
 }
