@@ -1,0 +1,106 @@
+using RenlaDex.TrappyMine;
+using UnityEngine;
+using Xunit;
+using static MiniGameScenes;
+using TMGame = RenlaDex.TrappyMine.GameController;
+
+namespace Game.Tests
+{
+    using Input = UnityEngine.Input;
+    using Object = UnityEngine.Object;
+
+    public class TrappyMineTests : SceneTest
+    {
+        static void Press(string button) { Input.SetButton(button, true); Engine.RunFrames(1); Input.SetButton(button, false); }
+
+        static GameOver WaitForGameOverScene()
+        {
+            for (int i = 0; i < 90 && Object.FindObjectOfType<GameOver>() == null; i++) Engine.RunFrames(60);
+            Engine.RunFrames(10);
+            return Object.FindObjectOfType<GameOver>();
+        }
+
+        // Powers the mine on, waits through the intro to the menu and jumps to start a game.
+        static RenlaDex.TrappyMine.TrappyMine StartGame(int seed)
+        {
+            UnityEngine.Random.InitState(seed);
+            var tm = BuildTrappyMine();
+            tm.gameObject.SetActive(true);
+            for (int i = 0; i < 600 && Object.FindObjectOfType<MainMenu>() == null; i++) Engine.RunFrames(1);
+            Assert.Null(Object.FindObjectOfType<Intro>());
+            Engine.RunFrames(300);
+            Press("TM_Jump");
+            for (int i = 0; i < 300 && TMGame.Instance == null; i++) Engine.RunFrames(1);
+            Engine.RunFrames(5);
+            Assert.NotNull(TMGame.Instance);
+            Assert.Null(Object.FindObjectOfType<MainMenu>());
+            return tm;
+        }
+
+        [Fact]
+        public void DiggingDownCollectsLootAndBlastsTilesUntilTheRunEndsOnTheGameOverScreen()
+        {
+            var tm = StartGame(1);
+            var game = TMGame.Instance;
+            var player = Object.FindObjectOfType<Player>();
+            float startY = player.transform.localPosition.y;
+
+            Input.SetButton("TM_DigDown", true);
+            for (int i = 0; i < 30; i++) { Press("TM_Pickaxe"); Engine.RunFrames(9); }
+            Input.SetButton("TM_DigDown", false);
+            Assert.True(player.transform.localPosition.y < startY - 10);
+            Assert.True(game.BlocksDestroyed >= 10);
+            Assert.True(game.CoalCount > 0);
+            Assert.Equal(Get<int>(game, "score"), tm.CurrentScore);
+            Assert.True(tm.CurrentScore >= game.CoalCount * 10);
+            Assert.True(Get<float>(game, "currentTime") < 30f + 10f * game.BlocksDestroyed);
+
+            // A bomb thrown beside the player blasts the tiles round it, and the player with them.
+            Input.SetAxis("TM_Horizontal", 1); Engine.RunFrames(1); Input.SetAxis("TM_Horizontal", 0);
+            int blocks = game.BlocksDestroyed;
+            Press("TM_Bomb");
+            Engine.RunFrames(120);
+            Assert.True(game.BlocksDestroyed > blocks + 4);
+
+            var over = WaitForGameOverScene();
+            Assert.NotNull(over);
+            Assert.Equal(GameOverType.Exploded, Get<GameOverType>(over, "gameOverType"));
+            Assert.Same(Get<Sprite>(over, "explodedTextSprite"), Get<SpriteRenderer>(over, "gameOverTypeRenderer").sprite);
+            Assert.Equal(tm.CurrentScore, tm.HighScore);
+
+            // Any action button starts a new run from the game-over screen.
+            Engine.RunFrames(300);
+            Press("TM_Pickaxe");
+            Engine.RunFrames(5);
+            Assert.Null(Object.FindObjectOfType<GameOver>());
+            Assert.False(TMGame.Instance.IsGameOver);
+        }
+
+        [Fact]
+        public void IdlingAfterTheFirstDigLetsTheScreenScrollPastThePlayer()
+        {
+            StartGame(2);
+            var game = TMGame.Instance;
+            Input.SetButton("TM_DigDown", true);
+            Press("TM_Pickaxe");
+            Input.SetButton("TM_DigDown", false);
+            Engine.RunFrames(10);
+            Assert.True(AutoScroll.Instance.enabled);
+
+            var over = WaitForGameOverScene();
+            Assert.NotNull(over);
+            Assert.Equal(GameOverType.OutOfBounds, Get<GameOverType>(over, "gameOverType"));
+        }
+
+        [Fact]
+        public void ReachingTheMineScoreMarksTheMineCompleted()
+        {
+            var tm = StartGame(1);
+            TMGame.AddScore(10);
+            Assert.False(STRAFESave.GetCachedSave().trappyCompleted);
+            TMGame.AddScore(StrafeMan_Controller.TRAPPYMINESCORE);
+            Assert.True(STRAFESave.GetCachedSave().trappyCompleted);
+            Assert.Equal(StrafeMan_Controller.TRAPPYMINESCORE + 10, tm.HighScore);
+        }
+    }
+}
