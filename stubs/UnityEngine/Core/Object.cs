@@ -68,7 +68,14 @@ namespace UnityEngine
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
         public static Object FindObjectOfType(Type type) { return Engine.Find(type, false).FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() where T : Object { return Engine.Find(typeof(T), false).Cast<T>().ToArray(); }
-        public static Object[] FindObjectsOfType(Type type) { return Engine.Find(type, false).ToArray(); }
+        // As Unity: the array's element type is the type asked for, so `as GameObject[]` works on it.
+        public static Object[] FindObjectsOfType(Type type)
+        {
+            var found = Engine.Find(type, false).ToList();
+            var array = (Object[])Array.CreateInstance(type, found.Count);
+            for (int i = 0; i < array.Length; i++) array[i] = found[i];
+            return array;
+        }
     }
 
     public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }

@@ -1,0 +1,107 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static MiniGameScenes;
+
+namespace Game.Tests
+{
+    using Object = UnityEngine.Object;
+
+    public class MiniGameTests : SceneTest
+    {
+        static T[] Live<T>() where T : Object { return Object.FindObjectsOfType<T>(); }
+
+        [Fact]
+        public void HubRewardsFollowTheSaveAndTheAllRewardNeedsEveryMode()
+        {
+            var save = STRAFESave.GetCachedSave();
+            var modes = new[] { "jobyWin", "luftCompleted", "jumpMapCompleted", "trappyCompleted", "ratsCompleted", "gungeonCompleted", "goingHomeCompleted", "weltelixCompleted" };
+            foreach (var m in modes) Set(save, m, false);
+            var hub = new GameObject("Hub").AddComponent<HubRewardController>();
+            var cabinet = Go("TrappyCabinet"); cabinet.SetActive(false);
+            var poster = Go("TrappyPoster");
+            var statue = Go("AllStatue"); statue.SetActive(false);
+            int allEvents = 0;
+            hub.trappy = new HubRewardController.HubReward { turnOn = new[] { cabinet }, turnOff = new[] { poster }, performEvent = new UnityEngine.Events.UnityEvent() };
+            hub.All = new HubRewardController.HubReward { turnOn = new[] { statue }, turnOff = new GameObject[0], performEvent = new UnityEngine.Events.UnityEvent() };
+            hub.All.performEvent.AddListener(() => allEvents++);
+            foreach (var f in new[] { "joby", "luft", "jump", "rats", "gungeon", "goingHome", "weltelix" })
+                Set(hub, f, new HubRewardController.HubReward { turnOn = new GameObject[0], turnOff = new GameObject[0] });
+
+            Engine.RunFrames(2);
+            Assert.False(cabinet.activeSelf);
+            save.trappyCompleted = true;
+            Engine.RunFrames(2);
+            Assert.True(cabinet.activeSelf);
+            Assert.False(poster.activeSelf);
+            Assert.False(statue.activeSelf);
+
+            foreach (var m in modes) Set(save, m, true);
+            Engine.RunFrames(3);
+            Assert.True(statue.activeSelf);
+            Assert.Equal(1, allEvents);
+        }
+
+        [Fact]
+        public void StrafegeonHeartsShowFullHalfAndEmptyHeartsAndTheFaderFades()
+        {
+            var hud = new GameObject("UI");
+            hud.SetActive(false);
+            var ui = hud.AddComponent<GameStrafeUIHeartController>();
+            ui.FullHeart = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+            ui.HalfHeart = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+            ui.EmptyHeart = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+            ui.FirstHeart = Go("Heart", ui.transform).AddComponent<Image>();
+            ui.FadeImage = Go("Fade", ui.transform).AddComponent<Image>();
+            ui.gameObject.SetActive(true);
+            var player = new GameObject("Player").AddComponent<HealthHaver>();
+            Set(player, "maximumHealth", 4f);
+            Set(player, "currentHealth", 2.5f);
+
+            ui.UpdateHearts(player);
+            var hearts = ui.GetComponentsInChildren<Image>().Where(i => i != ui.FirstHeart && i != ui.FadeImage && i.enabled).ToList();
+            Assert.Equal(4, hearts.Count);
+            var sprites = hearts.OrderBy(h => h.rectTransform.localPosition.x).Select(h => h.sprite).ToList();
+            Assert.Equal(new[] { ui.FullHeart, ui.FullHeart, ui.HalfHeart, ui.EmptyHeart }, sprites);
+
+            ui.FadeToBlack(0.5f);
+            Engine.RunFrames(40);
+            Assert.Equal(1f, ui.FadeImage.color.a, 2);
+            ui.FadeToBlack(0.5f, reverse: true);
+            Engine.RunFrames(40);
+            Assert.Equal(0f, ui.FadeImage.color.a, 2);
+        }
+
+        [Fact]
+        public void LuftSpawnManagerPlacesEachEntryOnItsOwnMarkersAndClearsThem()
+        {
+            var holder = PrefabHolder("Prefabs");
+            var barrel = Go("Barrel", holder);
+            var gun = Go("LFT_Machine Gun_Spawnable", holder);
+            for (int i = 0; i < 4; i++) Go("pSpawnBarrel" + i).transform.position = new Vector3(i * 3, 1000, 0);
+            for (int i = 0; i < 3; i++) Go("pSpawnGun" + i).transform.position = new Vector3(i * 3, 1000, 10);
+            var manager = new GameObject("Spawn Manager");
+            manager.SetActive(false);
+            var spawn = manager.AddComponent<LuftSpawnManager>();
+            spawn.luftSpawn = new List<LuftSpawnManager.LuftSpawnables>
+            {
+                new LuftSpawnManager.LuftSpawnables { name = "Barrel", obj = barrel, min = 2, max = 3, spawners = new List<GameObject>() },
+                new LuftSpawnManager.LuftSpawnables { name = "Gun", obj = gun, min = 5, max = 5, spawners = new List<GameObject>() },
+            };
+            manager.SetActive(true);
+            Engine.RunFrames(2);
+
+            var barrels = Live<GameObject>().Where(g => g.name.StartsWith("Barrel")).ToList();
+            var guns = Live<GameObject>().Where(g => g.name.StartsWith("LFT_Machine")).ToList();
+            Assert.InRange(barrels.Count, 2, 3);
+            Assert.All(barrels, b => { Assert.Equal(1000.775f, b.transform.position.y, 3); Assert.Equal(0f, b.transform.position.z); });
+            // Five guns asked for, three markers: only three are placed.
+            Assert.Equal(3, guns.Count);
+            Assert.All(guns, g => Assert.Equal(10f, g.transform.position.z));
+            Assert.DoesNotContain(Live<GameObject>(), g => g.name.Contains("pSpawn"));
+            Assert.Null(Object.FindObjectOfType<LuftSpawnManager>());
+        }
+    }
+}
