@@ -45,6 +45,37 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void JukeboxPlaysAZonesSongsInTurnAndPowersOff()
+        {
+            var music = BuildMusicController(MusicController.Zone.Canyon);
+            var jukebox = BuildJukebox(0);
+            Engine.RunFrames(2);
+
+            jukebox.ChangeSong(1);
+            Assert.Equal("BLACK CANYON", jukebox.ZoneName.text);
+            Assert.Equal("C1", jukebox.SongName.text);
+            Assert.Equal("Canyon loop 1", music.PrimarySource.clip.name);
+            Assert.True(music.PrimarySource.isPlaying && music.PrimarySource.loop);
+            Assert.True(jukebox.SongBlips[4].activeSelf && jukebox.ZoneSelected[1].activeSelf);
+
+            // The same zone again moves to its next song; another zone starts from its first, intro first.
+            jukebox.ChangeSong(1);
+            Assert.Equal("C2", jukebox.SongName.text);
+            Assert.False(jukebox.SongBlips[4].activeSelf);
+            Assert.True(jukebox.SongBlips[5].activeSelf);
+            jukebox.ChangeSong(3);
+            Assert.Equal("A1", jukebox.SongName.text);
+            Assert.Equal("Complex intro 1", music.PrimarySource.clip.name);
+            Assert.False(music.PrimarySource.loop);
+            Engine.RunFrames(70);
+            Assert.Equal(Color.blue, jukebox.myLight.color);
+
+            jukebox.PowerOff();
+            Assert.Null(music.PrimarySource.clip);
+            Assert.False(jukebox.ZoneSelected[3].activeSelf);
+        }
+
+        [Fact]
         public void StrafegeonHeartsShowFullHalfAndEmptyHeartsAndTheFaderFades()
         {
             var hud = new GameObject("UI");
