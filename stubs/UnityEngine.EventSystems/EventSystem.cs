@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.EventSystems.EventSystem (Unity UI): the current selection, with select/deselect events sent to the objects.
+// Stand-in for UnityEngine.EventSystems.EventSystem (Unity UI): the current selection, with select/deselect events sent to the objects; its input module runs each frame.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -33,6 +33,14 @@ namespace UnityEngine.EventSystems
         }
 
         public void SetSelectedGameObject(GameObject selected) { SetSelectedGameObject(selected, new BaseEventData(this)); }
+
+        // Each frame the current event system lets its input module send the frame's events.
+        protected virtual void Update()
+        {
+            if (current != this) return;
+            var module = GetComponent<BaseInputModule>();
+            if (module != null && module.IsActive()) module.Process();
+        }
 
         protected override void OnEnable() { base.OnEnable(); s_EventSystems.Add(this); }
         protected override void OnDisable() { s_EventSystems.Remove(this); base.OnDisable(); }
