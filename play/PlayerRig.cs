@@ -114,11 +114,10 @@ public static class PlayerRig
         return go;
     }
 
-    // A prefab asset that the project doesn't hold: an inactive object with n empty children.
+    // A prefab asset that the project doesn't hold: an object out of the scene's life with n empty children.
     public static GameObject Placeholder(string name, int children)
     {
-        var go = new GameObject(name);
-        go.SetActive(false);
+        var go = LevelRooms.Prefab(name, g => { });
         for (int i = 0; i < children; i++) Child(go, name + i, new Vector3(i % 2 == 0 ? 1 : -1, i < 2 ? 1 : -1, 0) * 0.01f);
         return go;
     }

@@ -15,6 +15,7 @@ namespace Game.Tests
             Directory.CreateDirectory(DataPath);
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
             Engine.Reset();
+            HostAssets.Register();
         }
 
         public void Dispose()

@@ -279,6 +279,7 @@ namespace UnityEngine
             Time.Reset();
             Input.Reset();
             PlayerPrefs.Reset();
+            Resources.HostAssets.Clear();
             SceneManagement.SceneManager.Reset();
             ResetHooks?.Invoke();
         }
