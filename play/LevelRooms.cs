@@ -72,6 +72,7 @@ public static class LevelRooms
         Box(root, "Ceiling", new Vector3(0, Height + 0.25f, 0), new Vector3(s.X, 0.5f, s.Z));
         var overlap = Box(root, "Overlap", bounds.center, bounds.size - Vector3.one * 0.5f);
         overlap.gameObject.AddComponent<CustomCollider>();
+        overlap.gameObject.layer = 2; // Ignore Raycast: only the generator's overlap test reads it
 
         int n = 0;
         foreach (char side in "NSEW")

@@ -257,14 +257,12 @@ public class PointGraphGen {
     /// </summary>
     static bool IsPointOkay (Bounds bounds, Vector3 point, int desHitCount) {
         Vector3 origin = point - bounds.center;
-        // These reach distances use the point's raw coordinates rather than its offset from the
-        // bounds centre.
-        float originYTop = bounds.extents.y - point.y;
-        float originYBot = bounds.extents.y + point.y;
-        float originXTop = bounds.extents.x - point.x;
-        float originXBot = bounds.extents.x + point.x;
-        float originZTop = bounds.extents.z - point.z;
-        float originZBot = bounds.extents.z + point.z;
+        float originYTop = bounds.extents.y - origin.y;
+        float originYBot = bounds.extents.y + origin.y;
+        float originXTop = bounds.extents.x - origin.x;
+        float originXBot = bounds.extents.x + origin.x;
+        float originZTop = bounds.extents.z - origin.z;
+        float originZBot = bounds.extents.z + origin.z;
         RaycastHit hit = new RaycastHit();
         bool hitsSomethingDown = Physics.Raycast(point, Vector3.up, out hit, originYTop, 1);
         if(hitsSomethingDown) {

@@ -130,5 +130,30 @@ namespace Game.Tests
             Assert.Equal(5, geo.PlacedNodes[0].Count);
             Assert.Equal(geo.CurrentlyPlacedNodes.Count, UnityEngine.Object.FindObjectsOfType<LevelNode1>().Length);
         }
+    
+        [Fact]
+        public void NavigationBoundsCoverThePlacedRoomsAndRoomsBakeAPointGraph()
+        {
+            var manager = NewManager("77");
+            manager.GenerateLevel();
+            RunSteps(manager);
+            var recast = (Pathfinding.RecastGraph)AstarPath.active.graphs[0];
+            var graphBounds = new Bounds(recast.forcedBoundsCenter, recast.forcedBoundsSize + Vector3.one * 0.01f);
+            foreach (var room in manager.CurrentGeoGenerator.CurrentlyPlacedNodes)
+            {
+                Assert.True(graphBounds.Contains(room.myBasicBounds.bounds.min) && graphBounds.Contains(room.myBasicBounds.bounds.max), room.name);
+            }
+            Assert.True(((Pathfinding.PointGraph)AstarPath.active.graphs[2]).useBakedDataInLevelNodes);
+
+            var closet = LevelRooms.BuildRoom("Closet");
+            closet.transform.position = new Vector3(100, 0, 0);
+            var points = PointGraphGen.BakePointGraph(closet.GetComponent<SECTR_Sector>(), 2f, 6);
+            Assert.NotEmpty(points);
+            Assert.All(points, p => Assert.True(Mathf.Abs(p.Position.x) < 4 && Mathf.Abs(p.Position.z) < 4 && p.Position.y > 0 && p.Position.y < LevelRooms.Height, p.Position.ToString()));
+            Assert.All(points, p => Assert.NotEmpty(p.Connections));
+            var copy = PointGraphGen.DeserializeBakedPointGraph(PointGraphGen.SerializeBakedPointGraph(points, 2f));
+            Assert.Equal(points.Select(p => p.Position), copy.Select(p => p.Position));
+            Assert.Equal(points.Select(p => string.Join(",", p.Connections)), copy.Select(p => string.Join(",", p.Connections)));
+        }
     }
 }
