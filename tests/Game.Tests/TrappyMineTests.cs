@@ -77,6 +77,34 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheGameboyPowersTheMineOnFreezesThePlayerAndGivesHimBackWhenTheBatteryDies()
+        {
+            var player = PlayerRig.Build(Vector3.zero).GetComponent<StrafeMan_Controller>();
+            var level = new GameObject("LevelGen");
+            level.SetActive(false);
+            LevelGenManager.TheLevelGenManager = level.AddComponent<LevelGenManager>();
+            GiveDescriptionText(player);
+            var gameboy = BuildGameboy(player.transform, 20f);
+
+            Engine.RunFrames(4 * 60);
+            Assert.False(gameboy.gameScreen.activeSelf);
+            Engine.RunFrames(2 * 60);
+            Assert.True(gameboy.gameScreen.activeSelf);
+            Assert.False(player.myInput.enabled);
+            Assert.False(player.myInput.AllowGameplayInput);
+            Engine.RunFrames(5 * 60);
+            Assert.NotNull(Object.FindObjectOfType<MainMenu>());
+
+            Engine.RunFrames(16 * 60);
+            Assert.False(gameboy.gameScreen.activeSelf);
+            Assert.True(player.myInput.enabled && player.myInput.AllowGameplayInput);
+            Engine.RunFrames(3 * 60);
+            Assert.True(gameboy.gameScreen == null);
+            Assert.NotNull(GameObject.Find("DudGameboy(Clone)"));
+            Assert.Equal(1, LevelGenManager.TheLevelGenManager.SecretsFoundThisLevel);
+        }
+
+        [Fact]
         public void IdlingAfterTheFirstDigLetsTheScreenScrollPastThePlayer()
         {
             StartGame(2);
@@ -96,6 +124,7 @@ namespace Game.Tests
         public void ReachingTheMineScoreMarksTheMineCompleted()
         {
             var tm = StartGame(1);
+            STRAFESave.GetCachedSave().trappyCompleted = false;
             TMGame.AddScore(10);
             Assert.False(STRAFESave.GetCachedSave().trappyCompleted);
             TMGame.AddScore(StrafeMan_Controller.TRAPPYMINESCORE);
