@@ -132,12 +132,6 @@ public static class PlayerRig
     // The Resources assets the player's code loads by path.
     public static void RegisterAssets()
     {
-        Resources.HostAssets["Audio/Strafe_UtilAudio"] = () =>
-        {
-            var go = Placeholder("Strafe_UtilAudio", 0);
-            go.AddComponent<AudioPoolable>().PooledSource = go.AddComponent<AudioSource>();
-            return go;
-        };
         Resources.HostAssets["CurveSettings"] = () =>
         {
             var go = Placeholder("CurveSettings", 0);
