@@ -164,7 +164,8 @@ public static class PlayerRig
         status.LoadedAmmo = status.MaxAmmo;
         inv.GetItemStatus(status.ClipType).Have = clips;
         events.SetWeaponByName.Try(gun);
-        Engine.RunFrames(10);
+        Engine.RunFrames(30); // the switch, and the attack's sleep after it
+
         return player.GetComponentInChildren<vp_FPWeaponShooter>();
     }
 }

@@ -73,7 +73,8 @@ public class vp_FPInput : vp_Component
 
 	protected virtual void InputAttack()
 	{
-		if (AllowGameplayInput && vp_Input.GetButton("Attack")) Player.Attack.TryStart();
+		// the game binds its fire action as "Shoot"
+		if (AllowGameplayInput && vp_Input.GetButton("Shoot")) Player.Attack.TryStart();
 		else Player.Attack.TryStop();
 		if (AllowGameplayInput && vp_Input.GetButton("Secondary")) Player.Attack2.TryStart();
 		else Player.Attack2.TryStop();
