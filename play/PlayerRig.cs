@@ -56,7 +56,7 @@ public static class PlayerRig
         foreach (var n in new[] { "BackLeft", "BackRight", "Left", "Right", "Bottom", "Top", "Heal", "Damage", "Shield_damage", "Ammo" })
             overlays.Add(Child(hud, n, Vector3.zero).AddComponent<GUITexture>());
 
-        root.AddComponent<PkShield>();
+        Fill(root.AddComponent<PkShield>());
         var animator = root.AddComponent<TempHealthAnimator>();
         animator.screenEffects = overlays.ToArray();
         animator.groundPainSources = new[] { "OrangeFloor", "Fire", "Spikes" };
@@ -95,6 +95,7 @@ public static class PlayerRig
         go.SetActive(false);
         go.AddComponent<AudioSource>();
         go.AddComponent<vp_FPWeapon>();
+        go.AddComponent<vp_FPWeaponReloader>().ReloadDuration = 0.5f;
         var shooter = go.AddComponent<TShooter>();
         shooter.ProjectileCount = pellets;
         shooter.ProjectileFiringRate = rate;

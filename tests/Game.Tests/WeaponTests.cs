@@ -42,5 +42,27 @@ namespace Game.Tests
             Assert.True(target.health < 100f, "health " + target.health);
             Assert.Equal("Damage", target.lastDamage);
         }
+
+        [Fact]
+        public void AnEmptyGunDryFiresAndReloadFillsItFromTheClips()
+        {
+            var player = Player();
+            var shooter = PlayerRig.Arm(player, "StrafeShotgun", clips: 10);
+            var events = player.GetComponent<vp_FPPlayerEventHandler>();
+            events.CurrentWeaponAmmoCount.Set(0);
+            UnityEngine.Input.SetButton("Shoot", true);
+            Engine.RunFrames(2);
+            UnityEngine.Input.SetButton("Shoot", false);
+            Assert.Empty(Object.FindObjectsOfType<ShotgunBullet>());
+
+            UnityEngine.Input.SetButton("Reload", true);
+            Engine.RunFrames(1);
+            UnityEngine.Input.SetButton("Reload", false);
+            Assert.True(events.Reload.Active);
+            Engine.RunFrames(60);
+            Assert.False(events.Reload.Active);
+            Assert.Equal(8, events.CurrentWeaponAmmoCount.Get());
+            Assert.Equal(2, events.CurrentWeaponClipCount.Get());
+        }
     }
 }

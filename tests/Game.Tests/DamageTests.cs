@@ -1,0 +1,57 @@
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class DamageTests : SceneTest
+    {
+        static GameObject Player()
+        {
+            var floor = new GameObject("Floor");
+            floor.AddComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
+            floor.transform.position = new Vector3(0f, -0.5f, 0f);
+            LevelRooms.Register();
+            new GameObject("LevelGenManager").AddComponent<LevelGenManager>();
+            var player = PlayerRig.Build(Vector3.zero);
+            Engine.RunFrames(10);
+            return player;
+        }
+
+        [Fact]
+        public void TheShieldTakesAHitBeforeHealthAndTheOverflowHurts()
+        {
+            var player = Player();
+            var health = player.GetComponent<HealthHandler>();
+            var shield = player.GetComponent<PkShield>();
+            var enemy = new GameObject("Grunt");
+
+            health.sendDamage(enemy, health, "Bullet", 40f);
+            Assert.Equal(70f, shield.shield);
+            Assert.Equal(100f, health.health);
+
+            Engine.RunFrames(30);
+            shield.shield = 2f;
+            health.sendDamage(enemy, health, "Bullet", 40f);
+            Assert.Equal(0f, shield.shield);
+            Assert.Equal(86f, health.health);
+        }
+
+        [Fact]
+        public void DeathIsHandledOnceAndRecordsTheRunInTheSave()
+        {
+            var player = Player();
+            var health = player.GetComponent<HealthHandler>();
+            int deaths = 0;
+            health.DiedCallbacks += () => deaths++;
+            int plays = STRAFESave.GetCachedSave().TotalPlays;
+
+            health.sendDamage(player, health, "Fire", 1000f);
+            health.sendDamage(player, health, "Fire", 1000f);
+
+            Assert.Equal(0f, health.health);
+            Assert.Equal(1, deaths);
+            Assert.Equal(plays + 1, STRAFESave.GetCachedSave().TotalPlays);
+            Assert.Equal("FIRE", STRAFESave.GetCachedSave().LastKilledBy);
+        }
+    }
+}
