@@ -62,6 +62,7 @@ public static class PlayerRig
         animator.groundPainSources = new[] { "OrangeFloor", "Fire", "Spikes" };
         Fill(animator);
         Fill(root.AddComponent<PlayerSounds>());
+        root.AddComponent<StatTracking>();
 
         var player = root.AddComponent<StrafeMan_Controller>();
         player.HudGameObject = hud;
