@@ -1,0 +1,164 @@
+// The UI prefabs of the Resources folder that MenuManager loads (pause, options, DOS, stats and end screens, event
+// system), built by the host from the game's classes with the references the prefabs hold.
+using System;
+using System.Linq;
+using GUI_Objects;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using static FirstScene;
+
+public static class MenuPrefabs
+{
+    public static void Register()
+    {
+        Asset("UI/EventSystem", go => { go.AddComponent<EventSystem>(); go.AddComponent<StandaloneInputModule>(); });
+        Asset("UI/PauseMenu", PauseMenu);
+        Asset("UI/FullOptionsMenu", FullOptions);
+        Asset("UI/DOSSCreen", go => Screen<DOSScreenMenuController>(go, "DOSHeader", true));
+        Asset("UI/StatsScreen", go => Screen<StatsScreenMenuController>(go, "Continue"));
+        Asset("UI/MurderzoneDeathScreen", go => Screen<MurderzoneEndScreenController>(go, "Continue"));
+        Asset("UI/MurderzoneVictoryScreen", go => Screen<MurderzoneVictoryScreen>(go, "Continue").MyAnimator = Child(go, "Animator").AddComponent<NickAnimator>());
+        Asset("UI/GH_Inventory", go => Screen<GHInventoryScreen>(go, "Item", true));
+        Asset("UI/Drawer Console", go => { });
+    }
+
+    static void Asset(string path, Action<GameObject> build)
+    {
+        Resources.HostAssets[path] = () => LevelRooms.Prefab(path, build);
+    }
+
+    // A menu canvas: the canvas with the UI camera set up beside it, and the controller's selection proxy.
+    static T Canvas<T>(GameObject go) where T : BaseMenuController
+    {
+        go.AddComponent<RectTransform>();
+        go.AddComponent<Canvas>();
+        Set(go.AddComponent<UICameraSetup>(), "UICameraPrefab", LevelRooms.Prefab("UI/UICamera", c => { c.AddComponent<Camera>(); c.AddComponent<postVHSPro>(); }));
+        var controller = go.AddComponent<T>();
+        controller.DeselectProxy = Child(go, "DeselectProxy");
+        return controller;
+    }
+
+    // A screen: canvas, controller, first header; saved inactive unless MenuManager finds its controller among the
+    // active children.
+    static T Screen<T>(GameObject go, string first, bool active = false) where T : BaseMenuController
+    {
+        var c = Canvas<T>(go);
+        c.FirstSelected = Header(go, first, null).gameObject;
+        go.SetActive(active);
+        return c;
+    }
+
+    // A menu header: its text over its background, a button that submits it, and its hot key.
+    public static Header Header(GameObject parent, string name, Action onSubmit, KeyCode hotKey = KeyCode.None)
+    {
+        var go = Child(parent, name);
+        go.AddComponent<RectTransform>();
+        var text = Child(go, "Text").AddComponent<Text>();
+        text.text = name;
+        var background = Child(go, "Background").AddComponent<Image>();
+        go.AddComponent<Button>();
+        var h = go.AddComponent<Header>();
+        Set(h, "ForegroundElement", text);
+        Set(h, "BackgroundElement", background);
+        Set(h, "SecondaryTextElement", new Text[0]);
+        Set(h, "UntoggledColorForeground", Color.white);
+        Set(h, "ToggledColorForeground", Color.black);
+        Set(h, "UntoggledColorBackground", Color.clear);
+        Set(h, "ToggledColorBackground", Color.white);
+        h.HotKey = hotKey;
+        h.OnSubmit = new UnityEngine.Events.UnityEvent();
+        if (onSubmit != null) h.OnSubmit.AddListener(() => onSubmit());
+        return h;
+    }
+
+    static LoFiSlider Slider(GameObject parent, string name, UnityEngine.Events.UnityAction<float> changed)
+    {
+        var go = Child(parent, name);
+        var s = go.AddComponent<LoFiSlider>();
+        foreach (var f in new[] { "PositiveButton", "NegativeButton", "SliderBar" }) Set(s, f, Child(go, f).AddComponent<Text>());
+        foreach (var f in new[] { "PositiveBackground", "NegativeBackground" }) Set(s, f, Child(go, f).AddComponent<Image>());
+        var e = new LoFiSlider.SliderChangeEvent();
+        e.AddListener(changed);
+        Set(s, "OnSliderChange", e);
+        return s;
+    }
+
+    // The pause menu: the animated background that grows the card, the headers (resume, options, mute, end run,
+    // quick restart, exit to menu, save and quit, each with its hot key), the volume, FOV and HUD sliders, and the
+    // are-you-sure popup.
+    static void PauseMenu(GameObject go)
+    {
+        var pause = Canvas<PauseMenuController>(go);
+        var card = Child(go, "Card");
+        var bg = Child(go, "Background");
+        bg.AddComponent<MeshRenderer>().sharedMaterial = Mat("PauseBackground");
+        var anim = bg.AddComponent<PauseAnimator>();
+        anim.pauseMenu = card;
+        anim.frames = Enumerable.Range(0, 8).Select(i => new Texture2D(8, 8) { name = "PauseFrame" + i }).ToArray();
+        pause.background = anim;
+        var resume = Header(card, "Resume", () => MenuManager.Instance.ExitPauseScreen(), KeyCode.R);
+        var options = Header(card, "Options", pause.FullOptionsSelect, KeyCode.O);
+        var endRun = Header(card, "EndRun", pause.EndRunSelect, KeyCode.E);
+        var quick = Header(card, "QuickRestart", pause.QuickRestartSelect, KeyCode.Q);
+        var menu = Header(card, "ExitToMenu", pause.ExitToMenuSelect, KeyCode.X);
+        var exit = Header(card, "SaveAndQuit", pause.SaveExitSelect);
+        var mute = Header(card, "Mute", pause.MuteOptionSelect, KeyCode.M);
+        Explicit(resume, null, options); Explicit(options, resume, endRun); Explicit(endRun, options, quick);
+        Explicit(quick, endRun, menu); Explicit(menu, quick, exit); Explicit(exit, menu, null);
+        pause.FirstSelected = resume.gameObject;
+        pause.EndRunButton = endRun.GetComponent<Button>();
+        pause.QuickRestartButton = quick.GetComponent<Button>();
+        pause.ExitToMenuButton = menu.GetComponent<Button>();
+        pause.QuickRestartHeader = quick;
+        pause.QuickRestartText = quick.GetComponentInChildren<Text>(true);
+        pause.EndRunHeader = endRun.gameObject; pause.QuickHeader = quick.gameObject;
+        pause.ExitHeader = exit.gameObject; pause.MenuHeader = menu.gameObject;
+        Set(pause, "MuteHeader", mute);
+        Set(pause, "MusicSlider", Slider(card, "MusicSlider", pause.MusicSliderChange));
+        Set(pause, "SFXSlider", Slider(card, "SFXSlider", pause.SFXSliderChange));
+        Set(pause, "FOVSlider", Slider(card, "FOVSlider", pause.FOVSliderChange));
+        Set(pause, "HUDSizeSlider", Slider(card, "HUDSizeSlider", pause.GunSizeSliderChange));
+        var fov = Child(card, "FOVText");
+        fov.AddComponent<Text>();
+        Set(pause, "FOVHook", fov.AddComponent<TranslationHook>());
+        var popup = Child(go, "Popup");
+        var yes = Header(popup, "Yes", pause.PopupYes);
+        var no = Header(popup, "No", pause.PopupNo);
+        Explicit(yes, null, no); Explicit(no, yes, null);
+        popup.SetActive(false);
+        pause.Popup = popup;
+        pause.NoHeader = no.gameObject;
+        pause.inMenu = Snapshot("InMenu");
+        pause.outMenu = Snapshot("OutMenu");
+        pause.group = Group("Menu");
+        pause.pausedBreath = Silence;
+    }
+
+    static void Explicit(Header h, Header up, Header down)
+    {
+        var b = h.GetComponent<Button>();
+        b.navigation = new Navigation { mode = Navigation.Mode.Explicit, selectOnUp = up ? up.GetComponent<Button>() : null, selectOnDown = down ? down.GetComponent<Button>() : null };
+    }
+
+    // The full options menu: a header and a sub-menu for each of audio, controls, gameplay, video and stats.
+    static void FullOptions(GameObject go)
+    {
+        var options = Canvas<FullOptionsMenuController>(go);
+        var version = Child(go, "Version").AddComponent<Text>();
+        options.VersionNumber = version;
+        Header first = null;
+        foreach (var part in new[] { "Audio", "Controls", "Gameplay", "Video", "Stats" })
+        {
+            var select = (Action)Delegate.CreateDelegate(typeof(Action), options, (part == "Controls" ? "Control" : part) + "OptionsSelect");
+            var sub = Child(go, part + "Menu").AddComponent<BaseMenuController>();
+            sub.DeselectProxy = Child(sub.gameObject, "DeselectProxy");
+            sub.FirstSelected = Header(sub.gameObject, part + "First", null).gameObject;
+            var h = Header(go, part, select);
+            first = first ?? h;
+            Set(options, part + "MenuController", sub);
+            Set(options, part + "Header", h);
+        }
+        options.FirstSelected = first.gameObject;
+    }
+}
