@@ -21,6 +21,7 @@ public static class MenuPrefabs
         Asset("UI/MurderzoneVictoryScreen", go => Screen<MurderzoneVictoryScreen>(go, "Continue").MyAnimator = Child(go, "Animator").AddComponent<NickAnimator>());
         Asset("UI/GH_Inventory", go => Screen<GHInventoryScreen>(go, "Item", true));
         Asset("UI/Drawer Console", go => { });
+        Asset("MouseScroller", go => { go.AddComponent<RectTransform>(); go.AddComponent<ScrollingSliders>(); });
     }
 
     static void Asset(string path, Action<GameObject> build)
@@ -90,7 +91,8 @@ public static class MenuPrefabs
     static void PauseMenu(GameObject go)
     {
         var pause = Canvas<PauseMenuController>(go);
-        var card = Child(go, "Card");
+        var card = Child(go, "PauseMenuBase");
+        var sliders = Child(card, "Sliders");
         var bg = Child(go, "Background");
         bg.AddComponent<MeshRenderer>().sharedMaterial = Mat("PauseBackground");
         var anim = bg.AddComponent<PauseAnimator>();
@@ -115,10 +117,10 @@ public static class MenuPrefabs
         pause.EndRunHeader = endRun.gameObject; pause.QuickHeader = quick.gameObject;
         pause.ExitHeader = exit.gameObject; pause.MenuHeader = menu.gameObject;
         Set(pause, "MuteHeader", mute);
-        Set(pause, "MusicSlider", Slider(card, "MusicSlider", pause.MusicSliderChange));
-        Set(pause, "SFXSlider", Slider(card, "SFXSlider", pause.SFXSliderChange));
-        Set(pause, "FOVSlider", Slider(card, "FOVSlider", pause.FOVSliderChange));
-        Set(pause, "HUDSizeSlider", Slider(card, "HUDSizeSlider", pause.GunSizeSliderChange));
+        Set(pause, "MusicSlider", Slider(sliders, "MusicSlider", pause.MusicSliderChange));
+        Set(pause, "SFXSlider", Slider(sliders, "SFXSlider", pause.SFXSliderChange));
+        Set(pause, "FOVSlider", Slider(sliders, "FOVSlider", pause.FOVSliderChange));
+        Set(pause, "HUDSizeSlider", Slider(sliders, "HUDSizeSlider", pause.GunSizeSliderChange));
         var fov = Child(card, "FOVText");
         fov.AddComponent<Text>();
         Set(pause, "FOVHook", fov.AddComponent<TranslationHook>());

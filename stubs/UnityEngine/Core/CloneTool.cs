@@ -131,6 +131,10 @@ namespace UnityEngine
                 foreach (var e in (IList)v) nl.Add(CopyValue(e, map, whole, depth + 1));
                 return nl;
             }
+            // A struct's references into the cloned hierarchy (a Selectable's Navigation targets) point to the copies too.
+            if (t.IsValueType && map != null)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                    if (typeof(Object).IsAssignableFrom(f.FieldType) && f.GetValue(v) is Object r && map.TryGetValue(r, out var copy)) f.SetValue(v, copy);
             if (whole && t.IsGenericType && v is ICollection)
             {
                 try { return Activator.CreateInstance(t, v); } catch (MissingMethodException) { return v; }
