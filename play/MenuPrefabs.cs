@@ -4,6 +4,8 @@ using System;
 using System.Linq;
 using GUI_Objects;
 using UnityEngine;
+using UnityEditor.Events;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using static FirstScene;
@@ -51,7 +53,7 @@ public static class MenuPrefabs
     }
 
     // A menu header: its text over its background, a button that submits it, and its hot key.
-    public static Header Header(GameObject parent, string name, Action onSubmit, KeyCode hotKey = KeyCode.None)
+    public static Header Header(GameObject parent, string name, UnityAction onSubmit, KeyCode hotKey = KeyCode.None)
     {
         var go = Child(parent, name);
         go.AddComponent<RectTransform>();
@@ -69,23 +71,23 @@ public static class MenuPrefabs
         Set(h, "ToggledColorBackground", Color.white);
         h.HotKey = hotKey;
         h.OnSubmit = new UnityEngine.Events.UnityEvent();
-        if (onSubmit != null) h.OnSubmit.AddListener(() => onSubmit());
+        if (onSubmit != null) UnityEventTools.AddPersistentListener(h.OnSubmit, onSubmit);
         return h;
     }
 
-    static LoFiSlider Slider(GameObject parent, string name, UnityEngine.Events.UnityAction<float> changed)
+    static LoFiSlider Slider(GameObject parent, string name, UnityAction<float> changed)
     {
         var go = Child(parent, name);
         var s = go.AddComponent<LoFiSlider>();
         foreach (var f in new[] { "PositiveButton", "NegativeButton", "SliderBar" }) Set(s, f, Child(go, f).AddComponent<Text>());
         foreach (var f in new[] { "PositiveBackground", "NegativeBackground" }) Set(s, f, Child(go, f).AddComponent<Image>());
         var e = new LoFiSlider.SliderChangeEvent();
-        e.AddListener(changed);
+        UnityEventTools.AddPersistentListener(e, changed);
         Set(s, "OnSliderChange", e);
         return s;
     }
 
-    // The pause menu: the animated background that grows the card, the headers (resume, options, mute, end run,
+    // The pause menu: the animated background that grows the card, the headers (options, mute, end run,
     // quick restart, exit to menu, save and quit, each with its hot key), the volume, FOV and HUD sliders, and the
     // are-you-sure popup.
     static void PauseMenu(GameObject go)
@@ -99,16 +101,15 @@ public static class MenuPrefabs
         anim.pauseMenu = card;
         anim.frames = Enumerable.Range(0, 8).Select(i => new Texture2D(8, 8) { name = "PauseFrame" + i }).ToArray();
         pause.background = anim;
-        var resume = Header(card, "Resume", () => MenuManager.Instance.ExitPauseScreen(), KeyCode.R);
         var options = Header(card, "Options", pause.FullOptionsSelect, KeyCode.O);
         var endRun = Header(card, "EndRun", pause.EndRunSelect, KeyCode.E);
         var quick = Header(card, "QuickRestart", pause.QuickRestartSelect, KeyCode.Q);
         var menu = Header(card, "ExitToMenu", pause.ExitToMenuSelect, KeyCode.X);
         var exit = Header(card, "SaveAndQuit", pause.SaveExitSelect);
         var mute = Header(card, "Mute", pause.MuteOptionSelect, KeyCode.M);
-        Explicit(resume, null, options); Explicit(options, resume, endRun); Explicit(endRun, options, quick);
+        Explicit(options, null, endRun); Explicit(endRun, options, quick);
         Explicit(quick, endRun, menu); Explicit(menu, quick, exit); Explicit(exit, menu, null);
-        pause.FirstSelected = resume.gameObject;
+        pause.FirstSelected = options.gameObject;
         pause.EndRunButton = endRun.GetComponent<Button>();
         pause.QuickRestartButton = quick.GetComponent<Button>();
         pause.ExitToMenuButton = menu.GetComponent<Button>();
@@ -152,7 +153,7 @@ public static class MenuPrefabs
         Header first = null;
         foreach (var part in new[] { "Audio", "Controls", "Gameplay", "Video", "Stats" })
         {
-            var select = (Action)Delegate.CreateDelegate(typeof(Action), options, (part == "Controls" ? "Control" : part) + "OptionsSelect");
+            var select = (UnityAction)Delegate.CreateDelegate(typeof(UnityAction), options, (part == "Controls" ? "Control" : part) + "OptionsSelect");
             var sub = Child(go, part + "Menu").AddComponent<BaseMenuController>();
             sub.DeselectProxy = Child(sub.gameObject, "DeselectProxy");
             sub.FirstSelected = Header(sub.gameObject, part + "First", null).gameObject;

@@ -54,9 +54,9 @@ namespace Game.Tests
             Assert.False(player.GetComponent<vp_FPInput>().enabled);
 
             Press(KeyCode.LeftArrow);
-            Assert.True(lamp.MyLight.enabled);
+            Assert.True(lamp.enabled);
             Press(KeyCode.RightArrow);
-            Assert.False(lamp.MyLight.enabled);
+            Assert.False(lamp.enabled);
             Press("Submit", 400);
 
             Assert.Null(MainMenuController.TheMainMenuController);
