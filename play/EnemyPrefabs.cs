@@ -1,0 +1,92 @@
+// The enemy prefabs as the game's assets hold them, built by the host from the real classes: the motor, path, seeker,
+// animator, health, attacks and the behaviour tree (wake -> seek -> attack) each enemy runs.
+using System;
+using System.Reflection;
+using BehaviorDesigner.Runtime;
+using BehaviorDesigner.Runtime.Tasks;
+using UnityEngine;
+using UnityEngine.Audio;
+
+public static class EnemyPrefabs
+{
+    // The scene's audio mixer that every enemy's OnEnable reads from the player's sounds.
+    public static void JoinPlayer(GameObject player)
+    {
+        var sounds = player.GetComponent<PlayerSounds>();
+        if (sounds.EnemiesMixer == null) sounds.EnemiesMixer = new AudioMixerGroup();
+        if (sounds.EnemiesMixer.audioMixer == null) sounds.EnemiesMixer.audioMixer = new AudioMixer();
+        StrafeMan_Controller.playerComponent.sounds = sounds;
+    }
+
+    // The loot prefabs that Resources would hold: scrap and a credit card, each a rigidbody.
+    public static void Loot()
+    {
+        SetStatic("_ScrapPrefab", Prefab("scrapfab", typeof(Rigidbody), typeof(SphereCollider)));
+        var card = Prefab("credit_card", typeof(Rigidbody), typeof(SphereCollider), typeof(Credits));
+        SetStatic("_CreditsPrefab", card);
+    }
+
+    // An enemy of the given controller class (Enemy_Controller or a family's subclass), inactive until Spawn.
+    public static GameObject Build(Type controller, Vector3 position, float health = 100f, string name = null)
+    {
+        var go = new GameObject(name ?? controller.Name) { layer = 14 };
+        go.SetActive(false);
+        go.transform.position = position;
+        var cc = go.AddComponent<CharacterController>();
+        cc.height = 2f;
+        go.AddComponent<Animator>();
+        go.AddComponent<AudioSource>();
+        var hh = go.AddComponent<HealthHandler>();
+        hh.health = health; hh.MaxHealth = health;
+        if (typeof(vp_FPController).IsAssignableFrom(controller)) go.AddComponent<Enemy_EventHandler>();
+        if (typeof(Enemy_Controller).IsAssignableFrom(controller)) { go.AddComponent<Seeker>(); go.AddComponent<Enemy_Path>(); }
+        var c = go.AddComponent(controller);
+        var ec = c as Enemy_Controller;
+        if (ec != null)
+        {
+            ec.MeleeAttacks = new[] { new MeleeAttackData { AnimatorTriggerName = "Melee", DistanceRange = 2.5f, AngleRange = 90f, Damage = 10 } };
+            ec.RangedAttacks = new RangedAttackData[0];
+            ec.SeekSpeeds = new[] { 3f, 6f, 6f };
+            ec.SeekAnimatorTriggerNames = new[] { "Walk", "Run", "Run" };
+            ec.ControlVectorAlwaysForwards = false;   // the seek drives the control vector
+        }
+        return go;
+    }
+
+    // The basic enemy's tree: wake (heard or sees the player) -> take the player as target -> seek to melee range -> melee.
+    public static BehaviorTree MeleeTree(GameObject enemy, float sight = 10f)
+    {
+        var ec = enemy.GetComponent<Enemy_Controller>();
+        var bt = enemy.AddComponent<BehaviorTree>();
+        bt.RestartWhenComplete = true;
+        var target = new SharedTransform { Name = "Target", IsShared = true };
+        bt.SetVariable("Target", target);
+        var controller = new SharedEnemyController { Value = ec };
+        var wake = new Selector();
+        wake.AddChild(new HasAudioAggro { Controller = controller }, 0);
+        wake.AddChild(new PlayerWithinSight { Controller = controller, MaxVisionDistance = sight }, 1);
+        var root = new Sequence();
+        root.AddChild(wake, 0);
+        root.AddChild(new SetPlayerToTransform { TargetTransform = Shared(target) }, 1);
+        root.AddChild(new SeekTargetTransform { Controller = controller, TargetTransform = Shared(target), PathUpdateDistance = 50f, StoppingPointFromTargetDistance = 2f, SeekType = SeekType.RUN, UnreachableRandomPathing = false }, 2);
+        root.AddChild(new MeleeAttack { Controller = controller, PlayerTarget = Shared(target) }, 3);
+        bt.GetBehaviorSource().RootTask = root;
+        return bt;
+    }
+
+    // A reference to a tree variable by name, as the designer stores it; the tree binds it when it starts.
+    static SharedTransform Shared(SharedTransform v) { return new SharedTransform { Name = v.Name, IsShared = true }; }
+
+    static GameObject Prefab(string name, params Type[] components)
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        foreach (var t in components) go.AddComponent(t);
+        return go;
+    }
+
+    static void SetStatic(string field, object value)
+    {
+        typeof(Enemy_Controller).GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
+    }
+}
