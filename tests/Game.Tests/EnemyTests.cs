@@ -12,23 +12,9 @@ namespace Game.Tests
             var floor = new GameObject("Floor");
             floor.AddComponent<BoxCollider>().size = new Vector3(200, 1, 200);
             floor.transform.position = new Vector3(0, -0.5f, 0);
-            var p = new GameObject("Player") { tag = "Player", layer = 30 };
-            p.SetActive(false);
-            p.transform.position = new Vector3(0, 0, 10);
-            p.AddComponent<CharacterController>();
-            p.AddComponent<vp_FPPlayerEventHandler>();
-            p.AddComponent<vp_FPInput>();
-            var cam = new GameObject("FPSCamera");
-            cam.transform.parent = p.transform;
-            cam.AddComponent<Camera>(); cam.AddComponent<vp_FPCamera>();
-            for (int i = 0; i < 2; i++) new GameObject("Shake" + i).AddComponent<ScreenShaker>().transform.parent = p.transform;
-            p.AddComponent<PlayerSounds>();
-            p.AddComponent<HealthHandler>();
-            p.AddComponent<StrafeMan_Controller>();
-            p.SetActive(true);
-            Engine.RunFrames(1);
-            p.GetComponent<StrafeMan_Controller>().enabled = false;
+            var p = PlayerRig.Build(new Vector3(0, 0, 10));
             EnemyPrefabs.JoinPlayer(p);
+            Engine.RunFrames(2);
             StrafeMan_Controller.playerComponent.iFrames = -1;
             return p;
         }
