@@ -74,6 +74,65 @@ public static class EnemyPrefabs
         return bt;
     }
 
+    // The boss room: the boss (health = sum of its cogs, each cog a body part with its selective damager and spinner),
+    // its shield, the breakables of each stage, the ceiling panels, the door and the scene's lighting, music and overheat lights.
+    public static BossController BossArena(float cogHealth = 100f, int cogs = 2, int panels = 12)
+    {
+        new GameObject("LightingSceneAdjuster").AddComponent<LightingSceneAdjuster>().BossFightSettings = new LightingSceneAdjuster.SceneRenderSettings();
+        MiniGameScenes.BuildMusicController();
+        new GameObject("Overheat").AddComponent<testOverheat>().lights = new Light[0];
+        var go = new GameObject("Boss");
+        go.SetActive(false);
+        go.AddComponent<Animator>();
+        var health = go.AddComponent<BossHealthHandler>();
+        health.CogHealths = new HealthHandler[cogs];
+        var boss = go.AddComponent<BossController>();
+        boss.cogDamagers = new SelectiveDamager[cogs];
+        for (int i = 0; i < cogs; i++)
+        {
+            var cog = new GameObject("Cog" + i);
+            cog.transform.SetParent(go.transform, false);
+            var part = cog.AddComponent<BodyPartHealth>();
+            part.health = cogHealth;
+            health.CogHealths[i] = part;
+            boss.cogDamagers[i] = cog.AddComponent<SelectiveDamager>();
+            boss.cogDamagers[i].DamageID = "Bullet";
+            cog.AddComponent<RotateTransform>().Rotation = new Vector3(0, 0, 90);
+        }
+        health.health = cogHealth * cogs;
+        boss.Buttons = new bool[2]; boss.Levers = new bool[3]; boss.DamageMilestone = new bool[4];
+        boss.HealthMileStones = new System.Collections.Generic.List<int>();
+        for (int i = 1; i <= 4; i++) boss.HealthMileStones.Add((int)(cogHealth * cogs * (4 - i) / 4));
+        boss.Stage1Breakables = Breakables("Stage1", 2); boss.Stage2Breakables = Breakables("Stage2", 2);
+        boss.Stage3Breakables = Breakables("Stage3", 2); boss.Stage4Breakables = Breakables("Stage4", 2);
+        boss.Turrets = new TurretController[0];
+        boss.Slides = new BossSlide[0];
+        boss.Door = new GameObject("BossDoor");
+        boss.BloodFillUp = new GameObject("BloodFillUp");
+        boss.DamageBlocker = new GameObject("DamageBlocker");
+        boss.ShieldOn = go.AddComponent<AudioSource>(); boss.ShieldOff = go.AddComponent<AudioSource>(); boss.ShieldLoop = go.AddComponent<AudioSource>();
+        var ceiling = new GameObject("Ceiling");
+        boss.PanelController = ceiling.AddComponent<BossCeilingPanels>();
+        var list = new System.Collections.Generic.List<GameObject>();
+        for (int i = 0; i < panels; i++)
+        {
+            var panel = new GameObject("Panel" + i);
+            panel.transform.SetParent(ceiling.transform, false);
+            list.Add(panel);
+        }
+        typeof(BossCeilingPanels).GetField("Panels", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(boss.PanelController, list);
+        typeof(BossCeilingPanels).GetField("maxTimeBetween", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(boss.PanelController, 0.2f);
+        go.SetActive(true);
+        return boss;
+    }
+
+    static HealthHandler[] Breakables(string name, int n)
+    {
+        var list = new HealthHandler[n];
+        for (int i = 0; i < n; i++) list[i] = new GameObject(name + "Breakable" + i).AddComponent<HealthHandler>();
+        return list;
+    }
+
     // A reference to a tree variable by name, as the designer stores it; the tree binds it when it starts.
     static SharedTransform Shared(SharedTransform v) { return new SharedTransform { Name = v.Name, IsShared = true }; }
 
