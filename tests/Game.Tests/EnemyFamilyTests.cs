@@ -1,0 +1,32 @@
+using BehaviorDesigner.Runtime;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class EnemyFamilyTests : SceneTest
+    {
+        [Fact]
+        public void BrickTakesDamageOnlyThroughItsTummyScaledUntilReckless()
+        {
+            var player = EnemyTests.Player();
+            var go = EnemyPrefabs.Build(typeof(Brick_Controller), new Vector3(0, 0, -10), 100f);
+            var reckless = new SharedBool();
+            go.AddComponent<BehaviorTree>().SetVariable("Reckless", reckless);
+            var tummy = new GameObject("Tummy");
+            tummy.transform.SetParent(go.transform, false);
+            var part = tummy.AddComponent<TummyBodyPart>();
+            go.SetActive(true);
+            Engine.RunFrames(3);
+            var health = HealthHandler.getHandler(go);
+
+            health.sendDamage(player, health, "Bullet", 50f);
+            Assert.Equal(100f, health.health);                 // armoured everywhere else
+            part.sendDamage(player, part, "Bullet", 50f, false);
+            Assert.Equal(90f, health.health);                  // 50 x 0.2 while careful
+            reckless.Value = true;
+            part.sendDamage(player, part, "Bullet", 50f, false);
+            Assert.Equal(40f, health.health);
+        }
+    }
+}
