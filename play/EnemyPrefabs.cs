@@ -54,7 +54,19 @@ public static class EnemyPrefabs
     }
 
     // The basic enemy's tree: wake (heard or sees the player) -> take the player as target -> seek to melee range -> melee.
-    public static BehaviorTree MeleeTree(GameObject enemy, float sight = 10f)
+    public static BehaviorTree MeleeTree(GameObject enemy, float sight = 10f) { return Tree(enemy, sight, false); }
+
+    // A shooter's tree: wake -> take the player as target -> fire from where it stands; its gun emits the given projectile.
+    public static BehaviorTree RangedTree(GameObject enemy, GameObject projectile, float sight = 10f)
+    {
+        var emitter = new GameObject("Emitter").transform;
+        emitter.SetParent(enemy.transform, false);
+        emitter.localPosition = new Vector3(0, 1.5f, 0.5f);
+        enemy.GetComponent<Enemy_Controller>().RangedAttacks = new[] { new RangedAttackData { AnimatorTriggerName = "Shoot", ProjectileEmitter = emitter, AngleLimit = 45f, ProjectilePrefab = projectile } };
+        return Tree(enemy, sight, true);
+    }
+
+    static BehaviorTree Tree(GameObject enemy, float sight, bool ranged)
     {
         var ec = enemy.GetComponent<Enemy_Controller>();
         var bt = enemy.AddComponent<BehaviorTree>();
@@ -68,8 +80,12 @@ public static class EnemyPrefabs
         var root = new Sequence();
         root.AddChild(wake, 0);
         root.AddChild(new SetPlayerToTransform { TargetTransform = Shared(target) }, 1);
-        root.AddChild(new SeekTargetTransform { Controller = controller, TargetTransform = Shared(target), PathUpdateDistance = 50f, StoppingPointFromTargetDistance = 2f, SeekType = SeekType.RUN, UnreachableRandomPathing = false }, 2);
-        root.AddChild(new MeleeAttack { Controller = controller, PlayerTarget = Shared(target) }, 3);
+        if (ranged) root.AddChild(new RangeAttack { Controller = controller, PlayerTarget = Shared(target) }, 2);
+        else
+        {
+            root.AddChild(new SeekTargetTransform { Controller = controller, TargetTransform = Shared(target), PathUpdateDistance = 50f, StoppingPointFromTargetDistance = 2f, SeekType = SeekType.RUN, UnreachableRandomPathing = false }, 2);
+            root.AddChild(new MeleeAttack { Controller = controller, PlayerTarget = Shared(target) }, 3);
+        }
         bt.GetBehaviorSource().RootTask = root;
         return bt;
     }

@@ -1,3 +1,4 @@
+using System.Linq;
 using BehaviorDesigner.Runtime;
 using UnityEngine;
 using Xunit;
@@ -27,6 +28,26 @@ namespace Game.Tests
             reckless.Value = true;
             part.sendDamage(player, part, "Bullet", 50f, false);
             Assert.Equal(40f, health.health);
+        }
+
+        [Fact]
+        public void RifleSoldierSeesPlayerAndFiresAProjectileAtHimWithMuzzleFlash()
+        {
+            var player = EnemyTests.Player();
+            var go = EnemyPrefabs.Build(typeof(SoldierRifle_Controller), new Vector3(0, 0, 2));
+            var soldier = go.GetComponent<SoldierRifle_Controller>();
+            soldier.MuzzleFlash = new GameObject("MuzzleFlash");
+            soldier.MuzzleFlash.SetActive(false);
+            EnemyPrefabs.RangedTree(go, PlayerRig.Placeholder("RifleBullet", 0));
+            go.SetActive(true);
+
+            Engine.RunFrames(10);
+            Assert.True(soldier.CurrentlyRangedAttacking);
+            go.SendMessage("AE_OnRangedAttack", 0);
+
+            var bullet = Engine.AllObjects.OfType<GameObject>().Single(g => g.name == "RifleBullet(Clone)");
+            Assert.InRange(Vector3.Angle(bullet.transform.forward, player.transform.position + Vector3.up - bullet.transform.position), 0f, 10f);
+            Assert.True(soldier.MuzzleFlash.activeSelf);
         }
     }
 }
