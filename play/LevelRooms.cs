@@ -54,6 +54,31 @@ public static class LevelRooms
             Resources.HostAssets["Save Tube/" + terminal] = () => Prefab(terminal, go => go.AddComponent<StrafeButton>());
     }
 
+    // What a room's prefab holds besides its shell (its baked spawners...), per room name; set by the host or a test.
+    public static readonly Dictionary<string, Action<LevelNode1>> Furnishings = new Dictionary<string, Action<LevelNode1>>();
+    static LevelRooms() { Engine.ResetHooks += Furnishings.Clear; }
+
+    // A spawner of the room for a spawnable, baked as in the room's own prefab: alone, out of the way of other rooms,
+    // with the room bounds as a trigger the probes pass through.
+    public static Spawner1 BakeSpawner(LevelNode1 room, GameObject spawnable, float spacing = 2f)
+    {
+        var spawner = room.gameObject.AddComponent<Spawner1>();
+        spawner.ObjectToSpawn = spawnable;
+        spawner.MyNode = room;
+        spawner.Spacing = spacing;
+        spawner.StorageThreshold = spacing * 1.5f;
+        spawner.OffSet = Vector3.one * spacing / 2;
+        var at = room.transform.position;
+        bool hitTriggers = Physics.queriesHitTriggers;
+        room.transform.position = new Vector3(0, -10000, 0);
+        room.GetComponent<BoxCollider>().isTrigger = true;
+        Physics.queriesHitTriggers = false;
+        spawner.BakeSpawns(false);
+        Physics.queriesHitTriggers = hitTriggers;
+        room.transform.position = at;
+        return spawner;
+    }
+
     // A room as its prefab holds it: LevelNode1 with its bounds and sector, floor, walls and ceiling, a custom collider
     // for the overlap test, and per door a plug group with a DoorWay1 and its portal, facing out of the room.
     public static LevelNode1 BuildRoom(string name)
@@ -107,6 +132,8 @@ public static class LevelRooms
             doorway.AddComponent<SECTR_Portal>();
         }
         root.SetActive(true);
+        Action<LevelNode1> furnish;
+        if (Furnishings.TryGetValue(s.Name, out furnish)) furnish(node);
         return node;
     }
 
@@ -204,6 +231,7 @@ public static class LevelRooms
         manager.MonsterClosetGenerator = closets;
         manager.ZoneGunGenerators = guns;
         manager.BloodGenerator = root.AddComponent<LevelBloodMapGenerator>();
+        manager.RegenController = root.AddComponent<ReGeneratorController>();
         root.SetActive(true);
         return manager;
     }

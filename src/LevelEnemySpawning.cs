@@ -46,9 +46,20 @@ public class LevelEnemySpawning : MonoBehaviour
 
         EnemieSet EnemySet = null;
 
-        // Yields once per spawn task; the step length is 25 on quick restart and 3 otherwise.
+        VerifySpawnRangeIntegrity();
+        SpawnableToRebuildSet = new Dictionary<GameObject, List<RebuildSpawnable>>();
+        List<LevelNode1> placedRooms = LevelGenManager.TheLevelGenManager.CurrentGeoGenerator.CurrentlyPlacedNodes;
+        // The spawning below and a rebuild find each spot's spawner through the room of its scene.
+        ReGeneratorController regen = LevelGenManager.TheLevelGenManager.RegenController;
+        regen.BuildIndexToNode = new Dictionary<int, LevelNode1>();
+        foreach (LevelNode1 room in placedRooms)
+            regen.BuildIndexToNode[room.gameObject.scene.buildIndex] = room;
+
+        // Picks each task's spots, one task per yield; the step length is 25 on quick restart and 3 otherwise.
         for (int SpawnableIndex = 0; SpawnableIndex < ToSpawnInLevel.Count; SpawnableIndex++)
         {
+            if (ToSpawnInLevel[SpawnableIndex].Spawnable != null)
+                PickSpawns(ToSpawnInLevel[SpawnableIndex], placedRooms);
             if (LevelGenManager.QuickRestart)
             {
                 LevelGenManager.GenerationStepLength = 25;
@@ -61,7 +72,6 @@ public class LevelEnemySpawning : MonoBehaviour
             yield return null;
         }
 
-        // Assumes SpawnableToRebuildSet was filled beforehand; if it is null this line throws.
         ToRebuild = SpawnableToRebuildSet.Values.ToList();
 
         for (int index = 0; index < ToSpawnInLevel.Count; index++)
@@ -115,6 +125,7 @@ public class LevelEnemySpawning : MonoBehaviour
                 arrayAtIndex[instance].VS.MySpawner = realInstance;
 
                 spawnable.PlacedByGeneration(arrayAtIndex[instance].VS);
+                arrayAtIndex[instance].VS.Owner.giveOwner(spawnable);
                 if (NewSpawner != null)
                     NewSpawner.transform.parent = arrayAtIndex[instance].VS.Owner.transform;
             }
@@ -370,6 +381,7 @@ public class LevelEnemySpawning : MonoBehaviour
                 rebuild.VS.MySpawner = realInstance;
 
                 spawnable.PlacedByGeneration(rebuild.VS);
+                rebuild.VS.Owner.giveOwner(spawnable);
 
                 if (newSpawner != null)
                     newSpawner.transform.parent = rebuild.VS.Owner.transform;
@@ -526,6 +538,68 @@ public class LevelEnemySpawning : MonoBehaviour
         Debug.Log("Finished distributing scrap AND credits");
 
         #endregion
+    }
+
+    // Picks the task's number of spots among the baked spots (closet sections aside) of the placed rooms' spawners
+    // of its spawnable, or where the spawnable suggests, keeps those its RuntimeSpawnTest accepts, and records each
+    // with a random state of its own for the spawning and for a rebuild of the level.
+    protected void PickSpawns(SpawnTask task, List<LevelNode1> rooms)
+    {
+        SectrSpawner sectrSpawner = task.Spawnable.GetComponent<SectrSpawner>();
+        ISpawnable spawnScript = task.Spawnable.GetComponent(typeof(ISpawnable)) as ISpawnable;
+        if (sectrSpawner != null && sectrSpawner.EnableInsteadOfInstantiate)
+            spawnScript = sectrSpawner.ToSpawn.GetComponent(typeof(ISpawnable)) as ISpawnable;
+        List<RoomWithRelevantSpawner> relevant = new List<RoomWithRelevantSpawner>();
+        List<ValidSpawn> spots = new List<ValidSpawn>();
+        foreach (LevelNode1 room in rooms)
+        {
+            RoomWithRelevantSpawner entry = new RoomWithRelevantSpawner(room);
+            foreach (Spawner1 spawner in room.GetComponentsInChildren<Spawner1>())
+            {
+                if (spawner.ObjectToSpawn != task.Spawnable)
+                    continue;
+                entry.MySpawns.Add(spawner);
+                foreach (Serializable.SerializableList sector in spawner.spawnsBySector)
+                    spots.AddRange(sector.myList.Where(vs => vs.mySection == null || vs.mySection.contingentObject == null));
+            }
+            if (entry.MySpawns.Count > 0)
+                relevant.Add(entry);
+        }
+        if (spawnScript == null || relevant.Count == 0)
+            return;
+
+        float roll = (float)LevelGenManager.Random.NextDouble();
+        float count = task.useLevelSize
+            ? Mathf.Lerp(task.levelSizeMinScale, task.levelSizeMaxScale, task.LevelSizeMinMaxCurve.Evaluate(roll)) * spots.Count / 100f
+            : Mathf.Lerp(task.Min, task.Max, task.MinMaxCurve.Evaluate(roll));
+        int target = Mathf.RoundToInt(count);
+        if (task.MaximumCountToSpawn >= 0)
+            target = Mathf.Min(target, task.MaximumCountToSpawn);
+
+        List<RebuildSpawnable> picked;
+        if (!SpawnableToRebuildSet.TryGetValue(task.Spawnable, out picked))
+            SpawnableToRebuildSet[task.Spawnable] = picked = new List<RebuildSpawnable>();
+        int placed = 0, fails = 0;
+        while (placed < target && fails < task.failThreshhold)
+        {
+            ValidSpawn spot = spawnScript.SuggestSpawn(relevant);
+            if (spot == null && spots.Count > 0)
+                spot = spots[LevelGenManager.Random.Next(0, spots.Count)];
+            if (spot == null || picked.Exists(p => p.VS == spot) || !spawnScript.RuntimeSpawnTest(spot, spawnScript.SpawnableType))
+            {
+                fails++;
+                continue;
+            }
+            picked.Add(new RebuildSpawnable
+            {
+                Position = spot.GetPositionInRoom(),
+                Rotation = spot.GetRotationInRoom(),
+                RandomState = new FastRandom(LevelGenManager.Random.Next()),
+                SceneIndex = spot.Owner.gameObject.scene.buildIndex,
+                VS = spot
+            });
+            placed++;
+        }
     }
 
     protected void VerifySpawnRangeIntegrity()

@@ -19,6 +19,8 @@ public partial class Spawner1
 		if (spawnable == null || box == null || Spacing <= 0)
 			yield break;
 		AllSpawns = new List<ValidSpawn>();
+		// The spots keep their world rotation of the bake; GetRotationInRoom turns them on from this.
+		MyNode.myInitialRot = MyNode.transform.rotation;
 		List<SpawnProbe> probes = buildProbes();
 		ProgressReporter progress = new ProgressReporter(this);
 		Bounds bounds = box.bounds;
