@@ -35,6 +35,9 @@ public static class LevelRooms
     // The experimental weapon's room scene: its room is art the project doesn't hold, so the scene loads empty.
     public const string WeaponRoomScene = "Experimental Weapon Room";
 
+    // The game scene that holds the level generator, the player and all that is not a room.
+    public const string GameScene = "STRAFE1";
+
     static string SceneName(Spec s) { return "Room " + s.Name; }
 
     // Adds the room scenes to the build's scene list (after any scenes already there) and says what each holds.
@@ -43,6 +46,7 @@ public static class LevelRooms
         if (StartScene < 0)
             foreach (var s in Specs) SceneManager.BuildScenes.Add(SceneName(s));
         if (!SceneManager.BuildScenes.Contains(WeaponRoomScene)) SceneManager.BuildScenes.Add(WeaponRoomScene);
+        if (!SceneManager.BuildScenes.Contains(GameScene)) SceneManager.BuildScenes.Add(GameScene);
         foreach (var s in Specs)
         {
             var spec = s;
@@ -169,6 +173,11 @@ public static class LevelRooms
     public static LevelGenManager BuildGenerator(string seed = "", int startLevel = 1, int firstPass = 3, int secondPass = 1)
     {
         Register();
+        if (!SceneManager.GetActiveScene().IsValid())
+        {
+            SceneManager.LoadScene(GameScene, LoadSceneMode.Additive);
+            SceneManager.ProcessPendingLoads();
+        }
         var seedText = new GameObject("Seedtext");
         seedText.AddComponent<GUIText>();
 

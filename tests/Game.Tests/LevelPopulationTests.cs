@@ -130,5 +130,29 @@ namespace Game.Tests
             LevelHost.RunSteps(again);
             Assert.Equal(first, Rocks());
         }
+
+        // The speed zone saves its first level and, on the next run, rebuilds the rooms from the saved data and respawns
+        // the recorded spawnables where they stood, each set up from its recorded random state.
+        [Fact]
+        public void SpeedZoneRunRebuildsTheSavedLevelWithItsRocks()
+        {
+            var manager = LevelHost.NewManager("555", 14);
+            FurnishRocks(manager);
+            manager.GenerateLevel();
+            LevelHost.RunSteps(manager);
+            var rooms = manager.CurrentGeoGenerator.PlacedNodes.Select(b => b.Select(n => n.name + " " + n.transform.position).ToList()).ToList();
+            var rocks = Rocks();
+            Assert.NotEmpty(rocks);
+
+            manager.UnloadLevelForTeleport();
+            for (int i = 0; i < 3000 && manager.isUnloading; i++) Engine.RunFrames(1);
+            Assert.Empty(Object.FindObjectsOfType<RockSpawnable>());
+            LevelGenManager.SpeedZoneRun = 1;
+            manager.RebuildLevel();
+            LevelHost.RunSteps(manager);
+
+            Assert.Equal(rooms, manager.CurrentGeoGenerator.PlacedNodes.Select(b => b.Select(n => n.name + " " + n.transform.position).ToList()).ToList());
+            Assert.Equal(rocks, Rocks());
+        }
     }
 }
