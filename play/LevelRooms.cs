@@ -35,6 +35,9 @@ public static class LevelRooms
     // The experimental weapon's room scene: its room is art the project doesn't hold, so the scene loads empty.
     public const string WeaponRoomScene = "Experimental Weapon Room";
 
+    // The game scene that holds the level generator, the player and all that is not a room.
+    public const string GameScene = "STRAFE1";
+
     static string SceneName(Spec s) { return "Room " + s.Name; }
 
     // Adds the room scenes to the build's scene list (after any scenes already there) and says what each holds.
@@ -43,6 +46,7 @@ public static class LevelRooms
         if (StartScene < 0)
             foreach (var s in Specs) SceneManager.BuildScenes.Add(SceneName(s));
         if (!SceneManager.BuildScenes.Contains(WeaponRoomScene)) SceneManager.BuildScenes.Add(WeaponRoomScene);
+        if (!SceneManager.BuildScenes.Contains(GameScene)) SceneManager.BuildScenes.Add(GameScene);
         foreach (var s in Specs)
         {
             var spec = s;
@@ -52,6 +56,31 @@ public static class LevelRooms
         Resources.HostAssets["Save Tube/save_tube"] = () => Prefab("save_tube", go => go.AddComponent<SaveTubeController>());
         foreach (var terminal in new[] { "save_terminal", "save_terminal1" })
             Resources.HostAssets["Save Tube/" + terminal] = () => Prefab(terminal, go => go.AddComponent<StrafeButton>());
+    }
+
+    // What a room's prefab holds besides its shell (its baked spawners...), per room name; set by the host or a test.
+    public static readonly Dictionary<string, Action<LevelNode1>> Furnishings = new Dictionary<string, Action<LevelNode1>>();
+    static LevelRooms() { Engine.ResetHooks += Furnishings.Clear; }
+
+    // A spawner of the room for a spawnable, baked as in the room's own prefab: alone, out of the way of other rooms,
+    // with the room bounds as a trigger the probes pass through.
+    public static Spawner1 BakeSpawner(LevelNode1 room, GameObject spawnable, float spacing = 2f)
+    {
+        var spawner = room.gameObject.AddComponent<Spawner1>();
+        spawner.ObjectToSpawn = spawnable;
+        spawner.MyNode = room;
+        spawner.Spacing = spacing;
+        spawner.StorageThreshold = spacing * 1.5f;
+        spawner.OffSet = Vector3.one * spacing / 2;
+        var at = room.transform.position;
+        bool hitTriggers = Physics.queriesHitTriggers;
+        room.transform.position = new Vector3(0, -10000, 0);
+        room.GetComponent<BoxCollider>().isTrigger = true;
+        Physics.queriesHitTriggers = false;
+        spawner.BakeSpawns(false);
+        Physics.queriesHitTriggers = hitTriggers;
+        room.transform.position = at;
+        return spawner;
     }
 
     // A room as its prefab holds it: LevelNode1 with its bounds and sector, floor, walls and ceiling, a custom collider
@@ -107,6 +136,8 @@ public static class LevelRooms
             doorway.AddComponent<SECTR_Portal>();
         }
         root.SetActive(true);
+        Action<LevelNode1> furnish;
+        if (Furnishings.TryGetValue(s.Name, out furnish)) furnish(node);
         return node;
     }
 
@@ -142,6 +173,11 @@ public static class LevelRooms
     public static LevelGenManager BuildGenerator(string seed = "", int startLevel = 1, int firstPass = 3, int secondPass = 1)
     {
         Register();
+        if (!SceneManager.GetActiveScene().IsValid())
+        {
+            SceneManager.LoadScene(GameScene, LoadSceneMode.Additive);
+            SceneManager.ProcessPendingLoads();
+        }
         var seedText = new GameObject("Seedtext");
         seedText.AddComponent<GUIText>();
 
@@ -204,6 +240,7 @@ public static class LevelRooms
         manager.MonsterClosetGenerator = closets;
         manager.ZoneGunGenerators = guns;
         manager.BloodGenerator = root.AddComponent<LevelBloodMapGenerator>();
+        manager.RegenController = root.AddComponent<ReGeneratorController>();
         root.SetActive(true);
         return manager;
     }
