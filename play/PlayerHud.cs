@@ -1,0 +1,86 @@
+// The player prefab's HUD as the game's prefab holds it, built by the host from the real classes: counters, bars, item icons, item pool, consumables.
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class PlayerHud
+{
+    // Adds the HUD to a player just built by PlayerRig.Build (before its first frame, while the HUD is still under it).
+    public static HudAnimator Add(GameObject player)
+    {
+        var controller = player.GetComponent<StrafeMan_Controller>();
+        StrafeMan_Controller.consumableController = player.AddComponent<ConsumablesController>();
+        StrafeMan_Controller.itemPool = player.AddComponent<ItemsPool>();
+        StrafeMan_Controller.itemPool.storeItems = new ItemsPool.StoreItems[0];
+        var hud = controller.HudGameObject;
+
+        hud.SetActive(false);
+        var anim = hud.AddComponent<HudAnimator>();
+        anim.Life = Counter(hud, "Life", 3);
+        anim.Shield = Counter(hud, "Shield", 3);
+        anim.Scrap = Counter(hud, "Scrap", 5);
+        anim.Cash = Counter(hud, "Cash", 4);
+        anim.ClipCount = Counter(hud, "ClipCount", 3);
+        anim.LoadedAmmo = Counter(hud, "LoadedAmmo", 3);
+        anim.healthBar = Bar(hud, "HealthBar");
+        anim.shieldBar = Bar(hud, "ShieldBar");
+        anim.HudTargets = new Transform[0];
+
+        var icons = hud.AddComponent<ItemIconController>();
+        icons.iconObject = Renderer(hud, "Icon");
+        icons.iconObject.AddComponent<ItemIconUse>().controller = icons;
+        icons.objects = new System.Collections.Generic.List<GameObject>();
+        icons.items = new ItemIconController.Items[0];
+        var stats = new GameObject("StatsScreenItems");
+        stats.transform.SetParent(hud.transform, false);
+        stats.SetActive(false);
+        icons.statsScreen = stats.AddComponent<StatsScreenItemIcon>();
+        icons.statsScreen.items = new System.Collections.Generic.List<ItemIconController.Items>();
+        icons.statsScreen.noItemText = new GameObject("NoItems");
+        icons.statsScreen.noItemText.transform.SetParent(stats.transform, false);
+        icons.statsScreen.icons = new StatsScreenItemIcon.Icons[3];
+        icons.statsScreen.SelectionBoxes = new GameObject[3];
+        for (int size = 0; size < 3; size++)
+        {
+            int n = (4 + size) * (3 + size);
+            icons.statsScreen.icons[size].icons = new GameObject[n];
+            for (int i = 0; i < n; i++)
+            {
+                var slot = new GameObject("Slot" + size + "_" + i);
+                slot.transform.SetParent(stats.transform, false);
+                slot.AddComponent<Image>();
+                icons.statsScreen.icons[size].icons[i] = slot;
+            }
+            icons.statsScreen.SelectionBoxes[size] = new GameObject("Selection" + size);
+            icons.statsScreen.SelectionBoxes[size].transform.SetParent(stats.transform, false);
+        }
+        hud.SetActive(true);
+        return anim;
+    }
+
+    // A row of digits: the first digit is a quad child the counter copies.
+    static HudText Counter(GameObject hud, string name, int digits)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(hud.transform, false);
+        Renderer(go, "Digit");
+        var text = go.AddComponent<HudText>();
+        text.digits = digits;
+        return text;
+    }
+
+    static HealthScaler Bar(GameObject hud, string name)
+    {
+        var parent = new GameObject(name);
+        parent.transform.SetParent(hud.transform, false);
+        return Renderer(parent, "Cells").AddComponent<HealthScaler>();
+    }
+
+    static GameObject Renderer(GameObject parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        go.AddComponent<MeshFilter>();
+        go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+        return go;
+    }
+}
