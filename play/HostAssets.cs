@@ -11,5 +11,6 @@ public static class HostAssets
             go.AddComponent<AudioSource>().playOnAwake = false;
             go.AddComponent<AudioPoolable>().PooledSource = go.GetComponent<AudioSource>();
         });
+        Resources.HostAssets["QuickRestart"] = () => LevelRooms.Prefab("QuickRestart", go => go.AddComponent<QuickRestartController>());
     }
 }

@@ -1,4 +1,4 @@
-// The player prefab's HUD as the game's prefab holds it, built by the host from the real classes: counters, bars, item icons, item pool, consumables.
+// The player prefab's HUD as the game's prefab holds it, built by the host from the real classes: counters, bars, item icons, item pool, consumables, stat tracking.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -11,6 +11,7 @@ public static class PlayerHud
         StrafeMan_Controller.consumableController = player.AddComponent<ConsumablesController>();
         StrafeMan_Controller.itemPool = player.AddComponent<ItemsPool>();
         StrafeMan_Controller.itemPool.storeItems = new ItemsPool.StoreItems[0];
+        player.AddComponent<StatTracking>();   // the run's kill, scrap and hit counts the HUD and stats screen read
         var hud = controller.HudGameObject;
 
         hud.SetActive(false);

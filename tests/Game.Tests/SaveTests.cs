@@ -6,12 +6,13 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // A new start of the game: the engine's scene and the game's process-long statics are gone, the files stay.
+    // A new start of the game: the engine's scene and the game's process-long statics are gone, the files and assets stay.
     static class NextRun
     {
         public static void Start()
         {
             Engine.Reset();
+            HostAssets.Register();
             typeof(STRAFESave).GetField("cachedSave", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             typeof(SettingsController).GetField("m_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }

@@ -1,0 +1,68 @@
+// The end-of-run stats screen as the game's UI prefab holds it, built by the host from the real classes: XP bar, stat texts, zone pips, upgrade bars, wipe and reveal bars.
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static class EndScreens
+{
+    const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+    // Fills the stats screen's references on go (kept inactive until the menu shows it).
+    public static StatsScreenMenuController StatsScreen(GameObject go)
+    {
+        go.SetActive(false);
+        go.AddComponent<RectTransform>();
+        var s = go.AddComponent<StatsScreenMenuController>();
+        s.EventSystem = go.AddComponent<EventSystem>();
+        s.DeselectProxy = Child(go, "DeselectProxy");
+        s.PerkUnlockAnimation = new[] { Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero), Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero) };
+        foreach (var f in typeof(StatsScreenMenuController).GetFields(Fields))
+        {
+            var t = f.FieldType;
+            if (t == typeof(Text) || t == typeof(Image) || t == typeof(RectTransform)) f.SetValue(s, Child(go, f.Name).AddComponent(t));
+            else if (t == typeof(GameObject) && f.DeclaringType == typeof(StatsScreenMenuController)) f.SetValue(s, Child(go, f.Name));
+            else if (t == typeof(Transform)) f.SetValue(s, Row(go, f.Name, 5, false));
+            else if (t == typeof(Text[])) f.SetValue(s, new[] { 0, 1, 2, 3 }.Select(i => Child(go, f.Name + i).AddComponent<Text>()));
+            else if (t == typeof(Transform[])) f.SetValue(s, new[] { 0, 1, 2, 3 }.Select(i => Row(go, f.Name + i, 3, true)));
+            else if (t == typeof(AudioClip)) f.SetValue(s, AudioClip.Create(f.Name, 441, 1, 44100, false));
+        }
+        foreach (var stat in new[] { "TimeStatText", "KillsStatText", "ScrapStatText", "CreditsStatText", "KilledByStatText", "BloodSpilledStatText", "TotalDeathsStatText", "LoopStatText" })
+            Child(go, stat.Replace("Stat", "Title")).AddComponent<Text>();
+        var wipeGo = Child(go, "WipeMask");
+        wipeGo.AddComponent<RectTransform>().sizeDelta = new Vector2(1920, 1080);
+        wipeGo.AddComponent<RawImage>();
+        var wipe = wipeGo.AddComponent<WipeMask>();
+        var done = new UnityEvent();
+        done.AddListener(s.OnBloodWipeComplete);
+        typeof(WipeMask).GetField("OnCompletionValue", Fields).SetValue(wipe, done);
+        typeof(StatsScreenMenuController).GetField("WipeMaskUIEffect", Fields).SetValue(s, wipe);
+        s.FirstSelected = Child(go, "Continue");
+        return s;
+    }
+
+    // A row of n children; pips carry an image and a marker child.
+    static Transform Row(GameObject parent, string name, int n, bool pips)
+    {
+        var row = Child(parent, name);
+        for (int i = 0; i < n; i++)
+        {
+            var c = Child(row, name + "_" + i);
+            if (!pips) continue;
+            c.AddComponent<RectTransform>();
+            c.AddComponent<Image>();
+            Child(c, "Marker");
+        }
+        return row.transform;
+    }
+
+    static GameObject Child(GameObject parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    static T[] Select<T>(this int[] ix, System.Func<int, T> f) { var r = new T[ix.Length]; for (int i = 0; i < ix.Length; i++) r[i] = f(i); return r; }
+}

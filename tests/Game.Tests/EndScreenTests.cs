@@ -1,0 +1,80 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class EndScreenTests : SceneTest
+    {
+        public EndScreenTests() { NextRun.Start(); MenuPrefabs.Register(); }
+
+        static StrafeMan_Controller Died(int level, int scrap, int kills)
+        {
+            var player = PlayerRig.Build(Vector3.zero);
+            PlayerHud.Add(player);
+            var go = new GameObject("LevelGen");
+            go.SetActive(false);
+            LevelGenManager.TheLevelGenManager = go.AddComponent<LevelGenManager>();
+            LevelGenManager.TheLevelGenManager.LevelsUsed = new List<LevelUse>();
+            LevelGenManager.CurrentLevel = level;
+            LevelGenManager.CurrentMod = new ModSet();
+            Engine.RunFrames(5);
+            var man = player.GetComponent<StrafeMan_Controller>();
+            man.myEventHandler.TotalScrap.Set(scrap);
+            man.myEventHandler.TotalKills.Set(kills);
+            man.myEventHandler.DamageStat.Set(2);
+            return man;
+        }
+
+        static T Field<T>(object o, string name)
+        {
+            return (T)typeof(StatsScreenMenuController).GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(o);
+        }
+
+        [Fact]
+        public void DeathShowsTheRunsStatsTurnsScrapIntoXpAndRevealsTheMenuOnAKey()
+        {
+            Died(5, 37, 12);
+            STRAFESave.GetCachedSave().quickSave = new QuickSave { CurrentLevel = 5 };
+            var screen = EndScreens.StatsScreen(new GameObject("StatsScreen"));
+            screen.gameObject.SetActive(true);
+            Assert.Equal("12", Field<Text>(screen, "KillsStatText").text);
+            Assert.Equal("37", Field<Text>(screen, "ScrapStatText").text);
+            Assert.Contains("12", Field<Text>(screen, "AdlibbedDeathDescriptionText").text);
+            var canyon = Field<Transform[]>(screen, "ZoneLevelPipGroups")[1];
+            Assert.True(canyon.GetChild(1).GetChild(0).gameObject.activeSelf);      // level 5: the run ended on the canyon's second level
+            Assert.False(canyon.GetChild(2).gameObject.activeSelf);
+            var damage = Field<Transform>(screen, "DamageBar");
+            Assert.True(damage.GetChild(1).gameObject.activeSelf && !damage.GetChild(2).gameObject.activeSelf);
+
+            Engine.RunFrames(100);                                       // the blood wipe passes, the XP bar fills
+            Assert.Equal(-1, LivesCounter.Lives);
+            Assert.Null(STRAFESave.GetCachedSave().quickSave);           // a lost run ends its quick save
+            Assert.Equal(37 * 50f, STRAFESave.GetCachedSave().UnlockableXP);
+            Assert.False(Field<GameObject>(screen, "BaseWindow").activeSelf);   // waiting for a key
+            UnityEngine.Input.SetKey(KeyCode.Space, true);
+            Engine.RunFrames(90);
+            UnityEngine.Input.SetKey(KeyCode.Space, false);
+            Assert.True(Field<GameObject>(screen, "BaseWindow").activeSelf);
+            Assert.True(screen.EventSystem.enabled);                     // the reveal is done: the menu takes input
+        }
+
+        [Fact]
+        public void ClassicRunWithLivesLeftSpendsALifeAndReloadsTheQuickSaveInsteadOfTheStats()
+        {
+            Died(5, 37, 12);
+            LevelGenManager.CurrentMod.addMod(LevelGenManager.RunMod.StandardFPS);
+            LivesCounter.Lives = 2;
+            STRAFESave.GetCachedSave().quickSave = new QuickSave { CurrentLevel = 5, Primary = StrafeMan_Controller.primaryGun.Machinegun };
+            var screen = EndScreens.StatsScreen(new GameObject("StatsScreen"));
+            screen.gameObject.SetActive(true);
+            Engine.RunFrames(100);
+            Assert.Equal(1, LivesCounter.Lives);
+            Assert.True(LevelGenManager.LoadQuickSave);
+            Assert.Equal(StrafeMan_Controller.primaryGun.Machinegun, LevelGenManager.QuickWeapon);
+            Assert.NotNull(STRAFESave.GetCachedSave().quickSave);
+            Assert.Equal(0f, STRAFESave.GetCachedSave().UnlockableXP);    // no XP until the run is over
+        }
+    }
+}
