@@ -77,5 +77,45 @@ namespace Game.Tests
             Assert.Equal(lighting.CaveRenderSettings.AmbientSkyColor, RenderSettings.ambientSkyColor);
             Assert.Contains(music.AmbienceSources, a => a.isPlaying && a.clip.name == "BurbsAmbience 1");
         }
+
+        [Fact]
+        public void StrafegeonStartsFromItsTitleAndItsVictoryMarksItWonOpensTheSafeAndTearsTheCabinetDown()
+        {
+            Floor();
+            var player = PlayerRig.Build(Vector3.zero).GetComponent<StrafeMan_Controller>();
+            GiveHubParts(player.gameObject);
+            var level = new GameObject("LevelGen");
+            level.SetActive(false);
+            LevelGenManager.TheLevelGenManager = level.AddComponent<LevelGenManager>();
+            BuildSecretSafe(new Vector3(4f, 0.5f, 0f), out _);
+            STRAFESave.GetCachedSave().gungeonCompleted = false;
+            var title = BuildStrafegeon();
+            var fade = title.transform.root.GetComponentInChildren<GameStrafeUIHeartController>().FadeImage;
+            Engine.RunFrames(2);
+            Assert.False(player.MainAudioListener.enabled);
+            Assert.True(title.Listener.enabled);
+            Assert.Equal(GameManager.StrafegeonState.MAIN_MENU, GameManager.Instance.CurrentState);
+
+            UnityEngine.Input.SetButton("Shoot", true);
+            Engine.RunFrames(1);
+            UnityEngine.Input.SetButton("Shoot", false);
+            Assert.Equal(GameManager.StrafegeonState.GAMEPLAY, GameManager.Instance.CurrentState);
+            Engine.RunFrames(40);
+            Assert.Equal(0f, title.TitleScreen.color.a, 2);
+            Assert.Equal(0f, fade.color.a, 2);
+
+            title.DoVictory();
+            Engine.RunFrames(5 * 60);
+            Assert.Equal(GameManager.StrafegeonState.GAME_OVER, GameManager.Instance.CurrentState);
+            Assert.Equal(Color.white, title.VictoryImage[1].color);
+            Assert.True(STRAFESave.GetCachedSave().gungeonCompleted);
+            Engine.RunFrames(5 * 60);
+            Assert.True(title == null);
+            Assert.True(StrafegeonTitleController.DestroyGungeon);
+            Assert.Null(GameObject.Find("_Lights"));
+            Assert.True(player.MainAudioListener.enabled);
+            Assert.Equal(1, LevelGenManager.TheLevelGenManager.SecretsFoundThisLevel);
+            Assert.NotEmpty(Object.FindObjectsOfType<Credits>());
+        }
     }
 }
