@@ -90,6 +90,27 @@ public static class EnemyPrefabs
         return bt;
     }
 
+    // A hit box of the enemy's body: a child with a box collider and its own health that passes damage to the body.
+    public static BodyPartHealth BodyPart(GameObject enemy, string id, Vector3 local, float size = 0.4f)
+    {
+        var go = new GameObject(id) { layer = enemy.layer };
+        go.transform.SetParent(enemy.transform, false);
+        go.transform.localPosition = local;
+        go.AddComponent<BoxCollider>().size = Vector3.one * size;
+        var part = go.AddComponent<BodyPartHealth>();
+        part.bodyPartID = id;
+        return part;
+    }
+
+    // The gibs a body holds inactive under it, let go when it dies.
+    public static GameObject Gibs(GameObject enemy)
+    {
+        var gibs = new GameObject("Gibs");
+        gibs.transform.SetParent(enemy.transform, false);
+        gibs.SetActive(false);
+        return gibs;
+    }
+
     // The boss room: the boss (health = sum of its cogs, each cog a body part with its selective damager and spinner),
     // its shield, the breakables of each stage, the ceiling panels, the door and the scene's lighting, music and overheat lights.
     public static BossController BossArena(float cogHealth = 100f, int cogs = 2, int panels = 12)

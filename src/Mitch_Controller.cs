@@ -198,10 +198,6 @@ public class Mitch_Controller : Enemy_Controller, ISpawnable
 						
 						resistDamageParticle = true;
 					}
-					else
-					{
-						base.PlayBulletHit(hit,prefab);
-					}
 				}
 				
 				// On the chest, only hits in front of a plane set 0.3 behind the body part count
@@ -218,10 +214,6 @@ public class Mitch_Controller : Enemy_Controller, ISpawnable
 							
 							resistDamageParticle = true;
 						}
-						else
-						{
-							base.PlayBulletHit(hit,prefab);
-						}
 					}
 				}
 				if(bodyPart.bodyPartID == "Arm1")
@@ -233,10 +225,6 @@ public class Mitch_Controller : Enemy_Controller, ISpawnable
 						
 						resistDamageParticle = true;
 					}
-					else
-					{
-						base.PlayBulletHit(hit,prefab);
-					}
 				}
 				if(bodyPart.bodyPartID == "Arm2")
 				{
@@ -246,10 +234,6 @@ public class Mitch_Controller : Enemy_Controller, ISpawnable
 						base.PlayBulletHit(hit,sparksForArmor);
 						
 						resistDamageParticle = true;
-					}
-					else
-					{
-						base.PlayBulletHit(hit,prefab);
 					}
 				}
 				if(bodyPart.bodyPartID == "LegR")
@@ -261,10 +245,6 @@ public class Mitch_Controller : Enemy_Controller, ISpawnable
 						
 						resistDamageParticle = true;
 					}
-					else
-					{
-						base.PlayBulletHit(hit,prefab);
-					}
 				}
 				if(bodyPart.bodyPartID == "LegL")
 				{
@@ -274,14 +254,9 @@ public class Mitch_Controller : Enemy_Controller, ISpawnable
 						base.PlayBulletHit(hit,sparksForArmor);
 						resistDamageParticle = true;
 					}
-					else
-					{
-						base.PlayBulletHit(hit,prefab);
-					}
 				}
 				
-				// Parts that played the normal prefab above reach this point too, so the normal
-				// impact plays twice for them.
+				// Parts without armour show the normal impact once, here.
 				if(!resistDamageParticle)
 				{
 					base.PlayBulletHit(hit,prefab);

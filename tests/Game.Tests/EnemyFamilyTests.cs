@@ -49,5 +49,78 @@ namespace Game.Tests
             Assert.InRange(Vector3.Angle(bullet.transform.forward, player.transform.position + Vector3.up - bullet.transform.position), 0f, 10f);
             Assert.True(soldier.MuzzleFlash.activeSelf);
         }
+
+        static int Count(string name) => Engine.AllObjects.OfType<GameObject>().Count(g => g.name == name);
+
+        [Fact]
+        public void MitchSparksOnArmouredPartsAndBleedsOnceOnBareOnes()
+        {
+            EnemyTests.Player();
+            var go = EnemyPrefabs.Build(typeof(Mitch_Controller), new Vector3(0, 0, 0));
+            var mitch = go.GetComponent<Mitch_Controller>();
+            mitch.ArmorPieces = new GameObject[6];
+            mitch.ArmorPieces[0] = new GameObject("Helmet");
+            mitch.sparksForArmor = PlayerRig.Placeholder("Sparks", 0);
+            mitch.bodyshotblood = PlayerRig.Placeholder("Blood", 0);
+            var head = EnemyPrefabs.BodyPart(go, "Head", new Vector3(0, 2.2f, 0)).transform;
+            var arm = EnemyPrefabs.BodyPart(go, "Arm1", new Vector3(0, 1.5f, 0.7f)).transform;
+            go.SetActive(true);
+            Engine.RunFrames(2);
+
+            foreach (var part in new[] { head, arm })
+            {
+                Physics.Raycast(part.position + Vector3.up * 5, Vector3.down, out var hit);   // shot from above
+                mitch.bulletHit(hit);
+            }
+            Assert.Equal(1, Count("Sparks(Clone)"));
+            Assert.Equal(1, Count("Blood(Clone)"));
+        }
+
+        [Fact]
+        public void BioZombieFakesDeathTwiceThenDiesLettingItsGibsGo()
+        {
+            var player = EnemyTests.Player();
+            var go = EnemyPrefabs.Build(typeof(BioZombie_Controller), new Vector3(0, 0, -20), 50f);
+            var zombie = go.GetComponent<BioZombie_Controller>();
+            var gibs = zombie.Gibs = EnemyPrefabs.Gibs(go);
+            zombie.rocketBodyHit = PlayerRig.Placeholder("Splat", 0);
+            go.SetActive(true);
+            Engine.RunFrames(2);
+            var health = HealthHandler.getHandler(go);
+            for (int i = 0; i < 2; i++)
+            {
+                health.sendDamage(player, health, "Bullet", 80f);
+                Engine.RunFrames(2);
+                Assert.Equal(50f, health.health);
+                Assert.Equal(29, go.layer);                      // lying still, out of the enemy layer
+                zombie.AE_ResetBool("performFakeDeath");         // the get-up animation ends the act
+                Engine.RunFrames(2);
+            }
+            health.sendDamage(player, health, "Bullet", 80f);
+            Engine.RunFrames(2);
+            Assert.True(go == null);
+            Assert.True(gibs.activeSelf);
+            Assert.Null(gibs.transform.parent);
+        }
+
+        [Fact]
+        public void KilledJobyCountsInTheSaveAndShowsTheAchievementNotice()
+        {
+            var player = EnemyTests.Player();
+            var notice = SaveTests.AddInstallingNotice();
+            var go = EnemyPrefabs.Build(typeof(Joby_Controller), new Vector3(0, 0, -20));
+            var gibs = go.GetComponent<Joby_Controller>().gibs = EnemyPrefabs.Gibs(go);
+            go.AddComponent<BehaviorTree>();
+            go.SetActive(true);
+            Engine.RunFrames(2);
+            STRAFESave.GetCachedSave().JobiesKilled = 9;
+            var health = HealthHandler.getHandler(go);
+            health.sendDamage(player, health, "Bullet", 200f);
+            Engine.RunFrames(2);
+            Assert.True(go == null);
+            Assert.True(gibs.activeSelf);
+            Assert.Equal(10, STRAFESave.GetCachedSave().JobiesKilled);
+            Assert.EndsWith("10/50", notice.MyText.text);       // the notice shows each tenth kill
+        }
     }
 }
