@@ -90,6 +90,47 @@ public static class EnemyPrefabs
         return bt;
     }
 
+    // The acid wretch: its rig (base, roll, head and butt with its collider), the gibs, its lob and tri-shot bullets and the butt puff.
+    public static GameObject AcidWretch(Vector3 position)
+    {
+        var go = Build(typeof(AcidWretch_Controller), position);
+        var aw = go.GetComponent<AcidWretch_Controller>();
+        var rig = SetField(aw, "BaseRig", Child(go.transform, "BaseRig", Vector3.zero));
+        aw.Roll = Child(rig, "Roll", Vector3.zero);
+        aw.Head = Child(aw.Roll, "Head", new Vector3(0, 0.5f, 1f));
+        aw.Butt = Child(aw.Roll, "Butt", new Vector3(0, 0, -1f));
+        aw.Butt.gameObject.AddComponent<SphereCollider>();
+        aw.gibs = PlayerRig.Placeholder("AcidWretchGibs", 2);
+        aw.SplashBullet = Prefab("AcidSplash", typeof(SphereCollider));
+        aw.TriBullet = Prefab("AcidTriBullet", typeof(SphereCollider));
+        aw.ButtPuff = PlayerRig.Placeholder("ButtPuff", 0);
+        aw.TriSiblingBulletAngle = 10f;
+        aw.FlyingSound = aw.ShootingSound = aw.GotHitSound = aw.DieSound = Silence;
+        return go;
+    }
+
+    // A blood bag: a rolling ball (rigidbody, sphere collider) pathed by forces, with its events, health and burst gibs.
+    public static GameObject BloodBag(Vector3 position, int vision = 5)
+    {
+        var go = new GameObject("BloodBag") { layer = 14 };
+        go.SetActive(false);
+        go.transform.position = position;
+        go.AddComponent<SphereCollider>().radius = 0.5f;
+        go.AddComponent<Rigidbody>();
+        go.AddComponent<Animator>();
+        go.AddComponent<Enemy_EventHandler>();
+        var hh = go.AddComponent<HealthHandler>();
+        hh.health = hh.MaxHealth = 20f;
+        go.AddComponent<Seeker>();
+        go.AddComponent<RigidBody_Pather>();
+        var bag = go.AddComponent<BloodBag_Controller>();
+        bag.minSize = bag.maxSize = 1f;
+        bag.minForce = bag.maxForce = 20f;
+        bag.visionDistance = vision;
+        bag.gibSpawn = new[] { PlayerRig.Placeholder("BloodBagGibs", 0) };
+        return go;
+    }
+
     // A hit box of the enemy's body: a child with a box collider and its own health that passes damage to the body.
     public static BodyPartHealth BodyPart(GameObject enemy, string id, Vector3 local, float size = 0.4f)
     {
@@ -172,6 +213,22 @@ public static class EnemyPrefabs
 
     // A reference to a tree variable by name, as the designer stores it; the tree binds it when it starts.
     static SharedTransform Shared(SharedTransform v) { return new SharedTransform { Name = v.Name, IsShared = true }; }
+
+    public static readonly AudioClip Silence = AudioClip.Create("silence", 441, 1, 44100, false);
+
+    static Transform Child(Transform parent, string name, Vector3 local)
+    {
+        var t = new GameObject(name).transform;
+        t.SetParent(parent, false);
+        t.localPosition = local;
+        return t;
+    }
+
+    static T SetField<T>(object target, string field, T value)
+    {
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+        return value;
+    }
 
     static GameObject Prefab(string name, params Type[] components)
     {

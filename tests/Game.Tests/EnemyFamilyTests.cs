@@ -122,5 +122,50 @@ namespace Game.Tests
             Assert.Equal(10, STRAFESave.GetCachedSave().JobiesKilled);
             Assert.EndsWith("10/50", notice.MyText.text);       // the notice shows each tenth kill
         }
+
+        [Fact]
+        public void AcidWretchFiresThreeAcidBulletsShrugsOffOrangeAndBurstsIntoGibs()
+        {
+            var player = EnemyTests.Player();
+            var go = EnemyPrefabs.AcidWretch(new Vector3(0, 6, 0));
+            var wretch = go.GetComponent<AcidWretch_Controller>();
+            go.SetActive(true);
+            Engine.RunFrames(2);
+
+            wretch.StartDirectAttack();
+            wretch.FireOffDirectAttack();
+            wretch.EndAttack();
+            Assert.Equal(3, Count("AcidTriBullet(Clone)"));
+            var middle = Engine.AllObjects.OfType<GameObject>().First(g => g.name == "AcidTriBullet(Clone)").transform;
+            var toPlayer = player.transform.position - go.transform.position;
+            Assert.InRange(Vector3.Angle(new Vector3(middle.forward.x, 0, middle.forward.z), new Vector3(toPlayer.x, 0, toPlayer.z)), 0f, 1f);
+
+            var health = HealthHandler.getHandler(go);
+            health.sendDamage(player, health, "Orange", 50f);
+            Assert.Equal(100f, health.health);
+            health.sendDamage(player, health, "Bullet", 150f);
+            Engine.RunFrames(2);
+            Assert.True(go == null);
+            Assert.Equal(1, Count("AcidWretchGibs(Clone)"));
+        }
+
+        [Fact]
+        public void BloodBagWakesNearThePlayerAndItsBurstPopsItsNeighbour()
+        {
+            var player = EnemyTests.Player();
+            var near = EnemyPrefabs.BloodBag(new Vector3(0, 0.5f, 7));
+            var a = EnemyPrefabs.BloodBag(new Vector3(0, 0.5f, -10));
+            var b = EnemyPrefabs.BloodBag(new Vector3(1.5f, 0.5f, -10));
+            foreach (var g in new[] { near, a, b }) g.SetActive(true);
+            Engine.RunFrames(5);
+            Assert.True(near.GetComponent<BloodBag_Controller>().woken);
+            Assert.False(a.GetComponent<BloodBag_Controller>().woken);
+
+            var health = HealthHandler.getHandler(a);
+            health.sendDamage(player, health, "Bullet", 50f);
+            Engine.RunFrames(30);
+            Assert.True(a == null && b == null);
+            Assert.Equal(2, Count("BloodBagGibs(Clone)"));
+        }
     }
 }
