@@ -49,6 +49,7 @@ public static class EnemyPrefabs
             ec.SeekSpeeds = new[] { 3f, 6f, 6f };
             ec.SeekAnimatorTriggerNames = new[] { "Walk", "Run", "Run" };
             ec.ControlVectorAlwaysForwards = false;   // the seek drives the control vector
+            ec.fovReferenceTransform = Child(go.transform, "Eyes", new Vector3(0, 1f, 0.6f));   // in front of its own body
         }
         return go;
     }
@@ -128,6 +129,21 @@ public static class EnemyPrefabs
         bag.minForce = bag.maxForce = 20f;
         bag.visionDistance = vision;
         bag.gibSpawn = new[] { PlayerRig.Placeholder("BloodBagGibs", 0) };
+        return go;
+    }
+
+    // A glutton (either kind): its weapons (one is picked at start), its head, melee sounds and run/walk speeds.
+    public static GameObject Glutton(Type controller, Vector3 position)
+    {
+        var go = Build(controller, position);
+        var g = go.GetComponent<Enemy_Controller>();
+        var weapons = (System.Collections.Generic.List<GameObject>)g.GetType().GetField("gluttonWeapons").GetValue(g);
+        for (int i = 0; i < 2; i++) weapons.Add(Child(go.transform, "Cleaver" + i, new Vector3(0.5f, 1f, 0.3f)).gameObject);
+        BodyPart(go, "Head", new Vector3(0, 2.2f, 0));
+        g.GetType().GetField("meleeSounds").SetValue(g, new[] { Silence });
+        g.Hurt_Small = new System.Collections.Generic.List<AudioClip> { Silence }; g.Hurt_Large = g.Hurt_Small;
+        g.RunSpeed = 0.3f; g.WalkSpeed = 0.1f;
+        g.ControlVectorAlwaysForwards = true;   // runs forwards, turned along its path
         return go;
     }
 

@@ -201,6 +201,7 @@ public class Glutton_Controller : Enemy_Controller, ISpawnable {
 		// drives it so the arc uses fixed steps.
 		if (!superHackFixedUpdate) {
 			base.FixedUpdate ();
+			EnemyMovement ();
 		}
 
 		if (dead) {
@@ -357,6 +358,7 @@ public class Glutton_Controller : Enemy_Controller, ISpawnable {
 
 		if (superHackFixedUpdate) {
 			base.FixedUpdate ();
+			EnemyMovement ();
 		}
 
 		// Jump phases: wait for lift-off time, track height to flag Falling, then stop the

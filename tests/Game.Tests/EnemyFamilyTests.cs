@@ -167,5 +167,30 @@ namespace Game.Tests
             Assert.True(a == null && b == null);
             Assert.Equal(2, Count("BloodBagGibs(Clone)"));
         }
+
+        [Fact]
+        public void GluttonWithOneOfItsWeaponsSeesSeeksAndHacksThePlayerAndDiesByItsHead()
+        {
+            var player = EnemyTests.Player();
+            EnemyPrefabs.Loot();
+            var go = EnemyPrefabs.Glutton(typeof(Glutton_Controller), new Vector3(0, 0, 6));
+            var glutton = go.GetComponent<Glutton_Controller>();
+            glutton.scrapAmount = 1;
+            go.SetActive(true);
+            Engine.RunFrames(2);
+            Assert.Equal(1, glutton.gluttonWeapons.Count(w => w.activeSelf));
+
+            var playerHealth = HealthHandler.getHandler(player);
+            float before = playerHealth.health;
+            for (int k = 0; k < 300 && playerHealth.health == before; k++) Engine.RunFrames(1);
+            Assert.InRange(Vector3.Distance(go.transform.position, player.transform.position), 0f, 3.5f);
+            Assert.Equal(before - 20f, playerHealth.health);   // the swing lands as it ends
+
+            var head = go.GetComponentsInChildren<BodyPartHealth>().Single(p => p.bodyPartID == "Head");
+            head.sendDamage(player, head, "Bullet", 500f);
+            Engine.RunFrames(2);
+            Assert.True(glutton.isDead);
+            Assert.Equal(1, Count("scrapfab(Clone)"));
+        }
     }
 }
