@@ -137,13 +137,17 @@ public static class EnemyPrefabs
     {
         var go = Build(controller, position);
         var g = go.GetComponent<Enemy_Controller>();
-        var weapons = (System.Collections.Generic.List<GameObject>)g.GetType().GetField("gluttonWeapons").GetValue(g);
+        var weapons = new System.Collections.Generic.List<GameObject>();
         for (int i = 0; i < 2; i++) weapons.Add(Child(go.transform, "Cleaver" + i, new Vector3(0.5f, 1f, 0.3f)).gameObject);
-        BodyPart(go, "Head", new Vector3(0, 2.2f, 0));
-        g.GetType().GetField("meleeSounds").SetValue(g, new[] { Silence });
+        var field = g.GetType().GetField("gluttonWeapons");
+        field.SetValue(g, field.FieldType.IsArray ? (object)weapons.ToArray() : weapons);
+        var head = BodyPart(go, "Head", new Vector3(0, 2.2f, 0));
+        var glutton2 = g as Glutton2_Controller;
+        if (glutton2 != null) { glutton2.Head = head; glutton2.NormalFootsteps = new[] { Silence }; }
+        g.GetType().GetField("meleeSounds")?.SetValue(g, new[] { Silence });
         g.Hurt_Small = new System.Collections.Generic.List<AudioClip> { Silence }; g.Hurt_Large = g.Hurt_Small;
         g.RunSpeed = 0.3f; g.WalkSpeed = 0.1f;
-        g.ControlVectorAlwaysForwards = true;   // runs forwards, turned along its path
+        g.ControlVectorAlwaysForwards = glutton2 == null;   // the old glutton runs forwards, turned along its path
         return go;
     }
 

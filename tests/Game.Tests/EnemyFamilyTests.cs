@@ -192,5 +192,26 @@ namespace Game.Tests
             Assert.True(glutton.isDead);
             Assert.Equal(1, Count("scrapfab(Clone)"));
         }
+
+        [Fact]
+        public void Glutton2HeardComesToThePlayerHitsHimAndDiesByItsHead()
+        {
+            var player = EnemyTests.Player();
+            var go = EnemyPrefabs.Glutton(typeof(Glutton2_Controller), new Vector3(0, 0, 0));
+            var glutton = go.GetComponent<Glutton2_Controller>();
+            EnemyPrefabs.MeleeTree(go);
+            go.SetActive(true);
+            Engine.RunFrames(2);
+            Assert.Equal(1, glutton.gluttonWeapons.Count(w => w.activeSelf));
+
+            glutton.sendAudioAggro(1f);
+            Engine.RunFrames(400);
+            Assert.InRange(Vector3.Distance(go.transform.position, player.transform.position), 0f, 3f);
+            Assert.True(glutton.CurrentlyMeleeAttacking);
+
+            glutton.Head.sendDamage(player, glutton.Head, "Bullet", 500f);
+            Engine.RunFrames(2);
+            Assert.True(glutton.isDead);
+        }
     }
 }
