@@ -151,6 +151,19 @@ public static class EnemyPrefabs
         return go;
     }
 
+    // The turret buddy prefab: a rigidbody thrown from the player's muzzle, its pickup switched off and its two screens lit.
+    public static GameObject TurretBuddy()
+    {
+        return LevelRooms.Prefab("TurretBuddy", go =>
+        {
+            go.AddComponent<BoxCollider>().size = Vector3.one * 0.4f;
+            go.AddComponent<Rigidbody>();
+            go.AddComponent<InventoryItem>().enabled = false;
+            var bud = go.AddComponent<TurretBuddyController>();
+            bud.screens = new[] { Child(go.transform, "Screen0", Vector3.up * 0.2f).gameObject, Child(go.transform, "Screen1", Vector3.up * 0.3f).gameObject };
+        });
+    }
+
     // A hit box of the enemy's body: a child with a box collider and its own health that passes damage to the body.
     public static BodyPartHealth BodyPart(GameObject enemy, string id, Vector3 local, float size = 0.4f)
     {
