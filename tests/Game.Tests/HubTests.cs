@@ -1,0 +1,121 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static MiniGameScenes;
+
+namespace Game.Tests
+{
+    using Object = UnityEngine.Object;
+
+    public class HubTests : SceneTest
+    {
+        static void Floor()
+        {
+            var floor = new GameObject("Floor");
+            floor.AddComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
+            floor.transform.position = new Vector3(0f, -0.5f, 0f);
+        }
+
+        [Fact]
+        public void AWonSecretOpensTheSafeWhichSpitsCreditsAndAPowerupForThePlayer()
+        {
+            Floor();
+            var player = PlayerRig.Build(Vector3.zero);
+            var safe = BuildSecretSafe(new Vector3(4f, 0.5f, 0f), out var powerups);
+            Engine.RunFrames(10);
+            int before = player.GetComponent<vp_SimpleInventory>().GetItemStatus("Credit").Have;
+
+            ArcadeSafeOpen.SecretWon();
+            Engine.RunFrames(2 * 60);
+            Assert.Empty(Object.FindObjectsOfType<Credits>());
+            Engine.RunFrames(3 * 60);
+            Assert.NotEmpty(Object.FindObjectsOfType<Credits>());
+            Engine.RunFrames(6 * 60);
+
+            Assert.Empty(Object.FindObjectsOfType<Credits>());
+            Assert.Equal(before + safe.numberOfCredits * 5, player.GetComponent<vp_SimpleInventory>().GetItemStatus("Credit").Have);
+            var popped = Object.FindObjectsOfType<Rigidbody>().Where(r => r.name.StartsWith("Powerup")).ToList();
+            Assert.Single(popped);
+            Assert.Contains(powerups.Take(3), p => popped[0].name == p.name + "(Clone)");
+        }
+
+        [Fact]
+        public void WalkingIntoTheTeleporterStartsTheLevelAtItsTubeWithTheHeldGunInTheZonesLookAndSound()
+        {
+            Floor();
+            var player = PlayerRig.Build(Vector3.zero);
+            GiveHubParts(player);
+            var music = BuildMusicController();
+            var lighting = BuildLighting();
+            var zoneThings = new[] { Go("IcarusSign"), Go("CanyonSign"), Go("CaveSign"), Go("ComplexSign") };
+            foreach (var g in zoneThings) g.SetActive(false);
+            new GameObject("ZoneEnabler").AddComponent<ZoneEnabler>().ObjectToEnable = zoneThings;
+            var level = new GameObject("LevelGen");
+            level.SetActive(false);
+            LevelGenManager.TheLevelGenManager = level.AddComponent<LevelGenManager>();
+            var tube = Go("3-1");
+            tube.transform.position = new Vector3(40f, 0f, 0f);
+            tube.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+            var teleporter = BuildTeleporter(new Vector3(0f, 1f, 3f));
+            PlayerRig.Arm(player, PlayerRig.Guns[0][0]);
+            Assert.True(zoneThings[0].activeSelf && !zoneThings[1].activeSelf);
+
+            UnityEngine.Input.SetAxis("Vertical", 1f);
+            for (int i = 0; i < 60 && !teleporter.teleported; i++) Engine.RunFrames(1);
+            UnityEngine.Input.SetAxis("Vertical", 0f);
+            Engine.RunFrames(5);
+
+            Assert.True(teleporter.teleported);
+            var man = player.GetComponent<StrafeMan_Controller>();
+            Assert.InRange(player.transform.position.x, 40f, 41f);
+            Assert.Equal(StrafeMan_Controller.primaryGun.Shotgun, man.PrimaryWeapon);
+            Assert.True(man.OnlySTRAFEing);
+            Assert.True(man.myCamera.mainCamera.fieldOfView > SettingsController.FieldOfView + 10f);
+            Engine.RunFrames(120);
+            Assert.Equal(SettingsController.FieldOfView, man.myCamera.mainCamera.fieldOfView, 1);
+            Assert.Equal(90f, man.myCamera.Angle.y, 0);
+            Assert.Equal(lighting.CaveRenderSettings.AmbientSkyColor, RenderSettings.ambientSkyColor);
+            Assert.Contains(music.AmbienceSources, a => a.isPlaying && a.clip.name == "BurbsAmbience 1");
+        }
+
+        [Fact]
+        public void StrafegeonStartsFromItsTitleAndItsVictoryMarksItWonOpensTheSafeAndTearsTheCabinetDown()
+        {
+            Floor();
+            var player = PlayerRig.Build(Vector3.zero).GetComponent<StrafeMan_Controller>();
+            GiveHubParts(player.gameObject);
+            var level = new GameObject("LevelGen");
+            level.SetActive(false);
+            LevelGenManager.TheLevelGenManager = level.AddComponent<LevelGenManager>();
+            BuildSecretSafe(new Vector3(4f, 0.5f, 0f), out _);
+            STRAFESave.GetCachedSave().gungeonCompleted = false;
+            var title = BuildStrafegeon();
+            var fade = title.transform.root.GetComponentInChildren<GameStrafeUIHeartController>().FadeImage;
+            Engine.RunFrames(2);
+            Assert.False(player.MainAudioListener.enabled);
+            Assert.True(title.Listener.enabled);
+            Assert.Equal(GameManager.StrafegeonState.MAIN_MENU, GameManager.Instance.CurrentState);
+
+            UnityEngine.Input.SetButton("Shoot", true);
+            Engine.RunFrames(1);
+            UnityEngine.Input.SetButton("Shoot", false);
+            Assert.Equal(GameManager.StrafegeonState.GAMEPLAY, GameManager.Instance.CurrentState);
+            Engine.RunFrames(40);
+            Assert.Equal(0f, title.TitleScreen.color.a, 2);
+            Assert.Equal(0f, fade.color.a, 2);
+
+            title.DoVictory();
+            Engine.RunFrames(5 * 60);
+            Assert.Equal(GameManager.StrafegeonState.GAME_OVER, GameManager.Instance.CurrentState);
+            Assert.Equal(Color.white, title.VictoryImage[1].color);
+            Assert.True(STRAFESave.GetCachedSave().gungeonCompleted);
+            Engine.RunFrames(5 * 60);
+            Assert.True(title == null);
+            Assert.True(StrafegeonTitleController.DestroyGungeon);
+            Assert.Null(GameObject.Find("_Lights"));
+            Assert.True(player.MainAudioListener.enabled);
+            Assert.Equal(1, LevelGenManager.TheLevelGenManager.SecretsFoundThisLevel);
+            Assert.NotEmpty(Object.FindObjectsOfType<Credits>());
+        }
+    }
+}
