@@ -76,5 +76,43 @@ namespace Game.Tests
             Assert.NotNull(STRAFESave.GetCachedSave().quickSave);
             Assert.Equal(0f, STRAFESave.GetCachedSave().UnlockableXP);    // no XP until the run is over
         }
+
+        [Fact]
+        public void CreditsLowerTheBlockerThenScrollToTheirEndFasterWhileAKeyIsHeld()
+        {
+            var text = new GameObject("Credits").AddComponent<Text>();
+            text.gameObject.SetActive(false);
+            text.rectTransform.sizeDelta = new Vector2(1200, 100);
+            var credits = text.gameObject.AddComponent<CreditsScreen>();
+            credits.CreditsText = new[]
+            {
+                new CreditsScreen.CreditsInfo { Type = CreditsScreen.TextType.SectionTitle, Text = "PROGRAMMING", EmptyLines = 1 },
+                new CreditsScreen.CreditsInfo { Type = CreditsScreen.TextType.Name, Text = "A. Coder" },
+            };
+            credits.Blocker = new GameObject("Blocker").transform;
+            credits.AsciiArt = new GameObject("Ascii").transform;
+            credits.TimeToCompleteBlocker = 0.8f;
+            credits.DelayAfterUnblocking = 0f;
+            credits.TextScrollSpeed = 20f;
+            var blocker = credits.Blocker.gameObject;
+            text.gameObject.SetActive(true);
+            Engine.RunFrames(1);
+            Assert.Equal("<size=56><b>PROGRAMMING</b></size>\n\nA. Coder\n", text.text);
+            float end = text.preferredHeight + 89f;
+
+            Engine.RunSeconds(0.5f);
+            Assert.InRange(blocker.transform.position.y, -16.9f, -8.3f);   // eight steps of 2.8, one each 0.1 s
+            Engine.RunSeconds(0.5f);
+            Assert.True(blocker == null);
+            float y = text.transform.localPosition.y;
+            Engine.RunSeconds(1f);
+            float slow = text.transform.localPosition.y - y;
+            Assert.Equal(20f, slow, 0);
+            Assert.Equal(text.transform.localPosition.y, credits.AsciiArt.position.y, 3);   // the art scrolls with the text
+            UnityEngine.Input.SetKey(KeyCode.Space, true);
+            Engine.RunSeconds(end / 160f + 0.5f);
+            UnityEngine.Input.SetKey(KeyCode.Space, false);
+            Assert.Equal(end, text.transform.localPosition.y, 3);          // stopped at the end
+        }
     }
 }
