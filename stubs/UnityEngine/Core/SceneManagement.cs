@@ -123,6 +123,7 @@ namespace UnityEngine.SceneManagement
         internal static void Reset()
         {
             s_Loaded.Clear(); s_Pending.Clear(); s_PendingOps.Clear(); s_Active = 0;
+            BuildScenes.Clear(); SceneBuilders.Clear();
             sceneLoaded = null; sceneUnloaded = null; activeSceneChanged = null;
         }
     }
