@@ -17,9 +17,9 @@ public static class MenuPrefabs
         Asset("UI/EventSystem", go => { go.AddComponent<EventSystem>(); go.AddComponent<StandaloneInputModule>(); });
         Asset("UI/PauseMenu", PauseMenu);
         Asset("UI/FullOptionsMenu", FullOptions);
-        Asset("UI/DOSSCreen", go => Screen<DOSScreenMenuController>(go, "DOSHeader", true));
+        Asset("UI/DOSSCreen", DosScreen.Build);
         Asset("UI/StatsScreen", go => Screen<StatsScreenMenuController>(go, "Continue"));
-        Asset("UI/MurderzoneDeathScreen", go => Screen<MurderzoneEndScreenController>(go, "Continue"));
+        Asset("UI/MurderzoneDeathScreen", go => Screen<MurderzoneEndScreenController>(go, "Continue", true));   // saved active: its OnEnable on being copied sets Self, which the DOS screen reads
         Asset("UI/MurderzoneVictoryScreen", go => Screen<MurderzoneVictoryScreen>(go, "Continue").MyAnimator = Child(go, "Animator").AddComponent<NickAnimator>());
         Asset("UI/GH_Inventory", go => Screen<GHInventoryScreen>(go, "Item", true));
         Asset("UI/Drawer Console", go => { });

@@ -14,7 +14,7 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         [Serializable]
-        internal sealed class PersistentCall { [SerializeField] internal Object m_Target; [SerializeField] internal string m_MethodName; }
+        internal sealed class PersistentCall { [SerializeField] internal Object m_Target; [SerializeField] internal string m_MethodName; [SerializeField] internal object m_Argument; }
 
         [SerializeField] private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
         private readonly List<Delegate> m_Calls = new List<Delegate>();
@@ -24,19 +24,21 @@ namespace UnityEngine.Events
         public string GetPersistentMethodName(int index) { return m_PersistentCalls[index].m_MethodName; }
         public void RemoveAllListeners() { m_Calls.Clear(); }
 
-        internal void AddPersistent(Delegate call)
+        internal void AddPersistent(Delegate call, object argument = null)
         {
             var target = call.Target as Object;
             if (target == null) throw new ArgumentException("Could not register callback " + call.Method.Name + ": its target is not a UnityEngine.Object");
-            m_PersistentCalls.Add(new PersistentCall { m_Target = target, m_MethodName = call.Method.Name });
+            m_PersistentCalls.Add(new PersistentCall { m_Target = target, m_MethodName = call.Method.Name, m_Argument = argument });
         }
 
         // Persistent listeners run first, on targets still alive, then the runtime ones.
         protected void InvokePersistent(object[] args)
         {
+            var eventArgs = args;
             foreach (var p in m_PersistentCalls.ToArray())
             {
                 if (p.m_Target == null) continue;
+                args = p.m_Argument != null ? new[] { p.m_Argument } : eventArgs;   // a call with its argument fixed in the scene data
                 var m = p.m_Target.GetType().GetMethod(p.m_MethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Array.ConvertAll(args, a => a.GetType()), null)
                         ?? p.m_Target.GetType().GetMethod(p.m_MethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
                 if (m != null) m.Invoke(p.m_Target, m.GetParameters().Length == 0 ? null : args);
@@ -76,5 +78,6 @@ namespace UnityEditor.Events
     {
         public static void AddPersistentListener(UnityEngine.Events.UnityEvent unityEvent, UnityEngine.Events.UnityAction call) { unityEvent.AddPersistent(call); }
         public static void AddPersistentListener<T0>(UnityEngine.Events.UnityEvent<T0> unityEvent, UnityEngine.Events.UnityAction<T0> call) { unityEvent.AddPersistent(call); }
+        public static void AddIntPersistentListener(UnityEngine.Events.UnityEventBase unityEvent, UnityEngine.Events.UnityAction<int> call, int argument) { unityEvent.AddPersistent(call, argument); }
     }
 }
