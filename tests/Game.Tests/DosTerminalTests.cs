@@ -31,6 +31,11 @@ namespace Game.Tests
             Engine.RunFrames(5);
         }
 
+        static void Erase(int letters)
+        {
+            for (int i = 0; i < letters; i++) { UnityEngine.Input.TypeText("\b"); Engine.RunFrames(1); }
+        }
+
         static string[] Answers(CommandLineText line) { return line.lines.Select(l => l.GetComponentsInChildren<Text>(true).Last().text).ToArray(); }
 
         [Fact]
@@ -44,6 +49,39 @@ namespace Game.Tests
             Engine.RunFrames(60);
             Assert.True(dos.SpeedZoneController.gameObject.activeInHierarchy);
             Assert.False(line.gameObject.activeInHierarchy);
+        }
+    
+        // The password counts only right after LOGIN's prompt (then AllowDebug runs); a wrong one is refused, an unknown
+        // command is named back, and a mini game answers "locked" until its save counter reaches 3.
+        [Fact]
+        public void PasswordAllowsDebugOnlyAfterThePromptAndMiniGamesStayLockedUntilUnlocked()
+        {
+            STRAFESave.GetCachedSave().DOSUnlocks[3] = 3;       // the mine game's packets all found
+            var line = OpenTerminal();
+            Type("910727");                                     // no prompt: nothing answers and the text stays typed
+            Assert.Empty(line.lines);
+            Assert.Equal("910727", line.text.text);
+            Erase(6);
+            Type("login");
+            Type("123");
+            Type("910727");                                     // the wrong password ended the prompt
+            Erase(6);
+            Type("dir");
+            Assert.Equal(new[] { "LOGIN", "ENTER PASSWORD:", "123", "INCORRECT LOGIN", "DIR", "0454: \"DIR\"" }, Answers(line).Take(6));
+            Assert.False(Input.AllowDebug);
+
+            Type("LOGIN");
+            Type("910727");
+            Assert.Contains("ACCESS GRANTED", Answers(line));
+            Assert.True(Input.AllowDebug);
+
+            Type("jobyhawk");
+            var answers = Answers(line);
+            Assert.Equal("0453", answers[System.Array.LastIndexOf(answers, "JOBYHAWK") + 1]);
+            Type("trappymine");                                 // unlocked: runs and hands back to the game
+            answers = Answers(line);
+            Assert.Equal("RUNNING", answers[System.Array.LastIndexOf(answers, "TRAPPYMINE") + 1]);
+            Assert.False(DOSScreenMenuController.Self.gameObject.activeInHierarchy);
         }
     }
 }
