@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.SceneManagement;
 using Xunit;
 using static MiniGameScenes;
 
@@ -133,6 +134,62 @@ namespace Game.Tests
             Assert.All(guns, g => Assert.Equal(10f, g.transform.position.z));
             Assert.DoesNotContain(Live<GameObject>(), g => g.name.Contains("pSpawn"));
             Assert.Null(Object.FindObjectOfType<LuftSpawnManager>());
+        }
+
+        [Fact]
+        public void TheGluttonShrinksThePlayerIntoTheRatsMapAndClearingItRewardsHimBackInTheLevel()
+        {
+            SceneManager.LoadScene("Level");
+            SceneManager.ProcessPendingLoads();
+            var floor = new GameObject("Floor");
+            floor.AddComponent<BoxCollider>().size = new Vector3(50f, 1f, 50f);
+            floor.transform.position = new Vector3(0f, -0.5f, 0f);
+            var player = PlayerRig.Build(Vector3.zero).GetComponent<StrafeMan_Controller>();
+            EnemyPrefabs.JoinPlayer(player.gameObject);
+            var level = new GameObject("LevelGen");
+            level.SetActive(false);
+            LevelGenManager.TheLevelGenManager = level.AddComponent<LevelGenManager>();
+            BuildSecretSafe(new Vector3(4f, 0.5f, 0f), out _);
+            RegisterSecretAssets();
+            var rat = EnemyPrefabs.Build(typeof(Enemy_Controller), Vector3.zero, 20f, "Rat");
+            EnemyPrefabs.MeleeTree(rat);
+            rat.GetComponent<Enemy_Controller>().IgnoreFreeze = true;   // the map's rats run while the level's enemies are frozen
+            rat.transform.SetParent(PrefabHolder("RatPrefab"), false);
+            rat.SetActive(true);
+            RegisterRatsMap(rat);
+            STRAFESave.GetCachedSave().ratsCompleted = false;
+            var wizard = new GameObject("GluttonWizard");
+            wizard.AddComponent<AudioSource>();
+            wizard.AddComponent<GluttonWizard>();
+            SceneManager.LoadScene("RatsMap", LoadSceneMode.Additive);
+            Engine.RunFrames(2);
+            Assert.Equal(1, LevelGenManager.TheLevelGenManager.SecretsInThisLevel);
+
+            wizard.SendMessage("AE_OnMeleeHitConfirm");
+            Engine.RunFrames(4 * 60);
+            var small = StrafeMan_Controller.playerComponent;
+            Assert.NotSame(player, small);
+            Assert.False(player.gameObject.activeSelf);
+            Engine.RunFrames(60);
+            Assert.Equal("StrafeRatsGun", small.myEventHandler.CurrentWeaponName.Get());
+            Assert.Equal(5, Live<Enemy_Controller>().Length);
+
+            // Every cheese eaten and every rat killed wins the map.
+            foreach (var spawner in Live<RatsMapSpawner>()) spawner.StopSpawning();
+            foreach (var e in Live<Enemy_Controller>()) { var hh = HealthHandler.getHandler(e.gameObject); hh.sendDamage(small.gameObject, hh, "Bullet", 100f); }
+            Engine.RunFrames(60);
+            Assert.True(RatsMapController.TheController.AlreadyLeaving);
+            Assert.Equal(0, small.myEventHandler.GetItemCount.Send("StrafeRatsGun"));
+            Engine.RunFrames(8 * 60);
+
+            Assert.Same(player, StrafeMan_Controller.playerComponent);
+            Assert.True(player.gameObject.activeSelf);
+            Assert.Null(GameObject.Find("RatsMap"));
+            Assert.Empty(Live<RatsMapController>());
+            Assert.True(STRAFESave.GetCachedSave().ratsCompleted);
+            Assert.Equal(1, LevelGenManager.TheLevelGenManager.SecretsFoundThisLevel);
+            Engine.RunFrames(5 * 60);
+            Assert.NotEmpty(Live<Credits>());
         }
     }
 }
