@@ -191,5 +191,59 @@ namespace Game.Tests
             Engine.RunFrames(5 * 60);
             Assert.NotEmpty(Live<Credits>());
         }
+
+        [Fact]
+        public void TheFlowerBoxTakesThePlayerWithTheHandsIntoGoingHomeWhereHePicksUpItems()
+        {
+            SceneManager.LoadScene("Level");
+            SceneManager.ProcessPendingLoads();
+            var floor = new GameObject("Floor");
+            floor.AddComponent<BoxCollider>().size = new Vector3(50f, 1f, 50f);
+            floor.transform.position = new Vector3(0f, -0.5f, 0f);
+            var player = PlayerRig.Build(Vector3.zero).GetComponent<StrafeMan_Controller>();
+            GiveWeapon(player.gameObject, "FirewatchHands");
+            var level = new GameObject("LevelGen");
+            level.SetActive(false);
+            LevelGenManager.TheLevelGenManager = level.AddComponent<LevelGenManager>();
+            RegisterSecretAssets();
+            RegisterGoingHome(new Vector3(300f, 0f, 0f));
+            var box = Button("FlowerBox", new Vector3(0f, 1.75f, 1.2f));
+            Go("Flowers", box.transform).SetActive(false);
+            box.AddComponent<LoadGoingHome>();
+            Engine.RunFrames(30);
+            Assert.Equal(1, LevelGenManager.TheLevelGenManager.SecretsInThisLevel);
+            Assert.Same(box, player.selectedButton);
+
+            // Without the hands the box does nothing.
+            Press("Interact");
+            Assert.False(box.transform.GetChild(0).gameObject.activeSelf);
+            player.myEventHandler.SetWeaponByName.Try("FirewatchHands");
+            Engine.RunFrames(10);
+            Press("Interact");
+            Assert.True(box.transform.GetChild(0).gameObject.activeSelf);
+            Engine.RunFrames(2 * 60);
+            Assert.InRange(AudioListener.volume, 0.1f, 0.9f);
+            Engine.RunFrames(3 * 60);
+            Assert.False(player.gameObject.activeSelf);
+            var home = StrafeMan_Controller.playerComponent;
+            Assert.NotSame(player, home);
+            Assert.Equal(1f, AudioListener.volume);
+
+            // Past the intro, the photo in front of him goes into the inventory.
+            Engine.RunFrames(6 * 60);
+            Assert.Equal("Photo", home.selectedButton.name);
+            Press("Interact");
+            Assert.Equal("Photo", Assert.Single(GoingHome.TheGoingHome.Inventory).Name);
+            Assert.StartsWith("Photo ", GoingHome.TheGoingHome.PromptText.text);
+            Assert.Null(GameObject.Find("Photo"));
+        }
+
+        static void Press(string button)
+        {
+            UnityEngine.Input.SetButton(button, true);
+            Engine.RunFrames(1);
+            UnityEngine.Input.SetButton(button, false);
+            Engine.RunFrames(1);
+        }
     }
 }
