@@ -238,6 +238,47 @@ namespace Game.Tests
             Assert.Null(GameObject.Find("Photo"));
         }
 
+        [Fact]
+        public void TheLuftManWinsAtLuftensteinsExitWhichGivesThePlayerBackAndOpensTheSafe()
+        {
+            SceneManager.LoadScene("Level");
+            SceneManager.ProcessPendingLoads();
+            var floor = new GameObject("Floor");
+            floor.AddComponent<BoxCollider>().size = new Vector3(50f, 1f, 50f);
+            floor.transform.position = new Vector3(0f, -0.5f, 0f);
+            var player = PlayerRig.Build(Vector3.zero).GetComponent<StrafeMan_Controller>();
+            BuildSecretSafe(new Vector3(4f, 0.5f, 0f), out _);
+            Go("ArcadeCabinet").AddComponent<Arcade>();
+            STRAFESave.GetCachedSave().luftCompleted = false;
+            RegisterLuftenstein(new Vector3(500f, 0f, 0f));
+            Engine.RunFrames(10);
+
+            // The cabinet's hand-over: the player steps out, the scene comes in and its LuftMan takes over.
+            Enemy_Controller.Freeze();
+            player.DisablePlayerForSecret(null);
+            SceneManager.LoadScene("Luftenstein", LoadSceneMode.Additive);
+            Engine.RunFrames(1);
+            SceneManager.GetSceneByName("Luftenstein").GetRootGameObjects().Single(g => g.name == "LuftMan").SetActive(true);
+            Engine.RunFrames(10);
+            Assert.Same(LuftMan.TheLuftMan, GameObject.Find("LuftMan"));
+            Assert.False(player.AllowPause);
+
+            Press("Interact");
+            var exit = Object.FindObjectOfType<LuftExit>();
+            Assert.True(exit.winning);
+            Assert.True(GameObject.Find("LuftSuccess").GetComponent<SpriteRenderer>().enabled);
+            Assert.True(LuftMan.TheLuftMan.transform.position.y < -900f);
+            Engine.RunFrames(4 * 60 + 5);
+
+            Assert.True(player.gameObject.activeSelf);
+            Assert.Null(GameObject.Find("LuftMan"));
+            Assert.Null(Object.FindObjectOfType<Arcade>());
+            Assert.True(STRAFESave.GetCachedSave().luftCompleted);
+            Assert.True(player.AllowPause);
+            Engine.RunFrames(5 * 60);
+            Assert.NotEmpty(Live<Credits>());
+        }
+
         static void Press(string button)
         {
             UnityEngine.Input.SetButton(button, true);
