@@ -49,6 +49,7 @@ public static class EnemyPrefabs
             ec.SeekSpeeds = new[] { 3f, 6f, 6f };
             ec.SeekAnimatorTriggerNames = new[] { "Walk", "Run", "Run" };
             ec.ControlVectorAlwaysForwards = false;   // the seek drives the control vector
+            ec.fovReferenceTransform = Child(go.transform, "Eyes", new Vector3(0, 1f, 0.6f));   // in front of its own body
         }
         return go;
     }
@@ -129,6 +130,38 @@ public static class EnemyPrefabs
         bag.visionDistance = vision;
         bag.gibSpawn = new[] { PlayerRig.Placeholder("BloodBagGibs", 0) };
         return go;
+    }
+
+    // A glutton (either kind): its weapons (one is picked at start), its head, melee sounds and run/walk speeds.
+    public static GameObject Glutton(Type controller, Vector3 position)
+    {
+        var go = Build(controller, position);
+        var g = go.GetComponent<Enemy_Controller>();
+        var weapons = new System.Collections.Generic.List<GameObject>();
+        for (int i = 0; i < 2; i++) weapons.Add(Child(go.transform, "Cleaver" + i, new Vector3(0.5f, 1f, 0.3f)).gameObject);
+        var field = g.GetType().GetField("gluttonWeapons");
+        field.SetValue(g, field.FieldType.IsArray ? (object)weapons.ToArray() : weapons);
+        var head = BodyPart(go, "Head", new Vector3(0, 2.2f, 0));
+        var glutton2 = g as Glutton2_Controller;
+        if (glutton2 != null) { glutton2.Head = head; glutton2.NormalFootsteps = new[] { Silence }; }
+        g.GetType().GetField("meleeSounds")?.SetValue(g, new[] { Silence });
+        g.Hurt_Small = new System.Collections.Generic.List<AudioClip> { Silence }; g.Hurt_Large = g.Hurt_Small;
+        g.RunSpeed = 0.3f; g.WalkSpeed = 0.1f;
+        g.ControlVectorAlwaysForwards = glutton2 == null;   // the old glutton runs forwards, turned along its path
+        return go;
+    }
+
+    // The turret buddy prefab: a rigidbody thrown from the player's muzzle, its pickup switched off and its two screens lit.
+    public static GameObject TurretBuddy()
+    {
+        return LevelRooms.Prefab("TurretBuddy", go =>
+        {
+            go.AddComponent<BoxCollider>().size = Vector3.one * 0.4f;
+            go.AddComponent<Rigidbody>();
+            go.AddComponent<InventoryItem>().enabled = false;
+            var bud = go.AddComponent<TurretBuddyController>();
+            bud.screens = new[] { Child(go.transform, "Screen0", Vector3.up * 0.2f).gameObject, Child(go.transform, "Screen1", Vector3.up * 0.3f).gameObject };
+        });
     }
 
     // A hit box of the enemy's body: a child with a box collider and its own health that passes damage to the body.
