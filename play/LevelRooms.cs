@@ -168,9 +168,9 @@ public static class LevelRooms
     }
 
     // The level generator object of the game scene: the manager with a geometry generator per level laying these rooms
-    // (FirstPassCount rooms from the start room to the end room, SecondPassCount on a side branch), the zone roots,
+    // of geoType, the zone's own kind if given, (FirstPassCount rooms from the start room to the end room, SecondPassCount on a side branch), the zone roots,
     // the navigation graphs (recast graph 0, point graph 2), and the seed text the manager writes to.
-    public static LevelGenManager BuildGenerator(string seed = "", int startLevel = 1, int firstPass = 3, int secondPass = 1)
+    public static LevelGenManager BuildGenerator(string seed = "", int startLevel = 1, int firstPass = 3, int secondPass = 1, Type geoType = null)
     {
         Register();
         if (!SceneManager.GetActiveScene().IsValid())
@@ -205,7 +205,7 @@ public static class LevelRooms
         {
             var level = new GameObject("Level " + (i + 1));
             level.transform.SetParent(root.transform, false);
-            geo[i] = level.AddComponent<LevelGeoGenerator>();
+            geo[i] = (LevelGeoGenerator)level.AddComponent(geoType ?? typeof(LevelGeoGenerator));
             geo[i].startingNode = StartScene;
             geo[i].endingNode = EndScene;
             geo[i].roomIndexStart = FirstRoomScene;

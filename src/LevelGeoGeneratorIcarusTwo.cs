@@ -30,9 +30,9 @@ public class LevelGeoGeneratorIcarusTwo : LevelGeoGenerator
         #region Open keypad door thing
         List<LevelNode1> returnTargets = new List<LevelNode1>();
 
-        // Retries from a fresh layout until stage one holds at least two placed nodes whose names
-        // contain "Open", or until an open-door node attaches and the loop breaks early.
-        while (PlacedNodes[1].Count(s=> s.name.Contains("Open")) < 2)
+        // Retries from a fresh layout (Restart makes the stages) until stage one holds at least two
+        // placed nodes whose names contain "Open", or until an open-door node attaches and the loop breaks early.
+        while (PlacedNodes.Count < 2 || PlacedNodes[1].Count(s=> s.name.Contains("Open")) < 2)
         {
             Restart();
             // Waits a frame at a time until an unplaced "Open" node exists, so First below cannot

@@ -8,7 +8,7 @@ namespace Game.Tests
     // A level generator with the player the level's code reads, as the game scene holds them.
     static class LevelHost
     {
-        public static LevelGenManager NewManager(string seed, int level = 1, int firstPass = 3, int secondPass = 1)
+        public static LevelGenManager NewManager(string seed, int level = 1, int firstPass = 3, int secondPass = 1, System.Type geoType = null)
         {
             LevelGenManager.TheLevelGenManager = null;
             LevelGenManager.forcedLevel = -1;
@@ -21,7 +21,7 @@ namespace Game.Tests
             player.HeadLamp.transform.SetParent(go.transform);
             player.LoadingBars = LevelRooms.Prefab("LoadingBars", bars => new GameObject("Tip").transform.SetParent(bars.transform));
             StrafeMan_Controller.OriginalStrafeman = StrafeMan_Controller.playerComponent = player;
-            var manager = LevelRooms.BuildGenerator(seed, level, firstPass, secondPass);
+            var manager = LevelRooms.BuildGenerator(seed, level, firstPass, secondPass, geoType);
             Engine.RunFrames(1);
             return manager;
         }
