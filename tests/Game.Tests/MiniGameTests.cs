@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.SceneManagement;
 using Xunit;
 using static MiniGameScenes;
 
@@ -133,6 +134,157 @@ namespace Game.Tests
             Assert.All(guns, g => Assert.Equal(10f, g.transform.position.z));
             Assert.DoesNotContain(Live<GameObject>(), g => g.name.Contains("pSpawn"));
             Assert.Null(Object.FindObjectOfType<LuftSpawnManager>());
+        }
+
+        [Fact]
+        public void TheGluttonShrinksThePlayerIntoTheRatsMapAndClearingItRewardsHimBackInTheLevel()
+        {
+            SceneManager.LoadScene("Level");
+            SceneManager.ProcessPendingLoads();
+            var floor = new GameObject("Floor");
+            floor.AddComponent<BoxCollider>().size = new Vector3(50f, 1f, 50f);
+            floor.transform.position = new Vector3(0f, -0.5f, 0f);
+            var player = PlayerRig.Build(Vector3.zero).GetComponent<StrafeMan_Controller>();
+            EnemyPrefabs.JoinPlayer(player.gameObject);
+            var level = new GameObject("LevelGen");
+            level.SetActive(false);
+            LevelGenManager.TheLevelGenManager = level.AddComponent<LevelGenManager>();
+            BuildSecretSafe(new Vector3(4f, 0.5f, 0f), out _);
+            RegisterSecretAssets();
+            var rat = EnemyPrefabs.Build(typeof(Enemy_Controller), Vector3.zero, 20f, "Rat");
+            EnemyPrefabs.MeleeTree(rat);
+            rat.GetComponent<Enemy_Controller>().IgnoreFreeze = true;   // the map's rats run while the level's enemies are frozen
+            rat.transform.SetParent(PrefabHolder("RatPrefab"), false);
+            rat.SetActive(true);
+            RegisterRatsMap(rat);
+            STRAFESave.GetCachedSave().ratsCompleted = false;
+            var wizard = new GameObject("GluttonWizard");
+            wizard.AddComponent<AudioSource>();
+            wizard.AddComponent<GluttonWizard>();
+            SceneManager.LoadScene("RatsMap", LoadSceneMode.Additive);
+            Engine.RunFrames(2);
+            Assert.Equal(1, LevelGenManager.TheLevelGenManager.SecretsInThisLevel);
+
+            wizard.SendMessage("AE_OnMeleeHitConfirm");
+            Engine.RunFrames(4 * 60);
+            var small = StrafeMan_Controller.playerComponent;
+            Assert.NotSame(player, small);
+            Assert.False(player.gameObject.activeSelf);
+            Engine.RunFrames(60);
+            Assert.Equal("StrafeRatsGun", small.myEventHandler.CurrentWeaponName.Get());
+            Assert.Equal(5, Live<Enemy_Controller>().Length);
+
+            // Every cheese eaten and every rat killed wins the map.
+            foreach (var spawner in Live<RatsMapSpawner>()) spawner.StopSpawning();
+            foreach (var e in Live<Enemy_Controller>()) { var hh = HealthHandler.getHandler(e.gameObject); hh.sendDamage(small.gameObject, hh, "Bullet", 100f); }
+            Engine.RunFrames(60);
+            Assert.True(RatsMapController.TheController.AlreadyLeaving);
+            Assert.Equal(0, small.myEventHandler.GetItemCount.Send("StrafeRatsGun"));
+            Engine.RunFrames(8 * 60);
+
+            Assert.Same(player, StrafeMan_Controller.playerComponent);
+            Assert.True(player.gameObject.activeSelf);
+            Assert.Null(GameObject.Find("RatsMap"));
+            Assert.Empty(Live<RatsMapController>());
+            Assert.True(STRAFESave.GetCachedSave().ratsCompleted);
+            Assert.Equal(1, LevelGenManager.TheLevelGenManager.SecretsFoundThisLevel);
+            Engine.RunFrames(5 * 60);
+            Assert.NotEmpty(Live<Credits>());
+        }
+
+        [Fact]
+        public void TheFlowerBoxTakesThePlayerWithTheHandsIntoGoingHomeWhereHePicksUpItems()
+        {
+            SceneManager.LoadScene("Level");
+            SceneManager.ProcessPendingLoads();
+            var floor = new GameObject("Floor");
+            floor.AddComponent<BoxCollider>().size = new Vector3(50f, 1f, 50f);
+            floor.transform.position = new Vector3(0f, -0.5f, 0f);
+            var player = PlayerRig.Build(Vector3.zero).GetComponent<StrafeMan_Controller>();
+            GiveWeapon(player.gameObject, "FirewatchHands");
+            var level = new GameObject("LevelGen");
+            level.SetActive(false);
+            LevelGenManager.TheLevelGenManager = level.AddComponent<LevelGenManager>();
+            RegisterSecretAssets();
+            RegisterGoingHome(new Vector3(300f, 0f, 0f));
+            var box = Button("FlowerBox", new Vector3(0f, 1.75f, 1.2f));
+            Go("Flowers", box.transform).SetActive(false);
+            box.AddComponent<LoadGoingHome>();
+            Engine.RunFrames(30);
+            Assert.Equal(1, LevelGenManager.TheLevelGenManager.SecretsInThisLevel);
+            Assert.Same(box, player.selectedButton);
+
+            // Without the hands the box does nothing.
+            Press("Interact");
+            Assert.False(box.transform.GetChild(0).gameObject.activeSelf);
+            player.myEventHandler.SetWeaponByName.Try("FirewatchHands");
+            Engine.RunFrames(10);
+            Press("Interact");
+            Assert.True(box.transform.GetChild(0).gameObject.activeSelf);
+            Engine.RunFrames(2 * 60);
+            Assert.InRange(AudioListener.volume, 0.1f, 0.9f);
+            Engine.RunFrames(3 * 60);
+            Assert.False(player.gameObject.activeSelf);
+            var home = StrafeMan_Controller.playerComponent;
+            Assert.NotSame(player, home);
+            Assert.Equal(1f, AudioListener.volume);
+
+            // Past the intro, the photo in front of him goes into the inventory.
+            Engine.RunFrames(6 * 60);
+            Assert.Equal("Photo", home.selectedButton.name);
+            Press("Interact");
+            Assert.Equal("Photo", Assert.Single(GoingHome.TheGoingHome.Inventory).Name);
+            Assert.StartsWith("Photo ", GoingHome.TheGoingHome.PromptText.text);
+            Assert.Null(GameObject.Find("Photo"));
+        }
+
+        [Fact]
+        public void TheLuftManWinsAtLuftensteinsExitWhichGivesThePlayerBackAndOpensTheSafe()
+        {
+            SceneManager.LoadScene("Level");
+            SceneManager.ProcessPendingLoads();
+            var floor = new GameObject("Floor");
+            floor.AddComponent<BoxCollider>().size = new Vector3(50f, 1f, 50f);
+            floor.transform.position = new Vector3(0f, -0.5f, 0f);
+            var player = PlayerRig.Build(Vector3.zero).GetComponent<StrafeMan_Controller>();
+            BuildSecretSafe(new Vector3(4f, 0.5f, 0f), out _);
+            Go("ArcadeCabinet").AddComponent<Arcade>();
+            STRAFESave.GetCachedSave().luftCompleted = false;
+            RegisterLuftenstein(new Vector3(500f, 0f, 0f));
+            Engine.RunFrames(10);
+
+            // The cabinet's hand-over: the player steps out, the scene comes in and its LuftMan takes over.
+            Enemy_Controller.Freeze();
+            player.DisablePlayerForSecret(null);
+            SceneManager.LoadScene("Luftenstein", LoadSceneMode.Additive);
+            Engine.RunFrames(1);
+            SceneManager.GetSceneByName("Luftenstein").GetRootGameObjects().Single(g => g.name == "LuftMan").SetActive(true);
+            Engine.RunFrames(10);
+            Assert.Same(LuftMan.TheLuftMan, GameObject.Find("LuftMan"));
+            Assert.False(player.AllowPause);
+
+            Press("Interact");
+            var exit = Object.FindObjectOfType<LuftExit>();
+            Assert.True(exit.winning);
+            Assert.True(GameObject.Find("LuftSuccess").GetComponent<SpriteRenderer>().enabled);
+            Assert.True(LuftMan.TheLuftMan.transform.position.y < -900f);
+            Engine.RunFrames(4 * 60 + 5);
+
+            Assert.True(player.gameObject.activeSelf);
+            Assert.Null(GameObject.Find("LuftMan"));
+            Assert.Null(Object.FindObjectOfType<Arcade>());
+            Assert.True(STRAFESave.GetCachedSave().luftCompleted);
+            Assert.True(player.AllowPause);
+            Engine.RunFrames(5 * 60);
+            Assert.NotEmpty(Live<Credits>());
+        }
+
+        static void Press(string button)
+        {
+            UnityEngine.Input.SetButton(button, true);
+            Engine.RunFrames(1);
+            UnityEngine.Input.SetButton(button, false);
+            Engine.RunFrames(1);
         }
     }
 }
