@@ -175,8 +175,13 @@ public static class LevelRooms
         Register();
         if (!SceneManager.GetActiveScene().IsValid())
         {
+            // Built alone (as tests do): the game scene is opened to hold it, without what the start puts in it.
+            Action game;
+            SceneManager.SceneBuilders.TryGetValue(GameScene, out game);
+            SceneManager.SceneBuilders.Remove(GameScene);
             SceneManager.LoadScene(GameScene, LoadSceneMode.Additive);
             SceneManager.ProcessPendingLoads();
+            if (game != null) SceneManager.SceneBuilders[GameScene] = game;
         }
         var seedText = new GameObject("Seedtext");
         seedText.AddComponent<GUIText>();
