@@ -151,6 +151,133 @@ public static class EnemyPrefabs
         return go;
     }
 
+    // A harvester: its two floor casts, the pop-up burst, three prunable gib spawners and its tree's "In Cave" switch.
+    public static GameObject Harvester(Vector3 position)
+    {
+        var go = Build(typeof(Harvester_Controller), position);
+        var h = go.GetComponent<Harvester_Controller>();
+        SetField(h, "CastDownPoint1", Child(go.transform, "Cast1", new Vector3(0, 0.5f, 0.5f)));
+        SetField(h, "CastDownPoint2", Child(go.transform, "Cast2", new Vector3(0, 0.5f, -0.5f)));
+        SetField(h, "PopUpParticleFX", PlayerRig.Placeholder("HarvesterPopUp", 0));
+        for (int i = 0; i < 3; i++) Child(go.transform, "Gib" + i, Vector3.up).gameObject.AddComponent<GibSpawner>().Prune = true;
+        h.OriginalTransforms = new System.Collections.Generic.List<Transform>();
+        h.Hurt_Small = h.Hurt_Large = new System.Collections.Generic.List<AudioClip> { Silence };
+        go.AddComponent<BehaviorTree>().SetVariable("In Cave", new SharedBool());
+        return go;
+    }
+
+    // The scene's sun: a directional light that the lighting adjuster holds as current.
+    public static Light Sun(Vector3 euler)
+    {
+        var light = new GameObject("Sun").AddComponent<Light>();
+        light.type = LightType.Directional;
+        light.transform.rotation = Quaternion.Euler(euler);
+        var adjuster = UnityEngine.Object.FindObjectOfType<LightingSceneAdjuster>() ?? new GameObject("LightingSceneAdjuster").AddComponent<LightingSceneAdjuster>();
+        adjuster.CurrentDirectional = light;
+        LightingSceneAdjuster.TheLightingSceneAdjuster = adjuster;
+        return light;
+    }
+
+    // A walking turret (Turret_Controller or the merchant's): legs with their sound, neck, head tracker, muzzle flash
+    // with its light, its bullet and the parts it bursts into.
+    public static GameObject WalkingTurret(Type controller, Vector3 position)
+    {
+        var go = Build(controller, position);
+        var t = go.GetComponent<Turret_Controller>();
+        Child(go.transform, "turret_body", Vector3.zero).gameObject.AddComponent<AudioSource>();
+        t.Neck = Child(go.transform, "Neck", new Vector3(0, 1.2f, 0)).gameObject;
+        t.HeadTrack = Child(t.Neck.transform, "HeadTrack", new Vector3(0, 0.3f, 0.3f)).gameObject;
+        t.myMuzzleFlash = Child(t.HeadTrack.transform, "MuzzleFlash", Vector3.forward * 0.3f).gameObject;
+        t.myMuzzleFlash.AddComponent<Light>();
+        t.myBullet = PlayerRig.Placeholder("TurretBullet", 0);
+        t.myFriendlyBullet = PlayerRig.Placeholder("FriendlyTurretBullet", 0);
+        var parts = PlayerRig.Placeholder("TurretParts", 0);
+        for (int i = 0; i < 2; i++) Child(parts.transform, "Part" + i, Vector3.up * i).gameObject.AddComponent<Rigidbody>();
+        t.deathPrefab = new[] { parts };
+        t.Hurt_Small = t.Hurt_Large = new System.Collections.Generic.List<AudioClip> { Silence };
+        return go;
+    }
+
+    // The new turret: head and muzzle, the recoil on its head, its walking sound and the tree's target it aims at.
+    public static GameObject TurretNew(Vector3 position, Transform target)
+    {
+        var go = Build(typeof(TurretNew_Controller), position);
+        var t = go.GetComponent<TurretNew_Controller>();
+        t.HeadTransform = Child(go.transform, "Head", new Vector3(0, 1.2f, 0));
+        t.MuzzleTransform = Child(t.HeadTransform, "Muzzle", Vector3.forward * 0.5f);
+        t.shootingAnimComponent = t.HeadTransform.gameObject.AddComponent<TurretHeadBlast>();
+        t.myMuzzleFlash = Child(t.MuzzleTransform, "MuzzleFlash", Vector3.zero).gameObject;
+        t.WalkingSource = go.AddComponent<AudioSource>();
+        t.myBullet = PlayerRig.Placeholder("TurretBullet", 0);
+        t.DeathPrefabs = new GameObject[0];
+        go.AddComponent<BehaviorTree>().SetVariable("Target", new SharedTransform { Value = target });
+        return go;
+    }
+
+    // The trappy drone: a hovering rigidbody with its trail, flashing screen, stripes, fan blades, body and the
+    // battery pack it leaves.
+    public static GameObject TrappyDrone(Vector3 position)
+    {
+        var go = new GameObject("TrappyDrone") { layer = 14 };
+        go.SetActive(false);
+        go.transform.position = position;
+        go.AddComponent<BoxCollider>();
+        go.AddComponent<Rigidbody>().isKinematic = true;
+        var hh = go.AddComponent<HealthHandler>();
+        hh.health = hh.MaxHealth = 30f;
+        var d = go.AddComponent<TrappyDroneController>();
+        d.myTrail = go.AddComponent<LineRenderer>();
+        d.Screen = Child(go.transform, "Screen", Vector3.forward * 0.3f).gameObject;
+        d.Stripes = Child(go.transform, "Stripes", Vector3.zero).gameObject.AddComponent<MeshRenderer>();
+        d.StripesScroll = d.Stripes.gameObject.AddComponent<TextureScrolling>();
+        d.MainBody = new[] { Child(go.transform, "Body", Vector3.zero).gameObject.AddComponent<MeshRenderer>() };
+        d.FanBlades = new textureAnimator[2];
+        for (int i = 0; i < 2; i++)
+        {
+            var fan = Child(go.transform, "Fan" + i, Vector3.up * 0.2f).gameObject;
+            fan.AddComponent<MeshRenderer>();
+            d.FanBlades[i] = fan.AddComponent<textureAnimator>();
+        }
+        d.ParticleEffect = Child(go.transform, "Dissipate", Vector3.zero).gameObject;
+        d.ParticleEffect.SetActive(false);
+        d.LightBody = Child(go.transform, "LightBody", Vector3.zero).gameObject.AddComponent<MeshRenderer>();
+        d.LightBody.gameObject.SetActive(false);
+        d.batteryPack = PlayerRig.Placeholder("BatteryPack", 0);
+        return go;
+    }
+
+    // The old stalker: neck and head that look at its target, the head tracker its bullets leave from, and its bullet.
+    public static GameObject Stalker(Vector3 position)
+    {
+        var go = Build(typeof(Stalker_Controller), position);
+        var s = go.GetComponent<Stalker_Controller>();
+        s.Neck = Child(go.transform, "Neck", new Vector3(0, 1.6f, 0)).gameObject;
+        s.head = Child(s.Neck.transform, "Head", new Vector3(0, 0.2f, 0)).gameObject;
+        s.HeadTrack = Child(s.head.transform, "HeadTrack", Vector3.forward * 0.3f).gameObject;
+        s.MyBullet = PlayerRig.Placeholder("StalkerBullet", 0);
+        s.lifesNotFairSon = Vector3.zero;
+        s.startState = Enemy_Controller.StartState.Patrol;
+        s.Hurt_Small = s.Hurt_Large = new System.Collections.Generic.List<AudioClip> { Silence };
+        return go;
+    }
+
+    // The companion drone: a kinematic body with its model, the pistol bullet it fires and its muzzle flash.
+    public static GameObject EmpathyDrone(Vector3 position)
+    {
+        var go = new GameObject("EmpathyDrone");
+        go.SetActive(false);
+        go.transform.position = position;
+        go.AddComponent<Rigidbody>().isKinematic = true;
+        Child(go.transform, "Model", Vector3.zero).gameObject.AddComponent<MeshRenderer>();
+        var d = go.AddComponent<EmpathyDroneControl>();
+        d.bullet = PlayerRig.Placeholder("DroneBullet", 0);
+        d.bullet.AddComponent<AudioSource>(); d.bullet.AddComponent<PistolBullet>();
+        d.bullet.GetComponent<PistolBullet>().Damage = 10f;
+        d.bullet.GetComponent<PistolBullet>().m_ImpactPrefab = PlayerRig.Placeholder("BulletHole", 0);
+        d.muzzleFlash = PlayerRig.Placeholder("DroneFlash", 0);
+        return go;
+    }
+
     // The turret buddy prefab: a rigidbody thrown from the player's muzzle, its pickup switched off and its two screens lit.
     public static GameObject TurretBuddy()
     {

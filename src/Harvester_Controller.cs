@@ -259,10 +259,10 @@ public class Harvester_Controller : Enemy_Controller, IHandlesHealth, ISpawnable
 			gibToPop.LocalSpawnForceAxis = SpawnForceAxis.Y;
 			gibToPop.Spawn();
 
-			// The list is re-filtered after every Spawn, so a gib that is already Gibed is never
-			// picked again.
+			// The list is re-filtered after every Spawn, so a gib already spawned (Gibed is only set on
+			// its next LateUpdate) is never picked again.
 			for (int i = gibsToPop.Count - 1; gibsToPop.Count != 0 && i >= 0; i--) {
-				if (gibsToPop[i].Gibed) {
+				if (gibsToPop[i].Gibed || gibsToPop[i].isSpawned) {
 					gibsToPop.RemoveAt(i);
 				}
 			}

@@ -28,5 +28,25 @@ namespace Game.Tests
             Assert.True(item.enabled);
             Assert.All(bud.GetComponent<TurretBuddyController>().screens, s => Assert.False(s.activeSelf));
         }
+
+        [Fact]
+        public void CompanionDroneFollowsOverThePlayerShootsAVisibleEnemyAndHidesOnHisBody()
+        {
+            var player = EnemyTests.Player();
+            var enemy = EnemyPrefabs.Build(typeof(Enemy_Controller), new Vector3(0, 0, 2));
+            enemy.SetActive(true);
+            var drone = EnemyPrefabs.EmpathyDrone(new Vector3(4, 1, 10));
+            drone.SetActive(true);
+            Engine.RunFrames(5);
+            player.transform.position += Vector3.forward * 2f;      // the player moves off: the drone makes for his head
+            Engine.RunFrames(240);
+            Assert.InRange(Vector3.Distance(drone.transform.position, player.transform.position + Vector3.up * 3.2f), 0f, 1.5f);
+            Assert.True(HealthHandler.getHandler(enemy).health < 100f);
+            Assert.True(drone.GetComponentsInChildren<Transform>().Any(t => t.name == "DroneFlash(Clone)"));
+
+            EmpathyDroneControl.Hide = true;
+            Engine.RunFrames(120);
+            Assert.False(drone.GetComponentInChildren<MeshRenderer>().enabled);
+        }
     }
 }

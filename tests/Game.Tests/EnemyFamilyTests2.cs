@@ -1,0 +1,124 @@
+using System.Linq;
+using BehaviorDesigner.Runtime;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class EnemyFamilyTests2 : SceneTest
+    {
+        static int Count(string name) => Engine.AllObjects.OfType<GameObject>().Count(g => g.name == name);
+
+        [Fact]
+        public void HarvesterKnowsCaveFromSunIgnoresFallsAndPopsTwoGibsOnDeath()
+        {
+            var player = EnemyTests.Player();
+            EnemyPrefabs.Sun(new Vector3(90, 0, 0));                       // straight down
+            var roof = new GameObject("Roof");
+            roof.AddComponent<BoxCollider>().size = new Vector3(3, 1, 3);
+            roof.transform.position = new Vector3(0, 5, -10);
+            var caved = EnemyPrefabs.Harvester(new Vector3(0, 0, -10));
+            var open = EnemyPrefabs.Harvester(new Vector3(8, 0, -10));
+            caved.SetActive(true); open.SetActive(true);
+            Engine.RunFrames(3);
+            bool InCave(GameObject g) => ((SharedBool)g.GetComponent<BehaviorTree>().GetVariable("In Cave")).Value;
+            Assert.True(InCave(caved));
+            Assert.False(InCave(open));
+
+            var health = HealthHandler.getHandler(open);
+            health.sendDamage(player, health, "falling", 50f);
+            Assert.Equal(100f, health.health);
+            var gibs = open.GetComponentsInChildren<GibSpawner>();
+            health.sendDamage(player, health, "Bullet", 200f);
+            Engine.RunFrames(2);
+            Assert.Equal(2, gibs.Count(g => g.isSpawned));
+            Assert.Equal(1, Count("HarvesterPopUp(Clone)"));
+        }
+
+        [Fact]
+        public void WalkingTurretSeesThePlayerFiresAtHimWithAFlashAndBurstsIntoParts()
+        {
+            var player = EnemyTests.Player();
+            var go = EnemyPrefabs.WalkingTurret(typeof(Turret_Controller), new Vector3(0, 0, 0));
+            var turret = go.GetComponent<Turret_Controller>();
+            go.SetActive(true);
+            for (int k = 0; k < 120 && Count("TurretBullet(Clone)") == 0; k++) Engine.RunFrames(1);
+            var bullet = Engine.AllObjects.OfType<GameObject>().Single(g => g.name == "TurretBullet(Clone)");
+            Assert.InRange(Vector3.Angle(bullet.transform.forward, Vector3.forward), 0f, 5f);
+            Assert.True(turret.myMuzzleFlash.activeSelf);
+            Engine.RunFrames(12);
+            Assert.False(turret.myMuzzleFlash.activeSelf);
+
+            var health = HealthHandler.getHandler(go);
+            health.sendDamage(player, health, "Bullet", 200f);
+            Engine.RunFrames(2);
+            Assert.True(go == null);
+            Assert.Equal(2, Engine.AllObjects.OfType<Rigidbody>().Count(r => r.name.StartsWith("Part") && r.transform.parent == null));
+        }
+
+        [Fact]
+        public void NewTurretTurnsItsHeadToItsTargetAndFiresAtMostOncePerHalfSecond()
+        {
+            var player = EnemyTests.Player();
+            var go = EnemyPrefabs.TurretNew(new Vector3(10, 0, 10), player.transform);
+            var turret = go.GetComponent<TurretNew_Controller>();
+            go.SetActive(true);
+            Engine.RunFrames(40);
+            Assert.InRange(Vector3.Angle(turret.HeadTransform.forward, Vector3.left), 0f, 2f);
+            turret.Shoot2(); turret.Shoot2();
+            Assert.Equal(1, Count("TurretBullet(Clone)"));
+            var bullet = Engine.AllObjects.OfType<GameObject>().Single(g => g.name == "TurretBullet(Clone)");
+            Assert.InRange(Vector3.Angle(bullet.transform.forward, player.transform.position + Vector3.up * 0.3f - go.transform.position), 0f, 2f);
+            Assert.True(turret.myMuzzleFlash.activeSelf);
+
+            go.GetComponent<BehaviorTree>().enabled = false;              // switched off: shots pass harmlessly
+            var health = HealthHandler.getHandler(go);
+            health.sendDamage(player, health, "Bullet", 50f);
+            Assert.Equal(100f, health.health);
+        }
+
+        [Fact]
+        public void TrappyDroneWakesRisesDashesAwayAndEscapesOrDropsItsBatteryWhenKilled()
+        {
+            var player = EnemyTests.Player();
+            var go = EnemyPrefabs.TrappyDrone(new Vector3(0, 1, 0));
+            var far = EnemyPrefabs.TrappyDrone(new Vector3(0, 1, -30));
+            go.SetActive(true); far.SetActive(true);
+            Engine.RunFrames(70);
+            Assert.Equal(1f, far.transform.position.y, 3);                 // never saw the player
+            Assert.InRange(go.transform.position.y, 4f, 4.5f);             // geared up and hovering
+            var start = go.transform.position;
+            Engine.RunFrames(200);
+            Assert.True(Vector3.Distance(new Vector3(start.x, 0, start.z), new Vector3(go.transform.position.x, 0, go.transform.position.z)) > 4f);
+            Engine.RunFrames(300);
+            Assert.True(go.GetComponent<TrappyDroneController>().ParticleEffect.activeSelf);   // escaping
+            Assert.False(go.GetComponent<BoxCollider>().enabled);
+
+            var health = HealthHandler.getHandler(far);
+            health.sendDamage(player, health, "Bullet", 50f);
+            Engine.RunFrames(2);
+            Assert.True(far == null);
+            Assert.Equal(1, Count("BatteryPack(Clone)"));
+        }
+        [Fact]
+        public void StalkerLooksAtItsTargetShootsFromItsHeadAndMakesForItsWaypointsWhenCrowded()
+        {
+            var player = EnemyTests.Player();
+            var go = EnemyPrefabs.Stalker(new Vector3(6, 0, 0));
+            var stalker = go.GetComponent<Stalker_Controller>();
+            stalker.WayPoints.Add(new GameObject("WayPoint0"));
+            go.SetActive(true);
+            Engine.RunFrames(2);
+            go.GetComponent<Enemy_Path>().target = player.transform;
+            Engine.RunFrames(3);
+            stalker.Shoot();
+            var bullet = Engine.AllObjects.OfType<GameObject>().Single(g => g.name == "StalkerBullet(Clone)");
+            Assert.InRange(Vector3.Angle(bullet.transform.forward, player.transform.position + Vector3.up * 0.6f - bullet.transform.position), 0f, 5f);
+
+            player.transform.position = go.transform.position + Vector3.forward * 2f;   // within its flee distance
+            Engine.RunFrames(2);
+            Assert.Equal("WayPoint0", go.GetComponent<Enemy_Path>().target.name);
+            Assert.True(go.GetComponent<Enemy_EventHandler>().Seek.Active);
+        }
+    }
+}
