@@ -278,6 +278,23 @@ public static class EnemyPrefabs
         return go;
     }
 
+    // A rifle survivor: its skinned model's root bone, the gun it holds with the drop body it falls into, muzzle flash
+    // light and smoke; it fires the given bullet by the ranged tree.
+    public static GameObject SurvivorRifle(Vector3 position, GameObject bullet)
+    {
+        var go = Build(typeof(SurvivorRifle_Controller), position);
+        var s = go.GetComponent<SurvivorRifle_Controller>();
+        var model = Child(go.transform, "Model", Vector3.zero).gameObject.AddComponent<SkinnedMeshRenderer>();
+        model.rootBone = Child(go.transform, "Root", Vector3.up);
+        var gun = SetField(s, "Gun", Child(model.rootBone, "Rifle", new Vector3(0.3f, 0.4f, 0.4f)));
+        Child(gun, "RifleMag", Vector3.zero).gameObject.SetActive(false);
+        SetField(s, "GunRBForDeath", Child(go.transform, "RifleDrop", Vector3.zero)).gameObject.SetActive(false);
+        SetField(s, "MuzzleFlash", Child(gun, "Flash", Vector3.forward).gameObject.AddComponent<Light>()).enabled = false;
+        SetField(s, "SmokeEmitter", gun.gameObject.AddComponent<EllipsoidParticleEmitter>());
+        RangedTree(go, bullet);
+        return go;
+    }
+
     // The turret buddy prefab: a rigidbody thrown from the player's muzzle, its pickup switched off and its two screens lit.
     public static GameObject TurretBuddy()
     {

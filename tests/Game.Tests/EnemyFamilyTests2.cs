@@ -120,5 +120,29 @@ namespace Game.Tests
             Assert.Equal("WayPoint0", go.GetComponent<Enemy_Path>().target.name);
             Assert.True(go.GetComponent<Enemy_EventHandler>().Seek.Active);
         }
+        [Fact]
+        public void RifleSurvivorShootsThePlayerWithAFlashAndDropsItsRifleOnDeath()
+        {
+            var player = EnemyTests.Player();
+            var go = EnemyPrefabs.SurvivorRifle(new Vector3(0, 0, 2), PlayerRig.Placeholder("SurvivorBullet", 0));
+            var survivor = go.GetComponent<SurvivorRifle_Controller>();
+            go.SetActive(true);
+            Engine.RunFrames(10);
+            Assert.True(survivor.CurrentlyRangedAttacking);
+            go.SendMessage("AE_OnRangedAttack", 0);
+            var bullet = Engine.AllObjects.OfType<GameObject>().Single(g => g.name == "SurvivorBullet(Clone)");
+            Assert.InRange(Vector3.Angle(bullet.transform.forward, player.transform.position + Vector3.up - bullet.transform.position), 0f, 10f);
+            var flash = go.GetComponentInChildren<Light>();
+            Assert.True(flash.enabled);
+            Engine.RunFrames(15);
+            Assert.False(flash.enabled);
+
+            var health = HealthHandler.getHandler(go);
+            health.sendDamage(player, health, "Bullet", 200f);
+            Engine.RunFrames(2);
+            var drop = Engine.AllObjects.OfType<GameObject>().Single(g => g.name == "RifleDrop");
+            Assert.True(drop.activeInHierarchy);
+            Assert.Equal("RifleDrop", GameObject.Find("Rifle").transform.parent.name);
+        }
     }
 }
