@@ -178,8 +178,8 @@ public static class EnemyPrefabs
         return light;
     }
 
-    // A walking turret (Turret_Controller or the merchant's): legs with their sound, neck, head tracker, muzzle flash
-    // with its light, its bullet and the parts it bursts into.
+    // A walking turret (Turret_Controller or the merchant's): legs with their sound, neck, head tracker, fire light, muzzle
+    // flash with its light, its bullet and the parts it bursts into.
     public static GameObject WalkingTurret(Type controller, Vector3 position)
     {
         var go = Build(controller, position);
@@ -187,6 +187,7 @@ public static class EnemyPrefabs
         Child(go.transform, "turret_body", Vector3.zero).gameObject.AddComponent<AudioSource>();
         t.Neck = Child(go.transform, "Neck", new Vector3(0, 1.2f, 0)).gameObject;
         t.HeadTrack = Child(t.Neck.transform, "HeadTrack", new Vector3(0, 0.3f, 0.3f)).gameObject;
+        t.myFireLight = Child(t.HeadTrack.transform, "FireLight", Vector3.forward * 0.3f).gameObject.AddComponent<Light>();
         t.myMuzzleFlash = Child(t.HeadTrack.transform, "MuzzleFlash", Vector3.forward * 0.3f).gameObject;
         t.myMuzzleFlash.AddComponent<Light>();
         t.myBullet = PlayerRig.Placeholder("TurretBullet", 0);

@@ -144,5 +144,27 @@ namespace Game.Tests
             Assert.True(drop.activeInHierarchy);
             Assert.Equal("RifleDrop", GameObject.Find("Rifle").transform.parent.name);
         }
+        [Fact]
+        public void MerchantTurretStandsIdleUntilActivatedThenFiresAndShrugsOffItsOwnPlasma()
+        {
+            var player = EnemyTests.Player();
+            var gen = new GameObject("LevelGen");
+            gen.SetActive(false);
+            LevelGenManager.TheLevelGenManager = gen.AddComponent<LevelGenManager>();
+            var go = EnemyPrefabs.WalkingTurret(typeof(Turret_Controller_Merchant), new Vector3(0, 0, 0));
+            var turret = go.GetComponent<Turret_Controller_Merchant>();
+            go.SetActive(true);
+            Engine.RunFrames(120);
+            Assert.Equal(0, Count("TurretBullet(Clone)"));
+            Assert.Equal(0f, go.transform.position.z, 2);
+
+            turret.Activated = true;
+            for (int k = 0; k < 180 && Count("TurretBullet(Clone)") == 0; k++) Engine.RunFrames(1);
+            Assert.Equal(1, Count("TurretBullet(Clone)"));
+            var health = HealthHandler.getHandler(go);
+            health.sendDamage(go, health, "Plasma - TurretMerchant", 50f);
+            health.sendDamage(player, health, "Bullet", 10f);
+            Assert.Equal(90f, health.health);
+        }
     }
 }
