@@ -166,5 +166,32 @@ namespace Game.Tests
             health.sendDamage(player, health, "Bullet", 10f);
             Assert.Equal(90f, health.health);
         }
+        [Fact]
+        public void BossCycleDropsItsShieldEvery22SecondsThenRaisesItWithTheNextStagesAttack()
+        {
+            EnemyTests.Player();
+            var boss = EnemyPrefabs.BossArena();
+            boss.Turrets = new TurretController[2];
+            for (int i = 0; i < 2; i++)
+            {
+                var t = new GameObject("BossTurret" + i);
+                t.SetActive(false);                                        // resting in the ceiling
+                boss.Turrets[i] = t.AddComponent<TurretController>();
+                boss.Turrets[i].activePhase = true;
+            }
+            Engine.RunFrames(2);
+            boss.SendMessage("EnableDamageBlockerInt", 1);                 // the intro animation raises the shield
+            Assert.True(boss.DamageBlocker.activeSelf);
+            Engine.RunFrames(22 * 60 + 30);
+            Assert.False(boss.DamageBlocker.activeSelf);                   // slow chutes: shield down, turrets off
+            Assert.All(boss.Turrets, t => Assert.False(t.activePhase));
+            Engine.RunFrames(6 * 60);
+            Assert.True(boss.DamageBlocker.activeSelf);
+            Engine.RunFrames(16 * 60);
+            Assert.False(boss.DamageBlocker.activeSelf);                   // wave turrets
+            Engine.RunFrames(6 * 60);
+            Assert.True(boss.DamageBlocker.activeSelf);
+            Assert.All(boss.Turrets, t => Assert.Equal(1, t.currentPattern));
+        }
     }
 }
