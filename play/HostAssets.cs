@@ -1,5 +1,6 @@
 // The Resources prefabs that the game's shared code loads by path, built by the host from the real classes
 // (Unity would load them from the project's Resources folders, which hold art this project doesn't have).
+using System.Linq;
 using UnityEngine;
 
 public static class HostAssets
@@ -10,6 +11,20 @@ public static class HostAssets
         {
             go.AddComponent<AudioSource>().playOnAwake = false;
             go.AddComponent<AudioPoolable>().PooledSource = go.GetComponent<AudioSource>();
+        });
+        // The eyes that close and open over the screen: the open animation, then the closing one.
+        Resources.HostAssets["GH_Eyes"] = () => LevelRooms.Prefab("GH_Eyes", go =>
+        {
+            var eyes = go.AddComponent<EyesController>();
+            eyes.textures = new[] { "EyesOpen", "EyesClose" }.Select(n =>
+            {
+                var t = FirstScene.Child(go, n);
+                t.AddComponent<MeshRenderer>();
+                var anim = t.AddComponent<textureAnimator>();
+                anim.manualPlay = true; anim.loop = false; anim.fps = 30;
+                t.SetActive(false);
+                return anim;
+            }).ToArray();
         });
         Resources.HostAssets["QuickRestart"] = () => LevelRooms.Prefab("QuickRestart", go => go.AddComponent<QuickRestartController>());
     }

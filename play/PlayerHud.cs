@@ -11,7 +11,7 @@ public static class PlayerHud
         StrafeMan_Controller.consumableController = player.AddComponent<ConsumablesController>();
         StrafeMan_Controller.itemPool = player.AddComponent<ItemsPool>();
         StrafeMan_Controller.itemPool.storeItems = new ItemsPool.StoreItems[0];
-        player.AddComponent<StatTracking>();   // the run's kill, scrap and hit counts the HUD and stats screen read
+        if (player.GetComponent<StatTracking>() == null) player.AddComponent<StatTracking>();   // the run's kill, scrap and hit counts the HUD and stats screen read
         var hud = controller.HudGameObject;
 
         hud.SetActive(false);

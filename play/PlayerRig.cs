@@ -35,6 +35,7 @@ public static class PlayerRig
         camGo.tag = "MainCamera";
         var camera = camGo.AddComponent<Camera>();
         camGo.AddComponent<AudioListener>();
+        camGo.AddComponent<SECTR_CullingCamera>();   // the sector culling the level's rooms are shown and hidden by
         var fpCamera = camGo.AddComponent<vp_FPCamera>();
         fpCamera.mainCamera = camera;
         fpCamera.BobAmplitude = Vector4.zero;
@@ -72,6 +73,12 @@ public static class PlayerRig
         player.RewiredInput.AddComponent<Rewired.InputManager>();
         player.DoubleJumpObj = Placeholder("DoubleJump", 0);
         player.DeathSounds = player.DeathSoundsFemale = player.DeathSoundsJoby = new[] { Silence };
+        player.HeadLamp = Child(camGo, "HeadLamp", Vector3.zero);   // the helmet's light, off until the level is dark
+        player.HeadLamp.AddComponent<Light>();
+        player.HeadLamp.SetActive(false);
+        player.RainEffect = Child(camGo, "Rain", Vector3.zero);
+        player.RainEffect.SetActive(false);
+        player.HudLightSFX = Silence;
         root.SetActive(true);
         return root;
     }
