@@ -8,9 +8,6 @@ namespace Game.Tests
 {
     public class StartTests : SceneTest
     {
-        // The start's own classes: an exception thrown from one of them means the scene's data or the menu code broke.
-        static readonly string[] StartClasses = { "SceneLoader", "MainMenuController", "MainMenuNavTarget", "MenuManager", "BaseMenuController", "Header", "PauseMenuController", "PauseAnimator", "DoomStyleWipe", "MusicController", "UICameraSetup" };
-
         internal static void Press(KeyCode key, int frames = 30) { UnityEngine.Input.SetKey(key, true); Engine.RunFrames(1); UnityEngine.Input.SetKey(key, false); Engine.RunFrames(frames); }
         internal static void Press(string button, int frames = 30) { UnityEngine.Input.SetButton(button, true); Engine.RunFrames(1); UnityEngine.Input.SetButton(button, false); Engine.RunFrames(frames); }
 
@@ -37,7 +34,16 @@ namespace Game.Tests
             Assert.NotNull(GameObject.Find("LevelNode1") ?? (UnityEngine.Object)UnityEngine.Object.FindObjectOfType<LevelNode1>());
             Assert.True(menu.GetComponent<AudioSource>().isPlaying);
             Assert.False(SceneManagerHas(FirstScene.Loader));
-            var thrown = log.Split('\n').Where(l => l.TrimStart().StartsWith("at ") && StartClasses.Any(c => l.Contains(" " + c + "."))).ToArray();
+            var level = LevelGenManager.TheLevelGenManager;   // laid out, scanned, then held at "Wait For Difficulty" while the menu is up
+            Assert.True(level.isGenerating);
+            Assert.Equal(level.GetTotalSteps - 3, level.GetCurrentStep);
+            NoStack(log);
+        }
+
+        // An exception anywhere on the start path (scene data, menu, level, player) is logged with its stack.
+        static void NoStack(string log)
+        {
+            var thrown = log.Split('\n').Where(l => l.TrimStart().StartsWith("at ")).ToArray();
             Assert.True(thrown.Length == 0, string.Join("\n", thrown));
         }
 
@@ -46,25 +52,41 @@ namespace Game.Tests
         [Fact]
         public void KeysMoveTheMenuAndPlayStartsARunThroughTheWipe()
         {
-            FirstScene.Load();
-            Engine.RunFrames(400);
-            var menu = MainMenuController.TheMainMenuController;
-            var lamp = menu.GetComponentsInChildren<SimpleFlicker>(true).Single();
-            var player = StrafeMan_Controller.playerComponent;
-            Assert.False(player.GetComponent<vp_FPInput>().enabled);
+            StrafeMan_Controller player = null;
+            NoStack(Run(() =>
+            {
+                FirstScene.Load();
+                Engine.RunFrames(400);
+                var lamp = MainMenuController.TheMainMenuController.GetComponentsInChildren<SimpleFlicker>(true).Single();
+                player = StrafeMan_Controller.playerComponent;
+                Assert.False(player.GetComponent<vp_FPInput>().enabled);
 
-            Press(KeyCode.LeftArrow);
-            Assert.True(lamp.enabled);
-            Press(KeyCode.RightArrow);
-            Assert.False(lamp.enabled);
-            Press("Submit", 400);
+                Press(KeyCode.LeftArrow);
+                Assert.True(lamp.enabled);
+                Press(KeyCode.RightArrow);
+                Assert.False(lamp.enabled);
+                Press("Submit", 400);
+            }));
 
             Assert.Null(MainMenuController.TheMainMenuController);
             Assert.False(MainMenuController.ActiveAndEnabled);
             Assert.True(player.GetComponent<vp_FPInput>().enabled);
             Assert.Null(player.GetComponentInChildren<DoomStyleWipe>(true));
-            Assert.Equal(MusicController.Zone.Hub, MusicController.TheMusicController.CurrentTrackZone);
-            Assert.True(MusicController.TheMusicController.PrimarySource.isPlaying);
+            var level = LevelGenManager.TheLevelGenManager;
+            Assert.False(level.isGenerating);
+            Assert.Equal(level.GetTotalSteps, level.GetCurrentStep);
+            var start = level.CurrentGeoGenerator.StartNode.GetComponent<BoxCollider>().bounds;
+            var at = player.transform.position;
+            Assert.True(start.Contains(at + Vector3.up), at + " not in the start room " + start);
+            // a level left with no enemies plays the zone's level-clear track (Icarus 8) after the hub's
+            var music = MusicController.TheMusicController;
+            Assert.Equal(Enemy_Controller.EnemiesInLevel.Count == 0 ? MusicController.Zone.Icarus : MusicController.Zone.Hub, music.CurrentTrackZone);
+            Assert.True(music.PrimarySource.isPlaying);
+
+            UnityEngine.Input.SetKey(KeyCode.W, true);   // walks ahead, to the start room's door
+            Engine.RunFrames(30);
+            Assert.True(player.transform.position.z > at.z + 1f, "walked from " + at + " to " + player.transform.position);
+            Assert.Equal(at.x, player.transform.position.x, 1);
         }
     }
 }
