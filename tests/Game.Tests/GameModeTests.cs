@@ -47,5 +47,62 @@ namespace Game.Tests
             Assert.Equal(new[] { "thick9", "thick2", "thick10" }, new[] { hud.Percentage1, hud.Percentage2, hud.Percentage3 }.Select(r => r.sprite.name));
             Assert.Equal(Color.green, hud.Percentage1.color);
         }
+    
+        // The tutorial's jump station: the first state puts the player on the station with jumping allowed and looking held; the
+        // first jump completes it, names the count in the centre text and, after the station's delay, moves the tutorial to the next station.
+        [Fact]
+        public void TutorialJumpStationCompletesOnTheFirstJumpAndMovesToTheNextStation()
+        {
+            var floor = new GameObject("Floor");
+            floor.AddComponent<BoxCollider>().size = new Vector3(50f, 1f, 50f);
+            floor.transform.position = new Vector3(0f, -0.5f, 0f);
+            MenuPrefabs.Register();
+            var player = PlayerRig.Build(Vector3.zero);
+            MiniGameScenes.GiveDescriptionText(player.GetComponent<StrafeMan_Controller>());
+            var centre = new GameObject("CenterText");
+            centre.AddComponent<RectTransform>();
+            centre.SetActive(false);
+            var template = new GameObject("Line").AddComponent<UnityEngine.UI.Text>();
+            template.transform.SetParent(centre.transform, false);
+            new GameObject("Strike").AddComponent<UnityEngine.UI.Image>().transform.SetParent(template.transform, false);
+            FirstScene.Set(centre.AddComponent<CenterTextController>(), "LineTemplate", template);
+            centre.SetActive(true);
+
+            GameObject Station(string name, Vector3 at) { var g = new GameObject(name); g.SetActive(false); g.transform.position = at; return g; }
+            var jump = Station("JumpStation", new Vector3(0f, 0f, 5f));
+            jump.AddComponent<JumpZoneController>();
+            var next = Station("NextStation", new Vector3(0f, 0f, 15f));
+            var go = new GameObject("Tutorial");
+            go.SetActive(false);
+            go.AddComponent<AudioSource>();
+            var tutorial = go.AddComponent<TutorialController>();
+            tutorial.foodDispenser = new GameObject("FoodDispenser").AddComponent<FoodDispenser>();
+            tutorial.foodDispenser.enabled = false;            // the food station's own state
+            TutorialController.TutorialStateData State(GameObject station, bool jumping) => new TutorialController.TutorialStateData
+            {
+                ToActivate = station, PlayerPosition = station.transform, AllowJump = jumping, AllowMovement = true, AllowLook = !jumping, TimeDelayToEndState = 0.5f,
+                DelayedObjectActivations = new TutorialController.ObjectTimePair[0], ObjectsToActivateEarly = new TutorialController.ObjectTimePair[0], ObjectToDisableTemporarily = new TutorialController.ObjectTimePair[0],
+            };
+            FirstScene.Set(tutorial, "StateData", new[] { State(Station("Intro", Vector3.zero), false), State(jump, true), State(next, false) });
+            FirstScene.Set(tutorial, "StartingState", 1);       // the intro movie already seen
+            go.SetActive(true);
+            Engine.RunFrames(30);
+
+            var input = player.GetComponent<vp_FPInput>();
+            Assert.True(jump.activeSelf);
+            Assert.True(input.AllowJump && !input.AllowMouseLook);
+            Assert.Equal(5f, player.transform.position.z, 1);
+            UnityEngine.Input.SetButton("Jump", true);
+            Engine.RunFrames(2);
+            UnityEngine.Input.SetButton("Jump", false);
+            Assert.StartsWith("1 ", template.text);
+            Engine.RunSeconds(1f);                              // the station's end delay
+
+            Assert.False(jump.activeSelf);
+            Assert.True(next.activeSelf);
+            Assert.False(input.AllowJump);
+            Assert.True(input.AllowMouseLook);
+            Assert.Equal("", template.text);                    // the line went back with the station
+        }
     }
 }
