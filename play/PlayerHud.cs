@@ -4,14 +4,15 @@ using UnityEngine.UI;
 
 public static class PlayerHud
 {
-    // Adds the HUD to a player just built by PlayerRig.Build (before its first frame, while the HUD is still under it).
+    // Adds the HUD to a player as PlayerRig.Build makes it (before its first frame, while the HUD is still under it); returns the player's HUD if it has one.
     public static HudAnimator Add(GameObject player)
     {
+        var had = player.GetComponentInChildren<HudAnimator>(true);
+        if (had != null) return had;
         var controller = player.GetComponent<StrafeMan_Controller>();
         StrafeMan_Controller.consumableController = player.AddComponent<ConsumablesController>();
         StrafeMan_Controller.itemPool = player.AddComponent<ItemsPool>();
         StrafeMan_Controller.itemPool.storeItems = new ItemsPool.StoreItems[0];
-        player.AddComponent<StatTracking>();   // the run's kill, scrap and hit counts the HUD and stats screen read
         var hud = controller.HudGameObject;
 
         hud.SetActive(false);

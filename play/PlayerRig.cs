@@ -71,8 +71,12 @@ public static class PlayerRig
         player.RewiredInput = Placeholder("RewiredInput", 0);
         player.RewiredInput.AddComponent<Rewired.InputManager>();
         player.DoubleJumpObj = Placeholder("DoubleJump", 0);
+        player.HeadLamp = Child(camGo, "HeadLamp", Vector3.zero);
+        player.HeadLamp.AddComponent<Light>();
+        player.HeadLamp.SetActive(false);
         player.DeathSounds = player.DeathSoundsFemale = player.DeathSoundsJoby = new[] { Silence };
         root.SetActive(true);
+        PlayerHud.Add(root);
         return root;
     }
 
@@ -134,6 +138,7 @@ public static class PlayerRig
     // The Resources assets the player's code loads by path.
     public static void RegisterAssets()
     {
+        MenuPrefabs.Register(); // the menus the player's MenuManager loads
         Resources.HostAssets["CurveSettings"] = () =>
         {
             var go = Placeholder("CurveSettings", 0);

@@ -122,12 +122,10 @@ namespace UnityEngine
             if (obj.m_Destroyed) return;
             if (obj is GameObject go)
             {
-                foreach (var child in go.transform.m_Children.ToArray()) DestroyNow(child.gameObject);
-                bool active = go.activeInHierarchy;
-                foreach (var c in go.m_Components.ToArray()) DestroyComponent(c, active);
+                // as Unity: the whole hierarchy is disabled (OnDisable everywhere) before any OnDestroy
+                if (go.activeInHierarchy) DisableTree(go);
+                DestroyTree(go);
                 go.transform.m_Parent?.m_Children.Remove(go.transform);
-                go.m_Destroyed = true;
-                s_Objects.Remove(go);
             }
             else if (obj is Transform t) DestroyNow(t.gameObject);
             else if (obj is Component c)
@@ -137,6 +135,19 @@ namespace UnityEngine
                 c.m_GameObject?.m_Components.Remove(c);
             }
             else obj.m_Destroyed = true;
+        }
+        static void DestroyTree(GameObject go)
+        {
+            if (go.m_Destroyed) return;
+            foreach (var child in go.transform.m_Children.ToArray()) { DestroyTree(child.gameObject); go.transform.m_Children.Remove(child); }
+            foreach (var c in go.m_Components.ToArray()) DestroyComponent(c, false);
+            go.m_Destroyed = true;
+            s_Objects.Remove(go);
+        }
+        static void DisableTree(GameObject go)
+        {
+            foreach (var c in go.m_Components.ToArray()) if (!c.m_Destroyed && c.m_Awoken && c.IsEnabledForMessages) Message(c, "OnDisable");
+            foreach (var child in go.transform.m_Children.ToArray()) if (child.gameObject.m_ActiveSelf && !child.gameObject.m_Destroyed) DisableTree(child.gameObject);
         }
         static void DestroyComponent(Component c, bool active)
         {
