@@ -44,6 +44,21 @@ public static class PlayerRig
         Gun<StrafeShotGunShooter, ShotgunBullet>(camGo, Guns[0][0], 8, 0.7f, 10f, 3f);
         var mg = Gun<StrafeMachineGunShooter, ShotgunBullet>(camGo, Guns[1][0], 1, 0.1f, 8f, 0.5f);
         mg.CrossHair = Placeholder("CrossHair", 4);
+        mg.bloomDecrement = 0.05f;
+        // the bazooka power-up: its rocket counter on the gun, no clips (spent, it swaps itself for its empty gun)
+        var bazooka = Gun<StrafeBazookaShooter, BazookaRocket>(camGo, "StrafeBazooka", 1, 0.8f, 100f, 0f, typeof(Bazooka_Weapon));
+        bazooka.CrossHair = Placeholder("CrossHair", 4);
+        bazooka.ProjectilePrefab.GetComponent<BazookaRocket>().bulletspeed = 40f;
+        ((PowerUpWeapon)bazooka.GetComponent<vp_FPWeapon>()).EmptyWeapon = "StrafeBazookaNoAmmo";
+        ((PowerUpWeapon)bazooka.GetComponent<vp_FPWeapon>()).switchTime = 0.3f;
+        var counter = Child(bazooka.gameObject, "RocketCounter", Vector3.zero);
+        counter.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+        counter.AddComponent<textureAnimator>().columns = 9;
+        var empty = Child(camGo, "StrafeBazookaNoAmmo", Vector3.zero);
+        empty.SetActive(false);
+        var emptyWeapon = empty.AddComponent<PowerUpEmpty>();
+        emptyWeapon.EmptyWeapon = Guns[0][0]; // the primary gun, until one is chosen
+        emptyWeapon.switchTime = 0.8f;
 
         // HUD, its camera and the screen overlays the health and shield animators fade
         var hud = Child(root, "HUD", Vector3.zero);
@@ -85,6 +100,8 @@ public static class PlayerRig
     {
         inv.m_ItemTypes.Add(new vp_SimpleInventory.InventoryItemStatus { Name = "Scrap", CanHave = 9999 });
         inv.m_ItemTypes.Add(new vp_SimpleInventory.InventoryItemStatus { Name = "Credit", CanHave = 9999 });
+        inv.m_WeaponTypes.Add(new vp_SimpleInventory.InventoryWeaponStatus { Name = "StrafeBazooka", MaxAmmo = 8 });
+        inv.m_WeaponTypes.Add(new vp_SimpleInventory.InventoryWeaponStatus { Name = "StrafeBazookaNoAmmo", MaxAmmo = 1 });
         foreach (var g in Guns)
         {
             inv.m_ItemTypes.Add(new vp_SimpleInventory.InventoryItemStatus { Name = g[1], CanHave = 999 });
@@ -93,14 +110,14 @@ public static class PlayerRig
     }
 
     // A first-person gun: the weapon view, the game's shooter and its bullet prefab (kept inactive, as a prefab asset is).
-    static TShooter Gun<TShooter, TBullet>(GameObject camera, string name, int pellets, float rate, float damage, float spread)
+    static TShooter Gun<TShooter, TBullet>(GameObject camera, string name, int pellets, float rate, float damage, float spread, Type weapon = null)
         where TShooter : vp_FPWeaponShooter where TBullet : ReliableBullet
     {
         var go = Child(camera, name, Vector3.zero);
         go.SetActive(false);
         go.AddComponent<AudioSource>();
-        go.AddComponent<vp_FPWeapon>();
-        go.AddComponent<vp_FPWeaponReloader>().ReloadDuration = 0.5f;
+        go.AddComponent(weapon ?? typeof(vp_FPWeapon));
+        if (weapon == null) go.AddComponent<vp_FPWeaponReloader>().ReloadDuration = 0.5f;
         var shooter = go.AddComponent<TShooter>();
         shooter.ProjectileCount = pellets;
         shooter.ProjectileFiringRate = rate;
@@ -161,7 +178,7 @@ public static class PlayerRig
             }
     }
 
-    // Gives the player a gun by name with full clips and wields it; returns its shooter.
+    // Gives the player a gun by name with full clips (if it takes clips) and wields it; returns its shooter.
     public static vp_FPWeaponShooter Arm(GameObject player, string gun, int clips = 30)
     {
         var events = player.GetComponent<vp_FPPlayerEventHandler>();
@@ -169,7 +186,7 @@ public static class PlayerRig
         var status = inv.GetWeaponStatus(gun);
         status.Have = 1;
         status.LoadedAmmo = status.MaxAmmo;
-        inv.GetItemStatus(status.ClipType).Have = clips;
+        if (status.ClipType != "") inv.GetItemStatus(status.ClipType).Have = clips;
         events.SetWeaponByName.Try(gun);
         Engine.RunFrames(30); // the switch, and the attack's sleep after it
 

@@ -151,7 +151,6 @@ public class vp_SimpleInventory : MonoBehaviour
 		if (s == null || s.Have <= 0) return false;
 		s.Have = Mathf.Max(s.Have - amount, 0);
 		Changed(s);
-		if (s == m_CurrentWeaponStatus && s.Have == 0 && m_Player != null) m_Player.SetWeapon.TryStart(0);
 		return true;
 	}
 

@@ -64,5 +64,46 @@ namespace Game.Tests
             Assert.Equal(8, events.CurrentWeaponAmmoCount.Get());
             Assert.Equal(2, events.CurrentWeaponClipCount.Get());
         }
+
+        [Fact]
+        public void TheMachineGunsSpreadBloomsWhileHeldAndSettlesOnceReleased()
+        {
+            var player = Player();
+            var mg = (StrafeMachineGunShooter)PlayerRig.Arm(player, "StrafeMachineGun");
+            float rest = mg.ProjectileSpread;
+            UnityEngine.Input.SetButton("Shoot", true);
+            Engine.RunFrames(40);
+            UnityEngine.Input.SetButton("Shoot", false);
+            Assert.True(mg.ProjectileSpread > rest + 1f, "spread " + mg.ProjectileSpread);
+            Assert.True(player.GetComponent<vp_FPPlayerEventHandler>().CurrentWeaponAmmoCount.Get() < 27);
+            Engine.RunFrames(90);
+            Assert.Equal(rest, mg.ProjectileSpread);
+        }
+
+        [Fact]
+        public void TheBazookasRocketHurtsWhatIsNearItsBlastLessFartherOutAndTheSpentLauncherSwapsForItsEmpty()
+        {
+            var player = Player();
+            var wall = Target(new Vector3(0f, 1.75f, 10f));
+            var near = Target(new Vector3(3f, 1.75f, 9.5f));
+            var far = Target(new Vector3(8f, 1.75f, 9.5f));
+            PlayerRig.Arm(player, "StrafeBazooka");
+            var events = player.GetComponent<vp_FPPlayerEventHandler>();
+            events.CurrentWeaponAmmoCount.Set(1);
+
+            UnityEngine.Input.SetButton("Shoot", true);
+            Engine.RunFrames(2);
+            UnityEngine.Input.SetButton("Shoot", false);
+            Engine.RunFrames(60);
+
+            Assert.True(wall.health < 10f, "wall " + wall.health);
+            Assert.True(near.health > wall.health && near.health < 80f, "near " + near.health);
+            Assert.Equal(100f, far.health);
+            Assert.Equal(0, events.GetItemCount.Send("StrafeBazooka"));
+            Assert.Equal("StrafeBazookaNoAmmo", events.CurrentWeaponName.Get());
+            Engine.RunFrames(60);
+            Assert.Equal(0, events.GetItemCount.Send("StrafeBazookaNoAmmo"));
+            Assert.Equal("StrafeShotgun", events.CurrentWeaponName.Get());
+        }
     }
 }
