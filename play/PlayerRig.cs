@@ -86,9 +86,6 @@ public static class PlayerRig
         player.RewiredInput = Placeholder("RewiredInput", 0);
         player.RewiredInput.AddComponent<Rewired.InputManager>();
         player.DoubleJumpObj = Placeholder("DoubleJump", 0);
-        player.HeadLamp = Child(camGo, "HeadLamp", Vector3.zero);
-        player.HeadLamp.AddComponent<Light>();
-        player.HeadLamp.SetActive(false);
         player.DeathSounds = player.DeathSoundsFemale = player.DeathSoundsJoby = new[] { Silence };
         root.SetActive(true);
         PlayerHud.Add(root);
