@@ -41,7 +41,18 @@ public static class PlayerRig
         Child(camGo, "muzzle", new Vector3(0.2f, -0.2f, 0.6f));
         var weaponHandler = root.AddComponent<vp_FPWeaponHandler>();
         weaponHandler.SetWeaponDuration = 0.05f;
-        Gun<StrafeShotGunShooter, ShotgunBullet>(camGo, Guns[0][0], 8, 0.7f, 10f, 3f);
+        var shotgun = Gun<StrafeShotGunShooter, ShotgunBullet>(camGo, Guns[0][0], 8, 0.7f, 10f, 3f);
+        // its secondary fire: a spray of bouncing pellets, flying for 2 s
+        var secondary = shotgun.gameObject.AddComponent<vp_FPWeaponShooterSecondary>();
+        secondary.ProjectileCount = 6;
+        secondary.ProjectileFiringRate = 0.8f;
+        secondary.ProjectileSpread = 4f;
+        var pellet = Placeholder("ShotgunSecondaryBullet", 0);
+        pellet.AddComponent<AudioSource>();
+        var p = pellet.AddComponent<ShotgunSecondaryBullet>();
+        p.Damage = 15f; p.Range = 2f; p.bulletspeed = 60f;
+        p.m_ImpactPrefab = Placeholder("BulletHole", 0);
+        secondary.ProjectilePrefab = pellet;
         var mg = Gun<StrafeMachineGunShooter, ShotgunBullet>(camGo, Guns[1][0], 1, 0.1f, 8f, 0.5f);
         mg.CrossHair = Placeholder("CrossHair", 4);
         mg.bloomDecrement = 0.05f;

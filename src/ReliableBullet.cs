@@ -50,6 +50,8 @@ public abstract class ReliableBullet : MonoBehaviour, IPoolable_STRAFE, IBulletO
 
 	Transform m_Muzzle;
 	bool m_Launched;
+	bool m_Parked;
+	Vector3 m_ParkedAt;
 
 	protected bool IsPlayerShot { get { return owner == null || owner == StrafeMan_Controller.playerGameObject; } }
 
@@ -73,7 +75,7 @@ public abstract class ReliableBullet : MonoBehaviour, IPoolable_STRAFE, IBulletO
 			StrafeLayerMask = Strafe_Utils.RemoveLayersFromMask(StrafeLayerMask, LayerNumber.Player);
 		pickRandomImpact();
 		m_Initialized = true;
-		m_Launched = false;
+		m_Launched = m_Parked = false;
 		m_Muzzle = ForcedMuzzle != null ? ForcedMuzzle.transform : null;
 		if (m_Muzzle == null && IsPlayerShot)
 		{
@@ -109,8 +111,17 @@ public abstract class ReliableBullet : MonoBehaviour, IPoolable_STRAFE, IBulletO
 		if (!m_Initialized)
 			return;
 		// A bullet that has not flown yet waits at its muzzle (queued, charging or misfired shots).
+		// One that its own movement took away from where it was parked has flown.
 		if (!m_Launched && m_Muzzle != null)
-			transform.position = m_Muzzle.position;
+		{
+			if (m_Parked && transform.position != m_ParkedAt)
+				m_Launched = true;
+			else
+			{
+				transform.position = m_ParkedAt = m_Muzzle.position;
+				m_Parked = true;
+			}
+		}
 		if (!firstDoHit)
 		{
 			firstDoHit = true;
@@ -309,7 +320,7 @@ public abstract class ReliableBullet : MonoBehaviour, IPoolable_STRAFE, IBulletO
 		firstDoHit = false;
 		bulletspeed = StartBulletSpeed;
 		reflected = false;
-		m_Launched = false;
+		m_Launched = m_Parked = false;
 	}
 
 	public virtual void ReBirth()

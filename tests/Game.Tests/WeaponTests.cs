@@ -105,5 +105,28 @@ namespace Game.Tests
             Assert.Equal(0, events.GetItemCount.Send("StrafeBazookaNoAmmo"));
             Assert.Equal("StrafeShotgun", events.CurrentWeaponName.Get());
         }
+
+        [Fact]
+        public void SecondaryFireSpendsSixTenthsOfTheClipInABurstAndDryFiresWhenLessIsLeft()
+        {
+            var player = Player();
+            var target = Target(new Vector3(0f, 1.75f, 8f));
+            PlayerRig.Arm(player, "StrafeShotgun");
+            var events = player.GetComponent<vp_FPPlayerEventHandler>();
+
+            UnityEngine.Input.SetButton("Secondary", true);
+            Engine.RunFrames(2);
+            UnityEngine.Input.SetButton("Secondary", false);
+            Engine.RunFrames(30);
+            Assert.Equal(3, events.CurrentWeaponAmmoCount.Get());
+            Assert.True(target.health < 100f, "health " + target.health);
+
+            Engine.RunFrames(120);
+            UnityEngine.Input.SetButton("Secondary", true);
+            Engine.RunFrames(2);
+            UnityEngine.Input.SetButton("Secondary", false);
+            Assert.Equal(3, events.CurrentWeaponAmmoCount.Get());
+            Assert.Empty(Object.FindObjectsOfType<ShotgunSecondaryBullet>());
+        }
     }
 }
