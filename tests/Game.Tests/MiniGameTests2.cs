@@ -1,0 +1,71 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static MiniGameScenes;
+
+namespace Game.Tests
+{
+    using Object = UnityEngine.Object;
+
+    public class MiniGameTests2 : SceneTest
+    {
+        static void Press(string button)
+        {
+            UnityEngine.Input.SetButton(button, true);
+            Engine.RunFrames(1);
+            UnityEngine.Input.SetButton(button, false);
+            Engine.RunFrames(1);
+        }
+
+        static void Floor()
+        {
+            var floor = new GameObject("Floor");
+            floor.AddComponent<BoxCollider>().size = new Vector3(50f, 1f, 50f);
+            floor.transform.position = new Vector3(0f, -0.5f, 0f);
+        }
+
+        [Fact]
+        public void PeteMinesIngredientsBakesABagAndLosesPetesCheckWithFewerThanTenBags()
+        {
+            Floor();
+            var pete = BuildPizzaMan(Vector3.zero);
+            var types = new[] { PizzaItem.Types.Toppings, PizzaItem.Types.Cheese, PizzaItem.Types.Sauce, PizzaItem.Types.Crust };
+            for (int i = 0; i < 4; i++) BuildDeposit(new Vector3(-0.9f + 0.6f * i, 1.6f, 2f), 3, PizzaItemPrefab(types[i]));
+            BuildOven(new Vector3(0f, 1.6f, 4f));
+            Engine.RunFrames(5);
+            pete.Events.AddItem.Try("PizzaCutter", 1);
+            pete.Events.SetWeaponByName.Try("PizzaCutter");
+            Engine.RunFrames(10);
+            Assert.Equal("PizzaCutter", pete.Events.CurrentWeaponName.Get());
+
+            // Four cutter hits break a deposit; its ingredients fly up, then home in on Pete.
+            UnityEngine.Input.SetButton("Shoot", true);
+            Engine.RunFrames(8 * 60);
+            UnityEngine.Input.SetButton("Shoot", false);
+            Assert.Empty(Object.FindObjectsOfType<PizzaInteractable>());
+            Engine.RunFrames(12 * 60);
+            Assert.Equal(new[] { 3f, 9f, 6f, 6f }, new[] { pete.Toppings, pete.Cheese, pete.Sauce, pete.Crust });
+            Assert.Equal(6f / 50f, pete.SauceBar.fillAmount, 3);
+
+            // Three of each bake one bag of rolls at the oven.
+            Assert.Equal("Oven", pete.selectedButton.name);
+            Press("Interact");
+            Press("Interact");
+            Assert.Equal(new[] { 0f, 6f, 3f, 3f }, new[] { pete.Toppings, pete.Cheese, pete.Sauce, pete.Crust });
+            Engine.RunFrames(3 * 60);
+            Assert.Equal(1f, pete.Bags);
+            Assert.Equal("1", pete.BagsText.text);
+
+            // Pete's check: fewer than ten bags loses.
+            pete.Dialogue.SetText(4);
+            Engine.RunFrames(60);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.Equal("PETE_NOT_ENOUGH 1", pete.Dialogue.DialogueText.text);
+            Press("Submit");
+            Assert.Equal(1f, Time.timeScale);
+            Assert.Same(pete.LoseScreen, pete.GameOverScreen.sprite);
+            Assert.Equal(1f, pete.GameOverScreen.color.a);
+            Assert.False(LevelGenManager.WonWeltelix);
+        }
+    }
+}
