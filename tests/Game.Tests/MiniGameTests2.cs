@@ -67,5 +67,44 @@ namespace Game.Tests
             Assert.Equal(1f, pete.GameOverScreen.color.a);
             Assert.False(LevelGenManager.WonWeltelix);
         }
+
+        [Fact]
+        public void StarvingPeteEatsHisLastBagThenStarvesToDeathAndTheGameStops()
+        {
+            Floor();
+            var pete = BuildPizzaMan(Vector3.zero);
+            Engine.RunFrames(2);
+            pete.Bags = 1;
+            pete.Hunger = 0.1f;
+            pete.MyHealth.health = 10f;
+            Engine.RunFrames(150);
+            Assert.Equal(0f, pete.Bags);
+            Assert.InRange(pete.Hunger, 24f, 25f);
+            Assert.Equal(10f, pete.MyHealth.health);
+
+            pete.Hunger = 0.1f;
+            Engine.RunFrames(150);
+            Assert.Equal(3f, pete.MyHealth.health);
+            Engine.RunFrames(120);
+            Assert.Equal(0f, pete.MyHealth.health);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.Equal("0%", pete.HealthText.text);
+            Engine.RunFrames(30);
+            Assert.Equal(1f, pete.GameOverScreen.color.a);
+        }
+
+        [Fact]
+        public void TenBagsWinPetesCheck()
+        {
+            var pete = BuildPizzaMan(Vector3.zero);
+            Engine.RunFrames(2);
+            pete.Bags = 10;
+            pete.Dialogue.SetText(4);
+            Engine.RunFrames(60);
+            Assert.Equal("PETE_ENOUGH 10", pete.Dialogue.DialogueText.text);
+            Press("Submit");
+            Assert.Same(pete.WinScreen, pete.GameOverScreen.sprite);
+            Assert.True(LevelGenManager.WonWeltelix);
+        }
     }
 }
