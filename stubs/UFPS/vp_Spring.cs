@@ -41,7 +41,7 @@ public class vp_Spring
 
 	void Calculate()
 	{
-		if (State == RestState) return;
+		if (State == RestState && Velocity == Vector3.zero) return;
 		Velocity += Vector3.Scale(RestState - State, Stiffness);
 		Velocity = Vector3.Scale(Velocity, Damping);
 		Velocity = Vector3.Max(Vector3.Min(Velocity, MaxVelocity), MinVelocity);

@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 using static MiniGameScenes;
 
@@ -105,6 +106,58 @@ namespace Game.Tests
             Press("Submit");
             Assert.Same(pete.WinScreen, pete.GameOverScreen.sprite);
             Assert.True(LevelGenManager.WonWeltelix);
+        }
+
+        [Fact]
+        public void TheLuftMansHudCountsDownAndShakesOnHitsAndHisDeathLosesLuftenstein()
+        {
+            SceneManager.LoadScene("Level");
+            SceneManager.ProcessPendingLoads();
+            Floor();
+            var player = PlayerRig.Build(Vector3.zero).GetComponent<StrafeMan_Controller>();
+            BuildSecretSafe(new Vector3(4f, 0.5f, 0f), out _);
+            Go("ArcadeCabinet").AddComponent<Arcade>();
+            STRAFESave.GetCachedSave().luftCompleted = false;
+            RegisterLuftenstein(new Vector3(500f, 0f, 0f));
+            Engine.RunFrames(10);
+            Enemy_Controller.Freeze();
+            player.DisablePlayerForSecret(null);
+            SceneManager.LoadScene("Luftenstein", LoadSceneMode.Additive);
+            Engine.RunFrames(1);
+            var luftMan = SceneManager.GetSceneByName("Luftenstein").GetRootGameObjects().Single(g => g.name == "LuftMan");
+            var hud = luftMan.GetComponentInChildren<orthoHell>(true);
+            var cam = luftMan.GetComponentInChildren<luftCamera>(true).transform;
+            luftMan.SetActive(true);
+            Engine.RunFrames(30);
+
+            // The HUD leaves the LuftMan, hands him the Luger and counts down from 120.
+            Assert.Null(hud.transform.parent);
+            Assert.Equal("Luger", luftMan.GetComponent<vp_FPPlayerEventHandler>().CurrentWeaponName.Get());
+            Assert.Equal("119", hud.Timer_text.Text);
+            Assert.Equal("100", hud.Health_text.Text);
+
+            // A soldier's hit: the health counter, the hurt face and the camera's shake.
+            var health = HealthHandler.getHandler(luftMan);
+            var rest = cam.localPosition;
+            var soldier = Go("Soldier");
+            health.sendDamage(soldier, health, "Soldier", 30f);
+            Engine.RunFrames(3);
+            Assert.Equal("070", hud.Health_text.Text);
+            Assert.Same(hud.HeroAnim.Animations[1], hud.HeroAnim.getCurrentAnim());
+            Assert.Equal(1, hud.HeroAnim.getCurrentAnim().getCurrentFrameIdex());
+            Assert.NotEqual(rest, cam.localPosition);
+
+            // Dead, the exit loses: the failure sprite, then the player back with no reward.
+            health.sendDamage(soldier, health, "Soldier", 70f);
+            Engine.RunFrames(2);
+            Assert.True(hud.EXIT.losing);
+            Assert.True(GameObject.Find("LuftFailure").GetComponent<SpriteRenderer>().enabled);
+            Engine.RunFrames(4 * 60 + 5);
+            Assert.True(player.gameObject.activeSelf);
+            Assert.Null(GameObject.Find("LuftMan"));
+            Assert.False(STRAFESave.GetCachedSave().luftCompleted);
+            Engine.RunFrames(3 * 60);
+            Assert.Empty(Object.FindObjectsOfType<Credits>());
         }
     }
 }
