@@ -159,5 +159,31 @@ namespace Game.Tests
             Engine.RunFrames(3 * 60);
             Assert.Empty(Object.FindObjectsOfType<Credits>());
         }
+
+        static HealthHandler Target(string name, Vector3 at, float health)
+        {
+            var g = Go(name);
+            g.transform.position = at;
+            g.AddComponent<BoxCollider>();
+            var h = g.AddComponent<HealthHandler>();
+            h.health = h.MaxHealth = health;
+            return h;
+        }
+
+        [Fact]
+        public void AShotLuftBarrelBlowsUpOnceHurtingOnlyWhatIsInItsRadius()
+        {
+            PlayerRig.Build(new Vector3(0f, 0f, 50f));
+            var barrel = Target("Barrel", Vector3.zero, 10f);
+            barrel.gameObject.AddComponent<Animator>();
+            barrel.gameObject.AddComponent<LuftBarrel>();
+            var near = Target("Soldier", new Vector3(3f, 0f, 0f), 100f);
+            var far = Target("Pilot", new Vector3(8f, 0f, 0f), 100f);
+            Engine.RunFrames(2);
+            barrel.sendDamage(near.gameObject, barrel, "Luger", 10f);
+            Engine.RunFrames(5);
+            Assert.Equal(50f, near.health);
+            Assert.Equal(100f, far.health);
+        }
     }
 }
