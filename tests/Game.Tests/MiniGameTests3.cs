@@ -1,0 +1,65 @@
+using System.Linq;
+using RenlaDex.TrappyMine;
+using UnityEngine;
+using Xunit;
+using static MiniGameScenes;
+using TMGame = RenlaDex.TrappyMine.GameController;
+
+namespace Game.Tests
+{
+    using Input = UnityEngine.Input;
+    using Object = UnityEngine.Object;
+
+    public class MiniGameTests3 : SceneTest
+    {
+        static void Press(string button) { Input.SetButton(button, true); Engine.RunFrames(1); Input.SetButton(button, false); Engine.RunFrames(1); }
+
+        static RenlaDex.TrappyMine.TrappyMine StartMine(int seed)
+        {
+            Random.InitState(seed);
+            var tm = BuildTrappyMine();
+            tm.gameObject.SetActive(true);
+            for (int i = 0; i < 600 && Object.FindObjectOfType<MainMenu>() == null; i++) Engine.RunFrames(1);
+            Engine.RunFrames(300);
+            Input.SetButton("TM_Jump", true); Engine.RunFrames(1); Input.SetButton("TM_Jump", false);
+            for (int i = 0; i < 300 && TMGame.Instance == null; i++) Engine.RunFrames(1);
+            Engine.RunFrames(5);
+            return tm;
+        }
+
+        [Fact]
+        public void BreakingEveryEndChestAndTakingTheirLootAtTheBottomWinsTheMine()
+        {
+            var tm = StartMine(3);
+            var game = TMGame.Instance;
+            var map = Get<Map>(game, "map");
+            var player = Object.FindObjectOfType<Player>();
+            // As a scene setup would: the treasure room opened and the player dropped into it, beside the chests.
+            map.HandleDisabledTile(0, 9);
+            player.transform.localPosition = new Vector3(0.5f, 9f - map.Height, 0f);
+            Engine.RunFrames(30);
+            var chests = Object.FindObjectsOfType<EndGameChest>();
+            Assert.Equal(12, chests.Length);
+            Assert.True(Get<bool>(game, "treasureFound"));
+
+            foreach (var c in chests.OrderBy(c => c.transform.position.y)) if (c != null && c.gameObject.activeInHierarchy) { c.GetComponent<Tile>().Damage(5, DamageType.Pickaxe); Engine.RunFrames(20); }
+            Engine.RunFrames(200);
+            Assert.Equal(0, Get<int>(game, "currentChestCount"));
+            Assert.NotEmpty(Object.FindObjectsOfType<Loot>());
+            Assert.False(game.IsGameOver);
+
+            // Walking the room's floor picks the diamonds up; with the box empty the run ends won, the seconds left as bonus.
+            int score = Get<int>(game, "score"), secondsLeft = Get<int>(game, "currentTimeInt");
+            Input.SetAxis("TM_Horizontal", 1);
+            Engine.RunFrames(360);
+            Input.SetAxis("TM_Horizontal", 0);
+            Assert.Empty(Object.FindObjectsOfType<Loot>());
+            Assert.True(game.IsGameOver);
+            Assert.True(tm.CurrentScore >= score + secondsLeft * 50000 - 50000);
+            Engine.RunFrames(180);
+            var over = Object.FindObjectOfType<GameOver>();
+            Assert.Equal(GameOverType.Win, Get<GameOverType>(over, "gameOverType"));
+            Assert.Same(Get<Sprite>(over, "winTextSprite"), Get<SpriteRenderer>(over, "gameOverTypeRenderer").sprite);
+        }
+    }
+}
