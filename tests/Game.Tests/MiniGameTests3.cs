@@ -1,4 +1,5 @@
 using System.Linq;
+using UnityEngine.SceneManagement;
 using RenlaDex.TrappyMine;
 using UnityEngine;
 using Xunit;
@@ -60,6 +61,43 @@ namespace Game.Tests
             var over = Object.FindObjectOfType<GameOver>();
             Assert.Equal(GameOverType.Win, Get<GameOverType>(over, "gameOverType"));
             Assert.Same(Get<Sprite>(over, "winTextSprite"), Get<SpriteRenderer>(over, "gameOverTypeRenderer").sprite);
+        }
+
+        [Fact]
+        public void TheLuftMansAmmoPickupAddsFiveRoundsToHisGunOnceAndGoes()
+        {
+            SceneManager.LoadScene("Level");
+            SceneManager.ProcessPendingLoads();
+            var floor = Go("Floor");
+            floor.AddComponent<BoxCollider>().size = new Vector3(50f, 1f, 50f);
+            floor.transform.position = new Vector3(0f, -0.5f, 0f);
+            var player = PlayerRig.Build(Vector3.zero).GetComponent<StrafeMan_Controller>();
+            Go("ArcadeCabinet").AddComponent<Arcade>();
+            RegisterLuftenstein(new Vector3(500f, 0f, 0f));
+            Engine.RunFrames(10);
+            Enemy_Controller.Freeze();
+            player.DisablePlayerForSecret(null);
+            SceneManager.LoadScene("Luftenstein", LoadSceneMode.Additive);
+            Engine.RunFrames(1);
+            var luftMan = SceneManager.GetSceneByName("Luftenstein").GetRootGameObjects().Single(g => g.name == "LuftMan");
+            luftMan.SetActive(true);
+            Engine.RunFrames(30);
+            var events = luftMan.GetComponent<vp_FPPlayerEventHandler>();
+            int rounds = events.CurrentWeaponAmmoCount.Get();
+
+            var box = Go("AmmoBox");
+            box.transform.position = luftMan.transform.position + new Vector3(3f, 0f, 0f);
+            var pickup = Go("Pickup", box.transform);
+            pickup.AddComponent<SphereCollider>();
+            pickup.AddComponent<LuftCurrentAmmoPickUp>().ammo = pickup.AddComponent<AudioSource>();
+            Engine.RunFrames(5);
+            Assert.Equal(rounds, events.CurrentWeaponAmmoCount.Get());
+            box.transform.position = luftMan.transform.position + new Vector3(1f, 0f, 0f);
+            Engine.RunFrames(5);
+            Assert.Equal(rounds + 5, events.CurrentWeaponAmmoCount.Get());
+            Engine.RunFrames(2 * 60);
+            Assert.Equal(rounds + 5, events.CurrentWeaponAmmoCount.Get());
+            Assert.True(box == null);
         }
     }
 }
