@@ -64,7 +64,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheLuftMansAmmoPickupAddsFiveRoundsToHisGunOnceAndGoes()
+        public void TheLuftMansAmmoPickupAddsFiveRoundsOnceAndTheMachineGunPickupSwapsHisGun()
         {
             SceneManager.LoadScene("Level");
             SceneManager.ProcessPendingLoads();
@@ -98,6 +98,16 @@ namespace Game.Tests
             Engine.RunFrames(2 * 60);
             Assert.Equal(rounds + 5, events.CurrentWeaponAmmoCount.Get());
             Assert.True(box == null);
+
+            // The machine gun lying on his path swaps the Luger for it when he walks into it.
+            var gun = Go("MachineGunPickup");
+            gun.transform.position = luftMan.transform.position + Vector3.up;
+            gun.AddComponent<SphereCollider>();
+            gun.AddComponent<AudioSource>();
+            gun.AddComponent<Luft_MachineGun_Pickup>();
+            Engine.RunFrames(60);
+            Assert.Equal("MachineGun", events.CurrentWeaponName.Get());
+            Assert.True(gun == null);
         }
     }
 }
