@@ -63,8 +63,7 @@ namespace Game.Tests
             Assert.Same(Get<Sprite>(over, "winTextSprite"), Get<SpriteRenderer>(over, "gameOverTypeRenderer").sprite);
         }
 
-        [Fact]
-        public void TheLuftMansAmmoPickupAddsFiveRoundsOnceAndTheMachineGunPickupSwapsHisGun()
+        static GameObject EnterLuftenstein()
         {
             SceneManager.LoadScene("Level");
             SceneManager.ProcessPendingLoads();
@@ -82,6 +81,37 @@ namespace Game.Tests
             var luftMan = SceneManager.GetSceneByName("Luftenstein").GetRootGameObjects().Single(g => g.name == "LuftMan");
             luftMan.SetActive(true);
             Engine.RunFrames(30);
+            return luftMan;
+        }
+
+        [Fact]
+        public void ABarrelKillsTheSoldierWithItsOwnDeathLeavingHisCorpseAndAnAmmoBox()
+        {
+            var luftMan = EnterLuftenstein();
+            EnemyPrefabs.JoinPlayer(StrafeMan_Controller.playerComponent.gameObject);
+            EnemyPrefabs.Loot();
+            var soldier = LuftSoldier(luftMan.transform.position + new Vector3(4f, 0f, 4f));
+            soldier.gameObject.SetActive(true);
+            Engine.RunFrames(5);
+            var health = soldier.GetComponent<HealthHandler>();
+            var anim = soldier.GetComponentInChildren<SpriteAnimator>();
+            var barrel = Go("Barrel");
+            health.sendDamage(barrel, health, "LuftBarrel", 10f);
+            Engine.RunFrames(2);
+            Assert.Equal(20f, health.health);
+            Assert.Same(soldier.hurtSprite, anim.myRenderer.sprite);
+            health.sendDamage(barrel, health, "LuftBarrel", 25f);
+            Engine.RunFrames(2);
+            Assert.Same(anim.getAnimationWithName("BarrelDeath"), anim.getCurrentAnim());
+            Assert.Null(soldier.GetComponent<LuftSoldier_Controller>());
+            Assert.NotNull(anim.myRenderer);
+            Assert.NotNull(GameObject.Find("LuftAmmo(Clone)"));
+        }
+
+        [Fact]
+        public void TheLuftMansAmmoPickupAddsFiveRoundsOnceAndTheMachineGunPickupSwapsHisGun()
+        {
+            var luftMan = EnterLuftenstein();
             var events = luftMan.GetComponent<vp_FPPlayerEventHandler>();
             int rounds = events.CurrentWeaponAmmoCount.Get();
 
