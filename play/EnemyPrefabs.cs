@@ -309,6 +309,28 @@ public static class EnemyPrefabs
         });
     }
 
+    // A jellyfish (or its big kind): a floating rigidbody with no gravity, its animated model as first child, its health,
+    // the body it leaves when it bursts and its sounds.
+    public static GameObject Jelly(Type kind, Vector3 position, float health = 10f)
+    {
+        var go = new GameObject(kind.Name) { tag = "Jelly" };
+        go.SetActive(false);
+        go.transform.position = position;
+        go.AddComponent<SphereCollider>().radius = 0.5f;
+        go.AddComponent<Rigidbody>().useGravity = false;
+        var model = Child(go.transform, "Model", Vector3.zero).gameObject;
+        model.AddComponent<Animator>();
+        var hh = go.AddComponent<HealthHandler>();
+        hh.health = hh.MaxHealth = health;
+        var j = (JellyFish)go.AddComponent(kind);
+        j.YOffset = 1f; j.Speed = 300f; j.AngrySpeed = 600f; j.acel = 20f; j.decel = 5f;
+        j.Deadbody = PlayerRig.Placeholder("JellyBody", 0);
+        j.hurtSounds = new System.Collections.Generic.List<AudioClip> { Silence };
+        j.aggro = new System.Collections.Generic.List<AudioClip> { Silence };
+        j.group = new AudioMixerGroup();
+        return go;
+    }
+
     // A hit box of the enemy's body: a child with a box collider and its own health that passes damage to the body.
     public static BodyPartHealth BodyPart(GameObject enemy, string id, Vector3 local, float size = 0.4f)
     {
