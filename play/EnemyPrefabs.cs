@@ -331,6 +331,22 @@ public static class EnemyPrefabs
         return go;
     }
 
+    // A wall hive (Hive1): its animator, health, the spawn point in front of it, what it releases and the husk it leaves.
+    public static Hive1 WallHive(Vector3 position, Quaternion facing, GameObject spawn)
+    {
+        var go = new GameObject("Hive1") { layer = 14 };
+        go.SetActive(false);
+        go.transform.SetPositionAndRotation(position, facing);
+        go.AddComponent<Animator>();
+        var hh = go.AddComponent<HealthHandler>();
+        hh.health = hh.MaxHealth = 50f;
+        var h = go.AddComponent<Hive1>();
+        h.SpawnLocation = Child(go.transform, "SpawnLocation", Vector3.forward * 0.5f);
+        h.JellyFish = spawn;
+        h.DeadHive = PlayerRig.Placeholder("DeadHive", 0);
+        return h;
+    }
+
     // A hit box of the enemy's body: a child with a box collider and its own health that passes damage to the body.
     public static BodyPartHealth BodyPart(GameObject enemy, string id, Vector3 local, float size = 0.4f)
     {

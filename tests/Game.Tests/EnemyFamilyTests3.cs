@@ -21,5 +21,25 @@ namespace Game.Tests
             Assert.Equal(1, Count("JellyBody(Clone)"));
             Assert.Equal(before - 1, health.health);
         }
+
+        [Fact]
+        public void WallHiveReleasesWhileItSeesThePlayerUpToItsCapsAndLeavesAHusk()
+        {
+            var player = EnemyTests.Player();
+            var hive = EnemyPrefabs.WallHive(new Vector3(0, 2, 0), Quaternion.identity, PlayerRig.Placeholder("Spawn", 0));
+            hive.timeBetweenSpawns = hive.MinTimeBetweenSpawns = hive.MaxTimeBetweenSpawns = 0.1f;
+            hive.maxSpawnedAtOnce = 2; hive.totalInside = 3;
+            hive.gameObject.SetActive(true);
+            Engine.RunFrames(120);
+            Assert.Equal(2, Count("Spawn(Clone)"));                      // at most two out at once
+            Object.Destroy(hive.mySpawns[0]);
+            Engine.RunFrames(120);
+            Assert.Equal(2, Count("Spawn(Clone)"));
+            Assert.Equal(0f, hive.totalInside);                          // three in all
+            HealthHandler.getHandler(hive.gameObject).health = 0;
+            Engine.RunFrames(2);
+            Assert.True(hive == null);
+            Assert.Equal(1, Count("DeadHive(Clone)"));
+        }
     }
 }
