@@ -347,6 +347,24 @@ public static class EnemyPrefabs
         return h;
     }
 
+    // The new stalker: its rig root, muzzle light, skull, hurt and death sounds, no slide effects; it fires the given
+    // bullet by the ranged tree.
+    public static GameObject Stalker2(Vector3 position, GameObject bullet)
+    {
+        var go = Build(typeof(Stalker2_Controller), position);
+        var s = go.GetComponent<Stalker2_Controller>();
+        s.rigRoot = Child(go.transform, "RigRoot", Vector3.up);
+        s.MuzzleLight = Child(s.rigRoot, "MuzzleLight", new Vector3(0, 0.5f, 0.5f)).gameObject.AddComponent<Light>();
+        s.MuzzleLight.enabled = false;
+        s.Skull = Child(s.rigRoot, "Skull", Vector3.up).gameObject;
+        s.hurtSFX = s.dieSFX = new[] { Silence };
+        s.group = new AudioMixerGroup();
+        s.SlideFX = new ParticleSystem[0];
+        s.Hurt_Small = s.Hurt_Large = new System.Collections.Generic.List<AudioClip> { Silence };
+        RangedTree(go, bullet);
+        return go;
+    }
+
     // A hit box of the enemy's body: a child with a box collider and its own health that passes damage to the body.
     public static BodyPartHealth BodyPart(GameObject enemy, string id, Vector3 local, float size = 0.4f)
     {

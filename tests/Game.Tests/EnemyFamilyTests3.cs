@@ -41,5 +41,26 @@ namespace Game.Tests
             Assert.True(hive == null);
             Assert.Equal(1, Count("DeadHive(Clone)"));
         }
+
+        [Fact]
+        public void Stalker2SeesThePlayerFiresAtHimWithAMuzzleFlashAndFallsStill()
+        {
+            var player = EnemyTests.Player();
+            var go = EnemyPrefabs.Stalker2(new Vector3(0, 0, 2), PlayerRig.Placeholder("StalkerBullet", 0));
+            var s = go.GetComponent<Stalker2_Controller>();
+            go.SetActive(true);
+            Engine.RunFrames(10);
+            Assert.True(s.CurrentlyRangedAttacking);
+            go.SendMessage("AE_OnRangedAttack", 0);                      // the shot frame of its animation
+            Assert.Equal(1, Count("StalkerBullet(Clone)"));
+            Assert.True(s.MuzzleLight.enabled);
+            Engine.RunFrames(12);
+            Assert.False(s.MuzzleLight.enabled);
+            var health = HealthHandler.getHandler(go);
+            health.sendDamage(player, health, "Bullet", 200f);
+            Engine.RunFrames(2);
+            Assert.False(s.enabled);                                     // a still corpse out of the enemies' layer
+            Assert.Equal(29, go.layer);
+        }
     }
 }
