@@ -365,6 +365,26 @@ public static class EnemyPrefabs
         return go;
     }
 
+    // A scientist: his gun between holster and hand, grenade, skinned body with its skins, mask, the end level's guns
+    // (one slot per shooter type) and the ranged tree firing the given bullet.
+    public static GameObject Scientist(Type controller, Vector3 position, GameObject bullet)
+    {
+        var go = Build(controller, position);
+        var s = go.GetComponent<Scientist_Controller>();
+        var holster = SetField(s, "gunHolsterPos", Child(go.transform, "Holster", new Vector3(0.3f, 1f, 0)));
+        SetField(s, "gunWieldPos", Child(go.transform, "Hand", new Vector3(0.3f, 1.3f, 0.4f)));
+        SetField(s, "gunMesh", Child(holster, "Gun", Vector3.zero));
+        SetField(s, "grenadeMesh", Child(go.transform, "Grenade", new Vector3(-0.3f, 1.3f, 0.3f))).gameObject.SetActive(false);
+        var body = SetField(s, "ScientistRenderer", Child(go.transform, "Body", Vector3.zero).gameObject.AddComponent<SkinnedMeshRenderer>());
+        SetField(s, "Skins", new[] { new Material(Shader.Find("Standard")) });
+        SetField(s, "Mask", Child(body.transform, "Mask", Vector3.up * 1.7f).gameObject);
+        s.EndGuns = new GameObject[5];
+        for (int i = 0; i < 5; i++) { s.EndGuns[i] = Child(go.transform, "EndGun" + i, new Vector3(0.3f, 1.3f, 0.4f)).gameObject; s.EndGuns[i].SetActive(false); }
+        s.Hurt_Small = s.Hurt_Large = new System.Collections.Generic.List<AudioClip> { Silence };
+        RangedTree(go, bullet).SetVariable("Shooter Type", new SharedInt());
+        return go;
+    }
+
     // A hit box of the enemy's body: a child with a box collider and its own health that passes damage to the body.
     public static BodyPartHealth BodyPart(GameObject enemy, string id, Vector3 local, float size = 0.4f)
     {

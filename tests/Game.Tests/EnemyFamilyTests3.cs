@@ -1,4 +1,5 @@
 using System.Linq;
+using BehaviorDesigner.Runtime;
 using UnityEngine;
 using Xunit;
 
@@ -61,6 +62,26 @@ namespace Game.Tests
             Engine.RunFrames(2);
             Assert.False(s.enabled);                                     // a still corpse out of the enemies' layer
             Assert.Equal(29, go.layer);
+        }
+
+        [Fact]
+        public void EndLevelScientistArmsHisShooterTypesGunAndWieldsHisOwnOnCue()
+        {
+            var player = EnemyTests.Player();
+            var go = EnemyPrefabs.Scientist(typeof(Scientist_Controller), new Vector3(0, 0, 2), PlayerRig.Placeholder("ScientistBullet", 0));
+            var s = go.GetComponent<Scientist_Controller>();
+            s.EndSequenceScientistType = Scientist_Controller.FinalScientistType.Railgun;
+            go.SetActive(true);
+            Engine.RunFrames(2);
+            Assert.Equal(3, ((SharedInt)go.GetComponent<BehaviorTree>().GetVariable("Shooter Type")).Value);
+            Assert.Equal(new[] { false, false, false, true, false }, s.EndGuns.Select(g => g.activeSelf));
+            var gun = go.transform.Find("Holster/Gun");
+            go.SendMessage("AE_WieldGun");
+            Assert.Equal("Hand", gun.parent.name);
+            go.SendMessage("AE_HolsterGun");
+            Assert.Equal("Holster", gun.parent.name);
+            s.setEndLevelWeapons(0);                                     // the end sequence hands him the shotgun instead
+            Assert.Equal(new[] { true, false, false, false, false }, s.EndGuns.Select(g => g.activeSelf));
         }
     }
 }
