@@ -385,6 +385,18 @@ public static class EnemyPrefabs
         return go;
     }
 
+    // A carrier: its leap hitbox, sounds and mixer; it clings to the wall behind it or the ceiling above where it is put.
+    public static GameObject Carrier(Vector3 position)
+    {
+        var go = Build(typeof(Carrier_Controller), position);
+        var c = go.GetComponent<Carrier_Controller>();
+        c.LeapAttackCapsuleHitbox = new Carrier_Controller.CapsuleDef { Height = 1.5f, Radius = 0.6f };
+        c.LandingSound = c.DeathSound = c.WalkingLoop = Silence;
+        c.Mixer = new AudioMixerGroup();
+        c.Hurt_Small = c.Hurt_Large = new System.Collections.Generic.List<AudioClip> { Silence };
+        return go;
+    }
+
     // A hit box of the enemy's body: a child with a box collider and its own health that passes damage to the body.
     public static BodyPartHealth BodyPart(GameObject enemy, string id, Vector3 local, float size = 0.4f)
     {

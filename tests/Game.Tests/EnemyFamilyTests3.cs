@@ -83,5 +83,30 @@ namespace Game.Tests
             s.setEndLevelWeapons(0);                                     // the end sequence hands him the shotgun instead
             Assert.Equal(new[] { true, false, false, false, false }, s.EndGuns.Select(g => g.activeSelf));
         }
+
+        [Fact]
+        public void CarrierClingsUnderTheCeilingOrDespawnsAndItsMeleeHitsAPlayerInFront()
+        {
+            var player = EnemyTests.Player();
+            var ceiling = new GameObject("Ceiling");
+            ceiling.AddComponent<BoxCollider>().size = new Vector3(10, 1, 30);
+            ceiling.transform.position = new Vector3(0, 4, 0);
+            var go = EnemyPrefabs.Carrier(new Vector3(0, 1, 8));
+            var lost = EnemyPrefabs.Carrier(new Vector3(30, 1, 8));      // nothing to cling to
+            go.SetActive(true); lost.SetActive(true);
+            Engine.RunFrames(2);
+            Assert.True(lost == null);
+            Assert.Equal(3.5f - 2f - 0.83f, go.transform.position.y, 2);
+            Assert.True(go.GetComponent<Animator>().GetBool("IdleCeiling"));
+
+            var c = go.GetComponent<Carrier_Controller>();
+            var health = HealthHandler.getHandler(player);
+            float before = health.health;
+            c.StartMeleeAttack();
+            Assert.False(c.ApplyMeleeDamage());                          // waits for the blow of its animation
+            go.SendMessage("OnMeleeHit");
+            Assert.True(c.ApplyMeleeDamage());
+            Assert.Equal(before - c.MeleeAttackDamage, health.health);
+        }
     }
 }
