@@ -397,6 +397,35 @@ public static class EnemyPrefabs
         return go;
     }
 
+    // The pop-up turret: its base and cannon, each raised by a tween, its collider, smoke, spark, warning and moving
+    // sounds, and one bullet pattern (the given shots per volley around it, every half second for a second, looping).
+    public static TurretController PopUpTurret(Vector3 position, GameObject projectile, params bool[] shots)
+    {
+        var go = new GameObject("PopUpTurret") { layer = 14 };
+        go.SetActive(false);
+        go.transform.position = position;
+        var hh = go.AddComponent<HealthHandler>();
+        hh.health = hh.MaxHealth = 50f;
+        var t = go.AddComponent<TurretController>();
+        t.myCollider = go.AddComponent<BoxCollider>();
+        t.AnimatingTransforms = new Transform[2];
+        for (int i = 0; i < 2; i++)
+        {
+            t.AnimatingTransforms[i] = Child(go.transform, i == 0 ? "Base" : "Cannon", Vector3.down);
+            var rise = t.AnimatingTransforms[i].gameObject.AddComponent<DG.Tweening.DOTweenAnimation>();
+            rise.animationType = DG.Tweening.DOTweenAnimationType.LocalMove;
+            rise.endValueV3 = Vector3.up * 0.5f; rise.duration = 0.3f; rise.autoPlay = false; rise.autoKill = false;
+        }
+        t.SmokeFire = Child(go.transform, "SmokeFire", Vector3.zero).gameObject;
+        t.SmokeFire.SetActive(false);
+        t.Spark = PlayerRig.Placeholder("Spark", 0);
+        t.WarningSource = go.AddComponent<AudioSource>(); t.MovingSource = go.AddComponent<AudioSource>();
+        t.UpSFX = t.DownSFX = new[] { Silence };
+        t.pattern = new[] { new TurretController.BulletPattern { PossibleEmissionPoints = shots.Length, FireRate = 0.5f, totalLength = 1f, loop = true,
+            RotationDrift = 10f, Projectile = projectile, Points = new[] { new TurretController.twoDEnabler { Ps = shots } } } };
+        return t;
+    }
+
     // A hit box of the enemy's body: a child with a box collider and its own health that passes damage to the body.
     public static BodyPartHealth BodyPart(GameObject enemy, string id, Vector3 local, float size = 0.4f)
     {

@@ -219,7 +219,7 @@ public class TurretController : MonoBehaviour, IHandlesHealth
                 // many entries. A value of zero throws on the modulo.
                 if (curPat.Points[currentPatternPos].Ps[(i + currentPatternIndexRot) % (curPat.PossibleEmissionPoints)])
                 {
-                    GameObject go = Instantiate(curPat.Projectile, transform.position + Vector3.up * verticalOffsetFiring, transform.rotation * Quaternion.AngleAxis(GetYRotation(curPat.PossibleEmissionPoints, i, curPat.Position0YRot)+startRotDrift, Vector3.up)) as GameObject;
+                    GameObject go = Instantiate(curPat.Projectile, transform.position + Vector3.up * verticalOffsetFiring, transform.rotation * Quaternion.AngleAxis(GetYRotation(curPat.PossibleEmissionPoints, i, curPat.Position0YRot), Vector3.up)) as GameObject;
                 }
             }
 

@@ -108,5 +108,27 @@ namespace Game.Tests
             Assert.True(c.ApplyMeleeDamage());
             Assert.Equal(before - c.MeleeAttackDamage, health.health);
         }
+
+        [Fact]
+        public void PopUpTurretRisesInItsPhaseFiresItsPatternDriftingEachPassAndSinksWhenKilled()
+        {
+            var player = EnemyTests.Player();
+            var t = EnemyPrefabs.PopUpTurret(new Vector3(5, 0, 0), PlayerRig.Placeholder("PopBullet", 0), true, false, true, false);
+            t.activePhase = true;
+            t.gameObject.SetActive(true);
+            Engine.RunFrames(30);
+            Assert.False(t.myCollider.isTrigger);                         // risen: solid
+            float[] Angles() => Engine.AllObjects.OfType<GameObject>().Where(g => g.name == "PopBullet(Clone)")
+                .Select(g => Mathf.Round(g.transform.eulerAngles.y)).OrderBy(a => a).ToArray();
+            Engine.RunFrames(42);                                         // 1.2 s: first volley of each pass
+            Assert.Equal(new[] { 0f, 180f }, Angles());
+            Engine.RunFrames(30);                                         // next pass turned by the drift once
+            Assert.Equal(new[] { 0f, 10f, 180f, 190f }, Angles());
+
+            HealthHandler.getHandler(t.gameObject).health = 0;
+            Engine.RunFrames(2);
+            Assert.True(t.Down);
+            Assert.True(t.myCollider.isTrigger);
+        }
     }
 }
