@@ -426,6 +426,16 @@ public static class EnemyPrefabs
         return t;
     }
 
+    // The war machine: the spark its hits throw and the tree's target it turns to.
+    public static GameObject WarMachine(Vector3 position, Quaternion facing, Transform target)
+    {
+        var go = Build(typeof(WarMachine_Controller), position);
+        go.transform.rotation = facing;
+        go.GetComponent<WarMachine_Controller>().Spark = PlayerRig.Placeholder("Spark", 0);
+        go.AddComponent<BehaviorTree>().SetVariable("Target", new SharedTransform { Value = target });
+        return go;
+    }
+
     // A hit box of the enemy's body: a child with a box collider and its own health that passes damage to the body.
     public static BodyPartHealth BodyPart(GameObject enemy, string id, Vector3 local, float size = 0.4f)
     {

@@ -130,5 +130,22 @@ namespace Game.Tests
             Assert.True(t.Down);
             Assert.True(t.myCollider.isTrigger);
         }
+
+        [Fact]
+        public void WarMachineAimsAtThePlayerTurnsItsBodyWhenHeIsPastItsAimAndSparksWhenHit()
+        {
+            var player = EnemyTests.Player();
+            var go = EnemyPrefabs.WarMachine(Vector3.zero, Quaternion.LookRotation(Vector3.left), player.transform);
+            go.SetActive(true);
+            Engine.RunFrames(2);
+            Assert.Equal(44.5f / 45f, go.GetComponent<Animator>().GetFloat("Aim X"), 3);   // on its right, past the aim range
+            Engine.RunFrames(120);
+            Assert.InRange(Vector3.Angle(go.transform.forward, Vector3.forward), 0f, 12f);
+            Assert.InRange(go.GetComponent<Animator>().GetFloat("Aim X"), -0.3f, 0.3f);
+
+            var health = HealthHandler.getHandler(go);
+            health.sendDamage(player, health, "Bullet", 10f);
+            Assert.Equal(1, Count("Spark(Clone)"));
+        }
     }
 }
