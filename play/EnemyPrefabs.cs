@@ -328,6 +328,16 @@ public static class EnemyPrefabs
         j.hurtSounds = new System.Collections.Generic.List<AudioClip> { Silence };
         j.aggro = new System.Collections.Generic.List<AudioClip> { Silence };
         j.group = new AudioMixerGroup();
+        var big = j as BigJellyFish;
+        if (big != null)   // the big one: its two-material skin that fades, the puff it farts, its calls and its death hook
+        {
+            var skin = model.AddComponent<SkinnedMeshRenderer>();
+            skin.sharedMaterials = new[] { new Material(Shader.Find("Standard")), new Material(Shader.Find("Standard")) };
+            big.Puff = Child(go.transform, "Puff", Vector3.back).gameObject;
+            big.Puff.AddComponent<ParticleSystem>();
+            big.PersueClips = big.AggroAudioClips = big.Ambience = new[] { Silence };
+            model.AddComponent<StrippedEnemyController>();
+        }
         return go;
     }
 

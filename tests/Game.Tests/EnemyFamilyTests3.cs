@@ -147,5 +147,29 @@ namespace Game.Tests
             health.sendDamage(player, health, "Bullet", 10f);
             Assert.Equal(1, Count("Spark(Clone)"));
         }
+
+        [Fact]
+        public void BigJellyFishHidesUntilHeardThenShowsItselfAndShrugsOffShotsUntilMad()
+        {
+            var player = EnemyTests.Player();
+            var go = EnemyPrefabs.Jelly(typeof(BigJellyFish), new Vector3(0, 6, -20));
+            var big = go.GetComponent<BigJellyFish>();
+            go.SetActive(true);
+            var skin = go.GetComponentInChildren<SkinnedMeshRenderer>();
+            Engine.RunFrames(80);
+            Assert.False(skin.enabled);                                   // faded out with no target
+            big.sendAudioAggro(1.5f, player, "Default");                   // too quiet
+            Engine.RunFrames(300);
+            Assert.False(skin.enabled);
+            big.sendAudioAggro(1.5f, player, "Player");                    // the player's own noise counts double
+            Engine.RunFrames(300);
+            Assert.True(skin.enabled);
+            var start = go.transform.position;
+            var health = HealthHandler.getHandler(go);
+            health.sendDamage(player, health, "Bullet", 5f);
+            Assert.Equal(10f, health.health);
+            Engine.RunFrames(30);
+            Assert.True(Vector3.Distance(go.transform.position, player.transform.position) < Vector3.Distance(start, player.transform.position));
+        }
     }
 }
