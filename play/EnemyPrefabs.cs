@@ -446,6 +446,38 @@ public static class EnemyPrefabs
         return go;
     }
 
+    // The old hive: its animator, health, the spawn point in front of it, its jelly and blood bag prefabs and its husk.
+    public static Hive OldHive(Vector3 position, GameObject jelly)
+    {
+        var go = new GameObject("Hive") { layer = 14 };
+        go.SetActive(false);
+        go.transform.position = position;
+        go.AddComponent<Animator>();
+        var hh = go.AddComponent<HealthHandler>();
+        hh.health = hh.MaxHealth = 50f;
+        var h = go.AddComponent<Hive>();
+        h.spawnLocation = Child(go.transform, "SpawnLocation", Vector3.forward * 0.5f);
+        h.jelly = jelly; h.spawnsJelly = true;
+        h.deadHive = PlayerRig.Placeholder("DeadHive", 0);
+        return h;
+    }
+
+    // The old path-following jellyfish the old hive releases: seeker, animated model, health and the body it bursts into.
+    public static GameObject JellyAi()
+    {
+        var go = PlayerRig.Placeholder("JellyAi", 0);
+        go.tag = "Jelly";
+        go.AddComponent<Seeker>();
+        Child(go.transform, "Model", Vector3.zero).gameObject.AddComponent<Animator>();
+        var hh = go.AddComponent<HealthHandler>();
+        hh.health = hh.MaxHealth = 10f;
+        var j = go.AddComponent<JellyFishAi>();
+        j.SeekSpeed = 0.05f; j.WalkSpeed = 0.02f; j.accel = 0.01f; j.decel = 0.005f; j.PissedAggro = 0f;
+        j.deadBody = PlayerRig.Placeholder("JellyBody", 0);
+        j.hurtSounds = j.aggro = new System.Collections.Generic.List<AudioClip> { Silence };
+        return go;
+    }
+
     // A hit box of the enemy's body: a child with a box collider and its own health that passes damage to the body.
     public static BodyPartHealth BodyPart(GameObject enemy, string id, Vector3 local, float size = 0.4f)
     {

@@ -171,5 +171,22 @@ namespace Game.Tests
             Engine.RunFrames(30);
             Assert.True(Vector3.Distance(go.transform.position, player.transform.position) < Vector3.Distance(start, player.transform.position));
         }
+
+        [Fact]
+        public void OldHiveReleasesSeekingJelliesUpToItsCapWhileThePlayerIsNear()
+        {
+            var player = EnemyTests.Player();
+            var far = EnemyPrefabs.OldHive(new Vector3(0, 2, 50), EnemyPrefabs.JellyAi());
+            var hive = EnemyPrefabs.OldHive(new Vector3(0, 2, 0), EnemyPrefabs.JellyAi());
+            hive.maxSpawnedAtOnce = far.maxSpawnedAtOnce = 2;
+            hive.gameObject.SetActive(true); far.gameObject.SetActive(true);
+            Engine.RunFrames(600);
+            var jellies = Engine.AllObjects.OfType<JellyFishAi>().Where(j => j.name == "JellyAi(Clone)").ToList();
+            Assert.Equal(2, jellies.Count);                                // the far hive (40 away) keeps still
+            Assert.All(jellies, j => Assert.True(j.canMove));             // let out seeking
+            HealthHandler.getHandler(hive.gameObject).health = 0;
+            Engine.RunFrames(2);
+            Assert.Equal(1, Count("DeadHive(Clone)"));
+        }
     }
 }
