@@ -573,7 +573,9 @@ public static class EnemyPrefabs
 
     static T SetField<T>(object target, string field, T value)
     {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+        var type = target.GetType();   // a private field may be declared by a base class
+        while (type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) == null) type = type.BaseType;
+        type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
         return value;
     }
 

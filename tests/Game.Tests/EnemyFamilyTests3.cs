@@ -188,5 +188,27 @@ namespace Game.Tests
             Engine.RunFrames(2);
             Assert.Equal(1, Count("DeadHive(Clone)"));
         }
+
+        [Fact]
+        public void CowardScientistOnlySpawnsInAFloorCorner()
+        {
+            EnemyTests.Player();
+            var go = EnemyPrefabs.Scientist(typeof(ScientistCoward_Controller), Vector3.zero, PlayerRig.Placeholder("ScientistBullet", 0));
+            foreach (var (pos, size) in new[] { (new Vector3(-1.5f, 2, 20), new Vector3(1, 4, 10)), (new Vector3(0, 2, 21.5f), new Vector3(10, 4, 1)) })
+            {
+                var wall = new GameObject("Wall");
+                wall.AddComponent<BoxCollider>().size = size;
+                wall.transform.position = pos;
+            }
+            var spawner = new GameObject("Room").AddComponent<Spawner1>();
+            spawner.MyNode = spawner.gameObject.AddComponent<LevelNode1>();
+            ValidSpawn At(float x, float z)
+            {
+                Physics.Raycast(new Vector3(x, 1, z), Vector3.down, out RaycastHit hit, 5f);
+                return go.GetComponent<ScientistCoward_Controller>().GetCorner(hit.point, hit, spawner.MyNode, spawner);
+            }
+            Assert.NotNull(At(0, 20));                                    // walls left and ahead
+            Assert.Null(At(6, 15));                                       // open floor
+        }
     }
 }
