@@ -400,7 +400,7 @@ public class Stalker2_Controller : Enemy_Controller, ISpawnable
 
 	public override void SetSkin()
 	{
-		if (Skin == SkinType.Normal)
+		if (Skin == SkinType.Normal || Skin == SkinType.DontOverride)
 		{
 			return;
 		}
@@ -419,7 +419,7 @@ public class Stalker2_Controller : Enemy_Controller, ISpawnable
 		for (int i = 0; i < renderers.Length; i++)
 		{
 			// Skin values after Normal index altTextures from zero, so that array needs an entry
-			// for every non-Normal skin.
+			// for each zone skin (DontOverride returns above).
 			renderers[i].material.mainTexture = altTextures[(int)Skin - 1];
 		}
 		var gibSpawners = GetComponentsInChildren<GibSpawner>(true);

@@ -210,5 +210,29 @@ namespace Game.Tests
             Assert.NotNull(At(0, 20));                                    // walls left and ahead
             Assert.Null(At(6, 15));                                       // open floor
         }
+
+        [Fact]
+        public void Stalker2TakesItsZonesSkinAndSkullButLeavesADontOverrideSkin()
+        {
+            EnemyTests.Player();
+            GameObject Make(Enemy_Controller.SkinType skin)
+            {
+                var go = EnemyPrefabs.Stalker2(new Vector3(0, 0, 2), PlayerRig.Placeholder("StalkerBullet", 0));
+                go.transform.Find("RigRoot").gameObject.AddComponent<SkinnedMeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+                var s = go.GetComponent<Stalker2_Controller>();
+                s.Skin = skin;
+                s.altTextures = new Texture[] { new Texture2D(2, 2), new Texture2D(2, 2), new Texture2D(2, 2) };
+                s.Skull.SetActive(false);
+                go.SetActive(true);
+                Engine.RunFrames(10);
+                return go;
+            }
+            var canyon = Make(Enemy_Controller.SkinType.Canyon);
+            Assert.Same(canyon.GetComponent<Stalker2_Controller>().altTextures[0], canyon.GetComponentInChildren<SkinnedMeshRenderer>().material.mainTexture);
+            Assert.True(canyon.GetComponent<Stalker2_Controller>().Skull.activeSelf);
+            var kept = Make(Enemy_Controller.SkinType.DontOverride);
+            Assert.Null(kept.GetComponentInChildren<SkinnedMeshRenderer>().sharedMaterial.mainTexture);
+            Assert.Contains(kept.GetComponent<Stalker2_Controller>(), Enemy_Controller.EnemiesInLevel);   // its start ran through
+        }
     }
 }
