@@ -234,5 +234,23 @@ namespace Game.Tests
             Assert.Null(kept.GetComponentInChildren<SkinnedMeshRenderer>().sharedMaterial.mainTexture);
             Assert.Contains(kept.GetComponent<Stalker2_Controller>(), Enemy_Controller.EnemiesInLevel);   // its start ran through
         }
+
+        [Fact]
+        public void PathJellyChargesThePlayerWhenCloseAndBurstsOnHimWhenKilled()
+        {
+            var player = EnemyTests.Player();
+            var prefab = EnemyPrefabs.JellyAi();
+            prefab.GetComponent<JellyFishAi>().PissedAggro = 6f;
+            var go = Object.Instantiate(prefab, new Vector3(0, 1, 5), Quaternion.LookRotation(Vector3.back));
+            Engine.RunFrames(90);
+            Assert.True(Vector3.Distance(go.transform.position, player.transform.position) < 4f);   // turned round and came on
+            var health = HealthHandler.getHandler(player);
+            float before = health.health;
+            HealthHandler.getHandler(go).health = 0;
+            Engine.RunFrames(1);
+            Assert.False(go.activeSelf);
+            Assert.Equal(1, Count("JellyBody(Clone)"));
+            Assert.Equal(before - 1, health.health);
+        }
     }
 }
