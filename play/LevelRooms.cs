@@ -124,7 +124,7 @@ public static class LevelRooms
             var group = new GameObject("Door 4x4 " + side);
             group.transform.SetParent(root.transform, false);
             group.transform.localPosition = outward * half;
-            group.transform.localRotation = Quaternion.LookRotation(outward);
+            group.transform.localRotation = Quaternion.LookRotation(-outward); // doorways face into their room: a room built on one (DoorWay1.LevelNodeInstanceFabric) faces out
             var plug = group.AddComponent<BoxCollider>();
             plug.center = new Vector3(0, DoorSize / 2, 0);
             plug.size = new Vector3(DoorSize, DoorSize, 0.5f);

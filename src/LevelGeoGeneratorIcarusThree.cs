@@ -42,6 +42,8 @@ public class LevelGeoGeneratorIcarusThree : LevelGeoGenerator
     public override IEnumerator Internal_GenerateLevelGEO()
     {
         LevelNode1 ln;
+        IEnumerator basePlacement = base.Internal_GenerateLevelGEO(); // the base placement this builds on: loads the rooms, lays the start
+        while (basePlacement.MoveNext()) yield return basePlacement.Current;
         if (PlacedNodes[0].Count < MinNumOfNodes)
         {
             Restart();
