@@ -12,7 +12,7 @@ public partial class BloodMapTexture : MonoBehaviour
 	// Which of the renderer's materials this map paints.
 	public int MaterialIndex;
 	// Pixels a side that the map is set up with (rounded up to a power of two).
-	public int DesiredResolution = 256;
+	public int DesiredResolution = BloodMapUtil._BloodMapResolution; // the stamps are sized and rastered for it
 
 	public static BloodMapTexture[] GetAllBloodMapTexturesInActiveChildren(GameObject root)
 	{

@@ -32,5 +32,37 @@ namespace Game.Tests
             Assert.True(Vector3.Distance(expected, placed.transform.position) < 0.01f, placed.transform.position + " " + expected);
             Assert.False(host.GetComponent<BoxCollider>().bounds.Contains(placed.transform.position + Vector3.up * 20)); // outside the doorway
         }
+
+        // A blood splat stamped at a ray paints the blood map of the floor it hits, around the hit's lightmap UV.
+        [Fact]
+        public void SplatStampedAtARayPaintsTheHitFloorsBloodMap()
+        {
+            BloodSplats.Register();
+            LevelBloodMapGenerator.Instance = null;
+            new GameObject("Blood").AddComponent<LevelBloodMapGenerator>();
+            var floor = new GameObject("Floor");
+            var mesh = new Mesh();
+            mesh.vertices = new[] { new Vector3(-5, 0, -5), new Vector3(-5, 0, 5), new Vector3(5, 0, 5), new Vector3(5, 0, -5) };
+            mesh.uv2 = mesh.uv = new[] { new Vector2(0, 0), new Vector2(0, 1), new Vector2(1, 1), new Vector2(1, 0) };
+            mesh.triangles = new[] { 0, 1, 2, 0, 2, 3 };
+            floor.AddComponent<MeshFilter>().sharedMesh = mesh;
+            var renderer = floor.AddComponent<MeshRenderer>();
+            renderer.sharedMaterial = new Material(Shader.Find("Standard"));
+            floor.AddComponent<MeshCollider>().sharedMesh = mesh;
+            var helper = floor.AddComponent<BloodMapUVHelper>(); // baked in the room's prefab
+            helper.UVs = mesh.uv2;
+            helper.Triangles = mesh.triangles;
+            helper.NormalsPerTriangle = new[] { Vector3.up, Vector3.up };
+            helper.TriLinks = new[] { new TriLink(0), new TriLink(1) }; // the splat stays inside its triangle
+            var map = floor.AddComponent<BloodMapTexture>();
+            map.SetupOptimalShader(helper, renderer.sharedMaterial, false);
+            Engine.RunFrames(1);
+
+            BloodMapUtil.PlaceStampAtRay(new Ray(new Vector3(2.5f, 3, -2.5f), Vector3.down), BloodMapUtil.SplatSize._32);
+
+            Assert.Equal(BloodMapPixel.Blood, map.GetPixel(new Vector2(0.75f, 0.25f)));
+            Assert.Equal(BloodMapPixel.None, map.GetPixel(new Vector2(0.25f, 0.75f)));
+            Assert.True(map.Dirty);
+        }
     }
 }

@@ -156,11 +156,49 @@ namespace UnityEngine
                 float t; Vector3 n; bool inside;
                 if (!RayBox(o, d, g.min, g.max, 3, out t, out n, out inside) || t > maxDistance) continue;
                 if (inside && (ray || !keepStartOverlaps)) continue;
+                var mc = c as MeshCollider;
+                if (ray && mc != null && !mc.convex && mc.sharedMesh != null)
+                {
+                    RaycastHit th;
+                    if (RayMesh(mc, o, d, maxDistance, out th)) hits.Add(th);
+                    continue;
+                }
                 Vector3 p = ray ? o + d * t : b.ClosestPoint(inside ? o : o + d * t);
                 hits.Add(new RaycastHit { m_Collider = c, point = p, normal = n, distance = t });
             }
             hits.Sort((x, y) => x.distance.CompareTo(y.distance));
             return hits;
+        }
+
+        // A ray against a (non-convex) mesh collider's triangles, front faces only (as Unity's default): the nearest, with its index, barycentric and UVs.
+        static bool RayMesh(MeshCollider mc, Vector3 o, Vector3 d, float maxDistance, out RaycastHit hit)
+        {
+            hit = default(RaycastHit);
+            Mesh m = mc.sharedMesh;
+            Vector3[] v = m.vertices; int[] tri = m.triangles; Vector2[] uv = m.uv, uv2 = m.uv2;
+            Transform tr = mc.transform;
+            float best = maxDistance; bool found = false;
+            for (int i = 0; i + 2 < tri.Length; i += 3)
+            {
+                Vector3 a = tr.TransformPoint(v[tri[i]]), e1 = tr.TransformPoint(v[tri[i + 1]]) - a, e2 = tr.TransformPoint(v[tri[i + 2]]) - a;
+                Vector3 pv = Vector3.Cross(d, e2);
+                float det = Vector3.Dot(e1, pv);
+                if (Mathf.Abs(det) < 1e-9f) continue;
+                Vector3 s = o - a;
+                float u = Vector3.Dot(s, pv) / det;
+                if (u < 0 || u > 1) continue;
+                Vector3 q = Vector3.Cross(s, e1);
+                float w = Vector3.Dot(d, q) / det, t = Vector3.Dot(e2, q) / det;
+                if (w < 0 || u + w > 1 || t < 0 || t > best) continue;
+                Vector3 n = Vector3.Cross(e1, e2).normalized;
+                if (Vector3.Dot(n, d) > 0) continue;
+                best = t; found = true;
+                Vector3 bary = new Vector3(1 - u - w, u, w);
+                hit = new RaycastHit { m_Collider = mc, point = o + d * t, normal = n, distance = t, barycentricCoordinate = bary, m_Face1 = i / 3 + 1 };
+                if (uv.Length == v.Length) hit.m_UV = uv[tri[i]] * bary.x + uv[tri[i + 1]] * bary.y + uv[tri[i + 2]] * bary.z;
+                if (uv2.Length == v.Length) hit.m_UV2 = uv2[tri[i]] * bary.x + uv2[tri[i + 1]] * bary.y + uv2[tri[i + 2]] * bary.z;
+            }
+            return found;
         }
 
         internal static bool First(List<RaycastHit> hits, out RaycastHit hit)

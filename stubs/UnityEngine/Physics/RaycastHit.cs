@@ -18,8 +18,11 @@ namespace UnityEngine
                 return rb != null ? rb.transform : m_Collider != null ? m_Collider.transform : null;
             }
         }
-        // Queries test bounds, never a mesh's triangles: Unity answers -1 and zero coordinates then.
-        public int triangleIndex { get { return -1; } }
-        public Vector2 textureCoord2 { get { return Vector2.zero; } }
+        // Set when a ray hits a mesh collider's triangle; other hits answer -1 and zero coordinates, as Unity does.
+        internal int m_Face1;
+        internal Vector2 m_UV, m_UV2;
+        public int triangleIndex { get { return m_Face1 - 1; } }
+        public Vector2 textureCoord { get { return m_UV; } }
+        public Vector2 textureCoord2 { get { return m_UV2; } }
     }
 }
