@@ -75,7 +75,8 @@ public partial class BloodMapTexture
 	/// </summary>
 	~BloodMapTexture()
 	{
-		LevelBloodMapGenerator.Instance.ToDispose.Add(bloodMapTexture);
+		if (LevelBloodMapGenerator.Instance != null) // none left once the level is gone: nothing to queue it on
+			LevelBloodMapGenerator.Instance.ToDispose.Add(bloodMapTexture);
 
 		Marshal.FreeHGlobal(allocatedPixels);
 	}
