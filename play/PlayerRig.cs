@@ -5,7 +5,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
-public static class PlayerRig
+public static partial class PlayerRig
 {
     // weapon object name (the inventory's weapon name), clip item, clip size
     public static readonly string[][] Guns =

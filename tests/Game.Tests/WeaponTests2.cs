@@ -1,0 +1,92 @@
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class WeaponTests2 : SceneTest
+    {
+        static GameObject Player()
+        {
+            var floor = new GameObject("Floor");
+            floor.AddComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
+            floor.transform.position = new Vector3(0f, -0.5f, 0f);
+            return PlayerRig.Build(Vector3.zero);
+        }
+
+        static HealthHandler Target(Vector3 at)
+        {
+            var go = new GameObject("Target");
+            go.transform.position = at;
+            go.AddComponent<BoxCollider>().size = new Vector3(3f, 3f, 1f);
+            var health = go.AddComponent<HealthHandler>();
+            health.health = 100f;
+            return health;
+        }
+
+        static void Shoot(int frames)
+        {
+            UnityEngine.Input.SetButton("Shoot", true);
+            Engine.RunFrames(frames);
+            UnityEngine.Input.SetButton("Shoot", false);
+        }
+
+        [Fact]
+        public void EachOtherPrimaryGunFiresItsOwnWay()
+        {
+            var player = Player();
+            var events = player.GetComponent<vp_FPPlayerEventHandler>();
+            PlayerRig.AddRailgun(player);
+            PlayerRig.AddHeavyMachineGun(player);
+            PlayerRig.AddPistol(player);
+            PlayerRig.AddNeedler(player);
+
+            // railgun: the beam hits at once, for its full damage, and is drawn from the muzzle to the hit
+            var target = Target(new Vector3(0f, 1.75f, 30f));
+            PlayerRig.Arm(player, "StrafeRailgun");
+            Shoot(1);
+            Engine.RunFrames(1);
+            Assert.Equal(40f, target.health);
+            Assert.Equal("RailgunShot", target.lastDamage);
+            Assert.Equal(4, events.CurrentWeaponAmmoCount.Get());
+            var beam = Object.FindObjectOfType<RailgunShot>().GetComponent<LineRenderer>();
+            Assert.Equal(29.5f, beam.GetPosition(1).z, 1);
+            Engine.RunFrames(400);
+            Assert.Null(Object.FindObjectOfType<RailgunShot>());
+
+            // heavy machine gun: nothing leaves before it has spun up, then it fires faster than at rest
+            var hmg = (HeavyMachineGun)PlayerRig.Arm(player, "StrafeHeavyMachineGun");
+            Shoot(20);
+            Assert.Equal(100, events.CurrentWeaponAmmoCount.Get());
+            Shoot(120);
+            Assert.True(events.CurrentWeaponAmmoCount.Get() < 90, "ammo " + events.CurrentWeaponAmmoCount.Get());
+            Assert.True(hmg.ProjectileFiringRate < 0.2f && hmg.ProjectileSpread > 1f);
+
+            // pistol: its screen shows the rounds left; the last one spent, it swaps for its empty gun (which gives back the primary)
+            PlayerRig.Arm(player, "StrafePistol");
+            events.CurrentWeaponAmmoCount.Set(2);
+            Shoot(2);
+            Engine.RunFrames(2);
+            Assert.Equal("1", player.GetComponentInChildren<TextMesh>().text);
+            Engine.RunFrames(30);
+            Shoot(2);
+            Engine.RunFrames(60);
+            Assert.Equal(0, events.GetItemCount.Send("StrafePistol"));
+            Assert.Equal("StrafeShotgun", events.CurrentWeaponName.Get());
+
+            // needler: the round sticks in what it hits and bursts only once Shoot is let go
+            target.health = 100f;
+            PlayerRig.Arm(player, "StrafeNeedler");
+            UnityEngine.Input.SetButton("Shoot", true);
+            Engine.RunFrames(40);
+            var round = Object.FindObjectOfType<NeedlerBullet>();
+            Assert.NotNull(round);
+            Assert.Equal(target.transform, round.transform.parent);
+            Assert.True(target.health < 100f);
+            Engine.RunFrames(40);
+            Assert.NotNull(round);
+            UnityEngine.Input.SetButton("Shoot", false);
+            Engine.RunFrames(2);
+            Assert.True(round == null);
+        }
+    }
+}
