@@ -20,6 +20,7 @@ public static partial class PlayerRig
             w.EmptyWeapon = Guns[0][0];
             w.switchTime = 0.3f;
         }
+        inv.m_ItemStatusDictionary = null; // rebuilt from the lists on next use
         Fill(shooter);
         player.GetComponent<vp_FPWeaponHandler>().StrafeSort();
         return shooter;
@@ -82,5 +83,12 @@ public static partial class PlayerRig
         round.effectsToSpawn = new System.Collections.Generic.List<GameObject>();
         round.NoDecalOnTheseLayers = new int[0];
         return Listed(player, needler, "NeedlerAmmo", 10);
+    }
+
+    // The primaries' shared "Ammo" item the level's ammo pickups add to.
+    public static void AddAmmoItem(GameObject player)
+    {
+        player.GetComponent<vp_SimpleInventory>().m_ItemTypes.Add(new vp_SimpleInventory.InventoryItemStatus { Name = "Ammo", CanHave = 999 });
+        player.GetComponent<vp_SimpleInventory>().m_ItemStatusDictionary = null;
     }
 }

@@ -88,5 +88,48 @@ namespace Game.Tests
             Engine.RunFrames(2);
             Assert.True(round == null);
         }
+    
+        [Fact]
+        public void PickupsFillAmmoAndShieldAndTheNumberKeysPickFromTheGunsInInventoryOrder()
+        {
+            var player = Player();
+            var events = player.GetComponent<vp_FPPlayerEventHandler>();
+            PlayerRig.AddAmmoItem(player);
+            var near = new GameObject("Ammo").AddComponent<Ammo>();
+            near.transform.position = new Vector3(1f, 0f, 1f);
+            var far = new GameObject("Ammo").AddComponent<Ammo>();
+            far.transform.position = new Vector3(0f, 0f, 5f);
+            Engine.RunFrames(2);
+            Assert.Equal(25, events.GetItemCount.Send("Ammo"));
+            Assert.True(near == null);
+            Assert.False(far == null);
+
+            // a battery tops the shield up only while it is below its maximum
+            events.Shield.Set(events.MaxShield.Get() - 30f);
+            float shield = events.Shield.Get();
+            var battery = new GameObject("Battery");
+            battery.AddComponent<SphereCollider>().isTrigger = true;
+            battery.AddComponent<Battery>().count = 25;
+            battery.transform.position = new Vector3(0f, 1f, 0f);
+            Engine.RunFrames(3);
+            Assert.Equal(shield + 25f, events.Shield.Get());
+            Assert.True(battery == null);
+
+            // choosing the railgun as primary puts the inventory in the game's order; key 4 picks the power-up held
+            PlayerRig.AddRailgun(player);
+            PlayerRig.AddPistol(player);
+            player.GetComponent<StrafeMan_Controller>().PrimaryWeapon = StrafeMan_Controller.primaryGun.Railgun;
+            var order = player.GetComponent<vp_SimpleInventory>().m_WeaponTypes.ConvertAll(w => w.Name);
+            Assert.True(order.IndexOf("StrafeShotgun") < order.IndexOf("StrafeRailgun") && order.IndexOf("StrafeRailgun") < order.IndexOf("StrafePistol")
+                && order.IndexOf("StrafePistol") < order.IndexOf("StrafeBazooka"), string.Join(",", order));
+            PlayerRig.Arm(player, "StrafeShotgun");
+            var pistol = player.GetComponent<vp_SimpleInventory>().GetWeaponStatus("StrafePistol");
+            pistol.Have = 1; pistol.LoadedAmmo = 12;
+            UnityEngine.Input.SetKey(KeyCode.Alpha4, true);
+            Engine.RunFrames(1);
+            UnityEngine.Input.SetKey(KeyCode.Alpha4, false);
+            Engine.RunFrames(30);
+            Assert.Equal("StrafePistol", events.CurrentWeaponName.Get());
+        }
     }
 }
