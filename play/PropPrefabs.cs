@@ -1,0 +1,55 @@
+// The props of the level as the game's prefabs hold them, built by the host from the real classes: scrap, crates.
+using UnityEngine;
+
+public static class PropPrefabs
+{
+    // The scrap piece prefab: a body, six models, its pickup trigger and sound (inactive, as a prefab asset is).
+    public static GameObject ScrapPrefab()
+    {
+        var go = PlayerRig.Placeholder("Scrap", 6);
+        go.AddComponent<Rigidbody>();
+        go.AddComponent<SphereCollider>().radius = 0.2f;
+        var scrap = go.AddComponent<Scrap>();
+        scrap.ScrapModels = new GameObject[6];
+        for (int i = 0; i < 6; i++) scrap.ScrapModels[i] = go.transform.GetChild(i).gameObject;
+        var trigger = new GameObject("PickUpTrigger");
+        trigger.transform.SetParent(go.transform, false);
+        var sphere = trigger.AddComponent<SphereCollider>();
+        sphere.radius = 2f; sphere.isTrigger = true;
+        scrap.pickUpTrigger = trigger.AddComponent<PlayerTrigger>();
+        scrap.pickUpTrigger.DestroySelf = false;
+        scrap.sfx = new[] { EnemyPrefabs.Silence };
+        return go;
+    }
+
+    // The scrap crate: health on the root (the bottom shares it), a lid, a bottom with its body, four layers of scrap inside.
+    public static ScrapCrate ScrapCrate(Vector3 position, int contents = 5)
+    {
+        var go = new GameObject("ScrapCrate");
+        go.transform.position = position;
+        var crate = go.AddComponent<ScrapCrate>();
+        crate.myHealth = go.AddComponent<HealthHandler>();
+        crate.myHealth.health = crate.myHealth.MaxHealth = crate.TotalHealthForScrapCrate;
+        crate.scrapContents = contents;
+        var top = Child(go, "CrateTop", new Vector3(0f, 1f, 0f));
+        top.AddComponent<BoxCollider>().size = new Vector3(2f, 0.1f, 1f);
+        crate.CrateTop = top.transform;
+        crate.EndPos = new Vector3(0f, 1.5f, -0.8f);
+        crate.EndRot = new Vector3(-100f, 0f, 0f);
+        crate.CrateBottom = Child(go, "CrateBottom", Vector3.zero);
+        crate.CrateBottom.AddComponent<BoxCollider>().size = new Vector3(2f, 1f, 1f);
+        crate.CrateBottom.AddComponent<Rigidbody>();
+        crate.layers = new GameObject[4];
+        for (int i = 0; i < 4; i++) crate.layers[i] = Child(crate.CrateBottom, "Layer" + i, new Vector3(0f, 0.2f * i, 0f));
+        crate.ScrapFab = ScrapPrefab();
+        return crate;
+    }
+
+    static GameObject Child(GameObject parent, string name, Vector3 localPosition)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        go.transform.localPosition = localPosition;
+        return go;
+    }
+}
