@@ -45,6 +45,51 @@ public static class PropPrefabs
         return crate;
     }
 
+    // The merchant's shop: n terminals (box collider, price text, a flashing screen) each with its hanger (a hook on a lift
+    // path that carries the bought item out). Items are put up by SetItem, as the level's DoneGenerating does.
+    public static MerchantPOS Merchant(Vector3 position, int terminals)
+    {
+        var go = new GameObject("MerchantPOS");
+        go.SetActive(false);
+        go.transform.position = position;
+        var pos = go.AddComponent<MerchantPOS>();
+        pos.Computers = new GameObject[terminals];
+        pos.ItemHangers = new MerchantItemHolder[terminals];
+        pos.MerchantSuccess = pos.MerchantFailed = EnemyPrefabs.Silence;
+        for (int i = 0; i < terminals; i++)
+        {
+            var pc = Child(go, "Computer" + i, new Vector3(2f * i, 1.5f, 0f));
+            pc.AddComponent<BoxCollider>().size = new Vector3(1f, 1f, 0.5f);
+            Child(pc, "Price", Vector3.zero).AddComponent<TextMesh>();
+            var screen = Child(pc, "Screen", Vector3.zero);
+            screen.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+            screen.AddComponent<NickAnimator>().Images = new[] { new Texture2D(2, 2) };
+            var hanger = Child(go, "Hanger" + i, new Vector3(2f * i, 3f, 1f));
+            var holder = hanger.AddComponent<MerchantItemHolder>();
+            holder.Movement = hanger.AddComponent<ScriptedMovement>();
+            holder.Movement.Points.Add(new HeadlessTransform());
+            holder.Movement.Points.Add(new HeadlessTransform(new Vector3(0f, -1f, -1f), Quaternion.identity) { steps = 60 });
+            holder.PhysicsHook = Child(hanger, "Hook", Vector3.zero);
+            holder.PhysicsHook.AddComponent<AudioSource>().clip = EnemyPrefabs.Silence;
+            pos.Computers[i] = pc;
+            pos.ItemHangers[i] = holder;
+        }
+        go.SetActive(true);
+        return pos;
+    }
+
+    // A shop item's prefab: a body and the inventory item the player takes.
+    public static ItemsPool.StoreItems StoreItem(string name, int cost)
+    {
+        var go = PlayerRig.Placeholder(name, 0);
+        go.AddComponent<Rigidbody>();
+        go.AddComponent<BoxCollider>().size = Vector3.one * 0.3f;
+        var item = go.AddComponent<InventoryItem>();
+        item.ItemName = name;
+        item.Quantity = 1;
+        return new ItemsPool.StoreItems { name = name, obj = go, cost = cost, CanSpawnInIcarus = true, CanSpawnInComplex = true };
+    }
+
     static GameObject Child(GameObject parent, string name, Vector3 localPosition)
     {
         var go = new GameObject(name);

@@ -45,5 +45,44 @@ namespace Game.Tests
             Assert.Equal(3, LiveScrap());
             Assert.Equal(1, crate.layers.Count(l => !l.activeSelf));
         }
+
+        [Fact]
+        public void InteractingWithAMerchantTerminalBuysItsItemForCreditsAndTheHangerBringsItOut()
+        {
+            LevelRooms.Register();
+            new GameObject("LevelGenManager").AddComponent<LevelGenManager>();
+            var player = Player(new Vector3(0f, 0f, -1.5f));
+            var events = player.GetComponent<vp_FPPlayerEventHandler>();
+            MiniGameScenes.GiveDescriptionText(player.GetComponent<StrafeMan_Controller>());
+            var pos = PropPrefabs.Merchant(new Vector3(0f, 0f, 0f), 1);
+            Engine.RunFrames(2);
+            pos.SetItem(PropPrefabs.StoreItem("ShotgunAmmo", 30), 0);
+            Engine.RunFrames(2);
+            var item = pos.ItemHangers[0].PhysicsHook.GetComponentInChildren<InventoryItem>();
+            Assert.Equal("30", pos.Computers[0].GetComponentInChildren<TextMesh>().text);
+            Assert.False(item.canPickup);
+
+            events.AddItem.Try(new object[] { "Credit", 20 });
+            Press();
+            Assert.False(pos.ItemHangers[0].BeenPurchased);   // too poor: nothing taken
+            Assert.Equal(20, events.GetItemCount.Send("Credit"));
+
+            events.AddItem.Try(new object[] { "Credit", 20 });
+            Press();
+            Assert.True(pos.ItemHangers[0].BeenPurchased);
+            Assert.Equal(10, events.GetItemCount.Send("Credit"));
+            Engine.RunFrames(260);   // after 4 s on the hook the item may be taken: the player beside it takes it
+            Assert.True(item == null);
+            Assert.Equal(1, events.GetItemCount.Send("ShotgunAmmo"));
+            Assert.Null(pos.Computers[0].GetComponentInChildren<NickAnimator>());
+
+            Press();   // a bought item is not sold again
+            Assert.Equal(10, events.GetItemCount.Send("Credit"));
+        }
+
+        static void Press()
+        {
+            UnityEngine.Input.SetButton("Interact", true); Engine.RunFrames(1); UnityEngine.Input.SetButton("Interact", false); Engine.RunFrames(30);
+        }
     }
 }
