@@ -90,6 +90,29 @@ public static class PropPrefabs
         return new ItemsPool.StoreItems { name = name, obj = go, cost = cost, CanSpawnInIcarus = true, CanSpawnInComplex = true };
     }
 
+    // The red barrel: health, a body, the whole and broken models, and its exploder (damage 100 at its heart, 10 at 8 m).
+    public static Barrel Barrel(Vector3 position)
+    {
+        var go = new GameObject("Barrel");
+        go.SetActive(false);
+        go.transform.position = position;
+        var hh = go.AddComponent<HealthHandler>();
+        hh.health = hh.MaxHealth = 20f;
+        go.AddComponent<CapsuleCollider>().height = 1.2f;
+        go.AddComponent<Rigidbody>().mass = 30f;
+        var ex = go.AddComponent<Exploder>();
+        ex.LayersToNotCollideWith = new int[0];
+        ex.ExplosionMaxDamageRadius = ex.ExplosionMaxForceRadius = 8f;
+        ex.MaxDamage = 100f; ex.MinDamage = 10f; ex.MaxForce = 2000f;
+        ex.DamageID = "Barrel";
+        var barrel = go.AddComponent<Barrel>();
+        barrel.unbroken = Child(go, "Unbroken", Vector3.zero);
+        barrel.broken = Child(go, "Broken", Vector3.zero);
+        barrel.effectsToSpawn = new System.Collections.Generic.List<GameObject>();
+        go.SetActive(true);
+        return barrel;
+    }
+
     static GameObject Child(GameObject parent, string name, Vector3 localPosition)
     {
         var go = new GameObject(name);

@@ -80,6 +80,29 @@ namespace Game.Tests
             Assert.Equal(10, events.GetItemCount.Send("Credit"));
         }
 
+        [Fact]
+        public void AThrownBarrelExplodesOnTheEnemyItHitsAndDamagesWhatIsNearButNotFar()
+        {
+            var player = Player(new Vector3(0f, 0f, -20f));
+            SaveTests.AddInstallingNotice();
+            var near = EnemyPrefabs.Build(typeof(Enemy_Controller), new Vector3(0f, 0f, 6f), 200f);
+            var far = EnemyPrefabs.Build(typeof(Enemy_Controller), new Vector3(30f, 0f, 6f), 200f);
+            near.SetActive(true); far.SetActive(true);
+            var barrel = PropPrefabs.Barrel(new Vector3(0f, 1f, 0f));
+            Engine.RunFrames(5);
+            // as BarrelThrow releases it: set to go off on its next touch, flung forward
+            barrel.explodeNextCollision = true;
+            barrel.GetComponent<Rigidbody>().AddForce(Vector3.forward * 3000f, ForceMode.Impulse);
+            var broken = barrel.broken;
+            Engine.RunFrames(60);
+
+            Assert.True(barrel == null);
+            Assert.True(broken.activeSelf);
+            Assert.True(near.GetComponent<HealthHandler>().health < 200f);
+            Assert.Equal(200f, far.GetComponent<HealthHandler>().health);
+            Assert.Equal(1, STRAFESave.GetCachedSave().BarrelsBlownUp);
+        }
+
         static void Press()
         {
             UnityEngine.Input.SetButton("Interact", true); Engine.RunFrames(1); UnityEngine.Input.SetButton("Interact", false); Engine.RunFrames(30);
