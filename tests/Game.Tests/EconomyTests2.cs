@@ -1,0 +1,111 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class EconomyTests2 : SceneTest
+    {
+        static GameObject Player(Vector3 at)
+        {
+            var floor = new GameObject("Floor");
+            floor.AddComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
+            floor.transform.position = new Vector3(0f, -0.5f, 0f);
+            var player = PlayerRig.Build(at);
+            EnemyPrefabs.JoinPlayer(player);
+            Engine.RunFrames(10);
+            return player;
+        }
+
+        static int LiveScrap() { return Object.FindObjectsOfType<Scrap>().Length; }
+
+        [Fact]
+        public void BreakingAScrapCratePopsItsLidAndEachFurtherHitSpillsScrap()
+        {
+            var player = Player(new Vector3(0f, 0f, -20f));
+            var crate = PropPrefabs.ScrapCrate(new Vector3(0f, 0.5f, 5f));
+            Engine.RunFrames(5);
+            var hh = crate.myHealth;
+            hh.sendDamage(player, hh, "Bullet", 150f);
+            Engine.RunFrames(2);
+            Assert.Equal(0, LiveScrap());
+
+            hh.sendDamage(player, hh, "Bullet", 300f);   // lethal: pops the lid, throws the first scrap
+            Engine.RunFrames(30);
+            Assert.Equal(1, LiveScrap());
+            Assert.NotNull(crate.CrateTop.GetComponent<HealthHandler>());
+            Assert.Equal(crate.TotalHealthForScrapCrate, hh.health);
+
+            // the crate weighs each hit against the health it had before it: 170 crosses 320 and 240, spilled on the next hit
+            hh.sendDamage(player, hh, "Bullet", 170f);
+            Engine.RunFrames(2);
+            Assert.Equal(1, LiveScrap());
+            hh.sendDamage(player, hh, "Bullet", 10f);
+            Engine.RunFrames(2);
+            Assert.Equal(3, LiveScrap());
+            Assert.Equal(1, crate.layers.Count(l => !l.activeSelf));
+        }
+
+        [Fact]
+        public void InteractingWithAMerchantTerminalBuysItsItemForCreditsAndTheHangerBringsItOut()
+        {
+            LevelRooms.Register();
+            new GameObject("LevelGenManager").AddComponent<LevelGenManager>();
+            var player = Player(new Vector3(0f, 0f, -1.5f));
+            var events = player.GetComponent<vp_FPPlayerEventHandler>();
+            MiniGameScenes.GiveDescriptionText(player.GetComponent<StrafeMan_Controller>());
+            var pos = PropPrefabs.Merchant(new Vector3(0f, 0f, 0f), 1);
+            Engine.RunFrames(2);
+            pos.SetItem(PropPrefabs.StoreItem("ShotgunAmmo", 30), 0);
+            Engine.RunFrames(2);
+            var item = pos.ItemHangers[0].PhysicsHook.GetComponentInChildren<InventoryItem>();
+            Assert.Equal("30", pos.Computers[0].GetComponentInChildren<TextMesh>().text);
+            Assert.False(item.canPickup);
+
+            events.AddItem.Try(new object[] { "Credit", 20 });
+            Press();
+            Assert.False(pos.ItemHangers[0].BeenPurchased);   // too poor: nothing taken
+            Assert.Equal(20, events.GetItemCount.Send("Credit"));
+
+            events.AddItem.Try(new object[] { "Credit", 20 });
+            Press();
+            Assert.True(pos.ItemHangers[0].BeenPurchased);
+            Assert.Equal(10, events.GetItemCount.Send("Credit"));
+            Engine.RunFrames(260);   // after 4 s on the hook the item may be taken: the player beside it takes it
+            Assert.True(item == null);
+            Assert.Equal(1, events.GetItemCount.Send("ShotgunAmmo"));
+            Assert.Null(pos.Computers[0].GetComponentInChildren<NickAnimator>());
+
+            Press();   // a bought item is not sold again
+            Assert.Equal(10, events.GetItemCount.Send("Credit"));
+        }
+
+        [Fact]
+        public void AThrownBarrelExplodesOnTheEnemyItHitsAndDamagesWhatIsNearButNotFar()
+        {
+            var player = Player(new Vector3(0f, 0f, -20f));
+            SaveTests.AddInstallingNotice();
+            var near = EnemyPrefabs.Build(typeof(Enemy_Controller), new Vector3(0f, 0f, 6f), 200f);
+            var far = EnemyPrefabs.Build(typeof(Enemy_Controller), new Vector3(30f, 0f, 6f), 200f);
+            near.SetActive(true); far.SetActive(true);
+            var barrel = PropPrefabs.Barrel(new Vector3(0f, 1f, 0f));
+            Engine.RunFrames(5);
+            // as BarrelThrow releases it: set to go off on its next touch, flung forward
+            barrel.explodeNextCollision = true;
+            barrel.GetComponent<Rigidbody>().AddForce(Vector3.forward * 3000f, ForceMode.Impulse);
+            var broken = barrel.broken;
+            Engine.RunFrames(60);
+
+            Assert.True(barrel == null);
+            Assert.True(broken.activeSelf);
+            Assert.True(near.GetComponent<HealthHandler>().health < 200f);
+            Assert.Equal(200f, far.GetComponent<HealthHandler>().health);
+            Assert.Equal(1, STRAFESave.GetCachedSave().BarrelsBlownUp);
+        }
+
+        static void Press()
+        {
+            UnityEngine.Input.SetButton("Interact", true); Engine.RunFrames(1); UnityEngine.Input.SetButton("Interact", false); Engine.RunFrames(30);
+        }
+    }
+}
