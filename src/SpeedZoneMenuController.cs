@@ -558,8 +558,8 @@ public class SpeedZoneMenuController : SubFullOptionsMenuController
         LevelGenManager.TheLevelGenManager.Seed = OnlineData.data.WeeklySeed(0);
         LevelGenManager.TheLevelGenManager.SetUpSeed();
         StrafeMan_Controller.SpeedZone = new int[] { 0, 1, 2, 3 }.GetSeededRandom<int>(LevelGenManager.Random.NextDouble());
-        // Zones 0–3 map to level indices 14–17.
-        LevelGenManager.CurrentLevel = 14 + StrafeMan_Controller.SpeedZone;
+        // BuildNextLevel adds one, so zones 0–3 build level indices 14–17.
+        LevelGenManager.CurrentLevel = 13 + StrafeMan_Controller.SpeedZone;
 
         // The first real starting node is stored once, so later loads add 0–2 from it and never
         // keep adding to an earlier offset.
