@@ -64,5 +64,37 @@ namespace Game.Tests
             Assert.Equal(BloodMapPixel.None, map.GetPixel(new Vector2(0.25f, 0.75f)));
             Assert.True(map.Dirty);
         }
+
+        // The "Sam's King Bloodmap" step gives each placed room's blood-mapped renderers a blood map and hands it to their
+        // material; the start room is left without.
+        [Fact]
+        public void BloodMapStepSetsUpThePlacedRoomsMaps()
+        {
+            foreach (var room in new[] { "Start", "End", "Hall", "Long Hall", "Corner Left", "Corner Right", "Tee", "Cross", "Big Room", "Closet" })
+                LevelRooms.Furnishings[room] = node =>
+                {
+                    var floor = node.transform.Find("Floor").gameObject;
+                    var mesh = new Mesh();
+                    mesh.vertices = new[] { new Vector3(-1, 0.3f, -1), new Vector3(-1, 0.3f, 1), new Vector3(1, 0.3f, 1) };
+                    mesh.uv = new[] { Vector2.zero, Vector2.up, Vector2.one };
+                    mesh.triangles = new[] { 0, 1, 2 };
+                    floor.AddComponent<MeshFilter>().sharedMesh = mesh;
+                    floor.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+                    floor.AddComponent<BloodMapTexture>();
+                };
+            var manager = LevelHost.NewManager("1234");
+            manager.GenerateLevel();
+            LevelHost.RunSteps(manager);
+
+            var geo = manager.CurrentGeoGenerator;
+            foreach (var room in geo.CurrentlyPlacedNodes)
+            {
+                var map = room.GetComponentInChildren<BloodMapTexture>();
+                var material = map.GetComponent<MeshRenderer>().sharedMaterial;
+                bool start = room == geo.StartNode;
+                Assert.Equal(start ? null : map.Texture, material.GetTexture("_BloodMap"));
+                Assert.Equal(start ? -1 : BloodMapUtil._BloodMapResolution, map.Resolution);
+            }
+        }
     }
 }
