@@ -72,6 +72,14 @@ public static class PlayerRig
         emptyWeapon.EmptyWeapon = Guns[0][0]; // the primary gun, until one is chosen
         emptyWeapon.switchTime = 0.8f;
 
+        // the severed head carried as a key card: its view with the head model's animator
+        var headCards = Child(camGo, "HeadKeyCards", Vector3.zero);
+        headCards.SetActive(false);
+        headCards.AddComponent<vp_FPWeapon>();
+        headCards.AddComponent<HeadKeyCardController>();
+        Child(headCards, "Head", Vector3.zero).AddComponent<Animator>();
+        root.AddComponent<vp_FPInteractManager>();
+
         // HUD, its camera and the screen overlays the health and shield animators fade
         var hud = Child(root, "HUD", Vector3.zero);
         var hudCamera = Child(hud, "HudCamera", Vector3.zero);
@@ -105,6 +113,7 @@ public static class PlayerRig
         player.RainEffect = Child(camGo, "Rain", Vector3.zero);
         player.RainEffect.SetActive(false);
         player.HudLightSFX = Silence;
+        root.AddComponent<ConsumablesController>();
         root.SetActive(true);
         PlayerHud.Add(root);
         return root;
@@ -116,6 +125,7 @@ public static class PlayerRig
         inv.m_ItemTypes.Add(new vp_SimpleInventory.InventoryItemStatus { Name = "Scrap", CanHave = 9999 });
         inv.m_ItemTypes.Add(new vp_SimpleInventory.InventoryItemStatus { Name = "Credit", CanHave = 9999 });
         inv.m_WeaponTypes.Add(new vp_SimpleInventory.InventoryWeaponStatus { Name = "StrafeBazooka", MaxAmmo = 8 });
+        inv.m_WeaponTypes.Add(new vp_SimpleInventory.InventoryWeaponStatus { Name = "HeadKeyCards", MaxAmmo = 1 });
         inv.m_WeaponTypes.Add(new vp_SimpleInventory.InventoryWeaponStatus { Name = "StrafeBazookaNoAmmo", MaxAmmo = 1 });
         foreach (var g in Guns)
         {

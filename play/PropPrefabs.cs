@@ -113,6 +113,45 @@ public static class PropPrefabs
         return barrel;
     }
 
+    // The head-scanner key door: its door leaf on a lift path, the blocker in the doorway and the scanner prefab it mounts.
+    public static KeyDoor HeadKeyDoor(Vector3 position)
+    {
+        var go = new GameObject("KeyDoor");
+        go.transform.position = position;
+        var door = go.AddComponent<KeyDoor>();
+        door.BufferBlocker = Child(go, "BufferBlocker", Vector3.zero);
+        var leaf = Child(go, "Leaf", Vector3.zero);
+        leaf.AddComponent<BoxCollider>().size = new Vector3(2f, 3f, 0.2f);
+        var lift = leaf.AddComponent<ScriptedMovement>();
+        lift.requireSpecialScripting = true;
+        lift.Points.Add(new HeadlessTransform());
+        lift.Points.Add(new HeadlessTransform(new Vector3(0f, 3f, 0f), Quaternion.identity) { steps = 50, requireActivation = true });
+        var scanner = PlayerRig.Placeholder("Scanner", 0);
+        scanner.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.3f);
+        var s = scanner.AddComponent<Scanner>();
+        s.MatToOffset = new Material(Shader.Find("Standard"));
+        s.myLight = scanner.AddComponent<Light>();
+        s.Scanning = s.Failed = s.Success = EnemyPrefabs.Silence;
+        door.Scanner = scanner;
+        door.jingles = new[] { EnemyPrefabs.Silence, EnemyPrefabs.Silence };
+        return door;
+    }
+
+    // A severed head that was dropped: its model, collider and body; carried, it is the key card its HeadID names.
+    public static HeadGrab Head(Vector3 position, int id)
+    {
+        var go = new GameObject("Head");
+        go.transform.position = position;
+        go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+        go.AddComponent<SphereCollider>().radius = 0.15f;
+        go.AddComponent<Rigidbody>().isKinematic = true;
+        var head = go.AddComponent<HeadGrab>();
+        head.HeadID = id;
+        head.FirstInteraction = false;
+        head.DroppedActiveMaterial = new Material(Shader.Find("Standard"));
+        return head;
+    }
+
     static GameObject Child(GameObject parent, string name, Vector3 localPosition)
     {
         var go = new GameObject(name);

@@ -176,6 +176,7 @@ public class KeyDoor : MonoBehaviour
             GameObject scanner = Instantiate(this.Scanner, pos, Quaternion.LookRotation(Quaternion.LookRotation(ToPlace.normal)*Vector3.right)) as GameObject;
             scanner.GetComponent<Scanner>().SetFace();
             this.scannerPos = scanner.transform.position;
+            HeadKeyDoor = this;
             this.AdjustSpawnableCount();
             return true;
         }
@@ -190,6 +191,7 @@ public class KeyDoor : MonoBehaviour
                 GameObject scanner = Instantiate(this.Scanner, pos, Quaternion.LookRotation(Quaternion.LookRotation(ToPlace.normal) * Vector3.right)) as GameObject;
                 scanner.GetComponent<Scanner>().SetFace();
                 this.scannerPos = scanner.transform.position;
+                HeadKeyDoor = this;
                 this.AdjustSpawnableCount();
                 return true;
             }

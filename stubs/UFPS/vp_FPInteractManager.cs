@@ -11,6 +11,7 @@ public class vp_FPInteractManager : MonoBehaviour
 	protected vp_FPCamera m_Camera;
 	protected vp_Interactable m_CurrentInteractable;
 	protected vp_Interactable m_LastInteractable;
+	protected vp_Interactable m_Found;   // the one in view when Interact starts (the held one is m_CurrentInteractable)
 
 	protected virtual void Awake()
 	{
@@ -40,7 +41,7 @@ public class vp_FPInteractManager : MonoBehaviour
 		if (m_Player.Interactable.Get() != null) return true;
 		vp_Interactable i;
 		if (!FindInteractable(out i)) return false;
-		m_CurrentInteractable = i;
+		m_Found = i;
 		return true;
 	}
 
@@ -48,7 +49,8 @@ public class vp_FPInteractManager : MonoBehaviour
 	{
 		vp_Interactable current = m_Player.Interactable.Get();
 		if (current != null) { current.FinishInteraction(); m_Player.Interactable.Set(null); return; }
-		if (m_CurrentInteractable != null && m_CurrentInteractable.TryInteract(m_Player)) m_LastInteractable = m_CurrentInteractable;
+		if (m_Found != null && m_Found.TryInteract(m_Player)) m_LastInteractable = m_Found;
+		m_Found = null;
 	}
 
 	protected virtual bool OnValue_CanInteract { get { vp_Interactable i; return FindInteractable(out i); } }

@@ -103,6 +103,40 @@ namespace Game.Tests
             Assert.Equal(1, STRAFESave.GetCachedSave().BarrelsBlownUp);
         }
 
+        [Fact]
+        public void TheMatchingSeveredHeadShownToTheScannerOpensItsKeyDoor()
+        {
+            LevelRooms.Register();
+            var manager = new GameObject("LevelGenManager").AddComponent<LevelGenManager>();
+            manager.EnemySpawner = new[] { manager.gameObject.AddComponent<LevelEnemySpawning>() };
+            LevelGenManager.Random = new SharpNeat.Utility.FastRandom(3);
+            var wall = new GameObject("Wall");
+            wall.AddComponent<BoxCollider>().size = new Vector3(0.1f, 4f, 6f);
+            wall.transform.position = new Vector3(-1.05f, 2f, 2.5f);
+            var door = PropPrefabs.HeadKeyDoor(Vector3.zero);
+            var doorway = new GameObject("DoorWay");
+            doorway.transform.SetParent(new GameObject("Room").transform, false);
+            Assert.True(door.SpawnScanner(doorway.AddComponent<DoorWay1>()));
+            var scanner = Object.FindObjectOfType<Scanner>();
+            Assert.Same(door, KeyDoor.HeadKeyDoor);
+
+            var player = Player(new Vector3(scanner.transform.position.x, 0f, 1f));
+            var events = player.GetComponent<vp_FPPlayerEventHandler>();
+            MiniGameScenes.GiveDescriptionText(player.GetComponent<StrafeMan_Controller>());
+            var head = PropPrefabs.Head(new Vector3(scanner.transform.position.x, 1.75f, 2f), scanner.ChosenFace);
+            var leaf = door.GetComponentInChildren<ScriptedMovement>();
+            Engine.RunFrames(130);   // a head is not grabbed in its first 2 s
+            Press();
+            Assert.Equal("HeadKeyCards", events.CurrentWeaponName.Get());
+            Assert.Equal(1, events.GetItemCount.Send("HeadKeyCards"));
+            Press();   // shown to the scanner behind it: the face matches, the card is used up and the door opens 1.5 s later
+            Assert.Equal(0, events.GetItemCount.Send("HeadKeyCards"));
+            Assert.True(door.BufferBlocker != null);
+            Engine.RunFrames(120);
+            Assert.True(door.BufferBlocker == null);
+            Assert.True(leaf.transform.position.y > 2f);
+        }
+
         static void Press()
         {
             UnityEngine.Input.SetButton("Interact", true); Engine.RunFrames(1); UnityEngine.Input.SetButton("Interact", false); Engine.RunFrames(30);
