@@ -309,6 +309,175 @@ public static class EnemyPrefabs
         });
     }
 
+    // A jellyfish (or its big kind): a floating rigidbody with no gravity, its animated model as first child, its health,
+    // the body it leaves when it bursts and its sounds.
+    public static GameObject Jelly(Type kind, Vector3 position, float health = 10f)
+    {
+        var go = new GameObject(kind.Name) { tag = "Jelly" };
+        go.SetActive(false);
+        go.transform.position = position;
+        go.AddComponent<SphereCollider>().radius = 0.5f;
+        go.AddComponent<Rigidbody>().useGravity = false;
+        var model = Child(go.transform, "Model", Vector3.zero).gameObject;
+        model.AddComponent<Animator>();
+        var hh = go.AddComponent<HealthHandler>();
+        hh.health = hh.MaxHealth = health;
+        var j = (JellyFish)go.AddComponent(kind);
+        j.YOffset = 1f; j.Speed = 300f; j.AngrySpeed = 600f; j.acel = 20f; j.decel = 5f;
+        j.Deadbody = PlayerRig.Placeholder("JellyBody", 0);
+        j.hurtSounds = new System.Collections.Generic.List<AudioClip> { Silence };
+        j.aggro = new System.Collections.Generic.List<AudioClip> { Silence };
+        j.group = new AudioMixerGroup();
+        var big = j as BigJellyFish;
+        if (big != null)   // the big one: its two-material skin that fades, the puff it farts, its calls and its death hook
+        {
+            var skin = model.AddComponent<SkinnedMeshRenderer>();
+            skin.sharedMaterials = new[] { new Material(Shader.Find("Standard")), new Material(Shader.Find("Standard")) };
+            big.Puff = Child(go.transform, "Puff", Vector3.back).gameObject;
+            big.Puff.AddComponent<ParticleSystem>();
+            big.PersueClips = big.AggroAudioClips = big.Ambience = new[] { Silence };
+            model.AddComponent<StrippedEnemyController>();
+        }
+        return go;
+    }
+
+    // A wall hive (Hive1): its animator, health, the spawn point in front of it, what it releases and the husk it leaves.
+    public static Hive1 WallHive(Vector3 position, Quaternion facing, GameObject spawn)
+    {
+        var go = new GameObject("Hive1") { layer = 14 };
+        go.SetActive(false);
+        go.transform.SetPositionAndRotation(position, facing);
+        go.AddComponent<Animator>();
+        var hh = go.AddComponent<HealthHandler>();
+        hh.health = hh.MaxHealth = 50f;
+        var h = go.AddComponent<Hive1>();
+        h.SpawnLocation = Child(go.transform, "SpawnLocation", Vector3.forward * 0.5f);
+        h.JellyFish = spawn;
+        h.DeadHive = PlayerRig.Placeholder("DeadHive", 0);
+        return h;
+    }
+
+    // The new stalker: its rig root, muzzle light, skull, hurt and death sounds, no slide effects; it fires the given
+    // bullet by the ranged tree.
+    public static GameObject Stalker2(Vector3 position, GameObject bullet)
+    {
+        var go = Build(typeof(Stalker2_Controller), position);
+        var s = go.GetComponent<Stalker2_Controller>();
+        s.rigRoot = Child(go.transform, "RigRoot", Vector3.up);
+        s.MuzzleLight = Child(s.rigRoot, "MuzzleLight", new Vector3(0, 0.5f, 0.5f)).gameObject.AddComponent<Light>();
+        s.MuzzleLight.enabled = false;
+        s.Skull = Child(s.rigRoot, "Skull", Vector3.up).gameObject;
+        s.hurtSFX = s.dieSFX = new[] { Silence };
+        s.group = new AudioMixerGroup();
+        s.SlideFX = new ParticleSystem[0];
+        s.Hurt_Small = s.Hurt_Large = new System.Collections.Generic.List<AudioClip> { Silence };
+        RangedTree(go, bullet);
+        return go;
+    }
+
+    // A scientist: his gun between holster and hand, grenade, skinned body with its skins, mask, the end level's guns
+    // (one slot per shooter type) and the ranged tree firing the given bullet.
+    public static GameObject Scientist(Type controller, Vector3 position, GameObject bullet)
+    {
+        var go = Build(controller, position);
+        var s = go.GetComponent<Scientist_Controller>();
+        var holster = SetField(s, "gunHolsterPos", Child(go.transform, "Holster", new Vector3(0.3f, 1f, 0)));
+        SetField(s, "gunWieldPos", Child(go.transform, "Hand", new Vector3(0.3f, 1.3f, 0.4f)));
+        SetField(s, "gunMesh", Child(holster, "Gun", Vector3.zero));
+        SetField(s, "grenadeMesh", Child(go.transform, "Grenade", new Vector3(-0.3f, 1.3f, 0.3f))).gameObject.SetActive(false);
+        var body = SetField(s, "ScientistRenderer", Child(go.transform, "Body", Vector3.zero).gameObject.AddComponent<SkinnedMeshRenderer>());
+        SetField(s, "Skins", new[] { new Material(Shader.Find("Standard")) });
+        SetField(s, "Mask", Child(body.transform, "Mask", Vector3.up * 1.7f).gameObject);
+        s.EndGuns = new GameObject[5];
+        for (int i = 0; i < 5; i++) { s.EndGuns[i] = Child(go.transform, "EndGun" + i, new Vector3(0.3f, 1.3f, 0.4f)).gameObject; s.EndGuns[i].SetActive(false); }
+        s.Hurt_Small = s.Hurt_Large = new System.Collections.Generic.List<AudioClip> { Silence };
+        RangedTree(go, bullet).SetVariable("Shooter Type", new SharedInt());
+        return go;
+    }
+
+    // A carrier: its leap hitbox, sounds and mixer; it clings to the wall behind it or the ceiling above where it is put.
+    public static GameObject Carrier(Vector3 position)
+    {
+        var go = Build(typeof(Carrier_Controller), position);
+        var c = go.GetComponent<Carrier_Controller>();
+        c.LeapAttackCapsuleHitbox = new Carrier_Controller.CapsuleDef { Height = 1.5f, Radius = 0.6f };
+        c.LandingSound = c.DeathSound = c.WalkingLoop = Silence;
+        c.Mixer = new AudioMixerGroup();
+        c.Hurt_Small = c.Hurt_Large = new System.Collections.Generic.List<AudioClip> { Silence };
+        return go;
+    }
+
+    // The pop-up turret: its base and cannon, each raised by a tween, its collider, smoke, spark, warning and moving
+    // sounds, and one bullet pattern (the given shots per volley around it, every half second for a second, looping).
+    public static TurretController PopUpTurret(Vector3 position, GameObject projectile, params bool[] shots)
+    {
+        var go = new GameObject("PopUpTurret") { layer = 14 };
+        go.SetActive(false);
+        go.transform.position = position;
+        var hh = go.AddComponent<HealthHandler>();
+        hh.health = hh.MaxHealth = 50f;
+        var t = go.AddComponent<TurretController>();
+        t.myCollider = go.AddComponent<BoxCollider>();
+        t.AnimatingTransforms = new Transform[2];
+        for (int i = 0; i < 2; i++)
+        {
+            t.AnimatingTransforms[i] = Child(go.transform, i == 0 ? "Base" : "Cannon", Vector3.down);
+            var rise = t.AnimatingTransforms[i].gameObject.AddComponent<DG.Tweening.DOTweenAnimation>();
+            rise.animationType = DG.Tweening.DOTweenAnimationType.LocalMove;
+            rise.endValueV3 = Vector3.up * 0.5f; rise.duration = 0.3f; rise.autoPlay = false; rise.autoKill = false;
+        }
+        t.SmokeFire = Child(go.transform, "SmokeFire", Vector3.zero).gameObject;
+        t.SmokeFire.SetActive(false);
+        t.Spark = PlayerRig.Placeholder("Spark", 0);
+        t.WarningSource = go.AddComponent<AudioSource>(); t.MovingSource = go.AddComponent<AudioSource>();
+        t.UpSFX = t.DownSFX = new[] { Silence };
+        t.pattern = new[] { new TurretController.BulletPattern { PossibleEmissionPoints = shots.Length, FireRate = 0.5f, totalLength = 1f, loop = true,
+            RotationDrift = 10f, Projectile = projectile, Points = new[] { new TurretController.twoDEnabler { Ps = shots } } } };
+        return t;
+    }
+
+    // The war machine: the spark its hits throw and the tree's target it turns to.
+    public static GameObject WarMachine(Vector3 position, Quaternion facing, Transform target)
+    {
+        var go = Build(typeof(WarMachine_Controller), position);
+        go.transform.rotation = facing;
+        go.GetComponent<WarMachine_Controller>().Spark = PlayerRig.Placeholder("Spark", 0);
+        go.AddComponent<BehaviorTree>().SetVariable("Target", new SharedTransform { Value = target });
+        return go;
+    }
+
+    // The old hive: its animator, health, the spawn point in front of it, its jelly and blood bag prefabs and its husk.
+    public static Hive OldHive(Vector3 position, GameObject jelly)
+    {
+        var go = new GameObject("Hive") { layer = 14 };
+        go.SetActive(false);
+        go.transform.position = position;
+        go.AddComponent<Animator>();
+        var hh = go.AddComponent<HealthHandler>();
+        hh.health = hh.MaxHealth = 50f;
+        var h = go.AddComponent<Hive>();
+        h.spawnLocation = Child(go.transform, "SpawnLocation", Vector3.forward * 0.5f);
+        h.jelly = jelly; h.spawnsJelly = true;
+        h.deadHive = PlayerRig.Placeholder("DeadHive", 0);
+        return h;
+    }
+
+    // The old path-following jellyfish the old hive releases: seeker, animated model, health and the body it bursts into.
+    public static GameObject JellyAi()
+    {
+        var go = PlayerRig.Placeholder("JellyAi", 0);
+        go.tag = "Jelly";
+        go.AddComponent<Seeker>();
+        Child(go.transform, "Model", Vector3.zero).gameObject.AddComponent<Animator>();
+        var hh = go.AddComponent<HealthHandler>();
+        hh.health = hh.MaxHealth = 10f;
+        var j = go.AddComponent<JellyFishAi>();
+        j.SeekSpeed = 0.05f; j.WalkSpeed = 0.02f; j.accel = 0.01f; j.decel = 0.005f; j.PissedAggro = 0f;
+        j.deadBody = PlayerRig.Placeholder("JellyBody", 0);
+        j.hurtSounds = j.aggro = new System.Collections.Generic.List<AudioClip> { Silence };
+        return go;
+    }
+
     // A hit box of the enemy's body: a child with a box collider and its own health that passes damage to the body.
     public static BodyPartHealth BodyPart(GameObject enemy, string id, Vector3 local, float size = 0.4f)
     {
@@ -404,7 +573,9 @@ public static class EnemyPrefabs
 
     static T SetField<T>(object target, string field, T value)
     {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+        var type = target.GetType();   // a private field may be declared by a base class
+        while (type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) == null) type = type.BaseType;
+        type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
         return value;
     }
 
