@@ -152,6 +152,67 @@ public static class PropPrefabs
         return head;
     }
 
+    // The crafting bench: four priced buttons (and the undo-gun one), the belts, gears and light, the scrap that rides the
+    // left belt in (a two-point path) and the goods that come out: ammo per primary gun, armour, scrap.
+    public static Bench Bench(Vector3 position)
+    {
+        var go = new GameObject("Bench");
+        go.SetActive(false);
+        go.transform.position = position;
+        var bench = go.AddComponent<Bench>();
+        bench.SmallAmmo = new[] { BenchGood("SmallMGAmmo", StrafeMan_Controller.primaryGun.Machinegun), BenchGood("SmallShotgunAmmo", StrafeMan_Controller.primaryGun.Shotgun) };
+        bench.BigAmmo = new[] { BenchGood("BigMGAmmo", StrafeMan_Controller.primaryGun.Machinegun), BenchGood("BigShotgunAmmo", StrafeMan_Controller.primaryGun.Shotgun) };
+        bench.SmallArmor = BenchGood("SmallArmor", null);
+        bench.BigArmor = BenchGood("BigArmor", null);
+        bench.ScrapOutput = BenchGood("ScrapOut", null);
+        var scrap = PlayerRig.Placeholder("BenchScrap", 0);
+        scrap.AddComponent<ScrapForBench>();
+        var path = scrap.AddComponent<ScriptedMovement>();
+        path.requireSpecialScripting = path.playOnStart = true;
+        path.Points.Add(new HeadlessTransform());
+        path.Points.Add(new HeadlessTransform(new Vector3(1f, 0f, 0f), Quaternion.identity) { steps = 30 });
+        bench.SmallAmmoScrap = scrap;
+        bench.SmallAmmoCost = 100; bench.BigAmmoCost = 200; bench.SmallArmorCost = 150; bench.BigArmorCost = 300;
+        bench.dropPoint = Child(go, "DropPoint", new Vector3(-1f, 1f, 0f));
+        bench.birthPoint = Child(go, "BirthPoint", new Vector3(1f, 1f, 0f));
+        bench.Light = Animated(go, "Light"); bench.Gears = Animated(go, "Gears");
+        bench.LeftConveyor = Animated(go, "LeftConveyor"); bench.RightConveyor = Animated(go, "RightConveyor");
+        bench.TopLight = Child(go, "TopLight", Vector3.up * 2f).AddComponent<Light>();
+        bench.BenchBuilding = bench.ConveyorBelt = bench.ItemFinish = bench.ItemScrollClick = bench.ItemSelect = bench.ItemSelectTooPoor = EnemyPrefabs.Silence;
+        bench.ScrapDrop.Add(EnemyPrefabs.Silence);
+        var names = new[] { "Button TopLeft", "Button TopRight", "Button BottomLeft", "Button BottomRight", "UndoGun" };
+        for (int i = 0; i < names.Length; i++)
+        {
+            var b = Animated(go, names[i]).gameObject;
+            b.transform.localPosition = new Vector3(0.4f * i - 0.8f, 1f, -0.5f);
+            b.AddComponent<BoxCollider>().size = Vector3.one * 0.3f;
+            b.AddComponent<StrafeButton>();
+            Child(b, "Cost", Vector3.zero).AddComponent<TextMesh>();
+        }
+        bench.UndoGunCol = bench.transform.Find("UndoGun").GetComponent<Collider>();
+        var question = Child(go, "QuestionMark", new Vector3(0f, 1.5f, -0.5f));
+        question.AddComponent<BoxCollider>().size = Vector3.one * 0.3f;
+        bench.QuestionMark = question.GetComponent<Collider>();
+        Animated(question, "Hint");
+        go.SetActive(true);
+        return bench;
+    }
+
+    static GameObject BenchGood(string name, StrafeMan_Controller.primaryGun? ammoFor)
+    {
+        var go = PlayerRig.Placeholder(name, 0);
+        go.AddComponent<BoxCollider>().size = Vector3.one * 0.3f;
+        if (ammoFor.HasValue) go.AddComponent<Ammo>().AmmoType = ammoFor.Value;
+        return go;
+    }
+
+    static textureAnimator Animated(GameObject parent, string name)
+    {
+        var go = Child(parent, name, Vector3.zero);
+        go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+        return go.AddComponent<textureAnimator>();
+    }
+
     static GameObject Child(GameObject parent, string name, Vector3 localPosition)
     {
         var go = new GameObject(name);

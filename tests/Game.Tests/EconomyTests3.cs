@@ -1,0 +1,47 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class EconomyTests3 : SceneTest
+    {
+        static GameObject Player(Vector3 at)
+        {
+            var floor = new GameObject("Floor");
+            floor.AddComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
+            floor.transform.position = new Vector3(0f, -0.5f, 0f);
+            var player = PlayerRig.Build(at);
+            EnemyPrefabs.JoinPlayer(player);
+            Engine.RunFrames(10);
+            return player;
+        }
+
+        [Fact]
+        public void TheBenchTakesScrapForAmmoOfThePlayersGunAndRefusesThePoor()
+        {
+            LevelRooms.Register();
+            new GameObject("LevelGenManager").AddComponent<LevelGenManager>();
+            var player = Player(new Vector3(0f, 0f, -20f));
+            var events = player.GetComponent<vp_FPPlayerEventHandler>();
+            MiniGameScenes.GiveDescriptionText(player.GetComponent<StrafeMan_Controller>());
+            player.GetComponent<StrafeMan_Controller>().PrimaryWeapon = StrafeMan_Controller.primaryGun.Shotgun;
+            var bench = PropPrefabs.Bench(new Vector3(0f, 0f, 0f));
+            Engine.RunFrames(2);
+            Assert.Equal("100", bench.GetComponentsInChildren<TextMesh>().First(t => t.transform.parent.name == "Button TopLeft").text);
+
+            events.AddItem.Try(new object[] { "Scrap", 150 });
+            bench.MakeBigAmmo();   // 200: too poor, nothing taken
+            Assert.Equal(0, bench.purchaseCount);
+            bench.MakeSmallAmmo();
+            Assert.Equal(50, events.GetItemCount.Send("Scrap"));
+            Assert.Equal(1, bench.purchaseCount);
+
+            Engine.RunFrames(300);   // the scrap rides in, the bench rumbles 2 s and the goods come out on the right belt
+            Assert.Equal(0, bench.purchaseCount);
+            var made = Object.FindObjectsOfType<BenchOutPut>().Single();
+            Assert.Equal(StrafeMan_Controller.primaryGun.Shotgun, made.GetComponent<Ammo>().AmmoType);
+            Assert.Equal(0, bench.rumblers.Count);
+        }
+    }
+}
