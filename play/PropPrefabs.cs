@@ -198,6 +198,16 @@ public static class PropPrefabs
         return bench;
     }
 
+    // The weapon upgrade machine as level generation places it: its primary-offer and secondary-offer halves (children 0, 1).
+    public static UpgradeSpawnable UpgradeMachine(Vector3 position)
+    {
+        var go = new GameObject("UpgradeMachine");
+        go.transform.position = position;
+        Child(go, "PrimaryOffer", Vector3.zero);
+        Child(go, "SecondaryOffer", Vector3.zero);
+        return go.AddComponent<UpgradeSpawnable>();
+    }
+
     static GameObject BenchGood(string name, StrafeMan_Controller.primaryGun? ammoFor)
     {
         var go = PlayerRig.Placeholder(name, 0);

@@ -43,5 +43,18 @@ namespace Game.Tests
             Assert.Equal(StrafeMan_Controller.primaryGun.Shotgun, made.GetComponent<Ammo>().AmmoType);
             Assert.Equal(0, bench.rumblers.Count);
         }
+        [Fact]
+        public void UpgradeMachinesAlternateOffersAndAFourthOfASideStillDrawsAMode()
+        {
+            UpgradeSpawnable.ResetRNG();
+            LevelGenManager.Random = new SharpNeat.Utility.FastRandom(5);
+            var sides = Enumerable.Range(0, 8).Select(i =>
+            {
+                var m = PropPrefabs.UpgradeMachine(new Vector3(10f * i, 0f, 0f));
+                m.ManuallyPlaced();   // three modes a side: the fourth primary and secondary machines must start the picks over
+                return m.transform.GetChild(0).gameObject.activeSelf;
+            }).ToList();
+            for (int i = 1; i < 8; i++) Assert.NotEqual(sides[i - 1], sides[i]);
+        }
     }
 }
