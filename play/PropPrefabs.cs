@@ -208,6 +208,41 @@ public static class PropPrefabs
         return go.AddComponent<UpgradeSpawnable>();
     }
 
+    // The wooden crate: health, its box, the broken model (child 0, hidden), packing peanuts, junk and one bonus loot to roll.
+    public static WoodenCrate WoodenCrate(Vector3 position, GameObject loot)
+    {
+        var go = new GameObject("WoodenCrate");
+        go.SetActive(false);
+        go.transform.position = position;
+        Child(go, "Broken", Vector3.zero).SetActive(false);
+        var hh = go.AddComponent<HealthHandler>();
+        hh.health = hh.MaxHealth = 30f;
+        go.AddComponent<BoxCollider>().center = new Vector3(0f, 0.5f, 0f);
+        var crate = go.AddComponent<WoodenCrate>();
+        crate.Peanut = Loose("Peanut");
+        crate.PeanutCount = 3; crate.MiscStuffSpawning = 2;
+        crate.RandomUseless = Weighted(go, Loose("Junk"));
+        crate.RandomLoot = Weighted(go, loot);
+        crate.BreakingSFX = new[] { EnemyPrefabs.Silence };
+        go.SetActive(true);
+        return crate;
+    }
+
+    public static GameObject Loose(string name)
+    {
+        var go = PlayerRig.Placeholder(name, 0);
+        go.AddComponent<BoxCollider>().size = Vector3.one * 0.1f;
+        go.AddComponent<Rigidbody>();
+        return go;
+    }
+
+    static WeightedRandom Weighted(GameObject on, GameObject pick)
+    {
+        var w = on.AddComponent<WeightedRandom>();
+        w.PossibleObjects = new[] { new WeightedRandom.WeightedObject { Obj = pick, Weight = 1 } };
+        return w;
+    }
+
     static GameObject BenchGood(string name, StrafeMan_Controller.primaryGun? ammoFor)
     {
         var go = PlayerRig.Placeholder(name, 0);

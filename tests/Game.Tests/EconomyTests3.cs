@@ -56,5 +56,26 @@ namespace Game.Tests
             }).ToList();
             for (int i = 1; i < 8; i++) Assert.NotEqual(sides[i - 1], sides[i]);
         }
+        [Fact]
+        public void ABrokenWoodenCrateLeavesItsWreckAndSpillsPeanutsJunkAndItsRolledLoot()
+        {
+            LevelRooms.Register();
+            new GameObject("LevelGenManager").AddComponent<LevelGenManager>();
+            LevelGenManager.Random = new SharpNeat.Utility.FastRandom(2);
+            var player = Player(new Vector3(0f, 0f, -20f));
+            var crate = PropPrefabs.WoodenCrate(new Vector3(0f, 0f, 5f), PropPrefabs.Loose("Loot"));
+            crate.PlacedByGeneration(null);
+            Engine.RunFrames(2);
+            var broken = crate.transform.GetChild(0).gameObject;
+            var hh = crate.GetComponent<HealthHandler>();
+            hh.sendDamage(player, hh, "Bullet", 50f);
+            Engine.RunFrames(2);
+            Assert.True(crate == null);
+            Assert.True(broken.activeInHierarchy);
+            var spilled = Object.FindObjectsOfType<Rigidbody>().Select(r => r.name.Replace("(Clone)", "")).ToList();
+            Assert.Equal(3, spilled.Count(n => n == "Peanut"));
+            Assert.Equal(2, spilled.Count(n => n == "Junk"));
+            Assert.Equal(1, spilled.Count(n => n == "Loot"));
+        }
     }
 }
