@@ -243,6 +243,34 @@ public static class PropPrefabs
         return w;
     }
 
+    // The power-up crate: health, a lid held on by a joint (with its opening sound), the power-up it rolls and the food a
+    // melee player gets instead.
+    public static PowerUpCrate PowerUpCrate(Vector3 position, GameObject powerUp, GameObject food)
+    {
+        var go = new GameObject("PowerUpCrate");
+        go.SetActive(false);
+        go.transform.position = position;
+        var hh = go.AddComponent<HealthHandler>();
+        hh.health = hh.MaxHealth = 30f;
+        go.AddComponent<BoxCollider>().center = new Vector3(0f, 0.5f, 0f);
+        var body = go.AddComponent<Rigidbody>();
+        body.isKinematic = true;
+        var crate = go.AddComponent<PowerUpCrate>();
+        crate.Top = Child(go, "Top", new Vector3(0f, 1.1f, 0f));
+        crate.Top.transform.localRotation = Quaternion.Euler(-90f, 0f, 0f);   // the lid's forward points up, the way it is thrown
+        crate.Top.AddComponent<BoxCollider>().size = new Vector3(1f, 0.1f, 1f);
+        crate.Top.AddComponent<Rigidbody>();
+        crate.Top.AddComponent<FixedJoint>().connectedBody = body;
+        crate.topOpen = crate.Top.AddComponent<AudioSource>();
+        crate.topOpen.clip = EnemyPrefabs.Silence;
+        crate.UPForce = 500f; crate.powerUpUpForce = 100f;
+        crate.triggerFromWhatsInside = new MonsterCloset[0];
+        Weighted(go, powerUp);
+        crate.MeleeSpawn = food;
+        go.SetActive(true);
+        return crate;
+    }
+
     static GameObject BenchGood(string name, StrafeMan_Controller.primaryGun? ammoFor)
     {
         var go = PlayerRig.Placeholder(name, 0);

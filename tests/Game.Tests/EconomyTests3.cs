@@ -77,5 +77,34 @@ namespace Game.Tests
             Assert.Equal(2, spilled.Count(n => n == "Junk"));
             Assert.Equal(1, spilled.Count(n => n == "Loot"));
         }
+        [Fact]
+        public void ABrokenPowerUpCrateThrowsOffItsLidAndGivesAPowerUpOrFoodToAMeleePlayer()
+        {
+            LevelRooms.Register();
+            new GameObject("LevelGenManager").AddComponent<LevelGenManager>();
+            LevelGenManager.Random = new SharpNeat.Utility.FastRandom(2);
+            var player = Player(new Vector3(0f, 0f, -20f));
+            var controller = player.GetComponent<StrafeMan_Controller>();
+            var food = PropPrefabs.Loose("Food");
+            food.AddComponent<FoodPickUp>();
+            controller.PrimaryWeapon = StrafeMan_Controller.primaryGun.Shotgun;
+            var gunCrate = PropPrefabs.PowerUpCrate(new Vector3(0f, 0f, 5f), PropPrefabs.Loose("PowerUp"), food);
+            gunCrate.PlacedByGeneration(null);
+            Engine.RunFrames(2);
+            controller.PrimaryWeapon = StrafeMan_Controller.primaryGun.Fists;   // a melee player's crate holds food instead
+            var fistCrate = PropPrefabs.PowerUpCrate(new Vector3(5f, 0f, 5f), PropPrefabs.Loose("PowerUp"), food);
+            fistCrate.PlacedByGeneration(null);
+            Engine.RunFrames(2);
+
+            var top = gunCrate.Top;
+            foreach (var c in new[] { gunCrate, fistCrate }) { var hh = c.GetComponent<HealthHandler>(); hh.sendDamage(player, hh, "Bullet", 50f); }
+            Engine.RunFrames(30);
+            Assert.Null(top.transform.parent);
+            Assert.Null(top.GetComponent<FixedJoint>());
+            Assert.True(top.transform.position.y > 1.2f);
+            var spawned = Object.FindObjectsOfType<Rigidbody>().Select(r => r.name.Replace("(Clone)", "")).ToList();
+            Assert.Equal(1, spawned.Count(n => n == "PowerUp"));
+            Assert.Equal(1, spawned.Count(n => n == "Food"));
+        }
     }
 }
