@@ -38,5 +38,80 @@ namespace Game.Tests
             Assert.True(new Vector2(p.x, p.z).magnitude < 0.1f && p.y > -1.5f, p.ToString());   // put there, standing on the start room's floor
             Assert.Equal(OnlineData.data.WeeklySeed(), LevelGenManager.TheLevelGenManager.Seed);
         }
+    
+        // The speed zone room on this week's level, its gun taken and the teleporter entered, the level cleared and the finish line crossed.
+        static (TempSpeedZone zone, Enemy_Controller enemy) StartRun(System.Action beforeTeleport = null)
+        {
+            var dos = OpenTerminal();
+            dos.SpeedZoneController.gameObject.SetActive(true);
+            dos.SpeedZoneController.EnterSpeedzone();
+            Engine.RunFrames(600);
+            var zone = ModeScenes.SpeedzoneRoom(new Vector3(0f, 0f, 300f));
+            var enemy = ModeScenes.SpawnedEnemy(new Vector3(0f, 1f, 20f));
+            zone.gameObject.SetActive(true);
+            Engine.RunFrames(5);
+            ModeScenes.Upgradable(PlayerRig.Arm(StrafeMan_Controller.playerGameObject, "StrafeShotgun"), 6);
+            Engine.RunFrames(30);
+            beforeTeleport?.Invoke();
+            StrafeMan_Controller.playerComponent.SetPosition(zone.TriggerTeleporter.transform.position);
+            Engine.RunFrames(10);
+            return (zone, enemy);
+        }
+
+        static void Finish(TempSpeedZone zone)
+        {
+            StrafeMan_Controller.playerComponent.SetPosition(zone.FinishLine.transform.position);
+            Engine.RunFrames(10);
+        }
+
+        // Taking a gun lights the teleporter; entering it starts the run at the level's spawn point with the seeded
+        // upgrades (7 + 5 per zone random ones, and 5 capacity and 5 damage); killing the level's enemies opens the zone's
+        // door; the finish line ends the run, records the time as this week's best for the gun and puts the force field back.
+        [Fact]
+        public void SpeedzoneRunFromTeleporterToFinishLineRecordsTheWeeksBestTime()
+        {
+            var (zone, enemy) = StartRun();
+            var events = StrafeMan_Controller.playerComponent.myEventHandler;
+            Assert.True(zone.InGame);
+            Assert.Equal(0, zone.Gun);
+            Assert.Equal(GameObject.Find("SpeedzoneSpawnPosition").transform.position.z, StrafeMan_Controller.playerComponent.transform.position.z, 1);
+            int[] stats = { events.AccuracyStat.Get(), events.CapacityStat.Get(), events.DamageStat.Get(), events.FireRateStat.Get() };
+            Assert.Equal(17 + 5 * (LevelGenManager.CurrentLevel - 13), stats.Sum());
+            Assert.True(stats[1] >= 5 && stats[2] >= 5);
+            Engine.RunSeconds(2f);
+            zone.OnMobDeath(enemy);
+            Assert.Equal(100, StrafeMan_Controller.playerComponent.SpeedzoneUIElements.percentage);
+            Assert.True((bool)typeof(TempSpeedZone).GetField("doorOpen", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(zone));
+            Finish(zone);
+
+            Assert.False(zone.InGame);
+            var run = OnlineData.data.GetCurretSpeedzoneStats(0);
+            Assert.Equal(1, run.attempts);
+            Assert.InRange(run.bestTime, 1.9f, 2.3f);
+            Assert.Equal(run.bestTime, run.firstTime);
+            Assert.Equal(0, events.DamageStat.Get());
+            Assert.True(zone.ForceField.activeSelf);
+        }
+
+        // Crossing the finish with under 89 percent of the level's enemies dead counts an attempt but records no time.
+        [Fact]
+        public void SpeedzoneFinishWithEnemiesLeftCountsAnAttemptButNoTime()
+        {
+            var (zone, _) = StartRun();
+            Engine.RunSeconds(1f);
+            Finish(zone);
+            var run = OnlineData.data.GetCurretSpeedzoneStats(0);
+            Assert.Equal(1, run.attempts);
+            Assert.Equal(0f, run.bestTime);
+            Assert.Equal(0f, run.currentRunTime);
+        }
+
+        // A level built from another seed than this week's is not raced: the teleporter reloads the first scene.
+        [Fact]
+        public void SpeedzoneRunOnALevelOfAnotherSeedReloadsTheFirstScene()
+        {
+            var (zone, _) = StartRun(() => { LevelGenManager.TheLevelGenManager.Seed = "12345"; LevelGenManager.TheLevelGenManager.SetUpSeed(); });
+            Assert.True(zone == null);                          // the game scene, and the room in it, went with the reload
+        }
     }
 }
