@@ -105,6 +105,26 @@ public static class ModeScenes
         return enemy.GetComponent<Enemy_Controller>();
     }
 
+    // The murder zone menu's blood bars as its prefab lays them: per level (part) an upright segment then a corner, each
+    // segment's image under its own rect.
+    public static void BloodBars(MurderZoneMenuController menu)
+    {
+        menu.BloodBars = Enumerable.Range(0, 20).Select(i =>
+        {
+            var bar = Child(menu.gameObject, "BloodBar" + i);
+            bar.AddComponent<RectTransform>().sizeDelta = new Vector2(10f, 100f);
+            bar.SetActive(false);
+            var corner = i % 2 == 1;
+            return new MurderZoneMenuController.BloodBarInfo
+            {
+                BarItself = bar.AddComponent<UnityEngine.UI.Image>(), Type = corner ? MurderZoneMenuController.BloodBarType.Corner : MurderZoneMenuController.BloodBarType.Up,
+                StartingPosition = 50f, StartingSize = corner ? 20f : 100f, PartOfBar = i / 2,
+            };
+        }).ToArray();
+        menu.BloodBarCornerAniamtion = Enumerable.Range(0, 12).Select(i => { var s = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero); s.name = "corner" + i; return s; }).ToArray();
+        menu.EXPPerFrame = 50f;
+    }
+
     static PlayerTrigger Trigger(GameObject room, string name, Vector3 at)
     {
         var go = Child(room, name, at);

@@ -113,5 +113,30 @@ namespace Game.Tests
             var (zone, _) = StartRun(() => { LevelGenManager.TheLevelGenManager.Seed = "12345"; LevelGenManager.TheLevelGenManager.SetUpSeed(); });
             Assert.True(zone == null);                          // the game scene, and the room in it, went with the reload
         }
+
+        // Blood gallons poured into the murder zone menu fill its bars in order: 1500 of the 1000 + 2000 goals is level 1
+        // with a quarter of the next bar, the first level's segments full, the second's upright segment 5/12 full and its
+        // corner still hidden; the total is saved.
+        [Fact]
+        public void MurderzoneMenuExpFillsTheBloodBarsInOrderAndIsSaved()
+        {
+            var dos = OpenTerminal();
+            var menu = (MurderZoneMenuController)typeof(DOSScreenMenuController).GetField("MurderZoneController", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(dos);
+            ModeScenes.BloodBars(menu);
+            menu.gameObject.SetActive(true);
+            Engine.RunFrames(5);
+            menu.StartCoroutine(menu.AddEXP(1500f));
+            Engine.RunSeconds(3f);
+
+            Assert.Equal(1500f, menu.PlayerEXP);
+            Assert.Equal(765f * 0.25f, menu.ProgressBar.sizeDelta.x, 1);
+            var bars = menu.BloodBars;
+            Assert.Equal(100f, bars[0].MyRect.sizeDelta.y, 1);
+            Assert.Equal("corner11", bars[1].BarItself.sprite.name);
+            Assert.Equal(100f * 500f / (2000f * 100f / 120f), bars[2].MyRect.sizeDelta.y, 1);
+            Assert.False(bars[3].BarItself.gameObject.activeSelf);
+            Assert.False(bars[4].BarItself.gameObject.activeSelf);
+            Assert.Equal(1500f, STRAFESave.GetCachedSave().MurderzoneEXP);
+        }
     }
 }
