@@ -271,6 +271,50 @@ public static class PropPrefabs
         return crate;
     }
 
+    // The run-modifier machine of the menu: coin count, title and description texts, three pages of modifier slots (each slot
+    // a shown/on/cost/crown face set) and the eight seed digits after page 3's five slots. mods[i] is slot i's modifier.
+    public static ModMachine ModMachine(LevelGenManager.RunMod[] mods, int[] costs)
+    {
+        var go = new GameObject("ModMachine");
+        go.SetActive(false);
+        var machine = go.AddComponent<ModMachine>();
+        machine.AmountOfCoins = Child(go, "Coins", Vector3.zero).AddComponent<UnityEngine.UI.Text>();
+        machine.Title = Translated(go, "Title");
+        machine.Description = Translated(go, "Description");
+        machine.PageBack = Child(go, "PageBack", Vector3.zero);
+        machine.PageForward = Child(go, "PageForward", Vector3.zero);
+        machine.Pages = new GameObject[3];
+        for (int p = 0; p < 3; p++)
+        {
+            machine.Pages[p] = Child(go, "Page" + p, Vector3.zero);
+            for (int i = 0; i < (p < 2 ? 10 : 5); i++)
+            {
+                var slot = Child(machine.Pages[p], "Mod" + (p * 10 + i), Vector3.zero);
+                slot.AddComponent<MeshRenderer>();
+                var type = slot.AddComponent<ModType>();
+                type.Mod = mods[p * 10 + i]; type.cost = costs[p * 10 + i];
+                for (int f = 0; f < 3; f++) Child(slot, "Face" + f, Vector3.zero).AddComponent<MeshRenderer>();
+                Child(slot.transform.GetChild(1).gameObject, "Cost", Vector3.zero).AddComponent<UnityEngine.UI.Text>();
+                slot.SetActive(false);
+            }
+            for (int i = 0; p == 2 && i < 8; i++)
+            {
+                var digit = Child(machine.Pages[p], "SeedDigit" + i, Vector3.zero);
+                for (int f = 0; f < 4; f++) Child(digit, "Face" + f, Vector3.zero);
+                digit.transform.GetChild(3).gameObject.AddComponent<UnityEngine.UI.Text>();
+            }
+        }
+        return machine;
+    }
+
+    static UnityEngine.UI.Text Translated(GameObject parent, string name)
+    {
+        var go = Child(parent, name, Vector3.zero);
+        var text = go.AddComponent<UnityEngine.UI.Text>();
+        go.AddComponent<TranslationHook>().ExtraKeys = new TranslationHook.KeyStruct[0];
+        return text;
+    }
+
     static GameObject BenchGood(string name, StrafeMan_Controller.primaryGun? ammoFor)
     {
         var go = PlayerRig.Placeholder(name, 0);

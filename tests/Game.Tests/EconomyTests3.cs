@@ -106,5 +106,32 @@ namespace Game.Tests
             Assert.Equal(1, spawned.Count(n => n == "PowerUp"));
             Assert.Equal(1, spawned.Count(n => n == "Food"));
         }
+        [Fact]
+        public void TheModMachineSellsLockedModifiersForCoinsAndKeepsOneOnAtATime()
+        {
+            var save = STRAFESave.GetCachedSave();
+            save.CurrentCoinz = 3;
+            save.ModUnlocks[0] = true;
+            var mods = Enumerable.Range(0, 25).Select(i => (LevelGenManager.RunMod)(i % 4)).ToArray();
+            var machine = PropPrefabs.ModMachine(mods, Enumerable.Range(0, 25).Select(i => i + 1).ToArray());
+            machine.gameObject.SetActive(true);
+            var slots = machine.GetComponentsInChildren<ModType>(true);
+            Assert.Equal(4, slots.Count(m => m.gameObject.activeSelf));   // one unlocked: the first row of four is shown
+            Assert.Equal("2", slots[1].transform.GetChild(1).GetComponentInChildren<UnityEngine.UI.Text>().text);
+
+            machine.ToggleMod(slots[2].gameObject);   // costs 3 of 3
+            machine.ToggleMod(slots[1].gameObject);   // costs 2: too poor
+            Assert.Equal(0, save.CurrentCoinz);
+            Assert.True(save.ModUnlocks[2]);
+            Assert.False(slots[1].Unlocked);
+
+            machine.ToggleMod(slots[0].gameObject);
+            Assert.True(ModMachine.ModToSet == mods[0]);
+            machine.ToggleMod(slots[2].gameObject);   // with no wins only one modifier at once: the first goes off
+            Assert.True(ModMachine.ModToSet == mods[2]);
+            Assert.False(ModMachine.ModToSet == mods[0]);
+            machine.ToggleMod(slots[2].gameObject);
+            Assert.False(ModMachine.ModToSet == mods[2]);
+        }
     }
 }
