@@ -1,4 +1,5 @@
 // The player prefab's other primary guns (railgun, heavy machine gun, pistol, plasma gun, needler), each added by its own helper after Build.
+using System.Reflection;
 using UnityEngine;
 
 public static partial class PlayerRig
@@ -90,5 +91,33 @@ public static partial class PlayerRig
     {
         player.GetComponent<vp_SimpleInventory>().m_ItemTypes.Add(new vp_SimpleInventory.InventoryItemStatus { Name = "Ammo", CanHave = 999 });
         player.GetComponent<vp_SimpleInventory>().m_ItemStatusDictionary = null;
+    }
+
+    // The fists: a right, a left, then an uppercut, each swing hitting what is in reach through the punch damager.
+    public static MeleePunch AddFists(GameObject player)
+    {
+        var go = Child(Camera(player), "MeleeFists", Vector3.zero);
+        go.SetActive(false);
+        go.AddComponent<AudioSource>();
+        go.AddComponent<vp_FPWeapon>();
+        var fists = go.AddComponent<MeleePunch>();
+        fists.ProjectileFiringRate = 0.3f;
+        var model = Child(go, "FistsModel", Vector3.zero);
+        model.AddComponent<Animator>();
+        var fist = Child(model, "Fist", Vector3.zero);
+        fist.tag = "VelocityTrackingPoint";
+        model.AddComponent<MeleeClips>().Point = fist.transform;
+        var damager = model.AddComponent<MeleePunchDamager>();
+        var sounds = new MeleeHitSoundsGroup[6];
+        var effects = new MeleeHitParticleEffectsGroup[6];
+        for (int i = 0; i < 6; i++)
+        {
+            sounds[i] = new MeleeHitSoundsGroup { HitType = (MeleeHitType)i, Sounds = new[] { Silence }, FemaleSounds = new AudioClip[0] };
+            effects[i] = new MeleeHitParticleEffectsGroup { HitType = (MeleeHitType)i, ParticleEffects = new[] { Placeholder("Melee" + (MeleeHitType)i, 0).transform } };
+        }
+        typeof(MeleeDamager).GetField("SoundGroups", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(damager, sounds);
+        typeof(MeleeDamager).GetField("ParticleEffectsGroups", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(damager, effects);
+        Fill(damager);
+        return Listed(player, fists, "", 0);
     }
 }

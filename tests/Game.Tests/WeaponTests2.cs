@@ -131,5 +131,33 @@ namespace Game.Tests
             Engine.RunFrames(30);
             Assert.Equal("StrafePistol", events.CurrentWeaponName.Get());
         }
+    
+        [Fact]
+        public void TheFistsPunchRightLeftThenUpperCutForDoubleAndHoldingShootPunchesOnce()
+        {
+            var player = Player();
+            var events = player.GetComponent<vp_FPPlayerEventHandler>();
+            PlayerRig.AddFists(player);
+            var target = Target(new Vector3(0f, 1.75f, 1.2f));
+            PlayerRig.Arm(player, "MeleeFists");
+
+            Shoot(1);
+            Engine.RunFrames(30);
+            Assert.Equal(90f, target.health);
+            Assert.Equal("MeleeFists", target.lastDamage);
+            Shoot(1);
+            Engine.RunFrames(30);
+            Shoot(1);
+            Engine.RunFrames(60);
+            Assert.Equal(60f, target.health);
+
+            // after the combo's pause, a held button throws one punch only
+            Engine.RunFrames(90);
+            Shoot(90);
+            Engine.RunFrames(30);
+            Assert.Equal(50f, target.health);
+            Assert.Equal(4, events.BulletsShotThisLevel.Get());
+            Assert.Equal(4, events.HitsThisLevel.Get());
+        }
     }
 }
