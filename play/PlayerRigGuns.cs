@@ -12,15 +12,7 @@ public static partial class PlayerRig
         var inv = player.GetComponent<vp_SimpleInventory>();
         if (clip != "") inv.m_ItemTypes.Add(new vp_SimpleInventory.InventoryItemStatus { Name = clip, CanHave = 999 });
         inv.m_WeaponTypes.Add(new vp_SimpleInventory.InventoryWeaponStatus { Name = shooter.name, ClipType = clip, MaxAmmo = size });
-        if (empty != null)
-        {
-            inv.m_WeaponTypes.Add(new vp_SimpleInventory.InventoryWeaponStatus { Name = empty, MaxAmmo = 1 });
-            var e = Child(Camera(player), empty, Vector3.zero);
-            e.SetActive(false);
-            var w = e.AddComponent<PowerUpEmpty>();
-            w.EmptyWeapon = Guns[0][0];
-            w.switchTime = 0.3f;
-        }
+        if (empty != null) inv.m_WeaponTypes.Add(new vp_SimpleInventory.InventoryWeaponStatus { Name = empty, MaxAmmo = 1 });
         inv.m_ItemStatusDictionary = null; // rebuilt from the lists on next use
         Fill(shooter);
         player.GetComponent<vp_FPWeaponHandler>().StrafeSort();
@@ -71,6 +63,22 @@ public static partial class PlayerRig
         var w = pistol.GetComponent<PowerUpWeapon>();
         w.EmptyWeapon = "StrafePistolNoAmmo";
         w.switchTime = 0.3f;
+        // spent, it is thrown: a spinning pistol that hurts what it strikes
+        var spent = Gun<vp_FPWeaponShooter, ShotgunBullet>(Camera(player), "StrafePistolNoAmmo", 1, 0.5f, 0f, 0f, typeof(PistolEmpty_Weapon));
+        Child(spent.gameObject, "PistolModel", Vector3.zero).AddComponent<Animator>();
+        var e = spent.GetComponent<PowerUpEmpty>();
+        e.EmptyWeapon = Guns[0][0];
+        e.switchTime = 1f;
+        var thrown = Placeholder("ThrownPistol", 0);
+        thrown.AddComponent<AudioSource>();
+        thrown.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.2f, 0.3f);
+        thrown.AddComponent<Rigidbody>();
+        Child(thrown, "PistolMesh", Vector3.zero).AddComponent<MeshCollider>();
+        var pt = thrown.AddComponent<Pistol_Throw>();
+        pt.ThrowForce = 1500f;
+        pt.impact = Silence;
+        spent.ProjectilePrefab = thrown;
+        Fill(spent);
         return Listed(player, pistol, "", 12, "StrafePistolNoAmmo");
     }
 

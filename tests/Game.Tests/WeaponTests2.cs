@@ -61,7 +61,7 @@ namespace Game.Tests
             Assert.True(events.CurrentWeaponAmmoCount.Get() < 90, "ammo " + events.CurrentWeaponAmmoCount.Get());
             Assert.True(hmg.ProjectileFiringRate < 0.2f && hmg.ProjectileSpread > 1f);
 
-            // pistol: its screen shows the rounds left; the last one spent, it swaps for its empty gun (which gives back the primary)
+            // pistol: its screen shows the rounds left; the last one spent, it swaps for its empty gun
             PlayerRig.Arm(player, "StrafePistol");
             events.CurrentWeaponAmmoCount.Set(2);
             Shoot(2);
@@ -69,9 +69,9 @@ namespace Game.Tests
             Assert.Equal("1", player.GetComponentInChildren<TextMesh>().text);
             Engine.RunFrames(30);
             Shoot(2);
-            Engine.RunFrames(60);
+            Engine.RunFrames(40);
             Assert.Equal(0, events.GetItemCount.Send("StrafePistol"));
-            Assert.Equal("StrafeShotgun", events.CurrentWeaponName.Get());
+            Assert.Equal("StrafePistolNoAmmo", events.CurrentWeaponName.Get());
 
             // needler: the round sticks in what it hits and bursts only once Shoot is let go
             target.health = 100f;
@@ -158,6 +158,27 @@ namespace Game.Tests
             Assert.Equal(50f, target.health);
             Assert.Equal(4, events.BulletsShotThisLevel.Get());
             Assert.Equal(4, events.HitsThisLevel.Get());
+        }
+    
+        [Fact]
+        public void TheSpentPistolIsThrownSpinningAndHurtsWhatItStrikes()
+        {
+            var player = Player();
+            var events = player.GetComponent<vp_FPPlayerEventHandler>();
+            PlayerRig.AddPistol(player);
+            var target = Target(new Vector3(0f, 1.75f, 6f));
+            PlayerRig.Arm(player, "StrafePistolNoAmmo");
+            events.CurrentWeaponAmmoCount.Set(1);
+
+            Shoot(2);
+            var pistol = Object.FindObjectOfType<Pistol_Throw>();
+            Assert.NotNull(pistol);
+            Assert.True(pistol.GetComponent<Rigidbody>().angularVelocity.magnitude > 50f);
+            for (int i = 0; i < 40 && target.health == 100f; i++) Engine.RunFrames(1);
+            Assert.Equal(50f, target.health);
+            Assert.Equal("Thrown Pistol", target.lastDamage);
+            Engine.RunFrames(60);
+            Assert.Equal("StrafeShotgun", events.CurrentWeaponName.Get());
         }
     }
 }
