@@ -104,6 +104,17 @@ namespace Game.Tests
             Assert.True(near == null);
             Assert.False(far == null);
 
+            // food heals the player, no further than its maximum
+            var health = player.GetComponent<HealthHandler>();
+            health.health = 90f;
+            var food = new GameObject("Food").AddComponent<FoodPickUp>();
+            food.HealAmount = 25;
+            food.sound = AudioClip.Create("bite", 441, 1, 44100, false);
+            food.transform.position = new Vector3(0f, 1f, 0f);
+            Engine.RunFrames(2);
+            Assert.Equal(100f, health.health);
+            Assert.True(food == null);
+
             // a battery tops the shield up only while it is below its maximum
             events.Shield.Set(events.MaxShield.Get() - 30f);
             float shield = events.Shield.Get();
