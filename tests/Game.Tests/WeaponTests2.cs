@@ -191,5 +191,24 @@ namespace Game.Tests
             Engine.RunFrames(60);
             Assert.Equal("StrafeShotgun", events.CurrentWeaponName.Get());
         }
+    
+        [Fact]
+        public void ASpentGunSwungAsAClubBreaksOnTheBlowAndLeavesTheInventory()
+        {
+            var player = Player();
+            var events = player.GetComponent<vp_FPPlayerEventHandler>();
+            PlayerRig.AddSwingingGun(player, "StrafeGenericShotgunNoAmmo");
+            player.GetComponent<StrafeMan_Controller>().PrimaryWeapon = StrafeMan_Controller.primaryGun.Shotgun;
+            var target = Target(new Vector3(0f, 1.75f, 2.5f));
+            PlayerRig.Arm(player, "StrafeGenericShotgunNoAmmo");
+
+            Shoot(2);
+            Engine.RunFrames(30);
+            Assert.Equal(25f, target.health);
+            Assert.Equal("Swinging Gun", target.lastDamage);
+            Assert.NotNull(GameObject.Find("StrafeGenericShotgunNoAmmoBroken(Clone)"));
+            Engine.RunFrames(30);
+            Assert.Equal(0, events.GetItemCount.Send("StrafeGenericShotgunNoAmmo"));
+        }
     }
 }
