@@ -1,4 +1,5 @@
 // The player prefab's other primary guns (railgun, heavy machine gun, pistol, plasma gun, needler), each added by its own helper after Build.
+using System.Reflection;
 using UnityEngine;
 
 public static partial class PlayerRig
@@ -11,15 +12,7 @@ public static partial class PlayerRig
         var inv = player.GetComponent<vp_SimpleInventory>();
         if (clip != "") inv.m_ItemTypes.Add(new vp_SimpleInventory.InventoryItemStatus { Name = clip, CanHave = 999 });
         inv.m_WeaponTypes.Add(new vp_SimpleInventory.InventoryWeaponStatus { Name = shooter.name, ClipType = clip, MaxAmmo = size });
-        if (empty != null)
-        {
-            inv.m_WeaponTypes.Add(new vp_SimpleInventory.InventoryWeaponStatus { Name = empty, MaxAmmo = 1 });
-            var e = Child(Camera(player), empty, Vector3.zero);
-            e.SetActive(false);
-            var w = e.AddComponent<PowerUpEmpty>();
-            w.EmptyWeapon = Guns[0][0];
-            w.switchTime = 0.3f;
-        }
+        if (empty != null) inv.m_WeaponTypes.Add(new vp_SimpleInventory.InventoryWeaponStatus { Name = empty, MaxAmmo = 1 });
         inv.m_ItemStatusDictionary = null; // rebuilt from the lists on next use
         Fill(shooter);
         player.GetComponent<vp_FPWeaponHandler>().StrafeSort();
@@ -70,6 +63,22 @@ public static partial class PlayerRig
         var w = pistol.GetComponent<PowerUpWeapon>();
         w.EmptyWeapon = "StrafePistolNoAmmo";
         w.switchTime = 0.3f;
+        // spent, it is thrown: a spinning pistol that hurts what it strikes
+        var spent = Gun<vp_FPWeaponShooter, ShotgunBullet>(Camera(player), "StrafePistolNoAmmo", 1, 0.5f, 0f, 0f, typeof(PistolEmpty_Weapon));
+        Child(spent.gameObject, "PistolModel", Vector3.zero).AddComponent<Animator>();
+        var e = spent.GetComponent<PowerUpEmpty>();
+        e.EmptyWeapon = Guns[0][0];
+        e.switchTime = 1f;
+        var thrown = Placeholder("ThrownPistol", 0);
+        thrown.AddComponent<AudioSource>();
+        thrown.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.2f, 0.3f);
+        thrown.AddComponent<Rigidbody>();
+        Child(thrown, "PistolMesh", Vector3.zero).AddComponent<MeshCollider>();
+        var pt = thrown.AddComponent<Pistol_Throw>();
+        pt.ThrowForce = 1500f;
+        pt.impact = Silence;
+        spent.ProjectilePrefab = thrown;
+        Fill(spent);
         return Listed(player, pistol, "", 12, "StrafePistolNoAmmo");
     }
 
@@ -90,5 +99,51 @@ public static partial class PlayerRig
     {
         player.GetComponent<vp_SimpleInventory>().m_ItemTypes.Add(new vp_SimpleInventory.InventoryItemStatus { Name = "Ammo", CanHave = 999 });
         player.GetComponent<vp_SimpleInventory>().m_ItemStatusDictionary = null;
+    }
+
+    // The fists: a right, a left, then an uppercut, each swing hitting what is in reach through the punch damager.
+    public static MeleePunch AddFists(GameObject player)
+    {
+        var go = Child(Camera(player), "MeleeFists", Vector3.zero);
+        go.SetActive(false);
+        go.AddComponent<AudioSource>();
+        go.AddComponent<vp_FPWeapon>();
+        var fists = go.AddComponent<MeleePunch>();
+        fists.ProjectileFiringRate = 0.3f;
+        var model = Child(go, "FistsModel", Vector3.zero);
+        model.AddComponent<Animator>();
+        var fist = Child(model, "Fist", Vector3.zero);
+        fist.tag = "VelocityTrackingPoint";
+        model.AddComponent<MeleeClips>().Point = fist.transform;
+        var damager = model.AddComponent<MeleePunchDamager>();
+        var sounds = new MeleeHitSoundsGroup[6];
+        var effects = new MeleeHitParticleEffectsGroup[6];
+        for (int i = 0; i < 6; i++)
+        {
+            sounds[i] = new MeleeHitSoundsGroup { HitType = (MeleeHitType)i, Sounds = new[] { Silence }, FemaleSounds = new AudioClip[0] };
+            effects[i] = new MeleeHitParticleEffectsGroup { HitType = (MeleeHitType)i, ParticleEffects = new[] { Placeholder("Melee" + (MeleeHitType)i, 0).transform } };
+        }
+        typeof(MeleeDamager).GetField("SoundGroups", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(damager, sounds);
+        typeof(MeleeDamager).GetField("ParticleEffectsGroups", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(damager, effects);
+        Fill(damager);
+        return Listed(player, fists, "", 0);
+    }
+
+    // A spent gun swung as a club: its swing hurts what is in reach, breaks it and gives back the primary; Secondary throws it away.
+    public static BreakableGunSwing AddSwingingGun(GameObject player, string name)
+    {
+        var gun = Gun<vp_FPWeaponShooter, ShotgunBullet>(Camera(player), name, 1, 0.5f, 0f, 0f, typeof(vp_FPWeapon));
+        gun.ProjectilePrefab = null;
+        var model = Child(gun.gameObject, "Model", Vector3.zero);
+        model.AddComponent<Animator>();
+        Child(model, "GunModel", Vector3.zero);
+        var swing = gun.gameObject.AddComponent<BreakableGunSwing>();
+        swing.Type = name;
+        swing.AnimGunTransformName = "GunModel";
+        swing.BrokenModel = Placeholder(name + "Broken", 0);
+        swing.Discard_Gun = Placeholder(name + "Discarded", 0);
+        Fill(swing);
+        Listed(player, gun, "", 1);
+        return swing;
     }
 }
