@@ -61,7 +61,7 @@ namespace Game.Tests
             Assert.True(events.CurrentWeaponAmmoCount.Get() < 90, "ammo " + events.CurrentWeaponAmmoCount.Get());
             Assert.True(hmg.ProjectileFiringRate < 0.2f && hmg.ProjectileSpread > 1f);
 
-            // pistol: its screen shows the rounds left; the last one spent, it swaps for its empty gun (which gives back the primary)
+            // pistol: its screen shows the rounds left; the last one spent, it swaps for its empty gun
             PlayerRig.Arm(player, "StrafePistol");
             events.CurrentWeaponAmmoCount.Set(2);
             Shoot(2);
@@ -69,9 +69,9 @@ namespace Game.Tests
             Assert.Equal("1", player.GetComponentInChildren<TextMesh>().text);
             Engine.RunFrames(30);
             Shoot(2);
-            Engine.RunFrames(60);
+            Engine.RunFrames(40);
             Assert.Equal(0, events.GetItemCount.Send("StrafePistol"));
-            Assert.Equal("StrafeShotgun", events.CurrentWeaponName.Get());
+            Assert.Equal("StrafePistolNoAmmo", events.CurrentWeaponName.Get());
 
             // needler: the round sticks in what it hits and bursts only once Shoot is let go
             target.health = 100f;
@@ -104,6 +104,17 @@ namespace Game.Tests
             Assert.True(near == null);
             Assert.False(far == null);
 
+            // food heals the player, no further than its maximum
+            var health = player.GetComponent<HealthHandler>();
+            health.health = 90f;
+            var food = new GameObject("Food").AddComponent<FoodPickUp>();
+            food.HealAmount = 25;
+            food.sound = AudioClip.Create("bite", 441, 1, 44100, false);
+            food.transform.position = new Vector3(0f, 1f, 0f);
+            Engine.RunFrames(2);
+            Assert.Equal(100f, health.health);
+            Assert.True(food == null);
+
             // a battery tops the shield up only while it is below its maximum
             events.Shield.Set(events.MaxShield.Get() - 30f);
             float shield = events.Shield.Get();
@@ -130,6 +141,74 @@ namespace Game.Tests
             UnityEngine.Input.SetKey(KeyCode.Alpha4, false);
             Engine.RunFrames(30);
             Assert.Equal("StrafePistol", events.CurrentWeaponName.Get());
+        }
+    
+        [Fact]
+        public void TheFistsPunchRightLeftThenUpperCutForDoubleAndHoldingShootPunchesOnce()
+        {
+            var player = Player();
+            var events = player.GetComponent<vp_FPPlayerEventHandler>();
+            PlayerRig.AddFists(player);
+            var target = Target(new Vector3(0f, 1.75f, 1.2f));
+            PlayerRig.Arm(player, "MeleeFists");
+
+            Shoot(1);
+            Engine.RunFrames(30);
+            Assert.Equal(90f, target.health);
+            Assert.Equal("MeleeFists", target.lastDamage);
+            Shoot(1);
+            Engine.RunFrames(30);
+            Shoot(1);
+            Engine.RunFrames(60);
+            Assert.Equal(60f, target.health);
+
+            // after the combo's pause, a held button throws one punch only
+            Engine.RunFrames(90);
+            Shoot(90);
+            Engine.RunFrames(30);
+            Assert.Equal(50f, target.health);
+            Assert.Equal(4, events.BulletsShotThisLevel.Get());
+            Assert.Equal(4, events.HitsThisLevel.Get());
+        }
+    
+        [Fact]
+        public void TheSpentPistolIsThrownSpinningAndHurtsWhatItStrikes()
+        {
+            var player = Player();
+            var events = player.GetComponent<vp_FPPlayerEventHandler>();
+            PlayerRig.AddPistol(player);
+            var target = Target(new Vector3(0f, 1.75f, 6f));
+            PlayerRig.Arm(player, "StrafePistolNoAmmo");
+            events.CurrentWeaponAmmoCount.Set(1);
+
+            Shoot(2);
+            var pistol = Object.FindObjectOfType<Pistol_Throw>();
+            Assert.NotNull(pistol);
+            Assert.True(pistol.GetComponent<Rigidbody>().angularVelocity.magnitude > 50f);
+            for (int i = 0; i < 40 && target.health == 100f; i++) Engine.RunFrames(1);
+            Assert.Equal(50f, target.health);
+            Assert.Equal("Thrown Pistol", target.lastDamage);
+            Engine.RunFrames(60);
+            Assert.Equal("StrafeShotgun", events.CurrentWeaponName.Get());
+        }
+    
+        [Fact]
+        public void ASpentGunSwungAsAClubBreaksOnTheBlowAndLeavesTheInventory()
+        {
+            var player = Player();
+            var events = player.GetComponent<vp_FPPlayerEventHandler>();
+            PlayerRig.AddSwingingGun(player, "StrafeGenericShotgunNoAmmo");
+            player.GetComponent<StrafeMan_Controller>().PrimaryWeapon = StrafeMan_Controller.primaryGun.Shotgun;
+            var target = Target(new Vector3(0f, 1.75f, 2.5f));
+            PlayerRig.Arm(player, "StrafeGenericShotgunNoAmmo");
+
+            Shoot(2);
+            Engine.RunFrames(30);
+            Assert.Equal(25f, target.health);
+            Assert.Equal("Swinging Gun", target.lastDamage);
+            Assert.NotNull(GameObject.Find("StrafeGenericShotgunNoAmmoBroken(Clone)"));
+            Engine.RunFrames(30);
+            Assert.Equal(0, events.GetItemCount.Send("StrafeGenericShotgunNoAmmo"));
         }
     }
 }
