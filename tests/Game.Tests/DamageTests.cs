@@ -5,7 +5,7 @@ namespace Game.Tests
 {
     public class DamageTests : SceneTest
     {
-        static GameObject Player()
+        internal static GameObject Player()
         {
             var floor = new GameObject("Floor");
             floor.AddComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);

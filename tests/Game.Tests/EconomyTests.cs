@@ -5,18 +5,6 @@ namespace Game.Tests
 {
     public class EconomyTests : SceneTest
     {
-        static GameObject Player()
-        {
-            var floor = new GameObject("Floor");
-            floor.AddComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
-            floor.transform.position = new Vector3(0f, -0.5f, 0f);
-            LevelRooms.Register();
-            new GameObject("LevelGenManager").AddComponent<LevelGenManager>();
-            var player = PlayerRig.Build(Vector3.zero);
-            Engine.RunFrames(10);
-            return player;
-        }
-
         // A scrap piece as its prefab holds it: a body, six models, its pickup trigger and sound.
         static Scrap ScrapAt(Vector3 at)
         {
@@ -39,7 +27,7 @@ namespace Game.Tests
         [Fact]
         public void WalkingIntoScrapAddsItsValueToTheInventoryAndTheLevelTotal()
         {
-            var player = Player();
+            var player = DamageTests.Player();
             var events = player.GetComponent<vp_FPPlayerEventHandler>();
             var scrap = ScrapAt(new Vector3(0f, 0.5f, 6f));
             Engine.RunFrames(5);

@@ -5,7 +5,7 @@ namespace Game.Tests
 {
     public class WeaponTests : SceneTest
     {
-        static GameObject Player()
+        internal static GameObject Player()
         {
             var floor = new GameObject("Floor");
             floor.AddComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
@@ -13,7 +13,7 @@ namespace Game.Tests
             return PlayerRig.Build(Vector3.zero);
         }
 
-        static HealthHandler Target(Vector3 at)
+        internal static HealthHandler Target(Vector3 at)
         {
             var go = new GameObject("Target");
             go.transform.position = at;

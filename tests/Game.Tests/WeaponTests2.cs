@@ -5,24 +5,6 @@ namespace Game.Tests
 {
     public class WeaponTests2 : SceneTest
     {
-        static GameObject Player()
-        {
-            var floor = new GameObject("Floor");
-            floor.AddComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
-            floor.transform.position = new Vector3(0f, -0.5f, 0f);
-            return PlayerRig.Build(Vector3.zero);
-        }
-
-        static HealthHandler Target(Vector3 at)
-        {
-            var go = new GameObject("Target");
-            go.transform.position = at;
-            go.AddComponent<BoxCollider>().size = new Vector3(3f, 3f, 1f);
-            var health = go.AddComponent<HealthHandler>();
-            health.health = 100f;
-            return health;
-        }
-
         static void Shoot(int frames)
         {
             UnityEngine.Input.SetButton("Shoot", true);
@@ -33,7 +15,7 @@ namespace Game.Tests
         [Fact]
         public void EachOtherPrimaryGunFiresItsOwnWay()
         {
-            var player = Player();
+            var player = WeaponTests.Player();
             var events = player.GetComponent<vp_FPPlayerEventHandler>();
             PlayerRig.AddRailgun(player);
             PlayerRig.AddHeavyMachineGun(player);
@@ -41,7 +23,7 @@ namespace Game.Tests
             PlayerRig.AddNeedler(player);
 
             // railgun: the beam hits at once, for its full damage, and is drawn from the muzzle to the hit
-            var target = Target(new Vector3(0f, 1.75f, 30f));
+            var target = WeaponTests.Target(new Vector3(0f, 1.75f, 30f));
             PlayerRig.Arm(player, "StrafeRailgun");
             Shoot(1);
             Engine.RunFrames(1);
@@ -92,7 +74,7 @@ namespace Game.Tests
         [Fact]
         public void PickupsFillAmmoAndShieldAndTheNumberKeysPickFromTheGunsInInventoryOrder()
         {
-            var player = Player();
+            var player = WeaponTests.Player();
             var events = player.GetComponent<vp_FPPlayerEventHandler>();
             PlayerRig.AddAmmoItem(player);
             var near = new GameObject("Ammo").AddComponent<Ammo>();
@@ -146,10 +128,10 @@ namespace Game.Tests
         [Fact]
         public void TheFistsPunchRightLeftThenUpperCutForDoubleAndHoldingShootPunchesOnce()
         {
-            var player = Player();
+            var player = WeaponTests.Player();
             var events = player.GetComponent<vp_FPPlayerEventHandler>();
             PlayerRig.AddFists(player);
-            var target = Target(new Vector3(0f, 1.75f, 1.2f));
+            var target = WeaponTests.Target(new Vector3(0f, 1.75f, 1.2f));
             PlayerRig.Arm(player, "MeleeFists");
 
             Shoot(1);
@@ -174,10 +156,10 @@ namespace Game.Tests
         [Fact]
         public void TheSpentPistolIsThrownSpinningAndHurtsWhatItStrikes()
         {
-            var player = Player();
+            var player = WeaponTests.Player();
             var events = player.GetComponent<vp_FPPlayerEventHandler>();
             PlayerRig.AddPistol(player);
-            var target = Target(new Vector3(0f, 1.75f, 6f));
+            var target = WeaponTests.Target(new Vector3(0f, 1.75f, 6f));
             PlayerRig.Arm(player, "StrafePistolNoAmmo");
             events.CurrentWeaponAmmoCount.Set(1);
 
@@ -195,11 +177,11 @@ namespace Game.Tests
         [Fact]
         public void ASpentGunSwungAsAClubBreaksOnTheBlowAndLeavesTheInventory()
         {
-            var player = Player();
+            var player = WeaponTests.Player();
             var events = player.GetComponent<vp_FPPlayerEventHandler>();
             PlayerRig.AddSwingingGun(player, "StrafeGenericShotgunNoAmmo");
             player.GetComponent<StrafeMan_Controller>().PrimaryWeapon = StrafeMan_Controller.primaryGun.Shotgun;
-            var target = Target(new Vector3(0f, 1.75f, 2.5f));
+            var target = WeaponTests.Target(new Vector3(0f, 1.75f, 2.5f));
             PlayerRig.Arm(player, "StrafeGenericShotgunNoAmmo");
 
             Shoot(2);
