@@ -159,12 +159,19 @@ public static class LevelRooms
     {
         GameObject p;
         if (Prefabs.TryGetValue(name, out p) && p != null) return p;
-        var holder = GameObject.Find("[prefabs]") ?? Engine.AllObjects.OfType<GameObject>().FirstOrDefault(g => g.name == "[prefabs]" && g.transform.parent == null);
-        if (holder == null) { holder = new GameObject("[prefabs]"); holder.SetActive(false); }
-        p = new GameObject(name);
-        p.transform.SetParent(holder.transform, false);
+        p = NewPrefab(name);
         build(p);
         return Prefabs[name] = p;
+    }
+
+    // A new, uncached prefab object under the inactive "[prefabs]" root.
+    public static GameObject NewPrefab(string name)
+    {
+        var holder = Engine.AllObjects.OfType<GameObject>().FirstOrDefault(g => g.name == "[prefabs]" && g.transform.parent == null);
+        if (holder == null) { holder = new GameObject("[prefabs]"); holder.SetActive(false); }
+        var p = new GameObject(name);
+        p.transform.SetParent(holder.transform, false);
+        return p;
     }
 
     // The level generator object of the game scene: the manager with a geometry generator per level laying these rooms

@@ -169,10 +169,7 @@ public static partial class PlayerRig
     // A prefab asset that the project doesn't hold: kept under an inactive root, so only its copies live in the scene; n empty children.
     public static GameObject Placeholder(string name, int children)
     {
-        var holder = Engine.AllObjects.OfType<GameObject>().FirstOrDefault(g => g.name == "[prefabs]" && g.transform.parent == null);
-        if (holder == null) { holder = new GameObject("[prefabs]"); holder.SetActive(false); }
-        var go = new GameObject(name);
-        go.transform.SetParent(holder.transform, false);
+        var go = LevelRooms.NewPrefab(name);
         for (int i = 0; i < children; i++) Child(go, name + i, new Vector3(i % 2 == 0 ? 1 : -1, i < 2 ? 1 : -1, 0) * 0.01f);
         return go;
     }
