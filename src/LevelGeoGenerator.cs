@@ -126,6 +126,9 @@ public virtual List<LevelNode1> CurrentlyPlacedNodes
     }
 }
 
+// The placed rooms without the empty entries an override may list (IcarusFour lists its Merchant, never set).
+protected List<LevelNode1> PlacedRooms { get { return CurrentlyPlacedNodes.Where(n => n != null).ToList(); } }
+
 #endregion
 
 #region Generator
@@ -481,7 +484,7 @@ public virtual IEnumerator Internal_GenerateLevelGEO()
     {
         if (unused != null) unused.gameObject.SetActive(false);
     }
-    foreach (LevelNode1 placed in CurrentlyPlacedNodes)
+    foreach (LevelNode1 placed in PlacedRooms)
     {
         placed.FinalizePlacement();
         yield return new YieldInstruction();
@@ -505,7 +508,7 @@ protected virtual bool GenerateRandomLevelNode()
     }
     if (EndNode != null)
     {
-        if (!TryExhuastAllPermutations(PlacedNodes[0].Last(), EndNode, CurrentlyPlacedNodes))
+        if (!TryExhuastAllPermutations(PlacedNodes[0].Last(), EndNode, PlacedRooms))
         {
             return false;
         }
@@ -546,7 +549,7 @@ protected virtual int PlaceNodes(int branch, bool chain)
         List<LevelNode1> anchors;
         if (list.Count == 0)
         {
-            anchors = CurrentlyPlacedNodes.Where(n => n != StartNode && n != EndNode && n.HasAnyUnAttachedandEnabledDoorWays()).ToList();
+            anchors = PlacedRooms.Where(n => n != StartNode && n != EndNode && n.HasAnyUnAttachedandEnabledDoorWays()).ToList();
         }
         else if (chain)
         {
@@ -567,7 +570,7 @@ protected virtual int PlaceNodes(int branch, bool chain)
         {
             LevelNode1 candidate = candidates[LevelGenManager.Random.Next(0, candidates.Count)];
             candidates.Remove(candidate);
-            if (CanConnect(anchor, candidate) && TryExhuastAllPermutations(anchor, candidate, CurrentlyPlacedNodes))
+            if (CanConnect(anchor, candidate) && TryExhuastAllPermutations(anchor, candidate, PlacedRooms))
             {
                 fitted = candidate;
             }
@@ -599,7 +602,7 @@ protected virtual void ChangeNonPlaceNodesList()
 /// </summary>
 protected virtual void SpecialConnect()
 {
-    List<DoorWay1> free = CurrentlyPlacedNodes.SelectMany(n => n.readonlyDoors).Where(d => d != null && !d.attached && d.enabled).ToList();
+    List<DoorWay1> free = PlacedRooms.SelectMany(n => n.readonlyDoors).Where(d => d != null && !d.attached && d.enabled).ToList();
     for (int i = 0; i < free.Count; i++)
     {
         for (int j = i + 1; j < free.Count; j++)
@@ -638,7 +641,7 @@ protected LevelNode1 DragNewNodeOntoDoor(LevelNode1 node, LevelNode1 target, boo
     if (node == null) return null;
     if (PlacedNodes.Count == 0) PlacedNodes.Add(new List<LevelNode1>());
     if (!node.isIndexed) node.indexSelf();
-    List<LevelNode1> anchors = target != null ? new List<LevelNode1> { target } : CurrentlyPlacedNodes;
+    List<LevelNode1> anchors = target != null ? new List<LevelNode1> { target } : PlacedRooms;
     if (PlacedNodes.All(b => b.Count == 0) && target == null)
     {
         PlacedNodes.Last().Add(node);
@@ -652,7 +655,7 @@ protected LevelNode1 DragNewNodeOntoDoor(LevelNode1 node, LevelNode1 target, boo
         foreach (DoorWay1 door in anchor.readonlyDoors.Where(d => !d.attached && d.enabled && d.Locked == locked))
         {
             DoorWay1 mine = node.readonlyDoors.FirstOrDefault(d => !d.attached && d.Dimension == door.Dimension);
-            if (mine != null && anchor.SnapToMyDoor(door, node, mine, CurrentlyPlacedNodes.ToArray(), true))
+            if (mine != null && anchor.SnapToMyDoor(door, node, mine, PlacedRooms.ToArray(), true))
             {
                 connectedDoorWays.Add(door);
                 if (!PlacedNodes.Any(b => b.Contains(anchor)) ) PlacedNodes.Last().Add(anchor);
@@ -686,14 +689,14 @@ protected virtual void RebuildClosingKey()
 /// </summary>
 protected virtual bool FillHoles(System.Func<int, int> attemptsForHoles)
 {
-    List<DoorWay1> holes = CurrentlyPlacedNodes.SelectMany(n => n.readonlyDoors).Where(d => !d.attached && d.enabled && !d.Locked).ToList();
+    List<DoorWay1> holes = PlacedRooms.SelectMany(n => n.readonlyDoors).Where(d => !d.attached && d.enabled && !d.Locked).ToList();
     int attempts = attemptsForHoles(holes.Count);
     bool progress = false;
     for (int i = 0; i < attempts && holes.Count > 0 && NonPlacedNodes.Count > 0; i++)
     {
         DoorWay1 hole = holes[LevelGenManager.Random.Next(0, holes.Count)];
         LevelNode1 candidate = NonPlacedNodes[LevelGenManager.Random.Next(0, NonPlacedNodes.Count)];
-        if (TryExhuastAllPermutations(hole.myLevelNode, candidate, CurrentlyPlacedNodes))
+        if (TryExhuastAllPermutations(hole.myLevelNode, candidate, PlacedRooms))
         {
             NonPlacedNodes.Remove(candidate);
             PlacedNodes.Last().Add(candidate);

@@ -1,0 +1,60 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class LevelZoneTests3 : SceneTest
+    {
+        static readonly string[] Rooms = { "Start", "End", "Hall", "Long Hall", "Corner Left", "Corner Right", "Tee", "Cross", "Big Room", "Closet" };
+
+        // An Icarus Four level: rooms whose doorways are the zone's plain "DoorWay", key-card door and key prefabs (the
+        // door's and the key's first child holds its part), both key branches drawn between depth 1 and 2.
+        static LevelGeoGeneratorIcarusFour IcarusFour(string seed)
+        {
+            foreach (var room in Rooms)
+                LevelRooms.Furnishings[room] = node => { foreach (var d in node.GetComponentsInChildren<DoorWay1>()) d.DoorID = "DoorWay"; };
+            var manager = LevelHost.NewManager(seed, 1, 4, 2, typeof(LevelGeoGeneratorIcarusFour));
+            var geo = (LevelGeoGeneratorIcarusFour)manager.GeoGenerator[0];
+            geo.MinDistanceForSecondBranch = geo.MinDistanceForThirdBranch = 1;
+            geo.MaxDistanceForSecondBranch = geo.MaxDistanceForThirdBranch = 3;
+            geo.DOORBLOCKER = geo.DOORBLOCKER2 = LevelRooms.Prefab("Key Door", d => new GameObject("Door").AddComponent<LockedDoor>().transform.SetParent(d.transform));
+            geo.KeyCard = LevelRooms.Prefab("Yellow Key", k => new GameObject("YellowKeyCard").AddComponent<KeyCard>().transform.SetParent(k.transform));
+            geo.KeyCard2 = LevelRooms.Prefab("Red Key", k => new GameObject("RedKeyCard").AddComponent<KeyCard>().transform.SetParent(k.transform));
+            UnityEngine.Random.InitState(7);
+            manager.GenerateLevel();
+            LevelHost.RunSteps(manager);
+            return geo;
+        }
+
+        static List<string> Layout(LevelGeoGenerator geo) =>
+            geo.PlacedNodes.SelectMany(b => b).Select(n => n.name + n.transform.position + n.transform.eulerAngles).ToList();
+
+        // Icarus Four lays the seeded rooms, lowers the main path, and seals a free doorway behind a yellow and a red
+        // key-card door each asking for its key by name; each key lies in a placed room (over its floor).
+        [Fact]
+        public void IcarusFourSeedsItsLevelAndPutsEachKeyCardDoorsKeyInARoom()
+        {
+            var geo = IcarusFour("1234");
+            var layout = Layout(geo);
+            Assert.Equal("Start", geo.PlacedNodes[0][0].name);
+            Assert.All(geo.PlacedNodes[0], n => Assert.Equal(-20, n.transform.position.y));
+            var doors = Object.FindObjectsOfType<LockedDoor>();
+            Assert.Equal(new[] { 0, 2 }, doors.Select(d => d.DoorType).OrderBy(t => t));
+            foreach (var door in doors)
+            {
+                Assert.Equal(CardRequirement.CardRequirementType.KeyRequired, door.cardRequirement.requirementType);
+                var key = Object.FindObjectsOfType<KeyCard>().Single(k => k.Color == door.DoorType);
+                Assert.Equal(key.name, door.cardRequirement.requiredKeyCardName);
+                Assert.Contains(geo.CurrentlyPlacedNodes.Where(n => n != null), n =>
+                {
+                    var b = n.GetComponent<BoxCollider>().bounds;
+                    return Mathf.Abs(key.transform.position.x - b.center.x) < b.extents.x && Mathf.Abs(key.transform.position.z - b.center.z) < b.extents.z;
+                });
+            }
+            Engine.Reset();
+            Assert.Equal(layout, Layout(IcarusFour("1234")));
+        }
+    }
+}
