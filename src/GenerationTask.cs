@@ -52,8 +52,9 @@ public class GenerationTask
         {
             Task = ExternalTask();
             running = true;
+            Nested.Clear();
         }
-        if (Task.MoveNext())
+        if (Advance())
             return true;
 
         // Each listener is invoked separately so one throwing handler is logged without stopping
@@ -70,6 +71,27 @@ public class GenerationTask
                 }
         running = false;
         return false;
+    }
+
+    // An IEnumerator the step yields (Complex's MakeLaserTower) runs to its end before the step goes on, as a Unity
+    // coroutine runs a nested one.
+    protected System.Collections.Generic.Stack<IEnumerator> Nested = new System.Collections.Generic.Stack<IEnumerator>();
+
+    bool Advance()
+    {
+        while (true)
+        {
+            IEnumerator top = Nested.Count > 0 ? Nested.Peek() : Task;
+            if (!top.MoveNext())
+            {
+                if (Nested.Count == 0) return false;
+                Nested.Pop();
+                continue;
+            }
+            IEnumerator inner = top.Current as IEnumerator;
+            if (inner == null) return true;
+            Nested.Push(inner);
+        }
     }
 
     /// <summary>

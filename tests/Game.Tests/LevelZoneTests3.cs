@@ -56,5 +56,23 @@ namespace Game.Tests
             Engine.Reset();
             Assert.Equal(layout, Layout(IcarusFour("1234")));
         }
+
+        // The complex generator yields MakeLaserTower for its merchant room from inside the "Generate Geo" step: the step
+        // runs it, so the merchant room's free doorways end up sealed.
+        [Fact]
+        public void ComplexStepRunsTheNestedLaserTowerThatSealsTheMerchantRoom()
+        {
+            var manager = LevelHost.NewManager("1234", 1, geoType: typeof(LevelGeoGeneratorComplex));
+            var geo = (LevelGeoGeneratorComplex)manager.GeoGenerator[0];
+            geo.spawnMerchant = true;
+            geo.MerchantIndex = 2;
+            geo.VendorNodes.Add(LevelRooms.Prefab("Merchant Room", p => LevelRooms.BuildRoom("Closet").transform.SetParent(p.transform)).transform.GetChild(0).gameObject);
+            manager.GenerateLevel();
+            LevelHost.RunSteps(manager);
+
+            var merchant = Object.FindObjectsOfType<LevelNode1>().Single(n => n.name == "Closet(Clone)");
+            Assert.NotEmpty(merchant.readonlyDoors);
+            Assert.All(merchant.readonlyDoors, d => Assert.True(d.Locked));
+        }
     }
 }
