@@ -74,5 +74,23 @@ namespace Game.Tests
             Assert.NotEmpty(merchant.readonlyDoors);
             Assert.All(merchant.readonlyDoors, d => Assert.True(d.Locked));
         }
+
+        // The game started with -mod 2: once the level generator seeds the level, the run's mods are the one given.
+        [Fact]
+        public void StartWithModArgumentSetsTheRunsMod()
+        {
+            var dll = System.IO.Path.Combine(System.AppContext.BaseDirectory, "Play.dll");
+            var info = new System.Diagnostics.ProcessStartInfo("dotnet", "\"" + dll + "\" -mod 2")
+            { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+            info.Environment["UNITY_PERSISTENT_DATA_PATH"] = DataPath;
+            using (var game = System.Diagnostics.Process.Start(info))
+            {
+                game.StandardInput.Write("frames 300\nquit\n");
+                game.StandardInput.Close();
+                var output = game.StandardOutput.ReadToEnd();
+                Assert.True(game.WaitForExit(60000));
+                Assert.Contains("mods: " + LevelGenManager.RunMod.LowGrav + "\n", output);
+            }
+        }
     }
 }
