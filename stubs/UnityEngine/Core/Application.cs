@@ -29,9 +29,9 @@ namespace UnityEngine
                 return string.IsNullOrEmpty(p) ? Path.Combine(AppContext.BaseDirectory, "Data") : p;
             }
         }
-        public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
-        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+        public static bool isPlaying { get { return !Engine.EditMode; } }
+        public static bool isEditor { get { return Engine.EditMode; } }
+        public static RuntimePlatform platform { get { return Engine.EditMode ? RuntimePlatform.LinuxEditor : RuntimePlatform.LinuxPlayer; } }
         public static int targetFrameRate { get; set; } = -1;
         public static void Quit() { Debug.Log("Application.Quit"); Engine.QuitRequested = true; }
         public static int loadedLevel { get { return SceneManager.GetActiveScene().buildIndex; } }

@@ -25,6 +25,10 @@ namespace UnityEngine
         public static float FrameTime = 1f / 60f;
         public static bool QuitRequested { get; internal set; }
         internal static bool InFixedStep;
+        // Unity's Edit mode (the editor, not playing): only MonoBehaviours whose own class carries [ExecuteInEditMode] get
+        // their messages (the engine's components keep their bookkeeping); no fixed step, physics, coroutine, invoke or load.
+        public static bool EditMode;
+        static bool RunsInEditMode(Component c) { return c is MonoBehaviour && c.GetType().IsDefined(typeof(ExecuteInEditMode), false); }
 
         public static IEnumerable<Object> AllObjects
         {
@@ -100,7 +104,7 @@ namespace UnityEngine
         }
         static void Wake(Component c)
         {
-            if (c.m_Destroyed) return;
+            if (c.m_Destroyed || EditMode && c is MonoBehaviour && !RunsInEditMode(c)) return;
             if (!c.m_Awoken) { c.m_Awoken = true; Message(c, "Awake"); }
             if (!c.m_Destroyed && c.IsEnabledForMessages && c.m_GameObject.activeInHierarchy) Message(c, "OnEnable");
         }
@@ -166,6 +170,7 @@ namespace UnityEngine
         public static void Step()
         {
             Time.BeginFrame(FrameTime);
+            if (EditMode) { StartPending(); Each("Update"); Each("LateUpdate"); Input.EndFrame(); return; }
             s_FixedAccumulator += Mathf.Min(Time.deltaTime, Time.maximumDeltaTime);
             while (s_FixedAccumulator >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0f)
             {
@@ -195,7 +200,7 @@ namespace UnityEngine
             foreach (var g in s_Objects.ToArray())
                 if (!g.m_Destroyed && g.activeInHierarchy)
                     foreach (var c in g.m_Components.ToArray())
-                        if (!c.m_Destroyed && c.m_Awoken && c.IsEnabledForMessages) yield return c;
+                        if (!c.m_Destroyed && c.m_Awoken && c.IsEnabledForMessages && (!EditMode || RunsInEditMode(c))) yield return c;
         }
         static void StartPending()
         {
@@ -287,6 +292,7 @@ namespace UnityEngine
             s_Objects.Clear(); s_Coroutines.Clear(); s_Invokes.Clear(); s_DestroyQueue.Clear();
             s_FixedAccumulator = 0f;
             QuitRequested = false;
+            EditMode = false;
             Time.Reset();
             Input.Reset();
             PlayerPrefs.Reset();

@@ -54,6 +54,7 @@ namespace UnityEngine
         public static void Destroy(Object obj, float t)
         {
             if (IsNull(obj)) return;
+            if (Engine.EditMode) { Debug.LogError("Destroy may not be called from edit mode! Use DestroyImmediate instead."); return; }
             Engine.QueueDestroy(obj, t);
         }
         public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
