@@ -425,6 +425,44 @@ protected LevelNode1 loadedStart, loadedEnd;
 public virtual IEnumerator Internal_GenerateLevelGEO()
 {
     yield return new YieldInstruction();
+    IEnumerator load = LoadRooms();
+    while (load.MoveNext()) yield return load.Current;
+    if (StartNode == null)
+    {
+        Debug.LogError("No start room in scene " + startingNode);
+        yield break;
+    }
+    LevelGenManager.TheLevelGenManager.AttemptsAtCurrentGeneration = 0;
+    while (!GenerateRandomLevelNode() || !SpecialPlaceNodes())
+    {
+        LevelGenManager.TheLevelGenManager.AttemptsAtCurrentGeneration++;
+        if (LevelGenManager.TheLevelGenManager.AttemptsAtCurrentGeneration > 50)
+        {
+            Strafe_Utils.RestartLevel();
+            yield break;
+        }
+        yield return new YieldInstruction();
+    }
+    ChangeNonPlaceNodesList();
+    SpecialConnect();
+    // Rooms that found no place are taken out of the level, as their scenes would be unloaded.
+    foreach (LevelNode1 unused in NonPlacedNodes)
+    {
+        if (unused != null) unused.gameObject.SetActive(false);
+    }
+    foreach (LevelNode1 placed in PlacedRooms)
+    {
+        placed.FinalizePlacement();
+        yield return new YieldInstruction();
+    }
+}
+
+/// <summary>
+/// Loads the start, end and candidate room scenes one at a time and stores their rooms as not yet
+/// placed; once loaded, later passes take the same start and end rooms again.
+/// </summary>
+protected IEnumerator LoadRooms()
+{
     if (loadedStart == null)
     {
         BuildValidNodeList();
@@ -460,34 +498,6 @@ public virtual IEnumerator Internal_GenerateLevelGEO()
     {
         StartNode = loadedStart;
         EndNode = loadedEnd;
-    }
-    if (StartNode == null)
-    {
-        Debug.LogError("No start room in scene " + startingNode);
-        yield break;
-    }
-    LevelGenManager.TheLevelGenManager.AttemptsAtCurrentGeneration = 0;
-    while (!GenerateRandomLevelNode() || !SpecialPlaceNodes())
-    {
-        LevelGenManager.TheLevelGenManager.AttemptsAtCurrentGeneration++;
-        if (LevelGenManager.TheLevelGenManager.AttemptsAtCurrentGeneration > 50)
-        {
-            Strafe_Utils.RestartLevel();
-            yield break;
-        }
-        yield return new YieldInstruction();
-    }
-    ChangeNonPlaceNodesList();
-    SpecialConnect();
-    // Rooms that found no place are taken out of the level, as their scenes would be unloaded.
-    foreach (LevelNode1 unused in NonPlacedNodes)
-    {
-        if (unused != null) unused.gameObject.SetActive(false);
-    }
-    foreach (LevelNode1 placed in PlacedRooms)
-    {
-        placed.FinalizePlacement();
-        yield return new YieldInstruction();
     }
 }
 
