@@ -28,7 +28,10 @@ namespace Tilde
 			FieldInfo field;
 			if (s_commands.TryGetValue(name, out method))
 			{
-				object r = method.Invoke(null, method.GetParameters().Length == 1 ? new object[] { args } : new object[0]);
+				object r;
+				// a command that throws is reported in the console, which stays up
+				try { r = method.Invoke(null, method.GetParameters().Length == 1 ? new object[] { args } : new object[0]); }
+				catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return e.InnerException.Message; }
 				result = r != null ? r.ToString() : "";
 			}
 			else if (s_variables.TryGetValue(name, out field))

@@ -16,8 +16,8 @@ public class BoltEntity : MonoBehaviour
 	public bool isControllerOrOwner { get { return hasControl || isOwner; } }
 	public bool isControlled { get { return hasControl || controller != null; } }
 	public BoltConnection controller { get; private set; }
-	// The peer the entity came from; null for one created in this process.
-	public BoltConnection source { get { return null; } }
+	// The peer the entity came from (its owner, or for a replica the peer it is seen on); null for one created by this peer.
+	public BoltConnection source { get; private set; }
 
 	public T GetState<T>() where T : IState
 	{
@@ -64,10 +64,12 @@ public class BoltEntity : MonoBehaviour
 		controller = null;
 	}
 
-	internal void Attach()
+	// The creating peer owns an entity; one from another peer (source) is a proxy, sharing the given states when replicated in this process.
+	internal void Attach(BoltConnection from = null, Dictionary<Type, IState> states = null, bool announce = true)
 	{
-		m_states = new Dictionary<Type, IState>();
-		isOwner = BoltNetwork.isServer;
+		m_states = states ?? new Dictionary<Type, IState>();
+		source = from;
+		isOwner = from == null;
 		isAttached = true;
 		var mine = new List<IEntityBehaviour>();
 		foreach (MonoBehaviour mb in GetComponentsInChildren<MonoBehaviour>(true))
@@ -76,7 +78,17 @@ public class BoltEntity : MonoBehaviour
 		if (!BoltNetwork.Entities.Contains(this)) BoltNetwork.Entities.Add(this);
 		foreach (IEntityBehaviour b in m_behaviours) b.Initialized();
 		foreach (IEntityBehaviour b in m_behaviours) b.Attached();
-		foreach (GlobalEventListener l in BoltNetwork.LiveListeners()) l.EntityAttached(this);
+		if (announce) foreach (GlobalEventListener l in BoltNetwork.LiveListeners()) l.EntityAttached(this);
+	}
+
+	internal Dictionary<Type, IState> States { get { return m_states; } }
+
+	// The owner (another peer) gave this peer control of its entity.
+	internal void ControlGiven()
+	{
+		hasControl = true;
+		foreach (IEntityBehaviour b in m_behaviours) if (Live(b)) b.ControlGained();
+		foreach (GlobalEventListener l in BoltNetwork.LiveListeners()) l.ControlOfEntityGained(this);
 	}
 
 	internal void Detach()
@@ -87,6 +99,7 @@ public class BoltEntity : MonoBehaviour
 		isAttached = false;
 		hasControl = false;
 		controller = null;
+		source = null;
 		BoltNetwork.Entities.Remove(this);
 	}
 

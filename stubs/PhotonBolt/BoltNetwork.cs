@@ -31,11 +31,59 @@ public sealed class BoltGlobalBehaviourAttribute : Attribute
 	}
 }
 
-// A peer link. Only the local process exists, so no connection is ever made.
+// A link to another peer; the peer is in this process (BoltLoopback), there is no network.
 public class BoltConnection
 {
 	public uint ConnectionId { get; internal set; }
+
+	// The link goes: this peer's listeners hear it, entities from the peer go, control given to it returns.
+	public void Disconnect()
+	{
+		if (!BoltNetwork.Connections.Remove(this)) return;
+		foreach (BoltEntity e in BoltNetwork.Entities.ToArray())
+		{
+			if (e == null) continue;
+			if (e.source == this) { e.Detach(); UnityEngine.Object.Destroy(e.gameObject); }
+			else if (e.controller == this) e.RevokeControl();
+		}
+		foreach (GlobalEventListener l in BoltNetwork.LiveListeners()) l.Disconnected(this);
+	}
+
 	public override string ToString() { return "[Connection " + ConnectionId + "]"; }
+}
+
+// Host-side, not Bolt API: the other peer of this host or client, in this process. What it would send over the network
+// arrives through here: it connects, its entities come as proxies (with control of them given to this peer or not), its events are raised.
+public static class BoltLoopback
+{
+	private static uint s_ids;
+
+	public static BoltConnection Connect()
+	{
+		var c = new BoltConnection { ConnectionId = ++s_ids };
+		BoltNetwork.Connections.Add(c);
+		foreach (GlobalEventListener l in BoltNetwork.LiveListeners()) l.Connected(c);
+		return c;
+	}
+
+	public static BoltEntity Proxy(BoltConnection from, PrefabId prefabId, Vector3 position, Quaternion rotation, bool giveControl = false)
+	{
+		BoltEntity e = BoltNetwork.Arrive(from, prefabId, position, rotation, null, true);
+		if (e != null && giveControl) e.ControlGiven();
+		return e;
+	}
+
+	// This peer's own entity as the peer sees it: a copy that shares its state (replicated at once); the peer's listeners are not here.
+	public static BoltEntity Replica(BoltConnection on, BoltEntity owned)
+	{
+		return BoltNetwork.Arrive(on, owned.prefabId, owned.transform.position, owned.transform.rotation, owned.States, false);
+	}
+
+	public static void Raise(BoltConnection from, Bolt.Event evnt)
+	{
+		evnt.RaisedBy = from;
+		BoltNetwork.PendingEvents.Add(evnt);
+	}
 }
 
 public struct PrefabId : IEquatable<PrefabId>
@@ -101,6 +149,7 @@ public static class BoltNetwork
 	internal static readonly List<BoltEntity> Entities = new List<BoltEntity>();
 	internal static readonly List<GlobalEventListener> Listeners = new List<GlobalEventListener>();
 	internal static readonly List<Bolt.Event> PendingEvents = new List<Bolt.Event>();
+	internal static readonly List<BoltConnection> Connections = new List<BoltConnection>();
 
 	public static bool isRunning { get { return s_mode != BoltNetworkModes.None; } }
 	public static bool isServer { get { return s_mode == BoltNetworkModes.Host; } }
@@ -108,7 +157,7 @@ public static class BoltNetwork
 	public static int serverFrame { get; private set; }
 	public static int frame { get { return serverFrame; } }
 	public static IEnumerable<BoltEntity> entities { get { return Entities.ToArray(); } }
-	public static IEnumerable<BoltConnection> connections { get { return new BoltConnection[0]; } }
+	public static IEnumerable<BoltConnection> connections { get { return Connections.ToArray(); } }
 
 	public static void SetPrefabPool(IPrefabPool pool)
 	{
@@ -168,12 +217,19 @@ public static class BoltNetwork
 		SceneManager.LoadScene(scene);
 	}
 
-	private static BoltEntity Attach(GameObject go, PrefabId prefabId)
+	private static BoltEntity Attach(GameObject go, PrefabId prefabId, BoltConnection from = null, Dictionary<Type, IState> states = null, bool announce = true)
 	{
 		BoltEntity entity = go.GetComponent<BoltEntity>() ?? go.AddComponent<BoltEntity>();
 		entity.prefabId = prefabId;
-		entity.Attach();
+		entity.Attach(from, states, announce);
 		return entity;
+	}
+
+	internal static BoltEntity Arrive(BoltConnection from, PrefabId prefabId, Vector3 position, Quaternion rotation, Dictionary<Type, IState> states, bool announce)
+	{
+		if (!RequireRunning("Instantiate")) return null;
+		GameObject go = s_pool.Instantiate(prefabId, position, rotation);
+		return go == null ? null : Attach(go, prefabId, from, states, announce);
 	}
 
 	private static bool RequireRunning(string what)
@@ -189,9 +245,10 @@ public static class BoltNetwork
 		if (!s_hooked)
 		{
 			s_hooked = true;
-			SceneManager.sceneLoaded += OnSceneLoaded;
 			Engine.ResetHooks += Clear;
 		}
+		SceneManager.sceneLoaded -= OnSceneLoaded;   // a reset of the engine drops the scene's listeners
+		SceneManager.sceneLoaded += OnSceneLoaded;
 		s_mode = mode;
 		serverFrame = 0;
 		s_behaviours = new GameObject("BoltBehaviours");
@@ -206,7 +263,9 @@ public static class BoltNetwork
 	{
 		if (!isRunning) return;
 		foreach (GlobalEventListener l in LiveListeners()) l.BoltShutdownBegin();
-		foreach (BoltEntity e in Entities.ToArray())
+		BoltEntity[] all = Entities.ToArray();
+		Array.Reverse(all);   // the latest first: an entity may lean on an earlier one as it goes
+		foreach (BoltEntity e in all)
 			if (e != null && e.isAttached) e.Detach();
 		GameObject behaviours = s_behaviours;
 		Clear();
@@ -221,6 +280,7 @@ public static class BoltNetwork
 		serverFrame = 0;
 		Entities.Clear();
 		PendingEvents.Clear();
+		Connections.Clear();
 		s_pool = new DefaultPrefabPool();
 	}
 

@@ -1,0 +1,215 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class NetworkTests : SceneTest, IDisposable
+    {
+        void IDisposable.Dispose()
+        {
+            BoltLauncher.Shutdown();
+            MPTestCallbacks.PlayerEntity = null;
+            foreach (var s in new[] { "MPTest", "MPMainMenu" }) { SceneManager.BuildScenes.Remove(s); SceneManager.SceneBuilders.Remove(s); }
+            Dispose();
+        }
+
+        // No class of the game implements INetworkedProjectile: the networked gun's bullet here keeps what the shooter tags it with, and its damage.
+        sealed class NetBullet : MonoBehaviour, INetworkedProjectile
+        {
+            public int WeaponID { get; set; }
+            public GameObject NetworkOwner { get; set; }
+            public int FiringTime { get; set; }
+            public bool Networked;
+            public void EnableNetworked() { Networked = true; }
+            public string ProjectileDamageName() { return "NetBullet"; }
+            public float ProjectileDamage() { return 25f; }
+        }
+
+        // The Bolt prefabs: the networked player (the player rig with its networked gun, music, hitboxes, own and replicated
+        // parts) and the host's authoritative twin.
+        sealed class NetPrefabs : Bolt.IPrefabPool
+        {
+            public GameObject LoadPrefab(PrefabId id) { return null; }
+            public void Destroy(GameObject go) { UnityEngine.Object.Destroy(go); }
+            public GameObject Instantiate(PrefabId id, Vector3 position, Quaternion rotation)
+            {
+                if (id == BoltPrefabs.AuthNetworkPlayer)
+                {
+                    var twin = new GameObject("AuthNetworkPlayer");
+                    twin.AddComponent<BoltEntity>();
+                    twin.AddComponent<AuthNetworkedPlayer>();
+                    return twin;
+                }
+                var root = PlayerRig.Build(position);
+                root.transform.rotation = rotation;
+                FirstScene.BuildMusic().transform.SetParent(root.transform);
+                root.AddComponent<beenInRoom>(); root.AddComponent<BasicAudioControl>(); root.AddComponent<powerups>();
+                root.AddComponent<CustomResolution>(); root.AddComponent<vp_FootstepManager>(); root.AddComponent<e3MusicController>();
+                var gun = new GameObject("NetGun");   // active, as the prefab holds its guns until the weapon handler picks one
+                gun.transform.SetParent(root.GetComponentInChildren<vp_FPCamera>().transform, false);
+                gun.AddComponent<AudioSource>(); gun.AddComponent<vp_FPWeapon>();
+                var shooter = gun.AddComponent<NetworkedShooter>();
+                shooter.WeaponID = 1; shooter.ProjectileCount = 3; shooter.ProjectileSpread = 5f;
+                shooter.ProjectilePrefab = PlayerRig.Placeholder("NetBullet", 0);
+                shooter.ProjectilePrefab.AddComponent<NetBullet>();
+                var inv = root.GetComponent<vp_SimpleInventory>();
+                inv.m_WeaponTypes.Add(new vp_SimpleInventory.InventoryWeaponStatus { Name = "NetGun" });
+                inv.m_ItemStatusDictionary = null;
+                root.GetComponent<vp_FPWeaponHandler>().StrafeSort();
+                var body = new GameObject("Body");   // the third-person body: the first child, replicated and tilted
+                body.transform.SetParent(root.transform, false);
+                body.transform.SetAsFirstSibling();
+                var arms = new GameObject("Arms");
+                arms.transform.SetParent(root.transform, false);
+                var hitboxes = root.AddComponent<BoltHitboxBody>();
+                hitboxes.hitboxes = new[] { body.AddComponent<BoltHitbox>() };
+                var player = root.AddComponent<ClientNetworkedPlayer>();
+                player.ControllerObjects = new[] { arms };
+                player.ReplicatedObjects = new[] { body };
+                player.hitboxBody = hitboxes;
+                root.AddComponent<BoltEntity>();
+                return root;
+            }
+        }
+
+        static void Start(bool host)
+        {
+            SceneManager.BuildScenes.Add("MPTest");
+            SceneManager.BuildScenes.Add("MPMainMenu");
+            SceneManager.SceneBuilders["MPTest"] = () => new GameObject("PlayerSpawn");
+            if (host) BoltLauncher.StartServer(); else BoltLauncher.StartClient();
+            BoltNetwork.SetPrefabPool(new NetPrefabs());
+            BoltNetwork.LoadScene("MPTest");
+            Engine.RunFrames(2);
+        }
+
+        // A client's player reaching the host comes in as a remote copy, gets a host-owned twin that the client controls and
+        // that publishes its health; when the host kills it, the twin takes control back and goes, and the body falls.
+        [Fact]
+        public void AClientsPlayerOnTheHostGetsAnAuthoritativeTwinThatEndsWithItsDeath()
+        {
+            Start(true);
+            var client = BoltLoopback.Connect();
+            var remote = BoltLoopback.Proxy(client, BoltPrefabs.StrafeMan, new Vector3(5, 0, 0), Quaternion.identity);
+            var body = remote.GetComponent<ClientNetworkedPlayer>();
+            Assert.False(remote.isOwner);
+            Assert.True(body.ReplicatedObjects[0].activeSelf);
+            Assert.False(body.ControllerObjects[0].activeSelf);
+            Assert.False(remote.GetComponent<CharacterController>().enabled);
+            Assert.Same(remote.GetComponent<HealthHandler>(), HealthHandler.Handlers[body.hitboxBody.hitboxes[0].gameObject]);
+
+            var twin = remote.GetComponentInChildren<AuthNetworkedPlayer>();
+            Assert.True(twin.entity.isOwner);
+            Assert.Same(client, twin.entity.controller);
+            var health = remote.GetComponent<HealthHandler>();
+            health.health = 60.7f;
+            Engine.RunFrames(2);
+            Assert.Equal(60, twin.state.Health);
+
+            health.ForceDeath();
+            Assert.Null(twin.entity.controller);
+            Engine.RunFrames(120);
+            Assert.True(twin == null);
+            Assert.Equal(270f, remote.transform.GetChild(0).eulerAngles.x, 1);
+
+            client.Disconnect();
+            Engine.RunFrames(1);
+            Assert.True(remote == null);
+        }
+
+        // On a client, the host's twin of its player comes with control: it joins the player, applies the health drops the
+        // host sends (the host decides death), and when the host goes the player dies and the client returns to the menu.
+        [Fact]
+        public void OnAClientTheHostsTwinAppliesTheHostsDamageAndLeavingReturnsToTheMenu()
+        {
+            Start(false);
+            var player = MPTestCallbacks.PlayerEntity;
+            Assert.True(player.isOwner);
+            var server = BoltLoopback.Connect();
+            var twin = BoltLoopback.Proxy(server, BoltPrefabs.AuthNetworkPlayer, Vector3.zero, Quaternion.identity, true).GetComponent<AuthNetworkedPlayer>();
+            Assert.Same(player.transform, twin.transform.parent);
+            var health = player.GetComponent<HealthHandler>();
+            Assert.True(health.serverHasAuthority);
+
+            var sent = twin.state;
+            sent.Shield = (int)player.GetComponent<PkShield>().shield;
+            Engine.RunFrames(2);
+            Assert.Equal(100f, health.health);   // nothing applied before the host's first health
+            sent.Health = 100;
+            Engine.RunFrames(2);
+            sent.Health = 0;
+            Engine.RunFrames(2);
+            Assert.Equal("Networked Damage", health.lastDamage);
+            Assert.Equal(0f, health.health);
+            Assert.False(player.GetState<IClientPlayerState>().Died);   // the host's call
+
+            server.Disconnect();
+            Assert.True(player.GetState<IClientPlayerState>().Died);
+            Engine.RunFrames(2);
+            Assert.Equal("MPMainMenu", SceneManager.GetActiveScene().name);
+        }
+
+        // The host's shot goes out as its origin, spread and seed; a peer's copy of the player replays the same projectiles.
+        // A client's hit is damaged by the host's own weapon data, and only when the client owns the instigator.
+        [Fact]
+        public void AShotIsReplayedOnAPeerAndAClientsHitDealsTheHostsWeaponDamage()
+        {
+            Start(true);
+            var host = MPTestCallbacks.PlayerEntity;
+            var client = BoltLoopback.Connect();
+            var remote = BoltLoopback.Proxy(client, BoltPrefabs.StrafeMan, new Vector3(5, 0, 0), Quaternion.identity);
+            BoltLoopback.Replica(client, host);
+            Assert.IsType<NetworkedShooter>(PlayerRig.Arm(host.gameObject, "NetGun"));
+            UnityEngine.Input.SetButton("Shoot", true);
+            Engine.RunFrames(1);
+            UnityEngine.Input.SetButton("Shoot", false);
+            int frame = BoltNetwork.serverFrame;
+            Engine.RunFrames(1);
+
+            var shots = UnityEngine.Object.FindObjectsOfType<NetBullet>();
+            var fired = shots.Where(b => !b.Networked).ToArray();
+            var replayed = shots.Where(b => b.Networked).ToArray();
+            Assert.Equal(3, fired.Length);
+            Assert.All(fired, b => { Assert.Equal(1, b.WeaponID); Assert.Same(host.gameObject, b.NetworkOwner); Assert.Equal(frame, b.FiringTime); });
+            Assert.Equal(fired.Select(b => b.transform.rotation.eulerAngles.ToString()), replayed.Select(b => b.transform.rotation.eulerAngles.ToString()));
+
+            var health = host.GetComponent<HealthHandler>();
+            float before = health.health;
+            BoltLoopback.Raise(client, new ProjectileHit { Target = host, Instigator = host, WeaponID = 1 });   // not the client's entity
+            BoltLoopback.Raise(client, new ProjectileHit { Target = host, Instigator = remote, WeaponID = 7 });  // no such weapon
+            Engine.RunFrames(1);
+            Assert.Equal(before, health.health);
+            BoltLoopback.Raise(client, new ProjectileHit { Target = host, Instigator = remote, WeaponID = 1 });
+            Engine.RunFrames(1);
+            Assert.Equal("NetBullet", health.lastDamage);
+            Assert.Equal(before - 25f, health.health);
+        }
+
+        // A "console <line>" typed at the start runs the line in the game's console: noClip 1 lets the player fly through the
+        // level's geometry; 0 gives back gravity and collisions; anything else changes nothing.
+        [Fact]
+        public void TheStartsConsoleLineTurnsNoClipOnAndOff()
+        {
+            var (input, output) = (Console.In, Console.Out);
+            Console.SetIn(new StringReader("frames 150\nconsole noClip 1\nquit\n"));
+            Console.SetOut(new StringWriter());
+            try { typeof(FirstScene).Assembly.EntryPoint.Invoke(null, new object[] { new string[0] }); }
+            finally { Console.SetIn(input); Console.SetOut(output); }
+
+            var player = StrafeMan_Controller.playerComponent;
+            Assert.True(player.MotorFreeFly);
+            Assert.Equal(0f, player.PhysicsGravityModifier);
+            Assert.True(Physics.GetIgnoreLayerCollision(30, 0));
+            Tilde.DebugConsole.RunCommand("noClip 0");
+            Tilde.DebugConsole.RunCommand("noClip on");
+            Assert.False(player.MotorFreeFly);
+            Assert.Equal(player.defaultGravMod, player.PhysicsGravityModifier);
+            Assert.NotEqual(0f, player.PhysicsGravityModifier);
+            Assert.False(Physics.GetIgnoreLayerCollision(30, 0));
+        }
+    }
+}
