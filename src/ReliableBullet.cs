@@ -7,7 +7,7 @@ using System.Collections.Generic;
 /// and is lerped onto the aimed path, so a shot never misses what the crosshair covers.
 /// </summary>
 [RequireComponent(typeof(AudioSource))]
-public abstract class ReliableBullet : MonoBehaviour, IPoolable_STRAFE, IBulletOwner
+public abstract class ReliableBullet : MonoBehaviour, IPoolable_STRAFE, IBulletOwner, INetworkedProjectile
 {
 	public float Range = 100.0f;
 	public float Force = 100.0f;
@@ -38,6 +38,11 @@ public abstract class ReliableBullet : MonoBehaviour, IPoolable_STRAFE, IBulletO
 	[HideInInspector] public float StartBulletSpeed;
 	[HideInInspector] public float currentT;
 	public GameObject owner { get; set; }
+	public int WeaponID { get; set; }
+	public GameObject NetworkOwner { get; set; }
+	public int FiringTime { get; set; }
+	// A peer's replay of another player's shot: it only shows, the host applies the hit.
+	public bool NetworkedCopy { get; private set; }
 
 	protected AudioSource m_Audio;
 	protected bool m_Initialized;
@@ -173,7 +178,7 @@ public abstract class ReliableBullet : MonoBehaviour, IPoolable_STRAFE, IBulletO
 				HealthHandler h = HealthHandler.getHandler(near[i].gameObject);
 				if (h != null)
 				{
-					h.sendDamage(gameObject, h, DamageMethodName, Damage);
+					if (!NetworkedCopy) h.sendDamage(gameObject, h, DamageMethodName, Damage);
 					shouldLerp = false;
 					playImpact();
 					TryDestroy();
@@ -247,7 +252,7 @@ public abstract class ReliableBullet : MonoBehaviour, IPoolable_STRAFE, IBulletO
 			chunk.DetachFromObject(true);
 		HealthHandler h = HealthHandler.getHandler(hitObject);
 		if (h != null)
-			h.sendDamage(gameObject, h, DamageMethodName, Damage);
+			if (!NetworkedCopy) h.sendDamage(gameObject, h, DamageMethodName, Damage);
 		if (hitInfo.collider.attachedRigidbody != null)
 			hitInfo.collider.attachedRigidbody.AddForceAtPosition(transform.forward * Force, hitInfo.point);
 		Enemy_Controller.AttemptAddForce(transform.forward * Force, hitInfo.point, hitInfo.transform, hitInfo.collider);
@@ -329,10 +334,15 @@ public abstract class ReliableBullet : MonoBehaviour, IPoolable_STRAFE, IBulletO
 		Start();
 	}
 
+	public void EnableNetworked() { NetworkedCopy = true; }
+	public string ProjectileDamageName() { return DamageMethodName; }
+	public float ProjectileDamage() { return Damage; }
+
 	public virtual void releaseToPool()
 	{
 		m_Initialized = false;
 		owner = null;
+		NetworkedCopy = false;
 		if (m_Audio != null)
 			m_Audio.Stop();
 	}

@@ -17,18 +17,6 @@ namespace Game.Tests
             Dispose();
         }
 
-        // No class of the game implements INetworkedProjectile: the networked gun's bullet here keeps what the shooter tags it with, and its damage.
-        sealed class NetBullet : MonoBehaviour, INetworkedProjectile
-        {
-            public int WeaponID { get; set; }
-            public GameObject NetworkOwner { get; set; }
-            public int FiringTime { get; set; }
-            public bool Networked;
-            public void EnableNetworked() { Networked = true; }
-            public string ProjectileDamageName() { return "NetBullet"; }
-            public float ProjectileDamage() { return 25f; }
-        }
-
         // The Bolt prefabs: the networked player (the player rig with its networked gun, music, hitboxes, own and replicated
         // parts) and the host's authoritative twin.
         sealed class NetPrefabs : Bolt.IPrefabPool
@@ -54,8 +42,9 @@ namespace Game.Tests
                 gun.AddComponent<AudioSource>(); gun.AddComponent<vp_FPWeapon>();
                 var shooter = gun.AddComponent<NetworkedShooter>();
                 shooter.WeaponID = 1; shooter.ProjectileCount = 3; shooter.ProjectileSpread = 5f;
-                shooter.ProjectilePrefab = PlayerRig.Placeholder("NetBullet", 0);
-                shooter.ProjectilePrefab.AddComponent<NetBullet>();
+                shooter.ProjectilePrefab = PlayerRig.Placeholder("PistolBullet", 0);
+                var bullet = shooter.ProjectilePrefab.AddComponent<PistolBullet>();
+                bullet.Damage = 25f; bullet.DamageMethodName = "Pistol";
                 var inv = root.GetComponent<vp_SimpleInventory>();
                 inv.m_WeaponTypes.Add(new vp_SimpleInventory.InventoryWeaponStatus { Name = "NetGun" });
                 inv.m_ItemStatusDictionary = null;
@@ -170,9 +159,9 @@ namespace Game.Tests
             int frame = BoltNetwork.serverFrame;
             Engine.RunFrames(1);
 
-            var shots = UnityEngine.Object.FindObjectsOfType<NetBullet>();
-            var fired = shots.Where(b => !b.Networked).ToArray();
-            var replayed = shots.Where(b => b.Networked).ToArray();
+            var shots = UnityEngine.Object.FindObjectsOfType<PistolBullet>();
+            var fired = shots.Where(b => !b.NetworkedCopy).ToArray();
+            var replayed = shots.Where(b => b.NetworkedCopy).ToArray();
             Assert.Equal(3, fired.Length);
             Assert.All(fired, b => { Assert.Equal(1, b.WeaponID); Assert.Same(host.gameObject, b.NetworkOwner); Assert.Equal(frame, b.FiringTime); });
             Assert.Equal(fired.Select(b => b.transform.rotation.eulerAngles.ToString()), replayed.Select(b => b.transform.rotation.eulerAngles.ToString()));
@@ -185,7 +174,7 @@ namespace Game.Tests
             Assert.Equal(before, health.health);
             BoltLoopback.Raise(client, new ProjectileHit { Target = host, Instigator = remote, WeaponID = 1 });
             Engine.RunFrames(1);
-            Assert.Equal("NetBullet", health.lastDamage);
+            Assert.Equal("Pistol", health.lastDamage);
             Assert.Equal(before - 25f, health.health);
         }
 
