@@ -1,0 +1,123 @@
+// The arcade cabinet's way into Luftenstein as the host holds it: the cabinet prefab, the "luftIntro" Resources prefab and
+// the Luftenstein scene's room set for its SceneNodeManager (rooms as LevelNodes with LuftDoors, start and end rooms).
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using static MiniGameScenes;
+
+public static class LuftensteinRooms
+{
+	// The cabinet: a button the player aims at (its StrafeButton's pressed event holds Arcade.startLuft, which loads the
+	// scene) beside the Arcade that counts the secret and runs the intro.
+	public static Arcade Cabinet(Vector3 at)
+	{
+		var go = Button("ArcadeCabinet", at);
+		var arcade = go.AddComponent<Arcade>();
+		arcade.sound = AudioClip.Create("ArcadeCoin", 4410, 1, 44100, false);
+		var b = go.AddComponent<StrafeButton>();
+		b.OnSelectedEvent = new UnityEngine.Events.UnityEvent();
+		b.OnDeselectedEvent = new UnityEngine.Events.UnityEvent();
+		b.OnPressedEvent = new UnityEngine.Events.UnityEvent();
+		b.OnPressedEvent.AddListener(arcade.startLuft);
+		b.DisableAfterUse = true;
+		// The intro over the screen: a 4:3 camera with the title, load bar, hide layer and splash at local z 0 to 3.
+		Resources.HostAssets["luftIntro"] = () => LevelRooms.Prefab("luftIntro", p =>
+		{
+			p.AddComponent<Camera>();
+			p.AddComponent(typeof(LuftMan).Assembly.GetType("SafeAreaCameraAdjuster"));
+			p.AddComponent<GUITexture>();
+			foreach (var n in new[] { "GetPumped", "LoadBar", "Hide", "Splash" })
+			{
+				var c = Go(n, p.transform);
+				c.transform.localPosition = new Vector3(0f, 0f, p.transform.childCount - 1);
+				c.AddComponent<GUITexture>();
+			}
+		});
+		Resources.HostAssets["LuftDoorSandwich"] = () => LevelRooms.Prefab("LuftDoorSandwich", p => p.AddComponent<BoxCollider>());
+		return arcade;
+	}
+
+	// A room: the root LevelNode with its bounds (a trigger box 8 x 4 x 8) and a LuftDoor in a wall plug on each given
+	// side (+1 the far wall, -1 the near wall), the door facing into the room; the end room's door is an exit node.
+	static GameObject Room(string name, Vector3 at, bool exit, params int[] sides)
+	{
+		var room = Go(name);
+		room.transform.position = at;
+		var box = room.AddComponent<BoxCollider>();
+		box.isTrigger = true;
+		box.size = new Vector3(8f, 4f, 8f);
+		box.center = new Vector3(0f, 2f, 0f);
+		foreach (var s in sides)
+		{
+			var plug = Go("Wall" + s, room.transform);
+			plug.transform.localPosition = new Vector3(0f, 0f, 4f * s);
+			var door = Go("Door", plug.transform);
+			door.transform.localRotation = Quaternion.Euler(0f, s > 0 ? 180f : 0f, 0f);
+			if (exit) door.AddComponent<LuftDoorExitNode>(); else door.AddComponent<LuftDoor>();
+		}
+		room.AddComponent<LevelNode>();
+		return room;
+	}
+
+	// Luftenstein with its room set: the scene RegisterLuftenstein builds, the LuftMan's start room round him, two hall
+	// rooms the manager copies by its rules, the end room that holds the exit, the A* object and the SceneNodeManager.
+	public static void RegisterLuftensteinLevel(Vector3 at, int halls)
+	{
+		RegisterLuftenstein(at);
+		var scene = SceneManager.SceneBuilders["Luftenstein"];
+		SceneManager.SceneBuilders["Luftenstein"] = () =>
+		{
+			scene();
+			var start = Room("LuftStart", at, false, 1);
+			Room("LuftHall", at + new Vector3(0f, 0f, 300f), false, -1, 1);
+			var end = Room("LuftEnd", at + new Vector3(100f, 0f, 300f), true, -1);
+			var exit = GameObject.Find("LuftExit").transform;
+			exit.SetParent(end.transform, false);
+			exit.localPosition = new Vector3(0f, 1.6f, 2f);
+			var astar = Go("A*").AddComponent<AstarPath>();
+			var go = Go("SceneNodeManager");
+			go.SetActive(false);
+			var nodes = go.AddComponent<SceneNodeManager>();
+			nodes.startRoom = start;
+			nodes.endRoom = end;
+			nodes.minNodes = nodes.maxNodes = halls;
+			nodes.NodeRules.Add(new nodeSpawner("LuftHall", 0, 50));
+			nodes.path = astar;
+			foreach (var g in SceneManager.GetActiveScene().GetRootGameObjects())
+				if (g.name == "LuftMan") nodes.LuftMan = g.GetComponent<vp_FPController>();
+			go.SetActive(true);
+		};
+	}
+
+	// A Luftenstein pilot: the enemy body with its eight walking directions and its stand, die, shoot (a burst of four
+	// shots over ten frames) and barrel-death bands, its sounds and the ammo box it drops. Inactive until spawned.
+	public static LuftPilot_Controller Pilot(Vector3 at)
+	{
+		var go = EnemyPrefabs.Build(typeof(LuftPilot_Controller), at, 30f, "LuftPilot");
+		var anim = Animator("Sprite", go.transform, 4, 4, 4, 4, 4, 4, 4, 4, 8, 3, 10, 3);
+		anim.playOnStart = true;
+		string[] names = { "Stand", "Die", "Shoot", "BarrelDeath" };
+		for (int i = 0; i < names.Length; i++) anim.Animations[8 + i].Name = names[i];
+		var p = go.GetComponent<LuftPilot_Controller>();
+		p.IgnoreFreeze = true;
+		p.deathSound = Clip("PilotDeath");
+		p.shootSound = Clip("PilotShot");
+		p.preFireAudio = Clip("PilotPreFire");
+		p.hurtSprite = Sprites(1)[0];
+		p.HurtSounds = new System.Collections.Generic.List<AudioClip> { Clip("PilotHurt") };
+		var ammo = Go("LuftAmmo", PrefabHolder("LuftPrefabs"));
+		ammo.AddComponent<Rigidbody>();
+		ammo.AddComponent<SphereCollider>().radius = 0.2f;
+		p.ammoDrop = new System.Collections.Generic.List<GameObject> { ammo };
+		return p;
+	}
+
+	// The exit door's board: ten dots, one lit for each of the ten soldiers gone.
+	public static LuftExitDoorController ExitDoor(Vector3 at)
+	{
+		var go = Go("LuftExitDoor");
+		go.transform.position = at;
+		go.AddComponent<BoxCollider>();
+		for (int i = 0; i < 10; i++) Go("Dot" + i, go.transform).AddComponent<SpriteRenderer>();
+		return go.AddComponent<LuftExitDoorController>();
+	}
+}

@@ -1,0 +1,108 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using static MiniGameScenes;
+
+namespace Game.Tests
+{
+    using Object = UnityEngine.Object;
+
+    public class MiniGameTests4 : SceneTest
+    {
+        static StrafeMan_Controller Level()
+        {
+            SceneManager.LoadScene("Level");
+            SceneManager.ProcessPendingLoads();
+            var floor = Go("Floor");
+            floor.AddComponent<BoxCollider>().size = new Vector3(50f, 1f, 50f);
+            floor.transform.position = new Vector3(0f, -0.5f, 0f);
+            var player = PlayerRig.Build(Vector3.zero).GetComponent<StrafeMan_Controller>();
+            var level = Go("LevelGen");
+            level.SetActive(false);
+            LevelGenManager.TheLevelGenManager = level.AddComponent<LevelGenManager>();
+            return player;
+        }
+
+        static void Press(string button)
+        {
+            UnityEngine.Input.SetButton(button, true);
+            Engine.RunFrames(1);
+            UnityEngine.Input.SetButton(button, false);
+            Engine.RunFrames(1);
+        }
+
+        [Fact]
+        public void TheArcadeCabinetPlaysTheIntroLoadsLuftensteinsRoomsAndHandsOverToTheLuftMan()
+        {
+            var player = Level();
+            LuftensteinRooms.Cabinet(new Vector3(0f, 1.75f, 1.2f));
+            var at = new Vector3(500f, 0f, 0f);
+            LuftensteinRooms.RegisterLuftensteinLevel(at, 4);
+            Engine.RunFrames(10);
+
+            Press("Interact");
+            Assert.Equal(1, LevelGenManager.TheLevelGenManager.SecretsFoundThisLevel);
+            var nodes = Object.FindObjectOfType<SceneNodeManager>();
+            // Two halls chained between the start and end rooms; the templates and the pool's spare copies are gone.
+            Assert.Equal(new[] { "LuftStart", "LuftHall(Clone)", "LuftHall(Clone)", "LuftEnd" }, nodes.nodes.Select(n => n.name.Split(' ')[0]));
+            Assert.Equal(4, Object.FindObjectsOfType<LevelNode>().Length);
+            Assert.Equal(3 * 8f + 2f, GameObject.Find("LuftExit").transform.position.z, 1);
+            Assert.Equal(at.x, GameObject.Find("LuftExit").transform.position.x, 1);
+            Assert.False(GameObject.Find("LuftMan"));
+
+            Engine.RunFrames(60);
+            Assert.NotNull(GameObject.Find("luftIntro(Clone)"));
+            Assert.False(player.gameObject.activeSelf);
+            Assert.Equal(0f, AudioListener.volume);
+            Engine.RunFrames(12 * 60);
+            Assert.Same(LuftMan.TheLuftMan, GameObject.Find("LuftMan"));
+            Assert.Equal(1f, AudioListener.volume);
+            Assert.Null(GameObject.Find("luftIntro(Clone)"));
+        }
+    
+
+        [Fact]
+        public void ALuftPilotShootsBurstsAtTheLuftManCountsOnTheExitDoorAndDiesToAPointBlankHit()
+        {
+            var player = Level();
+            var at = new Vector3(500f, 0f, 0f);
+            RegisterLuftenstein(at);
+            Engine.RunFrames(2);
+            Enemy_Controller.Freeze();
+            player.DisablePlayerForSecret(null);
+            SceneManager.LoadScene("Luftenstein", LoadSceneMode.Additive);
+            Engine.RunFrames(1);
+            var luftMan = SceneManager.GetSceneByName("Luftenstein").GetRootGameObjects().Single(g => g.name == "LuftMan");
+            luftMan.SetActive(true);
+            EnemyPrefabs.JoinPlayer(player.gameObject);
+            var door = LuftensteinRooms.ExitDoor(at + new Vector3(0f, 1f, -6f));
+            var pilot = LuftensteinRooms.Pilot(at + new Vector3(0f, 0f, 6f));
+            pilot.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+            Engine.RunFrames(5);
+            pilot.gameObject.SetActive(true);
+            Engine.RunFrames(2);
+            Assert.Equal(9, door.GetComponentsInChildren<SpriteRenderer>().Length);
+
+            var man = HealthHandler.getHandler(luftMan);
+            // Facing him, it stands and fires a burst of four shots of 5 each (some may miss) over its shoot frames.
+            Engine.RunFrames(60);
+            Assert.True(man.health < 100f);
+            Assert.Equal(0f, man.health % 5f);
+
+            // Shot from afar he is only hurt; at point blank the LuftMan's shot kills him outright.
+            var hh = pilot.GetComponent<HealthHandler>();
+            hh.sendDamage(luftMan, hh, "LuftMan", 10f);
+            Engine.RunFrames(2);
+            Assert.Equal(20f, hh.health);
+            pilot.transform.position = luftMan.transform.position + new Vector3(0f, 0f, 2f);
+            hh.sendDamage(luftMan, hh, "LuftMan", 10f);
+            Engine.RunFrames(2);
+            var anim = pilot.GetComponentInChildren<SpriteAnimator>();
+            Assert.Same(anim.getAnimationWithName("Die"), anim.getCurrentAnim());
+            Assert.Null(pilot.GetComponent<LuftPilot_Controller>());
+            Assert.NotNull(GameObject.Find("LuftAmmo(Clone)"));
+            Assert.Equal(10, door.GetComponentsInChildren<SpriteRenderer>().Length);
+        }
+    }
+}
