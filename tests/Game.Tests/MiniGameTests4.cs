@@ -104,5 +104,56 @@ namespace Game.Tests
             Assert.NotNull(GameObject.Find("LuftAmmo(Clone)"));
             Assert.Equal(10, door.GetComponentsInChildren<SpriteRenderer>().Length);
         }
+
+        [Fact]
+        public void PickingUpTheGameboyWithABatteryRunsTheMineWhoseScoreEarnsMineCraftedAndWhoseSpentBatteryOpensTheSafe()
+        {
+            var player = Level();
+            new GameObject("Achievements").AddComponent<AchievementManager>();
+            GiveDescriptionText(player);
+            BuildSecretSafe(new Vector3(4f, 0.5f, 0f), out _);
+            STRAFESave.GetCachedSave().trappyCompleted = false;
+            // The Gameboy the player's prefab holds as a weapon (asleep until wielded), and the battery in his inventory.
+            var gameboy = BuildGameboy(player.myCamera.transform, 20f);
+            gameboy.gameObject.SetActive(false);
+            gameboy.gameObject.AddComponent<AudioSource>();
+            player.GetComponent<vp_FPWeaponHandler>().Weapons.Add(gameboy.gameObject.AddComponent<vp_FPWeapon>());
+            var inv = player.GetComponent<vp_SimpleInventory>();
+            inv.m_WeaponTypes.Add(new vp_SimpleInventory.InventoryWeaponStatus { Name = "Gameboy" });
+            inv.m_ItemTypes.Add(new vp_SimpleInventory.InventoryItemStatus { Name = "GameboyBattery", CanHave = 9, Have = 1 });
+            int credits = inv.GetItemStatus("Credit").Have;
+            var pickup = Go("GameboyPickup");
+            pickup.transform.position = new Vector3(0f, 0.5f, 1f);
+            var item = pickup.AddComponent<InventoryItem>();
+            item.ItemName = "Gameboy";
+            item.Quantity = 1;
+            item.switchToWeapon = true;
+            item.usingIcarusRail = false;
+            Engine.RunFrames(30);
+
+            Assert.True(pickup == null);
+            Assert.Equal(0, player.myEventHandler.GetItemCount.Send("GameboyBattery"));
+            Assert.Equal("Gameboy", player.myEventHandler.CurrentWeaponName.Get());
+            Engine.RunFrames(6 * 60);
+            Assert.True(gameboy.gameScreen.activeSelf);
+            Assert.False(player.myInput.enabled);
+            for (int i = 0; i < 900 && RenlaDex.TrappyMine.GameController.Instance == null; i++)
+            {
+                UnityEngine.Input.SetButton("TM_Jump", i % 20 == 0);
+                Engine.RunFrames(1);
+            }
+            UnityEngine.Input.SetButton("TM_Jump", false);
+            RenlaDex.TrappyMine.GameController.AddScore(StrafeMan_Controller.TRAPPYMINESCORE);
+            Assert.True(AchievementManager.HasUnlockedAchievement(AchievementManager.AchievementId.MINE_CRAFTED));
+            Assert.True(STRAFESave.GetCachedSave().trappyCompleted);
+
+            // The battery runs out: the player gets his hands back, then the dud drops and the safe opens.
+            Engine.RunFrames(20 * 60);
+            Assert.True(player.myInput.enabled);
+            Assert.NotNull(GameObject.Find("DudGameboy(Clone)"));
+            Assert.Equal(0, player.myEventHandler.GetItemCount.Send("Gameboy"));
+            Engine.RunFrames(12 * 60);
+            Assert.True(inv.GetItemStatus("Credit").Have > credits);
+        }
     }
 }
