@@ -155,5 +155,41 @@ namespace Game.Tests
             Engine.RunFrames(12 * 60);
             Assert.True(inv.GetItemStatus("Credit").Have > credits);
         }
+
+        [Fact]
+        public void TheStrafegeonGamepadMirrorsTheButtonsOnItsHandsAndClearsNearbyEnemiesWhenTakenUpAgain()
+        {
+            var player = Level();
+            var pad = Go("Gamepad", player.myCamera.transform).AddComponent<GungeonGamepad>();
+            pad.leftHand = Go("LeftHand", pad.transform).AddComponent<Animator>();
+            pad.rightHand = Go("RightHand", pad.transform).AddComponent<Animator>();
+            pad.fakeLeftHand = Go("FakeLeft", pad.transform).transform;
+            pad.fakeRightHand = Go("FakeRight", pad.transform).transform;
+            var near = EnemyPrefabs.Build(typeof(Enemy_Controller), new Vector3(10f, 0f, 0f));
+            var far = EnemyPrefabs.Build(typeof(Enemy_Controller), new Vector3(40f, 0f, 0f));
+            near.SetActive(true);
+            far.SetActive(true);
+            Engine.RunFrames(2);
+
+            UnityEngine.Input.SetButton("Left", true);
+            UnityEngine.Input.SetButton("Shoot", true);
+            UnityEngine.Input.SetButton("Secondary", true);
+            Engine.RunFrames(1);
+            Assert.True(pad.leftHand.GetBool("Left"));
+            Assert.True(pad.rightHand.GetBool("ButtonDown"));
+            Assert.False(pad.rightHand.GetBool("ButtonRight"));
+            Assert.Equal(0.001f, pad.fakeLeftHand.localScale.x, 4);
+            UnityEngine.Input.SetButton("Left", false);
+            Engine.RunFrames(1);
+            Assert.False(pad.leftHand.GetBool("Left"));
+
+            // The first enable only arms it; taking it up again clears the enemies within 30 units.
+            Assert.True(near != null);
+            pad.gameObject.SetActive(false);
+            pad.gameObject.SetActive(true);
+            Engine.RunFrames(1);
+            Assert.True(near == null);
+            Assert.True(far != null);
+        }
     }
 }
