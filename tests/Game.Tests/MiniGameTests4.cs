@@ -60,7 +60,6 @@ namespace Game.Tests
             Assert.Equal(1f, AudioListener.volume);
             Assert.Null(GameObject.Find("luftIntro(Clone)"));
         }
-    
 
         [Fact]
         public void ALuftPilotShootsBurstsAtTheLuftManCountsOnTheExitDoorAndDiesToAPointBlankHit()
