@@ -90,8 +90,8 @@ public static class PropPrefabs
         return new ItemsPool.StoreItems { name = name, obj = go, cost = cost, CanSpawnInIcarus = true, CanSpawnInComplex = true };
     }
 
-    // The red barrel: health, a body, the whole and broken models, and its exploder (damage 100 at its heart, 10 at 8 m).
-    public static Barrel Barrel(Vector3 position)
+    // The red barrel: health, a body, the whole and broken models, and its exploder (damage 100 at its heart, 10 at 8 m); under parent if given.
+    public static Barrel Barrel(Vector3 position, Transform parent = null)
     {
         var go = new GameObject("Barrel");
         go.SetActive(false);
@@ -109,6 +109,7 @@ public static class PropPrefabs
         barrel.unbroken = Child(go, "Unbroken", Vector3.zero);
         barrel.broken = Child(go, "Broken", Vector3.zero);
         barrel.effectsToSpawn = new System.Collections.Generic.List<GameObject>();
+        if (parent != null) go.transform.SetParent(parent, false);
         go.SetActive(true);
         return barrel;
     }
