@@ -38,4 +38,54 @@ public static class DoorPrefabs
         go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
         return go.AddComponent<BarrelNewGrab>();
     }
+
+    // The HUD's key card and fuse icons (blue, green, red; four fuses), all off.
+    public static KeyCardIcons KeyCardIcons(GameObject player)
+    {
+        var go = Child(player.GetComponent<StrafeMan_Controller>().HudGameObject, "KeyCardIcons");
+        var icons = go.AddComponent<KeyCardIcons>();
+        icons.Keycards = new GameObject[3];
+        icons.Fuses = new GameObject[4];
+        for (int i = 0; i < 4; i++) { if (i < 3) (icons.Keycards[i] = Child(go, "Card" + i)).SetActive(false); (icons.Fuses[i] = Child(go, "Fuse" + i)).SetActive(false); }
+        return icons;
+    }
+
+    // A key card door of the branch rooms, named as TestKeyCard finds it ("Blocker", "Blocker2"): the head door's leaf
+    // and blocker, its painted panel and the four colours (blue, green, red, heads).
+    public static KeyDoor KeyDoor(string name, Vector3 position)
+    {
+        var door = PropPrefabs.HeadKeyDoor(position);
+        door.name = name;
+        door.Colors = new Material[4];
+        for (int i = 0; i < 4; i++) door.Colors[i] = new Material(Shader.Find("Standard")) { name = "KeyColor" + i };
+        door.DoorRenderers = new Renderer[] { door.GetComponentInChildren<ScriptedMovement>().gameObject.AddComponent<MeshRenderer>() };
+        return door;
+    }
+
+    // A coloured key card lying in a room: its pickup trigger, the card model (on a body) and its sounds.
+    public static TestKeyCard KeyCard(Vector3 position, int color)
+    {
+        var go = new GameObject("KeyCard");
+        go.transform.position = position;
+        var trigger = go.AddComponent<SphereCollider>();
+        trigger.isTrigger = true; trigger.radius = 1f;
+        var card = Child(go, "Card");
+        card.AddComponent<MeshRenderer>();
+        card.AddComponent<Rigidbody>().isKinematic = true;
+        var key = go.AddComponent<TestKeyCard>();
+        key.mats = new Material[3];
+        for (int i = 0; i < 3; i++) key.mats[i] = new Material(Shader.Find("Standard"));
+        key.KeyCards = new[] { card };
+        key.pickup = key.distantDoor = EnemyPrefabs.Silence;
+        key.myColor = color;
+        key.SetMaterial(color);
+        return key;
+    }
+
+    static GameObject Child(GameObject parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
 }

@@ -50,5 +50,35 @@ namespace Game.Tests
             Assert.Equal("StrafeShotgun", events.CurrentWeaponName.Get());
             Assert.Equal(0, events.GetItemCount.Send("BarrelThrow"));
         }
+    
+        // The two branch doors painted blue and red: the red card opens the red door and leaves the blue one shut, lighting its
+        // HUD icon; the blue card then opens the blue door.
+        [Fact]
+        public void AKeyCardTouchedOpensTheDoorOfItsColourOnly()
+        {
+            var player = Player(Vector3.zero);
+            var icons = DoorPrefabs.KeyCardIcons(player);
+            var blue = DoorPrefabs.KeyDoor("Blocker", new Vector3(-10f, 0f, 10f));
+            var red = DoorPrefabs.KeyDoor("Blocker2", new Vector3(10f, 0f, 10f));
+            blue.SetColor(0); red.SetColor(2);
+            var redCard = DoorPrefabs.KeyCard(new Vector3(0f, 1f, 5f), 2);
+            var blueCard = DoorPrefabs.KeyCard(new Vector3(0f, 1f, -5f), 0);
+            Engine.RunFrames(5);
+
+            StrafeMan_Controller.playerComponent.SetPosition(redCard.transform.position);
+            Engine.RunFrames(120);
+            Assert.True(redCard.PickedUp);
+            Assert.True(red.BufferBlocker == null);
+            Assert.True(red.GetComponentInChildren<ScriptedMovement>().transform.position.y > 2f);
+            Assert.True(blue.BufferBlocker != null);
+            Assert.Equal(0f, blue.GetComponentInChildren<ScriptedMovement>().transform.position.y);
+            Assert.Equal(new[] { false, false, true }, icons.Keycards.Select(k => k.activeSelf));
+            Assert.False(redCard.KeyCards[0].activeSelf);
+
+            StrafeMan_Controller.playerComponent.SetPosition(blueCard.transform.position);
+            Engine.RunFrames(120);
+            Assert.True(blue.BufferBlocker == null);
+            Assert.True(icons.Keycards[0].activeSelf);
+        }
     }
 }
