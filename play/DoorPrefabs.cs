@@ -82,6 +82,37 @@ public static class DoorPrefabs
         return key;
     }
 
+    // A laser lockdown at a doorway (facing along forward): the beams it turns off, the crossing trigger, and its monitor
+    // (enemy count, locked/unlocked screens, the override bar and the button the player aims at, on the buttons' layer 12).
+    public static LaserGrid LaserGrid(LevelNode1 node, Vector3 position, Vector3 forward)
+    {
+        var go = new GameObject("LaserGrid");
+        go.SetActive(false);
+        go.transform.position = position;
+        go.transform.rotation = Quaternion.LookRotation(forward);
+        var box = go.AddComponent<BoxCollider>();
+        box.isTrigger = true; box.size = new Vector3(4f, 4f, 0.2f); box.center = new Vector3(0f, 2f, 0f);
+        var grid = go.AddComponent<LaserGrid>();
+        grid.LockDownNode = node;
+        grid.Disable = new[] { Child(go, "Beams") };
+        var monitor = Child(go, "Monitor");
+        monitor.transform.localPosition = new Vector3(2.5f, 1.75f, 0f);
+        grid.tm = Child(monitor, "Count").AddComponent<UnityEngine.UI.Text>();
+        grid.LockedBackground = Child(monitor, "Locked");
+        grid.UnlockedBackground = Child(monitor, "Unlocked");
+        grid.MonitorScreen = Child(monitor, "Screen").AddComponent<MeshRenderer>();
+        grid.OverrideScreenMat = new Material(Shader.Find("Standard")) { name = "Override" };
+        grid.LockedScreenMat = new Material(Shader.Find("Standard")) { name = "Locked" };
+        grid.OverrideBar = Child(monitor, "OverrideBar").AddComponent<RectTransform>();
+        grid.OverrideBarScreen = Child(monitor, "OverrideBarScreen");
+        grid.MonitorButton = Child(monitor, "Button");
+        grid.MonitorButton.layer = 12;
+        grid.MonitorButton.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.1f);
+        grid.Deactivation = new[] { EnemyPrefabs.Silence };
+        go.SetActive(true);
+        return grid;
+    }
+
     static GameObject Child(GameObject parent, string name)
     {
         var go = new GameObject(name);

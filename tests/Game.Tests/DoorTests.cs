@@ -6,11 +6,11 @@ namespace Game.Tests
 {
     public class DoorTests : SceneTest
     {
-        static GameObject Player(Vector3 at)
+        static GameObject Player(Vector3 at, bool floor = true)
         {
-            var floor = new GameObject("Floor");
-            floor.AddComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
-            floor.transform.position = new Vector3(0f, -0.5f, 0f);
+            var ground = new GameObject("Floor");
+            if (floor) ground.AddComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
+            ground.transform.position = new Vector3(0f, -0.5f, 0f);
             var player = PlayerRig.Build(at);
             EnemyPrefabs.JoinPlayer(player);
             SaveTests.AddInstallingNotice();
@@ -79,6 +79,63 @@ namespace Game.Tests
             Engine.RunFrames(120);
             Assert.True(blue.BufferBlocker == null);
             Assert.True(icons.Keycards[0].activeSelf);
+        }
+    
+        // A hall locked down while its enemy lives: the beams stay on and the monitor counts it; killed, the beams go off and the
+        // monitor shows unlocked.
+        [Fact]
+        public void ALaserLockdownHoldsWhileTheRoomsEnemyLivesAndOpensWhenItDies()
+        {
+            var hall = LevelRooms.BuildRoom("Hall");
+            var player = Player(new Vector3(0f, 0f, -7f), false);
+            var grid = DoorPrefabs.LaserGrid(hall, new Vector3(0f, 0f, -4f), Vector3.forward);
+            var enemy = EnemyPrefabs.Build(typeof(Enemy_Controller), new Vector3(0f, 0f, 4f), 100f);
+            enemy.SetActive(true);
+            Engine.RunFrames(30);
+            Assert.True(grid.Disable[0].activeSelf);
+            Assert.Equal(1, grid.EnemyCount);
+            Assert.Equal("1", grid.tm.text);
+            Assert.True(grid.LockedBackground.activeSelf);
+
+            var hh = enemy.GetComponent<HealthHandler>();
+            hh.sendDamage(player, hh, "Bullet", 500f);
+            Engine.RunFrames(30);
+            Assert.False(grid.Disable[0].activeSelf);
+            Assert.Equal(0, grid.EnemyCount);
+            Assert.True(grid.UnlockedBackground.activeSelf);
+            Assert.False(grid.LockedBackground.activeSelf);
+        }
+    
+        // Crossing the live grid burns the player (the shield gone and 50 health); holding Interact 7 s at its monitor overrides
+        // it while the enemy lives, and it stays open once let go.
+        [Fact]
+        public void CrossingALiveLockdownBurnsAndHoldingItsOverrideOpensIt()
+        {
+            var hall = LevelRooms.BuildRoom("Hall");
+            var player = Player(new Vector3(0f, 0f, -7f), false);
+            var events = player.GetComponent<vp_FPPlayerEventHandler>();
+            var grid = DoorPrefabs.LaserGrid(hall, new Vector3(0f, 0f, -4f), Vector3.forward);
+            EnemyPrefabs.Build(typeof(Enemy_Controller), new Vector3(0f, 0f, 4f), 100f).SetActive(true);
+            Engine.RunFrames(30);
+            var me = StrafeMan_Controller.playerComponent;
+            me.SetPosition(new Vector3(0f, 0f, -4.05f));
+            Engine.RunFrames(3);
+            me.SetPosition(new Vector3(0f, 0f, -2f));
+            Engine.RunFrames(3);
+            Assert.Equal(0f, events.Shield.Get());
+            Assert.True(HealthHandler.getHandler(player).health <= 50f);
+
+            me.SetPosition(new Vector3(2.5f, 0f, -6f));
+            Engine.RunFrames(30);
+            UnityEngine.Input.SetButton("Interact", true);
+            Engine.RunFrames(300);
+            Assert.True(grid.OverrideBarScreen.activeSelf);
+            Assert.True(grid.Disable[0].activeSelf);
+            Engine.RunFrames(150);
+            UnityEngine.Input.SetButton("Interact", false);
+            Engine.RunFrames(30);
+            Assert.False(grid.Disable[0].activeSelf);
+            Assert.Equal(1, grid.EnemyCount);
         }
     }
 }
