@@ -113,6 +113,31 @@ public static class DoorPrefabs
         return grid;
     }
 
+    // A painting on the wall: its canvas (box, renderer, health), three pictures whole and broken, and the torn canvas prefab
+    // it leaves.
+    public static PaintingBreakable Painting(Vector3 position)
+    {
+        var go = new GameObject("Painting");
+        go.SetActive(false);
+        go.transform.position = position;
+        go.AddComponent<BoxCollider>().size = new Vector3(1.5f, 1f, 0.1f);
+        go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+        var hh = go.AddComponent<HealthHandler>();
+        hh.health = hh.MaxHealth = 10f;
+        go.AddComponent<Exploder>().LayersToNotCollideWith = new int[0];
+        var torn = PlayerRig.Placeholder("TornPainting", 0);
+        torn.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+        go.AddComponent<WeightedRandom>().PossibleObjects = new[] { new WeightedRandom.WeightedObject { Obj = torn, Weight = 1 } };
+        var p = go.AddComponent<PaintingBreakable>();
+        p.UnBrokenTextures = new Texture2D[3];
+        p.BrokenTextures = new Texture2D[3];
+        for (int i = 0; i < 3; i++) { p.UnBrokenTextures[i] = new Texture2D(2, 2) { name = "Picture" + i }; p.BrokenTextures[i] = new Texture2D(2, 2) { name = "Torn" + i }; }
+        p.PosOffset = new Vector3(0f, -0.5f, 0f);
+        p.RotOffset = Quaternion.identity;
+        go.SetActive(true);
+        return p;
+    }
+
     static GameObject Child(GameObject parent, string name)
     {
         var go = new GameObject(name);

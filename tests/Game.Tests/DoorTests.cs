@@ -137,5 +137,26 @@ namespace Game.Tests
             Assert.False(grid.Disable[0].activeSelf);
             Assert.Equal(1, grid.EnemyCount);
         }
+    
+        // A painting shot with the shotgun tears: the canvas gives way to the torn one, below it, showing the same picture torn,
+        // and counts towards the art critic's tally.
+        [Fact]
+        public void AShotPaintingTearsShowingItsPictureTorn()
+        {
+            var player = Player(Vector3.zero);
+            PlayerRig.Arm(player, "StrafeShotgun");
+            var painting = DoorPrefabs.Painting(new Vector3(0f, 1.75f, 4f));
+            Engine.RunFrames(2);
+            var shown = painting.GetComponent<Renderer>().material.mainTexture.name;
+
+            UnityEngine.Input.SetButton("Shoot", true); Engine.RunFrames(2); UnityEngine.Input.SetButton("Shoot", false);
+            Engine.RunFrames(30);
+            Assert.True(painting == null);
+            var torn = Object.FindObjectsOfType<MeshRenderer>().Single(r => r.name == "TornPainting(Clone)");
+            Assert.Equal(shown.Replace("Picture", "Torn"), torn.material.mainTexture.name);
+            Assert.Equal(new Vector3(0f, 1.25f, 4f), torn.transform.position);
+            Assert.Null(torn.transform.parent);
+            Assert.Equal(1, STRAFESave.GetCachedSave().PaintingsDestroyed);
+        }
     }
 }
