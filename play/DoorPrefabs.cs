@@ -29,6 +29,41 @@ public static partial class PlayerRig
     }
 }
 
+public static partial class PlayerRig
+{
+    // The teleporter part carried in hand (its view with the part model, acid and spray) and the HUD's install bar (its frame,
+    // bar and caption); the prefab holds both, so Awake's lookups of them are made here too.
+    public static TeleporterPartController AddTeleporterPartHands(GameObject player)
+    {
+        var go = Child(Camera(player), "TeleporterPartInHand", Vector3.zero);
+        go.SetActive(false);
+        go.AddComponent<AudioSource>();
+        go.AddComponent<vp_FPWeapon>();
+        var shooter = go.AddComponent<vp_FPWeaponShooter>();
+        shooter.ProjectileFiringRate = 1f;
+        var model = Child(go, "Part", Vector3.zero);
+        model.AddComponent<Animator>();
+        var part = model.AddComponent<TeleporterPartRef>();
+        part.renderer = model.AddComponent<MeshRenderer>();
+        part.Materials = new[] { new Material(Shader.Find("Standard")) { name = "Part0" }, new Material(Shader.Find("Standard")) { name = "Part1" }, new Material(Shader.Find("Standard")) { name = "Part2" } };
+        part.acid = Child(model, "Acid", Vector3.zero);
+        part.acid.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+        part.AcidSpray = Child(model, "AcidSpray", Vector3.zero);
+        var tele = go.AddComponent<TeleporterPartController>();
+        Listed(player, shooter, "", 1);
+        var me = player.GetComponent<StrafeMan_Controller>();
+        me.tele = tele;
+
+        var bar = Child(me.HudGameObject, "InstallBar", Vector3.zero);
+        bar.AddComponent<MeshRenderer>();
+        Child(bar, "Bar", Vector3.zero).AddComponent<MeshRenderer>();
+        Child(Child(bar, "Caption", Vector3.zero), "Text", Vector3.zero).AddComponent<UnityEngine.UI.Text>();
+        me.installBar = bar.AddComponent<TeleporterInstallation>();
+        me.installBar.installJingle = me.installBar.finalInstallJingle = Silence;
+        return tele;
+    }
+}
+
 public static class DoorPrefabs
 {
     // The red barrel the player can grab: PropPrefabs' barrel with its model and the grab; in the scene or as a prefab.
@@ -136,6 +171,48 @@ public static class DoorPrefabs
         p.RotOffset = Quaternion.identity;
         go.SetActive(true);
         return p;
+    }
+
+    // A teleporter part lying in the level: its body, its acid battery gauge and the blast when the battery runs out.
+    public static TeleporterPartGrab TeleporterPart(Vector3 position, int partID)
+    {
+        var go = new GameObject("TeleporterPart");
+        go.SetActive(false);
+        go.transform.position = position;
+        go.AddComponent<BoxCollider>().size = Vector3.one * 0.5f;
+        go.AddComponent<MeshRenderer>();
+        go.AddComponent<Rigidbody>().isKinematic = true;
+        go.AddComponent<Exploder>().LayersToNotCollideWith = new int[0];
+        var part = go.AddComponent<TeleporterPartGrab>();
+        part.PartID = partID;
+        part.acid = Child(go, "Acid");
+        part.acid.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+        go.SetActive(true);
+        return part;
+    }
+
+    // One piece of a shortcut teleporter in the hub: the button box the player aims at (layer 12) holding the piece's model,
+    // ghostly until its save slot is set.
+    public static TeleporterShortcutControl TeleporterPiece(Vector3 position, TeleporterShortcutControl.PartID teleporter, int part)
+    {
+        foreach (var clip in new[] { "BrokenAmbience_Loopable", "FixedAmbience_Loopable", "InstallBar_Drain", "InstallBar_Fill", "InstallBar_TransitionToDrain", "InstallBar_TransitionToInstall" })
+            Resources.HostAssets["AudioClips/ShortcutTele_" + clip] = () => EnemyPrefabs.Silence;   // its sounds, loaded by name
+        var box = new GameObject("TeleporterSocket" + part) { layer = 12 };
+        box.SetActive(false);
+        box.transform.position = position;
+        var col = box.AddComponent<BoxCollider>();
+        col.isTrigger = true; col.size = Vector3.one;
+        var piece = Child(box, "Piece");
+        piece.AddComponent<MeshRenderer>();
+        var control = piece.AddComponent<TeleporterShortcutControl>();
+        control.teleporterID = teleporter;
+        control.thisPart = part;
+        control.normalShader = new Material(Shader.Find("Standard")) { name = "Fixed" };
+        control.ghostShader = new Material(Shader.Find("Standard")) { name = "Ghost" };
+        control.objectsToToggle = new[] { Child(piece, "Glow") };
+        control.objectsToToggle[0].SetActive(false);
+        box.SetActive(true);
+        return control;
     }
 
     static GameObject Child(GameObject parent, string name)

@@ -158,5 +158,46 @@ namespace Game.Tests
             Assert.Null(torn.transform.parent);
             Assert.Equal(1, STRAFESave.GetCachedSave().PaintingsDestroyed);
         }
+    
+        // A canyon teleporter part grabbed with Interact is carried in hand; held Interact at the canyon teleporter's last socket
+        // installs it (saved), and with the canyon's first parts already in, the hub's shortcut shows one teleporter.
+        [Fact]
+        public void ACarriedTeleporterPartInstalledInItsSocketLightsTheHubsShortcut()
+        {
+            var player = Player(Vector3.zero);
+            var events = player.GetComponent<vp_FPPlayerEventHandler>();
+            MiniGameScenes.GiveDescriptionText(player.GetComponent<StrafeMan_Controller>());
+            PlayerRig.AddTeleporterPartHands(player);
+            PlayerRig.Arm(player, "StrafeShotgun");
+            var save = STRAFESave.GetCachedSave();
+            save.teleporterParts[0] = save.teleporterParts[1] = true;
+            var part = DoorPrefabs.TeleporterPart(new Vector3(0f, 1.75f, 1.2f), (int)TeleporterShortcutControl.PartID.Canyon);
+            var socket = DoorPrefabs.TeleporterPiece(new Vector3(10f, 1.75f, 3f), TeleporterShortcutControl.PartID.Canyon, 3);
+            Engine.RunFrames(130);   // a part is not grabbed in its first 2 s
+
+            Tap("Interact");
+            Assert.Equal("TeleporterPartInHand", events.CurrentWeaponName.Get());
+            Assert.Same(part, StrafeMan_Controller.playerComponent.tele._part);
+            Assert.Equal("Ghost", socket.GetComponent<Renderer>().material.name);
+
+            StrafeMan_Controller.playerComponent.SetPosition(new Vector3(10f, 0f, 0f));
+            Engine.RunFrames(30);
+            UnityEngine.Input.SetButton("Interact", true); Engine.RunFrames(120); UnityEngine.Input.SetButton("Interact", false);
+            Engine.RunFrames(30);
+            Assert.True(save.teleporterParts[3]);
+            Assert.Equal("Fixed", socket.GetComponent<Renderer>().material.name);
+            Assert.True(socket.objectsToToggle[0].activeSelf);
+            Assert.True(part == null);
+            Assert.Equal("StrafeShotgun", events.CurrentWeaponName.Get());
+            Assert.True(STRAFESave.Load().teleporterParts[3]);
+
+            var hub = new GameObject("Shortcuts");
+            hub.SetActive(false);
+            var shortcuts = hub.AddComponent<ShorcutEnabler>();
+            var shown = new[] { "None", "One", "Two", "Three" }.Select(n => { var g = new GameObject(n); g.transform.SetParent(hub.transform); return g; }).ToArray();
+            shortcuts.noTeleporters = shown[0]; shortcuts.oneTeleporter = shown[1]; shortcuts.twoTeleporters = shown[2]; shortcuts.threeTeleporters = shown[3];
+            hub.SetActive(true);
+            Assert.Equal(new[] { false, true, false, false }, shown.Select(g => g.activeSelf));
+        }
     }
 }
