@@ -51,6 +51,35 @@ namespace Game.Tests
             Assert.Equal(0, events.GetItemCount.Send("BarrelThrow"));
         }
     
+        // A carried barrel shrugs off a hit in its first 0.3 s in hand; hit later it blows up in the player's hands, hurting
+        // the player, and the gun comes back.
+        [Fact]
+        public void ACarriedBarrelHitAfterItsFirstMomentBlowsUpInHand()
+        {
+            var player = Player(Vector3.zero);
+            var events = player.GetComponent<vp_FPPlayerEventHandler>();
+            var thrower = PlayerRig.AddBarrelThrow(player);
+            PlayerRig.Arm(player, "StrafeShotgun");
+            var crate = new GameObject("Crate");
+            crate.AddComponent<BoxCollider>().size = Vector3.one;
+            crate.transform.position = new Vector3(0f, 0.5f, 1.5f);
+            DoorPrefabs.Barrel(new Vector3(0f, 1.7f, 1.5f));
+            Engine.RunFrames(130);
+            UnityEngine.Input.SetButton("Interact", true); Engine.RunFrames(1); UnityEngine.Input.SetButton("Interact", false); Engine.RunFrames(5);
+            var held = thrower.GetComponentInChildren<BarrelRef>().UsedBarrel.GetComponent<HealthHandler>();
+            held.sendDamage(player, held, "Bullet", 50f);
+            Engine.RunFrames(2);
+            Assert.Equal("BarrelThrow", events.CurrentWeaponName.Get());
+
+            Engine.RunFrames(30);
+            float health = HealthHandler.getHandler(player).health + events.Shield.Get();
+            held.sendDamage(player, held, "Bullet", 50f);
+            Engine.RunFrames(30);
+            Assert.True(HealthHandler.getHandler(player).health + events.Shield.Get() < health);
+            Assert.Equal(1, STRAFESave.GetCachedSave().BarrelsBlownUp);
+            Assert.Equal("StrafeShotgun", events.CurrentWeaponName.Get());
+        }
+
         // The two branch doors painted blue and red: the red card opens the red door and leaves the blue one shut, lighting its
         // HUD icon; the blue card then opens the blue door.
         [Fact]
