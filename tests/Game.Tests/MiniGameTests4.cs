@@ -1,0 +1,194 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using static MiniGameScenes;
+
+namespace Game.Tests
+{
+    using Object = UnityEngine.Object;
+
+    public class MiniGameTests4 : SceneTest
+    {
+        static StrafeMan_Controller Level()
+        {
+            SceneManager.LoadScene("Level");
+            SceneManager.ProcessPendingLoads();
+            var floor = Go("Floor");
+            floor.AddComponent<BoxCollider>().size = new Vector3(50f, 1f, 50f);
+            floor.transform.position = new Vector3(0f, -0.5f, 0f);
+            var player = PlayerRig.Build(Vector3.zero).GetComponent<StrafeMan_Controller>();
+            var level = Go("LevelGen");
+            level.SetActive(false);
+            LevelGenManager.TheLevelGenManager = level.AddComponent<LevelGenManager>();
+            return player;
+        }
+
+        static void Press(string button)
+        {
+            UnityEngine.Input.SetButton(button, true);
+            Engine.RunFrames(1);
+            UnityEngine.Input.SetButton(button, false);
+            Engine.RunFrames(1);
+        }
+
+        [Fact]
+        public void TheArcadeCabinetPlaysTheIntroLoadsLuftensteinsRoomsAndHandsOverToTheLuftMan()
+        {
+            var player = Level();
+            LuftensteinRooms.Cabinet(new Vector3(0f, 1.75f, 1.2f));
+            var at = new Vector3(500f, 0f, 0f);
+            LuftensteinRooms.RegisterLuftensteinLevel(at, 4);
+            Engine.RunFrames(10);
+
+            Press("Interact");
+            Assert.Equal(1, LevelGenManager.TheLevelGenManager.SecretsFoundThisLevel);
+            var nodes = Object.FindObjectOfType<SceneNodeManager>();
+            // Two halls chained between the start and end rooms; the templates and the pool's spare copies are gone.
+            Assert.Equal(new[] { "LuftStart", "LuftHall(Clone)", "LuftHall(Clone)", "LuftEnd" }, nodes.nodes.Select(n => n.name.Split(' ')[0]));
+            Assert.Equal(4, Object.FindObjectsOfType<LevelNode>().Length);
+            Assert.Equal(3 * 8f + 2f, GameObject.Find("LuftExit").transform.position.z, 1);
+            Assert.Equal(at.x, GameObject.Find("LuftExit").transform.position.x, 1);
+            Assert.False(GameObject.Find("LuftMan"));
+
+            Engine.RunFrames(60);
+            Assert.NotNull(GameObject.Find("luftIntro(Clone)"));
+            Assert.False(player.gameObject.activeSelf);
+            Assert.Equal(0f, AudioListener.volume);
+            Engine.RunFrames(12 * 60);
+            Assert.Same(LuftMan.TheLuftMan, GameObject.Find("LuftMan"));
+            Assert.Equal(1f, AudioListener.volume);
+            Assert.Null(GameObject.Find("luftIntro(Clone)"));
+        }
+
+        [Fact]
+        public void ALuftPilotShootsBurstsAtTheLuftManCountsOnTheExitDoorAndDiesToAPointBlankHit()
+        {
+            var player = Level();
+            var at = new Vector3(500f, 0f, 0f);
+            RegisterLuftenstein(at);
+            Engine.RunFrames(2);
+            Enemy_Controller.Freeze();
+            player.DisablePlayerForSecret(null);
+            SceneManager.LoadScene("Luftenstein", LoadSceneMode.Additive);
+            Engine.RunFrames(1);
+            var luftMan = SceneManager.GetSceneByName("Luftenstein").GetRootGameObjects().Single(g => g.name == "LuftMan");
+            luftMan.SetActive(true);
+            EnemyPrefabs.JoinPlayer(player.gameObject);
+            var door = LuftensteinRooms.ExitDoor(at + new Vector3(0f, 1f, -6f));
+            var pilot = LuftensteinRooms.Pilot(at + new Vector3(0f, 0f, 6f));
+            pilot.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+            Engine.RunFrames(5);
+            pilot.gameObject.SetActive(true);
+            Engine.RunFrames(2);
+            Assert.Equal(9, door.GetComponentsInChildren<SpriteRenderer>().Length);
+
+            var man = HealthHandler.getHandler(luftMan);
+            // Facing him, it stands and fires a burst of four shots of 5 each (some may miss) over its shoot frames.
+            Engine.RunFrames(60);
+            Assert.True(man.health < 100f);
+            Assert.Equal(0f, man.health % 5f);
+
+            // Shot from afar he is only hurt; at point blank the LuftMan's shot kills him outright.
+            var hh = pilot.GetComponent<HealthHandler>();
+            hh.sendDamage(luftMan, hh, "LuftMan", 10f);
+            Engine.RunFrames(2);
+            Assert.Equal(20f, hh.health);
+            pilot.transform.position = luftMan.transform.position + new Vector3(0f, 0f, 2f);
+            hh.sendDamage(luftMan, hh, "LuftMan", 10f);
+            Engine.RunFrames(2);
+            var anim = pilot.GetComponentInChildren<SpriteAnimator>();
+            Assert.Same(anim.getAnimationWithName("Die"), anim.getCurrentAnim());
+            Assert.Null(pilot.GetComponent<LuftPilot_Controller>());
+            Assert.NotNull(GameObject.Find("LuftAmmo(Clone)"));
+            Assert.Equal(10, door.GetComponentsInChildren<SpriteRenderer>().Length);
+        }
+
+        [Fact]
+        public void PickingUpTheGameboyWithABatteryRunsTheMineWhoseScoreEarnsMineCraftedAndWhoseSpentBatteryOpensTheSafe()
+        {
+            var player = Level();
+            new GameObject("Achievements").AddComponent<AchievementManager>();
+            GiveDescriptionText(player);
+            BuildSecretSafe(new Vector3(4f, 0.5f, 0f), out _);
+            STRAFESave.GetCachedSave().trappyCompleted = false;
+            // The Gameboy the player's prefab holds as a weapon (asleep until wielded), and the battery in his inventory.
+            var gameboy = BuildGameboy(player.myCamera.transform, 20f);
+            gameboy.gameObject.SetActive(false);
+            gameboy.gameObject.AddComponent<AudioSource>();
+            player.GetComponent<vp_FPWeaponHandler>().Weapons.Add(gameboy.gameObject.AddComponent<vp_FPWeapon>());
+            var inv = player.GetComponent<vp_SimpleInventory>();
+            inv.m_WeaponTypes.Add(new vp_SimpleInventory.InventoryWeaponStatus { Name = "Gameboy" });
+            inv.m_ItemTypes.Add(new vp_SimpleInventory.InventoryItemStatus { Name = "GameboyBattery", CanHave = 9, Have = 1 });
+            int credits = inv.GetItemStatus("Credit").Have;
+            var pickup = Go("GameboyPickup");
+            pickup.transform.position = new Vector3(0f, 0.5f, 1f);
+            var item = pickup.AddComponent<InventoryItem>();
+            item.ItemName = "Gameboy";
+            item.Quantity = 1;
+            item.switchToWeapon = true;
+            item.usingIcarusRail = false;
+            Engine.RunFrames(30);
+
+            Assert.True(pickup == null);
+            Assert.Equal(0, player.myEventHandler.GetItemCount.Send("GameboyBattery"));
+            Assert.Equal("Gameboy", player.myEventHandler.CurrentWeaponName.Get());
+            Engine.RunFrames(6 * 60);
+            Assert.True(gameboy.gameScreen.activeSelf);
+            Assert.False(player.myInput.enabled);
+            for (int i = 0; i < 900 && RenlaDex.TrappyMine.GameController.Instance == null; i++)
+            {
+                UnityEngine.Input.SetButton("TM_Jump", i % 20 == 0);
+                Engine.RunFrames(1);
+            }
+            UnityEngine.Input.SetButton("TM_Jump", false);
+            RenlaDex.TrappyMine.GameController.AddScore(StrafeMan_Controller.TRAPPYMINESCORE);
+            Assert.True(AchievementManager.HasUnlockedAchievement(AchievementManager.AchievementId.MINE_CRAFTED));
+            Assert.True(STRAFESave.GetCachedSave().trappyCompleted);
+
+            // The battery runs out: the player gets his hands back, then the dud drops and the safe opens.
+            Engine.RunFrames(20 * 60);
+            Assert.True(player.myInput.enabled);
+            Assert.NotNull(GameObject.Find("DudGameboy(Clone)"));
+            Assert.Equal(0, player.myEventHandler.GetItemCount.Send("Gameboy"));
+            Engine.RunFrames(12 * 60);
+            Assert.True(inv.GetItemStatus("Credit").Have > credits);
+        }
+
+        [Fact]
+        public void TheStrafegeonGamepadMirrorsTheButtonsOnItsHandsAndClearsNearbyEnemiesWhenTakenUpAgain()
+        {
+            var player = Level();
+            var pad = Go("Gamepad", player.myCamera.transform).AddComponent<GungeonGamepad>();
+            pad.leftHand = Go("LeftHand", pad.transform).AddComponent<Animator>();
+            pad.rightHand = Go("RightHand", pad.transform).AddComponent<Animator>();
+            pad.fakeLeftHand = Go("FakeLeft", pad.transform).transform;
+            pad.fakeRightHand = Go("FakeRight", pad.transform).transform;
+            var near = EnemyPrefabs.Build(typeof(Enemy_Controller), new Vector3(10f, 0f, 0f));
+            var far = EnemyPrefabs.Build(typeof(Enemy_Controller), new Vector3(40f, 0f, 0f));
+            near.SetActive(true);
+            far.SetActive(true);
+            Engine.RunFrames(2);
+
+            UnityEngine.Input.SetButton("Left", true);
+            UnityEngine.Input.SetButton("Shoot", true);
+            UnityEngine.Input.SetButton("Secondary", true);
+            Engine.RunFrames(1);
+            Assert.True(pad.leftHand.GetBool("Left"));
+            Assert.True(pad.rightHand.GetBool("ButtonDown"));
+            Assert.False(pad.rightHand.GetBool("ButtonRight"));
+            Assert.Equal(0.001f, pad.fakeLeftHand.localScale.x, 4);
+            UnityEngine.Input.SetButton("Left", false);
+            Engine.RunFrames(1);
+            Assert.False(pad.leftHand.GetBool("Left"));
+
+            // The first enable only arms it; taking it up again clears the enemies within 30 units.
+            Assert.True(near != null);
+            pad.gameObject.SetActive(false);
+            pad.gameObject.SetActive(true);
+            Engine.RunFrames(1);
+            Assert.True(near == null);
+            Assert.True(far != null);
+        }
+    }
+}
