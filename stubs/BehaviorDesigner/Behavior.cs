@@ -58,7 +58,7 @@ namespace BehaviorDesigner.Runtime
         public void SetVariableValue(string name, object value) { var v = GetVariable(name); if (v != null) v.SetValue(value); }
     }
 
-    public abstract class Behavior : MonoBehaviour
+    public abstract class Behavior : MonoBehaviour, ISerializationCallbackReceiver
     {
         public enum TreeStatus { Inactive, Running, Paused, Completed }
         public delegate void BehaviorHandler(Behavior behavior);
@@ -101,6 +101,67 @@ namespace BehaviorDesigner.Runtime
                 awoken = false;
                 if (wasRunning) EnableBehavior();
             }
+        }
+
+        // Instantiate copies a tree by value, as Behavior Designer's serialization does: the Unity objects its tasks and variables
+        // reference are kept in a list that the copy gets remapped, and the copy builds its own tasks and variables from it.
+        [SerializeField] private List<UnityEngine.Object> unityObjects = new List<UnityEngine.Object>();
+        sealed class Serialized { internal BehaviorSource Source; internal List<UnityEngine.Object> Objects; }
+        Serialized serialized;   // the original's tree, shared with the copy
+
+        public void OnBeforeSerialize()
+        {
+            var objects = new List<UnityEngine.Object>();
+            Walk(mBehaviorSource, objects, new HashSet<object>(ReferenceEqualityComparer.Instance));
+            unityObjects = objects;
+            serialized = new Serialized { Source = mBehaviorSource, Objects = objects };
+        }
+
+        public void OnAfterDeserialize()
+        {
+            if (serialized == null || !ReferenceEquals(serialized.Source, mBehaviorSource)) return;
+            var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
+            for (int i = 0; i < serialized.Objects.Count; i++) map[serialized.Objects[i]] = unityObjects[i];
+            mBehaviorSource = (BehaviorSource)Copy(mBehaviorSource, map);
+            serialized = null;
+            awoken = false;
+        }
+
+        static bool Leaf(object o) { var t = o.GetType(); return t.IsPrimitive || t.IsEnum || o is string || o is Delegate || o is MemberInfo || o is UnityEngine.Object; }
+
+        static IEnumerable<FieldInfo> AllFields(Type t)
+        {
+            for (; t != null && t != typeof(object); t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) yield return f;
+        }
+
+        static void Walk(object o, List<UnityEngine.Object> objects, HashSet<object> seen)
+        {
+            if (o == null) return;
+            if (o is UnityEngine.Object u) { if (!objects.Contains(u)) objects.Add(u); return; }
+            if (Leaf(o) || !seen.Add(o)) return;
+            if (o is Array a) { foreach (var e in a) Walk(e, objects, seen); return; }
+            foreach (var f in AllFields(o.GetType())) if (!f.FieldType.IsPrimitive) Walk(f.GetValue(o), objects, seen);
+        }
+
+        static object Copy(object o, Dictionary<object, object> map)
+        {
+            if (o == null) return null;
+            object done;
+            if (map.TryGetValue(o, out done)) return done;
+            if (Leaf(o)) return o;
+            var t = o.GetType();
+            if (o is Array a)
+            {
+                var na = Array.CreateInstance(t.GetElementType(), a.Length);
+                map[o] = na;
+                for (int i = 0; i < a.Length; i++) na.SetValue(Copy(a.GetValue(i), map), i);
+                return na;
+            }
+            var n = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+            if (!t.IsValueType) map[o] = n;
+            foreach (var f in AllFields(t)) f.SetValue(n, f.FieldType.IsPrimitive ? f.GetValue(o) : Copy(f.GetValue(o), map));
+            return n;
         }
 
         public BehaviorSource GetBehaviorSource() { return mBehaviorSource; }

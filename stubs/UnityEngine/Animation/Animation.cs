@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Animation, AnimationState, AnimationClip, PlayMode, QueueMode (Unity engine, legacy animation): states keep and advance their times, nothing is posed.
+// Stand-in for UnityEngine.Animation, AnimationState, AnimationClip, AnimationEvent, Motion, PlayMode, QueueMode (Unity engine, legacy animation): states keep and advance their times and fire their clips' events, nothing is posed.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -7,13 +7,61 @@ namespace UnityEngine
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
     public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
 
-    public class AnimationClip : Object
+    public class Motion : Object { }
+
+    public class AnimationClip : Motion
     {
+        List<AnimationEvent> m_Events = new List<AnimationEvent>();
         public float length { get; set; } = 1f;
         public float frameRate { get; set; } = 60f;
         public bool legacy { get; set; } = true;
         public WrapMode wrapMode { get; set; }
+        public bool isLooping { get { return wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong; } }
         public void SampleAnimation(GameObject go, float time) { }
+        public AnimationEvent[] events
+        {
+            get { return m_Events.ToArray(); }
+            set { m_Events = new List<AnimationEvent>(value ?? new AnimationEvent[0]); m_Events.Sort((a, b) => a.time.CompareTo(b.time)); }
+        }
+        public void AddEvent(AnimationEvent evt) { var e = new List<AnimationEvent>(m_Events) { evt }; events = e.ToArray(); }
+
+        // Sends the events whose time the playing clip passes from one time (in seconds, included) to the next; a looping clip's every pass.
+        internal void FireEvents(GameObject go, float from, float to)
+        {
+            if (m_Events.Count == 0 || to <= from || go == null) return;
+            float len = length > 0f ? length : 1f;
+            int k0 = isLooping ? Mathf.FloorToInt(from / len) : 0, k1 = isLooping ? Mathf.FloorToInt(to / len) : 0;
+            for (int k = k0; k <= k1; k++)
+                foreach (var e in m_Events.ToArray()) { float x = k * len + e.time; if (x >= from && x < to) e.Send(go); }
+        }
+    }
+
+    public sealed class AnimationEvent
+    {
+        public string functionName { get; set; } = "";
+        public float time { get; set; }
+        public float floatParameter { get; set; }
+        public int intParameter { get; set; }
+        public string stringParameter { get; set; } = "";
+        public Object objectReferenceParameter { get; set; }
+        public SendMessageOptions messageOptions { get; set; } = SendMessageOptions.RequireReceiver;
+
+        // Calls the function on the object's scripts, with the parameter its one argument's type takes.
+        internal void Send(GameObject go)
+        {
+            foreach (var c in go.GetComponents<MonoBehaviour>())
+            {
+                var m = Engine.FindMethod(c.GetType(), functionName, 1);
+                if (m == null) continue;
+                var p = m.GetParameters();
+                var t = p.Length == 1 ? p[0].ParameterType : null;
+                object arg = t == typeof(float) ? floatParameter : t == typeof(int) ? intParameter : t == typeof(string) ? stringParameter
+                    : t == typeof(AnimationEvent) ? this : (object)objectReferenceParameter;
+                go.SendMessage(functionName, arg, SendMessageOptions.DontRequireReceiver);
+                return;
+            }
+            if (messageOptions == SendMessageOptions.RequireReceiver) Debug.LogError("AnimationEvent '" + functionName + "' on object '" + go.name + "' has no receiver!");
+        }
     }
 
     public class AnimationState
@@ -126,7 +174,9 @@ namespace UnityEngine
             foreach (var s in states)
             {
                 if (!s.enabled) continue;
+                float from = s.time;
                 s.time += Time.deltaTime * s.speed;
+                if (s.clip != null) s.clip.FireEvents(gameObject, from, s.time);
                 var mode = s.wrapMode == WrapMode.Default ? wrapMode : s.wrapMode;
                 if (s.time >= s.length && mode != WrapMode.Loop && mode != WrapMode.PingPong && mode != WrapMode.ClampForever) Stop(s);
                 any |= s.enabled;

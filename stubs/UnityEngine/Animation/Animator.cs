@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine.Animator, AnimatorStateInfo, AnimatorClipInfo, StateMachineBehaviour and IK enums (Unity engine): parameters and states kept, nothing animated.
+// Stand-in for UnityEngine.Animator, AnimatorStateInfo, AnimatorClipInfo, StateMachineBehaviour and IK enums (Unity engine): parameters and states kept; a controller's states run: transitions on their conditions and exit times, the playing clip's events sent; nothing posed.
 using System.Collections.Generic;
+using UnityEditor.Animations;
 
 namespace UnityEngine
 {
@@ -63,8 +64,16 @@ namespace UnityEngine
             }
         }
         string m_State = "";
-        float m_Time;
+        float m_Time;   // normalized time of the playing state
         AnimationClip m_StateClip;
+        AnimatorState m_Current;   // the controller's playing state of the base layer
+
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+        AnimatorStateMachine StateMachine()
+        {
+            var c = runtimeAnimatorController as AnimatorController;
+            return c != null && c.layers.Length > 0 ? c.layers[0].stateMachine : null;
+        }
 
         public float speed { get; set; } = 1f;
         public Vector3 lookAtPosition { get; private set; }
@@ -114,7 +123,41 @@ namespace UnityEngine
         void EnterState(string name, float t)
         {
             if (name.StartsWith("Base Layer.")) name = name.Substring(11);
-            m_State = name; m_Time = t; m_StateClip = null;
+            m_State = name; m_Time = t; m_StateClip = null; m_Current = null;
+            var sm = StateMachine();
+            if (sm != null) foreach (var c in sm.states) if (c.state.name == name) m_Current = c.state;
+            if (m_Current != null) m_StateClip = m_Current.motion as AnimationClip;
+        }
+
+        bool Holds(AnimatorStateTransition t)
+        {
+            if (t.hasExitTime && m_Time < t.exitTime) return false;
+            if (!t.hasExitTime && t.conditions.Length == 0) return false;
+            foreach (var c in t.conditions)
+            {
+                int id = StringToHash(c.parameter);
+                bool ok = c.mode == AnimatorConditionMode.If ? GetBool(id) : c.mode == AnimatorConditionMode.IfNot ? !GetBool(id)
+                    : c.mode == AnimatorConditionMode.Greater ? GetFloat(id) > c.threshold : c.mode == AnimatorConditionMode.Less ? GetFloat(id) < c.threshold
+                    : c.mode == AnimatorConditionMode.Equals ? GetInteger(id) == (int)c.threshold : GetInteger(id) != (int)c.threshold;
+                if (!ok) return false;
+            }
+            return true;
+        }
+
+        // Any-state transitions first, then the playing state's; a taken transition uses up its triggers.
+        void Transit(AnimatorStateMachine sm)
+        {
+            var list = new List<AnimatorStateTransition>(sm.anyStateTransitions);
+            list.AddRange(m_Current.transitions);
+            foreach (var t in list)
+            {
+                if (t.destinationState == null || !Holds(t)) continue;
+                var ctrl = (AnimatorController)runtimeAnimatorController;
+                foreach (var c in t.conditions)
+                    foreach (var p in ctrl.parameters) if (p.name == c.parameter && p.type == AnimatorControllerParameterType.Trigger) ResetTrigger(p.nameHash);
+                EnterState(t.destinationState.name, 0f);
+                return;
+            }
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
@@ -149,7 +192,17 @@ namespace UnityEngine
         {
         }
 
-        void Update() { m_Time += Time.deltaTime * speed; }
+        void Update()
+        {
+            var sm = StateMachine();
+            if (sm != null && m_Current == null && sm.defaultState != null) EnterState(sm.defaultState.name, 0f);
+            float len = m_StateClip != null && m_Current != null && m_StateClip.length > 0f ? m_StateClip.length : 1f;
+            float from = m_Time;
+            m_Time += Time.deltaTime * speed * (m_Current != null ? m_Current.speed : 1f) / len;
+            if (m_Current == null) return;
+            if (m_StateClip != null) m_StateClip.FireEvents(gameObject, from * len, m_Time * len);
+            if (m_Current != null && this != null) Transit(sm);
+        }
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject

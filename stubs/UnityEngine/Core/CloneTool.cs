@@ -20,8 +20,11 @@ namespace UnityEngine
             var map = new Dictionary<Object, Object>();
             var copy = CopyHierarchy(srcGo, map);
             copy.name = srcGo.name + "(Clone)";
+            // Unity serializes the original and deserializes the copy, calling the components' serialization callbacks.
+            foreach (var key in map.Keys.ToArray()) if (key is ISerializationCallbackReceiver r) r.OnBeforeSerialize();
             foreach (var pair in map.ToArray())
                 if (pair.Key is Component c && !(c is Transform)) CopyFields(c, (Component)pair.Value, map);
+            foreach (var value in map.Values.ToArray()) if (value is ISerializationCallbackReceiver r) r.OnAfterDeserialize();
 
             var t = copy.transform;
             if (parent != null) t.SetParentSilently(parent);

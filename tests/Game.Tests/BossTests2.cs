@@ -1,0 +1,45 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class BossTests2 : SceneTest
+    {
+        // The boss's animator plays the fight: the intro clip's event raises the shield and starts the stage cycle; in the slow
+        // chutes stage the tube animation's event opens chutes that slide enemies down to the floor; in the wave stage the
+        // turret animation's event raises one turret, whose rocket flies out straight, then turns on the player and blows up on him.
+        [Fact]
+        public void BossAnimationEventsSlideEnemiesDownTheChutesThenRaiseATurretWhoseRocketHomesOnThePlayer()
+        {
+            var player = EnemyTests.Player();
+            var boss = BossFight.Build();
+            var hp = HealthHandler.getHandler(player);
+            Engine.RunFrames(120);
+            Assert.True(boss.DamageBlocker.activeSelf);
+
+            Enemy_Controller Rider() => Object.FindObjectsOfType<Enemy_Controller>().FirstOrDefault();
+            while (Rider() == null && Time.time < 52f) Engine.RunFrames(1);
+            var enemy = Rider();
+            var chute = boss.Slides.Single(s => s.IsOpen);
+            var end = chute.GetComponent<PlaygroundSplines.PlaygroundSpline>().GetPoint(1f);
+            Assert.True(enemy.transform.position.y > 6f);                     // at the chute's mouth
+            float slide = Time.time;
+            while (enemy.transform.position.y > 0.05f && Time.time < slide + 5f) Engine.RunFrames(1);
+            Assert.True(Vector3.Distance(enemy.transform.position, end) < 3.2f);   // slid down to the floor at the chute's end
+            enemy.myHealth.sendDamage(player, enemy.myHealth, "Bullet", 1000f);   // shot, so only the rocket hurts the player below
+
+            BossHomingRocket Rocket() => Object.FindObjectsOfType<BossHomingRocket>().FirstOrDefault();
+            while (Rocket() == null && Time.time < 60f) Engine.RunFrames(1);
+            Assert.Single(boss.Turrets, t => t.activePhase);                  // waves: one turret up
+            var rocket = Rocket();
+            Vector3 start = rocket.transform.position, last = start;
+            Assert.True(Vector3.Angle(rocket.transform.forward, player.transform.position - start) > 20f);   // not launched at him
+            float before = hp.health;
+            while (rocket != null && Time.time < 64f) { last = rocket.transform.position; Engine.RunFrames(1); }
+            Assert.True(rocket == null);
+            Assert.True(Vector3.Distance(last, player.transform.position) < 3f);   // turned on him and blew up on him
+            Assert.True(hp.health < before);
+        }
+    }
+}
