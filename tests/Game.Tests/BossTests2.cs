@@ -41,5 +41,38 @@ namespace Game.Tests
             Assert.True(Vector3.Distance(last, player.transform.position) < 3f);   // turned on him and blew up on him
             Assert.True(hp.health < before);
         }
+    
+        // The boss level: the boss generator loads the start and end rooms; the end room's scene holds the boss, who wakes
+        // with the level and raises his shield as his intro plays.
+        [Fact]
+        public void BossLevelGeneratesAndTheBossInItsEndRoomWakes()
+        {
+            BossController boss = null;
+            LevelRooms.Furnishings["End"] = room => boss = BossFight.Build();
+            EnemyTests.Player();
+            var manager = LevelRooms.BuildGenerator("1234", 12, geoType: typeof(BossGenerator));
+            Engine.RunFrames(1);
+            manager.GenerateLevel();
+            LevelHost.RunSteps(manager);
+            Assert.Same(boss, Object.FindObjectOfType<BossController>());
+            Engine.RunFrames(120);
+            Assert.True(boss.DamageBlocker.activeSelf);
+        }
+
+        // No code of the game names AltEnemy_Controller, so only a scene holds it: placed there, it paths to the player on its
+        // own, and when its health is gone it drops its scrap and dies.
+        [Fact]
+        public void AltEnemyInASceneWalksToThePlayerAndDropsScrapWhenKilled()
+        {
+            var player = EnemyTests.Player();
+            var alt = AltEnemyPrefab.Build(new Vector3(0, 3, -5), 2);
+            Engine.RunFrames(120);
+            Assert.True(alt.transform.position.z > 5f);
+            var hh = HealthHandler.getHandler(alt.gameObject);
+            hh.sendDamage(player, hh, "Bullet", 1000f);
+            Engine.RunFrames(2);
+            Assert.Equal(2, Object.FindObjectsOfType<Rigidbody>().Count(r => r.name.StartsWith("scrapfab")));
+            Assert.False(alt.enabled);
+        }
     }
 }
