@@ -11,8 +11,8 @@ namespace UnityEngine.SceneManagement
     {
         internal int m_Handle;
         internal static readonly Scene DontDestroy = new Scene { m_Handle = -2 };
-        public string name { get { return m_Handle == -2 ? "DontDestroyOnLoad" : SceneManager.NameOf(m_Handle - 1); } }
-        public int buildIndex { get { return m_Handle - 1; } }
+        public string name { get { return m_Handle == -2 ? "DontDestroyOnLoad" : SceneManager.NameOf(buildIndex); } }
+        public int buildIndex { get { int i; return SceneManager.s_Copies.TryGetValue(m_Handle, out i) ? i : m_Handle - 1; } }
         public string path { get { return "Assets/" + name + ".unity"; } }
         public bool isLoaded { get { return SceneManager.s_Loaded.Contains(m_Handle); } }
         public bool IsValid() { return m_Handle != 0; }
@@ -34,6 +34,9 @@ namespace UnityEngine.SceneManagement
         public static readonly List<string> BuildScenes = new List<string>();
         public static readonly Dictionary<string, Action> SceneBuilders = new Dictionary<string, Action>();
         internal static readonly List<int> s_Loaded = new List<int>();
+        // A scene loaded additively while a copy of it is loaded is a scene of its own (as in Unity): its handle -> build index.
+        internal static readonly Dictionary<int, int> s_Copies = new Dictionary<int, int>();
+        static int s_NextCopy = 1 << 20;
         static int s_Active;
         static readonly List<KeyValuePair<Scene, LoadSceneMode>> s_Pending = new List<KeyValuePair<Scene, LoadSceneMode>>();
         static readonly List<AsyncOperation> s_PendingOps = new List<AsyncOperation>();
@@ -67,9 +70,9 @@ namespace UnityEngine.SceneManagement
         public static Scene GetSceneByName(string name)
         {
             int i = BuildScenes.IndexOf(name);
-            return i >= 0 && s_Loaded.Contains(i + 1) ? ByIndex(i) : default(Scene);
+            return i >= 0 ? GetSceneByBuildIndex(i) : default(Scene);
         }
-        public static Scene GetSceneByBuildIndex(int index) { return s_Loaded.Contains(index + 1) ? ByIndex(index) : default(Scene); }
+        public static Scene GetSceneByBuildIndex(int index) { return new Scene { m_Handle = s_Loaded.FirstOrDefault(h => new Scene { m_Handle = h }.buildIndex == index) }; }
         public static void MoveGameObjectToScene(GameObject go, Scene scene) { go.transform.root.gameObject.m_Scene = scene; }
 
         // Unity loads a scene at the end of the frame; outside the frame loop it is done at once.
@@ -80,16 +83,17 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation LoadSceneAsync(int index, LoadSceneMode mode = LoadSceneMode.Single) { LoadScene(index, mode); return PendingOp(); }
         public static AsyncOperation LoadSceneAsync(string name, LoadSceneMode mode = LoadSceneMode.Single) { LoadScene(name, mode); return PendingOp(); }
         static AsyncOperation PendingOp() { var op = new AsyncOperation(); s_PendingOps.Add(op); return op; }
-        public static bool UnloadScene(int index) { return Unload(ByIndex(index)); }
-        public static bool UnloadScene(string name) { return Unload(ByName(name)); }
+        public static bool UnloadScene(int index) { return Unload(GetSceneByBuildIndex(index)); }
+        public static bool UnloadScene(string name) { return Unload(GetSceneByName(name)); }
         public static bool UnloadScene(Scene scene) { return Unload(scene); }
         public static AsyncOperation UnloadSceneAsync(Scene scene) { Unload(scene); var op = new AsyncOperation(); op.Complete(); return op; }
-        public static AsyncOperation UnloadSceneAsync(string name) { return UnloadSceneAsync(ByName(name)); }
-        public static AsyncOperation UnloadSceneAsync(int index) { return UnloadSceneAsync(ByIndex(index)); }
+        public static AsyncOperation UnloadSceneAsync(string name) { return UnloadSceneAsync(GetSceneByName(name)); }
+        public static AsyncOperation UnloadSceneAsync(int index) { return UnloadSceneAsync(GetSceneByBuildIndex(index)); }
 
         static bool Unload(Scene scene)
         {
             if (!s_Loaded.Remove(scene.m_Handle)) return false;
+            s_Copies.Remove(scene.m_Handle);
             foreach (var g in scene.GetRootGameObjects()) Engine.DestroyNow(g);
             if (s_Active == scene.m_Handle) s_Active = s_Loaded.Count > 0 ? s_Loaded[0] : 0;
             sceneUnloaded?.Invoke(scene);
@@ -110,7 +114,8 @@ namespace UnityEngine.SceneManagement
                     foreach (var h in s_Loaded.ToArray()) Unload(new Scene { m_Handle = h });
                     Time.LevelLoaded();
                 }
-                if (!s_Loaded.Contains(scene.m_Handle)) s_Loaded.Add(scene.m_Handle);
+                if (s_Loaded.Contains(scene.m_Handle)) { s_Copies[s_NextCopy] = scene.buildIndex; scene = new Scene { m_Handle = s_NextCopy++ }; }
+                s_Loaded.Add(scene.m_Handle);
                 s_Active = scene.m_Handle;
                 if (SceneBuilders.TryGetValue(scene.name, out var build)) build();
                 else Debug.Log("Loaded scene '" + scene.name + "' (the host holds nothing for it)");
@@ -122,7 +127,7 @@ namespace UnityEngine.SceneManagement
 
         internal static void Reset()
         {
-            s_Loaded.Clear(); s_Pending.Clear(); s_PendingOps.Clear(); s_Active = 0;
+            s_Loaded.Clear(); s_Copies.Clear(); s_Pending.Clear(); s_PendingOps.Clear(); s_Active = 0;
             BuildScenes.Clear(); SceneBuilders.Clear();
             sceneLoaded = null; sceneUnloaded = null; activeSceneChanged = null;
         }
