@@ -86,6 +86,7 @@ public static class DosScreen
         dos.StrafeZoneController.baseMenu = dos;
         var murder = Filled(Menu<MurderZoneMenuController>(screen, "MurderZone"));
         murder.baseMenu = dos;
+        MurderArena.Menu(murder);
         Set(dos, "MurderZoneController", murder);
 
         var image = Filled(Menu<DOSImageController>(screen, "Image"));
