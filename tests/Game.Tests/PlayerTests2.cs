@@ -1,0 +1,38 @@
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class PlayerTests2 : SceneTest
+    {
+        static void Shoot(int frames, string button = "Shoot")
+        {
+            UnityEngine.Input.SetButton(button, true);
+            Engine.RunFrames(frames);
+            UnityEngine.Input.SetButton(button, false);
+        }
+
+        [Fact]
+        public void AfterTheClubBreaksTheChosenPrimaryIsWieldedAndFires()
+        {
+            var player = WeaponTests.Player();
+            var events = player.GetComponent<vp_FPPlayerEventHandler>();
+            PlayerRig.AddSwingingGun(player, "StrafeGenericShotgunNoAmmo");
+            var target = WeaponTests.Target(new Vector3(0f, 1.75f, 2.5f));
+            PlayerRig.Arm(player, "StrafeShotgun");
+            // the primary is chosen after the player's Start, which clears it (chosen before, the club falls back to no weapon)
+            player.GetComponent<StrafeMan_Controller>().PrimaryWeapon = StrafeMan_Controller.primaryGun.Shotgun;
+            PlayerRig.Arm(player, "StrafeGenericShotgunNoAmmo");
+
+            Shoot(2);
+            Engine.RunFrames(60);
+            Assert.Equal(25f, target.health);
+            Assert.Equal("StrafeShotgun", events.CurrentWeaponName.Get());
+            Assert.True(events.CurrentWeaponWielded.Get());
+            Shoot(2);
+            Engine.RunFrames(20);
+            Assert.Equal(7, events.CurrentWeaponAmmoCount.Get());
+            Assert.True(target.health < 25f, "health " + target.health);
+        }
+    }
+}
