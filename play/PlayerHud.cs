@@ -56,7 +56,48 @@ public static class PlayerHud
             icons.statsScreen.SelectionBoxes[size].transform.SetParent(stats.transform, false);
         }
         hud.SetActive(true);
+        GunKeys();
         return anim;
+    }
+
+    // The weapon-key strip, a canvas of its own beside the player: a fading group of six rows (keys 1-6), one icon a weapon
+    // that has one, in the order of STRAFE_InventoryOrder.KeyToWeaponName(key, true).
+    static readonly string[][] KeyIcons =
+    {
+        new[] { "MeleeFists", "MeleeWrench", "StrafeShotgun", "StrafeMachineGun", "StrafeRailgun" },
+        new[] { "StrafeGenericShotgun", "StrafeGenericMachinegun", "StrafeGenericRailgun" },
+        new[] { "StrafeGrenadeLauncher", "StrafeNailgun", "StrafeGenericSpinfusor" },
+        new[] { "StrafePistol", "StrafePlasmaGun", "StrafeBazooka" },
+        new[] { "StrafeScifiShotgun", "StrafeHomingMachineGun", "StrafeHomingShotgun" },
+        new[] { "StrafeForceBlaster", "StrafeGrowGun" },
+    };
+
+    static GunKeysUI GunKeys()
+    {
+        var root = new GameObject("GunKeysUI");
+        root.AddComponent<RectTransform>();
+        root.AddComponent<Canvas>();
+        var group = new GameObject("Rows");
+        group.transform.SetParent(root.transform, false);
+        group.AddComponent<RectTransform>();
+        group.AddComponent<CanvasGroup>();
+        foreach (var names in KeyIcons)
+        {
+            var row = new GameObject("Row");
+            row.transform.SetParent(group.transform, false);
+            row.AddComponent<RectTransform>();
+            foreach (var n in names)
+            {
+                var icon = new GameObject(n);
+                icon.transform.SetParent(row.transform, false);
+                icon.AddComponent<RectTransform>();
+                icon.AddComponent<Image>();
+                var ui = icon.AddComponent<WeaponUI>();
+                ui.inactive = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+                ui.active = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+            }
+        }
+        return root.AddComponent<GunKeysUI>();
     }
 
     // A row of digits: the first digit is a quad child the counter copies.

@@ -33,6 +33,11 @@ namespace Game.Tests
             Engine.RunFrames(20);
             Assert.Equal(7, events.CurrentWeaponAmmoCount.Get());
             Assert.True(target.health < 25f, "health " + target.health);
+            // the weapon-key strip marks the primary as held and selected, the spent club as gone
+            var keys = Object.FindObjectOfType<GunKeysUI>();
+            var icon = keys.WeaponIcons["StrafeShotgun"];
+            Assert.Same(icon.GetComponent<WeaponUI>().active, icon.GetComponent<UnityEngine.UI.Image>().sprite);
+            Assert.Equal(0.2f, keys.WeaponIcons["StrafeGenericShotgun"].GetComponent<UnityEngine.UI.Image>().color.a);
         }
     }
 }
