@@ -39,5 +39,31 @@ namespace Game.Tests
             Assert.Same(icon.GetComponent<WeaponUI>().active, icon.GetComponent<UnityEngine.UI.Image>().sprite);
             Assert.Equal(0.2f, keys.WeaponIcons["StrafeGenericShotgun"].GetComponent<UnityEngine.UI.Image>().color.a);
         }
+
+        [Fact]
+        public void CrouchingHalvesThePlayerAndALowCeilingKeepsHimDownUntilHeWalksOut()
+        {
+            var player = WeaponTests.Player();
+            var cc = player.GetComponent<CharacterController>();
+            var ceiling = new GameObject("Ceiling");
+            ceiling.AddComponent<BoxCollider>().size = new Vector3(4f, 0.5f, 4f);
+            ceiling.transform.position = new Vector3(0f, 1.35f, 4f);   // its underside 1.1 up, from z 2 to 6
+            Engine.RunFrames(30);
+            UnityEngine.Input.SetButton("Crouch", true);
+            Engine.RunFrames(2);
+            Assert.Equal(0.9f, cc.height);
+            UnityEngine.Input.SetAxis("Vertical", 1f);
+            while (player.transform.position.z < 4f) Engine.RunFrames(1);
+            UnityEngine.Input.SetAxis("Vertical", 0f);
+            UnityEngine.Input.SetButton("Crouch", false);
+            Engine.RunFrames(10);
+            Assert.Equal(0.9f, cc.height);
+            UnityEngine.Input.SetAxis("Vertical", 1f);
+            while (player.transform.position.z < 7f) Engine.RunFrames(1);
+            UnityEngine.Input.SetAxis("Vertical", 0f);
+            Engine.RunFrames(2);
+            Assert.Equal(1.8f, cc.height);
+            Assert.Equal(0f, player.transform.position.y, 1);
+        }
     }
 }
