@@ -10,7 +10,7 @@ public static class PlayerHud
         var had = player.GetComponentInChildren<HudAnimator>(true);
         if (had != null) return had;
         var controller = player.GetComponent<StrafeMan_Controller>();
-        StrafeMan_Controller.consumableController = player.AddComponent<ConsumablesController>();
+        StrafeMan_Controller.consumableController = player.GetComponent<ConsumablesController>() ?? player.AddComponent<ConsumablesController>();   // one, the rig's
         StrafeMan_Controller.itemPool = player.AddComponent<ItemsPool>();
         StrafeMan_Controller.itemPool.storeItems = new ItemsPool.StoreItems[0];
         var hud = controller.HudGameObject;

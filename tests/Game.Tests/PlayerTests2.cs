@@ -65,5 +65,85 @@ namespace Game.Tests
             Assert.Equal(1.8f, cc.height);
             Assert.Equal(0f, player.transform.position.y, 1);
         }
+
+        // the player in a level (whose generator, kept idle, the items read)
+        static GameObject PlayerInLevel()
+        {
+            var level = new GameObject("LevelGen");
+            level.SetActive(false);
+            LevelGenManager.TheLevelGenManager = level.AddComponent<LevelGenManager>();
+            return WeaponTests.Player();
+        }
+
+        static void Press(string button, int frames = 30)
+        {
+            UnityEngine.Input.SetButton(button, true);
+            Engine.RunFrames(1);
+            UnityEngine.Input.SetButton(button, false);
+            Engine.RunFrames(frames);
+        }
+
+        static InventoryItem Item(string name, Vector3 at, bool consumable = false)
+        {
+            var go = new GameObject(name);
+            go.transform.position = at;
+            var item = go.AddComponent<InventoryItem>();
+            item.ItemName = name; item.Quantity = 1; item.consumable = consumable; item.allowDescription = false; item.usingIcarusRail = false;
+            item.Description = name;
+            return item;
+        }
+
+        [Fact]
+        public void ConsumablesCycleWithTheItemKeysAndASqueezedBloodBagHealsThenGivesBackTheGun()
+        {
+            var player = PlayerInLevel();
+            var icons = PlayerRig.AddConsumables(player);
+            var events = player.GetComponent<vp_FPPlayerEventHandler>();
+            var consumables = player.GetComponent<ConsumablesController>();
+            PlayerRig.Arm(player, "StrafeShotgun");
+            Item("StrafeBloodbag", player.transform.position);
+            Engine.RunFrames(2);
+            Item("StrafeTripBomb", player.transform.position);
+            Engine.RunFrames(2);
+            Assert.Equal(new[] { "StrafeBloodbag", "StrafeTripBomb" }, icons.actives.ConvertAll(a => a.name));
+
+            Press("NextItem");
+            Assert.Equal("StrafeBloodbag", events.CurrentWeaponName.Get());
+            Assert.Equal("StrafeShotgun", consumables.prevWeaponName);
+            Assert.Equal("StrafeBloodbagOn", icons.actives[0].GetComponent<MeshRenderer>().material.name);
+            Press("NextItem");
+            Assert.Equal("StrafeTripBomb", events.CurrentWeaponName.Get());
+            Assert.Equal("StrafeBloodbag", icons.actives[0].GetComponent<MeshRenderer>().material.name);
+            Press("NextItem");
+            Assert.Equal("StrafeBloodbag", events.CurrentWeaponName.Get());
+
+            var health = player.GetComponent<HealthHandler>();
+            health.health = 40f;
+            Press("Shoot", 180);
+            Assert.Equal(90f, health.health);
+            Assert.Equal("StrafeShotgun", events.CurrentWeaponName.Get());
+            Assert.Equal(0, events.GetItemCount.Send("StrafeBloodbag"));     // its last charge spent, the bag leaves the row
+            Assert.Equal(new[] { "StrafeTripBomb" }, icons.actives.ConvertAll(a => a.name));
+        }
+
+        [Fact]
+        public void APickedUpItemShowsItsHudIconWhichLightsWhileTheItemIsInUse()
+        {
+            var player = PlayerInLevel();
+            PlayerRig.AddItemIcon(player, "DoubleJumpBoots", ItemIconController.useCase.DoubleJump);
+            Engine.RunFrames(30);
+            var icons = Object.FindObjectOfType<ItemIconController>();
+            Assert.Empty(icons.actives);
+            Item("DoubleJumpBoots", player.transform.position);
+            Engine.RunFrames(2);
+            var icon = Assert.Single(icons.actives);
+            Assert.Equal("DoubleJumpBoots", icon.GetComponent<MeshRenderer>().sharedMaterial.name);
+            Assert.Contains(icons.statsScreen.items, i => i.inventoryString == "DoubleJumpBoots");
+            Assert.Equal(0.3f, icon.GetComponent<MeshRenderer>().material.color.a, 2);
+
+            Press("Jump", 10);
+            Press("Jump", 1);                 // the boots' second jump, in the air
+            Assert.Equal(1f, icon.GetComponent<MeshRenderer>().material.color.a, 2);
+        }
     }
 }
