@@ -145,5 +145,29 @@ namespace Game.Tests
             Press("Jump", 1);                 // the boots' second jump, in the air
             Assert.Equal(1f, icon.GetComponent<MeshRenderer>().material.color.a, 2);
         }
+
+        [Fact]
+        public void AClusterBombSplitsOnTheSecondPressIntoBombletsThatBurstOnWhatTheyStrike()
+        {
+            var player = WeaponTests.Player();
+            var events = player.GetComponent<vp_FPPlayerEventHandler>();
+            PlayerRig.AddClusterBombs(player, "StrafeMachineGun");
+            var wall = WeaponTests.Target(new Vector3(0f, 1.5f, 6f));
+            PlayerRig.Arm(player, "StrafeMachineGun");
+
+            Press("Secondary", 10);
+            var bomb = Object.FindObjectOfType<ClusterBomb>();
+            Assert.True(bomb.root && bomb.transform.position.z > 1f);
+            Assert.Equal(12, events.CurrentWeaponAmmoCount.Get());    // 60 % of the clip of 30
+            Press("Secondary", 1);                                     // splits, and fires nothing new
+            var bomblets = Object.FindObjectsOfType<ClusterBomb>();
+            Assert.Equal(2, bomblets.Length);
+            Assert.All(bomblets, b => Assert.False(b.root));
+            Assert.Equal(12, events.CurrentWeaponAmmoCount.Get());
+            Engine.RunFrames(60);
+            Assert.Empty(Object.FindObjectsOfType<ClusterBomb>());
+            Assert.True(wall.health < 100f, "wall " + wall.health);
+            Assert.Equal("Cluster Bomb", wall.lastDamage);
+        }
     }
 }
