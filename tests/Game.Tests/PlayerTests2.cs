@@ -169,5 +169,39 @@ namespace Game.Tests
             Assert.True(wall.health < 100f, "wall " + wall.health);
             Assert.Equal("Cluster Bomb", wall.lastDamage);
         }
+
+        [Fact]
+        public void DyingInTheSpeedZoneRespawnsThePlayerAtItsStartWhole()
+        {
+            NextRun.Start();
+            FirstScene.Register();
+            ModeScenes.Register();
+            UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+            UnityEngine.SceneManagement.SceneManager.ProcessPendingLoads();
+            Engine.RunFrames(400);
+            StartTests.Press(KeyCode.RightArrow);
+            StartTests.Press("Submit", 200);
+            var dos = DOSScreenMenuController.Self;
+            dos.SpeedZoneController.gameObject.SetActive(true);
+            dos.SpeedZoneController.EnterSpeedzone();
+            Engine.RunFrames(600);
+            var zone = ModeScenes.SpeedzoneRoom(new Vector3(0f, 0f, 300f));
+            ModeScenes.SpawnedEnemy(new Vector3(0f, 1f, 20f));
+            zone.gameObject.SetActive(true);
+            Engine.RunFrames(5);
+            ModeScenes.Upgradable(PlayerRig.Arm(StrafeMan_Controller.playerGameObject, "StrafeShotgun"), 6);
+            Engine.RunFrames(30);
+            StrafeMan_Controller.playerComponent.SetPosition(zone.TriggerTeleporter.transform.position);
+            Engine.RunFrames(10);
+            var man = StrafeMan_Controller.playerComponent;
+            var health = man.GetComponent<HealthHandler>();
+            health.sendDamage(man.gameObject, health, "Fire", 1000f);
+            for (int i = 0; i < 900 && health.health <= 0f; i++) Engine.RunFrames(1);   // dead: the stats screen and its blood wipe
+
+            Assert.Equal(100f, health.health);
+            Assert.Equal(100f, man.myEventHandler.Shield.Get());
+            Assert.False(zone.InGame);                                        // the run is over, its zone ready for the next
+            Assert.Equal(zone.StartingPositionPlaceholder.transform.position, man.transform.position);
+        }
     }
 }
