@@ -26,4 +26,30 @@ public static partial class PlayerRig
         Fill(launcher);
         return launcher;
     }
+
+    // The black-hole gun: a probe flown from the muzzle that sticks where it strikes; a right click opens the black hole
+    // there, which pulls what is in reach and, opened on a wall, crushes the enemies inside it when it closes.
+    public static BlackHoleLauncher AddBlackHoles(GameObject player, string gun)
+    {
+        var launcher = Camera(player).transform.Find(gun).gameObject.AddComponent<BlackHoleLauncher>();
+        var hole = Placeholder("BlackHole", 0);
+        var sphere = hole.AddComponent<SphereCollider>();
+        sphere.radius = 4f; sphere.isTrigger = true;
+        var bh = hole.AddComponent<BlackHole>();
+        bh.LifeTime = 1f; bh.MaxPullPlayer = 5f; bh.MaxPullEnemy = 5f; bh.MaxPullGeneric = 10f;
+        Fill(bh);
+        var probe = Placeholder("BlackHoleProbe", 0);
+        probe.AddComponent<SphereCollider>().radius = 0.1f;
+        probe.AddComponent<Rigidbody>().useGravity = false;
+        probe.AddComponent<HealthHandler>().health = 10f;
+        var p = probe.AddComponent<BlackHoleProbe>();
+        p.Speed = 30f; p.InsideGO = hole;
+        p.On = Child(probe, "On", Vector3.zero);
+        p.Off = Child(probe, "Off", Vector3.zero);
+        Fill(p);
+        launcher.ProjectilePrefab = probe;
+        launcher.ProjectileFiringRate = 0.5f;
+        Fill(launcher);
+        return launcher;
+    }
 }

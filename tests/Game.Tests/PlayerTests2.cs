@@ -203,5 +203,32 @@ namespace Game.Tests
             Assert.False(zone.InGame);                                        // the run is over, its zone ready for the next
             Assert.Equal(zone.StartingPositionPlaceholder.transform.position, man.transform.position);
         }
+
+        [Fact]
+        public void TheBlackHoleProbeSticksToAWallAndTheHoleOpenedThereCrushesTheEnemiesInReach()
+        {
+            var player = WeaponTests.Player();
+            PlayerRig.AddBlackHoles(player, "StrafeMachineGun");
+            EnemyPrefabs.JoinPlayer(player);
+            var wall = WeaponTests.Target(new Vector3(0f, 1.75f, 10f));
+            var enemy = EnemyPrefabs.Build(typeof(Enemy_Controller), new Vector3(2f, 0f, 8f));
+            enemy.SetActive(true);
+            PlayerRig.Arm(player, "StrafeMachineGun");
+
+            Press("Secondary", 30);
+            var probe = Object.FindObjectOfType<BlackHoleProbe>();
+            Assert.Equal(wall.transform, probe.transform.parent);
+            Press("Secondary", 10);                                   // one probe at a time
+            Assert.Single(Object.FindObjectsOfType<BlackHoleProbe>());
+            UnityEngine.Input.SetMouseButton(1, true);
+            Engine.RunFrames(1);
+            UnityEngine.Input.SetMouseButton(1, false);
+            Assert.NotNull(Object.FindObjectOfType<BlackHole>());
+            Engine.RunFrames(90);
+            Assert.Null(Object.FindObjectOfType<BlackHole>());
+            var hh = enemy.GetComponent<HealthHandler>();
+            Assert.True(hh.health <= 0f, "enemy " + hh.health);
+            Assert.Equal("BlackHole", hh.lastDamage);
+        }
     }
 }
