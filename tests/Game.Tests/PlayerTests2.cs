@@ -5,11 +5,11 @@ namespace Game.Tests
 {
     public class PlayerTests2 : SceneTest
     {
-        static void Shoot(int frames, string button = "Shoot")
+        static void Shoot(int frames)
         {
-            UnityEngine.Input.SetButton(button, true);
+            UnityEngine.Input.SetButton("Shoot", true);
             Engine.RunFrames(frames);
-            UnityEngine.Input.SetButton(button, false);
+            UnityEngine.Input.SetButton("Shoot", false);
         }
 
         [Fact]
@@ -53,13 +53,13 @@ namespace Game.Tests
             Engine.RunFrames(2);
             Assert.Equal(0.9f, cc.height);
             UnityEngine.Input.SetAxis("Vertical", 1f);
-            while (player.transform.position.z < 4f) Engine.RunFrames(1);
+            for (int i = 0; i < 300 && player.transform.position.z < 4f; i++) Engine.RunFrames(1);
             UnityEngine.Input.SetAxis("Vertical", 0f);
             UnityEngine.Input.SetButton("Crouch", false);
             Engine.RunFrames(10);
             Assert.Equal(0.9f, cc.height);
             UnityEngine.Input.SetAxis("Vertical", 1f);
-            while (player.transform.position.z < 7f) Engine.RunFrames(1);
+            for (int i = 0; i < 300 && player.transform.position.z < 7f; i++) Engine.RunFrames(1);
             UnityEngine.Input.SetAxis("Vertical", 0f);
             Engine.RunFrames(2);
             Assert.Equal(1.8f, cc.height);
