@@ -1,0 +1,57 @@
+// More of the weapon prefabs' launchers and projectiles (grenades, homing rockets, C4, mines, trip mines, cannon, lightning, charged beam), added to the rig after Build.
+using UnityEngine;
+
+public static partial class PlayerRig
+{
+    // A weapon view under the camera with the given shooter firing prefab, listed in the inventory with its clips.
+    static T Launcher<T>(GameObject player, string name, GameObject prefab, float rate, string clip, int size, System.Type weapon = null) where T : vp_Shooter
+    {
+        var go = Child(Camera(player), name, Vector3.zero);
+        go.SetActive(false);
+        go.AddComponent<AudioSource>();
+        go.AddComponent(weapon ?? typeof(vp_FPWeapon));
+        var shooter = go.AddComponent<T>();
+        shooter.ProjectilePrefab = prefab;
+        shooter.ProjectileFiringRate = rate;
+        var inv = player.GetComponent<vp_SimpleInventory>();
+        if (clip != "") inv.m_ItemTypes.Add(new vp_SimpleInventory.InventoryItemStatus { Name = clip, CanHave = 999 });
+        inv.m_WeaponTypes.Add(new vp_SimpleInventory.InventoryWeaponStatus { Name = name, ClipType = clip, MaxAmmo = size });
+        inv.m_ItemStatusDictionary = null;
+        Fill(shooter);
+        player.GetComponent<vp_FPWeaponHandler>().StrafeSort();
+        return shooter;
+    }
+
+    // An exploder of the given reach and damage, on a projectile prefab.
+    static Exploder Blast(GameObject go, float radius, float max, float min, string id, float fuse = 0f)
+    {
+        var ex = go.AddComponent<Exploder>();
+        ex.LayersToNotCollideWith = new int[0];
+        ex.ExplosionMaxDamageRadius = ex.ExplosionMaxForceRadius = radius;
+        ex.MaxDamage = max; ex.MinDamage = min; ex.MaxForce = 300f;
+        ex.DamageID = id; ex.FuseTime = fuse;
+        return ex;
+    }
+
+    // The grenade launcher power-up: lobs tumbling grenades that burst on what has health and otherwise bounce and
+    // burst when their fuse runs out; its drum turns (a tween restarted) half a second after each shot.
+    public static vp_FPWeaponShooter AddGrenadeLauncher(GameObject player)
+    {
+        var grenade = Placeholder("Grenade", 0);
+        grenade.AddComponent<SphereCollider>().radius = 0.1f;
+        var g = grenade.AddComponent<ShotgunGrenade>();
+        g.myRB = grenade.AddComponent<Rigidbody>();
+        g.myExploder = Blast(grenade, 4f, 60f, 10f, "Grenade", 1f);
+        g.FireForce = 15f; g.UpAngleModification = 10f; g.XSpinForce = 5f;
+        g.Dinks = new System.Collections.Generic.List<AudioClip> { Silence };
+        var shooter = Launcher<vp_FPWeaponShooter>(player, "StrafeGrenadeLauncher", grenade, 0.6f, "", 6, typeof(PowerUpWeapon));
+        shooter.GetComponent<PowerUpWeapon>().EmptyWeapon = "";
+        var drum = Child(shooter.gameObject, "Drum", Vector3.zero);
+        var tween = drum.AddComponent<DG.Tweening.DOTweenAnimation>();
+        tween.animationType = DG.Tweening.DOTweenAnimationType.LocalRotate;
+        tween.endValueV3 = new Vector3(0f, 0f, 60f);
+        tween.duration = 0.2f; tween.autoPlay = false; tween.autoKill = false;
+        drum.AddComponent<GrenadeLauncherControl>();
+        return shooter;
+    }
+}
