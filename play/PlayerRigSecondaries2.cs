@@ -55,3 +55,28 @@ public static partial class PlayerRig
         return shooter;
     }
 }
+
+public static partial class PlayerRig
+{
+    // The homing rockets: a salvo of four, each from its own muzzle (muzzle0..3 on the camera), that fly straight for their
+    // delay, then turn, wobbling, onto the nearest flying enemy ahead (or a point far along the aim) and burst on what they strike.
+    public static vp_FPWeaponShooterSecondary AddHomingRockets(GameObject player, string gun)
+    {
+        var cam = Camera(player);
+        for (int i = 0; i < 4; i++) Child(cam, "muzzle" + i, new Vector3(i % 2 == 0 ? 0.3f : -0.3f, i < 2 ? 0.1f : -0.2f, 0.6f));
+        var rocket = Placeholder("HomingRocket", 0);
+        var r = rocket.AddComponent<DrunkenHomingRocket>();
+        r.rocketTrail = rocket.AddComponent<AudioSource>();
+        r.Speed = 15f; r.FinalSpeed = 30f; r.MaxDeltaRotate = 5f; r.drunkWarmUp = 0.5f; r.DrunkDeviation = 20f;
+        r.Delay = 0.2f; r.rocketRadius = 0.2f; r.maxDamage = 40f; r.explosionDamageRadius = r.explosionForceRadius = 3f; r.Force = 100f;
+        r.ImpactPrefab = Placeholder("RocketImpact", 0);
+        r.ExplosionDecal = Placeholder("ExplosionDecal", 0);
+        Fill(r);
+        var launcher = cam.transform.Find(gun).gameObject.AddComponent<vp_FPWeaponShooterSecondary>();
+        launcher.ProjectilePrefab = rocket;
+        launcher.ProjectileCount = 4;
+        launcher.ProjectileFiringRate = 1f;
+        Fill(launcher);
+        return launcher;
+    }
+}

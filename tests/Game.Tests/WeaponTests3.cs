@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -38,6 +39,32 @@ namespace Game.Tests
             Assert.True(grenade.GetComponent<Exploder>().isFuseStarted);
             Engine.RunFrames(60);
             Assert.Null(Object.FindObjectOfType<ShotgunGrenade>());
+        }
+
+        [Fact]
+        public void TheHomingSalvoLeavesFromFourMuzzlesAndTurnsOntoTheFlyingEnemyAside()
+        {
+            var player = WeaponTests.Player();
+            var events = player.GetComponent<vp_FPPlayerEventHandler>();
+            PlayerRig.AddHomingRockets(player, "StrafeMachineGun");
+            EnemyPrefabs.JoinPlayer(player);
+            var enemy = EnemyPrefabs.Build(typeof(Enemy_Controller), new Vector3(5f, 0f, 20f));
+            enemy.layer = LayerNumber.EnemiesFlying;
+            enemy.SetActive(true);
+            PlayerRig.Arm(player, "StrafeMachineGun");
+
+            Press("Secondary", 1);
+            var rockets = Object.FindObjectsOfType<DrunkenHomingRocket>();
+            Assert.Equal(4, rockets.Length);
+            Assert.Equal(4, rockets.Select(r => r.transform.position).Distinct().Count());
+            Assert.Equal(0, DrunkenHomingRocket.missleNum);               // the cycle of muzzles is back at the first
+            Assert.Same(enemy.GetComponent<Enemy_Controller>(), DrunkenHomingRocket.target);
+            Assert.Equal(12, events.CurrentWeaponAmmoCount.Get());
+            Engine.RunFrames(120);
+            Assert.Empty(Object.FindObjectsOfType<DrunkenHomingRocket>());
+            var hh = enemy.GetComponent<HealthHandler>();
+            Assert.True(hh.health < 100f, "enemy " + hh.health);
+            Assert.Equal("Bazooka", hh.lastDamage);
         }
     }
 }
