@@ -80,3 +80,52 @@ public static partial class PlayerRig
         return launcher;
     }
 }
+
+public static partial class PlayerRig
+{
+    static void SetField(object o, string name, object value)
+    {
+        for (var t = o.GetType(); t != null; t = t.BaseType)
+        {
+            var f = t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+            if (f != null) { f.SetValue(o, value); return; }
+        }
+        throw new System.MissingFieldException(o.GetType().Name, name);
+    }
+
+    // A sticky charge's body: a small box flown by its rigidbody, with health (it goes off when that dies), its
+    // sticky point in front, and a blast that spares the layer of stuck charges.
+    static T Charge<T>(string name, float velocity) where T : C4
+    {
+        var go = Placeholder(name, 0);
+        go.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.2f, 0.2f);
+        go.AddComponent<Rigidbody>().useGravity = false;
+        go.AddComponent<HealthHandler>().health = 1f;
+        var c = go.AddComponent<T>();
+        c.Velocity = velocity;
+        SetField(c, "StickyPoints", new[] { Child(go, "StickyPoint", new Vector3(0f, 0f, 0.1f)).transform });
+        c.ImpactPrefab = Placeholder(name + "Impact", 0);
+        c.ImpactPrefab.AddComponent<AudioSource>();
+        c.ExplosionDecal = Placeholder("ExplosionDecal", 0);
+        Fill(c);
+        return c;
+    }
+
+    // The mine launcher: a secondary that fires one sticky mine at a time; the mine arms (its lamp lights) a while after it
+    // sticks, and the next Secondary press sets it off.
+    public static MineLauncher AddMineLauncher(GameObject player, string gun)
+    {
+        var mine = Charge<Mine>("Mine", 20f);
+        var body = Child(mine.gameObject, "Body", Vector3.zero);
+        body.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+        mine.myLight = Child(body, "Lamp", Vector3.zero).AddComponent<Light>();
+        mine.myLight.enabled = false;
+        mine.EnabledMat = new Material(Shader.Find("Standard")) { name = "MineArmed" };
+        Blast(mine.gameObject, 3f, 60f, 10f, "C4").LayersToNotCollideWith = new[] { LayerNumber.Static };
+        var launcher = Camera(player).transform.Find(gun).gameObject.AddComponent<MineLauncher>();
+        launcher.ProjectilePrefab = mine.gameObject;
+        launcher.ProjectileFiringRate = 0.5f;
+        Fill(launcher);
+        return launcher;
+    }
+}

@@ -66,5 +66,34 @@ namespace Game.Tests
             Assert.True(hh.health < 100f, "enemy " + hh.health);
             Assert.Equal("Bazooka", hh.lastDamage);
         }
+
+        [Fact]
+        public void ALaunchedMineSticksToTheWallArmsAndTheNextPressSetsItOff()
+        {
+            var player = WeaponTests.Player();
+            var events = player.GetComponent<vp_FPPlayerEventHandler>();
+            PlayerRig.AddMineLauncher(player, "StrafeMachineGun");
+            var wall = WeaponTests.Target(new Vector3(0f, 1.75f, 6f));
+            PlayerRig.Arm(player, "StrafeMachineGun");
+
+            Press("Secondary", 30);
+            var mine = Object.FindObjectOfType<Mine>();
+            Assert.Equal(wall.transform, mine.transform.parent);
+            Assert.Equal(LayerNumber.Static, mine.gameObject.layer);
+            Assert.Null(mine.GetComponent<Rigidbody>());
+            Assert.Equal(12, events.CurrentWeaponAmmoCount.Get());
+            Assert.False(mine.myLight.enabled);
+            Engine.RunFrames(60);
+            Assert.True(mine.myLight.enabled);
+            Assert.Equal("MineArmed", mine.GetComponentInChildren<MeshRenderer>().sharedMaterial.name);
+
+            Press("Secondary", 2);                                      // sets it off, and fires no second mine
+            Assert.Null(Object.FindObjectOfType<Mine>());
+            Assert.Equal(12, events.CurrentWeaponAmmoCount.Get());
+            Assert.Equal("C4", wall.lastDamage);
+            Assert.True(wall.health < 100f, "wall " + wall.health);
+            Engine.RunFrames(20);
+            Assert.Equal(0, Mine.Count);
+        }
     }
 }
