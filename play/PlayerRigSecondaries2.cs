@@ -129,3 +129,32 @@ public static partial class PlayerRig
         return launcher;
     }
 }
+
+public static partial class PlayerRig
+{
+    // The trip mine consumable (after AddConsumables): held close to a wall, Secondary fixes a mine there, which arms its
+    // laser a while later and bursts along the beam when an enemy or the player crosses it; the player gets his gun back.
+    public static GameObject AddTripMines(GameObject player)
+    {
+        var bomb = Charge<TripBombToss>("TripBomb", 10f);
+        bomb.useExploder = true;
+        bomb.myLight = Child(bomb.gameObject, "Lamp", Vector3.zero).AddComponent<Light>();
+        bomb.myLight.enabled = false;
+        bomb.tripLine = Child(bomb.gameObject, "Laser", Vector3.zero).AddComponent<LineRenderer>();
+        bomb.tripLine.enabled = false;
+        var ex = bomb.gameObject.AddComponent<TripBombExploder>();
+        ex.LayersToNotCollideWith = new int[0];
+        ex.ExplosionMaxDamageRadius = ex.ExplosionMaxForceRadius = 2f;
+        ex.MaxDamage = 80f; ex.MinDamage = 20f; ex.MaxForce = 300f; ex.Length = 5f;
+        ex.DamageID = "TripBomb";
+        var held = Camera(player).transform.Find("StrafeTripBomb").gameObject;
+        var model = Child(held, "TripBombModel", Vector3.zero);
+        model.AddComponent<Animator>();
+        var anim = held.AddComponent<ConsumableAnimation>();
+        anim.startingConditions = new[] { new ConsumableAnimation.Objects { obj = model, toggle = true } };
+        anim.sequenceConditions = new[] { new ConsumableAnimation.Objects { obj = model, toggle = false } };
+        anim.animator = model.GetComponent<Animator>();
+        held.AddComponent<PlaceTripMine>().tripmine = bomb.gameObject;
+        return held;
+    }
+}

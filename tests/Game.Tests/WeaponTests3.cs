@@ -95,5 +95,48 @@ namespace Game.Tests
             Engine.RunFrames(20);
             Assert.Equal(0, Mine.Count);
         }
+
+        [Fact]
+        public void ATripMineFixedToTheWallArmsItsBeamAndBurstsAlongItWhenAnEnemyCrosses()
+        {
+            var player = PlayerInLevel();
+            var events = player.GetComponent<vp_FPPlayerEventHandler>();
+            PlayerRig.AddConsumables(player);
+            PlayerRig.AddTripMines(player);
+            var wall = new GameObject("Wall");
+            wall.AddComponent<BoxCollider>().size = new Vector3(6f, 4f, 0.2f);
+            wall.transform.position = new Vector3(0f, 2f, 0.8f);
+            PlayerRig.Arm(player, "StrafeShotgun");
+            var pickup = new GameObject("StrafeTripBomb").AddComponent<InventoryItem>();
+            pickup.ItemName = pickup.Description = "StrafeTripBomb"; pickup.Quantity = 1; pickup.consumable = true; pickup.allowDescription = false;
+            Engine.RunFrames(2);
+            Press("NextItem", 30);
+            Assert.Equal("StrafeTripBomb", events.CurrentWeaponName.Get());
+
+            Press("Secondary", 60);
+            var mine = Object.FindObjectOfType<TripBombToss>();
+            Assert.Equal(wall.transform, mine.transform.parent);
+            Assert.Equal(0.5f, mine.transform.position.z, 2);              // 0.2 out from the wall's face
+            Assert.Equal("StrafeShotgun", events.CurrentWeaponName.Get());  // the mine placed, the gun comes back
+            Assert.Equal(0, events.GetItemCount.Send("StrafeTripBomb"));
+            StrafeMan_Controller.playerComponent.SetPosition(new Vector3(4f, 0f, -3f));   // out of the beam's way
+            Engine.RunFrames(180);
+            Assert.True(mine.tripLine.enabled && mine.myLight.enabled);
+
+            var enemy = WeaponTests.Target(new Vector3(0f, 1.75f, -2f));
+            enemy.gameObject.layer = LayerNumber.Enemies;
+            Engine.RunFrames(3);
+            Assert.True(mine == null);
+            Assert.Equal("TripBomb", enemy.lastDamage);
+            Assert.True(enemy.health < 100f, "enemy " + enemy.health);
+        }
+
+        static GameObject PlayerInLevel()
+        {
+            var level = new GameObject("LevelGen");
+            level.SetActive(false);
+            LevelGenManager.TheLevelGenManager = level.AddComponent<LevelGenManager>();
+            return WeaponTests.Player();
+        }
     }
 }
