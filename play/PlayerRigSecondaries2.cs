@@ -158,3 +158,42 @@ public static partial class PlayerRig
         return held;
     }
 }
+
+public static partial class PlayerRig
+{
+    // The cannon special gun ("SeriousCannon"): Shoot held charges it (the model rumbles faster), let go or full it fires a
+    // heavy ball, faster and more aflame the longer the charge, that crushes the flying enemies it passes through and
+    // bursts on a bounce (the prefab's odds: never at first, surely once it has struck an enemy).
+    public static CannonController AddCannon(GameObject player)
+    {
+        var ball = Placeholder("Cannonball", 0);
+        ball.AddComponent<SphereCollider>().radius = 0.3f;
+        ball.AddComponent<Rigidbody>().mass = 20f;
+        Blast(ball, 3f, 50f, 10f, "Cannonball");
+        var c = ball.AddComponent<Cannonball>();
+        c.Flames = new GameObject[4];
+        for (int i = 0; i < 4; i++) { c.Flames[i] = Child(ball, "Flame" + i, Vector3.zero); c.Flames[i].SetActive(false); }
+        c.EnemyExploder = Blast(Child(ball, "EnemyBlast", Vector3.zero), 2f, 30f, 5f, "Cannonball");
+        c.EnemyExploder.DestroyOnExplosion = false;
+        c.ChanceToExplode = 0f; c.ChanceIncrementOnEnemies = 1f;
+        Fill(c);
+        var gun = Child(Camera(player), "SeriousCannon", Vector3.zero);
+        gun.SetActive(false);
+        gun.AddComponent<vp_FPWeapon>();
+        var model = Child(gun, "CannonModel", Vector3.zero);
+        model.AddComponent<Animator>();
+        var barrel = Child(Child(Child(model, "Rig", Vector3.zero), "Arm", Vector3.zero), "Mount", Vector3.zero);
+        var cannon = Child(barrel, "Cannon", Vector3.zero);
+        cannon.AddComponent<AudioSource>();
+        var cc = cannon.AddComponent<CannonController>();
+        cc.MuzzlePosition = Child(cannon, "CannonMuzzle", new Vector3(0f, -0.2f, 0.8f)).transform;
+        cc.MuzzlePosition.gameObject.AddComponent<AudioSource>();
+        cc.CannonballPrefab = ball;
+        cc.FireRate = 1f; cc.MaxCharge = 1f;
+        var inv = player.GetComponent<vp_SimpleInventory>();
+        inv.m_WeaponTypes.Add(new vp_SimpleInventory.InventoryWeaponStatus { Name = "SeriousCannon", MaxAmmo = 5 });
+        inv.m_ItemStatusDictionary = null;
+        player.GetComponent<vp_FPWeaponHandler>().StrafeSort();
+        return cc;
+    }
+}

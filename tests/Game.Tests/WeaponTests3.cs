@@ -131,6 +131,33 @@ namespace Game.Tests
             Assert.True(enemy.health < 100f, "enemy " + enemy.health);
         }
 
+        [Fact]
+        public void TheCannonChargesWhileShootIsHeldAndItsBallCrushesTheFlyingEnemyThenBurstsOnItsNextBounce()
+        {
+            var player = WeaponTests.Player();
+            var events = player.GetComponent<vp_FPPlayerEventHandler>();
+            var cannon = PlayerRig.AddCannon(player);
+            var enemy = WeaponTests.Target(new Vector3(0f, 1.75f, 8f));
+            enemy.gameObject.layer = LayerNumber.EnemiesFlying;
+            PlayerRig.Arm(player, "SeriousCannon");
+            var anim = cannon.GetComponentInParent<Animator>();
+
+            UnityEngine.Input.SetButton("Shoot", true);
+            Engine.RunFrames(30);
+            Assert.Equal(1.5f, anim.GetFloat("RumbleSpeed"), 1);
+            Assert.Null(Object.FindObjectOfType<Cannonball>());
+            UnityEngine.Input.SetButton("Shoot", false);
+            Engine.RunFrames(3);
+            var ball = Object.FindObjectOfType<Cannonball>();
+            Assert.Equal(new[] { true, true, false, false }, ball.Flames.Select(f => f.activeSelf));   // about 412 of speed: two flames
+            Assert.Equal(0f, anim.GetFloat("RumbleSpeed"));
+            Assert.Equal(4, events.CurrentWeaponAmmoCount.Get());
+            Engine.RunFrames(120);
+            Assert.Equal("Cannonball", enemy.lastDamage);
+            Assert.True(enemy.health <= 0f, "enemy " + enemy.health);
+            Assert.True(ball == null);
+        }
+
         static GameObject PlayerInLevel()
         {
             var level = new GameObject("LevelGen");
