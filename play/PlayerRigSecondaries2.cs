@@ -197,3 +197,23 @@ public static partial class PlayerRig
         return cc;
     }
 }
+
+public static partial class PlayerRig
+{
+    // The railgun's lightning beam (after AddRailgun): held Secondary keeps a jagged beam from the muzzle to the first wall,
+    // hurting all along it each damage tick and draining the clip; let go, or the clip dry, and it is gone.
+    public static Lightning AddLightning(GameObject player)
+    {
+        var beam = Placeholder("Lightning", 0);
+        beam.AddComponent<LineRenderer>();
+        beam.AddComponent<Light>();
+        var l = beam.AddComponent<Lightning>();
+        l.WallHitLightningFab = Placeholder("LightningWallHit", 0);
+        l.damageRate = 0.1f; l.damage = 5f; l.Speed = 400f; l.ammoCost = new[] { 1f, 1f, 1f, 1f };
+        var launcher = Camera(player).transform.Find("StrafeRailgun").gameObject.AddComponent<vp_FPWeaponShooterSecondary>();
+        launcher.ProjectilePrefab = beam;
+        launcher.ProjectileFiringRate = 0.5f;
+        Fill(launcher);
+        return l;
+    }
+}

@@ -158,6 +158,33 @@ namespace Game.Tests
             Assert.True(ball == null);
         }
 
+        [Fact]
+        public void TheLightningBeamHurtsAllAlongItToTheWallWhileHeldAndDiesWithTheClip()
+        {
+            var player = WeaponTests.Player();
+            var events = player.GetComponent<vp_FPPlayerEventHandler>();
+            PlayerRig.AddRailgun(player);
+            PlayerRig.AddLightning(player);
+            var enemy = WeaponTests.Target(new Vector3(0f, 1.75f, 8f));
+            enemy.gameObject.layer = LayerNumber.Enemies;
+            var wall = new GameObject("Wall");
+            wall.AddComponent<BoxCollider>().size = new Vector3(6f, 4f, 0.5f);
+            wall.transform.position = new Vector3(0f, 2f, 20.25f);
+            PlayerRig.Arm(player, "StrafeRailgun");
+
+            UnityEngine.Input.SetButton("Secondary", true);
+            Engine.RunFrames(20);
+            var beam = Object.FindObjectOfType<Lightning>();
+            Assert.Equal(9, beam.LR.positionCount);                        // a vertex every 2 of the ~19.6 to the wall
+            Assert.Equal("lightning", enemy.lastDamage);
+            Assert.True(enemy.health < 100f && enemy.health % 5f == 0f, "enemy " + enemy.health);
+            Assert.Equal(1, events.CurrentWeaponAmmoCount.Get());          // 3 of 5 for the shot, then one for three ticks
+            Engine.RunFrames(60);
+            Assert.Equal(0, events.CurrentWeaponAmmoCount.Get());
+            Assert.Null(Object.FindObjectOfType<Lightning>());             // the clip dry, the beam is gone though still held
+            UnityEngine.Input.SetButton("Secondary", false);
+        }
+
         static GameObject PlayerInLevel()
         {
             var level = new GameObject("LevelGen");
