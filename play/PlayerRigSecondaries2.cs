@@ -217,3 +217,23 @@ public static partial class PlayerRig
         return l;
     }
 }
+
+public static partial class PlayerRig
+{
+    // The railgun's charged beam (after AddRailgun): Secondary held charges it (the gun shakes more and more); full, a
+    // beam stretched from the muzzle to the wall hurts all along it for its life, a scorch line drawn where it strikes.
+    public static SplaserWeaponShooter AddChargedBeam(GameObject player)
+    {
+        var beam = Placeholder("Splaser", 0);
+        beam.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+        var s = beam.AddComponent<Splaser>();
+        s.Life = 1f; s.damage = 10f; s.damageRate = 0.25f;
+        s.LineDrawer = Placeholder("SplaserLine", 0);
+        var launcher = Camera(player).transform.Find("StrafeRailgun").gameObject.AddComponent<SplaserWeaponShooter>();
+        launcher.ProjectilePrefab = beam;
+        launcher.ProjectileFiringRate = 0.5f;
+        launcher.ChargeUp = 0.7f;
+        Fill(launcher);
+        return launcher;
+    }
+}

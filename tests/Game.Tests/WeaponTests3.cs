@@ -175,7 +175,7 @@ namespace Game.Tests
             UnityEngine.Input.SetButton("Secondary", true);
             Engine.RunFrames(20);
             var beam = Object.FindObjectOfType<Lightning>();
-            Assert.Equal(9, beam.LR.positionCount);                        // a vertex every 2 of the ~19.6 to the wall
+            Assert.Equal(9, beam.LR.positionCount);                        // a vertex every 2 of the 19.3 from the muzzle to the wall
             Assert.Equal("lightning", enemy.lastDamage);
             Assert.True(enemy.health < 100f && enemy.health % 5f == 0f, "enemy " + enemy.health);
             Assert.Equal(1, events.CurrentWeaponAmmoCount.Get());          // 3 of 5 for the shot, then one for three ticks
@@ -183,6 +183,39 @@ namespace Game.Tests
             Assert.Equal(0, events.CurrentWeaponAmmoCount.Get());
             Assert.Null(Object.FindObjectOfType<Lightning>());             // the clip dry, the beam is gone though still held
             UnityEngine.Input.SetButton("Secondary", false);
+        }
+
+        [Fact]
+        public void TheChargedBeamFiresOnlyOnceFullyChargedAndHurtsAllAlongItForItsLife()
+        {
+            var player = WeaponTests.Player();
+            var events = player.GetComponent<vp_FPPlayerEventHandler>();
+            PlayerRig.AddRailgun(player);
+            PlayerRig.AddChargedBeam(player);
+            var enemy = WeaponTests.Target(new Vector3(0f, 1.75f, 8f));
+            enemy.gameObject.layer = LayerNumber.Enemies;
+            var wall = new GameObject("Wall");
+            wall.AddComponent<BoxCollider>().size = new Vector3(6f, 4f, 0.5f);
+            wall.transform.position = new Vector3(0f, 2f, 20.25f);
+            PlayerRig.Arm(player, "StrafeRailgun");
+
+            UnityEngine.Input.SetButton("Secondary", true);               // let go before it is full: nothing
+            Engine.RunFrames(30);
+            UnityEngine.Input.SetButton("Secondary", false);
+            Engine.RunFrames(60);
+            Assert.Null(Object.FindObjectOfType<Splaser>());
+            UnityEngine.Input.SetButton("Secondary", true);
+            Engine.RunFrames(40);
+            Assert.Null(Object.FindObjectOfType<Splaser>());
+            Engine.RunFrames(10);
+            var beam = Object.FindObjectOfType<Splaser>();
+            Assert.Equal(2, events.CurrentWeaponAmmoCount.Get());              // 3 of the clip of 5
+            Assert.Equal(19.3f, beam.transform.localScale.z, 1);             // stretched to the wall
+            Engine.RunFrames(70);
+            UnityEngine.Input.SetButton("Secondary", false);
+            Assert.Null(Object.FindObjectOfType<Splaser>());
+            Assert.Equal("Splazer", enemy.lastDamage);
+            Assert.Equal(60f, enemy.health);                                 // four ticks of 10 in its second of life
         }
 
         static GameObject PlayerInLevel()
