@@ -237,3 +237,24 @@ public static partial class PlayerRig
         return launcher;
     }
 }
+
+public static partial class PlayerRig
+{
+    // A plain sticky body fired from the muzzle: it sticks by the nearest of its sticky points to the first surface it
+    // strikes, turned flat onto it, and rides on what it struck.
+    public static JustPlainSticky AddStickyShot(GameObject player, string gun)
+    {
+        var go = Placeholder("Sticky", 0);
+        go.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.2f, 0.2f);
+        go.AddComponent<Rigidbody>();
+        var s = go.AddComponent<JustPlainSticky>();
+        var front = Child(go, "Front", new Vector3(0f, 0f, 0.1f));
+        var bottom = Child(go, "Bottom", new Vector3(0f, -0.1f, 0f));
+        bottom.transform.localRotation = Quaternion.LookRotation(Vector3.down);
+        SetField(s, "StickyPoints", new[] { front.transform, bottom.transform });
+        var launcher = Camera(player).transform.Find(gun).gameObject.AddComponent<vp_FPWeaponShooterSecondary>();
+        launcher.ProjectilePrefab = go;
+        Fill(launcher);
+        return s;
+    }
+}

@@ -218,6 +218,27 @@ namespace Game.Tests
             Assert.Equal(60f, enemy.health);                                 // four ticks of 10 in its second of life
         }
 
+        [Fact]
+        public void AStickyBodySticksByItsNearestPointFlatOntoTheSurfaceAndRidesOnIt()
+        {
+            var player = WeaponTests.Player();
+            PlayerRig.AddStickyShot(player, "StrafeMachineGun");
+            PlayerRig.Arm(player, "StrafeMachineGun");
+            var floor = GameObject.Find("Floor");
+
+            Press("Secondary", 60);
+            var sticky = Object.FindObjectOfType<JustPlainSticky>();
+            Assert.True(sticky.hasStuck);
+            Assert.Equal(floor.transform, sticky.transform.parent);
+            Assert.True(sticky.GetComponent<Rigidbody>().isKinematic);
+            var bottom = sticky.transform.Find("Bottom");
+            Assert.Equal(0f, bottom.position.y, 2);                         // its bottom point set on the floor
+            Assert.Equal(-1f, bottom.forward.y, 2);
+            var at = sticky.transform.position;
+            floor.transform.position += Vector3.right;
+            Assert.Equal(at + Vector3.right, sticky.transform.position);
+        }
+
         static GameObject PlayerInLevel()
         {
             var level = new GameObject("LevelGen");
