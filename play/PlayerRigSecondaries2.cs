@@ -258,3 +258,25 @@ public static partial class PlayerRig
         return s;
     }
 }
+
+public static partial class PlayerRig
+{
+    // An upgraded primary fire held beside the gun's own (its upgrade types: 0 the gun's, 1 this one, chosen at the upgrade
+    // machine), firing the gun's bullets; muzzles named as its barrels find them on the camera.
+    public static (UpgradeWeaponTypes, T) AddPrimaryUpgrade<T>(GameObject player, string gun, int clip, params string[] muzzles) where T : vp_FPWeaponShooter
+    {
+        var cam = Camera(player);
+        foreach (var m in muzzles) Child(cam, m, new Vector3(m.EndsWith("L") || m.EndsWith("2") ? -0.3f : 0.3f, -0.2f, 0.6f));
+        var own = cam.transform.Find(gun).GetComponent<vp_FPWeaponShooter>();
+        var up = ModeScenes.Upgradable(own, clip);
+        Child(own.GetComponent<vp_FPWeapon>().WeaponModel, "Upgrade", Vector3.zero).tag = "Primary1";
+        var shooter = own.gameObject.AddComponent<T>();
+        shooter.ProjectilePrefab = own.ProjectilePrefab;
+        shooter.ProjectileFiringRate = own.ProjectileFiringRate;
+        up.PrimaryFires = new vp_Shooter[] { own, shooter };
+        up.PrimaryBaseAmmoCapacity = new[] { clip, clip };
+        up.PrimaryReloadTime = new[] { 1f, 1f };
+        up.IncreasePerAmmoCapacity = new[] { 1, 1 };
+        return (up, shooter);
+    }
+}

@@ -239,6 +239,55 @@ namespace Game.Tests
             Assert.Equal(at + Vector3.right, sticky.transform.position);
         }
 
+        [Fact]
+        public void TheDoubleBarrelUpgradeFiresASpreadFromEachBarrelForOneShell()
+        {
+            var player = WeaponTests.Player();
+            var events = player.GetComponent<vp_FPPlayerEventHandler>();
+            var (up, barrels) = PlayerRig.AddPrimaryUpgrade<StrafeDoubleBarrelShotGunShooter>(player, "StrafeShotgun", 8, "muzzle1", "muzzle2");
+            barrels.ProjectileCount = 4;
+            barrels.ProjectileSpread = 2f;
+            var target = WeaponTests.Target(new Vector3(0f, 1.75f, 10f));
+            PlayerRig.Arm(player, "StrafeShotgun");
+            up.SetPrimary(1);                                              // as the upgrade machine sets it
+
+            UnityEngine.Input.SetButton("Shoot", true);
+            Engine.RunFrames(1);
+            UnityEngine.Input.SetButton("Shoot", false);
+            var pellets = Object.FindObjectsOfType<ShotgunBullet>();
+            Assert.Equal(new[] { "muzzle1", "muzzle1", "muzzle1", "muzzle1", "muzzle2", "muzzle2", "muzzle2", "muzzle2" },
+                pellets.Select(p => p.ForcedMuzzle.name).OrderBy(n => n));
+            Assert.Equal(7, events.CurrentWeaponAmmoCount.Get());
+            Engine.RunFrames(30);
+            Assert.Equal(20f, target.health);                              // all eight pellets of 10 strike
+        }
+
+        [Fact]
+        public void TheTriShotUpgradeFiresItsCentreRoundStraightAndOneFromEachSideMuzzleAtTheSpread()
+        {
+            var player = WeaponTests.Player();
+            var (up, tri) = PlayerRig.AddPrimaryUpgrade<MachinegunTriShotShooter>(player, "StrafeMachineGun", 30, "muzzleL", "muzzleR");
+            tri.ProjectileCount = 3;
+            tri.ProjectileSpread = 15f;
+            tri.CenterBullet = PlayerRig.Placeholder("CentreBullet", 0);
+            var centre = tri.CenterBullet.AddComponent<ShotgunBullet>();
+            centre.Damage = 20f; centre.Range = 100f; centre.bulletspeed = 200f;
+            centre.m_ImpactPrefab = PlayerRig.Placeholder("BulletHole", 0);
+            var side = 10f * Mathf.Tan(15f * Mathf.Deg2Rad);
+            var targets = new[] { -side, 0f, side }.Select(x => WeaponTests.Target(new Vector3(x, 1.75f, 10.1f))).ToArray();
+            foreach (var t in targets) t.GetComponent<BoxCollider>().size = new Vector3(1.4f, 1.4f, 0.2f);
+            PlayerRig.Arm(player, "StrafeMachineGun");
+            up.SetPrimary(1);
+
+            UnityEngine.Input.SetButton("Shoot", true);
+            Engine.RunFrames(1);
+            UnityEngine.Input.SetButton("Shoot", false);
+            var rounds = Object.FindObjectsOfType<ShotgunBullet>();
+            Assert.Equal(new[] { "muzzleL", "muzzleR" }, rounds.Where(r => r.ForcedMuzzle != null).Select(r => r.ForcedMuzzle.name).OrderBy(n => n));
+            Engine.RunFrames(30);
+            Assert.Equal(new[] { 92f, 80f, 92f }, targets.Select(t => t.health));
+        }
+
         static GameObject PlayerInLevel()
         {
             var level = new GameObject("LevelGen");
