@@ -280,3 +280,28 @@ public static partial class PlayerRig
         return (up, shooter);
     }
 }
+
+public static partial class PlayerRig
+{
+    // The plasma gun power-up: its own crosshair while held, one of three fire sounds a shot, and rounds that, striking
+    // close to the player, lift him (the plasma climb); spent, it swaps for its empty gun.
+    public static PlasmaGun_Shooter AddPlasmaGun(GameObject player)
+    {
+        var gun = Gun<PlasmaGun_Shooter, PlasmaGunBullet>(Camera(player), "StrafePlasmaGun", 1, 0.15f, 12f, 0f, typeof(PlasmaGun_Weapon));
+        gun.CrossHair = Placeholder("PlasmaCrossHair", 0);
+        gun.scale = new Vector2(0.01f, 0.01f);
+        gun.SoundFire = AudioClip.Create("plasma1", 441, 1, 44100, false);
+        gun.SecondFireSound = AudioClip.Create("plasma2", 441, 1, 44100, false);
+        gun.ThirdFireSound = AudioClip.Create("plasma3", 441, 1, 44100, false);
+        var round = gun.ProjectilePrefab.GetComponent<PlasmaGunBullet>();
+        round.DamageMethodName = "Plasma";
+        round.PlasmaClimbRadius = 1f; round.PlasmaClimbForce = 0.05f;
+        var w = gun.GetComponent<PowerUpWeapon>();
+        w.EmptyWeapon = "StrafePlasmaGunNoAmmo";
+        w.switchTime = 0.3f;
+        var empty = Child(Camera(player), "StrafePlasmaGunNoAmmo", Vector3.zero);
+        empty.SetActive(false);
+        empty.AddComponent<PowerUpEmpty>().EmptyWeapon = Guns[0][0];
+        return Listed(player, gun, "", 20, "StrafePlasmaGunNoAmmo");
+    }
+}

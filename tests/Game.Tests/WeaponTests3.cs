@@ -288,6 +288,43 @@ namespace Game.Tests
             Assert.Equal(new[] { 92f, 80f, 92f }, targets.Select(t => t.health));
         }
 
+        [Fact]
+        public void ThePlasmaGunShowsItsCrosshairItsRoundsClimbTheWallBeforeThePlayerAndSpentItIsPutAway()
+        {
+            var player = WeaponTests.Player();
+            var events = player.GetComponent<vp_FPPlayerEventHandler>();
+            var gun = PlayerRig.AddPlasmaGun(player);
+            var wall = WeaponTests.Target(new Vector3(0f, 1.75f, 1.2f));
+            PlayerRig.Arm(player, "StrafePlasmaGun");
+            Assert.Equal(player.GetComponentInChildren<Camera>().transform, gun.visibleCrosshair.transform.parent);
+
+            float jump = Peak(player, false), climb = Peak(player, true);
+            Assert.True(climb > jump + 0.2f, "jump " + jump + ", with the plasma " + climb);   // its rounds lift him up the wall
+            Assert.Equal("Plasma", wall.lastDamage);
+            Assert.True(wall.health < 100f && (100f - wall.health) % 12f == 0f, "wall " + wall.health);   // rounds of 12
+            Assert.Contains(gun.Audio.clip.name, new[] { "plasma1", "plasma2", "plasma3" });
+
+            events.CurrentWeaponAmmoCount.Set(0);
+            Engine.RunFrames(60);
+            Assert.Equal(0, events.GetItemCount.Send("StrafePlasmaGun"));    // spent, swapped for its empty, which gives back the primary
+            Assert.Equal("StrafeShotgun", events.CurrentWeaponName.Get());
+            Assert.True(gun.visibleCrosshair == null);
+        }
+
+        // the highest the player's feet reach in a jump, firing all the while or not
+        static float Peak(GameObject player, bool shoot)
+        {
+            UnityEngine.Input.SetButton("Shoot", shoot);
+            UnityEngine.Input.SetButton("Jump", true);
+            Engine.RunFrames(2);
+            UnityEngine.Input.SetButton("Jump", false);
+            float peak = 0f;
+            for (int i = 0; i < 90; i++) { Engine.RunFrames(1); peak = Mathf.Max(peak, player.transform.position.y); }
+            UnityEngine.Input.SetButton("Shoot", false);
+            Engine.RunFrames(30);
+            return peak;
+        }
+
         static GameObject PlayerInLevel()
         {
             var level = new GameObject("LevelGen");
