@@ -305,3 +305,19 @@ public static partial class PlayerRig
         return Listed(player, gun, "", 20, "StrafePlasmaGunNoAmmo");
     }
 }
+
+public static partial class PlayerRig
+{
+    // The C4 charge fired by a secondary: it sticks where it strikes and goes off when its health dies (shot, or caught in a
+    // blast); a grenade flying close by a living charge bursts there.
+    public static vp_FPWeaponShooterSecondary AddC4(GameObject player, string gun)
+    {
+        var c4 = Charge<C4>("C4", 20f);
+        Blast(c4.gameObject, 3f, 60f, 10f, "C4").LayersToNotCollideWith = new[] { LayerNumber.Static };
+        var launcher = Camera(player).transform.Find(gun).gameObject.AddComponent<vp_FPWeaponShooterSecondary>();
+        launcher.ProjectilePrefab = c4.gameObject;
+        launcher.ProjectileFiringRate = 0.5f;
+        Fill(launcher);
+        return launcher;
+    }
+}

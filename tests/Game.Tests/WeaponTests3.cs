@@ -42,6 +42,29 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AGrenadeFlyingCloseByAStuckC4BurstsThereAndItsBlastSetsTheC4Off()
+        {
+            var player = WeaponTests.Player();
+            PlayerRig.AddC4(player, "StrafeMachineGun");
+            PlayerRig.AddGrenadeLauncher(player);
+            var wall = new GameObject("Wall");
+            wall.AddComponent<BoxCollider>().size = new Vector3(6f, 4f, 0.5f);
+            wall.transform.position = new Vector3(0f, 2f, 6.25f);
+            PlayerRig.Arm(player, "StrafeMachineGun");
+
+            Press("Secondary", 30);
+            var c4 = Assert.Single(C4.LivingC4);
+            Assert.Equal(wall.transform, c4.transform.parent);
+            PlayerRig.Arm(player, "StrafeGrenadeLauncher");
+            StrafeMan_Controller.playerComponent.SetPosition(new Vector3(1.5f, 0f, 0f));   // its flight passes the charge aside
+            Engine.RunFrames(2);
+            Press("Shoot", 30);                                             // well before its fuse would run out
+            Assert.True(c4 == null);
+            Assert.Empty(C4.LivingC4);
+            Assert.Null(Object.FindObjectOfType<ShotgunGrenade>());
+        }
+
+        [Fact]
         public void TheHomingSalvoLeavesFromFourMuzzlesAndTurnsOntoTheFlyingEnemyAside()
         {
             var player = WeaponTests.Player();
