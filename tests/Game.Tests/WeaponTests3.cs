@@ -292,6 +292,7 @@ namespace Game.Tests
             var (up, tri) = PlayerRig.AddPrimaryUpgrade<MachinegunTriShotShooter>(player, "StrafeMachineGun", 30, "muzzleL", "muzzleR");
             tri.ProjectileCount = 3;
             tri.ProjectileSpread = 15f;
+            tri.CrossHair = PlayerRig.Placeholder("CrossHair", 4);
             tri.CenterBullet = PlayerRig.Placeholder("CentreBullet", 0);
             var centre = tri.CenterBullet.AddComponent<ShotgunBullet>();
             centre.Damage = 20f; centre.Range = 100f; centre.bulletspeed = 200f;
