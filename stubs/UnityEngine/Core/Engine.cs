@@ -191,6 +191,7 @@ namespace UnityEngine
             Each("LateUpdate");
             SceneManagement.SceneManager.ProcessPendingLoads();
             ResumeCoroutines(Coroutine.WaitKind.EndOfFrame);
+            StartPending();   // objects made during the frame start before its end (before its deferred destroys), as Unity does
             ProcessDestroys();
             Input.EndFrame();
         }
