@@ -82,7 +82,7 @@ public static class DosScreen
         Set(dos, "MurderZoneEntryAnim", murderAnim);
         dos.SpeedZoneController = Filled(Menu<SpeedZoneMenuController>(screen, "SpeedZone"));
         dos.SpeedZoneController.baseMenu = dos;
-        dos.StrafeZoneController = Filled(Menu<StrafeZoneMenuController>(screen, "StrafeZone"));
+        dos.StrafeZoneController = Filled(DailyZone.Menu(Menu<StrafeZoneMenuController>(screen, "StrafeZone")));
         dos.StrafeZoneController.baseMenu = dos;
         var murder = Filled(Menu<MurderZoneMenuController>(screen, "MurderZone"));
         murder.baseMenu = dos;
