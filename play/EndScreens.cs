@@ -42,6 +42,35 @@ public static class EndScreens
         return s;
     }
 
+    // Fills the murder zone death screen's references (the prefab holds the canvas, controller and Continue header): the
+    // wipe, the reveal bars over the base window, the stat texts, the upgrade pip bars, the ten pyramid blockers, the
+    // round lines (one per rooms-cleared count, 0-10) and the dark background of a win.
+    public static MurderzoneEndScreenController MurderzoneEndScreen(MurderzoneEndScreenController s)
+    {
+        var go = s.gameObject;
+        foreach (var f in typeof(MurderzoneEndScreenController).GetFields(Fields | BindingFlags.DeclaredOnly))
+        {
+            var t = f.FieldType;
+            if (t == typeof(Text)) f.SetValue(s, Child(go, f.Name).AddComponent<Text>());
+            else if (t == typeof(GameObject)) f.SetValue(s, Child(go, f.Name));
+            else if (t == typeof(RectTransform)) { var r = Child(go, f.Name).AddComponent<RectTransform>(); r.sizeDelta = new Vector2(1920, 540); f.SetValue(s, r); }
+            else if (t == typeof(Transform)) f.SetValue(s, Row(go, f.Name, 5, false));
+        }
+        s.PyramidBlockers = new int[10].Select(i => Child(go, "PyramidBlocker" + i));
+        s.VictoryLines = new int[11].Select(i => "MZRoundLine" + i);
+        s.DarkBackground.SetActive(false);
+        var wipeGo = Child(go, "WipeMask");
+        wipeGo.AddComponent<RectTransform>().sizeDelta = new Vector2(1920, 1080);
+        wipeGo.AddComponent<RawImage>();
+        var wipe = wipeGo.AddComponent<WipeMask>();
+        var done = new UnityEvent();
+        UnityEditor.Events.UnityEventTools.AddPersistentListener(done, s.OnBloodWipeComplete);
+        typeof(WipeMask).GetField("OnCompletionValue", Fields).SetValue(wipe, done);
+        typeof(MurderzoneEndScreenController).GetField("WipeMaskUIEffect", Fields).SetValue(s, wipe);
+        UnityEditor.Events.UnityEventTools.AddPersistentListener(s.FirstSelected.GetComponent<Header>().OnSubmit, s.OnContinueConfirm);
+        return s;
+    }
+
     // A row of n children; pips carry an image and a marker child.
     static Transform Row(GameObject parent, string name, int n, bool pips)
     {

@@ -19,7 +19,7 @@ public static class MenuPrefabs
         Asset("UI/FullOptionsMenu", FullOptions);
         Asset("UI/DOSSCreen", DosScreen.Build);
         Asset("UI/StatsScreen", go => Screen<StatsScreenMenuController>(go, "Continue"));
-        Asset("UI/MurderzoneDeathScreen", go => Screen<MurderzoneEndScreenController>(go, "Continue", true));   // saved active: its OnEnable on being copied sets Self, which the DOS screen reads
+        Asset("UI/MurderzoneDeathScreen", go => EndScreens.MurderzoneEndScreen(Screen<MurderzoneEndScreenController>(go, "Continue", true)));   // saved active: its OnEnable on being copied sets Self, which the DOS screen reads
         Asset("UI/MurderzoneVictoryScreen", go => Screen<MurderzoneVictoryScreen>(go, "Continue").MyAnimator = Child(go, "Animator").AddComponent<NickAnimator>());
         Asset("UI/GH_Inventory", go => Screen<GHInventoryScreen>(go, "Item", true));
         Asset("UI/Drawer Console", go => { });

@@ -66,14 +66,7 @@ public static class MurderArena
     {
         var go = room.gameObject;
         Child(go, "MurderzoneSpawnPosition", new Vector3(0f, 1f, -3f));
-        var closet = Child(go, "Closet", new Vector3(4f, 0f, 4f));
-        closet.AddComponent<MonsterCloset>().TypeOfTrigger = LevelMonsterClosetSpawner.ClosetTypes.Motion;
-        var spots = room.gameObject.AddComponent<Spawner1>();
-        spots.ObjectToSpawn = Glutton(); spots.MyNode = room;
-        var section = new LevelSection(closet.transform.position, room.GetComponent<BoxCollider>().bounds, room) { contingentObject = closet, MyType = LevelSection.SectionType.MonsterCloset };
-        var list = new Serializable.SerializableList();
-        list.myList.AddRange(new[] { -1f, 0f, 1f }.Select(x => new ValidSpawn(Quaternion.identity, closet.transform.TransformPoint(new Vector3(x, 0f, 0.5f)), spots) { mySection = section }));
-        spots.spawnsBySector.Add(list);
+        Closet(room);
 
         var arena = Child(go, "Murderzone");
         arena.SetActive(false);
@@ -99,10 +92,25 @@ public static class MurderArena
         arena.SetActive(true);
     }
 
-    // A connector: the doors in and out, and the triggers along the way from the hub (entrance, exit, back-pedal, the end
+    // A wave closet in the room's far corner with the glutton spots baked inside it.
+    static void Closet(LevelNode1 room)
+    {
+        var size = room.GetComponent<BoxCollider>().size;
+        var closet = Child(room.gameObject, "Closet", new Vector3(size.x / 2 - 2f, 0f, size.z / 2 - 2f));
+        closet.AddComponent<MonsterCloset>().TypeOfTrigger = LevelMonsterClosetSpawner.ClosetTypes.Motion;
+        var spots = room.gameObject.AddComponent<Spawner1>();
+        spots.ObjectToSpawn = Glutton(); spots.MyNode = room;
+        var section = new LevelSection(closet.transform.position, room.GetComponent<BoxCollider>().bounds, room) { contingentObject = closet, MyType = LevelSection.SectionType.MonsterCloset };
+        var list = new Serializable.SerializableList();
+        list.myList.AddRange(new[] { -1f, 0f, 1f }.Select(x => new ValidSpawn(Quaternion.identity, closet.transform.TransformPoint(new Vector3(x, 0f, 0.5f)), spots) { mySection = section }));
+        spots.spawnsBySector.Add(list);
+    }
+
+    // A connector with its challenge room's closet: the doors in and out, and the triggers along the way from the hub (entrance, exit, back-pedal, the end
     // trigger left on going in, the re-enter trigger left on coming back).
     static void Connector(LevelNode1 room)
     {
+        Closet(room);
         var go = Child(room.gameObject, "MurderzoneConnection");
         go.SetActive(false);
         var c = go.AddComponent<MurderzoneConnection>();

@@ -60,5 +60,61 @@ namespace Game.Tests
             Assert.NotEmpty(LevelGenManager.TheLevelGenManager.CurrentGeoGenerator.CurrentlyPlacedNodes);
             Assert.False(dos.gameObject.activeInHierarchy);       // the terminal handed back to the game
         }
+
+        static MurderzoneController EnterArena(DOSScreenMenuController dos)
+        {
+            var menu = (MurderZoneMenuController)typeof(DOSScreenMenuController).GetField("MurderZoneController", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(dos);
+            menu.gameObject.SetActive(true);
+            Engine.RunFrames(5);
+            menu.EnterMurderzone();
+            Engine.RunFrames(900);
+            return MurderzoneController.TheMurderZoneController;
+        }
+
+        static void Kill(int n = 99)
+        {
+            foreach (var e in Object.FindObjectsOfType<Enemy_Controller>().Where(e => e.GetComponent<HealthHandler>().health > 0).Take(n))
+                e.GetComponent<HealthHandler>().sendDamage(StrafeMan_Controller.playerGameObject, e.GetComponent<HealthHandler>(), "test", 1000f);
+        }
+
+        static T Field<T>(object o, string name) { return (T)o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(o); }
+
+        // Dying in round 0 brings up the murder zone's death screen (not the run's stats screen) with the run's time,
+        // kills, blood, killer and rooms cleared; after the wipe and reveal, Continue goes back to the terminal's murder
+        // zone menu, turns the blood into EXP and records the hub's stats in the save.
+        [Fact]
+        public void MurderzoneDeathShowsItsEndScreenStatsAndContinueSavesThem()
+        {
+            var mz = EnterArena(OpenTerminal());
+            var player = StrafeMan_Controller.playerComponent;
+            PlayerRig.Arm(StrafeMan_Controller.playerGameObject, "StrafeShotgun");
+            Engine.RunSeconds(12f);
+            Kill(2);
+            Engine.RunSeconds(1f);
+            var enemy = Object.FindObjectsOfType<Enemy_Controller>().First(e => e.GetComponent<HealthHandler>().health > 0);
+            player.hh.sendDamage(enemy.gameObject, player.hh, "Fire", 1000f);
+            Engine.RunSeconds(5f);
+
+            var screen = MurderzoneEndScreenController.Self;
+            Assert.True(screen.gameObject.activeInHierarchy);
+            Assert.Null(Object.FindObjectOfType<StatsScreenMenuController>());      // not the run's stats screen
+            string Stat(string name) => Field<UnityEngine.UI.Text>(screen, name).text;
+            int secs = Mathf.RoundToInt(mz.TimeEnded - mz.TimeStarted);
+            Assert.Equal((secs / 60).ToString("00") + ":" + (secs % 60).ToString("00"), Stat("TimeStatText"));
+            Assert.Equal("2", Stat("KillsStatText"));
+            Assert.StartsWith(2 * MurderArena.Gallons + " ", Stat("BloodSpilledStatText"));
+            Assert.Equal("FIRE", Stat("KilledByStatText"));
+            Assert.Equal("0", Stat("RoomNumber"));
+            Assert.All(screen.PyramidBlockers, b => Assert.True(b.activeSelf));   // no room cleared
+            Assert.True(Field<GameObject>(screen, "BaseWindow").activeSelf && screen.EventSystem.enabled);   // wiped and revealed
+
+            Press("Submit", 300);                                 // Continue
+            var stats = STRAFESave.GetCachedSave().MurderzoneStats[0];
+            Assert.Equal(2 * MurderArena.Gallons, STRAFESave.GetCachedSave().MurderzoneEXP);
+            Assert.Equal(new[] { 1, 2, (int)(2 * MurderArena.Gallons), 1 }, new[] { stats.Plays[0], stats.MostKills[0], stats.BloodSpilled[0], stats.LastRound[0] });
+            Assert.True(DOSScreenMenuController.Self.gameObject.activeInHierarchy);
+            Assert.False(screen.gameObject.activeInHierarchy);
+            Assert.Equal(100f, player.hh.health);
+        }
     }
 }
