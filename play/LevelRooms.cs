@@ -88,6 +88,13 @@ public static class LevelRooms
     public static LevelNode1 BuildRoom(string name)
     {
         var s = Specs.First(r => r.Name == name);
+        return BuildRoom(s.Name, s.X, s.Z, s.Doors, s.Class);
+    }
+
+    // A room of the given name, size (x, z) and doors (N/S/E/W), as above, for rooms outside the common set.
+    public static LevelNode1 BuildRoom(string name, float x, float z, string doors, LevelNode1.NodeClass nodeClass = default(LevelNode1.NodeClass))
+    {
+        var s = new Spec { Name = name, X = x, Z = z, Doors = doors, Class = nodeClass };
         var root = new GameObject(s.Name);
         root.SetActive(false);
         var bounds = root.AddComponent<BoxCollider>();

@@ -1,6 +1,6 @@
-// The murder zone's parts as the game's scenes and prefabs hold them, built from the real classes: the arena hub (the start
-// room of levels 18-25) with its controller, wave settings, enemy table, wave closet and spawn point; a connector in each
-// other room; the levels' spawn tasks; the zone menu's hub list; the player's murder zone HUD and shield; the death screen.
+// The murder zone's parts as the game's scenes and prefabs hold them, built from the real classes: the arena levels' rooms
+// (18-25): the hub (start room) with its controller, wave settings, enemy table, wave closet and spawn point, the airlock
+// with its connector and the challenge room with its closet; the levels' spawn tasks; the zone menu's hub list; the player's murder zone HUD and shield; the death screen.
 using System.Linq;
 using DG.Tweening;
 using UnityEngine;
@@ -10,24 +10,32 @@ using static FirstScene;
 
 public static class MurderArena
 {
-    static bool InArena { get { return LevelGenManager.CurrentLevel >= 18 && LevelGenManager.CurrentLevel < 26; } }
-
     // Adds the arena to the level rooms, the spawn tasks to the generator, the jukebox and the zone's sounds (call after ModeScenes.Register).
     public static void Register()
     {
-        Furnish("Start", Hub);
+        // The arena levels' own rooms, all placed: the hub (start), an airlock with its connector, the challenge room beyond (end).
+        Arena("Arena Hub", 12, 12, "N", Hub);
+        Arena("Arena Airlock", 8, 8, "SN", Connector);
+        Arena("Arena Room", 16, 16, "S", Closet);
         foreach (var clip in new[] { "RoomClearedStinger", "CountdownGO", "CountdownSting", "GallonPopup", "ItemUnlock_New" })
             Resources.HostAssets["AudioClips/MurderZone_" + clip] = () => Silence;
         // The blood gallons a kill pops up, and the marker over the round's last enemies.
         Resources.HostAssets["GallonNumbers"] = () => LevelRooms.Prefab("GallonNumbers", g =>
             g.AddComponent<MurderzoneKillNumbers>().text = new[] { "Gallons", "Unit" }.Select(n => Child(g, n).AddComponent<Text>()).ToArray());
         Resources.HostAssets["KillIcon"] = () => LevelRooms.Prefab("KillIcon", g => g.AddComponent<SpriteRenderer>());
-        foreach (var room in new[] { "Hall", "Long Hall", "Corner Left", "Corner Right", "Tee", "Cross", "Big Room" }) Furnish(room, Connector);
         var game = SceneManager.SceneBuilders[Game];
         SceneManager.SceneBuilders[Game] = () =>
         {
             game();
             JoinPlayer();
+            // The arena levels lay hub, airlock, challenge room; the airlock is also the level's own addition, so the room
+            // list holds more entries than the one room placed, as the generator's room mix asks.
+            foreach (var geo in Object.FindObjectOfType<LevelGenManager>().GeoGenerator.Skip(17).Take(8))
+            {
+                geo.startingNode = Scene("Arena Hub"); geo.endingNode = Scene("Arena Room"); geo.roomIndexStart = Scene("Arena Airlock");
+                geo.TotalRooms = 1; geo.singleLevelAdditions = new[] { geo.roomIndexStart };
+                geo.FirstPassCount = geo.MinNumOfNodes = 1; geo.SecondPassCount = 0;
+            }
             if (Object.FindObjectOfType<JukeboxControl>() == null) MiniGameScenes.BuildJukebox(1);
             // Each arena level spawns its extra enemies (entry 0) and gluttons (entry 1) as the menu's unlock level sets.
             foreach (var spawning in Object.FindObjectOfType<LevelGenManager>().EnemySpawner.Skip(17).Take(8))
@@ -35,11 +43,12 @@ public static class MurderArena
         };
     }
 
-    static void Furnish(string room, System.Action<LevelNode1> build)
+    static int Scene(string room) { return SceneManager.BuildScenes.IndexOf("Room " + room); }
+
+    static void Arena(string room, float x, float z, string doors, System.Action<LevelNode1> build)
     {
-        System.Action<LevelNode1> before;
-        LevelRooms.Furnishings.TryGetValue(room, out before);
-        LevelRooms.Furnishings[room] = node => { before?.Invoke(node); if (InArena) build(node); };
+        if (Scene(room) < 0) SceneManager.BuildScenes.Add("Room " + room);
+        SceneManager.SceneBuilders["Room " + room] = () => build(LevelRooms.BuildRoom(room, x, z, doors));
     }
 
     static GameObject s_Enemy, s_Glutton;
@@ -106,11 +115,10 @@ public static class MurderArena
         spots.spawnsBySector.Add(list);
     }
 
-    // A connector with its challenge room's closet: the doors in and out, and the triggers along the way from the hub (entrance, exit, back-pedal, the end
+    // The airlock's connector: the doors in and out, and the triggers along the way from the hub (entrance, exit, back-pedal, the end
     // trigger left on going in, the re-enter trigger left on coming back).
     static void Connector(LevelNode1 room)
     {
-        Closet(room);
         var go = Child(room.gameObject, "MurderzoneConnection");
         go.SetActive(false);
         var c = go.AddComponent<MurderzoneConnection>();

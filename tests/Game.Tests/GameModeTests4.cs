@@ -116,5 +116,46 @@ namespace Game.Tests
             Assert.False(screen.gameObject.activeInHierarchy);
             Assert.Equal(100f, player.hh.health);
         }
+        static void Walk(params Vector3[] path)
+        {
+            foreach (var at in path) { StrafeMan_Controller.playerComponent.SetPosition(at); Engine.RunFrames(10); }
+        }
+
+        // After round 0 the airlock's connector lets the player in: walking through it cuts the rest short and, on
+        // leaving its end trigger for the room beyond, starts round 1 there, whose closet lets out its waves; once they
+        // are dead the branch is complete and the rest runs, and coming back through the connector starts round 2 in
+        // the hub while the finished room is cleaned up and removed.
+        [Fact]
+        public void MurderzoneConnectorLeadsToRoundOneInItsRoomAndBackToRoundTwoInTheHub()
+        {
+            var mz = EnterArena(OpenTerminal());
+            var hub = LevelGenManager.TheLevelGenManager.CurrentGeoGenerator.PlacedNodes[0][0];
+            PlayerRig.Arm(StrafeMan_Controller.playerGameObject, "StrafeShotgun");
+            Engine.RunSeconds(12f);
+            Kill(); Engine.RunSeconds(3f); Kill(); Engine.RunSeconds(3f);   // round 0's two waves
+            var c = mz.Connections.Single();
+            var room = LevelGenManager.TheLevelGenManager.CurrentGeoGenerator.CurrentlyPlacedNodes.Last();
+            Walk(c.EntranceTrigger.transform.position);
+            Assert.False(mz.TimerRunning);
+            Walk(c.ExitTrigger.transform.position, c.EndTrigger.transform.position, room.transform.position + Vector3.up);
+
+            Assert.Equal(1, mz.CurrentRound);
+            Assert.Same(c, mz.ActiveRoundConnection);
+            Assert.Same(room, c.ChallengeRoom);
+            Engine.RunSeconds(4f);
+            var wave = Object.FindObjectsOfType<Enemy_Controller>().Where(e => e.GetComponent<HealthHandler>().health > 0).ToArray();
+            Assert.Equal(3, wave.Length);
+            Assert.All(wave, e => Assert.True(room.myBasicBounds.bounds.Contains(e.transform.position + Vector3.up)));
+            for (int k = 0; k < 6; k++) { Kill(); Engine.RunSeconds(3f); }
+            Assert.Null(mz.ActiveRoundConnection);
+            Assert.True(c.BranchCompleted && mz.TimerRunning);
+            Assert.Equal(2, StrafeMan_Controller.playerComponent.RoomCompletePos.transform.childCount);
+
+            Walk(c.ReenterTrigger.transform.position, hub.transform.position + Vector3.up);
+            Assert.Equal(2, mz.CurrentRound);
+            Assert.Same(hub, c.ChallengeRoom);
+            Engine.RunSeconds(3f);
+            Assert.True(room == null);
+        }
     }
 }
