@@ -116,6 +116,7 @@ namespace Game.Tests
             Assert.False(screen.gameObject.activeInHierarchy);
             Assert.Equal(100f, player.hh.health);
         }
+
         static void Walk(params Vector3[] path)
         {
             foreach (var at in path) { StrafeMan_Controller.playerComponent.SetPosition(at); Engine.RunFrames(10); }
@@ -124,7 +125,7 @@ namespace Game.Tests
         // After round 0 the airlock's connector lets the player in: walking through it cuts the rest short and, on
         // leaving its end trigger for the room beyond, starts round 1 there, whose closet lets out its waves; once they
         // are dead the branch is complete and the rest runs, and coming back through the connector starts round 2 in
-        // the hub while the finished room is cleaned up and removed.
+        // the hub while the finished room is cleaned up and removed. (The win needs round 10: five such branches.)
         [Fact]
         public void MurderzoneConnectorLeadsToRoundOneInItsRoomAndBackToRoundTwoInTheHub()
         {
@@ -156,6 +157,8 @@ namespace Game.Tests
             Assert.Same(hub, c.ChallengeRoom);
             Engine.RunSeconds(3f);
             Assert.True(room == null);
+            Walk(hub.transform.position + new Vector3(-4f, 1f, -4f), mz.EndTrigger.transform.position);   // the stage's exit counts only from round 10
+            Assert.False(mz.WonMurderzone);
         }
     }
 }
