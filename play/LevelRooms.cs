@@ -85,7 +85,7 @@ public static class LevelRooms
 
     // A room as its prefab holds it: LevelNode1 with its bounds and sector, floor, walls and ceiling, a custom collider
     // for the overlap test, and per door a plug group with a DoorWay1 and its portal, facing out of the room.
-    public static LevelNode1 BuildRoom(string name)
+    public static LevelNode1 BuildRoom(string name, Type nodeType = null)
     {
         var s = Specs.First(r => r.Name == name);
         var root = new GameObject(s.Name);
@@ -94,7 +94,7 @@ public static class LevelRooms
         bounds.center = new Vector3(0, Height / 2, 0);
         bounds.size = new Vector3(s.X, Height, s.Z);
         root.AddComponent<SECTR_Sector>();
-        var node = root.AddComponent<LevelNode1>();
+        var node = (LevelNode1)root.AddComponent(nodeType ?? typeof(LevelNode1));
         node.nodeClass = s.Class;
 
         Box(root, "Floor", new Vector3(0, -0.25f, 0), new Vector3(s.X, 0.5f, s.Z));

@@ -530,40 +530,45 @@ protected virtual bool GenerateRandomLevelNode()
 
 /// <summary>
 /// Grows one side branch of SecondPassCount rooms off a main-branch room between the start and
-/// end rooms. A level without side rooms asked for always succeeds.
+/// end rooms, once a layout; false when the branch can't be grown that deep while rooms are left.
+/// A level without side rooms asked for always succeeds.
 /// </summary>
 protected virtual bool SpecialPlaceNodes()
 {
-    if (SecondPassCount <= 0 || NonPlacedNodes.Count == 0)
+    if (SecondPassCount <= 0 || NonPlacedNodes.Count == 0 || PlacedNodes.Count > 1 && PlacedNodes[1].Count > 0)
     {
         return true;
     }
     while (PlacedNodes.Count < 2) PlacedNodes.Add(new List<LevelNode1>());
-    return PlaceNodes(1, true) > 0;
+    return PlaceNodes(1, true) == SecondPassCount || NonPlacedNodes.Count == 0;
 }
 
 /// <summary>
 /// Places rooms into branch <paramref name="branch"/>: FirstPassCount for the main branch,
 /// SecondPassCount for the others. An empty branch roots on a free doorway of another branch's
 /// room; chained rooms attach to the branch's last room, the others to any of its rooms.
+/// A chain off the main path goes one list deeper per room: PlacedNodes[d] holds the side rooms
+/// d doors away from the main path, as the key-card generators read them by depth.
 /// Returns how many rooms it placed.
 /// </summary>
 protected virtual int PlaceNodes(int branch, bool chain)
 {
     while (PlacedNodes.Count <= branch) PlacedNodes.Add(new List<LevelNode1>());
     List<LevelNode1> list = PlacedNodes[branch];
+    LevelNode1 tip = list.LastOrDefault();
+    int depth = tip == null ? branch - 1 : branch;
     int wanted = branch == 0 ? FirstPassCount : SecondPassCount;
     int placed = 0;
     while (placed < wanted && NonPlacedNodes.Count > 0)
     {
         List<LevelNode1> anchors;
-        if (list.Count == 0)
+        if (tip == null)
         {
             anchors = PlacedRooms.Where(n => n != StartNode && n != EndNode && n.HasAnyUnAttachedandEnabledDoorWays()).ToList();
         }
         else if (chain)
         {
-            anchors = new List<LevelNode1> { list.Last() };
+            anchors = new List<LevelNode1> { tip };
         }
         else
         {
@@ -590,7 +595,10 @@ protected virtual int PlaceNodes(int branch, bool chain)
             break;
         }
         NonPlacedNodes.Remove(fitted);
-        list.Add(fitted);
+        depth = chain && branch > 0 ? depth + 1 : branch;
+        while (PlacedNodes.Count <= depth) PlacedNodes.Add(new List<LevelNode1>());
+        PlacedNodes[depth].Add(fitted);
+        tip = fitted;
         NumPlaced++;
         placed++;
     }

@@ -1,0 +1,52 @@
+// The Icarus zone's room scenes, key-card prefabs and generator object as the zone's scenes and prefabs would hold them, built from the real classes.
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class IcarusRooms
+{
+    // The zone's rooms: the shells of LevelRooms with every doorway the zone's plain "DoorWay"; one room a scene,
+    // several scenes of each kind, so a level can go deep. The zone's level ends on a vendor room built onto the main
+    // path (VendorNodes), so its scenes hold no end room.
+    static readonly string[] Kinds = { "Hall", "Long Hall", "Corner Left", "Corner Right", "Tee", "Cross", "Big Room" };
+    const int Copies = 3;
+    const string StartName = "Icarus Start";
+    public static int StartScene { get { return SceneManager.BuildScenes.IndexOf(StartName); } }
+    public static int RoomCount { get { return Kinds.Length * Copies; } }
+
+    static LevelNode1 Room(string kind, System.Type type = null)
+    {
+        var node = LevelRooms.BuildRoom(kind, type);
+        foreach (var d in node.GetComponentsInChildren<DoorWay1>()) d.DoorID = "DoorWay";
+        return node;
+    }
+
+    static void Register()
+    {
+        if (StartScene < 0)
+        {
+            SceneManager.BuildScenes.Add(StartName);
+            for (int c = 1; c <= Copies; c++)
+                foreach (var k in Kinds) SceneManager.BuildScenes.Add("Icarus " + k + " " + c);
+        }
+        SceneManager.SceneBuilders[StartName] = () => Room("Start");
+        for (int c = 1; c <= Copies; c++)
+            foreach (var k in Kinds) { var kind = k; SceneManager.SceneBuilders["Icarus " + k + " " + c] = () => Room(kind); }
+    }
+
+    // Points a key-card generator of the zone at these rooms and gives it what its object holds: its LockedDoor, the
+    // yellow and red key-card door blockers and keys (the door's and the key's first child holds its part), the vendor
+    // room prefab that ends the level.
+    public static void Equip(LevelGeoGenerator geo, ref GameObject door, ref GameObject key, ref GameObject door2, ref GameObject key2)
+    {
+        Register();
+        geo.startingNode = geo.endingNode = StartScene;
+        geo.roomIndexStart = StartScene + 1;
+        geo.TotalRooms = RoomCount;
+        geo.gameObject.AddComponent<LockedDoor>();
+        door = door2 = LevelRooms.Prefab("Key Door", d => new GameObject("Door").AddComponent<LockedDoor>().transform.SetParent(d.transform));
+        key = LevelRooms.Prefab("Yellow Key", k => new GameObject("YellowKeyCard").AddComponent<KeyCard>().transform.SetParent(k.transform));
+        key2 = LevelRooms.Prefab("Red Key", k => new GameObject("RedKeyCard").AddComponent<KeyCard>().transform.SetParent(k.transform));
+        geo.VendorNodes.Add(LevelRooms.Prefab("Icarus Vendor Room", p => Room("Tee", typeof(LevelNodePropable)).transform.SetParent(p.transform)).transform.GetChild(0).gameObject);
+    }
+}

@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class LevelZoneTests4 : SceneTest
+    {
+        static List<string> Layout(LevelGeoGenerator geo) =>
+            geo.PlacedNodes.SelectMany(b => b).Concat(new[] { geo.EndNode }).Select(n => n.name + n.transform.position + n.transform.eulerAngles).ToList();
+
+        static LevelGeoGeneratorIcarusThree IcarusThree(string seed)
+        {
+            var manager = LevelHost.NewManager(seed, 3, 3, 13, typeof(LevelGeoGeneratorIcarusThree));
+            var geo = (LevelGeoGeneratorIcarusThree)manager.GeoGenerator[2];
+            IcarusRooms.Equip(geo, ref geo.DOORBLOCKER, ref geo.KeyCard, ref geo.DOORBLOCKER2, ref geo.KeyCard2);
+            UnityEngine.Random.InitState(7);
+            manager.GenerateLevel();
+            LevelHost.RunSteps(manager);
+            return geo;
+        }
+
+        // Icarus Three lays the seeded rooms with side rooms 13 doors deep, seals a free doorway at most 4 deep behind a
+        // yellow key-card door with its key in that room, and ends the main path on a vendor room whose free doorways
+        // all ask for the yellow key.
+        [Fact]
+        public void IcarusThreeSeedsItsLevelWithTheYellowKeyBranchAndVendorEnd()
+        {
+            var geo = IcarusThree("1234");
+            var layout = Layout(geo);
+            Assert.Equal(14, geo.PlacedNodes.Count);
+            var doors = Object.FindObjectsOfType<LockedDoor>().Where(d => d.gameObject != geo.gameObject).ToList();
+            Assert.All(doors, d => Assert.Equal((0, CardRequirement.CardRequirementType.KeyRequired, "YellowKeyCard"),
+                (d.DoorType, d.cardRequirement.requirementType, d.cardRequirement.requiredKeyCardName)));
+            var vendor = Assert.IsType<LevelNodePropable>(geo.EndNode);
+            Assert.Equal(vendor.readonlyDoors.Count + 1, doors.Count);
+            var key = Object.FindObjectsOfType<KeyCard>().Single();
+            var keyRoom = geo.PlacedNodes.Take(5).SelectMany(b => b).Single(n => n.transform.position + Vector3.up * 5 == key.transform.position);
+            Assert.Contains(doors, d => keyRoom.readonlyDoors.Any(w => w.attachedTo == null && d.transform.position == w.transform.position + Vector3.up * 15 + w.transform.forward * 10));
+            Engine.Reset();
+            Assert.Equal(layout, Layout(IcarusThree("1234")));
+        }
+    }
+}
