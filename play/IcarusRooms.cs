@@ -49,4 +49,25 @@ public static class IcarusRooms
         key2 = LevelRooms.Prefab("Red Key", k => new GameObject("RedKeyCard").AddComponent<KeyCard>().transform.SetParent(k.transform));
         geo.VendorNodes.Add(LevelRooms.Prefab("Icarus Vendor Room", p => Room("Tee", typeof(LevelNodePropable)).transform.SetParent(p.transform)).transform.GetChild(0).gameObject);
     }
+
+    // The Icarus Two level's rooms, laid in its game scene (its generator loads none): the grid layout's top room
+    // "Start", the open keypad door room, whose keypad doorway is locked and framed to fit only the closing keypad door
+    // room's keypad doorway, that "Closed" room (a plain doorway on its other end), and the rooms that fill the rest. The top room is the manager's
+    // gridLyout.TopNode. Their doorways are indexed, as the scene bakes them; the rooms are kept unmirrored (NoFlip),
+    // as a mirrored room's side doorways would face out of it.
+    public static readonly Vector2 KeypadDoor = new Vector2(LevelRooms.DoorSize, LevelRooms.DoorSize + 1);
+    public static void LayIcarusTwo(LevelGenManager manager)
+    {
+        manager.gridLyout.TopNode = Room("Start");
+        var open = Room("Cross");
+        open.name = "Open Keypad Room";
+        var keypad = open.GetComponentsInChildren<DoorWay1>().First(d => d.transform.parent.name.EndsWith("E"));
+        keypad.Locked = true;
+        keypad.Dimension = KeypadDoor;
+        var closed = Room("Hall");
+        closed.name = "Closed Keypad Room";
+        closed.GetComponentsInChildren<DoorWay1>().First(d => d.transform.parent.name.EndsWith("N")).Dimension = KeypadDoor;
+        foreach (var kind in new[] { "Cross", "Tee", "Big Room", "Long Hall" }) Room(kind);
+        foreach (var node in Object.FindObjectsOfType<LevelNode1>()) { node.indexSelf(); node.gameObject.AddComponent<NoFlip>(); }
+    }
 }

@@ -411,7 +411,8 @@ public int MinNumOfNodes = 1;
 // Room prefabs that are built straight onto a doorway (DoorWay1.LevelNodeInstanceFabric).
 public List<GameObject> VendorNodes = new List<GameObject>();
 public List<GameObject> EndNodes = new List<GameObject>();
-public LevelNode1 ClosingKeyNode { get; protected set; }
+// The closing keypad door's room (the "Closed" room of the key-card generators), once placed.
+public LevelNode1 ClosingKeyNode { get { return PlacedRooms.FirstOrDefault(n => n.name.Contains("Closed")); } }
 // How many rooms the random placers (Pizza) lay.
 public int RoomMin = 1, RoomMax = 1;
 // The start and end rooms of the scenes loaded for this level; null again once unloaded.
@@ -639,7 +640,8 @@ protected virtual void SpecialConnect()
 
 /// <summary>
 /// Snaps <paramref name="node"/> onto a free, enabled doorway of <paramref name="target"/> (or of
-/// any placed room when target is null) and adds it to the last branch; null when it fits nowhere.
+/// any placed room when target is null) and adds it to the last stage, a target not yet placed to
+/// the first; null when it fits nowhere.
 /// </summary>
 protected virtual LevelNode1 DragNewNodeOntoOpenDoor(LevelNode1 node, LevelNode1 target)
 {
@@ -664,7 +666,6 @@ protected LevelNode1 DragNewNodeOntoDoor(LevelNode1 node, LevelNode1 target, boo
     {
         PlacedNodes.Last().Add(node);
         NonPlacedNodes.Remove(node);
-        ClosingKeyNode = node;
         return node;
     }
     foreach (LevelNode1 anchor in anchors.OrderBy(a => LevelGenManager.Random.Next()))
@@ -676,10 +677,10 @@ protected LevelNode1 DragNewNodeOntoDoor(LevelNode1 node, LevelNode1 target, boo
             if (mine != null && anchor.SnapToMyDoor(door, node, mine, PlacedRooms.ToArray(), true))
             {
                 connectedDoorWays.Add(door);
-                if (!PlacedNodes.Any(b => b.Contains(anchor)) ) PlacedNodes.Last().Add(anchor);
+                if (!PlacedNodes.Any(b => b.Contains(anchor))) PlacedNodes[0].Add(anchor);
+                NonPlacedNodes.Remove(anchor);
                 PlacedNodes.Last().Add(node);
                 NonPlacedNodes.Remove(node);
-                ClosingKeyNode = node;
                 return node;
             }
         }
@@ -688,7 +689,7 @@ protected LevelNode1 DragNewNodeOntoDoor(LevelNode1 node, LevelNode1 target, boo
 }
 
 /// <summary>
-/// Takes the closing key room off the layout and snaps it again onto another free doorway.
+/// Takes the closing key room off the layout and back into the unplaced pool, to be placed again.
 /// </summary>
 protected virtual void RebuildClosingKey()
 {
@@ -697,19 +698,19 @@ protected virtual void RebuildClosingKey()
     key.DetachFromAll();
     foreach (List<LevelNode1> branch in PlacedNodes) branch.Remove(key);
     NonPlacedNodes.Add(key);
-    DragNewNodeOntoOpenDoor(key, null);
 }
 
 /// <summary>
-/// Fills free doorways of the placed rooms with unplaced rooms, trying
-/// <paramref name="attemptsForHoles"/>(number of holes) times. True once no hole is left or no
-/// unplaced room fits any; false while a pass still placed rooms but holes remain.
+/// One pass filling free doorways of the placed rooms with unplaced rooms, into a new stage (an
+/// empty last stage is reused), trying <paramref name="attemptsForHoles"/>(number of holes) times.
+/// True once no hole or no unplaced room is left, the last stage then empty.
 /// </summary>
 protected virtual bool FillHoles(System.Func<int, int> attemptsForHoles)
 {
+    if (PlacedNodes.Count == 0 || PlacedNodes.Last().Count > 0) PlacedNodes.Add(new List<LevelNode1>());
     List<DoorWay1> holes = PlacedRooms.SelectMany(n => n.readonlyDoors).Where(d => !d.attached && d.enabled && !d.Locked).ToList();
+    if (holes.Count == 0 || NonPlacedNodes.Count == 0) return true;
     int attempts = attemptsForHoles(holes.Count);
-    bool progress = false;
     for (int i = 0; i < attempts && holes.Count > 0 && NonPlacedNodes.Count > 0; i++)
     {
         DoorWay1 hole = holes[LevelGenManager.Random.Next(0, holes.Count)];
@@ -718,11 +719,10 @@ protected virtual bool FillHoles(System.Func<int, int> attemptsForHoles)
         {
             NonPlacedNodes.Remove(candidate);
             PlacedNodes.Last().Add(candidate);
-            progress = true;
         }
         holes = holes.Where(d => !d.attached).ToList();
     }
-    return holes.Count == 0 || NonPlacedNodes.Count == 0 || !progress;
+    return false;
 }
 
 /// <summary>

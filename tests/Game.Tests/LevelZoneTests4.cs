@@ -8,7 +8,7 @@ namespace Game.Tests
     public class LevelZoneTests4 : SceneTest
     {
         static List<string> Layout(LevelGeoGenerator geo) =>
-            geo.PlacedNodes.SelectMany(b => b).Concat(new[] { geo.EndNode }).Select(n => n.name + n.transform.position + n.transform.eulerAngles).ToList();
+            geo.PlacedNodes.SelectMany(b => b).Concat(new[] { geo.EndNode }).Where(n => n != null).Select(n => n.name + n.transform.position + n.transform.eulerAngles).ToList();
 
         static LevelGeoGeneratorIcarusThree IcarusThree(string seed)
         {
@@ -40,6 +40,34 @@ namespace Game.Tests
             Assert.Contains(doors, d => keyRoom.readonlyDoors.Any(w => w.attachedTo == null && d.transform.position == w.transform.position + Vector3.up * 15 + w.transform.forward * 10));
             Engine.Reset();
             Assert.Equal(layout, Layout(IcarusThree("1234")));
+        }
+    
+
+        static LevelGeoGeneratorIcarusTwo IcarusTwo(string seed)
+        {
+            var manager = LevelHost.NewManager(seed, 2, 3, 1, typeof(LevelGeoGeneratorIcarusTwo));
+            IcarusRooms.LayIcarusTwo(manager);
+            manager.GenerateLevel();
+            LevelHost.RunSteps(manager);
+            return (LevelGeoGeneratorIcarusTwo)manager.GeoGenerator[1];
+        }
+
+        // Icarus Two lays every room of its scene from the seed: the open keypad door room on the grid's top room, the
+        // rest in stages, then takes the closing keypad door room out and puts it on the open room's locked keypad door.
+        [Fact]
+        public void IcarusTwoSeedsItsLevelAndClosesTheKeypadDoorLast()
+        {
+            var geo = IcarusTwo("1234");
+            var layout = Layout(geo);
+            var rooms = Object.FindObjectsOfType<LevelNode1>();
+            Assert.Equal(rooms.OrderBy(n => n.name), geo.CurrentlyPlacedNodes.OrderBy(n => n.name));
+            var open = rooms.Single(n => n.name.StartsWith("Open"));
+            Assert.Contains(open.getNeighbors, l => l.neighborNode == LevelGenManager.TheLevelGenManager.gridLyout.TopNode);
+            var keypad = open.readonlyDoors.Single(d => d.Locked);
+            Assert.Same(geo.ClosingKeyNode, keypad.attachedTo.myLevelNode);
+            Assert.Same(geo.ClosingKeyNode, geo.PlacedNodes.Last(s => s.Count > 0).Single());
+            Engine.Reset();
+            Assert.Equal(layout, Layout(IcarusTwo("1234")));
         }
     }
 }
