@@ -51,11 +51,11 @@ public static class IcarusRooms
     }
 
     // The Icarus Two level's rooms, laid in its game scene (its generator loads none): the grid layout's top room
-    // "Start", the open keypad door room, whose keypad doorway is locked and framed to fit only the closing keypad door
-    // room's keypad doorway, that "Closed" room (a plain doorway on its other end), and the rooms that fill the rest. The top room is the manager's
-    // gridLyout.TopNode. Their doorways are indexed, as the scene bakes them; the rooms are kept unmirrored (NoFlip),
-    // as a mirrored room's side doorways would face out of it.
-    public static readonly Vector2 KeypadDoor = new Vector2(LevelRooms.DoorSize, LevelRooms.DoorSize + 1);
+    // "Start" (the manager's gridLyout.TopNode), the open keypad door room, whose keypad doorway is locked and framed to
+    // fit only the keypad doorway of the closing keypad door room, that "Closed" room (a plain doorway on its other
+    // end), and the rooms that fill the rest. Their doorways are indexed, as the scene bakes them; the rooms are kept
+    // unmirrored (NoFlip), as a mirrored room's side doorways would face out of it.
+    static readonly Vector2 KeypadDoor = new Vector2(LevelRooms.DoorSize, LevelRooms.DoorSize + 1);
     public static void LayIcarusTwo(LevelGenManager manager)
     {
         manager.gridLyout.TopNode = Room("Start");
