@@ -5,11 +5,12 @@ using UnityEngine.SceneManagement;
 
 public static class IcarusRooms
 {
-    // The zone's rooms: the shells of LevelRooms with every doorway the zone's plain "DoorWay"; one room a scene,
-    // several scenes of each kind, so a level can go deep. The zone's level ends on a vendor room built onto the main
-    // path (VendorNodes), so its scenes hold no end room.
-    static readonly string[] Kinds = { "Hall", "Long Hall", "Corner Left", "Corner Right", "Tee", "Cross", "Big Room" };
-    const int Copies = 3;
+    // The zone's rooms: the shells of LevelRooms with every doorway the zone's plain "DoorWay", hubs of three doorways
+    // or more (a side room keeps a doorway free for a key-card branch); one room a scene, several scenes of each kind,
+    // so a level can go deep. The zone's level ends on a vendor room built onto the main path (VendorNodes), so its
+    // scenes hold no end room.
+    static readonly string[] Kinds = { "Tee", "Cross", "Big Room" };
+    const int Copies = 6;
     const string StartName = "Icarus Start";
     public static int StartScene { get { return SceneManager.BuildScenes.IndexOf(StartName); } }
     public static int RoomCount { get { return Kinds.Length * Copies; } }
