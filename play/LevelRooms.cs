@@ -88,11 +88,11 @@ public static class LevelRooms
     public static LevelNode1 BuildRoom(string name, Type nodeType = null)
     {
         var s = Specs.First(r => r.Name == name);
-        return BuildRoom(s.Name, s.X, s.Z, s.Doors, s.Class);
+        return BuildRoom(s.Name, s.X, s.Z, s.Doors, s.Class, nodeType);
     }
 
     // A room of the given name, size (x, z) and doors (N/S/E/W), as above, for rooms outside the common set.
-    public static LevelNode1 BuildRoom(string name, float x, float z, string doors, LevelNode1.NodeClass nodeClass = default(LevelNode1.NodeClass))
+    public static LevelNode1 BuildRoom(string name, float x, float z, string doors, LevelNode1.NodeClass nodeClass = default(LevelNode1.NodeClass), Type nodeType = null)
     {
         var s = new Spec { Name = name, X = x, Z = z, Doors = doors, Class = nodeClass };
         var root = new GameObject(s.Name);
