@@ -94,7 +94,7 @@ public static class DosScreen
         image.MyImageRect = image.MyImage.rectTransform;
         Set(dos, "ImageProcessor", image);
         var video = Filled(Menu<DOSVideoController>(screen, "Video"));
-        video.Movies = new[] { new MovieTexture { name = "Tape" } };
+        video.Movies = new[] { new MovieTexture { name = "Tape", audioClip = AudioClip.Create("Tape", 88200, 2, 44100, false) } };
         video.Player = Child(video.gameObject, "Player").AddComponent<MeshRenderer>();
         video.Player.sharedMaterial = Mat("Movie");
         video.PlayerAudio = video.gameObject.AddComponent<AudioSource>();
