@@ -75,7 +75,7 @@ public static class MenuPrefabs
         return h;
     }
 
-    static LoFiSlider Slider(GameObject parent, string name, UnityAction<float> changed)
+    public static LoFiSlider Slider(GameObject parent, string name, UnityAction<float> changed)
     {
         var go = Child(parent, name);
         var s = go.AddComponent<LoFiSlider>();
@@ -154,7 +154,7 @@ public static class MenuPrefabs
         foreach (var part in new[] { "Audio", "Controls", "Gameplay", "Video", "Stats" })
         {
             var select = (UnityAction)Delegate.CreateDelegate(typeof(UnityAction), options, (part == "Controls" ? "Control" : part) + "OptionsSelect");
-            var sub = Child(go, part + "Menu").AddComponent<BaseMenuController>();
+            var sub = part == "Gameplay" ? OptionsPages.Gameplay(go) : Child(go, part + "Menu").AddComponent<BaseMenuController>();
             sub.DeselectProxy = Child(sub.gameObject, "DeselectProxy");
             sub.FirstSelected = Header(sub.gameObject, part + "First", null).gameObject;
             var h = Header(go, part, select);

@@ -64,5 +64,60 @@ namespace Game.Tests
             Assert.True(start.gameObject.activeInHierarchy);
             Assert.False(video.PlayerAudio.isPlaying);
         }
+
+        static void Click(string name)
+        {
+            var data = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+            var go = GameObject.Find(name);
+            UnityEngine.EventSystems.ExecuteEvents.Execute(go, data, UnityEngine.EventSystems.ExecuteEvents.pointerDownHandler);
+            UnityEngine.EventSystems.ExecuteEvents.Execute(go, data, UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
+            Engine.RunFrames(15);
+        }
+
+        static string Shown(string name) { return GameObject.Find(name).GetComponent<Text>().text; }
+
+        // The options lamp's gameplay page: screen shake and crosshair colour cycle (an old shake value is first put back
+        // on the scale, the last colour wraps to white), and a language tick switches the game's language, which turns the
+        // translated texts to that language's pixel font and shows the tutorial video's translated overlays.
+        [Fact]
+        public void GameplayPageCyclesItsOptionsAndALanguageTickTranslatesTextsAndTheTutorialOverlay()
+        {
+            FirstScene.Load();
+            Engine.RunFrames(400);
+            var video = new GameObject("TutorialVideo");
+            var caption = FirstScene.Child(video, "Caption").AddComponent<Text>();
+            FirstScene.Child(video, "Banner").AddComponent<Image>();
+            video.AddComponent<TutorialVideoTranslation>();
+            Engine.RunFrames(1);
+            Assert.Equal(0f, caption.color.a);                  // English: the video's own words stand
+            Press(KeyCode.LeftArrow);
+            Press("Submit", 5);
+            Click("Gameplay");
+            Assert.True(Object.FindObjectOfType<GameplaySubMenuController>().isActiveAndEnabled);
+            Assert.Equal("", Shown("ScreenShakeStatus"));       // the save's 1.0 is none of the four steps
+            Click("ScreenShake");
+            Assert.Equal(2f, SettingsController.ScreenShakeIntensityModifier);
+            Assert.Equal("0436", Shown("ScreenShakeStatus"));
+            Click("ScreenShake");
+            Assert.Equal("0433", Shown("ScreenShakeStatus"));  // off
+            SettingsController.CrosshairColor = 6;
+            Click("Crosshair");
+            Assert.Equal(0, SettingsController.CrosshairColor);
+            Assert.Equal("0635", Shown("CrosshairStatus"));
+            Click("PickupSwitch");
+            Assert.False(SettingsController.PickupSwitch);
+
+            Click("Deutsch");
+            Assert.Equal(3, SettingsController.Language);
+            Assert.Equal("de", SmartLocalization.LanguageManager.Instance.CurrentlyLoadedCulture.languageCode);
+            Assert.Equal(new[] { "[ ]", "[ ]", "[ ]", "[X]", "[ ]", "[ ]" }, Object.FindObjectOfType<GameplaySubMenuController>().LanguageBlips.Select(b => b.text));
+            Assert.Equal("[0466]", Shown("LanguageName"));
+            Assert.Equal("pixelmix_micro_Deutsch", GameObject.Find("ScreenShakeStatus").GetComponent<Text>().font.name);
+            Engine.RunFrames(1);
+            Assert.Equal(1f, caption.color.a);
+            Click("English");
+            Assert.Equal("pixelmix_micro", GameObject.Find("PickupSwitchStatus").GetComponent<Text>().font.name);
+            Assert.Equal(0f, video.GetComponentInChildren<Image>().color.a);
+        }
     }
 }
