@@ -119,5 +119,34 @@ namespace Game.Tests
             Assert.Equal("pixelmix_micro", GameObject.Find("PickupSwitchStatus").GetComponent<Text>().font.name);
             Assert.Equal(0f, video.GetComponentInChildren<Image>().color.a);
         }
+
+        // A teleporter part lying near the player hints at it, the bracketed action given as the key bound to it; the hint
+        // fades in, fades out when the player walks off, and is cut at once (and held off) while a notice is up.
+        [Fact]
+        public void ANearbyPartHintsWithTheBoundKeyFadesInAndOutAndGivesWayToANotice()
+        {
+            Resources.HostAssets["Localization/Language"] = () => new TextAsset("<root><data name=\"0010\"><value>PRESS [ACTION] TO TAKE IT</value></data></root>");
+            Rewired.ReInput.players.GetPlayer(0).controllers.maps.GetMap(Rewired.ControllerType.Keyboard, 0, 0, 0).CreateElementMap(4, Rewired.Pole.Positive, KeyCode.E, Rewired.ModifierKeyFlags.None);
+            new GameObject("Floor").AddComponent<BoxCollider>().size = new Vector3(100f, 1f, 100f);
+            var player = PlayerRig.Build(new Vector3(0f, 0.5f, 0f)).GetComponent<StrafeMan_Controller>();
+            var hint = MiniGameScenes.GiveDescriptionText(player).MyText;
+            var notice = SaveTests.AddInstallingNotice();
+            DoorPrefabs.TeleporterPart(new Vector3(0f, 1f, 6f), 0);
+            Engine.RunFrames(2);
+            Assert.Equal("PRESS E TO TAKE IT", hint.text);
+            Assert.InRange(hint.color.a, 0.01f, 0.2f);
+            Engine.RunSeconds(0.3f);
+            Assert.Equal(1f, hint.color.a);
+
+            player.SetPosition(new Vector3(0f, 0.5f, -6f));      // 12 away: out of the hint's reach
+            Engine.RunSeconds(0.35f);
+            Assert.Equal(0f, hint.color.a);
+            player.SetPosition(new Vector3(0f, 0.5f, 0f));
+            Engine.RunSeconds(0.35f);
+            Assert.Equal(1f, hint.color.a);
+            notice.ShowText(InstallingNotice.PacketTypes.JobyHawk);
+            Engine.RunFrames(2);
+            Assert.Equal(0f, hint.color.a);
+        }
     }
 }
