@@ -148,5 +148,50 @@ namespace Game.Tests
             Engine.RunFrames(2);
             Assert.Equal(0f, hint.color.a);
         }
+
+        // Stepping over the shop's threshold fades the level's track out for the shop's; stepping back out over it
+        // fades the level's track back in from the sample it had reached.
+        [Fact]
+        public void TheShopThresholdSwapsTheLevelsTrackForTheShopsAndBackWhereItLeftOff()
+        {
+            new GameObject("Floor").AddComponent<BoxCollider>().size = new Vector3(100f, 1f, 100f);
+            var player = PlayerRig.Build(new Vector3(0f, 0.5f, -8f)).GetComponent<StrafeMan_Controller>();
+            var music = FirstScene.BuildMusic();
+            music.setTrack(MusicController.Zone.Canyon, 3);
+            music.Play(true);
+            var door = new GameObject("MerchantDoor");
+            door.SetActive(false);
+            var shop = door.AddComponent<MerchantTriggers>();
+            PlayerTrigger Trigger(string name, float z)
+            {
+                var t = FirstScene.Child(door, name, new Vector3(0f, 1f, z));
+                var box = t.AddComponent<BoxCollider>();
+                box.isTrigger = true;
+                box.size = new Vector3(4f, 3f, 1f);
+                var trigger = t.AddComponent<PlayerTrigger>();
+                trigger.DestroySelf = false;
+                return trigger;
+            }
+            shop.OutsideTrigger = Trigger("Outside", -2f);
+            shop.EnterTrigger = Trigger("Threshold", 0f);
+            shop.InsideTrigger = Trigger("Inside", 2f);
+            door.AddComponent<Animator>();
+            door.SetActive(true);
+            Engine.RunSeconds(1f);
+            int reached = music.CurrentSamples;
+            Assert.True(reached > 0);
+
+            foreach (var z in new[] { -2f, 0f, 2f }) { player.SetPosition(new Vector3(0f, 0.5f, z)); Engine.RunFrames(5); }
+            Engine.RunSeconds(1.1f);
+            Assert.Equal(MusicController.Zone.Shop, music.CurrentTrackZone);
+            Assert.Equal(0, music.CurrentTrack);
+            Assert.True(music.PrimarySource.isPlaying && music.PrimarySource.loop);
+
+            foreach (var z in new[] { 0f, -2f }) { player.SetPosition(new Vector3(0f, 0.5f, z)); Engine.RunFrames(5); }
+            Engine.RunSeconds(1.1f);
+            Assert.Equal(MusicController.Zone.Canyon, music.CurrentTrackZone);
+            Assert.Equal(3, music.CurrentTrack);
+            Assert.InRange(music.CurrentSamples, reached, reached + 44100 * 2);
+        }
     }
 }
