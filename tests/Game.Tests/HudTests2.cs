@@ -193,5 +193,46 @@ namespace Game.Tests
             Assert.Equal(3, music.CurrentTrack);
             Assert.InRange(music.CurrentSamples, reached, reached + 44100 * 2);
         }
+
+        // The pad's stick moves the 3-D menu as the keys do: a push steps to the neighbour and turns the camera to it, a
+        // held stick steps again only once per repeat interval (half a second), and moving the mouse hands back to the
+        // mouse cursor.
+        [Fact]
+        public void AHeldPadStickStepsTheMainMenuOncePerRepeatAndTheMouseTakesOverAgain()
+        {
+            FirstScene.Load();
+            Engine.RunFrames(400);
+            var menu = MainMenuController.TheMainMenuController;
+            var cam = menu.GetComponentInChildren<Camera>().transform;
+            var targets = menu.GetComponentsInChildren<MainMenuNavTarget>();
+            var cursor = GameObject.Find("MouseCursor");
+            var lamp = menu.GetComponentsInChildren<SimpleFlicker>(true).Single();
+            var screen = menu.GetComponentInChildren<textureAnimator>();
+            System.Func<string, float> Off = n => Quaternion.Angle(cam.localRotation, Quaternion.Euler(targets.Single(t => t.name == n).LocalEulerTarget));
+
+            UnityEngine.Input.SetAxis("Horizontal", 0.7f);
+            Engine.RunFrames(1);
+            UnityEngine.Input.SetAxis("Horizontal", 0f);
+            Engine.RunFrames(40);
+            Assert.False(cursor.activeSelf);
+            Assert.True(Off("DOSComputer") < 0.5f, "facing " + cam.localEulerAngles);
+            Assert.Equal(0f, screen.fps);
+
+            UnityEngine.Input.SetAxis("Horizontal", -0.7f);
+            Engine.RunFrames(1);
+            Assert.Equal(3f, screen.fps);                        // the play screen lights up at once...
+            Engine.RunSeconds(0.4f);
+            Assert.False(lamp.enabled);                          // ...and the held stick waits out the repeat interval
+            Engine.RunSeconds(0.2f);
+            Assert.True(lamp.enabled);
+            Assert.Equal(0f, screen.fps);
+            Engine.RunSeconds(1f);                               // the lamp has no left neighbour: it stays
+            Assert.True(lamp.enabled);
+            Assert.True(Off("OptionsLamp") < 0.5f);
+            UnityEngine.Input.SetAxis("Horizontal", 0f);
+            UnityEngine.Input.SetAxis("Mouse X", 1f);
+            Engine.RunFrames(1);
+            Assert.True(cursor.activeSelf);
+        }
     }
 }
