@@ -234,5 +234,40 @@ namespace Game.Tests
             Engine.RunFrames(1);
             Assert.True(cursor.activeSelf);
         }
+
+        // Pausing a fresh run: the card's background plays its frames while the weapon camera's pixels coarsen and the card
+        // grows, its hot keys dead till it stands open; the quick restart (not allowed yet) is greyed and skipped by the
+        // navigation; leaving shrinks the card and rewinds the frames before the game resumes.
+        [Fact]
+        public void ThePauseCardAnimatesInUnderPixelsWithDeadHotKeysSkipsTheGreyedRestartAndAnimatesOut()
+        {
+            FirstScene.Load();
+            Engine.RunFrames(400);
+            Press("Submit", 400);
+            var pix = GameObject.Find("WeaponCamera").GetComponent<Pixelize>();
+            Press("Pause", 2);
+            var anim = Object.FindObjectOfType<PauseAnimator>();
+            var pause = Object.FindObjectOfType<PauseMenuController>();
+            Assert.InRange(anim.GetComponent<Renderer>().material.mainTexture.name, "PauseFrame1", "PauseFrame6");
+            Assert.Equal(0f, anim.pauseMenu.transform.localScale.y);
+            Press(KeyCode.O, 60);                                  // Options' hot key, while the card opens
+            Assert.Null(Object.FindObjectOfType<FullOptionsMenuController>());
+            Assert.Equal("PauseFrame7", anim.GetComponent<Renderer>().material.mainTexture.name);
+            Assert.Equal(8f, pix.resolution);
+            Assert.True(PauseAnimator.AllowHeaderKeys);
+            Assert.Equal(new Color(0.6f, 0.6f, 0.6f, 1f), pause.QuickRestartText.color);
+            Press(KeyCode.DownArrow, 5);
+            Press(KeyCode.DownArrow, 5);
+            Assert.Equal("ExitToMenu", MenuManager.MenuManagerEventSystem.currentSelectedGameObject.name);
+
+            Press("Cancel", 8);
+            Assert.True(MenuManager.Instance.IsPaused());
+            Assert.InRange(anim.pauseMenu.transform.localScale.y, 0f, 0.7f);
+            Engine.RunFrames(60);
+            Assert.False(MenuManager.Instance.IsPaused());
+            Assert.True(anim.doneReversing);
+            Assert.Equal("PauseFrame0", anim.GetComponent<Renderer>().material.mainTexture.name);
+            Assert.Equal(1f, pix.resolution);
+        }
     }
 }
