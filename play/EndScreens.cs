@@ -9,13 +9,13 @@ public static class EndScreens
 {
     const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-    // Fills the stats screen's references on go (kept inactive until the menu shows it).
-    public static StatsScreenMenuController StatsScreen(GameObject go)
+    // Fills the stats screen's references on go (kept inactive until the menu shows it); alone, with its own event system.
+    public static StatsScreenMenuController StatsScreen(GameObject go, bool alone = true)
     {
         go.SetActive(false);
         go.AddComponent<RectTransform>();
         var s = go.AddComponent<StatsScreenMenuController>();
-        s.EventSystem = go.AddComponent<EventSystem>();
+        if (alone) s.EventSystem = go.AddComponent<EventSystem>();
         s.DeselectProxy = Child(go, "DeselectProxy");
         s.PerkUnlockAnimation = new[] { Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero), Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero) };
         foreach (var f in typeof(StatsScreenMenuController).GetFields(Fields))

@@ -18,7 +18,7 @@ public static class MenuPrefabs
         Asset("UI/PauseMenu", PauseMenu);
         Asset("UI/FullOptionsMenu", FullOptions);
         Asset("UI/DOSSCreen", DosScreen.Build);
-        Asset("UI/StatsScreen", go => Screen<StatsScreenMenuController>(go, "Continue"));
+        Asset("UI/StatsScreen", go => { EndScreens.StatsScreen(go, false); go.AddComponent<Canvas>(); UICamera(go); });
         Asset("UI/MurderzoneDeathScreen", go => Screen<MurderzoneEndScreenController>(go, "Continue", true));   // saved active: its OnEnable on being copied sets Self, which the DOS screen reads
         Asset("UI/MurderzoneVictoryScreen", go => Screen<MurderzoneVictoryScreen>(go, "Continue").MyAnimator = Child(go, "Animator").AddComponent<NickAnimator>());
         Asset("UI/GH_Inventory", go => Screen<GHInventoryScreen>(go, "Item", true));
@@ -36,10 +36,15 @@ public static class MenuPrefabs
     {
         go.AddComponent<RectTransform>();
         go.AddComponent<Canvas>();
-        Set(go.AddComponent<UICameraSetup>(), "UICameraPrefab", LevelRooms.Prefab("UI/UICamera", c => { c.AddComponent<Camera>(); c.AddComponent<postVHSPro>(); }));
+        UICamera(go);
         var controller = go.AddComponent<T>();
         controller.DeselectProxy = Child(go, "DeselectProxy");
         return controller;
+    }
+
+    static void UICamera(GameObject go)
+    {
+        Set(go.AddComponent<UICameraSetup>(), "UICameraPrefab", LevelRooms.Prefab("UI/UICamera", c => { c.AddComponent<Camera>(); c.AddComponent<postVHSPro>(); }));
     }
 
     // A screen: canvas, controller, first header; saved inactive unless MenuManager finds its controller among the

@@ -269,5 +269,27 @@ namespace Game.Tests
             Assert.Equal("PauseFrame0", anim.GetComponent<Renderer>().material.mainTexture.name);
             Assert.Equal(1f, pix.resolution);
         }
+
+        // The menu state machine on a death in a run: the game state hands over to the stats state, which shows the stats
+        // screen and its camera with its first header picked, stops time and the player's input, and takes no Pause.
+        [Fact]
+        public void ADeathInARunTakesTheMenusToTheStatsStateWhichTakesNoPause()
+        {
+            FirstScene.Load();
+            Engine.RunFrames(400);
+            Press("Submit", 400);
+            var player = StrafeMan_Controller.playerComponent;
+            player.GetComponent<HealthHandler>().sendDamage(player.gameObject, player.GetComponent<HealthHandler>(), "Fire", 1000f);
+            Engine.RunSeconds(3f);
+            var stats = Object.FindObjectOfType<StatsScreenMenuController>();
+            Assert.NotNull(stats);
+            Assert.True(MenuManager.Instance.statsCamera.gameObject.activeInHierarchy);
+            Assert.Equal("Continue", MenuManager.MenuManagerEventSystem.currentSelectedGameObject.name);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.False(player.myInput.AllowGameplayInput);
+            Press("Pause", 60);
+            Assert.False(MenuManager.Instance.IsPaused());
+            Assert.True(stats.isActiveAndEnabled);
+        }
     }
 }
