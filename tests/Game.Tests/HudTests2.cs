@@ -279,6 +279,8 @@ namespace Game.Tests
             Engine.RunFrames(400);
             Press("Submit", 400);
             var player = StrafeMan_Controller.playerComponent;
+            player.gameObject.AddComponent<beenInRoom>();           // the player prefab's room tracker, which shows the stats on death
+            Engine.RunFrames(1);
             player.GetComponent<HealthHandler>().sendDamage(player.gameObject, player.GetComponent<HealthHandler>(), "Fire", 1000f);
             Engine.RunSeconds(3f);
             var stats = Object.FindObjectOfType<StatsScreenMenuController>();
@@ -290,6 +292,40 @@ namespace Game.Tests
             Press("Pause", 60);
             Assert.False(MenuManager.Instance.IsPaused());
             Assert.True(stats.isActiveAndEnabled);
+        }
+
+        // The loading screen's tip: one of the zone's tips for its level or a global one, never the same twice, with the key
+        // bound to the map put in; it stays past its minimum time while the level still generates and goes when it is done.
+        [Fact]
+        public void LoadingTipsSuitTheZoneNeverRepeatNameTheMapKeyAndWaitForTheLevel()
+        {
+            Rewired.ReInput.mapping.Actions.Add(new Rewired.InputAction(30, "Map"));
+            Rewired.ReInput.players.GetPlayer(0).controllers.maps.GetMap(Rewired.ControllerType.Keyboard, 0, 0, 0).CreateElementMap(30, Rewired.Pole.Positive, KeyCode.Tab, Rewired.ModifierKeyFlags.None);
+            FirstScene.Load();
+            Engine.RunFrames(400);
+            Assert.Equal(LevelGenManager.eCurrentZone.Icarus, LevelGenManager.CurrentZone);
+            TipTextController.TipText Tip(string text, LevelGenManager.eCurrentZone zone, TipTextController.ZoneLevel level) =>
+                new TipTextController.TipText { text = text, zone = zone, level = level };
+            Text Screen()
+            {
+                var root = new GameObject("LoadingBars");
+                var tip = FirstScene.Child(FirstScene.Child(FirstScene.Child(root, "Tip"), "Panel"), "Text");
+                var text = tip.AddComponent<Text>();
+                tip.AddComponent<TipTextController>().Tips = new[] {
+                    Tip("Press MapKey for the map", LevelGenManager.eCurrentZone.Murderzone, TipTextController.ZoneLevel.Any),
+                    Tip("Icarus one", LevelGenManager.eCurrentZone.Icarus, TipTextController.ZoneLevel.one),
+                    Tip("Icarus two", LevelGenManager.eCurrentZone.Icarus, TipTextController.ZoneLevel.two),
+                    Tip("Cave", LevelGenManager.eCurrentZone.Cave, TipTextController.ZoneLevel.Any) };
+                Engine.RunFrames(1);
+                return text;
+            }
+            var first = Screen();
+            var second = Screen();
+            Assert.Equal(new[] { "ICARUS ONE", "PRESS TAB FOR THE MAP" }, new[] { first.text, second.text }.OrderBy(t => t));
+            Engine.RunSeconds(6f);
+            Assert.True(first != null && LevelGenManager.TheLevelGenManager.isGenerating);
+            Press("Submit", 400);
+            Assert.True(first == null && second == null);
         }
     }
 }
