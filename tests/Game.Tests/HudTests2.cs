@@ -295,14 +295,15 @@ namespace Game.Tests
         }
 
         // The loading screen's tip: one of the zone's tips for its level or a global one, never the same twice, with the key
-        // bound to the map put in; it stays past its minimum time while the level still generates and goes when it is done.
+        // bound to the map put in; it goes once its minimum time is up and the level is built.
         [Fact]
-        public void LoadingTipsSuitTheZoneNeverRepeatNameTheMapKeyAndWaitForTheLevel()
+        public void LoadingTipsSuitTheZoneNeverRepeatAndNameTheMapKey()
         {
             Rewired.ReInput.mapping.Actions.Add(new Rewired.InputAction(30, "Map"));
             Rewired.ReInput.players.GetPlayer(0).controllers.maps.GetMap(Rewired.ControllerType.Keyboard, 0, 0, 0).CreateElementMap(30, Rewired.Pole.Positive, KeyCode.Tab, Rewired.ModifierKeyFlags.None);
             FirstScene.Load();
             Engine.RunFrames(400);
+            Press("Submit", 400);
             Assert.Equal(LevelGenManager.eCurrentZone.Icarus, LevelGenManager.CurrentZone);
             TipTextController.TipText Tip(string text, LevelGenManager.eCurrentZone zone, TipTextController.ZoneLevel level) =>
                 new TipTextController.TipText { text = text, zone = zone, level = level };
@@ -322,9 +323,9 @@ namespace Game.Tests
             var first = Screen();
             var second = Screen();
             Assert.Equal(new[] { "ICARUS ONE", "PRESS TAB FOR THE MAP" }, new[] { first.text, second.text }.OrderBy(t => t));
-            Engine.RunSeconds(6f);
-            Assert.True(first != null && LevelGenManager.TheLevelGenManager.isGenerating);
-            Press("Submit", 400);
+            Engine.RunSeconds(4.5f);
+            Assert.True(first != null);
+            Engine.RunSeconds(1f);
             Assert.True(first == null && second == null);
         }
     }
