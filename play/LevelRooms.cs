@@ -52,6 +52,7 @@ public static class LevelRooms
             var spec = s;
             SceneManager.SceneBuilders[SceneName(s)] = () => BuildRoom(spec.Name);
         }
+        Resources.HostAssets["DoorMapMesh"] = () => Prefab("DoorMapMesh", go => { go.AddComponent<MeshFilter>(); go.AddComponent<MeshRenderer>(); });   // a doorway on the mini-map
         Resources.HostAssets["UFPS Pool"] = () => Prefab("UFPS Pool", go => go.AddComponent<vp_PoolManager>());
         Resources.HostAssets["Save Tube/save_tube"] = () => Prefab("save_tube", go => go.AddComponent<SaveTubeController>());
         foreach (var terminal in new[] { "save_terminal", "save_terminal1" })
@@ -142,6 +143,9 @@ public static class LevelRooms
             door.DoorID = s.Name + "$" + n++;
             doorway.AddComponent<SECTR_Portal>();
         }
+        var map = new GameObject("Map");   // the room's outline on the mini-map (its art, the outline meshes, is absent)
+        map.transform.SetParent(root.transform, false);
+        map.AddComponent<MapRoomController>().Data = new List<MapRoomController.MapGeoRelationshop>();
         root.SetActive(true);
         Action<LevelNode1> furnish;
         if (Furnishings.TryGetValue(s.Name, out furnish)) furnish(node);

@@ -328,5 +328,29 @@ namespace Game.Tests
             Engine.RunSeconds(1f);
             Assert.True(first == null && second == null);
         }
+
+        // The mini-map: each placed room's outline is hidden until the player has stood in the room (the start room, where
+        // he waits behind the menu), and the map camera on its boom over him keeps its default distance, looking down at
+        // 45 degrees from the north-east.
+        [Fact]
+        public void TheMiniMapRevealsTheRoomUnderfootAndItsCameraHangsOverThePlayer()
+        {
+            FirstScene.Load();
+            Engine.RunFrames(400);
+            var level = LevelGenManager.TheLevelGenManager;
+            var outlines = level.CurrentGeoGenerator.CurrentlyPlacedNodes.Select(n => n.MapUIOutline).ToArray();
+            Assert.DoesNotContain(null, outlines);
+            var player = StrafeMan_Controller.playerComponent;
+            var boom = player.GetComponentInChildren<MapCamera>().transform;
+            Press("Submit", 400);
+            Engine.RunSeconds(2f);
+            var room = player.CurrentRoom;
+            Assert.Same(level.CurrentGeoGenerator.StartNode, room);
+            Assert.True(room.MapUIOutline.activeSelf);
+            Assert.Single(outlines, o => o.activeSelf);
+            Assert.Equal(40f, Vector3.Distance(boom.position, player.transform.position), 0);
+            Assert.True(Quaternion.Angle(Quaternion.Euler(45f, 45f, 0f), boom.rotation) < 0.5f);
+            Assert.True(Vector3.Angle(Quaternion.Euler(45f, 45f, 0f) * Vector3.back, boom.position - player.transform.position) < 0.5f);
+        }
     }
 }
