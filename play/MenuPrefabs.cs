@@ -18,7 +18,7 @@ public static class MenuPrefabs
         Asset("UI/PauseMenu", PauseMenu);
         Asset("UI/FullOptionsMenu", FullOptions);
         Asset("UI/DOSSCreen", DosScreen.Build);
-        Asset("UI/StatsScreen", go => Screen<StatsScreenMenuController>(go, "Continue"));
+        Asset("UI/StatsScreen", go => { EndScreens.StatsScreen(go, false); go.AddComponent<Canvas>(); UICamera(go); });
         Asset("UI/MurderzoneDeathScreen", go => EndScreens.MurderzoneEndScreen(Screen<MurderzoneEndScreenController>(go, "Continue", true)));   // saved active: its OnEnable on being copied sets Self, which the DOS screen reads
         Asset("UI/MurderzoneVictoryScreen", go => Screen<MurderzoneVictoryScreen>(go, "Continue").MyAnimator = Child(go, "Animator").AddComponent<NickAnimator>());
         Asset("UI/GH_Inventory", go => Screen<GHInventoryScreen>(go, "Item", true));
@@ -36,10 +36,15 @@ public static class MenuPrefabs
     {
         go.AddComponent<RectTransform>();
         go.AddComponent<Canvas>();
-        Set(go.AddComponent<UICameraSetup>(), "UICameraPrefab", LevelRooms.Prefab("UI/UICamera", c => { c.AddComponent<Camera>(); c.AddComponent<postVHSPro>(); }));
+        UICamera(go);
         var controller = go.AddComponent<T>();
         controller.DeselectProxy = Child(go, "DeselectProxy");
         return controller;
+    }
+
+    static void UICamera(GameObject go)
+    {
+        Set(go.AddComponent<UICameraSetup>(), "UICameraPrefab", LevelRooms.Prefab("UI/UICamera", c => { c.AddComponent<Camera>(); c.AddComponent<postVHSPro>(); }));
     }
 
     // A screen: canvas, controller, first header; saved inactive unless MenuManager finds its controller among the
@@ -75,7 +80,7 @@ public static class MenuPrefabs
         return h;
     }
 
-    static LoFiSlider Slider(GameObject parent, string name, UnityAction<float> changed)
+    public static LoFiSlider Slider(GameObject parent, string name, UnityAction<float> changed)
     {
         var go = Child(parent, name);
         var s = go.AddComponent<LoFiSlider>();
@@ -154,7 +159,7 @@ public static class MenuPrefabs
         foreach (var part in new[] { "Audio", "Controls", "Gameplay", "Video", "Stats" })
         {
             var select = (UnityAction)Delegate.CreateDelegate(typeof(UnityAction), options, (part == "Controls" ? "Control" : part) + "OptionsSelect");
-            var sub = Child(go, part + "Menu").AddComponent<BaseMenuController>();
+            var sub = part == "Gameplay" ? OptionsPages.Gameplay(go) : Child(go, part + "Menu").AddComponent<BaseMenuController>();
             sub.DeselectProxy = Child(sub.gameObject, "DeselectProxy");
             sub.FirstSelected = Header(sub.gameObject, part + "First", null).gameObject;
             var h = Header(go, part, select);
