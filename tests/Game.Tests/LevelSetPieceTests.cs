@@ -32,5 +32,106 @@ namespace Game.Tests
             Assert.NotEmpty(letters);
             Assert.All(letters, s => Assert.True(Mathf.Abs(s.Position.y - 0.3f) < 0.01f && Mathf.Abs(s.Position.x) < 8.5f && Mathf.Abs(s.Position.z) < 8.5f)); // clear of walls
         }
+
+        // Props placed by the generation settle from their spot: a barrel 2 and a shrub 1.5 over the floor below, on
+        // it; a stalactite back up against its ceiling; a letter 3 up, in its room.
+        [Fact]
+        public void PlacedPropsSettleFromTheirSpot()
+        {
+            var room = LevelRooms.BuildRoom("Big Room");
+            var spawner = room.gameObject.AddComponent<Spawner1>();
+            spawner.MyNode = room;
+            var spot = new ValidSpawn(Quaternion.identity, new Vector3(3, 1, 3), spawner);
+            T Place<T>() where T : Component, ISpawnable
+            {
+                var go = new GameObject(typeof(T).Name);
+                go.transform.position = spot.GetPositionInRoom();
+                var prop = go.AddComponent<T>();
+                prop.PlacedByGeneration(spot);
+                return prop;
+            }
+            var floor = room.transform.Find("Floor");
+            var barrel = Place<SpawnableCBarrel>();
+            Assert.Equal(new Vector3(3, 2, 3), barrel.transform.position);
+            Assert.Same(floor, barrel.transform.parent);
+            Assert.Equal(1.5f, Place<SpawnableShrub>().transform.position.y);
+            Assert.Equal(2f, Place<SpawnableStalactite>().transform.position.y);
+            var letter = Place<SpawnableLetter>();
+            Assert.Equal(4f, letter.transform.position.y);
+            Assert.Same(room.transform, letter.transform.parent);
+        }
+
+        // A scene's point spawners index themselves with its spawn manager when it starts: each joins the stats of the
+        // objects its data says it spawns (and leaves those it no longer does); their editor previews are gone in play.
+        [Fact]
+        public void PointSpawnersJoinTheSpawnManagersStats()
+        {
+            var crate = new GameObject("Crate");
+            var manager = new GameObject("SpawnManager").AddComponent<SpawnManager>();
+            manager.savedStats.Add(new SpawnStats(crate, 1, 1));
+            manager.savedStats.Add(new SpawnStats(new GameObject("Barrel"), 1, 1));
+            PointSpawner Point(bool crates)
+            {
+                var go = new GameObject("Point");
+                go.SetActive(false);
+                var p = go.AddComponent<PointSpawner>();
+                p.spawnData = new System.Collections.Generic.List<SpawnData> { new SpawnData("Crate", crates), new SpawnData("Barrel", !crates) };
+                p.folds.Add(new FoldPreview { go = new GameObject("Preview") });
+                go.SetActive(true);
+                return p;
+            }
+            var a = Point(true);
+            var b = Point(false);
+            Assert.Same(manager.gameObject, a.myManager);
+            manager.savedStats[1].spawnReferences.Add(a);
+            Engine.RunFrames(1);
+
+            Assert.Equal(new Spawner[] { a }, manager.savedStats[0].spawnReferences);
+            Assert.Equal(new Spawner[] { b }, manager.savedStats[1].spawnReferences);
+            Assert.Null(GameObject.Find("Preview"));
+            Assert.True(a.trySpawn(crate));
+            Assert.Equal(Vector3.zero, GameObject.Find("Crate(Clone)").transform.position);
+        }
+
+        // The finishing step arms each sector spawner with the enemy handed to it (held, inactive, as its child); turned
+        // on, it lets the enemy go and shuts. Under Lock and Load, one not marked for it waits until it is queued by hand.
+        [Fact]
+        public void SectrSpawnerHoldsItsEnemyUntilTurnedOn()
+        {
+            SectrSpawner Armed(out GameObject enemy)
+            {
+                enemy = new GameObject("Enemy");
+                enemy.transform.position = new Vector3(4, 0, 4);
+                var s = new GameObject("SectrSpawner").AddComponent<SectrSpawner>();
+                s.toControl = enemy;
+                s.Arm();
+                return s;
+            }
+            var spawner = Armed(out var held);
+            Assert.Equal(held.transform.position, spawner.transform.position);
+            Assert.False(held.activeSelf);
+            spawner.TurnOn();
+            Assert.True(held.activeSelf);
+            Assert.Null(held.transform.parent);
+            Assert.False(spawner.gameObject.activeSelf);
+
+            var empty = new GameObject("Empty").AddComponent<SectrSpawner>();
+            empty.Arm();
+            Engine.RunFrames(1);
+            Assert.True(empty == null); // nothing to hold: it goes
+
+            LevelGenManager.CurrentMod.addMod(LevelGenManager.RunMod.LockAndLoad);
+            try
+            {
+                var waiting = Armed(out var queued);
+                waiting.TurnOn();
+                Engine.RunFrames(3);
+                Assert.False(queued.activeSelf);
+                waiting.ManualLockAndLoad = true;
+                Engine.RunFrames(2);
+                Assert.True(queued.activeSelf);
+            }
+            finally { LevelGenManager.CurrentMod.Clear(); }
+        }
     }
 }
