@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -132,6 +133,37 @@ namespace Game.Tests
                 Assert.True(queued.activeSelf);
             }
             finally { LevelGenManager.CurrentMod.Clear(); }
+        }
+
+        // The older node generator copies its rule rooms and chains them door to door from the start room to the end room,
+        // hangs the rest off the end, frees the doorway to a strict connector left as a dead end, drops the copies it could
+        // not place and hides the level; the same seed lays the same level.
+        [Fact]
+        public void OldNodeGeneratorChainsRoomsFromStartToEnd()
+        {
+            List<string> Layout(LevelNodeManager m) => m.nodes.Select(n => n.name.Split(' ')[0] + n.transform.position).ToList();
+            var manager = SetPieces.OldNodeLevel("7", 6);
+            Engine.RunFrames(1);
+
+            var nodes = manager.nodes;
+            Assert.Equal("Start", nodes[0].name);
+            Assert.Contains(manager.endRoom, nodes);
+            Assert.True(nodes.Count > 4, string.Join(",", Layout(manager)));
+            Assert.All(nodes, n => Assert.False(n.activeSelf));
+            foreach (var a in nodes)
+                foreach (var b in nodes.Where(b => b != a))
+                    Assert.False(a.GetComponent<Collider>().bounds.Intersects(b.GetComponent<Collider>().bounds), a.name + " overlaps " + b.name);
+            var doors = nodes.SelectMany(n => n.GetComponentsInChildren<PluggedDoor>(true)).Where(d => d.getAttached()).ToList();
+            Assert.All(doors, d => Assert.True(Vector3.Distance(d.transform.position, d.getDataObject().transform.position) < 0.01f));
+            Assert.Contains(nodes, n => n.name.StartsWith("Closet"));
+            foreach (var closet in nodes.Where(n => n.name.StartsWith("Closet")))
+                Assert.False(closet.GetComponentInChildren<PluggedDoor>(true).getDataObject().GetComponent<PluggedDoor>().getAttached());
+            Engine.RunFrames(1);
+            Assert.Empty(Engine.AllObjects.OfType<LevelNode>().Where(n => !nodes.Contains(n.gameObject) && n.name.Contains("(Clone)")));
+
+            var layout = Layout(manager);
+            Engine.Reset();
+            Assert.Equal(layout, Layout(SetPieces.OldNodeLevel("7", 6)));
         }
     }
 }

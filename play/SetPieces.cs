@@ -1,0 +1,55 @@
+// The level's set pieces as their room prefabs hold them, built by the host from the real classes: the older node
+// generator's room set, ...
+using System.Collections.Generic;
+using UnityEngine;
+
+public static class SetPieces
+{
+	static GameObject Go(string name, Transform parent = null, Vector3 at = default(Vector3))
+	{
+		var g = new GameObject(name);
+		if (parent != null) g.transform.SetParent(parent, false);
+		g.transform.localPosition = at;
+		return g;
+	}
+
+	// A room of the older generator: the root LevelNode with its bounds (8 x 4 x 8) and, per side given (N/S/E/W), a wall
+	// plug holding a PluggedDoor that faces into the room; a strict connector's NodeScripting says a dead end of it is cut.
+	public static GameObject OldRoom(string name, Vector3 at, string doors, bool strict = false)
+	{
+		var room = Go(name, null, at);
+		var box = room.AddComponent<BoxCollider>();
+		box.size = new Vector3(8f, 4f, 8f);
+		box.center = new Vector3(0f, 2f, 0f);
+		foreach (char side in doors)
+		{
+			Vector3 outward = side == 'N' ? Vector3.forward : side == 'S' ? Vector3.back : side == 'E' ? Vector3.right : Vector3.left;
+			var plug = Go("Plug " + side, room.transform, outward * 4f);
+			Go("Door", plug.transform).AddComponent<PluggedDoor>().transform.localRotation = Quaternion.LookRotation(-outward);
+		}
+		if (strict) room.AddComponent<NodeScripting>().StrictConnector = true;
+		room.AddComponent<LevelNode>();
+		return room;
+	}
+
+	// The older generator's scene: start and end rooms, the templates it copies by its rules (hall, strict closet) laid
+	// aside, and the LevelNodeManager set to copy scene rooms (DirtyTest) for `count` rooms from `seed`.
+	public static LevelNodeManager OldNodeLevel(string seed, int count)
+	{
+		var start = OldRoom("Start", Vector3.zero, "N");
+		var end = OldRoom("End", new Vector3(0f, 0f, -100f), "SE");
+		OldRoom("Hall", new Vector3(100f, -50f, 0f), "SN");
+		OldRoom("Closet", new Vector3(200f, -50f, 0f), "S", strict: true);
+		var go = Go("LevelNodeManager");
+		go.SetActive(false);
+		var m = go.AddComponent<LevelNodeManager>();
+		m.DirtyTest = true;
+		m.seed = seed;
+		m.startRoom = start;
+		m.endRoom = end;
+		m.minNodes = m.maxNodes = count;
+		m.NodeRules = new List<nodeSpawner> { new nodeSpawner("Hall", 0, 50) { relativeRate = 1 }, new nodeSpawner("Closet", 0, 50) { relativeRate = 2 } };
+		go.SetActive(true);
+		return m;
+	}
+}
