@@ -52,4 +52,42 @@ public static class SetPieces
 		go.SetActive(true);
 		return m;
 	}
+	// A trigger zone the player sets off (a box trigger with a PlayerTrigger that stays).
+	public static PlayerTrigger Trigger(string name, Transform parent, Vector3 at, Vector3 size)
+	{
+		var go = Go(name, parent, at);
+		var box = go.AddComponent<BoxCollider>();
+		box.isTrigger = true;
+		box.size = size;
+		var t = go.AddComponent<PlayerTrigger>();
+		t.DestroySelf = false;
+		return t;
+	}
+
+	// Scripted movement along relative points: head 0 (where it stands), then each offset, taking `steps` fixed steps,
+	// stopping at those that wait for activation.
+	public static ScriptedMovement Movement(GameObject go, int steps, params Vector3[] offsets)
+	{
+		var m = go.AddComponent<ScriptedMovement>();
+		m.requireSpecialScripting = true;
+		m.Points.Add(new HeadlessTransform(Vector3.zero, Quaternion.identity));
+		foreach (var o in offsets) m.Points.Add(new HeadlessTransform(o, Quaternion.identity) { steps = steps, requireActivation = true });
+		return m;
+	}
+
+	// A Doom lift: a 4 x 4 platform rising `height` when the player steps on at the bottom (the bottom trigger stays
+	// there), and sinking again when he steps on at the top (the top trigger rides along).
+	public static DoomLift DoomLift(Vector3 at, float height)
+	{
+		var go = Go("DoomLift", null, at);
+		go.SetActive(false);
+		go.AddComponent<BoxCollider>().size = new Vector3(4f, 0.5f, 4f);
+		go.layer = vp_Layer.MovingPlatform; // what stands on it rides with it
+		Movement(go, 100, Vector3.up * height, Vector3.down * height);
+		var lift = go.AddComponent<DoomLift>();
+		lift.Bottom = Trigger("Bottom", go.transform, Vector3.up * 1.5f, new Vector3(3f, 2f, 3f));
+		lift.Top = Trigger("Top", go.transform, Vector3.up * 1.5f, new Vector3(3f, 2f, 3f));
+		go.SetActive(true);
+		return lift;
+	}
 }

@@ -165,5 +165,37 @@ namespace Game.Tests
             Engine.Reset();
             Assert.Equal(layout, Layout(SetPieces.OldNodeLevel("7", 6)));
         }
+
+        // The player walks onto a Doom lift: it carries him up and stops at the top; stepping off and back on there sends
+        // it down again.
+        [Fact]
+        public void DoomLiftRisesWhenThePlayerStepsOnAndSinksFromTheTop()
+        {
+            var player = DamageTests.Player();
+            var lift = SetPieces.DoomLift(new Vector3(0f, -0.05f, 5f), 6f); // a step up from the floor
+            var move = lift.GetComponent<ScriptedMovement>();
+            UnityEngine.Input.SetAxis("Vertical", 1f);
+            Engine.RunFrames(40);
+            UnityEngine.Input.SetAxis("Vertical", 0f);
+            Engine.RunFrames(150);
+            Assert.Equal(5.95f, lift.transform.position.y, 2);
+            Assert.Equal(2, move.getPlayhead());
+            Assert.False(move.isPlaying);
+            Assert.True(player.transform.position.y > 5.5f, player.transform.position.ToString());
+
+            var ledge = new GameObject("Ledge").AddComponent<BoxCollider>();
+            ledge.size = new Vector3(4f, 6.2f, 10f);
+            ledge.transform.position = new Vector3(0f, 3.1f, 12f);
+            foreach (var walk in new[] { 1f, -1f })
+            {
+                UnityEngine.Input.SetAxis("Vertical", walk);
+                Engine.RunFrames(45);
+            }
+            UnityEngine.Input.SetAxis("Vertical", 0f);
+            Engine.RunFrames(150);
+            Assert.Equal(-0.05f, lift.transform.position.y, 2);
+            Assert.Equal(1, move.getPlayhead());
+            Assert.True(player.transform.position.y < 0.5f, player.transform.position.ToString());
+        }
     }
 }
