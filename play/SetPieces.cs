@@ -90,4 +90,17 @@ public static class SetPieces
 		go.SetActive(true);
 		return lift;
 	}
+	// A power lift: an updraft shaft (a box trigger `height` tall over its base) pushing what is inside upward.
+	public static PowerLift PowerLift(Vector3 at, float height)
+	{
+		var go = Go("PowerLift", null, at);
+		var box = go.AddComponent<BoxCollider>();
+		box.isTrigger = true;
+		box.size = new Vector3(3f, height, 3f);
+		box.center = Vector3.up * height / 2f;
+		var lift = go.AddComponent<PowerLift>();
+		lift.force = 10f;
+		lift.maxUpForce = 0.2f;
+		return lift;
+	}
 }

@@ -197,5 +197,24 @@ namespace Game.Tests
             Assert.Equal(1, move.getPlayhead());
             Assert.True(player.transform.position.y < 0.5f, player.transform.position.ToString());
         }
+
+        // The player walks into a power lift's updraft and is carried up the shaft; a crate in it rises at the lift's
+        // cap for bodies.
+        [Fact]
+        public void PowerLiftCarriesThePlayerAndBodiesUp()
+        {
+            var player = DamageTests.Player();
+            var lift = SetPieces.PowerLift(new Vector3(0f, 0f, 4f), 20f);
+            var crate = new GameObject("Crate");
+            crate.transform.position = new Vector3(0.8f, 3f, 4f);
+            crate.AddComponent<BoxCollider>().size = Vector3.one * 0.5f;
+            var body = crate.AddComponent<Rigidbody>();
+            UnityEngine.Input.SetAxis("Vertical", 1f);
+            Engine.RunFrames(40);
+            UnityEngine.Input.SetAxis("Vertical", 0f);
+            Engine.RunFrames(60);
+            Assert.True(player.transform.position.y > 3f, player.transform.position.ToString());
+            Assert.True(crate.transform.position.y > 3f && body.velocity.y <= lift.maxUpForceRigid, crate.transform.position + " " + body.velocity);
+        }
     }
 }
