@@ -103,4 +103,53 @@ public static class SetPieces
 		lift.maxUpForce = 0.2f;
 		return lift;
 	}
+	// A Complex elevator: a car (a moving platform) rising `height` and back on its call, the doors it works (an open and
+	// a closed set, each a tweened panel whose collider blocks the doorway when shut) and its call button beside the
+	// doorway (lit layer and unlit layer), standing by while the car is away from its call height.
+	public static ElevatorButton Elevator(Vector3 car, float height, Vector3 button)
+	{
+		var go = Go("Elevator", null, car);
+		go.SetActive(false);
+		go.AddComponent<BoxCollider>().size = new Vector3(4f, 0.5f, 4f);
+		go.layer = vp_Layer.MovingPlatform;
+		var move = Movement(go, 100, Vector3.up * height, Vector3.down * height);
+		var doors = go.AddComponent<ElevatorConnection>();
+		doors.otherElevator = move;
+		GameObject Doors(string name, List<BoxCollider> colliders)
+		{
+			var d = Go(name, go.transform, new Vector3(0f, 1.5f, -2f));
+			var panel = d.AddComponent<DG.Tweening.DOTweenAnimation>();
+			panel.animationType = DG.Tweening.DOTweenAnimationType.LocalMove;
+			panel.endValueV3 = new Vector3(2f, 1.5f, -2f);
+			panel.duration = 0.5f;
+			panel.autoPlay = false;
+			var c = d.AddComponent<BoxCollider>();
+			c.size = new Vector3(4f, 3f, 0.2f);
+			c.enabled = false;
+			colliders.Add(c);
+			return d;
+		}
+		doors.openDoors = new[] { Doors("Open Doors", doors.openColliders) };
+		doors.closedDoors = new[] { Doors("Closed Doors", doors.closedColliders) };
+		go.SetActive(true);
+
+		var b = Go("ElevatorButton", null, button);
+		b.SetActive(false);
+		b.layer = 12; // the layer the player's look selects buttons on
+		b.AddComponent<BoxCollider>().size = Vector3.one * 0.3f;
+		var e = b.AddComponent<ElevatorButton>();
+		e.OnSelectedEvent = new UnityEngine.Events.UnityEvent();
+		e.OnDeselectedEvent = new UnityEngine.Events.UnityEvent();
+		e.OnPressedEvent = new UnityEngine.Events.UnityEvent();
+		e.OnPressedEvent.AddListener(e.PressButton);
+		e.elevators = new[] { move };
+		e.buttonAnimation = ElevatorButton.BlinkType.Standby;
+		e.elevatorCallPos = car.y;
+		e.doorController = doors;
+		e.onLayer = Go("On", b.transform);
+		e.offLayer = Go("Off", b.transform);
+		e.offLayer.SetActive(false);
+		b.SetActive(true);
+		return e;
+	}
 }

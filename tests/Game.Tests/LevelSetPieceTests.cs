@@ -216,5 +216,38 @@ namespace Game.Tests
             Assert.True(player.transform.position.y > 3f, player.transform.position.ToString());
             Assert.True(crate.transform.position.y > 3f && body.velocity.y <= lift.maxUpForceRigid, crate.transform.position + " " + body.velocity);
         }
+
+        static void Press(string button)
+        {
+            UnityEngine.Input.SetButton(button, true);
+            Engine.RunFrames(1);
+            UnityEngine.Input.SetButton(button, false);
+            Engine.RunFrames(1);
+        }
+
+        // The player presses Interact at an elevator's call button: the car's doors shut and it rises (the button standing
+        // by unlit), then the other door set opens; a press while the car is away from its call height only blinks.
+        [Fact]
+        public void ElevatorButtonSendsTheCarAndItsDoorsWork()
+        {
+            DamageTests.Player();
+            var button = SetPieces.Elevator(new Vector3(0f, 0f, 4f), 8f, new Vector3(0f, 1.75f, 1.2f));
+            var car = button.elevators[0];
+            var doors = car.GetComponent<ElevatorConnection>();
+            Engine.RunFrames(5);
+            Press("Interact");
+            Assert.True(car.isPlaying);
+            Assert.True(doors.openColliders[0].enabled);      // shut behind the rider
+            Engine.RunFrames(20);
+            Assert.False(button.onLayer.activeSelf);
+            Engine.RunFrames(120);
+            Assert.Equal(8f, car.transform.position.y, 2);
+            Assert.True(button.onLayer.activeSelf);
+            Assert.False(doors.closedColliders[0].enabled);   // the other set opens at the top
+
+            Press("Interact");
+            Assert.False(car.isPlaying);
+            Assert.False(button.onLayer.activeSelf);          // a blink
+        }
     }
 }
