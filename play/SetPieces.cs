@@ -115,7 +115,7 @@ public static class SetPieces
 		var move = Movement(go, 100, Vector3.up * height, Vector3.down * height);
 		var doors = go.AddComponent<ElevatorConnection>();
 		doors.otherElevator = move;
-		GameObject Doors(string name, List<BoxCollider> colliders)
+		GameObject Doors(string name, List<BoxCollider> colliders, bool shut)
 		{
 			var d = Go(name, go.transform, new Vector3(0f, 1.5f, -2f));
 			var panel = d.AddComponent<DG.Tweening.DOTweenAnimation>();
@@ -125,12 +125,12 @@ public static class SetPieces
 			panel.autoPlay = false;
 			var c = d.AddComponent<BoxCollider>();
 			c.size = new Vector3(4f, 3f, 0.2f);
-			c.enabled = false;
+			c.enabled = shut;
 			colliders.Add(c);
 			return d;
 		}
-		doors.openDoors = new[] { Doors("Open Doors", doors.openColliders) };
-		doors.closedDoors = new[] { Doors("Closed Doors", doors.closedColliders) };
+		doors.openDoors = new[] { Doors("Open Doors", doors.openColliders, false) };
+		doors.closedDoors = new[] { Doors("Closed Doors", doors.closedColliders, true) };
 		go.SetActive(true);
 
 		var b = Go("ElevatorButton", null, button);
