@@ -152,4 +152,47 @@ public static class SetPieces
 		b.SetActive(true);
 		return e;
 	}
+	// A Complex office room of the given class as its prefab holds it: a sprinkler in the ceiling (its water off), an
+	// alarm light on the wall (its strip material and spotlight), and a fire burning on the floor.
+	public static LevelNode1 ComplexRoom(Vector3 at, LevelNode1.NodeClass nodeClass)
+	{
+		var room = LevelRooms.BuildRoom("Big Room");
+		room.nodeClass = nodeClass;
+		room.transform.position = at;
+		var water = Go("Sprinkler", room.transform, Vector3.up * (LevelRooms.Height - 0.2f)).AddComponent<ParticleSystem>();
+		var emission = water.emission;
+		emission.enabled = false;
+		water.gameObject.AddComponent<Sprinkler>().WaterPartciles = water;
+		var alarm = Go("Alarm", room.transform, new Vector3(0f, 4f, 9.7f)).AddComponent<ComplexAlarm>();
+		alarm.Renderer = alarm.gameObject.AddComponent<MeshRenderer>();
+		alarm.Renderer.sharedMaterial = new Material(Shader.Find("Standard"));
+		alarm.OffTexture = new Texture2D(2, 2) { name = "AlarmOff" };
+		alarm.OnTexture = new Texture2D(2, 2) { name = "AlarmOn" };
+		alarm.Speed = 1f;
+		alarm.minMove = 0.25f;
+		alarm.Spotlight = Go("Spotlight", alarm.transform);
+		alarm.Spotlight.AddComponent<Light>();
+		Go("Fire", room.transform, new Vector3(3f, 0.3f, 3f)).AddComponent<ComplexFire>();
+		return room;
+	}
+
+	// The player's fire-alarm part (on his root, as the rig holds it): the alarm's red pulse, the zone's floor tints,
+	// fire, sprinkler and siren sounds, and the embers over his view.
+	public static TestAlarmColors AlarmColors(GameObject player)
+	{
+		var c = player.AddComponent<TestAlarmColors>();
+		c.FloorColors = new[] { Color.gray, Color.blue, Color.green };
+		c.fireSFX = new[] { AudioClip.Create("ComplexFire", 441, 1, 44100, false) };
+		c.sprinklerSFX = AudioClip.Create("Sprinklers", 441, 1, 44100, false);
+		c.alarmSFX = AudioClip.Create("FireAlarm", 441, 1, 44100, false);
+		c.Dest = Color.red;
+		c.DestIntensity = 2f;
+		c.phaseRate = 1f;
+		c.WaitBetween = 0.5f;
+		var embers = Go("Embers", player.transform).AddComponent<ParticleSystem>();
+		var emission = embers.emission;
+		emission.enabled = false;
+		c.Embers = embers;
+		return c;
+	}
 }

@@ -249,5 +249,45 @@ namespace Game.Tests
             Assert.False(car.isPlaying);
             Assert.False(button.onLayer.activeSelf);          // a blink
         }
+
+        static GameObject ComplexPlayer(int level, LevelNode1.NodeClass room, out TestAlarmColors alarm)
+        {
+            LevelRooms.Register();
+            var manager = new GameObject("LevelGenManager");
+            manager.SetActive(false);
+            manager.AddComponent<LevelGenManager>().StartLevel = level;
+            manager.SetActive(true);
+            MiniGameScenes.BuildLighting();
+            SetPieces.ComplexRoom(Vector3.zero, room);
+            var player = PlayerRig.Build(new Vector3(0f, 0.1f, 0f));
+            alarm = SetPieces.AlarmColors(player);
+            Engine.RunFrames(10);
+            return player;
+        }
+
+        // The player stands in a Complex fire room (class C): the lights turn to the fire look and the embers start; some
+        // 45 to 90 s on, the sprinklers of fire rooms come on, the fires die down over 20 s and go, and the lights return.
+        [Fact]
+        public void FireRoomLightsUpThenSprinklersPutTheFiresOut()
+        {
+            ComplexPlayer(10, LevelNode1.NodeClass.C, out var alarm);
+            var dry = SetPieces.ComplexRoom(new Vector3(0f, 0f, 300f), LevelNode1.NodeClass.A);
+            var lighting = LightingSceneAdjuster.TheLightingSceneAdjuster;
+            var before = RenderSettings.ambientSkyColor;
+            Engine.RunSeconds(6f);
+            float Off(Color a, Color b) => Mathf.Abs(a.r - b.r) + Mathf.Abs(a.g - b.g) + Mathf.Abs(a.b - b.b);
+            Assert.True(Off(RenderSettings.ambientSkyColor, lighting.ComplexFireSettings.AmbientSkyColor) < Off(before, lighting.ComplexFireSettings.AmbientSkyColor) / 2); // turning (re-sent each poll)
+            Assert.True(alarm.Embers.emission.enabled);
+            Assert.False(Sprinkler.On);
+
+            Engine.RunSeconds(85f);
+            Assert.True(Sprinkler.On);
+            var sprinklers = Object.FindObjectsOfType<Sprinkler>();
+            Assert.All(sprinklers, s => Assert.Equal(s.transform.root != dry.transform, s.WaterPartciles.emission.enabled));
+            Assert.True(alarm.Extinguished);
+            Engine.RunSeconds(35f);
+            Assert.Empty(Object.FindObjectsOfType<ComplexFire>());
+            Assert.Equal(lighting.ComplexRenderSettings.AmbientSkyColor, RenderSettings.ambientSkyColor);
+        }
     }
 }
