@@ -184,7 +184,7 @@ public static class SetPieces
 		c.FloorColors = new[] { Color.gray, Color.blue, Color.green };
 		c.fireSFX = new[] { AudioClip.Create("ComplexFire", 441, 1, 44100, false) };
 		c.sprinklerSFX = AudioClip.Create("Sprinklers", 441, 1, 44100, false);
-		c.alarmSFX = AudioClip.Create("FireAlarm", 441, 1, 44100, false);
+		c.alarmSFX = AudioClip.Create("FireAlarm", 44100 * 2, 1, 44100, false);
 		c.Dest = Color.red;
 		c.DestIntensity = 2f;
 		c.phaseRate = 1f;

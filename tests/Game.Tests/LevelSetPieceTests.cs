@@ -250,7 +250,8 @@ namespace Game.Tests
             Assert.False(button.onLayer.activeSelf);          // a blink
         }
 
-        static GameObject ComplexPlayer(int level, LevelNode1.NodeClass room, out TestAlarmColors alarm)
+        // The player on a Complex level, standing in a room of the given class (or on the plain floor of a hall).
+        static GameObject ComplexPlayer(int level, LevelNode1.NodeClass? room, out TestAlarmColors alarm)
         {
             LevelRooms.Register();
             var manager = new GameObject("LevelGenManager");
@@ -258,7 +259,9 @@ namespace Game.Tests
             manager.AddComponent<LevelGenManager>().StartLevel = level;
             manager.SetActive(true);
             MiniGameScenes.BuildLighting();
-            SetPieces.ComplexRoom(Vector3.zero, room);
+            var node = SetPieces.ComplexRoom(Vector3.zero, room ?? LevelNode1.NodeClass.A);
+            if (room == null) node.transform.position = new Vector3(0f, 0f, 300f);
+            new GameObject("Hall Floor").AddComponent<BoxCollider>().size = new Vector3(50f, 0.1f, 50f);
             var player = PlayerRig.Build(new Vector3(0f, 0.1f, 0f));
             alarm = SetPieces.AlarmColors(player);
             Engine.RunFrames(10);
@@ -288,6 +291,37 @@ namespace Game.Tests
             Engine.RunSeconds(35f);
             Assert.Empty(Object.FindObjectsOfType<ComplexFire>());
             Assert.Equal(lighting.ComplexRenderSettings.AmbientSkyColor, RenderSettings.ambientSkyColor);
+        }
+
+        // On the Complex's second level the fire alarm goes off 60 to 90 s in (the player out in a hall, where no room's
+        // lighting is being switched to): the alarm lights turn to their lit strip
+        // stepping along, the ambient light pulses to red and back with the siren at each red hold; turned off, the light
+        // settles back.
+        [Fact]
+        public void ComplexFireAlarmPulsesTheLightsAndSoundsUntilTurnedOff()
+        {
+            ComplexPlayer(11, null, out var colors);
+            var start = RenderSettings.ambientLight;
+            var alarm = Object.FindObjectOfType<ComplexAlarm>();
+            Engine.RunSeconds(59f);
+            Assert.False(ComplexAlarm.On);
+            for (int i = 0; i < 32 * 60 && !ComplexAlarm.On; i++) Engine.RunFrames(1);
+            Assert.True(ComplexAlarm.On);
+            Engine.RunFrames(1);
+            Assert.Same(alarm.OnTexture, alarm.Renderer.sharedMaterial.mainTexture);
+            bool red = false, siren = false;
+            for (int i = 0; i < 240; i++)
+            {
+                Engine.RunFrames(1);
+                red |= RenderSettings.ambientLight == colors.Dest && RenderSettings.ambientIntensity == colors.DestIntensity;
+                siren |= Object.FindObjectsOfType<AudioSource>().Any(a => a.clip == colors.alarmSFX && a.isPlaying);
+                Assert.Equal(0f, alarm.Renderer.sharedMaterial.mainTextureOffset.x % alarm.minMove, 3);
+            }
+            Assert.True(red && siren);
+            colors.TurnOffAlarm();
+            Engine.RunFrames(2);
+            Assert.Equal(start, RenderSettings.ambientLight);
+            Assert.False(colors.usePhase);
         }
     }
 }
