@@ -260,8 +260,11 @@ namespace Game.Tests
             manager.SetActive(true);
             MiniGameScenes.BuildLighting();
             var node = SetPieces.ComplexRoom(Vector3.zero, room ?? LevelNode1.NodeClass.A);
-            if (room == null) node.transform.position = new Vector3(0f, 0f, 300f);
-            new GameObject("Hall Floor").AddComponent<BoxCollider>().size = new Vector3(50f, 0.1f, 50f);
+            if (room == null)
+            {
+                node.transform.position = new Vector3(0f, 0f, 300f);
+                new GameObject("Hall Floor").AddComponent<BoxCollider>().size = new Vector3(50f, 0.1f, 50f);
+            }
             var player = PlayerRig.Build(new Vector3(0f, 0.1f, 0f));
             alarm = SetPieces.AlarmColors(player);
             Engine.RunFrames(10);
