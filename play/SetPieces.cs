@@ -195,4 +195,29 @@ public static class SetPieces
 		c.Embers = embers;
 		return c;
 	}
+	// The Complex chute down to the next level: the piece's track (its points local to it) with its slide loader, the
+	// trigger at its mouth whose event hands the track to the player's track rider, and that rider on the player (a
+	// camera of its own with its box and fog, all off until a ride).
+	public static SnapAndLoadSlides Chute(GameObject player, Vector3 at, params Vector3[] track)
+	{
+		Resources.HostAssets["AudioClips/ComplexLevelTransitionChute_Loopable"] = () => AudioClip.Create("ComplexLevelTransitionChute_Loopable", 44100, 1, 44100, false);
+		var rider = Go("TrackRider", player.transform, Vector3.up * 1.75f);
+		rider.SetActive(false);
+		rider.AddComponent<Camera>().enabled = false;
+		rider.AddComponent<BoxCollider>().enabled = false;
+		rider.AddComponent<UnityStandardAssets.ImageEffects.GlobalFog>().enabled = false;
+		rider.AddComponent<StrafeManTrackRider>().enabled = false;
+		rider.SetActive(true);
+
+		var go = Go("Chute", null, at);
+		go.SetActive(false);
+		go.AddComponent<TrackData>().TrackPoints = new List<Vector3>(track);
+		var slides = go.AddComponent<SnapAndLoadSlides>();
+		var mouth = Trigger("Mouth", go.transform, Vector3.up, new Vector3(3f, 2f, 3f));
+		mouth.DestroySelf = true;
+		mouth.OptionalEvent = new UnityEngine.Events.UnityEvent();
+		mouth.OptionalEvent.AddListener(slides.SetUpPlayerForSlide);
+		go.SetActive(true);
+		return slides;
+	}
 }

@@ -326,5 +326,34 @@ namespace Game.Tests
             Assert.Equal(start, RenderSettings.ambientLight);
             Assert.False(colors.usePhase);
         }
+
+        // The player walks into a Complex chute's mouth: his track rider takes the chute's track and slides down it,
+        // speeding up; past its end the player stands where the ride left off, free to move, and the level clock runs.
+        [Fact]
+        public void ComplexChuteRidesThePlayerDownItsTrack()
+        {
+            var player = DamageTests.Player();
+            PlayerRig.Arm(player, PlayerRig.Guns[0][0]);
+            MiniGameScenes.BuildMusicController();
+            var track = new[] { new Vector3(0f, 1.75f, 0f), new Vector3(0f, -2f, 10f), new Vector3(0f, -6f, 20f), new Vector3(10f, -10f, 30f) };
+            var chute = SetPieces.Chute(player, new Vector3(0f, 0f, 4f), track);
+            var rider = player.GetComponentInChildren<StrafeManTrackRider>(true);
+            Engine.RunFrames(5);
+            UnityEngine.Input.SetAxis("Vertical", 1f);
+            for (int i = 0; i < 60 && !rider.enabled; i++) Engine.RunFrames(1);
+            UnityEngine.Input.SetAxis("Vertical", 0f);
+            Assert.True(rider.enabled);
+            Assert.Same(chute.GetComponent<TrackData>(), rider.FirstTrack);
+            Engine.RunFrames(30);
+            Assert.True(rider.isMoving);
+            for (int i = 0; i < 1200 && rider.enabled; i++) Engine.RunFrames(1);
+
+            Assert.False(rider.enabled);
+            var end = chute.transform.TransformPoint(track[3]);
+            var man = player.GetComponent<StrafeMan_Controller>();
+            Assert.True(Vector3.Distance(end, man.myCamera.transform.position) < 1.5f, man.myCamera.transform.position + " " + end);
+            Assert.True(man.allowMovement);
+            Assert.True(LevelGenManager.TheLevelGenManager.TimerStarted);
+        }
     }
 }
