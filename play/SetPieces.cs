@@ -220,4 +220,26 @@ public static class SetPieces
 		go.SetActive(true);
 		return slides;
 	}
+	// A room's monorail: the rail (its TrackData points, with a collider the train finds it by) and the train on it (a
+	// car to stand on, a moving platform, shown by its renderer), which sets itself up on the rail once the level is done.
+	public static MonoRailRider Monorail(Vector3 at, float maxSpeed, params Vector3[] rail)
+	{
+		Resources.HostAssets["AudioClips/" + MonoRailRider.Movement] = () => AudioClip.Create(MonoRailRider.Movement, 44100, 1, 44100, false);
+		var track = Go("Rail", null, at);
+		track.AddComponent<SphereCollider>().isTrigger = true;
+		track.AddComponent<TrackData>().TrackPoints = new List<Vector3>(rail);
+		var train = Go("Monorail", null, at + rail[0]);
+		train.SetActive(false);
+		var car = Go("Car", train.transform);
+		car.AddComponent<BoxCollider>().size = new Vector3(4f, 0.5f, 4f);
+		car.AddComponent<MeshRenderer>();
+		car.layer = vp_Layer.MovingPlatform;
+		var rider = train.AddComponent<MonoRailRider>();
+		rider.MaxSpeed = maxSpeed;
+		rider.AccelSpeed = 2f;
+		rider.rotSpeed = 90f;
+		rider.LookForwardDistance = 0.5f;
+		train.SetActive(true);
+		return rider;
+	}
 }

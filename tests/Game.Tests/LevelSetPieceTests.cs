@@ -355,5 +355,31 @@ namespace Game.Tests
             Assert.True(man.allowMovement);
             Assert.True(LevelGenManager.TheLevelGenManager.TimerStarted);
         }
+
+        // Once the level is done, a room's monorail finds its rail, starts off and carries the player standing on it along
+        // the rail's corners, looping back to its start.
+        [Fact]
+        public void MonorailCarriesThePlayerRoundItsRail()
+        {
+            new GameObject("Floor").AddComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
+            GameObject.Find("Floor").transform.position = new Vector3(0f, -0.5f, 0f);
+            LevelRooms.Register();
+            new GameObject("LevelGenManager").AddComponent<LevelGenManager>();
+            var rail = new[] { new Vector3(0f, 0.05f, 0f), new Vector3(0f, 0.05f, 20f), new Vector3(20f, 0.05f, 20f), new Vector3(20f, 0.05f, 0f), new Vector3(0f, 0.05f, 0f) };
+            var train = SetPieces.Monorail(Vector3.zero, 4f, rail);
+            var player = PlayerRig.Build(new Vector3(0f, 0.4f, 0f));
+            Engine.RunSeconds(6f);
+            Assert.True(train.isMoving);
+            Assert.True(train.transform.position.z > 8f, train.transform.position.ToString());
+            Assert.True(Vector3.Distance(new Vector3(player.transform.position.x, 0.05f, player.transform.position.z), train.transform.position) < 2f, player.transform.position + " " + train.transform.position);
+            bool corner = false, back = false;
+            for (int i = 0; i < 40 * 60 && !back; i++)
+            {
+                Engine.RunFrames(1);
+                corner |= Vector3.Distance(train.transform.position, rail[2]) < 1f;
+                back = corner && Vector3.Distance(train.transform.position, rail[0]) < 1f;
+            }
+            Assert.True(back);
+        }
     }
 }
