@@ -242,4 +242,24 @@ public static class SetPieces
 		train.SetActive(true);
 		return rider;
 	}
+	// An elevator shaft: the shaft object moving `height` up and back on its script, its platform (a moving platform
+	// whose trigger starts a ride when the player steps on), and call triggers outside at the top and the bottom.
+	public static ElevatorPlatform ElevatorShaft(Vector3 at, float height)
+	{
+		var shaft = Go("Elevator Shaft", null, at);
+		shaft.SetActive(false);
+		Movement(shaft, 100, Vector3.up * height, Vector3.down * height);
+		var go = Go("Platform", shaft.transform);
+		go.AddComponent<BoxCollider>().size = new Vector3(4f, 0.5f, 4f);
+		go.layer = vp_Layer.MovingPlatform;
+		var ride = go.AddComponent<BoxCollider>(); // the platform's own trigger over its deck
+		ride.isTrigger = true;
+		ride.center = Vector3.up * 1.5f;
+		ride.size = new Vector3(3f, 2f, 3f);
+		var p = go.AddComponent<ElevatorPlatform>();
+		p.BottomOutsideTrigger = Trigger("Bottom Call", null, at + new Vector3(0f, 1f, -4f), new Vector3(4f, 2f, 2f));
+		p.TopOutsideTrigger = Trigger("Top Call", null, at + new Vector3(0f, height + 1f, 4f), new Vector3(4f, 2f, 2f));
+		shaft.SetActive(true);
+		return p;
+	}
 }

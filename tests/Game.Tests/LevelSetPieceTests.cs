@@ -381,5 +381,30 @@ namespace Game.Tests
             }
             Assert.True(back);
         }
+
+        // An elevator away at the top comes down when the player walks up to its bottom call trigger; stepping onto its
+        // platform sends it up again with him.
+        [Fact]
+        public void ElevatorPlatformComesWhenCalledAndRidesThePlayerUp()
+        {
+            var player = DamageTests.Player();
+            var platform = SetPieces.ElevatorShaft(new Vector3(0f, -0.05f, 6f), 6f);
+            var move = platform.transform.parent.GetComponent<ScriptedMovement>();
+            move.play();
+            Engine.RunFrames(120);
+            Assert.Equal(2, move.getPlayhead());                       // waiting at the top
+            UnityEngine.Input.SetAxis("Vertical", 1f);
+            Engine.RunFrames(25);                                        // into the bottom call trigger
+            UnityEngine.Input.SetAxis("Vertical", 0f);
+            Assert.True(move.isPlaying);
+            Engine.RunFrames(120);
+            Assert.Equal(-0.05f, platform.transform.position.y, 2);
+            UnityEngine.Input.SetAxis("Vertical", 1f);
+            Engine.RunFrames(25);                                        // onto the platform
+            UnityEngine.Input.SetAxis("Vertical", 0f);
+            Engine.RunFrames(150);
+            Assert.Equal(5.95f, platform.transform.position.y, 2);
+            Assert.True(player.transform.position.y > 5.5f, player.transform.position.ToString());
+        }
     }
 }
