@@ -262,4 +262,37 @@ public static class SetPieces
 		shaft.SetActive(true);
 		return p;
 	}
+	// The Icarus exit door: its screen (a translated texture on a renderer), two door panels tweened apart (the second
+	// after a delay), the opening screens per language, and the trigger before it whose event opens it.
+	public static ExitDoorController ExitDoor(Vector3 at)
+	{
+		Resources.HostAssets["AudioClips/AthenaExitDoor_Confirm"] = () => AudioClip.Create("AthenaExitDoor_Confirm", 4410, 1, 44100, false);
+		var go = Go("ExitDoor", null, at);
+		go.SetActive(false);
+		var door = go.AddComponent<ExitDoorController>();
+		var screen = Go("Screen", go.transform, new Vector3(3f, 2f, 0f));
+		screen.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+		door.Screen = screen.AddComponent<TranslationHook>();
+		door.Screen.ReplaceTexture = true;
+		door.Screen.LocalizedTextures = new Texture[] { new Texture2D(2, 2) { name = "Exit Locked" } };
+		door.OpeningTextures = new Texture[] { new Texture2D(2, 2) { name = "Exit Opening" } };
+		door.Anims = new DG.Tweening.DOTweenAnimation[2];
+		for (int i = 0; i < 2; i++)
+		{
+			var panel = Go("Panel " + i, go.transform, new Vector3(i * 2f - 1f, 2f, 0f));
+			panel.AddComponent<BoxCollider>().size = new Vector3(2f, 4f, 0.3f);
+			var a = door.Anims[i] = panel.AddComponent<DG.Tweening.DOTweenAnimation>();
+			a.animationType = DG.Tweening.DOTweenAnimationType.LocalMove;
+			a.endValueV3 = new Vector3(i * 6f - 3f, 2f, 0f);
+			a.duration = 0.1f;
+			a.delay = (1 - i) * 0.2f; // the delayed panel leads: shutting, it takes the next one back after its delay
+			a.autoPlay = false;
+			a.autoKill = false;
+		}
+		var t = Trigger("Approach", go.transform, new Vector3(0f, 1f, -3f), new Vector3(6f, 2f, 2f));
+		t.OptionalEvent = new UnityEngine.Events.UnityEvent();
+		t.OptionalEvent.AddListener(door.Open);
+		go.SetActive(true);
+		return door;
+	}
 }

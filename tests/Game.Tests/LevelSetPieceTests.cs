@@ -406,5 +406,31 @@ namespace Game.Tests
             Assert.Equal(5.95f, platform.transform.position.y, 2);
             Assert.True(player.transform.position.y > 5.5f, player.transform.position.ToString());
         }
+
+        // The player walks up to the Icarus exit door: its screen shows the opening screen and its panels slide apart (at
+        // the door's slowed pace); shut again, the panels come back and the exit music plays.
+        [Fact]
+        public void ExitDoorOpensAsThePlayerApproachesAndShuts()
+        {
+            DamageTests.Player();
+            var music = MiniGameScenes.BuildMusicController();
+            while (music.IcarusZone.Count < 9) music.IcarusZone.Add(AudioClip.Create("Icarus exit " + music.IcarusZone.Count, 441, 1, 44100, false)); // its exit tracks up to 8
+            music.setAndPlayTrackByLevel(MusicController.Zone.Icarus, 1); // the level's music
+            var door = SetPieces.ExitDoor(new Vector3(0f, 0f, 6f));
+            var panel = door.Anims[1].transform;
+            Engine.RunFrames(5);
+            UnityEngine.Input.SetAxis("Vertical", 1f);
+            Engine.RunFrames(30);
+            UnityEngine.Input.SetAxis("Vertical", 0f);
+            Assert.Same(door.OpeningTextures[0], door.Screen.GetComponent<MeshRenderer>().sharedMaterial.mainTexture);
+            Engine.RunSeconds(4f);
+            Assert.Equal(3f, panel.localPosition.x, 2);
+            Assert.Equal(3f, door.Anims[0].duration, 2);             // 0.1 s, slowed thirty times
+
+            door.Close();
+            Engine.RunSeconds(4f);
+            Assert.Equal(1f, panel.localPosition.x, 2);
+            Assert.Equal(8, music.CurrentTrack);
+        }
     }
 }
