@@ -85,14 +85,14 @@ public static class LevelRooms
 
     // A room as its prefab holds it: LevelNode1 with its bounds and sector, floor, walls and ceiling, a custom collider
     // for the overlap test, and per door a plug group with a DoorWay1 and its portal, facing out of the room.
-    public static LevelNode1 BuildRoom(string name)
+    public static LevelNode1 BuildRoom(string name, Type nodeType = null)
     {
         var s = Specs.First(r => r.Name == name);
-        return BuildRoom(s.Name, s.X, s.Z, s.Doors, s.Class);
+        return BuildRoom(s.Name, s.X, s.Z, s.Doors, s.Class, nodeType);
     }
 
     // A room of the given name, size (x, z) and doors (N/S/E/W), as above, for rooms outside the common set.
-    public static LevelNode1 BuildRoom(string name, float x, float z, string doors, LevelNode1.NodeClass nodeClass = default(LevelNode1.NodeClass))
+    public static LevelNode1 BuildRoom(string name, float x, float z, string doors, LevelNode1.NodeClass nodeClass = default(LevelNode1.NodeClass), Type nodeType = null)
     {
         var s = new Spec { Name = name, X = x, Z = z, Doors = doors, Class = nodeClass };
         var root = new GameObject(s.Name);
@@ -101,7 +101,7 @@ public static class LevelRooms
         bounds.center = new Vector3(0, Height / 2, 0);
         bounds.size = new Vector3(s.X, Height, s.Z);
         root.AddComponent<SECTR_Sector>();
-        var node = root.AddComponent<LevelNode1>();
+        var node = (LevelNode1)root.AddComponent(nodeType ?? typeof(LevelNode1));
         node.nodeClass = s.Class;
 
         Box(root, "Floor", new Vector3(0, -0.25f, 0), new Vector3(s.X, 0.5f, s.Z));

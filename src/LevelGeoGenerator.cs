@@ -411,7 +411,8 @@ public int MinNumOfNodes = 1;
 // Room prefabs that are built straight onto a doorway (DoorWay1.LevelNodeInstanceFabric).
 public List<GameObject> VendorNodes = new List<GameObject>();
 public List<GameObject> EndNodes = new List<GameObject>();
-public LevelNode1 ClosingKeyNode { get; protected set; }
+// The closing keypad door's room (the "Closed" room of the key-card generators), once placed.
+public LevelNode1 ClosingKeyNode { get { return PlacedRooms.FirstOrDefault(n => n.name.Contains("Closed")); } }
 // How many rooms the random placers (Pizza) lay.
 public int RoomMin = 1, RoomMax = 1;
 // The start and end rooms of the scenes loaded for this level; null again once unloaded.
@@ -530,40 +531,45 @@ protected virtual bool GenerateRandomLevelNode()
 
 /// <summary>
 /// Grows one side branch of SecondPassCount rooms off a main-branch room between the start and
-/// end rooms. A level without side rooms asked for always succeeds.
+/// end rooms, once a layout; false when the branch can't be grown that deep while rooms are left.
+/// A level without side rooms asked for always succeeds.
 /// </summary>
 protected virtual bool SpecialPlaceNodes()
 {
-    if (SecondPassCount <= 0 || NonPlacedNodes.Count == 0)
+    if (SecondPassCount <= 0 || NonPlacedNodes.Count == 0 || PlacedNodes.Count > 1 && PlacedNodes[1].Count > 0)
     {
         return true;
     }
     while (PlacedNodes.Count < 2) PlacedNodes.Add(new List<LevelNode1>());
-    return PlaceNodes(1, true) > 0;
+    return PlaceNodes(1, true) == SecondPassCount || NonPlacedNodes.Count == 0;
 }
 
 /// <summary>
 /// Places rooms into branch <paramref name="branch"/>: FirstPassCount for the main branch,
 /// SecondPassCount for the others. An empty branch roots on a free doorway of another branch's
 /// room; chained rooms attach to the branch's last room, the others to any of its rooms.
+/// A chain off the main path goes one list deeper per room: PlacedNodes[d] holds the side rooms
+/// d doors away from the main path, as the key-card generators read them by depth.
 /// Returns how many rooms it placed.
 /// </summary>
 protected virtual int PlaceNodes(int branch, bool chain)
 {
     while (PlacedNodes.Count <= branch) PlacedNodes.Add(new List<LevelNode1>());
     List<LevelNode1> list = PlacedNodes[branch];
+    LevelNode1 tip = list.LastOrDefault();
+    int depth = tip == null ? branch - 1 : branch;
     int wanted = branch == 0 ? FirstPassCount : SecondPassCount;
     int placed = 0;
     while (placed < wanted && NonPlacedNodes.Count > 0)
     {
         List<LevelNode1> anchors;
-        if (list.Count == 0)
+        if (tip == null)
         {
             anchors = PlacedRooms.Where(n => n != StartNode && n != EndNode && n.HasAnyUnAttachedandEnabledDoorWays()).ToList();
         }
         else if (chain)
         {
-            anchors = new List<LevelNode1> { list.Last() };
+            anchors = new List<LevelNode1> { tip };
         }
         else
         {
@@ -590,7 +596,10 @@ protected virtual int PlaceNodes(int branch, bool chain)
             break;
         }
         NonPlacedNodes.Remove(fitted);
-        list.Add(fitted);
+        depth = chain && branch > 0 ? depth + 1 : branch;
+        while (PlacedNodes.Count <= depth) PlacedNodes.Add(new List<LevelNode1>());
+        PlacedNodes[depth].Add(fitted);
+        tip = fitted;
         NumPlaced++;
         placed++;
     }
@@ -631,7 +640,8 @@ protected virtual void SpecialConnect()
 
 /// <summary>
 /// Snaps <paramref name="node"/> onto a free, enabled doorway of <paramref name="target"/> (or of
-/// any placed room when target is null) and adds it to the last branch; null when it fits nowhere.
+/// any placed room when target is null) and adds it to the last stage, a target not yet placed to
+/// the first; null when it fits nowhere.
 /// </summary>
 protected virtual LevelNode1 DragNewNodeOntoOpenDoor(LevelNode1 node, LevelNode1 target)
 {
@@ -656,7 +666,6 @@ protected LevelNode1 DragNewNodeOntoDoor(LevelNode1 node, LevelNode1 target, boo
     {
         PlacedNodes.Last().Add(node);
         NonPlacedNodes.Remove(node);
-        ClosingKeyNode = node;
         return node;
     }
     foreach (LevelNode1 anchor in anchors.OrderBy(a => LevelGenManager.Random.Next()))
@@ -668,10 +677,10 @@ protected LevelNode1 DragNewNodeOntoDoor(LevelNode1 node, LevelNode1 target, boo
             if (mine != null && anchor.SnapToMyDoor(door, node, mine, PlacedRooms.ToArray(), true))
             {
                 connectedDoorWays.Add(door);
-                if (!PlacedNodes.Any(b => b.Contains(anchor)) ) PlacedNodes.Last().Add(anchor);
+                if (!PlacedNodes.Any(b => b.Contains(anchor))) PlacedNodes[0].Add(anchor);
+                NonPlacedNodes.Remove(anchor);
                 PlacedNodes.Last().Add(node);
                 NonPlacedNodes.Remove(node);
-                ClosingKeyNode = node;
                 return node;
             }
         }
@@ -680,7 +689,7 @@ protected LevelNode1 DragNewNodeOntoDoor(LevelNode1 node, LevelNode1 target, boo
 }
 
 /// <summary>
-/// Takes the closing key room off the layout and snaps it again onto another free doorway.
+/// Takes the closing key room off the layout and back into the unplaced pool, to be placed again.
 /// </summary>
 protected virtual void RebuildClosingKey()
 {
@@ -689,19 +698,19 @@ protected virtual void RebuildClosingKey()
     key.DetachFromAll();
     foreach (List<LevelNode1> branch in PlacedNodes) branch.Remove(key);
     NonPlacedNodes.Add(key);
-    DragNewNodeOntoOpenDoor(key, null);
 }
 
 /// <summary>
-/// Fills free doorways of the placed rooms with unplaced rooms, trying
-/// <paramref name="attemptsForHoles"/>(number of holes) times. True once no hole is left or no
-/// unplaced room fits any; false while a pass still placed rooms but holes remain.
+/// One pass filling free doorways of the placed rooms with unplaced rooms, into a new stage (an
+/// empty last stage is reused), trying <paramref name="attemptsForHoles"/>(number of holes) times.
+/// True once no hole or no unplaced room is left, the last stage then empty.
 /// </summary>
 protected virtual bool FillHoles(System.Func<int, int> attemptsForHoles)
 {
+    if (PlacedNodes.Count == 0 || PlacedNodes.Last().Count > 0) PlacedNodes.Add(new List<LevelNode1>());
     List<DoorWay1> holes = PlacedRooms.SelectMany(n => n.readonlyDoors).Where(d => !d.attached && d.enabled && !d.Locked).ToList();
+    if (holes.Count == 0 || NonPlacedNodes.Count == 0) return true;
     int attempts = attemptsForHoles(holes.Count);
-    bool progress = false;
     for (int i = 0; i < attempts && holes.Count > 0 && NonPlacedNodes.Count > 0; i++)
     {
         DoorWay1 hole = holes[LevelGenManager.Random.Next(0, holes.Count)];
@@ -710,11 +719,10 @@ protected virtual bool FillHoles(System.Func<int, int> attemptsForHoles)
         {
             NonPlacedNodes.Remove(candidate);
             PlacedNodes.Last().Add(candidate);
-            progress = true;
         }
         holes = holes.Where(d => !d.attached).ToList();
     }
-    return holes.Count == 0 || NonPlacedNodes.Count == 0 || !progress;
+    return false;
 }
 
 /// <summary>
