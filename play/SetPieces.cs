@@ -1,5 +1,5 @@
 // The level's set pieces as their room prefabs hold them, built by the host from the real classes: the older node
-// generator's room set, ...
+// generator's rooms, Doom lift, power lift, elevators, Complex rooms with sprinklers and alarms, the chute, monorail, exit door.
 using System.Collections.Generic;
 using UnityEngine;
 
