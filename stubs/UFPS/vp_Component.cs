@@ -1,5 +1,6 @@
 // Stand-in for vp_Component (UFPS): base of the player and weapon components; finds its event handler, registers with it while enabled, and keeps named states.
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
 public class vp_Component : MonoBehaviour
@@ -52,7 +53,14 @@ public class vp_Component : MonoBehaviour
 			if (m_EventHandler == null) m_EventHandler = (vp_EventHandler)transform.root.GetComponentInChildren(typeof(vp_EventHandler), true);
 		}
 		CacheChildren();
+		m_DefaultPreset = new List<KeyValuePair<FieldInfo, object>>();
+		foreach (FieldInfo f in GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+			if (f.DeclaringType == typeof(vp_FPController) && !f.Name.StartsWith("m_") && f.FieldType.IsValueType)
+				m_DefaultPreset.Add(new KeyValuePair<FieldInfo, object>(f, f.GetValue(this)));
 	}
+
+	// the Default state's preset as the component woke, which ResetState puts back: held for the motor's parameters only
+	List<KeyValuePair<FieldInfo, object>> m_DefaultPreset;
 
 	protected void CacheChildren()
 	{
@@ -91,6 +99,7 @@ public class vp_Component : MonoBehaviour
 		m_EnabledStates.Clear();
 		m_EnabledStates.Add("Default");
 		foreach (vp_State s in States) s.Enabled = s.Name == "Default";
+		if (m_DefaultPreset != null) foreach (var p in m_DefaultPreset) p.Key.SetValue(this, p.Value);
 		Refresh();
 	}
 
