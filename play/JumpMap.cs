@@ -79,6 +79,7 @@ public static class JumpMap
         me.name = "StrafeMan_jumpmap";
         me.transform.position = At;
         var player = me.GetComponent<StrafeMan_Controller>();
+        player.AllowPause = false;                                 // the map has its own pause menu
         var ui = Go("JumpMapUI", me.transform);
         var map = ui.AddComponent<JumpMapController>();
         map.JumpMapStrafeman = player;

@@ -76,5 +76,121 @@ namespace Game.Tests
             Assert.True(mark == null);
             Assert.False(map.TransitionEffect.enabled);
         }
+
+        // The hand-over as the canyon exit makes it: the level's player put aside, the map loaded beside the level and its own
+        // player set free; then the entrance fade.
+        static JumpMapController EnterMap(StrafeMan_Controller player)
+        {
+            Engine.RunFrames(2);
+            Enemy_Controller.Freeze();
+            player.DisablePlayerForSecret(null);
+            SceneManager.LoadScene(JumpMap.Scene, LoadSceneMode.Additive);
+            Engine.RunFrames(1);
+            var me = GameObject.Find("JumpMap").transform.Find("StrafeMan_jumpmap");
+            me.parent = null;
+            SceneManager.SetActiveScene(SceneManager.GetSceneByName(JumpMap.Scene));
+            me.gameObject.SetActive(true);
+            Engine.RunSeconds(1.5f);
+            return JumpMapController.TheController;
+        }
+
+        // The end reached without every letter does nothing until the last letter comes in; then the end screen counts the
+        // time and attempts, a run under two minutes earns the gold trophy, and any key takes the player back to the level
+        // with the map marked done, the hub's safe opened and the achievement unlocked.
+        [Fact]
+        public void TheEndWithAllLettersShowsTheTrophyAndAKeyReturnsToTheLevelWithTheMapDone()
+        {
+            var player = Level(0);
+            new GameObject("Achievements").AddComponent<AchievementManager>();
+            BuildSecretSafe(new Vector3(5f, 0.5f, 0f), out _);
+            var map = EnterMap(player);
+            var me = StrafeMan_Controller.playerComponent;
+            me.SetPosition(JumpMap.At + new Vector3(0f, 0f, 41f));   // over the gap, as a rocket jump takes him
+            Walk(1f);
+            Engine.RunSeconds(5f);
+            Assert.False(map.TimeTexts.activeSelf);
+            Assert.True(map.EndTrigger == null);
+
+            foreach (var n in JumpMap.Letters) me.myEventHandler.AddItem.Try(n, 1);
+            Engine.RunSeconds(5f);
+            Assert.True(map.TimeTexts.activeSelf && map.AttemptsEndTexts.activeSelf && map.TimesEndTexts.activeSelf);
+            Assert.Equal("0", map.AttemptsNumber.text);
+            Assert.Equal("Gold", map.MainTrophy.sprite.name);
+            Assert.True(map.MainTrophy.gameObject.activeSelf);
+            Assert.Same(me, StrafeMan_Controller.playerComponent);    // held on the end screen until a key
+
+            UnityEngine.Input.SetKey(KeyCode.Return, true);
+            Engine.RunFrames(2);
+            UnityEngine.Input.SetKey(KeyCode.Return, false);
+            Engine.RunFrames(2);
+            Assert.True(map == null);
+            Assert.Null(GameObject.Find("JumpMap"));
+            Assert.Same(player, StrafeMan_Controller.playerComponent);
+            Assert.True(player.gameObject.activeSelf);
+            Assert.True(STRAFESave.GetCachedSave().jumpMapCompleted);
+            Assert.True(AchievementManager.HasUnlockedAchievement(AchievementManager.AchievementId.HANGTIME));
+            Assert.Equal("Level", SceneManager.GetActiveScene().name);
+            Engine.RunSeconds(3.5f);
+            Assert.NotNull(GameObject.Find("Credit(Clone)"));          // the safe spits its coins
+        }
+
+        static void Press(string button)
+        {
+            UnityEngine.Input.SetButton(button, true);
+            Engine.RunFrames(1);
+            UnityEngine.Input.SetButton(button, false);
+            Engine.RunFrames(1);
+        }
+
+        // The map's pause menu, moved through with the menu axis: "Restart" puts the player back at the start without counting an
+        // attempt, frees the checkpoints, takes the letters and, five seconds on, puts back an item that was taken; "Give up"
+        // leaves the map for the level with time running again and the map not marked done.
+        [Fact]
+        public void ThePauseMenuRestartsTheMapWithItsItemsBackAndGivingUpReturnsToTheLevel()
+        {
+            var player = Level(0);
+            var map = EnterMap(player);
+            var me = StrafeMan_Controller.playerComponent;
+            Walk(2.5f);
+            Assert.True(map.AllCheckpoints[0].Used);
+            me.myEventHandler.AddItem.Try("LetterS", 1);
+            var taken = map.ItemsToRespawn[3];
+            var at = taken.transform.position;
+            Object.Destroy(taken);                                      // as its pickup does
+
+            Press("Pause");
+            Assert.True(map.PauseScreen.activeSelf);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.All(map.CenterOptions, o => Assert.False(o.enabled));   // on keys and mouse nothing is lit at first
+            UnityEngine.Input.SetAxis("UIVertical", -1f);
+            Engine.RunSeconds(0.5f);                                   // down twice, a third of a second apart
+            UnityEngine.Input.SetAxis("UIVertical", 0f);
+            Assert.True(map.CenterOptions[1].enabled && !map.CenterOptions[0].enabled);
+            Press("Submit");
+            Assert.False(map.PauseScreen.activeSelf);
+            Assert.Equal(1f, Time.timeScale);
+            Engine.RunSeconds(1f);
+            Assert.Equal(JumpMap.At.z, me.transform.position.z, 0);
+            Assert.Equal(0, map.CurrentAttempt);
+            Assert.Equal(0, map.CurrentCheckpoint);
+            Assert.False(map.AllCheckpoints[0].Used);
+            Assert.Equal(0, me.myEventHandler.GetItemCount.Send("LetterS"));
+            Engine.RunSeconds(4.5f);
+            var back = map.ItemsToRespawn[3];
+            Assert.True(back != null && back.activeSelf);
+            Assert.Equal(at, back.transform.position);
+            Assert.False(map.SpawnedItems[3].activeSelf);              // a fresh copy kept for the next restart
+
+            Press("Pause");
+            UnityEngine.Input.SetAxis("UIVertical", -1f);
+            Engine.RunSeconds(1.5f);                                   // held down: it stops at the last entry
+            UnityEngine.Input.SetAxis("UIVertical", 0f);
+            Assert.True(map.CenterOptions[2].enabled);
+            Press("Submit");
+            Assert.True(map == null);
+            Assert.Same(player, StrafeMan_Controller.playerComponent);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(STRAFESave.GetCachedSave().jumpMapCompleted);
+        }
     }
 }
