@@ -1,8 +1,10 @@
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 using static MiniGameScenes;
+using static TutorialScene;
 
 namespace Game.Tests
 {
@@ -191,6 +193,74 @@ namespace Game.Tests
             Assert.Same(player, StrafeMan_Controller.playerComponent);
             Assert.Equal(1f, Time.timeScale);
             Assert.False(STRAFESave.GetCachedSave().jumpMapCompleted);
+        }
+
+        // The tutorial's player on its floor, with subtitles on.
+        static StrafeMan_Controller TutorialPlayer()
+        {
+            var floor = Go("Floor");
+            floor.AddComponent<BoxCollider>().size = new Vector3(80f, 1f, 80f);
+            floor.transform.position = new Vector3(0f, -0.5f, 0f);
+            var player = PlayerRig.Build(Vector3.zero).GetComponent<StrafeMan_Controller>();
+            GiveDescriptionText(player);
+            SettingsController.Subtitles = true;
+            return player;
+        }
+
+        // The tutorial opens on its intro movie: the movie and its sound play on the screen with the player held, its
+        // subtitle comes and goes on time, the picture fades out over its last second and, at its end, the screen goes and
+        // the move station's voice starts after its delay with its own subtitle; the station's checkpoints count up as the
+        // player walks through them and the last one moves the tutorial on to the next station.
+        [Fact]
+        public void TheIntroMoviePlaysWithSubtitlesThenTheVoicedMoveStationCountsItsCheckpointsAndMovesOn()
+        {
+            var player = TutorialPlayer();
+            Screens(Line("0001", 0.5f, 1f, false), Line("0002", 0f, 1.5f));
+            var move = Station("MoveStation", Vector3.zero);
+            var zone = MoveStation(move, new Vector3(0f, 1f, 4f), new Vector3(0f, 1f, 8f));
+            var next = Station("NextStation", new Vector3(20f, 0f, 0f));
+            var voiced = State(move);
+            voiced.Audio = AudioClip.Create("MoveVoice", 44100 * 5, 1, 44100, false);
+            voiced.AudioStartDelay = 0.5f;
+            voiced.SubtitleNumber = 1;
+            voiced.TimeDelayToEndState = 0.5f;
+            var movie = Movie("Intro", 3f);
+            var tutorial = Controller(0, null, 0f, MovieState(movie, 1f), voiced, State(next));
+            tutorial.gameObject.SetActive(true);
+            Engine.RunSeconds(1f);
+
+            var screen = GameObject.Find("MovieScreen").GetComponent<MeshRenderer>();
+            var sound = GameObject.Find("MoviePlayer").GetComponent<AudioSource>();
+            var line = TutorialSubtitles.Subs.MyText;
+            Assert.Same(movie.movieTexture, screen.sharedMaterial.mainTexture);
+            Assert.True(movie.IsMoviePlaying() && sound.isPlaying);
+            Assert.Same(movie.movieTexture.audioClip, sound.clip);
+            Assert.False(player.myInput.AllowGameplayInput);
+            Assert.Equal("0001", line.text);
+            Engine.RunSeconds(1.5f);
+            Assert.Equal("", line.text);
+            Assert.InRange(screen.sharedMaterial.color.a, 0.3f, 0.7f);   // half way through its fade
+
+            Engine.RunSeconds(0.75f);
+            Assert.False(screen.transform.parent.gameObject.activeSelf);
+            Assert.True(move.activeSelf);
+            var voice = tutorial.GetComponent<AudioSource>();
+            Assert.Same(voiced.Audio, voice.clip);
+            Assert.Equal("", line.text);
+            Engine.RunSeconds(0.5f);
+            Assert.True(voice.isPlaying);
+            Assert.Equal("0002", line.text);
+            var count = CenterTextController.Instance.GetComponentsInChildren<Text>().Select(t => t.text).Single(t => t != "");
+            Assert.Equal("0/2 0250", count);
+
+            Walk(1f);
+            Assert.Contains("1/2 0250", CenterTextController.Instance.GetComponentsInChildren<Text>().Select(t => t.text));
+            Walk(1f);
+            Engine.RunSeconds(0.75f);
+            Assert.False(move.activeSelf);
+            Assert.True(next.activeSelf);
+            Assert.Equal(20f, player.transform.position.x, 1);
+            Assert.Equal("MoveDone", voice.clip.name);
         }
     }
 }

@@ -112,7 +112,7 @@ namespace UnityEngine
     {
         bool m_Playing;
         float m_Start, m_Played;
-        public AudioClip audioClip { get; internal set; }
+        public AudioClip audioClip { get; set; }   // the host gives it, as the imported movie holds its sound track
         public float duration { get { return audioClip != null ? audioClip.length : 0f; } }
         public bool loop { get; set; }
         // Plays for its duration (from its sound track), or on and on when it loops.

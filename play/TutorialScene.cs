@@ -1,0 +1,131 @@
+// The tutorial scene's parts as its scene holds them, built from the real classes: the movie screen, the subtitle line,
+// the centre text, the tutorial controller with its states, the move station with its checkpoints and the end menu.
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using static MiniGameScenes;
+using T = TutorialController;
+
+public static class TutorialScene
+{
+    // A movie asset: its texture with a sound track of the given length.
+    public static CrossPlatformMovie Movie(string name, float seconds)
+    {
+        return new CrossPlatformMovie { movieTexture = new MovieTexture { name = name, audioClip = AudioClip.Create(name, (int)(44100 * seconds), 1, 44100, false) } };
+    }
+
+    // A station's state: its object, the player's place on it, what he may do, and no timed objects.
+    public static T.TutorialStateData State(GameObject station, bool move = true, bool look = true)
+    {
+        var none = new T.ObjectTimePair[0];
+        return new T.TutorialStateData { ToActivate = station, PlayerPosition = station != null ? station.transform : null, AllowMovement = move, AllowLook = look, DelayedObjectActivations = none, ObjectsToActivateEarly = none, ObjectToDisableTemporarily = none };
+    }
+
+    public static T.TutorialStateData MovieState(CrossPlatformMovie movie, float fadeOut, int subtitle = 0)
+    {
+        var s = State(null);
+        s.IsMovie = true; s.Movie = movie; s.StartFadeOutTime = fadeOut; s.SubtitleNumber = subtitle;
+        return s;
+    }
+
+    public static GameObject Station(string name, Vector3 at)
+    {
+        var g = Go(name);
+        g.SetActive(false);
+        g.transform.position = at;
+        return g;
+    }
+
+    // The screen the movies play on (active at the start, as the first state is the intro), the subtitle line with its
+    // queue, and the centre text the stations write to.
+    public static void Screens(params TutorialSubtitles.Subtitles[] subtitles)
+    {
+        var screen = Go("MoviePlayer");
+        var movies = screen.AddComponent<TutorialMovieController>();
+        var renderer = Go("MovieScreen", screen.transform).AddComponent<MeshRenderer>();
+        renderer.gameObject.SetActive(false);
+        var material = screen.AddComponent<CrossPlatformMovieMaterial>();
+        material.movieTextureMaterial = new Material(Shader.Find("Standard")) { name = "Movie" };
+        Set(movies, "MovieAudio", screen.AddComponent<AudioSource>());
+        Set(movies, "MovieRenderer", renderer);
+        Set(movies, "MovieRendererMaterial", material);
+
+        var subs = Go("Subtitles").AddComponent<TutorialSubtitles>();
+        Go("Text", subs.transform).AddComponent<Text>();
+        subs.MySubtitles = subtitles;
+
+        var centre = Go("CenterText");
+        centre.AddComponent<RectTransform>();
+        centre.SetActive(false);
+        var template = Go("Line", centre.transform).AddComponent<Text>();
+        Go("Strike", template.transform).AddComponent<Image>();
+        Set(centre.AddComponent<CenterTextController>(), "LineTemplate", template);
+        centre.SetActive(true);
+    }
+
+    public static TutorialSubtitles.Subtitles Line(string key, float start, float onScreen, bool trigger = true)
+    {
+        return new TutorialSubtitles.Subtitles { Key = key, StartTime = start, TimeOnScreen = onScreen, RequiresTrigger = trigger };
+    }
+
+    // The tutorial controller with its voice source, states and end menu; asleep until the caller wakes it.
+    public static T Controller(int startingState, GameObject endMenu, float endMenuDelay, params T.TutorialStateData[] states)
+    {
+        var go = Go("Tutorial");
+        go.SetActive(false);
+        go.AddComponent<AudioSource>();
+        var t = go.AddComponent<T>();
+        t.foodDispenser = Go("FoodDispenser").AddComponent<FoodDispenser>();
+        t.foodDispenser.enabled = false;
+        Set(t, "StateData", states);
+        Set(t, "StartingState", startingState);
+        Set(t, "EndMenu", endMenu);
+        Set(t, "TimeToEnableEndMenu", endMenuDelay);
+        return t;
+    }
+
+    // The move station: its checkpoints in a row ahead of the player (each a trigger with its lit and unlit look), the
+    // station's sounds.
+    public static MoveZoneController MoveStation(GameObject station, params Vector3[] checkpoints)
+    {
+        var parent = Go("Checkpoints", station.transform);
+        foreach (var (p, i) in checkpoints.Select((p, i) => (p, i)))
+        {
+            var c = Go("Checkpoint" + i, parent.transform);
+            c.transform.position = p;
+            var box = c.AddComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.size = new Vector3(6f, 3f, 1f);
+            var m = c.AddComponent<MoveZoneCheckpoint>();
+            Set(m, "Active", Go("Lit", c.transform));
+            Set(m, "Inactive", Go("Unlit", c.transform));
+        }
+        var zone = station.AddComponent<MoveZoneController>();
+        Set(zone, "CheckpointParent", parent.transform);
+        Set(zone, "CompletionClip", Clip("MoveDone"));
+        zone.crossedSound = zone.finalSound = Clip("Crossed");
+        zone.group = FirstScene.Group("SFX");
+        return zone;
+    }
+
+    // The end menu over the last movie: the movie and UI cameras, the continue point, and its three entries.
+    public static EndTutorialMenuController EndMenu(Vector3 continueAt)
+    {
+        var go = Go("EndTutorialMenu");
+        go.SetActive(false);
+        go.AddComponent<RectTransform>();
+        go.AddComponent<Canvas>();
+        var menu = go.AddComponent<EndTutorialMenuController>();
+        menu.DeselectProxy = Go("DeselectProxy", go.transform);
+        menu.FirstSelected = MenuPrefabs.Header(go, "PlayStrafe", menu.OnPlayStrafe).gameObject;
+        MenuPrefabs.Header(go, "ContinueTraining", menu.OnContinueTraining);
+        MenuPrefabs.Header(go, "ExitToMainMenu", menu.OnExitToMainMenu);
+        Set(menu, "MovieCamera", Go("MovieCamera").AddComponent<Camera>());
+        Set(menu, "UICamera", Go("UICamera").AddComponent<Camera>());
+        menu.ContinuePosition = Go("ContinuePosition").transform;
+        menu.ContinuePosition.position = continueAt;
+        menu.MoviePlayer = GameObject.Find("MoviePlayer");
+        menu.UIElements = go;
+        return menu;
+    }
+}
