@@ -262,5 +262,69 @@ namespace Game.Tests
             Assert.Equal(20f, player.transform.position.x, 1);
             Assert.Equal("MoveDone", voice.clip.name);
         }
+
+        // The last state is the outro movie: it stays on screen, the end menu comes up after its delay with the cursor free
+        // and the machine gun put away and taken; "Play STRAFE" marks the tutorial done in the save and loads the first scene to go
+        // straight into the game.
+        [Fact]
+        public void TheOutroMovieBringsUpTheEndMenuWhosePlayEntrySavesTheTutorialDoneAndLoadsTheGame()
+        {
+            var player = TutorialPlayer();
+            FirstScene.Register();
+            Screens(Line("0001", 0f, 1f));
+            var last = Station("LastStation", new Vector3(0f, 0f, 10f));
+            var menu = EndMenu(new Vector3(5f, 0f, 0f));
+            var outro = Movie("Outro", 3f);
+            var tutorial = Controller(1, menu.gameObject, 2f, State(Station("Intro", Vector3.zero)), State(last), MovieState(outro, 0f));
+            tutorial.gameObject.SetActive(true);
+            Engine.RunFrames(2);
+            PlayerRig.Arm(player.gameObject, "StrafeMachineGun");
+            TutorialController.GoToNextState();                // as the last station does when done
+            Engine.RunSeconds(1f);
+            Assert.False(last.activeSelf);
+            Assert.True(TutorialController.IsPlayingMovie());
+            Assert.False(menu.gameObject.activeSelf);
+            Engine.RunSeconds(3f);
+
+            Assert.True(menu.gameObject.activeSelf);
+            Assert.True(GameObject.Find("MovieScreen") != null);     // the last movie's picture stays under the menu
+            Assert.Equal(CursorLockMode.None, Cursor.lockState);
+            Assert.Equal("", player.myEventHandler.CurrentWeaponName.Get());   // weapon 0: the machine gun put away, then taken
+            Assert.Equal(0, player.GetComponent<vp_SimpleInventory>().GetWeaponStatus("StrafeMachineGun").Have);
+            var play = GameObject.Find("PlayStrafe");                // a click on "Play STRAFE"
+            var click = new UnityEngine.EventSystems.PointerEventData(MenuManager.MenuManagerEventSystem);
+            UnityEngine.EventSystems.ExecuteEvents.Execute(play, click, UnityEngine.EventSystems.ExecuteEvents.pointerDownHandler);
+            UnityEngine.EventSystems.ExecuteEvents.Execute(play, click, UnityEngine.EventSystems.ExecuteEvents.pointerUpHandler);
+            UnityEngine.EventSystems.ExecuteEvents.Execute(play, click, UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
+            Engine.RunFrames(2);
+
+            Assert.True(TutorialController.TutorialCompleted && TutorialController.GoToGameOnTutorialCompleted);
+            Assert.True(STRAFESave.GetCachedSave().tutorialSkipped);
+            Assert.True(STRAFESave.Load().tutorialSkipped);
+            Assert.Equal(FirstScene.Loader, SceneManager.GetActiveScene().name);
+        }
+
+        // "Continue training" puts the player at the continue point free to move, look and jump, and hides the movie and menu.
+        [Fact]
+        public void TheEndMenusContinueEntryPutsThePlayerBackToTrainingWithTheScreenGone()
+        {
+            var player = TutorialPlayer();
+            Screens(Line("0001", 0f, 1f));
+            var menu = EndMenu(new Vector3(5f, 0f, 3f));
+            var tutorial = Controller(0, menu.gameObject, 0.5f, MovieState(Movie("Outro", 1f), 0f));
+            tutorial.gameObject.SetActive(true);
+            Engine.RunSeconds(2f);
+            Assert.True(menu.gameObject.activeSelf);
+            Assert.False(player.myInput.AllowGameplayInput);
+
+            menu.OnContinueTraining();
+            Engine.RunFrames(2);
+            Assert.Equal(5f, player.transform.position.x, 2);
+            Assert.Equal(3f, player.transform.position.z, 2);
+            Assert.True(player.myInput.AllowGameplayInput && player.myInput.AllowMouseLook && player.myInput.AllowJump);
+            Assert.False(menu.gameObject.activeSelf);
+            Assert.False(menu.MoviePlayer.activeSelf);
+            Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+        }
     }
 }
