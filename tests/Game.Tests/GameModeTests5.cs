@@ -326,5 +326,45 @@ namespace Game.Tests
             Assert.False(menu.MoviePlayer.activeSelf);
             Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
         }
+
+        // A Going Home voice-over: its subtitle is up at full strength while the voice plays; the follow-up line takes over
+        // with its own; after the last line the subtitle fades out and the voice-over's object goes. With subtitles off in
+        // English a new line is not shown.
+        [Fact]
+        public void AVoiceOversSubtitlesStayWhileEachLinePlaysThenFadeAndSubtitlesOffShowsNone()
+        {
+            var home = Go("GoingHome");
+            home.SetActive(false);
+            home.AddComponent<GoingHome>().Ambience = new AudioSource[0];
+            home.SetActive(true);
+            SettingsController.Subtitles = true;
+            var subs = Go("Subtitles").AddComponent<SubtitlesController>();
+            var text = Go("Text", subs.transform).AddComponent<Text>();
+            var go = Go("VoiceOver");
+            go.AddComponent<AudioSource>();
+            var vo = go.AddComponent<GoingHomeVO>();
+            vo.VoiceOver = AudioClip.Create("VO1", 44100, 1, 44100, false);
+            vo.FollowUpVoice = AudioClip.Create("VO2", 44100, 1, 44100, false);
+            vo.Subtitle = "GH_01"; vo.FollowUpSubtitle = "GH_02"; vo.AddItemToInventory = "";
+            Engine.RunFrames(2);
+
+            vo.ForceTrigger();
+            Engine.RunSeconds(0.75f);
+            Assert.Equal("GH_01", text.text);
+            Assert.Equal(1f, text.color.a);
+            Engine.RunSeconds(0.75f);
+            Assert.Equal("GH_02", text.text);
+            Assert.Equal(1f, text.color.a);
+            Engine.RunSeconds(1.5f);
+            Assert.InRange(text.color.a, 0.05f, 0.95f);
+            Assert.True(vo == null);
+            Engine.RunSeconds(2.5f);
+            Assert.True(text.color.a <= 0f);
+
+            SettingsController.Subtitles = false;
+            subs.SetText("GH_03", null, 2f);
+            Engine.RunFrames(2);
+            Assert.Equal("", text.text);
+        }
     }
 }
