@@ -366,5 +366,26 @@ namespace Game.Tests
             Engine.RunFrames(2);
             Assert.Equal("", text.text);
         }
+
+        // A movie screen without AutoPlay waits for Space; then its movie loops on past its length until Space stops it.
+        [Fact]
+        public void AMovieScreenStartsOnSpaceLoopsAndStopsOnSpace()
+        {
+            var movie = Movie("Screen", 1f).movieTexture;
+            var go = Go("MovieScreen");
+            go.SetActive(false);
+            go.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Standard")) { mainTexture = movie };
+            go.AddComponent<PlayMovie>();
+            go.SetActive(true);
+            Engine.RunSeconds(0.5f);
+            Assert.False(movie.isPlaying);
+
+            void Space() { UnityEngine.Input.SetKey(KeyCode.Space, true); Engine.RunFrames(1); UnityEngine.Input.SetKey(KeyCode.Space, false); Engine.RunFrames(1); }
+            Space();
+            Engine.RunSeconds(2.5f);
+            Assert.True(movie.isPlaying && movie.loop);
+            Space();
+            Assert.False(movie.isPlaying);
+        }
     }
 }
