@@ -387,5 +387,37 @@ namespace Game.Tests
             Space();
             Assert.False(movie.isPlaying);
         }
+
+        // The scrap station counts the player's scrap in pieces of 500 against the pieces laid out; the last piece ends it,
+        // but as its voice must be heard out the tutorial only moves on when the voice has finished.
+        [Fact]
+        public void TheScrapStationCountsPiecesAndItsEndWaitsOutItsVoice()
+        {
+            var player = TutorialPlayer();
+            Screens(Line("0001", 0f, 1f));
+            var scrap = Station("ScrapStation", Vector3.zero);
+            var pieces = Go("Scraps", scrap.transform);
+            Go("Scrap0", pieces.transform); Go("Scrap1", pieces.transform);
+            Set(scrap.AddComponent<ScrapZoneController>(), "ScrapsParent", pieces.transform);
+            var next = Station("NextStation", new Vector3(20f, 0f, 0f));
+            var voiced = State(scrap);
+            voiced.Audio = AudioClip.Create("ScrapVoice", 44100 * 3, 1, 44100, false);
+            voiced.ForceListenToAudioClip = true;
+            Controller(1, null, 0f, State(Station("Intro", Vector3.zero)), voiced, State(next)).gameObject.SetActive(true);
+            Engine.RunFrames(3);
+            string Count() => CenterTextController.Instance.GetComponentsInChildren<Text>().Select(t => t.text).Single(t => t != "");
+            Assert.Equal("0/2 0096", Count());
+
+            player.myEventHandler.AddItem.Try("Scrap", 500);   // as a scrap pickup gives
+            Engine.RunFrames(1);
+            Assert.Equal("1/2 0096", Count());
+            player.myEventHandler.AddItem.Try("Scrap", 750);
+            Engine.RunSeconds(1f);
+            Assert.Equal("2/2 0096", Count());
+            Assert.True(scrap.activeSelf);                       // the voice still speaking
+            Engine.RunSeconds(2f);
+            Assert.False(scrap.activeSelf);
+            Assert.True(next.activeSelf);
+        }
     }
 }
