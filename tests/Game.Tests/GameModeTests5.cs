@@ -419,5 +419,29 @@ namespace Game.Tests
             Assert.False(scrap.activeSelf);
             Assert.True(next.activeSelf);
         }
+
+        // With time stopped (the pause menu) the tutorial's movie and its sound pause and its end waits; with time running
+        // again it plays on from where it was and moves to the next state at its end.
+        [Fact]
+        public void StoppedTimePausesTheTutorialMovieAndItsEndUntilTimeRunsAgain()
+        {
+            TutorialPlayer();
+            Screens(Line("0001", 0f, 1f));
+            var first = Station("FirstStation", Vector3.zero);
+            var movie = Movie("Intro", 2f);
+            Controller(0, null, 0f, MovieState(movie, 0f), State(first)).gameObject.SetActive(true);
+            Engine.RunSeconds(1f);
+            var sound = GameObject.Find("MoviePlayer").GetComponent<AudioSource>();
+            Time.timeScale = 0f;
+            Engine.RunSeconds(3f);
+            Assert.False(movie.IsMoviePlaying() || sound.isPlaying);
+            Assert.False(first.activeSelf);
+
+            Time.timeScale = 1f;
+            Engine.RunFrames(2);
+            Assert.True(movie.IsMoviePlaying() && sound.isPlaying);
+            Engine.RunSeconds(1.25f);
+            Assert.True(first.activeSelf);
+        }
     }
 }
