@@ -67,7 +67,6 @@ public static class JumpMap
             c.CheckpointPosition.position = At + p + new Vector3(0f, -1f, 1f);
             return c;
         }).ToArray();
-        checkpoints[1].ItemToTakeAway = "Jetpack";                 // the far checkpoint takes the jetpack back
         Box("FallZone", root, new Vector3(0f, -30f, 20f), new Vector3(200f, 10f, 200f), true).AddComponent<ReturnToCheckpoint>();
         var end = Box("EndTrigger", root, new Vector3(0f, 1f, 45f), new Vector3(10f, 2f, 1f), true).AddComponent<PlayerTrigger>();
         var items = Enumerable.Range(0, 11).Select(i => Box(i == 0 ? "BazookaPickUp" : "Item" + i, root, new Vector3(3f, 0.5f, 2f + i), Vector3.one * 0.3f, true)).ToArray();

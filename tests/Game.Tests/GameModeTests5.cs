@@ -136,6 +136,27 @@ namespace Game.Tests
             Assert.NotNull(GameObject.Find("Credit(Clone)"));          // the safe spits its coins
         }
 
+        // Falling with the bazooka that was picked up in the map takes it away and puts its pickup back, keeping a fresh
+        // copy for the next time.
+        [Fact]
+        public void AFallWithTheMapsBazookaTakesItAndPutsItsPickupBack()
+        {
+            var map = EnterMap(Level(0));
+            var me = StrafeMan_Controller.playerComponent;
+            Object.Destroy(map.ItemsToRespawn[0]);                     // the bazooka pickup taken
+            PlayerRig.Arm(me.gameObject, "StrafeBazooka");
+            Assert.Equal("StrafeBazooka", me.myEventHandler.CurrentWeaponName.Get());
+            Walk(3.5f);
+            Engine.RunSeconds(4f);
+
+            Assert.Equal(1, map.CurrentAttempt);
+            Assert.NotEqual("StrafeBazooka", me.myEventHandler.CurrentWeaponName.Get());
+            Assert.Equal(0, me.GetComponent<vp_SimpleInventory>().GetWeaponStatus("StrafeBazooka").Have);
+            Assert.True(map.ItemsToRespawn[0].activeSelf);
+            Assert.Equal("BazookaPickUp(Clone)", map.ItemsToRespawn[0].name);
+            Assert.False(map.SpawnedItems[0].activeSelf);
+        }
+
         static void Press(string button)
         {
             UnityEngine.Input.SetButton(button, true);
