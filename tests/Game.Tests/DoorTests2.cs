@@ -58,5 +58,60 @@ namespace Game.Tests
             Engine.RunFrames(120);
             Assert.Equal(SettingsController.FieldOfView, cam.fieldOfView, 1);
         }
+
+        // The player on a floor in a level (the shield's rules read the level generator), armed with the shotgun and holding a
+        // grabbable barrel that stood on a crate ahead.
+        static (GameObject player, BarrelThrow thrower) CarryBarrel()
+        {
+            var floor = new GameObject("Floor");
+            floor.AddComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
+            floor.transform.position = new Vector3(0f, -0.5f, 0f);
+            var gen = new GameObject("LevelGen");
+            gen.SetActive(false);
+            LevelGenManager.TheLevelGenManager = gen.AddComponent<LevelGenManager>();
+            var player = PlayerRig.Build(Vector3.zero);
+            EnemyPrefabs.JoinPlayer(player);
+            SaveTests.AddInstallingNotice();
+            var thrower = PlayerRig.AddBarrelThrow(player);
+            PlayerRig.Arm(player, "StrafeShotgun");
+            var crate = new GameObject("Crate");
+            crate.AddComponent<BoxCollider>().size = Vector3.one;
+            crate.transform.position = new Vector3(0f, 0.5f, 1.5f);
+            DoorPrefabs.Barrel(new Vector3(0f, 1.7f, 1.5f));
+            Engine.RunFrames(140);
+            Press("Interact", 30);
+            Assert.Equal("BarrelThrow", player.GetComponent<vp_FPPlayerEventHandler>().CurrentWeaponName.Get());
+            return (player, thrower);
+        }
+
+        // Secondary while carrying sets the barrel down: a whole barrel stands 1.5 m ahead, the carried one is gone and the gun
+        // is back.
+        [Fact]
+        public void SecondaryWhileCarryingSetsTheBarrelDownAhead()
+        {
+            var (player, _) = CarryBarrel();
+            var events = player.GetComponent<vp_FPPlayerEventHandler>();
+            Press("Secondary", 30);
+            Assert.Equal("StrafeShotgun", events.CurrentWeaponName.Get());
+            Assert.Equal(0, events.GetItemCount.Send("BarrelThrow"));
+            var set = Object.FindObjectsOfType<BarrelNewGrab>().Single(b => b.GetComponent<Renderer>().enabled);
+            Assert.InRange(set.transform.position.z, 1f, 2f);
+            Assert.Equal(0, STRAFESave.GetCachedSave().BarrelsBlownUp);
+        }
+
+        // Blown up in hand, a barrel's 75 reaches the player through the shield's rules: capped at 40 for barrels, scaled by
+        // 0.375 and 0.75 for an explosion, 2 shield a step - 24 shield, no health.
+        [Fact]
+        public void ABarrelBlownUpInHandCostsTheShieldByItsBarrelCap()
+        {
+            var (player, thrower) = CarryBarrel();
+            var events = player.GetComponent<vp_FPPlayerEventHandler>();
+            var held = thrower.GetComponentInChildren<BarrelRef>().UsedBarrel.GetComponent<HealthHandler>();
+            held.sendDamage(player, held, "Bullet", 50f);
+            Engine.RunFrames(30);
+            Assert.Equal(100f, HealthHandler.getHandler(player).health);
+            Assert.Equal(76f, events.Shield.Get());
+            Assert.Equal("StrafeShotgun", events.CurrentWeaponName.Get());
+        }
     }
 }
