@@ -113,5 +113,52 @@ namespace Game.Tests
             Assert.Equal(76f, events.Shield.Get());
             Assert.Equal("StrafeShotgun", events.CurrentWeaponName.Get());
         }
+
+        // A meat chunk flung straight down at a blood-mapped floor flies as a body under gravity; landing with no speed left to
+        // slide, it leaves a splat on the floor's blood map where it hit and comes to rest (body no longer simulated, chunk off).
+        [Fact]
+        public void AMeatChunkFlungAtTheFloorSplatsItsBloodMapAndComesToRest()
+        {
+            BloodSplats.Register();
+            LevelBloodMapGenerator.Instance = null;
+            new GameObject("Blood").AddComponent<LevelBloodMapGenerator>();
+            var floor = new GameObject("Floor");
+            var mesh = new Mesh();
+            mesh.vertices = new[] { new Vector3(-5, 0, -5), new Vector3(-5, 0, 5), new Vector3(5, 0, 5), new Vector3(5, 0, -5) };
+            mesh.uv2 = mesh.uv = new[] { new Vector2(0, 0), new Vector2(0, 1), new Vector2(1, 1), new Vector2(1, 0) };
+            mesh.triangles = new[] { 0, 1, 2, 0, 2, 3 };
+            floor.AddComponent<MeshFilter>().sharedMesh = mesh;
+            var renderer = floor.AddComponent<MeshRenderer>();
+            renderer.sharedMaterial = new Material(Shader.Find("Standard"));
+            floor.AddComponent<MeshCollider>().sharedMesh = mesh;
+            var helper = floor.AddComponent<BloodMapUVHelper>();
+            helper.UVs = mesh.uv2; helper.Triangles = mesh.triangles;
+            helper.NormalsPerTriangle = new[] { Vector3.up, Vector3.up };
+            helper.TriLinks = new[] { new TriLink(0), new TriLink(1) };
+            var map = floor.AddComponent<BloodMapTexture>();
+            map.SetupOptimalShader(helper, renderer.sharedMaterial, false);
+            Engine.RunFrames(1);
+
+            var go = new GameObject("MeatChunk") { layer = (int)Strafe.Layers.Gibs };   // gibs are left out of the blood map's rays
+            go.SetActive(false);
+            go.transform.position = new Vector3(2.5f, 1.5f, -2.5f);
+            go.transform.rotation = Quaternion.LookRotation(Vector3.down, Vector3.forward);
+            go.AddComponent<BoxCollider>().size = Vector3.one * 0.3f;
+            go.AddComponent<Rigidbody>();
+            var point = new GameObject("Stick");
+            point.transform.SetParent(go.transform, false);
+            point.transform.localPosition = new Vector3(0f, 0f, 0.15f);
+            var chunk = go.AddComponent<MeatChunk>();
+            FirstScene.Set(chunk, "StickyPoints", new[] { point.transform });
+            chunk.Velocity = 5f;
+            go.SetActive(true);
+            Engine.RunFrames(2);
+            Assert.False(go.GetComponent<Rigidbody>().isKinematic);
+
+            Engine.RunFrames(60);
+            Assert.Equal(BloodMapPixel.Blood, map.GetPixel(new Vector2(0.75f, 0.25f)));
+            Assert.True(go.GetComponent<Rigidbody>().isKinematic);
+            Assert.False(chunk.enabled);
+        }
     }
 }
