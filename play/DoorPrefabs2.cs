@@ -27,4 +27,35 @@ public static class DoorPrefabs2
         root.SetActive(true);
         return tele;
     }
+
+    // A fuse barrel's fusion core on a barrel model (health is the fuse, in seconds): its light, hum and destabilization
+    // sounds and the gauge's texture animation; the model in the player's hands reads its fuse from what the pickup left.
+    public static FuseController Fuse(GameObject barrel, bool held)
+    {
+        var fuse = barrel.AddComponent<FuseController>();
+        fuse.strafemanBarrelHold = held;
+        fuse.electricity = new MeshRenderer[0];
+        fuse.BarrelLight = barrel.AddComponent<Light>();
+        fuse.Destabilization = barrel.AddComponent<AudioSource>();
+        fuse.Destabilization.clip = EnemyPrefabs.Silence;
+        var gauge = new GameObject("Gauge");
+        gauge.transform.SetParent(barrel.transform, false);
+        gauge.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+        gauge.AddComponent<textureAnimator>().manualPlay = true;
+        return fuse;
+    }
+
+    // A grabbable fuse barrel in the level with the given fuse, and the fuse barrel prefab the carried one is swapped for.
+    public static BarrelNewGrab FuseBarrel(Vector3 position, float fuseSeconds, BarrelThrow thrower)
+    {
+        var grab = DoorPrefabs.Barrel(position);
+        grab.MyType = BarrelRef.BarrelType.FuseBarrel;
+        grab.GetComponent<HealthHandler>().health = fuseSeconds;
+        Fuse(grab.gameObject, false).StartHealth = fuseSeconds;
+        var prefab = DoorPrefabs.Barrel(Vector3.zero, true);
+        Fuse(prefab.gameObject, false).StartHealth = fuseSeconds;
+        thrower.FusePrefab = prefab.gameObject;
+        Fuse(thrower.GetComponentInChildren<BarrelRef>(true).FuseBarrel, true);
+        return grab;
+    }
 }

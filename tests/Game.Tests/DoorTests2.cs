@@ -61,7 +61,7 @@ namespace Game.Tests
 
         // The player on a floor in a level (the shield's rules read the level generator), armed with the shotgun and holding a
         // grabbable barrel that stood on a crate ahead.
-        static (GameObject player, BarrelThrow thrower) CarryBarrel()
+        static (GameObject player, BarrelThrow thrower) CarryBarrel(float fuse = 0f)
         {
             var floor = new GameObject("Floor");
             floor.AddComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
@@ -77,7 +77,7 @@ namespace Game.Tests
             var crate = new GameObject("Crate");
             crate.AddComponent<BoxCollider>().size = Vector3.one;
             crate.transform.position = new Vector3(0f, 0.5f, 1.5f);
-            DoorPrefabs.Barrel(new Vector3(0f, 1.7f, 1.5f));
+            if (fuse > 0f) DoorPrefabs2.FuseBarrel(new Vector3(0f, 1.7f, 1.5f), fuse, thrower); else DoorPrefabs.Barrel(new Vector3(0f, 1.7f, 1.5f));
             Engine.RunFrames(140);
             Press("Interact", 30);
             Assert.Equal("BarrelThrow", player.GetComponent<vp_FPPlayerEventHandler>().CurrentWeaponName.Get());
@@ -159,6 +159,23 @@ namespace Game.Tests
             Assert.Equal(BloodMapPixel.Blood, map.GetPixel(new Vector2(0.75f, 0.25f)));
             Assert.True(go.GetComponent<Rigidbody>().isKinematic);
             Assert.False(chunk.enabled);
+        }
+
+        // A fuse barrel's fuse burns on in the player's hands: run out there, it blows up in hand, taking all the shield and 50
+        // health outright, and the gun comes back.
+        [Fact]
+        public void AFuseBarrelWhoseFuseRunsOutInHandStripsTheShieldAndHalfTheHealth()
+        {
+            var (player, thrower) = CarryBarrel(5f);
+            var events = player.GetComponent<vp_FPPlayerEventHandler>();
+            var held = thrower.GetComponentInChildren<BarrelRef>().UsedBarrel;
+            Assert.Same(thrower.GetComponentInChildren<BarrelRef>().FuseBarrel, held);
+            Assert.InRange(held.GetComponent<HealthHandler>().health, 1f, 4.6f);
+            Assert.Equal(100f, events.Shield.Get());
+            Engine.RunFrames(300);
+            Assert.Equal(0f, events.Shield.Get());
+            Assert.Equal(50f, HealthHandler.getHandler(player).health);
+            Assert.Equal("StrafeShotgun", events.CurrentWeaponName.Get());
         }
     }
 }
