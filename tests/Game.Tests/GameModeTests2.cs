@@ -10,10 +10,12 @@ namespace Game.Tests
     {
         public GameModeTests2() { NextRun.Start(); }
 
-        static DOSScreenMenuController OpenTerminal()
+        // The game scene with the DOS terminal opened from the main menu, the mode scenes registered.
+        internal static DOSScreenMenuController OpenTerminal()
         {
             FirstScene.Register();
             ModeScenes.Register();
+            MurderArena.Register();
             SceneManager.LoadScene(0);
             SceneManager.ProcessPendingLoads();
             Engine.RunFrames(400);

@@ -3,25 +3,13 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 using static Game.Tests.StartTests;
+using static Game.Tests.GameModeTests2;
 
 namespace Game.Tests
 {
     public class GameModeTests3 : SceneTest
     {
         public GameModeTests3() { NextRun.Start(); }
-
-        static DOSScreenMenuController OpenTerminal()
-        {
-            FirstScene.Register();
-            ModeScenes.Register();
-            MurderArena.Register();
-            SceneManager.LoadScene(0);
-            SceneManager.ProcessPendingLoads();
-            Engine.RunFrames(400);
-            Press(KeyCode.RightArrow);
-            Press("Submit", 200);
-            return DOSScreenMenuController.Self;
-        }
 
         // After a finish the speed zone's level is unloaded and rebuilt from its saved layout (the same rooms in the same
         // places, the end room's scene loaded again beside the old one's kept shell), and the teleporter is on for the next run.

@@ -4,25 +4,13 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
 using static Game.Tests.StartTests;
+using static Game.Tests.GameModeTests2;
 
 namespace Game.Tests
 {
     public class GameModeTests4 : SceneTest
     {
         public GameModeTests4() { NextRun.Start(); }
-
-        static DOSScreenMenuController OpenTerminal()
-        {
-            FirstScene.Register();
-            ModeScenes.Register();
-            MurderArena.Register();
-            SceneManager.LoadScene(0);
-            SceneManager.ProcessPendingLoads();
-            Engine.RunFrames(400);
-            Press(KeyCode.RightArrow);
-            Press("Submit", 200);
-            return DOSScreenMenuController.Self;
-        }
 
         // What the event system does when the pointer clicks a UI object.
         static void Click(string name)
