@@ -1304,7 +1304,7 @@ public class LevelGenManager : MonoBehaviour
             // FinalizeLevel, runs.
             LevelGenSteps = new GenerationTask[]
             {
-            new GenerationTask("Generate Geo", GeoGenerator[CurrentLevel - 1].Internal_GenerateLevelGEO)
+            new GenerationTask("Generate Geo", GeoGenerator[CurrentLevel - 1].GenerateLevelGEO)
             };
             return;
         }
@@ -1319,7 +1319,7 @@ public class LevelGenManager : MonoBehaviour
         {
             LevelGenSteps = new GenerationTask[]
             {
-            new GenerationTask("Generate Geo", GeoGenerator[CurrentLevel - 1].Internal_GenerateLevelGEO)
+            new GenerationTask("Generate Geo", GeoGenerator[CurrentLevel - 1].GenerateLevelGEO)
             , new GenerationTask("Sam's King Bloodmap",BloodGenerator.Internal_GenerateBloodMap)
             , new GenerationTask("Break and flicker Lights",GeoGenerator[CurrentLevel - 1].Internal_LightPick)
             , new GenerationTask("PickMonsterClosets",MonsterClosetGenerator[CurrentLevel - 1].Internal_DoMonsterClosets)
@@ -1341,7 +1341,7 @@ public class LevelGenManager : MonoBehaviour
                 LevelGenSteps = new GenerationTask[]
                 {
                 new GenerationTask("Spawn Pizza Man",generator.Internal_SpawnPizzaMan),
-                new GenerationTask("Generate Geo", GeoGenerator[CurrentLevel - 1].Internal_GenerateLevelGEO)
+                new GenerationTask("Generate Geo", GeoGenerator[CurrentLevel - 1].GenerateLevelGEO)
                 , new GenerationTask("SetUpPointGraph",NavGenerator[CurrentLevel - 1].Internal_SetUpPointGraphData)
                 , new GenerationTask("ScanGraph OverTime",PathFinding[CurrentLevel-1].ScanLoopForGenerator)
                 , new GenerationTask("SpawnEnemies", EnemySpawner[CurrentLevel - 1].Internal_SpawnEnemies)
@@ -1356,7 +1356,7 @@ public class LevelGenManager : MonoBehaviour
                 LevelGenSteps = new GenerationTask[]
                 {
                 
-                new GenerationTask("Generate Geo", GeoGenerator[CurrentLevel - 1].Internal_GenerateLevelGEO)
+                new GenerationTask("Generate Geo", GeoGenerator[CurrentLevel - 1].GenerateLevelGEO)
                 , new GenerationTask("SetUpPointGraph",NavGenerator[CurrentLevel - 1].Internal_SetUpPointGraphData)
                 , new GenerationTask("ScanGraph OverTime",PathFinding[CurrentLevel-1].ScanLoopForGenerator)
                 , new GenerationTask("SpawnEnemies", EnemySpawner[CurrentLevel - 1].Internal_SpawnEnemies)
@@ -1371,7 +1371,7 @@ public class LevelGenManager : MonoBehaviour
             LevelGenSteps = new GenerationTask[]
                 {
                 
-                new GenerationTask("Generate Geo", GeoGenerator[CurrentLevel - 1].Internal_GenerateLevelGEO)
+                new GenerationTask("Generate Geo", GeoGenerator[CurrentLevel - 1].GenerateLevelGEO)
                 , new GenerationTask("Sam's King Bloodmap",BloodGenerator.Internal_GenerateBloodMap)
                 , new GenerationTask("SetUpPointGraph",NavGenerator[CurrentLevel - 1].Internal_SetUpPointGraphData)
                 , new GenerationTask("ScanGraph OverTime",PathFinding[CurrentLevel-1].ScanLoopForGenerator)
@@ -1392,7 +1392,7 @@ public class LevelGenManager : MonoBehaviour
             {
                 LevelGenSteps = new GenerationTask[]
                 {
-                new GenerationTask("Generate Geo", GeoGenerator[CurrentLevel - 1].Internal_GenerateLevelGEO)
+                new GenerationTask("Generate Geo", GeoGenerator[CurrentLevel - 1].GenerateLevelGEO)
                 , new GenerationTask("Save Data", RegenController.SaveRoomData)
                 , new GenerationTask("Sam's King Bloodmap",BloodGenerator.Internal_GenerateBloodMap)
                 , new GenerationTask("Break and flicker Lights",GeoGenerator[CurrentLevel - 1].Internal_LightPick)
@@ -1423,7 +1423,7 @@ public class LevelGenManager : MonoBehaviour
         {
             LevelGenSteps = new GenerationTask[]
             {
-            new GenerationTask("Generate Geo", GeoGenerator[CurrentLevel - 1].Internal_GenerateLevelGEO)
+            new GenerationTask("Generate Geo", GeoGenerator[CurrentLevel - 1].GenerateLevelGEO)
                 , new GenerationTask("Sam's King Bloodmap",BloodGenerator.Internal_GenerateBloodMap)
                 , new GenerationTask("Early Spawnable",EarlySpawnablesForPathing[CurrentLevel-1].Internal_SpawnEnemies)
                 , new GenerationTask("PickMonsterClosets",MonsterClosetGenerator[CurrentLevel-1].Internal_DoMonsterClosets)
@@ -1439,7 +1439,7 @@ public class LevelGenManager : MonoBehaviour
         {
             LevelGenSteps = new GenerationTask[]
             {
-            new GenerationTask("Generate Geo", GeoGenerator[CurrentLevel - 1].Internal_GenerateLevelGEO)
+            new GenerationTask("Generate Geo", GeoGenerator[CurrentLevel - 1].GenerateLevelGEO)
                 , new GenerationTask("Sam's King Bloodmap",BloodGenerator.Internal_GenerateBloodMap)
                 , new GenerationTask("Early Spawnable",EarlySpawnablesForPathing[CurrentLevel-1].Internal_SpawnEnemies)
                 , new GenerationTask("PickMonsterClosets",MonsterClosetGenerator[CurrentLevel - 1].Internal_DoMonsterClosets)
@@ -1460,7 +1460,7 @@ public class LevelGenManager : MonoBehaviour
             {
                 LevelGenSteps = new GenerationTask[]
                 {
-                new GenerationTask("Generate Geo", GeoGenerator[CurrentLevel - 1].Internal_GenerateLevelGEO)
+                new GenerationTask("Generate Geo", GeoGenerator[CurrentLevel - 1].GenerateLevelGEO)
                     , new GenerationTask("Sam's King Bloodmap",BloodGenerator.Internal_GenerateBloodMap)
                     , new GenerationTask("SetUpPointGraph",NavGenerator[CurrentLevel - 1].Internal_SetUpPointGraphData)
                     , new GenerationTask("ScanGraph OverTime",PathFinding[CurrentLevel-1].ScanLoopForGenerator)
@@ -1471,7 +1471,7 @@ public class LevelGenManager : MonoBehaviour
             {
                 LevelGenSteps = new GenerationTask[]
                 {
-                new GenerationTask("Generate Geo", GeoGenerator[CurrentLevel - 1].Internal_GenerateLevelGEO)
+                new GenerationTask("Generate Geo", GeoGenerator[CurrentLevel - 1].GenerateLevelGEO)
                     , new GenerationTask("Sam's King Bloodmap",BloodGenerator.Internal_GenerateBloodMap)
                     , new GenerationTask("PickMonsterClosets",MonsterClosetGenerator[CurrentLevel-1].Internal_DoMonsterClosets)
                     ,new GenerationTask("SetUpPointGraph",NavGenerator[CurrentLevel - 1].Internal_SetUpPointGraphData)

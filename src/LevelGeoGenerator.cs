@@ -418,15 +418,23 @@ public int RoomMin = 1, RoomMax = 1;
 protected LevelNode1 loadedStart, loadedEnd;
 
 /// <summary>
-/// The generation of the plain generators: loads the start, end and candidate room scenes one at
-/// a time, then lays a main branch of FirstPassCount rooms from the start room to the end room
-/// and a side branch of SecondPassCount rooms, retrying from a clean layout when a pass fails.
+/// The manager's geometry step for every generator: the level's rooms are loaded, then the
+/// generator (its own Internal_GenerateLevelGEO) lays them.
+/// </summary>
+public IEnumerator GenerateLevelGEO()
+{
+    yield return LoadRooms();
+    yield return Internal_GenerateLevelGEO();
+}
+
+/// <summary>
+/// The generation of the plain generators, on the rooms GenerateLevelGEO loaded: lays a main branch
+/// of FirstPassCount rooms from the start room to the end room and a side branch of
+/// SecondPassCount rooms, retrying from a clean layout when a pass fails.
 /// </summary>
 public virtual IEnumerator Internal_GenerateLevelGEO()
 {
     yield return new YieldInstruction();
-    IEnumerator load = LoadRooms();
-    while (load.MoveNext()) yield return load.Current;
     if (StartNode == null)
     {
         Debug.LogError("No start room in scene " + startingNode);

@@ -31,7 +31,7 @@ public class LevelGeoGeneratorComplex : LevelGeoGenerator
     public override IEnumerator Internal_GenerateLevelGEO()
     {
         LevelNode1 ln;
-        IEnumerator basePlacement = base.Internal_GenerateLevelGEO(); // the base placement this builds on: loads the rooms, lays the start
+        IEnumerator basePlacement = base.Internal_GenerateLevelGEO(); // the base placement this builds on (on the rooms GenerateLevelGEO loaded): lays the start
         while (basePlacement.MoveNext()) yield return basePlacement.Current;
         if (PlacedNodes[0].Count < MinNumOfNodes)
         {
