@@ -467,7 +467,8 @@ public virtual IEnumerator Internal_GenerateLevelGEO()
 
 /// <summary>
 /// Loads the start, end and candidate room scenes one at a time and stores their rooms as not yet
-/// placed; once loaded, later passes take the same start and end rooms again.
+/// placed; once loaded, later passes take the same start and end rooms again. The generator then
+/// starts from a clean layout (Restart): every room unplaced, one empty branch.
 /// </summary>
 protected IEnumerator LoadRooms()
 {
@@ -507,6 +508,7 @@ protected IEnumerator LoadRooms()
         StartNode = loadedStart;
         EndNode = loadedEnd;
     }
+    Restart();
 }
 
 /// <summary>

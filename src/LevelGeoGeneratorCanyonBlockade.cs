@@ -186,10 +186,10 @@ public class LevelGeoGeneratorCanyonBlockade : LevelGeoGenerator
                     {
                         LevelNode1 node = LevelGenManager.PickRandomFromList(NonPlacedNodes);
                         node.Randomize(LevelGenManager.Random);
-                        // A random already placed room is chosen as the anchor on each try. The
+                        // A random already placed room is chosen as the anchor on each try (the new room snaps onto it). The
                         // loop yields a frame between tries and only gives up early when the new
                         // room has at most one door.
-                        while (!TryExhuastAllPermutations(node, RoomsToRandomlyPlace[LevelGenManager.Random.Next(0, RoomsToRandomlyPlace.Count)], RoomsToRandomlyPlace))
+                        while (!TryExhuastAllPermutations(RoomsToRandomlyPlace[LevelGenManager.Random.Next(0, RoomsToRandomlyPlace.Count)], node, RoomsToRandomlyPlace))
                         {
                             yield return 0;
                             if (node.readonlyDoors.Count <= 1)

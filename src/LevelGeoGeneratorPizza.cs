@@ -106,9 +106,9 @@ public class LevelGeoGeneratorPizza : LevelGeoGenerator {
                 LevelNode1 node = LevelGenManager.PickRandomFromList(NonPlacedNodes);
 
                 node.Randomize(LevelGenManager.Random);
-                // Same anchoring as the blockade generator: it yields a frame between failed tries
+                // Same anchoring as the blockade generator (the new room snaps onto the anchor): it yields a frame between failed tries
                 // and gives up only on rooms with at most one door.
-                while (!TryExhuastAllPermutations(node, RoomsToRandomlyPlace[LevelGenManager.Random.Next(0, RoomsToRandomlyPlace.Count)], RoomsToRandomlyPlace))
+                while (!TryExhuastAllPermutations(RoomsToRandomlyPlace[LevelGenManager.Random.Next(0, RoomsToRandomlyPlace.Count)], node, RoomsToRandomlyPlace))
                 {
                     yield return 0;
                     if (node.readonlyDoors.Count <= 1)

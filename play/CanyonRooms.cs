@@ -1,0 +1,74 @@
+// The canyon zone's room scenes and its blockade generator's scene data, as the game's scenes would hold them, built from the real classes.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class CanyonRooms
+{
+    // Passes of two to four doorways on LevelRooms' shells. The start room's way out is a start doorway; the tee's east
+    // doorway is an end doorway, with the blocker collider that walls it off, off until the generator lays the room.
+    static readonly string[] Passes = { "Hall", "Long Hall", "Corner Left", "Corner Right", "Tee", "Cross", "Big Room" };
+    const string Prefix = "Canyon ";
+    public static int StartScene { get { return SceneManager.BuildScenes.IndexOf(Prefix + "Start"); } }
+
+    public static void Register()
+    {
+        LevelRooms.Register();
+        if (StartScene < 0)
+            foreach (var r in new[] { "Start" }.Concat(Passes)) SceneManager.BuildScenes.Add(Prefix + r);
+        SceneManager.SceneBuilders[Prefix + "Start"] = () => Mark(LevelRooms.BuildRoom("Start"), "N", typeof(Doorway1_StartDoor));
+        foreach (var p in Passes)
+        {
+            var pass = p;
+            SceneManager.SceneBuilders[Prefix + p] = () => Mark(LevelRooms.BuildRoom(pass), pass == "Tee" ? "E" : null, typeof(Doorway1_EndDoor));
+        }
+    }
+
+    // Makes the room's doorway on that side a start or end doorway; an end doorway's blocker spans the opening.
+    static void Mark(LevelNode1 room, string side, Type type)
+    {
+        if (side == null) return;
+        var old = room.transform.Find("Door 4x4 " + side).GetComponentInChildren<DoorWay1>();
+        var go = old.gameObject;
+        var dimension = old.Dimension;
+        var id = old.DoorID;
+        UnityEngine.Object.DestroyImmediate(old);
+        var door = (DoorWay1)go.AddComponent(type);
+        door.Dimension = dimension;
+        door.DoorID = id;
+        var end = door as Doorway1_EndDoor;
+        if (end == null) return;
+        var blocker = new GameObject("End Door Blocker");
+        blocker.transform.SetParent(go.transform, false);
+        var box = blocker.AddComponent<BoxCollider>();
+        box.center = new Vector3(0, LevelRooms.DoorSize / 2, 0);
+        box.size = new Vector3(LevelRooms.DoorSize, LevelRooms.DoorSize, 0.5f);
+        box.enabled = false;
+        end.ColliderReference = box;
+    }
+
+    // The canyon levels' generators lay these rooms: from the start room, at least minDepth rooms before the blockade,
+    // pods drawn from the last stretch, the blockade fence moved onto the second branch's first room.
+    public static LevelGeoGeneratorCanyonBlockade Setup(LevelGenManager manager, int minDepth = 1, bool secondBranch = true)
+    {
+        Register();
+        var blockade = new GameObject("Blockade");
+        foreach (var geo in manager.GeoGenerator.OfType<LevelGeoGeneratorCanyonBlockade>())
+        {
+            geo.startingNode = StartScene;
+            geo.endingNode = StartScene; // no end room: the level goes on past the blockade
+            geo.roomIndexStart = StartScene + 1;
+            geo.TotalRooms = Passes.Length;
+            geo.StartPreviouslyExists = true;
+            geo.minDepthForBlockade = minDepth;
+            geo.PodMin = 0;
+            geo.PodMax = 2;
+            geo.useSecondBranch = secondBranch;
+            geo.Blockade = blockade;
+            geo.DoorsToReset = new List<DoorWay1>();
+        }
+        return (LevelGeoGeneratorCanyonBlockade)manager.CurrentGeoGenerator;
+    }
+}

@@ -1,0 +1,85 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class LevelZoneTests5 : SceneTest
+    {
+        static List<string> Layout(LevelGeoGenerator geo) =>
+            geo.PlacedNodes.SelectMany(b => b).Select(n => n.name + n.transform.position + n.transform.eulerAngles).ToList();
+
+        // Frames until the "Generate Geo" step is done.
+        static void RunGeo(LevelGenManager manager)
+        {
+            manager.GenerateLevel();
+            for (int i = 0; i < 600 && manager.GetCurrentStep < 1; i++) Engine.RunFrames(1);
+        }
+
+        static LevelGeoGeneratorCanyonBlockade Canyon(string seed)
+        {
+            var manager = LevelHost.NewManager(seed, 4, 4, 2, typeof(LevelGeoGeneratorCanyonBlockade));
+            var geo = CanyonRooms.Setup(manager);
+            UnityEngine.Random.InitState(7);
+            RunGeo(manager);
+            return geo;
+        }
+
+        static LevelGeoGeneratorPizza Pizza(string seed)
+        {
+            LevelRooms.Furnishings["Start"] = room => new GameObject("PizzaStart").transform.SetParent(room.transform, false);
+            // The end room (where the save tube goes) is entered through an 8x gate only the big room has, so it never
+            // closes the start room's one way out.
+            LevelRooms.Furnishings["End"] = room => room.transform.Find("Door 4x4 S").name = "Door 8x8 S";
+            LevelRooms.Furnishings["Big Room"] = room => room.transform.Find("Door 4x4 E").name = "Door 8x8 E";
+            PizzaManController.ThePizzaMan = null;
+            var manager = LevelHost.NewManager(seed, 26, 4, 2, typeof(LevelGeoGeneratorPizza));
+            StrafeMan_Controller.playerComponent.HudGameObject = new GameObject("HUD");
+            var geo = (LevelGeoGeneratorPizza)manager.CurrentGeoGenerator;
+            geo.pizzaman = MiniGameScenes.BuildPizzaMan(Vector3.zero, MiniGameScenes.PrefabHolder("[pizza man prefab]")).gameObject;
+            geo.StartPreviouslyExists = true;
+            geo.TotalRooms = LevelRooms.RoomCount - 1; // nor the dead-end closet
+            geo.DoorsToReset = new List<DoorWay1>();
+            geo.RoomMin = 3;
+            geo.RoomMax = 5;
+            
+            UnityEngine.Random.InitState(7);
+            manager.GenerateLevel();
+            for (int i = 0; i < 900 && manager.GetCurrentStep < manager.GetTotalSteps; i++) Engine.RunFrames(1);
+            return geo;
+        }
+
+        // The canyon blockade generator lays the seeded rooms off the start room, each joined door on door, and moves the
+        // blockade fence onto the first room of the second branch, the one past the blockade; the same seed lays the same
+        // level. (Seed 1055 draws no room twice: the generator draws with replacement and hangs on a repeat.)
+        [Fact]
+        public void CanyonBlockadeSeedsItsLevelAndSetsTheBlockadeOnTheSecondBranch()
+        {
+            var geo = Canyon("1055");
+            var layout = Layout(geo);
+            Assert.Equal("Start", geo.PlacedNodes[0][0].name);
+            Assert.Equal(geo.PlacedNodes[1][0].transform.position, geo.Blockade.transform.position);
+            Assert.True(geo.CurrentlyPlacedNodes.Count >= 5);
+            foreach (var link in geo.CurrentlyPlacedNodes.SelectMany(n => n.getNeighbors))
+                Assert.True(Vector3.Distance(link.neighborDoor.transform.position, link.neighborDoor.attachedTo.transform.position) < 0.01f);
+            Engine.Reset();
+            Assert.Equal(layout, Layout(Canyon("1055")));
+        }
+
+        // Pete's level: the pizza generator spawns Pete's rig, lays the rooms off the start room, and once the level is done
+        // Pete stands on the start room's "PizzaStart" marker, kept through level unloads.
+        [Fact]
+        public void PizzaGeneratorLaysTheLevelAndPutsPeteOnTheStartMarker()
+        {
+            var geo = Pizza("1002");
+            var pete = PizzaManController.ThePizzaMan;
+            Assert.Equal(LevelGenManager.TheLevelGenManager.GetTotalSteps, LevelGenManager.TheLevelGenManager.GetCurrentStep);
+            Assert.Equal("Start", geo.PlacedNodes[0][0].name);
+            Assert.NotEmpty(geo.PlacedNodes[1]);
+            Assert.All(geo.PlacedNodes[1], n => Assert.NotEmpty(n.getNeighbors));
+            Assert.True(Vector3.Distance(geo.PlacedNodes[0][0].transform.Find("PizzaStart").position, pete.transform.position) < 0.1f);
+            Assert.False(StrafeMan_Controller.playerComponent.gameObject.activeSelf);
+        }
+    }
+}
