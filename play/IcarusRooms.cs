@@ -70,5 +70,9 @@ public static class IcarusRooms
         closed.GetComponentsInChildren<DoorWay1>().First(d => d.transform.parent.name.EndsWith("N")).Dimension = KeypadDoor;
         foreach (var kind in new[] { "Cross", "Tee", "Big Room", "Long Hall" }) Room(kind);
         foreach (var node in Object.FindObjectsOfType<LevelNode1>()) { node.indexSelf(); node.gameObject.AddComponent<NoFlip>(); }
+        // The generator's room loading finds these rooms already in the scene: it loads no room scene of its own.
+        var geo = manager.GeoGenerator[1];
+        geo.startingNode = geo.endingNode = UnityEngine.SceneManagement.SceneManager.BuildScenes.IndexOf(LevelRooms.WeaponRoomScene);
+        geo.TotalRooms = 0;
     }
 }
