@@ -1,0 +1,73 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class LevelZoneTests6 : SceneTest
+    {
+        static List<string> Layout(LevelGeoGenerator geo) =>
+            geo.PlacedNodes.SelectMany(b => b).Select(n => n.name + n.transform.position + n.transform.eulerAngles).ToList();
+
+        static void RunGeo(LevelGenManager manager)
+        {
+            UnityEngine.Random.InitState(7);
+            manager.GenerateLevel();
+            for (int i = 0; i < 600 && manager.GetCurrentStep < 1; i++) Engine.RunFrames(1);
+            Assert.True(manager.GetCurrentStep >= 1);
+        }
+
+        static LevelGeoGeneratorCave Cave(string seed)
+        {
+            var manager = LevelHost.NewManager(seed, 4, 3, 1, typeof(LevelGeoGeneratorCave));
+            var geo = CaveRooms.Setup<LevelGeoGeneratorCave>(manager);
+            RunGeo(manager);
+            return geo;
+        }
+
+        // A cave level lays the seeded rooms from the start room to the end room; the train track piece (class G) and the
+        // fuse room (class F) load with the level but never join the random layout. The same seed lays the same level.
+        [Fact]
+        public void CaveSeedsItsLevelAndKeepsTrackAndFuseRoomsOutOfTheLayout()
+        {
+            var geo = Cave("1003");
+            var layout = Layout(geo);
+            Assert.Equal("Start", geo.PlacedNodes[0][0].name);
+            Assert.Equal("End", geo.PlacedNodes[0].Last().name);
+            Assert.Equal(5, geo.PlacedNodes[0].Count);
+            var loaded = Object.FindObjectsOfType<LevelNode1>();
+            Assert.Contains(loaded, n => n.name == "Track");
+            Assert.Contains(loaded, n => n.name == "Fuse Room");
+            Assert.DoesNotContain(geo.CurrentlyPlacedNodes, n => n.nodeClass == LevelNode1.NodeClass.F || n.nodeClass == LevelNode1.NodeClass.G);
+            Engine.Reset();
+            Assert.Equal(layout, Layout(Cave("1003")));
+        }
+
+        static LevelGeoGeneratorSprawl Sprawl(string seed)
+        {
+            var manager = LevelHost.NewManager(seed, 1, 3, 1, typeof(LevelGeoGeneratorSprawl));
+            CaveRooms.Register();
+            var geo = (LevelGeoGeneratorSprawl)manager.CurrentGeoGenerator;
+            geo.BonusRange = new[] { CaveRooms.TrackScene };
+            geo.singleLevelAdditions = new[] { CaveRooms.FuseScene };
+            RunGeo(manager);
+            return geo;
+        }
+
+        // The sprawl generator draws its rooms from the level's room range only: its bonus and single-level rooms are never
+        // loaded; the seeded rooms are laid from the start room to the end room, the same seed laying the same level.
+        [Fact]
+        public void SprawlDrawsOnlyItsRoomRangeAndSeedsItsLevel()
+        {
+            var geo = Sprawl("1003");
+            var layout = Layout(geo);
+            Assert.Equal("Start", geo.PlacedNodes[0][0].name);
+            Assert.Equal("End", geo.PlacedNodes[0].Last().name);
+            Assert.Equal(5, geo.PlacedNodes[0].Count);
+            Assert.DoesNotContain(Object.FindObjectsOfType<LevelNode1>(), n => n.name == "Track" || n.name == "Fuse Room");
+            Engine.Reset();
+            Assert.Equal(layout, Layout(Sprawl("1003")));
+        }
+    }
+}
