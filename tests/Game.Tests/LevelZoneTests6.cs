@@ -69,5 +69,25 @@ namespace Game.Tests
             Engine.Reset();
             Assert.Equal(layout, Layout(Sprawl("1003")));
         }
+
+        // Once the level is built the cave picks the lights of its rooms and runs them on its flicker wave (here, as a scene
+        // would set it, between dark and full): a room's lamp dims below its own intensity, a lamp outside the rooms keeps it.
+        [Fact]
+        public void CaveFlickersOnlyTheLightsOfItsRooms()
+        {
+            LevelRooms.Furnishings["Start"] = room => { var l = new GameObject("Lamp").AddComponent<Light>(); l.transform.SetParent(room.transform, false); l.intensity = 2; };
+            var outside = new GameObject("Street Lamp").AddComponent<Light>();
+            outside.intensity = 2;
+            var manager = LevelHost.NewManager("1003", 4, 3, 1, typeof(LevelGeoGeneratorCave));
+            var geo = CaveRooms.Setup<LevelGeoGeneratorCave>(manager);
+            geo.phaseBase = 0.5f;
+            UnityEngine.Random.InitState(7);
+            manager.GenerateLevel();
+            LevelHost.RunSteps(manager);
+            Engine.RunFrames(30);
+            var lamp = geo.PlacedNodes[0][0].GetComponentInChildren<Light>();
+            Assert.InRange(lamp.intensity, 0f, 1.99f);
+            Assert.Equal(2f, outside.intensity);
+        }
     }
 }
