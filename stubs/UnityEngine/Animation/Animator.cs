@@ -162,8 +162,9 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            int h = StringToHash(m_State);
-            return new AnimatorStateInfo { m_Name = h, m_Path = StringToHash("Base Layer." + m_State), m_Tag = h, m_Time = m_Time, m_Speed = speed };
+            int h = StringToHash(m_State);   // a state of a controller answers its tag; others (untagged, or played by name alone) their name
+            int tag = m_Current != null && !string.IsNullOrEmpty(m_Current.tag) ? StringToHash(m_Current.tag) : h;
+            return new AnimatorStateInfo { m_Name = h, m_Path = StringToHash("Base Layer." + m_State), m_Tag = tag, m_Time = m_Time, m_Speed = speed };
         }
 
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)

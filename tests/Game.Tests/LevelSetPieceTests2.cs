@@ -1,0 +1,61 @@
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class LevelSetPieceTests2 : SceneTest
+    {
+        static LevelGenManager Level(string seed, out StrafeMan_Controller player)
+        {
+            LevelGenManager.TheLevelGenManager = null;
+            LevelGenManager.forcedLevel = -1;
+            LevelGenManager.QuickRestart = LevelGenManager.LoadQuickSave = false;
+            player = FirstScene.BuildPlayer(new Vector3(0f, 1f, 500f)).GetComponent<StrafeMan_Controller>();   // away from the rooms laid out
+            player.LoadingBars = LevelRooms.Prefab("LoadingBars", bars => new GameObject("Tip").transform.SetParent(bars.transform));
+            DoorPrefabs.KeyCardIcons(player.gameObject);
+            FirstScene.BuildMusic();
+            var manager = LevelRooms.BuildGenerator(seed);
+            manager.mixReset = FirstScene.Snapshot("MixReset");
+            Engine.RunFrames(1);
+            manager.GenerateLevel();
+            RunUntil(() => manager.GetCurrentStep == manager.GetTotalSteps);
+            return manager;
+        }
+
+        static void RunUntil(System.Func<bool> done, int frames = 3000)
+        {
+            for (int i = 0; i < frames && !done(); i++) Engine.RunFrames(1);
+            Assert.True(done());
+        }
+
+        // Icarus's end room holds the exit tube: walking in stops the level's time and locks its stat screen; stepping into
+        // the pod takes the player up while the next level is built, and the pod lands him at that level's start tube.
+        [Fact]
+        public void ExitTubeLocksTheStatsAndCarriesThePlayerIntoTheNextLevel()
+        {
+            var tubes = new System.Collections.Generic.List<ExitTube>();
+            LevelRooms.Furnishings["End"] = n => tubes.Add(ExitPieces.Tube(n.transform, new Vector3(0f, 0f, 2f)));
+            LevelRooms.Furnishings["Start"] = n => ExitPieces.LandingSpot(n.transform, LevelGenManager.CurrentLevel, new Vector3(0f, 0f, -2f));
+            var manager = Level("4242", out var player);
+            var tube = tubes[0];
+            manager.StartLevelTimer();
+            Engine.RunFrames(30);
+
+            player.SetPosition(tube.enterRoomTrigger.transform.position);
+            RunUntil(() => tube.statScreen.Locked, 10);
+            Assert.Equal(-1f, MiniGameScenes.Get<float>(manager, "_Time"));
+            Engine.RunFrames(60);   // the pod comes down as the player walks up to it
+            player.SetPosition(tube.enterTubeTrigger.transform.position);
+            RunUntil(() => player.transform.parent == tube.pod && !player.myInput.enabled, 10);
+            RunUntil(() => player.transform.parent == null, 6000);
+            Assert.Equal(2, LevelGenManager.CurrentLevel);
+
+            var spot = GameObject.Find("tube2").transform;
+            Assert.Equal(spot.position, tube.transform.position);
+            Assert.True(Vector3.Distance(player.transform.position, spot.position) < 1.5f);
+            Assert.Same(manager.GeoGenerator[1], manager.CurrentGeoGenerator);
+            Assert.True(player.enabled && player.myCamera.enabled);
+            Assert.NotEqual(-1f, MiniGameScenes.Get<float>(manager, "_Time"));
+        }
+    }
+}
