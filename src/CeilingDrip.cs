@@ -15,6 +15,7 @@ public class CeilingDrip : MonoBehaviour
     void Start()
     {
         particleSystem = GetComponent<ParticleSystem>();
+        birthTime = Time.time;
     }
 
     // Update is called once per frame
