@@ -55,8 +55,7 @@ public abstract class ReliableBullet : MonoBehaviour, IPoolable_STRAFE, IBulletO
 
 	Transform m_Muzzle;
 	bool m_Launched;
-	bool m_Parked;
-	Vector3 m_ParkedAt;
+	bool m_Aimed;
 
 	protected bool IsPlayerShot { get { return owner == null || owner == StrafeMan_Controller.playerGameObject; } }
 
@@ -80,7 +79,15 @@ public abstract class ReliableBullet : MonoBehaviour, IPoolable_STRAFE, IBulletO
 			StrafeLayerMask = Strafe_Utils.RemoveLayersFromMask(StrafeLayerMask, LayerNumber.Player);
 		pickRandomImpact();
 		m_Initialized = true;
-		m_Launched = m_Parked = false;
+		Aim();
+	}
+
+	// Finds the muzzle and lays the path along the bullet's heading; a subclass whose Start doesn't come here
+	// (the railgun's charging orb) is aimed on its first LateUpdate.
+	void Aim()
+	{
+		m_Aimed = true;
+		m_Launched = false;
 		m_Muzzle = ForcedMuzzle != null ? ForcedMuzzle.transform : null;
 		if (m_Muzzle == null && IsPlayerShot)
 		{
@@ -115,18 +122,14 @@ public abstract class ReliableBullet : MonoBehaviour, IPoolable_STRAFE, IBulletO
 	{
 		if (!m_Initialized)
 			return;
+		if (!m_Aimed)
+			Aim();
 		// A bullet that has not flown yet waits at its muzzle (queued, charging or misfired shots).
-		// One that its own movement took away from where it was parked has flown.
+		// One that its own flight stepped along its path (currentT) has flown.
+		if (!m_Launched && currentT > 0f)
+			m_Launched = true;
 		if (!m_Launched && m_Muzzle != null)
-		{
-			if (m_Parked && transform.position != m_ParkedAt)
-				m_Launched = true;
-			else
-			{
-				transform.position = m_ParkedAt = m_Muzzle.position;
-				m_Parked = true;
-			}
-		}
+			transform.position = m_Muzzle.position;
 		if (!firstDoHit)
 		{
 			firstDoHit = true;
@@ -325,7 +328,7 @@ public abstract class ReliableBullet : MonoBehaviour, IPoolable_STRAFE, IBulletO
 		firstDoHit = false;
 		bulletspeed = StartBulletSpeed;
 		reflected = false;
-		m_Launched = m_Parked = false;
+		m_Launched = m_Aimed = false;
 	}
 
 	public virtual void ReBirth()
