@@ -55,7 +55,6 @@ public abstract class ReliableBullet : MonoBehaviour, IPoolable_STRAFE, IBulletO
 
 	Transform m_Muzzle;
 	bool m_Launched;
-	bool m_Aimed;
 
 	protected bool IsPlayerShot { get { return owner == null || owner == StrafeMan_Controller.playerGameObject; } }
 
@@ -82,11 +81,10 @@ public abstract class ReliableBullet : MonoBehaviour, IPoolable_STRAFE, IBulletO
 		Aim();
 	}
 
-	// Finds the muzzle and lays the path along the bullet's heading; a subclass whose Start doesn't come here
-	// (the railgun's charging orb) is aimed on its first LateUpdate.
+	// Finds the muzzle and lays the path along the bullet's heading; a subclass whose Start neither comes here nor
+	// lays a path of its own (the railgun's charging orb) is aimed on its first LateUpdate.
 	void Aim()
 	{
-		m_Aimed = true;
 		m_Launched = false;
 		m_Muzzle = ForcedMuzzle != null ? ForcedMuzzle.transform : null;
 		if (m_Muzzle == null && IsPlayerShot)
@@ -122,7 +120,7 @@ public abstract class ReliableBullet : MonoBehaviour, IPoolable_STRAFE, IBulletO
 	{
 		if (!m_Initialized)
 			return;
-		if (!m_Aimed)
+		if (totalDistance <= 0f)
 			Aim();
 		// A bullet that has not flown yet waits at its muzzle (queued, charging or misfired shots).
 		// One that its own flight stepped along its path (currentT) has flown.
@@ -328,7 +326,8 @@ public abstract class ReliableBullet : MonoBehaviour, IPoolable_STRAFE, IBulletO
 		firstDoHit = false;
 		bulletspeed = StartBulletSpeed;
 		reflected = false;
-		m_Launched = m_Aimed = false;
+		m_Launched = false;
+		totalDistance = 0;
 	}
 
 	public virtual void ReBirth()
