@@ -206,8 +206,8 @@ public  class Railgunsecondary : ReliableBullet , IHandlesHealth
 
 		if (!released)
 		{
-			// While charging the orb is held 0.4 units along the camera's forward direction
-			// before the muzzle, where the base puts it back each frame.
+			// While charging the orb is pushed 0.4 units along the camera's forward direction
+			// every frame.
 			transform.position = transform.position + (StrafeMan_Controller.playerComponent.CameraForward * .4f);
 		}
 	}
@@ -253,7 +253,7 @@ public  class Railgunsecondary : ReliableBullet , IHandlesHealth
 
 	public void handleDamage(ref HealthHandler.DamageInfo info)
 	{
-		// The railgun's own beam is let through: its damage takes the 1 health, which sets off Die.
+		// The railgun's own beam does not set the orb off.
 		if (info.Source == "RailgunShot")
 		{
 			return;
@@ -276,7 +276,7 @@ public  class Railgunsecondary : ReliableBullet , IHandlesHealth
 
 
 
-		// Every other damage is zeroed.
+		// Every damage is zeroed, so only Die or HasHit end the orb.
 		info.Damage = 0;
 	}
 }
