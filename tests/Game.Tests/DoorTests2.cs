@@ -119,25 +119,7 @@ namespace Game.Tests
         [Fact]
         public void AMeatChunkFlungAtTheFloorSplatsItsBloodMapAndComesToRest()
         {
-            BloodSplats.Register();
-            LevelBloodMapGenerator.Instance = null;
-            new GameObject("Blood").AddComponent<LevelBloodMapGenerator>();
-            var floor = new GameObject("Floor");
-            var mesh = new Mesh();
-            mesh.vertices = new[] { new Vector3(-5, 0, -5), new Vector3(-5, 0, 5), new Vector3(5, 0, 5), new Vector3(5, 0, -5) };
-            mesh.uv2 = mesh.uv = new[] { new Vector2(0, 0), new Vector2(0, 1), new Vector2(1, 1), new Vector2(1, 0) };
-            mesh.triangles = new[] { 0, 1, 2, 0, 2, 3 };
-            floor.AddComponent<MeshFilter>().sharedMesh = mesh;
-            var renderer = floor.AddComponent<MeshRenderer>();
-            renderer.sharedMaterial = new Material(Shader.Find("Standard"));
-            floor.AddComponent<MeshCollider>().sharedMesh = mesh;
-            var helper = floor.AddComponent<BloodMapUVHelper>();
-            helper.UVs = mesh.uv2; helper.Triangles = mesh.triangles;
-            helper.NormalsPerTriangle = new[] { Vector3.up, Vector3.up };
-            helper.TriLinks = new[] { new TriLink(0), new TriLink(1) };
-            var map = floor.AddComponent<BloodMapTexture>();
-            map.SetupOptimalShader(helper, renderer.sharedMaterial, false);
-            Engine.RunFrames(1);
+            var map = LevelZoneTests2.BloodFloor();
 
             var go = new GameObject("MeatChunk") { layer = (int)Strafe.Layers.Gibs };   // gibs are left out of the blood map's rays
             go.SetActive(false);

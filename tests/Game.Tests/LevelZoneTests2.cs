@@ -33,9 +33,8 @@ namespace Game.Tests
             Assert.False(host.GetComponent<BoxCollider>().bounds.Contains(placed.transform.position + Vector3.up * 20)); // outside the doorway
         }
 
-        // A blood splat stamped at a ray paints the blood map of the floor it hits, around the hit's lightmap UV.
-        [Fact]
-        public void SplatStampedAtARayPaintsTheHitFloorsBloodMap()
+        // A 10 by 10 floor with a blood map, as a room's prefab holds it (UV helper baked), and the level's blood map generator.
+        internal static BloodMapTexture BloodFloor()
         {
             BloodSplats.Register();
             LevelBloodMapGenerator.Instance = null;
@@ -57,6 +56,14 @@ namespace Game.Tests
             var map = floor.AddComponent<BloodMapTexture>();
             map.SetupOptimalShader(helper, renderer.sharedMaterial, false);
             Engine.RunFrames(1);
+            return map;
+        }
+
+        // A blood splat stamped at a ray paints the blood map of the floor it hits, around the hit's lightmap UV.
+        [Fact]
+        public void SplatStampedAtARayPaintsTheHitFloorsBloodMap()
+        {
+            var map = BloodFloor();
 
             BloodMapUtil.PlaceStampAtRay(new Ray(new Vector3(2.5f, 3, -2.5f), Vector3.down), BloodMapUtil.SplatSize._32);
 
