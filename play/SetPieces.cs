@@ -201,13 +201,16 @@ public static class SetPieces
 	public static SnapAndLoadSlides Chute(GameObject player, Vector3 at, params Vector3[] track)
 	{
 		Resources.HostAssets["AudioClips/ComplexLevelTransitionChute_Loopable"] = () => AudioClip.Create("ComplexLevelTransitionChute_Loopable", 44100, 1, 44100, false);
-		var rider = Go("TrackRider", player.transform, Vector3.up * 1.75f);
-		rider.SetActive(false);
-		rider.AddComponent<Camera>().enabled = false;
-		rider.AddComponent<BoxCollider>().enabled = false;
-		rider.AddComponent<UnityStandardAssets.ImageEffects.GlobalFog>().enabled = false;
-		rider.AddComponent<StrafeManTrackRider>().enabled = false;
-		rider.SetActive(true);
+		if (player.GetComponentInChildren<StrafeManTrackRider>(true) == null)   // one rider on the player for every chute
+		{
+			var rider = Go("TrackRider", player.transform, Vector3.up * 1.75f);
+			rider.SetActive(false);
+			rider.AddComponent<Camera>().enabled = false;
+			rider.AddComponent<BoxCollider>().enabled = false;
+			rider.AddComponent<UnityStandardAssets.ImageEffects.GlobalFog>().enabled = false;
+			rider.AddComponent<StrafeManTrackRider>().enabled = false;
+			rider.SetActive(true);
+		}
 
 		var go = Go("Chute", null, at);
 		go.SetActive(false);

@@ -118,18 +118,16 @@ public class SnapAndLoadSlides : MonoBehaviour
 			{
 				GameObject gameObject = CreateSlidePiece();
 				gameObject.GetComponent<LevelNode1>().indexSelf();
-				// Every piece in this loop snaps to StartDoor on the root node; earlier pieces are
-				// not extended from.
-				base.transform.root.GetComponent<LevelNode1>().SnapToMyDoor(StartDoor, gameObject.GetComponent<LevelNode1>(), getDoor(gameObject));
+				// The first piece snaps to StartDoor on the root node, later ones to the lowest piece's lower door.
+				(slideList.Count == 0 ? base.transform.root.GetComponent<LevelNode1>() : LowestSlide.GetComponent<LevelNode1>()).SnapToMyDoor(slideList.Count == 0 ? StartDoor : getDoor(LowestSlide, false), gameObject.GetComponent<LevelNode1>(), getDoor(gameObject));
 				gameObject.transform.parent = base.transform.root;
 				if (BreaksVision(gameObject))
 				{
 					flag = true;
 					RegisterTrigger(gameObject);
 				}
-				// Read before LowestSlide is replaced, so points accumulate on the TrackData of
-				// the piece that was lowest before this one.
-				RunningTrackDataTotal = LowestSlide.GetComponent<TrackData>();
+				// Read before LowestSlide is first replaced, so points accumulate on this chute's own TrackData.
+				if (RunningTrackDataTotal == null) RunningTrackDataTotal = LowestSlide.GetComponent<TrackData>();
 				LowestSlide = gameObject;
 				slideList.Add(LowestSlide.GetComponent<LevelNode1>());
 				RunningTrackDataTotal.TrackPoints.AddRange(GetLocalPoints(LowestSlide.GetComponent<TrackData>()));

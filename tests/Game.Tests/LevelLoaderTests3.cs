@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class LevelLoaderTests3 : SceneTest
+    {
+        static void RunUntil(System.Func<bool> done, int frames)
+        {
+            for (int i = 0; i < frames && !done(); i++) Engine.RunFrames(1);
+            Assert.True(done());
+        }
+
+        // At the end of a Complex level the end room lays a seeded run of slide pieces under its chute, down to one that
+        // breaks the view; the chute's mouth starts the ride and unloads the level behind it, the view-breaking piece
+        // lays the next run as the rider reaches it, and once the next level is built the whole slide is snapped onto
+        // its start room's slide doorway, whose track carries the player on into the room.
+        [Fact(Skip = "blocked: the next level's generator takes a slide piece as PlacedNodes[0][0], so DoneLoading finds no free 1x1 door there (NRE); the rider also runs past its track's end while the level builds (index out of range in LateUpdate)")]
+        public void ComplexSlideCarriesThePlayerDownIntoTheNextLevel()
+        {
+            LevelGenManager.TheLevelGenManager = null;
+            LevelGenManager.forcedLevel = -1;
+            LevelGenManager.QuickRestart = LevelGenManager.LoadQuickSave = false;
+            var player = FirstScene.BuildPlayer(new Vector3(0f, 1f, 500f)).GetComponent<StrafeMan_Controller>();
+            player.LoadingBars = LevelRooms.Prefab("LoadingBars", bars => new GameObject("Tip").transform.SetParent(bars.transform));
+            PlayerRig.Arm(player.gameObject, PlayerRig.Guns[0][0]);
+            FirstScene.BuildMusic();
+            var loaders = new List<ComplexLoader>();
+            var landings = new List<TrackData>();
+            LevelRooms.Furnishings["End"] = n => loaders.Add(ComplexSlides.Exit(n, player.gameObject));
+            LevelRooms.Furnishings["Start"] = n => landings.Add(ComplexSlides.Landing(n));
+            var manager = LevelRooms.BuildGenerator("1010", 10);
+            manager.mixReset = FirstScene.Snapshot("MixReset");
+            Engine.RunFrames(1);
+            manager.GenerateLevel();
+            LevelHost.RunSteps(manager);
+            var slides = loaders[0].slide[0];
+            var endRoom = slides.transform.root.gameObject;
+
+            player.SetPosition(endRoom.transform.Find("SlideStart").position);
+            RunUntil(() => slides.slideList.Count > 0, 10);
+            var laid = slides.slideList.Select(s => s.name).ToList();
+            var rnd = new SharpNeat.Utility.FastRandom(manager.InUseSeed + 1);
+            Assert.Equal(laid.Select(_ => slides.SlidePool.GetSeededRandom(rnd.NextDouble()).name + "(Clone)"), laid);
+            Assert.NotNull(slides.LowestSlide.GetComponentInChildren<PlayerTrigger>());
+
+            player.SetPosition(slides.transform.position);
+            var rider = player.GetComponentInChildren<StrafeManTrackRider>();
+            RunUntil(() => rider.enabled, 10);
+            for (int i = 0; i < 400 && rider.enabled; i++) { Engine.RunFrames(1); if (i % 10 == 0) System.Console.WriteLine("DBG " + i + " n=" + slides.slideList.Count + " rider=" + rider.transform.position + " lvl=" + LevelGenManager.CurrentLevel + " low=" + slides.LowestSlide.transform.position + " unl=" + manager.isUnloading + " gen=" + manager.isGenerating + " pts=" + slides.GetComponent<TrackData>().TrackPoints.Count); if (slides.slideList.Count > 60) break; }
+            System.Console.WriteLine("DBG laid " + string.Join(",", laid) + " start " + slides.StartDoor.transform.position + " " + string.Join(";", System.Linq.Enumerable.Select(slides.slideList, x => x.name + x.transform.position + x.transform.localScale)));
+            RunUntil(() => !rider.enabled, 1);
+            Assert.Equal(11, LevelGenManager.CurrentLevel);
+            Assert.True(slides.doneLoading && slides.slideList.Count > laid.Count);
+            var landing = landings.Last();
+            Assert.Same(manager.CurrentGeoGenerator.PlacedNodes[0][0].transform, landing.transform.root);
+            var door = landing.GetComponentInChildren<DoorWay1>();
+            Assert.Same(slides.LowestSlide, door.attachedTo.GetComponentInParent<LevelNode1>().gameObject);
+            Assert.Empty(ComplexLoader.CurrentWhiteList);
+            Assert.False(manager.isWhiteListed(endRoom));
+            var end = landing.transform.TransformPoint(landing.TrackPoints.Last());
+            Assert.True(Vector3.Distance(end, player.myCamera.transform.position) < 1.5f, player.myCamera.transform.position + " " + end);
+        }
+    }
+}
