@@ -131,4 +131,21 @@ public static class JumpMap
         go.SetActive(true);
         return loader;
     }
+
+    // The same exit area as a canyon end room's prefab holds it: in the room, the entrance door's trigger inside the room's
+    // doorway, the trailer's spawn adjuster, and the exit door's button, whose press the scene sends to the loader ("Button1").
+    public static CanyonLoader CanyonExit(Transform room)
+    {
+        var loader = CanyonExit(new Vector3(0f, 1f, 2f));
+        loader.transform.SetParent(room, false);
+        loader.Screen.transform.SetParent(room, false);
+        loader.EntranceDoor.transform.localPosition = new Vector3(0f, 0f, -6f);
+        var door = loader.EntranceDoor.AddComponent<BoxCollider>();
+        door.isTrigger = true;
+        door.size = new Vector3(4f, 2f, 1f);
+        loader.gameObject.AddComponent<ExitTrailerSpawnAdjuster>();
+        loader.PressedSFX = Clip("ButtonPress");
+        Button("ExitButton", Vector3.zero, loader.transform).AddComponent<StrafeButton>().OnPressedEvent.AddListener(() => loader.gameObject.SendMessage("Button1"));
+        return loader;
+    }
 }

@@ -61,7 +61,10 @@ public static class LevelRooms
 
     // What a room's prefab holds besides its shell (its baked spawners...), per room name; set by the host or a test.
     public static readonly Dictionary<string, Action<LevelNode1>> Furnishings = new Dictionary<string, Action<LevelNode1>>();
-    static LevelRooms() { Engine.ResetHooks += Furnishings.Clear; }
+    static LevelRooms() { Engine.ResetHooks += Furnishings.Clear; Engine.ResetHooks += () => EndDoors("S"); }
+
+    // The end room's doors, for a zone whose end room also opens onto the next level (the canyon's: in by S, on by N).
+    public static void EndDoors(string doors) { Specs[1].Doors = doors; }
 
     // A spawner of the room for a spawnable, baked as in the room's own prefab: alone, out of the way of other rooms,
     // with the room bounds as a trigger the probes pass through.

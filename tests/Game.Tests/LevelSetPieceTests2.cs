@@ -5,7 +5,7 @@ namespace Game.Tests
 {
     public class LevelSetPieceTests2 : SceneTest
     {
-        static LevelGenManager Level(string seed, out StrafeMan_Controller player)
+        internal static LevelGenManager Level(string seed, out StrafeMan_Controller player, int level = 1)
         {
             LevelGenManager.TheLevelGenManager = null;
             LevelGenManager.forcedLevel = -1;
@@ -14,7 +14,7 @@ namespace Game.Tests
             player.LoadingBars = LevelRooms.Prefab("LoadingBars", bars => new GameObject("Tip").transform.SetParent(bars.transform));
             DoorPrefabs.KeyCardIcons(player.gameObject);
             FirstScene.BuildMusic();
-            var manager = LevelRooms.BuildGenerator(seed);
+            var manager = LevelRooms.BuildGenerator(seed, level);
             manager.mixReset = FirstScene.Snapshot("MixReset");
             Engine.RunFrames(1);
             manager.GenerateLevel();
@@ -22,7 +22,7 @@ namespace Game.Tests
             return manager;
         }
 
-        static void RunUntil(System.Func<bool> done, int frames = 3000)
+        internal static void RunUntil(System.Func<bool> done, int frames = 3000)
         {
             for (int i = 0; i < frames && !done(); i++) Engine.RunFrames(1);
             Assert.True(done());
