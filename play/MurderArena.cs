@@ -102,7 +102,7 @@ public static class MurderArena
     }
 
     // A wave closet in the room's far corner with the glutton spots baked inside it.
-    static void Closet(LevelNode1 room)
+    public static void Closet(LevelNode1 room)
     {
         var size = room.GetComponent<BoxCollider>().size;
         var closet = Child(room.gameObject, "Closet", new Vector3(size.x / 2 - 2f, 0f, size.z / 2 - 2f));

@@ -9,12 +9,20 @@ namespace Game.Tests
     {
         static readonly string[] Rooms = { "Start", "End", "Hall", "Long Hall", "Corner Left", "Corner Right", "Tee", "Cross", "Big Room", "Closet" };
 
+        // The level's player as the enemies find it (its sounds' enemy mixer, the object its Awake names), kept away.
+        static GameObject JoinPlayer()
+        {
+            var player = StrafeMan_Controller.playerGameObject = StrafeMan_Controller.playerComponent.gameObject;
+            player.AddComponent<PlayerSounds>();
+            EnemyPrefabs.JoinPlayer(player);
+            player.transform.position = Vector3.down * 1000;
+            return player;
+        }
+
         // Every room prefab holds glutton spots baked on its floor (its section builder holds no closet there).
         static GameObject FurnishGluttons()
         {
-            var player = StrafeMan_Controller.playerComponent.gameObject;   // the enemies' sounds go to the player's enemy mixer
-            player.AddComponent<PlayerSounds>();
-            EnemyPrefabs.JoinPlayer(player);
+            JoinPlayer();
             var glutton = MurderArena.Glutton();
             glutton.GetComponent<Enemy_Controller>().DropChance = 0.5f;   // the prefab's scrap drop chance
             foreach (var name in Rooms)
@@ -49,6 +57,47 @@ namespace Game.Tests
             var holders = gluttons.Where(g => g.creditsAmount > 0).ToList();
             Assert.InRange(holders.Count, 1, 2);
             Assert.InRange(holders.Sum(g => new[] { 0, 5, 15, 25 }[g.creditsAmount]), 25, 34);
+        }
+    
+        // Every room prefab holds a closet with its glutton spots baked in the closet's section. The closet spawner fills
+        // its number of closets, of its type by rate, each with gluttons hidden on its spots; set up when the level is
+        // done, a death-or-pickup closet with nothing to watch arms and lets its gluttons out as the player comes near.
+        [Fact]
+        public void ClosetSpawnerFillsClosetsWithHiddenGluttonsThatComeOutAsThePlayerNears()
+        {
+            LevelPopulation.Register();
+            foreach (var name in Rooms)
+                LevelRooms.Furnishings[name] = room => { MurderArena.Closet(room); room.GetComponentInChildren<MonsterCloset>().TypeOfTrigger = LevelMonsterClosetSpawner.ClosetTypes.None; };
+            var manager = LevelHost.NewManager("1234");
+            var player = JoinPlayer();
+            var spawner = manager.MonsterClosetGenerator[0];
+            spawner.minSpawn = spawner.maxSpawn = 2;
+            spawner.MonsterClosetContents.Add(new LevelMonsterClosetSpawner.MonsterClosetRate { toSpawn = MurderArena.Glutton() });
+            var spots = new Dictionary<MonsterCloset, List<Vector3>>();   // the baked closet spots, which filling uses up
+            LevelGenManager.SubscribeToStep("Break and flicker Lights", () => { foreach (var c in Object.FindObjectsOfType<MonsterCloset>())
+                spots[c] = LevelMonsterClosetSpawner.GetClosetSpawns(c).Select(s => s.GetPositionInRoom()).ToList(); });
+            manager.GenerateLevel();
+            LevelHost.RunSteps(manager);
+
+            var closets = Object.FindObjectsOfType<MonsterCloset>();
+            var filled = closets.Where(c => c.TypeOfTrigger != LevelMonsterClosetSpawner.ClosetTypes.None).ToList();
+            Assert.Equal(2, filled.Count);
+            Assert.All(closets.Except(filled), c => Assert.Empty(c.myInsides));
+            foreach (var c in filled)
+            {
+                Assert.Equal(LevelMonsterClosetSpawner.ClosetTypes.DeathOrPickup, c.TypeOfTrigger);
+                Assert.Equal(10, c.gameObject.layer);
+                Assert.Equal(3, c.myInsides.Count);
+                Assert.All(c.myInsides, g => Assert.False(g.activeSelf));
+                Assert.All(c.myInsides, g => Assert.Contains(spots[c], p => Vector3.Distance(p, g.transform.position) < 0.01f));
+            }
+
+            var insides = filled[0].myInsides.ToList();
+            player.transform.position = filled[0].transform.position + Vector3.back * 10;
+            Engine.RunFrames(2);
+            Assert.True(filled[0].isOpened);
+            Assert.All(insides, g => Assert.True(g.activeSelf));
+            Assert.False(filled[1].isOpened);
         }
     }
 }
