@@ -58,21 +58,34 @@ namespace Game.Tests
             Assert.InRange(holders.Count, 1, 2);
             Assert.InRange(holders.Sum(g => new[] { 0, 5, 15, 25 }[g.creditsAmount]), 25, 34);
         }
-    
-        // Every room prefab holds a closet with its glutton spots baked in the closet's section. The closet spawner fills
-        // its number of closets, of its type by rate, each with gluttons hidden on its spots; set up when the level is
-        // done, a death-or-pickup closet with nothing to watch arms and lets its gluttons out as the player comes near.
-        [Fact]
-        public void ClosetSpawnerFillsClosetsWithHiddenGluttonsThatComeOutAsThePlayerNears()
+
+        // Every room prefab holds an empty closet with its glutton spots baked in the closet's section.
+        static LevelGenManager ClosetLevel(string seed = "1234", int level = 1, int firstPass = 3, int secondPass = 1, System.Type geoType = null)
         {
             LevelPopulation.Register();
             foreach (var name in Rooms)
                 LevelRooms.Furnishings[name] = room => { MurderArena.Closet(room); room.GetComponentInChildren<MonsterCloset>().TypeOfTrigger = LevelMonsterClosetSpawner.ClosetTypes.None; };
-            var manager = LevelHost.NewManager("1234");
-            var player = JoinPlayer();
-            var spawner = manager.MonsterClosetGenerator[0];
-            spawner.minSpawn = spawner.maxSpawn = 2;
+            return LevelHost.NewManager(seed, level, firstPass, secondPass, geoType);
+        }
+
+        // The level's closet spawner: its number of closets, each filled with the level's gluttons.
+        static LevelMonsterClosetSpawner FurnishClosets(LevelGenManager manager, int count)
+        {
+            var spawner = manager.MonsterClosetGenerator[manager.StartLevel - 1];
+            spawner.minSpawn = spawner.maxSpawn = count;
             spawner.MonsterClosetContents.Add(new LevelMonsterClosetSpawner.MonsterClosetRate { toSpawn = MurderArena.Glutton() });
+            return spawner;
+        }
+
+        // The closet spawner fills its number of closets, each of a type drawn by rate (a back-tracking one is no closet:
+        // it stays empty), with gluttons hidden on the closet's spots; set up when the level is done, a death-or-pickup
+        // closet with nothing to watch arms and lets its gluttons out as the player comes near.
+        [Fact]
+        public void ClosetSpawnerFillsClosetsWithHiddenGluttonsThatComeOutAsThePlayerNears()
+        {
+            var manager = ClosetLevel();
+            var player = JoinPlayer();
+            FurnishClosets(manager, 2).Types.Add(new LevelMonsterClosetSpawner.TypeRate { type = LevelMonsterClosetSpawner.ClosetTypes.BackTracking });
             var spots = new Dictionary<MonsterCloset, List<Vector3>>();   // the baked closet spots, which filling uses up
             LevelGenManager.SubscribeToStep("Break and flicker Lights", () => { foreach (var c in Object.FindObjectsOfType<MonsterCloset>())
                 spots[c] = LevelMonsterClosetSpawner.GetClosetSpawns(c).Select(s => s.GetPositionInRoom()).ToList(); });
@@ -80,12 +93,12 @@ namespace Game.Tests
             LevelHost.RunSteps(manager);
 
             var closets = Object.FindObjectsOfType<MonsterCloset>();
-            var filled = closets.Where(c => c.TypeOfTrigger != LevelMonsterClosetSpawner.ClosetTypes.None).ToList();
+            var filled = closets.Where(c => c.TypeOfTrigger == LevelMonsterClosetSpawner.ClosetTypes.DeathOrPickup).ToList();
             Assert.Equal(2, filled.Count);
+            Assert.Contains(closets, c => c.TypeOfTrigger == LevelMonsterClosetSpawner.ClosetTypes.BackTracking);
             Assert.All(closets.Except(filled), c => Assert.Empty(c.myInsides));
             foreach (var c in filled)
             {
-                Assert.Equal(LevelMonsterClosetSpawner.ClosetTypes.DeathOrPickup, c.TypeOfTrigger);
                 Assert.Equal(10, c.gameObject.layer);
                 Assert.Equal(3, c.myInsides.Count);
                 Assert.All(c.myInsides, g => Assert.False(g.activeSelf));
@@ -98,6 +111,27 @@ namespace Game.Tests
             Assert.True(filled[0].isOpened);
             Assert.All(insides, g => Assert.True(g.activeSelf));
             Assert.False(filled[1].isOpened);
+        }
+
+        // The canyon blockade's level: a dead-end closet goes in a room one or two back from the end of a side branch.
+        [Fact]
+        public void DeadEndClosetGoesNearTheEndOfASideBranch()
+        {
+            var manager = ClosetLevel("1055", 4, 4, 2, typeof(LevelGeoGeneratorCanyonBlockade));
+            CanyonRooms.Setup(manager);
+            UnityEngine.Random.InitState(7);
+            JoinPlayer();
+            FurnishClosets(manager, 1).Types[0].type = LevelMonsterClosetSpawner.ClosetTypes.DeadEndReturn;
+            bool done = false;
+            LevelGenManager.SubscribeToStep("PickMonsterClosets", () => done = true);
+            manager.GenerateLevel();
+            for (int i = 0; i < 600 && !done; i++) Engine.RunFrames(1);
+
+            var closet = Object.FindObjectsOfType<MonsterCloset>().Single(c => c.TypeOfTrigger != LevelMonsterClosetSpawner.ClosetTypes.None);
+            Assert.Equal(LevelMonsterClosetSpawner.ClosetTypes.DeadEndReturn, closet.TypeOfTrigger);
+            Assert.Equal(3, closet.myInsides.Count);
+            var branch = manager.CurrentGeoGenerator.GetAllBranches.Skip(1).Single(b => b.Contains(closet.myLevelNode));
+            Assert.InRange(branch.Count - 1 - branch.IndexOf(closet.myLevelNode), 1, 2);
         }
     }
 }
