@@ -300,9 +300,14 @@ public static class PropPrefabs
             }
             for (int i = 0; p == 2 && i < 8; i++)
             {
+                // A seed digit slot: a ModType button with its faces (the digit's Text on the fourth), hidden until Seed is on.
                 var digit = Child(machine.Pages[p], "SeedDigit" + i, Vector3.zero);
+                digit.AddComponent<MeshRenderer>();
+                digit.AddComponent<ModType>();
                 for (int f = 0; f < 4; f++) Child(digit, "Face" + f, Vector3.zero);
+                digit.transform.GetChild(0).gameObject.AddComponent<MeshRenderer>();
                 digit.transform.GetChild(3).gameObject.AddComponent<UnityEngine.UI.Text>();
+                digit.SetActive(false);
             }
         }
         return machine;
