@@ -9,37 +9,6 @@ namespace Game.Tests
 {
     public class LevelSeedTests : SceneTest
     {
-        // A run started from the menu, the player back in the hub (with its floor) before the mod machine, Seed switched on
-        // (slot 20 on the machine's third page; all up to it unlocked) and digits dialled: slot 6 twice, slot 12 eleven times.
-        static ModMachine DialSeed()
-        {
-            FirstScene.Register();
-            ModeScenes.Register();
-            SceneManager.LoadScene(0);
-            SceneManager.ProcessPendingLoads();
-            Engine.RunFrames(400);
-            Press("Submit", 30);
-            for (int i = 0; i < 3000 && LevelGenManager.TheLevelGenManager.isGenerating; i++) Engine.RunFrames(1);
-            MiniGameScenes.GiveHubParts(StrafeMan_Controller.playerGameObject);
-            var hub = ModeScenes.Hub().transform.position;
-            var floor = new GameObject("HubFloor").AddComponent<BoxCollider>();
-            floor.size = new Vector3(40f, 1f, 40f);
-            floor.transform.position = hub + Vector3.down * 0.5f;
-            for (int i = 0; i <= 20; i++) STRAFESave.GetCachedSave().ModUnlocks[i] = true;
-            var machine = PropPrefabs.ModMachine(Enumerable.Range(0, 25).Select(i => (LevelGenManager.RunMod)(i == 20 ? 25 : i)).ToArray(), new int[25]);
-            machine.transform.position = hub + new Vector3(5f, 1f, 0f);
-            machine.gameObject.SetActive(true);
-            var slots = machine.GetComponentsInChildren<ModType>(true);
-            machine.SetPageRelative(1);
-            machine.SetPageRelative(1);
-            machine.ToggleSeed(slots[20].gameObject);
-            Assert.All(slots.Skip(25), d => Assert.True(d.gameObject.activeSelf));
-            for (int i = 0; i < 2; i++) machine.IncrementSeed(slots[26].gameObject);
-            for (int i = 0; i < 11; i++) machine.IncrementSeed(slots[32].gameObject);
-            StrafeMan_Controller.playerComponent.SetPosition(hub + Vector3.up);
-            return machine;
-        }
-
         // Walks the player into a new hub teleporter and waits out the unload and rebuild; the rebuilt level's rooms.
         static List<string> Teleport()
         {
@@ -51,14 +20,40 @@ namespace Game.Tests
             return level.CurrentGeoGenerator.PlacedNodes.SelectMany(b => b).Select(n => n.name + " " + n.transform.position + " " + n.transform.eulerAngles).ToList();
         }
 
-        // The dialled digits "02000000B" are read off the machine by the teleporter as hex: the level is rebuilt from that
-        // number, the seed shown after the run is the digits again, and the same digits build the same level again.
+        // A run started from the menu; in the hub (on its floor) the mod machine, all unlocked, is paged to its third page, Seed
+        // (slot 20) switched on and digits dialled (slot 6 twice, slot 12 eleven times: "0200000B"). The hub teleporter reads
+        // them as hex: the level is rebuilt from that number, the seed kept for display is the digits again, and the same
+        // digits build the same level again.
         [Fact]
         public void TheTeleporterBuildsTheLevelFromTheSeedDialledOnTheModMachine()
         {
-            DialSeed();
-            var first = Teleport();
+            FirstScene.Register();
+            ModeScenes.Register();
+            SceneManager.LoadScene(0);
+            SceneManager.ProcessPendingLoads();
+            Engine.RunFrames(400);
+            Press("Submit", 30);
             var level = LevelGenManager.TheLevelGenManager;
+            for (int i = 0; i < 3000 && level.isGenerating; i++) Engine.RunFrames(1);
+            MiniGameScenes.GiveHubParts(StrafeMan_Controller.playerGameObject);
+            var hub = ModeScenes.Hub().transform.position;
+            var floor = new GameObject("HubFloor").AddComponent<BoxCollider>();
+            floor.size = new Vector3(40f, 1f, 40f);
+            floor.transform.position = hub + Vector3.down * 0.5f;
+            for (int i = 0; i < 25; i++) STRAFESave.GetCachedSave().ModUnlocks[i] = true;
+            var machine = PropPrefabs.ModMachine(Enumerable.Range(0, 25).Select(i => (LevelGenManager.RunMod)(i == 20 ? 25 : i)).ToArray(), new int[25]);
+            machine.transform.position = hub + new Vector3(5f, 1f, 0f);
+            machine.gameObject.SetActive(true);
+            var slots = machine.GetComponentsInChildren<ModType>(true);
+            machine.SetPageRelative(1);
+            machine.SetPageRelative(1);
+            machine.ToggleSeed(slots[20].gameObject);
+            Assert.All(slots.Skip(25), d => Assert.True(d.gameObject.activeInHierarchy));
+            for (int i = 0; i < 2; i++) machine.IncrementSeed(slots[26].gameObject);
+            for (int i = 0; i < 11; i++) machine.IncrementSeed(slots[32].gameObject);
+            StrafeMan_Controller.playerComponent.SetPosition(hub + Vector3.up);
+
+            var first = Teleport();
             Assert.Equal(1, LevelGenManager.CurrentLevel);
             Assert.Equal(0x0200000B, level.InUseSeed);
             Assert.Equal("0200000B", LevelGenManager.lastSeed);
