@@ -1,0 +1,58 @@
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class LevelLoaderTests2 : SceneTest
+    {
+        static void RunUntil(System.Func<bool> done, int frames = 6000)
+        {
+            for (int i = 0; i < frames && !done(); i++) Engine.RunFrames(1);
+            Assert.True(done());
+        }
+
+        // The first cave level's end room is the train station: boarding starts the train (its doors close, the end room's
+        // rails are its track, cut from the rooms behind); a little way out the level is unloaded and the next one built
+        // while the train lays track, and once it is built the train's track is snapped to the new level's start room and
+        // the train rides in and opens its exit. Past the music trigger the cave's level-2 music plays and, the power
+        // being off on zone level 2, the cave's lights ease to the loader's power-off settings.
+        [Fact]
+        public void TrainRidesIntoTheNextLevelWhichCutsThePower()
+        {
+            var loaders = new System.Collections.Generic.List<CaveLoader>();
+            LevelRooms.Furnishings["End"] = n => loaders.Add(CaveTrain.Station(n, 9f));
+            LevelRooms.Furnishings["Start"] = CaveTrain.Landing;
+            LevelGenManager.TheLevelGenManager = null;
+            LevelGenManager.forcedLevel = -1;
+            LevelGenManager.QuickRestart = LevelGenManager.LoadQuickSave = false;
+            var player = FirstScene.BuildPlayer(new Vector3(0f, 1f, 500f)).GetComponent<StrafeMan_Controller>();
+            player.LoadingBars = LevelRooms.Prefab("LoadingBars", bars => new GameObject("Tip").transform.SetParent(bars.transform));
+            DoorPrefabs.KeyCardIcons(player.gameObject);
+            var music = FirstScene.BuildMusic();
+            MiniGameScenes.BuildLighting();
+            var manager = LevelRooms.BuildGenerator("1003", 7, 3, 1, typeof(LevelGeoGeneratorCave));
+            var cave = CaveRooms.Setup<LevelGeoGeneratorCave>(manager);
+            manager.mixReset = FirstScene.Snapshot("MixReset");
+            Engine.RunFrames(1);
+            manager.GenerateLevel();
+            RunUntil(() => manager.GetCurrentStep == manager.GetTotalSteps);
+            var loader = loaders[loaders.Count - 1];
+            var train = loader.Train;
+
+            player.SetPosition(loader.transform.position);
+            RunUntil(() => MiniGameScenes.Get<bool>(train, "exitOpened"));
+            Assert.Equal(8, LevelGenManager.CurrentLevel);
+            var next = (LevelGeoGeneratorCave)manager.CurrentGeoGenerator;
+            Assert.NotSame(cave, next);
+            var start = next.PlacedNodes[0][0];
+            Assert.True(Vector3.Distance(train.transform.position, start.transform.TransformPoint(0f, 0f, -1f)) < 0.5f);
+            Assert.True(Vector3.Distance(player.transform.position, train.transform.position) < 2f);
+            Assert.Same(music.CaveZone[2], music.PrimarySource.clip);
+
+            Engine.RunFrames(720);   // the fade lasts 3 to 11 seconds
+            Assert.Equal(Color.black, RenderSettings.ambientSkyColor);
+            Assert.Equal(new[] { 4f, 8f, -0.9f, 6f, 2f }, new[] { next.phaseRate, next.phaseDivisor, next.phaseBase, next.phaseFlicker, next.perLightPhaseFlicker });
+            Assert.True(player.HeadLamp.activeSelf);
+        }
+    }
+}
