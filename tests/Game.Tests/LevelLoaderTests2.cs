@@ -5,19 +5,14 @@ namespace Game.Tests
 {
     public class LevelLoaderTests2 : SceneTest
     {
-        static void RunUntil(System.Func<bool> done, int frames = 6000)
-        {
-            for (int i = 0; i < frames && !done(); i++) Engine.RunFrames(1);
-            Assert.True(done());
-        }
-
         // The first cave level's end room is the train station: boarding starts the train (its doors close, the end room's
         // rails are its track, cut from the rooms behind); a little way out the level is unloaded and the next one built
         // while the train lays track, and once it is built the train's track is snapped to the new level's start room and
         // the train rides in and opens its exit. Past the music trigger the cave's level-2 music plays and, the power
-        // being off on zone level 2, the cave's lights ease to the loader's power-off settings.
+        // being off on zone level 2, the cave's lights ease to the loader's power-off settings, and back on once the
+        // generator is on.
         [Fact]
-        public void TrainRidesIntoTheNextLevelWhichCutsThePower()
+        public void TrainRidesIntoTheNextLevelWhoseLightsGoOutUntilTheGeneratorIsOn()
         {
             var loaders = new System.Collections.Generic.List<CaveLoader>();
             LevelRooms.Furnishings["End"] = n => loaders.Add(CaveTrain.Station(n, 9f));
@@ -35,12 +30,12 @@ namespace Game.Tests
             manager.mixReset = FirstScene.Snapshot("MixReset");
             Engine.RunFrames(1);
             manager.GenerateLevel();
-            RunUntil(() => manager.GetCurrentStep == manager.GetTotalSteps);
+            LevelHost.RunSteps(manager);
             var loader = loaders[loaders.Count - 1];
             var train = loader.Train;
 
             player.SetPosition(loader.transform.position);
-            RunUntil(() => MiniGameScenes.Get<bool>(train, "exitOpened"));
+            for (int i = 0; i < 3000 && !MiniGameScenes.Get<bool>(train, "exitOpened"); i++) Engine.RunFrames(1);
             Assert.Equal(8, LevelGenManager.CurrentLevel);
             var next = (LevelGeoGeneratorCave)manager.CurrentGeoGenerator;
             Assert.NotSame(cave, next);
@@ -53,6 +48,12 @@ namespace Game.Tests
             Assert.Equal(Color.black, RenderSettings.ambientSkyColor);
             Assert.Equal(new[] { 4f, 8f, -0.9f, 6f, 2f }, new[] { next.phaseRate, next.phaseDivisor, next.phaseBase, next.phaseFlicker, next.perLightPhaseFlicker });
             Assert.True(player.HeadLamp.activeSelf);
+
+            KeyCardIcons.caveGenerator = true;   // the generator turned on: the new level's own station brings the power back
+            Engine.RunFrames(370);
+            Assert.Equal(new[] { 1f, 2f, -0.5f, 1f }, new[] { next.phaseRate, next.phaseDivisor, next.phaseBase, next.phaseFlicker });
+            Assert.Equal(LightingSceneAdjuster.TheLightingSceneAdjuster.CaveRenderSettings.AmbientSkyColor, RenderSettings.ambientSkyColor);
+            Assert.False(player.HeadLamp.activeSelf);
         }
     }
 }
