@@ -1,6 +1,7 @@
-// The cave's train as the cave rooms' prefabs hold it, built from the real classes: the end room's station (its rails out
-// through a 1x1 track door, the train (a car with a floor) on its platform stretch with its doors, the loader's boarding trigger and the
-// music trigger further on), the track piece the train lays while the next level builds, and a start room's rails in.
+// The cave's train as the cave rooms' prefabs hold it, built from the real classes: the end room's station (its rails
+// out through a 1x1 track door, the train car with its floor and doors on its platform stretch, the loader's boarding
+// trigger and the music trigger further on), the track piece the train lays while the next level builds, and a start
+// room's rails in.
 using System.Collections.Generic;
 using UnityEngine;
 
