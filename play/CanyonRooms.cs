@@ -26,9 +26,11 @@ public static class CanyonRooms
         }
     }
 
-    // Makes the room's doorway on that side a start or end doorway; an end doorway's blocker spans the opening.
+    // Makes the room's doorway on that side a start or end doorway; an end doorway's blocker spans the opening. The
+    // pieces are kept unmirrored (NoFlip), as a mirrored room's side doorways would face out of it.
     static void Mark(LevelNode1 room, string side, Type type)
     {
+        room.gameObject.AddComponent<NoFlip>();
         if (side == null) return;
         var old = room.transform.Find("Door 4x4 " + side).GetComponentInChildren<DoorWay1>();
         var go = old.gameObject;

@@ -184,7 +184,8 @@ public class LevelGeoGeneratorCanyonBlockade : LevelGeoGenerator
                 {
                     for (int i = 0; i < roomQty; i++)
                     {
-                        LevelNode1 node = LevelGenManager.PickRandomFromList(NonPlacedNodes);
+                        // Only rooms not yet laid this pass: the end of the pass takes each laid room out of NonPlacedNodes once.
+                        LevelNode1 node = LevelGenManager.PickRandomFromList(NonPlacedNodes.Except(RoomsToRandomlyPlace).ToList());
                         node.Randomize(LevelGenManager.Random);
                         // A random already placed room is chosen as the anchor on each try (the new room snaps onto it). The
                         // loop yields a frame between tries and only gives up early when the new

@@ -103,7 +103,8 @@ public class LevelGeoGeneratorPizza : LevelGeoGenerator {
 
             for (int i = 0; i < roomQty; i++)
             {
-                LevelNode1 node = LevelGenManager.PickRandomFromList(NonPlacedNodes);
+                // Only rooms not yet laid this pass: the end of the pass takes each laid room out of NonPlacedNodes once.
+                LevelNode1 node = LevelGenManager.PickRandomFromList(NonPlacedNodes.Except(RoomsToRandomlyPlace).ToList());
 
                 node.Randomize(LevelGenManager.Random);
                 // Same anchoring as the blockade generator (the new room snaps onto the anchor): it yields a frame between failed tries

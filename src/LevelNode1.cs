@@ -1058,13 +1058,14 @@ public class LevelNode1 : MonoBehaviour
     }
 
     // Shuffles the order in which the doorways are offered, from the generator's seeded random,
-    // so the same seed tries the same doorways first.
+    // so the same seed tries the same doorways first. Door 0 stays first: the generators tell a
+    // start or end room by it (its readonlyDoors[0] being a start or end doorway).
     public void Randomize(SharpNeat.Utility.FastRandom random)
     {
         if (!isIndexed) indexSelf();
-        for (int i = myDoors.Count - 1; i > 0; i--)
+        for (int i = myDoors.Count - 1; i > 1; i--)
         {
-            int j = random.Next(0, i + 1);
+            int j = random.Next(1, i + 1);
             DoorWay1 d = myDoors[i];
             myDoors[i] = myDoors[j];
             myDoors[j] = d;

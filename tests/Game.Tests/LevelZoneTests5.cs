@@ -52,34 +52,42 @@ namespace Game.Tests
 
         // The canyon blockade generator lays the seeded rooms off the start room, each joined door on door, and moves the
         // blockade fence onto the first room of the second branch, the one past the blockade; the same seed lays the same
-        // level. (Seed 1055 draws no room twice: the generator draws with replacement and hangs on a repeat.)
+        // level. Seeds that each hung once (a room drawn twice, a mirrored room's side doorways) now finish.
         [Fact]
         public void CanyonBlockadeSeedsItsLevelAndSetsTheBlockadeOnTheSecondBranch()
         {
-            var geo = Canyon("1055");
-            var layout = Layout(geo);
-            Assert.Equal("Start", geo.PlacedNodes[0][0].name);
-            Assert.Equal(geo.PlacedNodes[1][0].transform.position, geo.Blockade.transform.position);
-            Assert.True(geo.CurrentlyPlacedNodes.Count >= 5);
-            foreach (var link in geo.CurrentlyPlacedNodes.SelectMany(n => n.getNeighbors))
-                Assert.True(Vector3.Distance(link.neighborDoor.transform.position, link.neighborDoor.attachedTo.transform.position) < 0.01f);
-            Engine.Reset();
-            Assert.Equal(layout, Layout(Canyon("1055")));
+            List<string> layout = null;
+            foreach (var seed in new[] { "1055", "16838", "135623", "1055" })
+            {
+                Engine.Reset();
+                var geo = Canyon(seed);
+                Assert.Equal("Start", geo.PlacedNodes[0][0].name);
+                Assert.Equal(geo.PlacedNodes[1][0].transform.position, geo.Blockade.transform.position);
+                Assert.True(geo.CurrentlyPlacedNodes.Count >= 5);
+                foreach (var link in geo.CurrentlyPlacedNodes.SelectMany(n => n.getNeighbors))
+                    Assert.True(Vector3.Distance(link.neighborDoor.transform.position, link.neighborDoor.attachedTo.transform.position) < 0.01f);
+                if (layout == null) layout = Layout(geo);
+            }
+            Assert.Equal(layout, Layout(LevelGenManager.TheLevelGenManager.CurrentGeoGenerator));
         }
 
         // Pete's level: the pizza generator spawns Pete's rig, lays the rooms off the start room, and once the level is done
-        // Pete stands on the start room's "PizzaStart" marker, kept through level unloads.
+        // Pete stands on the start room's "PizzaStart" marker, kept through level unloads (on seeds that each hung once).
         [Fact]
         public void PizzaGeneratorLaysTheLevelAndPutsPeteOnTheStartMarker()
         {
-            var geo = Pizza("1002");
-            var pete = PizzaManController.ThePizzaMan;
-            Assert.Equal(LevelGenManager.TheLevelGenManager.GetTotalSteps, LevelGenManager.TheLevelGenManager.GetCurrentStep);
-            Assert.Equal("Start", geo.PlacedNodes[0][0].name);
-            Assert.NotEmpty(geo.PlacedNodes[1]);
-            Assert.All(geo.PlacedNodes[1], n => Assert.NotEmpty(n.getNeighbors));
-            Assert.True(Vector3.Distance(geo.PlacedNodes[0][0].transform.Find("PizzaStart").position, pete.transform.position) < 0.1f);
-            Assert.False(StrafeMan_Controller.playerComponent.gameObject.activeSelf);
+            foreach (var seed in new[] { "1002", "16838", "72271" })
+            {
+                Engine.Reset();
+                var geo = Pizza(seed);
+                var pete = PizzaManController.ThePizzaMan;
+                Assert.Equal(LevelGenManager.TheLevelGenManager.GetTotalSteps, LevelGenManager.TheLevelGenManager.GetCurrentStep);
+                Assert.Equal("Start", geo.PlacedNodes[0][0].name);
+                Assert.NotEmpty(geo.PlacedNodes[1]);
+                Assert.All(geo.PlacedNodes[1], n => Assert.NotEmpty(n.getNeighbors));
+                Assert.True(Vector3.Distance(geo.PlacedNodes[0][0].transform.Find("PizzaStart").position, pete.transform.position) < 0.1f);
+                Assert.False(StrafeMan_Controller.playerComponent.gameObject.activeSelf);
+            }
         }
     }
 }
