@@ -23,25 +23,24 @@ public static class ComplexSlides
         return d;
     }
 
-    // A slide piece prefab: a straight run dropping 2 over 6, its doorways at both ends, its track between them; a piece
-    // that breaks the view holds a trigger (a kinematic body, so the rider's box sets it off) at its top.
+    // A slide piece prefab (class E): a straight run dropping 2 over 6, its doorways at both ends, its track between them; a piece
+    // that breaks the view holds a trigger at its top.
     static GameObject Piece(string name, bool breaksVision)
     {
         return LevelRooms.Prefab(name, p =>
         {
-            p.AddComponent<LevelNode1>();
+            p.AddComponent<LevelNode1>().nodeClass = LevelNode1.NodeClass.E;   // not a room: the generator leaves class E nodes alone
             Door("Top", p.transform, Vector3.zero, Vector3.forward);
             Door("Bottom", p.transform, new Vector3(0f, -2f, 6f), Vector3.back);
             p.AddComponent<TrackData>().TrackPoints = new List<Vector3> { Vector3.zero, new Vector3(0f, -1f, 3f), new Vector3(0f, -2f, 6f) };
             if (!breaksVision) return;
             SetPieces.Trigger("Vis", p.transform, new Vector3(0f, -0.5f, 1.5f), new Vector3(3f, 3f, 3f)).DestroySelf = true;
-            p.transform.Find("Vis").gameObject.AddComponent<Rigidbody>().isKinematic = true;
         });
     }
 
     // The end room's chute (its mouth on the room's north side, its track down to the slide's start doorway under the
     // floor), the pieces it draws from, the trigger inside the room's door that starts the slide, and the loader whose
-    // Unload the mouth calls (its one chute in every zone level's slot). The rider's box is on so the pieces see it.
+    // Unload the mouth calls (its one chute in every zone level's slot).
     public static ComplexLoader Exit(LevelNode1 room, GameObject player)
     {
         var slides = SetPieces.Chute(player, Vector3.zero, new Vector3(0f, 1.75f, 0f), new Vector3(0f, -1f, 3f), new Vector3(0f, -4f, 6f));
@@ -50,7 +49,6 @@ public static class ComplexSlides
         slides.StartDoor = Door("StartDoor", slides.transform, new Vector3(0f, -4f, 6f), Vector3.back);
         slides.LowestSlide = slides.gameObject;
         slides.SlidePool = new[] { Piece("Slide Straight", false), Piece("Slide Drop", true) };
-        player.GetComponentInChildren<StrafeManTrackRider>(true).GetComponent<BoxCollider>().enabled = true;
         var loader = room.gameObject.AddComponent<ComplexLoader>();
         loader.slide = new[] { slides, slides, slides };
         slides.GetComponentInChildren<PlayerTrigger>().OptionalEvent.AddListener(loader.Unload);

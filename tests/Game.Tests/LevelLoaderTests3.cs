@@ -14,10 +14,10 @@ namespace Game.Tests
         }
 
         // At the end of a Complex level the end room lays a seeded run of slide pieces under its chute, down to one that
-        // breaks the view; the chute's mouth starts the ride and unloads the level behind it, the view-breaking piece
-        // lays the next run as the rider reaches it, and once the next level is built the whole slide is snapped onto
-        // its start room's slide doorway, whose track carries the player on into the room.
-        [Fact(Skip = "blocked: the next level's generator takes a slide piece as PlacedNodes[0][0], so DoneLoading finds no free 1x1 door there (NRE); the rider also runs past its track's end while the level builds (index out of range in LateUpdate)")]
+        // breaks the view; the chute's mouth hands the player to his track rider and unloads the level; once the next
+        // level is built the whole slide is snapped onto its start room's slide doorway, whose track runs on into the
+        // room, the whitelist is cleared, and the ride carries the player down into that room.
+        [Fact]
         public void ComplexSlideCarriesThePlayerDownIntoTheNextLevel()
         {
             LevelGenManager.TheLevelGenManager = null;
@@ -49,11 +49,10 @@ namespace Game.Tests
             player.SetPosition(slides.transform.position);
             var rider = player.GetComponentInChildren<StrafeManTrackRider>();
             RunUntil(() => rider.enabled, 10);
-            for (int i = 0; i < 400 && rider.enabled; i++) { Engine.RunFrames(1); if (i % 10 == 0) System.Console.WriteLine("DBG " + i + " n=" + slides.slideList.Count + " rider=" + rider.transform.position + " lvl=" + LevelGenManager.CurrentLevel + " low=" + slides.LowestSlide.transform.position + " unl=" + manager.isUnloading + " gen=" + manager.isGenerating + " pts=" + slides.GetComponent<TrackData>().TrackPoints.Count); if (slides.slideList.Count > 60) break; }
-            System.Console.WriteLine("DBG laid " + string.Join(",", laid) + " start " + slides.StartDoor.transform.position + " " + string.Join(";", System.Linq.Enumerable.Select(slides.slideList, x => x.name + x.transform.position + x.transform.localScale)));
-            RunUntil(() => !rider.enabled, 1);
+            RunUntil(() => !rider.enabled, 3000);
             Assert.Equal(11, LevelGenManager.CurrentLevel);
-            Assert.True(slides.doneLoading && slides.slideList.Count > laid.Count);
+            Assert.True(slides.doneLoading);
+            Assert.Equal(laid.Count, slides.slideList.Count);   // the rider sets off once the level is built: no more pieces are laid
             var landing = landings.Last();
             Assert.Same(manager.CurrentGeoGenerator.PlacedNodes[0][0].transform, landing.transform.root);
             var door = landing.GetComponentInChildren<DoorWay1>();
