@@ -48,7 +48,7 @@ public static class ComplexSlides
         slides.transform.localPosition = new Vector3(0f, 0f, 2f);
         slides.StartDoor = Door("StartDoor", slides.transform, new Vector3(0f, -4f, 6f), Vector3.back);
         slides.LowestSlide = slides.gameObject;
-        slides.SlidePool = new[] { Piece("Slide Straight", false), Piece("Slide Drop", true) };
+        slides.SlidePool = new[] { Piece("Slide Drop", true), Piece("Slide Straight", false) };
         var loader = room.gameObject.AddComponent<ComplexLoader>();
         loader.slide = new[] { slides, slides, slides };
         slides.GetComponentInChildren<PlayerTrigger>().OptionalEvent.AddListener(loader.Unload);

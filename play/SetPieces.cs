@@ -207,8 +207,13 @@ public static class SetPieces
 			rider.SetActive(false);
 			rider.AddComponent<Camera>().enabled = false;
 			rider.AddComponent<BoxCollider>().enabled = false;
+			rider.AddComponent<Rigidbody>().isKinematic = true;   // so the slide's triggers see its box as it is carried down
 			rider.AddComponent<UnityStandardAssets.ImageEffects.GlobalFog>().enabled = false;
-			rider.AddComponent<StrafeManTrackRider>().enabled = false;
+			var r = rider.AddComponent<StrafeManTrackRider>();
+			r.enabled = false;
+			r.DebugRunStart = true;   // its OnEnable is the ride's set-up (the view, gravity, its box the slide's triggers see)
+			var cam = player.GetComponentInChildren<vp_FPCamera>(true).gameObject;   // the player's view holds the fog the ride copies
+			if (cam.GetComponent<UnityStandardAssets.ImageEffects.GlobalFog>() == null) cam.AddComponent<UnityStandardAssets.ImageEffects.GlobalFog>();
 			rider.SetActive(true);
 		}
 

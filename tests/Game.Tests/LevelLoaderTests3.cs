@@ -16,7 +16,8 @@ namespace Game.Tests
         // At the end of a Complex level the end room lays a seeded run of slide pieces under its chute, down to one that
         // breaks the view; the chute's mouth hands the player to his track rider and unloads the level; once the next
         // level is built the whole slide is snapped onto its start room's slide doorway, whose track runs on into the
-        // room, the whitelist is cleared, and the ride carries the player down into that room.
+        // room, the whitelist is cleared, and the ride carries the player down into that room. The ride runs while the
+        // next level is built: each trigger piece it reaches lays more pieces down to the next one.
         [Fact]
         public void ComplexSlideCarriesThePlayerDownIntoTheNextLevel()
         {
@@ -49,10 +50,16 @@ namespace Game.Tests
             player.SetPosition(slides.transform.position);
             var rider = player.GetComponentInChildren<StrafeManTrackRider>();
             RunUntil(() => rider.enabled, 10);
+            Assert.True(rider.GetComponent<Camera>().enabled && rider.isMoving && player.PhysicsGravityModifier == 0f);
+            RunUntil(() => slides.slideList.Count > laid.Count, 3000);   // the ride reaches the lowest piece's trigger: more are laid
+            Assert.True(manager.isGenerating && !slides.doneLoading);
+            int grown = slides.slideList.Count;
+            Assert.Equal(slides.SlidePool.GetSeededRandom(rnd.NextDouble()).name + "(Clone)", slides.slideList[laid.Count].name);
             RunUntil(() => !rider.enabled, 3000);
             Assert.Equal(11, LevelGenManager.CurrentLevel);
             Assert.True(slides.doneLoading);
-            Assert.Equal(laid.Count, slides.slideList.Count);   // the rider sets off once the level is built: no more pieces are laid
+            Assert.Equal(grown, slides.slideList.Count);   // once snapped, a trigger reached lays no more
+            Assert.NotEqual(0f, player.PhysicsGravityModifier);
             var landing = landings.Last();
             Assert.Same(manager.CurrentGeoGenerator.PlacedNodes[0][0].transform, landing.transform.root);
             var door = landing.GetComponentInChildren<DoorWay1>();
