@@ -58,7 +58,8 @@ namespace Game.Tests
             RunUntil(() => !rider.enabled, 3000);
             Assert.Equal(11, LevelGenManager.CurrentLevel);
             Assert.True(slides.doneLoading);
-            Assert.Equal(grown, slides.slideList.Count);   // once snapped, a trigger reached lays no more
+            Assert.Null(slides.LowestSlide.GetComponentInChildren<PlayerTrigger>());   // its trigger was reached after the snap,
+            Assert.Equal(grown, slides.slideList.Count);                             // and laid no more
             Assert.NotEqual(0f, player.PhysicsGravityModifier);
             var landing = landings.Last();
             Assert.Same(manager.CurrentGeoGenerator.PlacedNodes[0][0].transform, landing.transform.root);
