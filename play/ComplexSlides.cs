@@ -48,6 +48,7 @@ public static class ComplexSlides
         slides.transform.localPosition = new Vector3(0f, 0f, 2f);
         slides.StartDoor = Door("StartDoor", slides.transform, new Vector3(0f, -4f, 6f), Vector3.back);
         slides.LowestSlide = slides.gameObject;
+        player.GetComponentInChildren<StrafeManTrackRider>(true).AccelSpeed = 80f;   // the chute's rider gathers speed fast
         slides.SlidePool = new[] { Piece("Slide Drop", true), Piece("Slide Straight", false) };
         var loader = room.gameObject.AddComponent<ComplexLoader>();
         loader.slide = new[] { slides, slides, slides };

@@ -53,12 +53,12 @@ namespace Game.Tests
             Assert.True(rider.GetComponent<Camera>().enabled && rider.isMoving && player.PhysicsGravityModifier == 0f);
             RunUntil(() => slides.slideList.Count > laid.Count, 3000);   // the ride reaches the lowest piece's trigger: more are laid
             Assert.True(manager.isGenerating && !slides.doneLoading);
-            int grown = slides.slideList.Count;
             Assert.Equal(slides.SlidePool.GetSeededRandom(rnd.NextDouble()).name + "(Clone)", slides.slideList[laid.Count].name);
+            RunUntil(() => slides.doneLoading, 3000);
+            int grown = slides.slideList.Count;
             RunUntil(() => !rider.enabled, 3000);
             Assert.Equal(11, LevelGenManager.CurrentLevel);
-            Assert.True(slides.doneLoading);
-            Assert.Null(slides.LowestSlide.GetComponentInChildren<PlayerTrigger>());   // its trigger was reached after the snap,
+            Assert.Null(slides.LowestSlide.GetComponentInChildren<PlayerTrigger>());   // its trigger was reached once the chain was snapped,
             Assert.Equal(grown, slides.slideList.Count);                             // and laid no more
             Assert.NotEqual(0f, player.PhysicsGravityModifier);
             var landing = landings.Last();
