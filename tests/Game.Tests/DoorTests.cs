@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.StartTests;
 
 namespace Game.Tests
 {
@@ -18,10 +19,6 @@ namespace Game.Tests
             return player;
         }
 
-        static void Tap(string button, int after = 30)
-        {
-            UnityEngine.Input.SetButton(button, true); Engine.RunFrames(1); UnityEngine.Input.SetButton(button, false); Engine.RunFrames(after);
-        }
 
         // A barrel on a crate in front of the player: grabbed with Interact, it is carried in hand instead of the gun; Shoot
         // throws it, it goes off on the enemy ahead and the gun comes back.
@@ -40,11 +37,11 @@ namespace Game.Tests
             enemy.SetActive(true);
             Engine.RunFrames(130);   // a barrel is not grabbed in its first 2 s
 
-            Tap("Interact");
+            Press("Interact");
             Assert.Equal("BarrelThrow", events.CurrentWeaponName.Get());
             Assert.False(barrel.GetComponent<Renderer>().enabled);
 
-            Tap("Shoot", 90);
+            Press("Shoot", 90);
             Assert.True(enemy.GetComponent<HealthHandler>().health < 200f);
             Assert.Equal(1, STRAFESave.GetCachedSave().BarrelsBlownUp);
             Assert.Equal("StrafeShotgun", events.CurrentWeaponName.Get());
@@ -204,7 +201,7 @@ namespace Game.Tests
             var socket = DoorPrefabs.TeleporterPiece(new Vector3(10f, 1.75f, 3f), TeleporterShortcutControl.PartID.Canyon, 3);
             Engine.RunFrames(130);   // a part is not grabbed in its first 2 s
 
-            Tap("Interact");
+            Press("Interact");
             Assert.Equal("TeleporterPartInHand", events.CurrentWeaponName.Get());
             Assert.Same(part, StrafeMan_Controller.playerComponent.tele._part);
             Assert.Equal("Ghost", socket.GetComponent<Renderer>().material.name);

@@ -5,6 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 using static MiniGameScenes;
 using static TutorialScene;
+using static Game.Tests.StartTests;
 
 namespace Game.Tests
 {
@@ -157,13 +158,6 @@ namespace Game.Tests
             Assert.False(map.SpawnedItems[0].activeSelf);
         }
 
-        static void Press(string button)
-        {
-            UnityEngine.Input.SetButton(button, true);
-            Engine.RunFrames(1);
-            UnityEngine.Input.SetButton(button, false);
-            Engine.RunFrames(1);
-        }
 
         // The map's pause menu, moved through with the menu axis: "Restart" puts the player back at the start without counting an
         // attempt, frees the checkpoints, takes the letters and, five seconds on, puts back an item that was taken; "Give up"
@@ -181,7 +175,7 @@ namespace Game.Tests
             var at = taken.transform.position;
             Object.Destroy(taken);                                      // as its pickup does
 
-            Press("Pause");
+            Press("Pause", 1);
             Assert.True(map.PauseScreen.activeSelf);
             Assert.Equal(0f, Time.timeScale);
             Assert.All(map.CenterOptions, o => Assert.False(o.enabled));   // on keys and mouse nothing is lit at first
@@ -189,7 +183,7 @@ namespace Game.Tests
             Engine.RunSeconds(0.5f);                                   // down twice, a third of a second apart
             UnityEngine.Input.SetAxis("UIVertical", 0f);
             Assert.True(map.CenterOptions[1].enabled && !map.CenterOptions[0].enabled);
-            Press("Submit");
+            Press("Submit", 1);
             Assert.False(map.PauseScreen.activeSelf);
             Assert.Equal(1f, Time.timeScale);
             Engine.RunSeconds(1f);
@@ -204,12 +198,12 @@ namespace Game.Tests
             Assert.Equal(at, back.transform.position);
             Assert.False(map.SpawnedItems[3].activeSelf);              // a fresh copy kept for the next restart
 
-            Press("Pause");
+            Press("Pause", 1);
             UnityEngine.Input.SetAxis("UIVertical", -1f);
             Engine.RunSeconds(1.5f);                                   // held down: it stops at the last entry
             UnityEngine.Input.SetAxis("UIVertical", 0f);
             Assert.True(map.CenterOptions[2].enabled);
-            Press("Submit");
+            Press("Submit", 1);
             Assert.True(map == null);
             Assert.Same(player, StrafeMan_Controller.playerComponent);
             Assert.Equal(1f, Time.timeScale);

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.StartTests;
 
 namespace Game.Tests
 {
@@ -217,13 +218,6 @@ namespace Game.Tests
             Assert.True(crate.transform.position.y > 3f && body.velocity.y <= lift.maxUpForceRigid, crate.transform.position + " " + body.velocity);
         }
 
-        static void Press(string button)
-        {
-            UnityEngine.Input.SetButton(button, true);
-            Engine.RunFrames(1);
-            UnityEngine.Input.SetButton(button, false);
-            Engine.RunFrames(1);
-        }
 
         // The player presses Interact at an elevator's call button: the car's doors shut and it rises (the button standing
         // by unlit), then the other door set opens; a press while the car is away from its call height only blinks.
@@ -235,7 +229,7 @@ namespace Game.Tests
             var car = button.elevators[0];
             var doors = car.GetComponent<ElevatorConnection>();
             Engine.RunFrames(5);
-            Press("Interact");
+            Press("Interact", 1);
             Assert.True(car.isPlaying);
             Assert.True(doors.openColliders[0].enabled);      // shut behind the rider
             Engine.RunFrames(20);
@@ -245,7 +239,7 @@ namespace Game.Tests
             Assert.True(button.onLayer.activeSelf);
             Assert.False(doors.closedColliders[0].enabled);   // the other set opens at the top
 
-            Press("Interact");
+            Press("Interact", 1);
             Assert.False(car.isPlaying);
             Assert.False(button.onLayer.activeSelf);          // a blink
         }

@@ -5,6 +5,7 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using Xunit;
 using static MiniGameScenes;
+using static Game.Tests.StartTests;
 
 namespace Game.Tests
 {
@@ -215,11 +216,11 @@ namespace Game.Tests
             Assert.Same(box, player.selectedButton);
 
             // Without the hands the box does nothing.
-            Press("Interact");
+            Press("Interact", 1);
             Assert.False(box.transform.GetChild(0).gameObject.activeSelf);
             player.myEventHandler.SetWeaponByName.Try("FirewatchHands");
             Engine.RunFrames(10);
-            Press("Interact");
+            Press("Interact", 1);
             Assert.True(box.transform.GetChild(0).gameObject.activeSelf);
             Engine.RunFrames(2 * 60);
             Assert.InRange(AudioListener.volume, 0.1f, 0.9f);
@@ -232,7 +233,7 @@ namespace Game.Tests
             // Past the intro, the photo in front of him goes into the inventory.
             Engine.RunFrames(6 * 60);
             Assert.Equal("Photo", home.selectedButton.name);
-            Press("Interact");
+            Press("Interact", 1);
             Assert.Equal("Photo", Assert.Single(GoingHome.TheGoingHome.Inventory).Name);
             Assert.StartsWith("Photo ", GoingHome.TheGoingHome.PromptText.text);
             Assert.Null(GameObject.Find("Photo"));
@@ -263,7 +264,7 @@ namespace Game.Tests
             Assert.Same(LuftMan.TheLuftMan, GameObject.Find("LuftMan"));
             Assert.False(player.AllowPause);
 
-            Press("Interact");
+            Press("Interact", 1);
             var exit = Object.FindObjectOfType<LuftExit>();
             Assert.True(exit.winning);
             Assert.True(GameObject.Find("LuftSuccess").GetComponent<SpriteRenderer>().enabled);
@@ -279,12 +280,5 @@ namespace Game.Tests
             Assert.NotEmpty(Live<Credits>());
         }
 
-        static void Press(string button)
-        {
-            UnityEngine.Input.SetButton(button, true);
-            Engine.RunFrames(1);
-            UnityEngine.Input.SetButton(button, false);
-            Engine.RunFrames(1);
-        }
     }
 }

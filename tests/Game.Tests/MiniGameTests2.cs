@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 using static MiniGameScenes;
+using static Game.Tests.StartTests;
 
 namespace Game.Tests
 {
@@ -10,13 +11,6 @@ namespace Game.Tests
 
     public class MiniGameTests2 : SceneTest
     {
-        static void Press(string button)
-        {
-            UnityEngine.Input.SetButton(button, true);
-            Engine.RunFrames(1);
-            UnityEngine.Input.SetButton(button, false);
-            Engine.RunFrames(1);
-        }
 
         static void Floor()
         {
@@ -50,8 +44,8 @@ namespace Game.Tests
 
             // Three of each bake one bag of rolls at the oven.
             Assert.Equal("Oven", pete.selectedButton.name);
-            Press("Interact");
-            Press("Interact");
+            Press("Interact", 1);
+            Press("Interact", 1);
             Assert.Equal(new[] { 0f, 6f, 3f, 3f }, new[] { pete.Toppings, pete.Cheese, pete.Sauce, pete.Crust });
             Engine.RunFrames(3 * 60);
             Assert.Equal(1f, pete.Bags);
@@ -62,7 +56,7 @@ namespace Game.Tests
             Engine.RunFrames(60);
             Assert.Equal(0f, Time.timeScale);
             Assert.Equal("PETE_NOT_ENOUGH 1", pete.Dialogue.DialogueText.text);
-            Press("Submit");
+            Press("Submit", 1);
             Assert.Equal(1f, Time.timeScale);
             Assert.Same(pete.LoseScreen, pete.GameOverScreen.sprite);
             Assert.Equal(1f, pete.GameOverScreen.color.a);
@@ -103,7 +97,7 @@ namespace Game.Tests
             pete.Dialogue.SetText(4);
             Engine.RunFrames(60);
             Assert.Equal("PETE_ENOUGH 10", pete.Dialogue.DialogueText.text);
-            Press("Submit");
+            Press("Submit", 1);
             Assert.Same(pete.WinScreen, pete.GameOverScreen.sprite);
             Assert.True(LevelGenManager.WonWeltelix);
         }

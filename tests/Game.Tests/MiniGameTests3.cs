@@ -13,8 +13,6 @@ namespace Game.Tests
 
     public class MiniGameTests3 : SceneTest
     {
-        static void Press(string button) { Input.SetButton(button, true); Engine.RunFrames(1); Input.SetButton(button, false); Engine.RunFrames(1); }
-
         static RenlaDex.TrappyMine.TrappyMine StartMine(int seed)
         {
             Random.InitState(seed);

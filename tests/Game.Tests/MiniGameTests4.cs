@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 using static MiniGameScenes;
+using static Game.Tests.StartTests;
 
 namespace Game.Tests
 {
@@ -24,13 +25,6 @@ namespace Game.Tests
             return player;
         }
 
-        static void Press(string button)
-        {
-            UnityEngine.Input.SetButton(button, true);
-            Engine.RunFrames(1);
-            UnityEngine.Input.SetButton(button, false);
-            Engine.RunFrames(1);
-        }
 
         [Fact]
         public void TheArcadeCabinetPlaysTheIntroLoadsLuftensteinsRoomsAndHandsOverToTheLuftMan()
@@ -41,7 +35,7 @@ namespace Game.Tests
             LuftensteinRooms.RegisterLuftensteinLevel(at, 4);
             Engine.RunFrames(10);
 
-            Press("Interact");
+            Press("Interact", 1);
             Assert.Equal(1, LevelGenManager.TheLevelGenManager.SecretsFoundThisLevel);
             var nodes = Object.FindObjectOfType<SceneNodeManager>();
             // Two halls chained between the start and end rooms; the templates and the pool's spare copies are gone.

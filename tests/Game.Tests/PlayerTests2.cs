@@ -1,5 +1,6 @@
 using UnityEngine;
 using Xunit;
+using static Game.Tests.StartTests;
 
 namespace Game.Tests
 {
@@ -75,13 +76,6 @@ namespace Game.Tests
             return WeaponTests.Player();
         }
 
-        static void Press(string button, int frames = 30)
-        {
-            UnityEngine.Input.SetButton(button, true);
-            Engine.RunFrames(1);
-            UnityEngine.Input.SetButton(button, false);
-            Engine.RunFrames(frames);
-        }
 
         static InventoryItem Item(string name, Vector3 at, bool consumable = false)
         {

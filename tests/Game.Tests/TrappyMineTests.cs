@@ -3,6 +3,7 @@ using UnityEngine;
 using Xunit;
 using static MiniGameScenes;
 using TMGame = RenlaDex.TrappyMine.GameController;
+using static Game.Tests.StartTests;
 
 namespace Game.Tests
 {
@@ -11,8 +12,6 @@ namespace Game.Tests
 
     public class TrappyMineTests : SceneTest
     {
-        static void Press(string button) { Input.SetButton(button, true); Engine.RunFrames(1); Input.SetButton(button, false); }
-
         static GameOver WaitForGameOverScene()
         {
             for (int i = 0; i < 90 && Object.FindObjectOfType<GameOver>() == null; i++) Engine.RunFrames(60);
@@ -29,7 +28,7 @@ namespace Game.Tests
             for (int i = 0; i < 600 && Object.FindObjectOfType<MainMenu>() == null; i++) Engine.RunFrames(1);
             Assert.Null(Object.FindObjectOfType<Intro>());
             Engine.RunFrames(300);
-            Press("TM_Jump");
+            Press("TM_Jump", 0);
             for (int i = 0; i < 300 && TMGame.Instance == null; i++) Engine.RunFrames(1);
             Engine.RunFrames(5);
             Assert.NotNull(TMGame.Instance);
@@ -46,7 +45,7 @@ namespace Game.Tests
             float startY = player.transform.localPosition.y;
 
             Input.SetButton("TM_DigDown", true);
-            for (int i = 0; i < 30; i++) { Press("TM_Pickaxe"); Engine.RunFrames(9); }
+            for (int i = 0; i < 30; i++) { Press("TM_Pickaxe", 0); Engine.RunFrames(9); }
             Input.SetButton("TM_DigDown", false);
             Assert.True(player.transform.localPosition.y < startY - 10);
             Assert.True(game.BlocksDestroyed >= 10);
@@ -58,7 +57,7 @@ namespace Game.Tests
             // A bomb thrown beside the player blasts the tiles round it, and the player with them.
             Input.SetAxis("TM_Horizontal", 1); Engine.RunFrames(1); Input.SetAxis("TM_Horizontal", 0);
             int blocks = game.BlocksDestroyed;
-            Press("TM_Bomb");
+            Press("TM_Bomb", 0);
             Engine.RunFrames(120);
             Assert.True(game.BlocksDestroyed > blocks + 4);
 
@@ -70,7 +69,7 @@ namespace Game.Tests
 
             // Any action button starts a new run from the game-over screen.
             Engine.RunFrames(300);
-            Press("TM_Pickaxe");
+            Press("TM_Pickaxe", 0);
             Engine.RunFrames(5);
             Assert.Null(Object.FindObjectOfType<GameOver>());
             Assert.False(TMGame.Instance.IsGameOver);
@@ -110,7 +109,7 @@ namespace Game.Tests
             StartGame(2);
             var game = TMGame.Instance;
             Input.SetButton("TM_DigDown", true);
-            Press("TM_Pickaxe");
+            Press("TM_Pickaxe", 0);
             Input.SetButton("TM_DigDown", false);
             Engine.RunFrames(10);
             Assert.True(AutoScroll.Instance.enabled);

@@ -1,18 +1,12 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.StartTests;
 
 namespace Game.Tests
 {
     public class WeaponTests3 : SceneTest
     {
-        static void Press(string button, int frames)
-        {
-            UnityEngine.Input.SetButton(button, true);
-            Engine.RunFrames(1);
-            UnityEngine.Input.SetButton(button, false);
-            Engine.RunFrames(frames);
-        }
 
         [Fact]
         public void AGrenadeBurstsOnWhatHasHealthAndOnTheFloorOnlyWhenItsFuseRunsOut()
