@@ -41,7 +41,7 @@ namespace Game.Tests
             Assert.NotNull(zone.TriggerTeleporter.triggerCallbacks);   // the teleporter is on again for the next run
         }
 
-        static MurderzoneController EnterArena()
+        internal static MurderzoneController EnterArena()
         {
             var dos = OpenTerminal();
             var menu = (MurderZoneMenuController)typeof(DOSScreenMenuController).GetField("MurderZoneController", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(dos);
@@ -52,7 +52,7 @@ namespace Game.Tests
             return MurderzoneController.TheMurderZoneController;
         }
 
-        static void Kill(int n = 99)
+        internal static void Kill(int n = 99)
         {
             foreach (var e in Object.FindObjectsOfType<Enemy_Controller>().Where(e => e.GetComponent<HealthHandler>().health > 0).Take(n))
                 e.GetComponent<HealthHandler>().sendDamage(StrafeMan_Controller.playerGameObject, e.GetComponent<HealthHandler>(), "test", 1000f);

@@ -5,6 +5,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 using static Game.Tests.StartTests;
 using static Game.Tests.GameModeTests2;
+using static Game.Tests.GameModeTests3;
 
 namespace Game.Tests
 {
@@ -49,22 +50,6 @@ namespace Game.Tests
             Assert.False(dos.gameObject.activeInHierarchy);       // the terminal handed back to the game
         }
 
-        static MurderzoneController EnterArena(DOSScreenMenuController dos)
-        {
-            var menu = (MurderZoneMenuController)typeof(DOSScreenMenuController).GetField("MurderZoneController", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(dos);
-            menu.gameObject.SetActive(true);
-            Engine.RunFrames(5);
-            menu.EnterMurderzone();
-            Engine.RunFrames(900);
-            return MurderzoneController.TheMurderZoneController;
-        }
-
-        static void Kill(int n = 99)
-        {
-            foreach (var e in Object.FindObjectsOfType<Enemy_Controller>().Where(e => e.GetComponent<HealthHandler>().health > 0).Take(n))
-                e.GetComponent<HealthHandler>().sendDamage(StrafeMan_Controller.playerGameObject, e.GetComponent<HealthHandler>(), "test", 1000f);
-        }
-
         static T Field<T>(object o, string name) { return (T)o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(o); }
 
         // Dying in round 0 brings up the murder zone's death screen (not the run's stats screen) with the run's time,
@@ -73,7 +58,7 @@ namespace Game.Tests
         [Fact]
         public void MurderzoneDeathShowsItsEndScreenStatsAndContinueSavesThem()
         {
-            var mz = EnterArena(OpenTerminal());
+            var mz = EnterArena();
             var player = StrafeMan_Controller.playerComponent;
             PlayerRig.Arm(StrafeMan_Controller.playerGameObject, "StrafeShotgun");
             Engine.RunSeconds(12f);
@@ -117,7 +102,7 @@ namespace Game.Tests
         [Fact]
         public void MurderzoneConnectorLeadsToRoundOneInItsRoomAndBackToRoundTwoInTheHub()
         {
-            var mz = EnterArena(OpenTerminal());
+            var mz = EnterArena();
             var hub = LevelGenManager.TheLevelGenManager.CurrentGeoGenerator.PlacedNodes[0][0];
             PlayerRig.Arm(StrafeMan_Controller.playerGameObject, "StrafeShotgun");
             Engine.RunSeconds(12f);
