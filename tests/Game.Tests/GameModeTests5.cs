@@ -16,15 +16,7 @@ namespace Game.Tests
         // The level's player in a canyon level, holding the letters (or not) and the parts for the trip to the jump map.
         static StrafeMan_Controller Level(int letters)
         {
-            SceneManager.LoadScene("Level");
-            SceneManager.ProcessPendingLoads();
-            var floor = Go("Floor");
-            floor.AddComponent<BoxCollider>().size = new Vector3(50f, 1f, 50f);
-            floor.transform.position = new Vector3(0f, -0.5f, 0f);
-            var player = PlayerRig.Build(Vector3.zero).GetComponent<StrafeMan_Controller>();
-            var level = Go("LevelGen");
-            level.SetActive(false);
-            LevelGenManager.TheLevelGenManager = level.AddComponent<LevelGenManager>();
+            var player = MiniGameTests4.Level();
             LevelGenManager.CurrentLevel = 5;
             JumpMap.GiveTripParts(player);
             JumpMap.GiveLetters(player.gameObject, letters);

@@ -11,7 +11,7 @@ namespace Game.Tests
 
     public class MiniGameTests4 : SceneTest
     {
-        static StrafeMan_Controller Level()
+        internal static StrafeMan_Controller Level()
         {
             SceneManager.LoadScene("Level");
             SceneManager.ProcessPendingLoads();

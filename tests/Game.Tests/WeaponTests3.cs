@@ -175,19 +175,25 @@ namespace Game.Tests
             Assert.True(ball == null);
         }
 
-        [Fact]
-        public void TheLightningBeamHurtsAllAlongItToTheWallWhileHeldAndDiesWithTheClip()
+        // The player armed with the railgun and the given secondary, an enemy 8 ahead and a wall behind it (19.3 from the muzzle).
+        static vp_FPPlayerEventHandler RailgunAtEnemyBeforeWall(System.Action<GameObject> addSecondary, out HealthHandler enemy)
         {
             var player = WeaponTests.Player();
-            var events = player.GetComponent<vp_FPPlayerEventHandler>();
             PlayerRig.AddRailgun(player);
-            PlayerRig.AddLightning(player);
-            var enemy = WeaponTests.Target(new Vector3(0f, 1.75f, 8f));
+            addSecondary(player);
+            enemy = WeaponTests.Target(new Vector3(0f, 1.75f, 8f));
             enemy.gameObject.layer = LayerNumber.Enemies;
             var wall = new GameObject("Wall");
             wall.AddComponent<BoxCollider>().size = new Vector3(6f, 4f, 0.5f);
             wall.transform.position = new Vector3(0f, 2f, 20.25f);
             PlayerRig.Arm(player, "StrafeRailgun");
+            return player.GetComponent<vp_FPPlayerEventHandler>();
+        }
+
+        [Fact]
+        public void TheLightningBeamHurtsAllAlongItToTheWallWhileHeldAndDiesWithTheClip()
+        {
+            var events = RailgunAtEnemyBeforeWall(p => PlayerRig.AddLightning(p), out var enemy);
 
             UnityEngine.Input.SetButton("Secondary", true);
             Engine.RunFrames(20);
@@ -205,16 +211,7 @@ namespace Game.Tests
         [Fact]
         public void TheChargedBeamFiresOnlyOnceFullyChargedAndHurtsAllAlongItForItsLife()
         {
-            var player = WeaponTests.Player();
-            var events = player.GetComponent<vp_FPPlayerEventHandler>();
-            PlayerRig.AddRailgun(player);
-            PlayerRig.AddChargedBeam(player);
-            var enemy = WeaponTests.Target(new Vector3(0f, 1.75f, 8f));
-            enemy.gameObject.layer = LayerNumber.Enemies;
-            var wall = new GameObject("Wall");
-            wall.AddComponent<BoxCollider>().size = new Vector3(6f, 4f, 0.5f);
-            wall.transform.position = new Vector3(0f, 2f, 20.25f);
-            PlayerRig.Arm(player, "StrafeRailgun");
+            var events = RailgunAtEnemyBeforeWall(p => PlayerRig.AddChargedBeam(p), out var enemy);
 
             UnityEngine.Input.SetButton("Secondary", true);               // let go before it is full: nothing
             Engine.RunFrames(30);
