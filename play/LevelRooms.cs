@@ -63,6 +63,13 @@ public static class LevelRooms
     public static readonly Dictionary<string, Action<LevelNode1>> Furnishings = new Dictionary<string, Action<LevelNode1>>();
     static LevelRooms() { Engine.ResetHooks += Furnishings.Clear; Engine.ResetHooks += () => EndDoors("S"); }
 
+    // Adds to what the room's prefab holds, after what is already there.
+    public static void Furnish(string room, Action<LevelNode1> furnish)
+    {
+        Action<LevelNode1> before;
+        Furnishings[room] = Furnishings.TryGetValue(room, out before) ? (Action<LevelNode1>)(n => { before(n); furnish(n); }) : furnish;
+    }
+
     // The end room's doors, for a zone whose end room also opens onto the next level (the canyon's: in by S, on by N).
     public static void EndDoors(string doors) { Specs[1].Doors = doors; }
 

@@ -27,12 +27,12 @@ public static class ModeScenes
         var game = SceneManager.SceneBuilders[Game];
         SceneManager.SceneBuilders[Game] = () => { game(); Hub(); MiniGameScenes.BuildLighting(); };
         // The speed zone levels' start room holds the point the player is put at once the level is built.
-        LevelRooms.Furnishings["Start"] = room =>
+        LevelRooms.Furnish("Start", room =>
         {
             if (LevelGenManager.CurrentLevel < 14 || LevelGenManager.CurrentLevel > 17) return;
             var point = Child(room.gameObject, "SpeedZoneLoadIn", new Vector3(0f, 1f, -3f));
             point.AddComponent<SpeedZoneLoadIn>();
-        };
+        });
     }
 
     // The speed zone room prefab (TempSpeedZone): a door per zone with its opening tween, the force field, the teleporter

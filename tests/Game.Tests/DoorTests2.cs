@@ -14,7 +14,6 @@ namespace Game.Tests
         static StrafeMan_Controller StartRun(string seed)
         {
             FirstScene.Register();
-            ModeScenes.Register();
             var game = SceneManager.SceneBuilders[FirstScene.Game];
             SceneManager.SceneBuilders[FirstScene.Game] = () => { game(); Object.FindObjectOfType<LevelGenManager>().Seed = seed; };
             SceneManager.LoadScene(0);

@@ -14,7 +14,6 @@ namespace Game.Tests
         internal static DOSScreenMenuController OpenTerminal()
         {
             FirstScene.Register();
-            ModeScenes.Register();
             MurderArena.Register();
             SceneManager.LoadScene(0);
             SceneManager.ProcessPendingLoads();

@@ -28,7 +28,6 @@ namespace Game.Tests
         public void TheTeleporterBuildsTheLevelFromTheSeedDialledOnTheModMachine()
         {
             FirstScene.Register();
-            ModeScenes.Register();
             SceneManager.LoadScene(0);
             SceneManager.ProcessPendingLoads();
             Engine.RunFrames(400);

@@ -169,7 +169,6 @@ namespace Game.Tests
         {
             NextRun.Start();
             FirstScene.Register();
-            ModeScenes.Register();
             UnityEngine.SceneManagement.SceneManager.LoadScene(0);
             UnityEngine.SceneManagement.SceneManager.ProcessPendingLoads();
             Engine.RunFrames(400);

@@ -12,7 +12,7 @@ namespace Game.Tests
         public static void Start()
         {
             Engine.Reset();
-            HostAssets.Register();
+            FirstScene.Register();
             typeof(STRAFESave).GetField("cachedSave", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             typeof(SettingsController).GetField("m_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }

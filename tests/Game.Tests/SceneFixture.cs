@@ -20,7 +20,7 @@ namespace Game.Tests
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
             Engine.Reset();
             GameStatics.Restore();
-            HostAssets.Register();
+            FirstScene.Register();
         }
 
         public void Dispose()
