@@ -21,11 +21,9 @@ public static class ModeScenes
         return hub;
     }
 
-    // Adds the zones' parts to the game scene as the start builds it (call after FirstScene.Register).
+    // Adds the zones' parts to the levels as the start builds them.
     public static void Register()
     {
-        var game = SceneManager.SceneBuilders[Game];
-        SceneManager.SceneBuilders[Game] = () => { game(); Hub(); MiniGameScenes.BuildLighting(); };
         // The speed zone levels' start room holds the point the player is put at once the level is built.
         LevelRooms.Furnish("Start", room =>
         {

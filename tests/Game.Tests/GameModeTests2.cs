@@ -14,7 +14,6 @@ namespace Game.Tests
         internal static DOSScreenMenuController OpenTerminal()
         {
             FirstScene.Register();
-            MurderArena.Register();
             SceneManager.LoadScene(0);
             SceneManager.ProcessPendingLoads();
             Engine.RunFrames(400);

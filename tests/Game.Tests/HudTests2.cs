@@ -330,7 +330,7 @@ namespace Game.Tests
         }
 
         // The mini-map: each placed room's outline is hidden until the player has stood in the room (the start room, where
-        // he waits behind the menu), and the map camera on its boom over him keeps its default distance, looking down at
+        // the hub's teleporter puts him), and the map camera on its boom over him keeps its default distance, looking down at
         // 45 degrees from the north-east.
         [Fact]
         public void TheMiniMapRevealsTheRoomUnderfootAndItsCameraHangsOverThePlayer()
@@ -343,6 +343,7 @@ namespace Game.Tests
             var player = StrafeMan_Controller.playerComponent;
             var boom = player.GetComponentInChildren<MapCamera>().transform;
             Press("Submit", 400);
+            player.SetPosition(GameObject.Find("Teleporter").transform.position);
             Engine.RunSeconds(2f);
             var room = player.CurrentRoom;
             Assert.Same(level.CurrentGeoGenerator.StartNode, room);

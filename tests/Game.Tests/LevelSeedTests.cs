@@ -20,7 +20,7 @@ namespace Game.Tests
             return level.CurrentGeoGenerator.PlacedNodes.SelectMany(b => b).Select(n => n.name + " " + n.transform.position + " " + n.transform.eulerAngles).ToList();
         }
 
-        // A run started from the menu; in the hub (on its floor) the mod machine, all unlocked, is paged to its third page, Seed
+        // A run started from the menu; in the hub the mod machine, all unlocked, is paged to its third page, Seed
         // (slot 20) switched on and digits dialled (slot 6 twice, slot 12 eleven times: "0200000B"). The hub teleporter reads
         // them as hex: the level is rebuilt from that number, the seed kept for display is the digits again, and the same
         // digits build the same level again.
@@ -34,14 +34,10 @@ namespace Game.Tests
             Press("Submit", 30);
             var level = LevelGenManager.TheLevelGenManager;
             for (int i = 0; i < 3000 && level.isGenerating; i++) Engine.RunFrames(1);
-            MiniGameScenes.GiveHubParts(StrafeMan_Controller.playerGameObject);
             var hub = ModeScenes.Hub().transform.position;
-            var floor = new GameObject("HubFloor").AddComponent<BoxCollider>();
-            floor.size = new Vector3(40f, 1f, 40f);
-            floor.transform.position = hub + Vector3.down * 0.5f;
             for (int i = 0; i < 25; i++) STRAFESave.GetCachedSave().ModUnlocks[i] = true;
-            var machine = PropPrefabs.ModMachine(Enumerable.Range(0, 25).Select(i => (LevelGenManager.RunMod)(i == 20 ? 25 : i)).ToArray(), new int[25]);
-            machine.transform.position = hub + new Vector3(5f, 1f, 0f);
+            var machine = UnityEngine.Object.FindObjectOfType<ModMachine>();
+            machine.gameObject.SetActive(false);   // the unlocks are read as the machine wakes
             machine.gameObject.SetActive(true);
             var slots = machine.GetComponentsInChildren<ModType>(true);
             machine.SetPageRelative(1);

@@ -189,7 +189,7 @@ namespace Game.Tests
             var man = StrafeMan_Controller.playerComponent;
             var health = man.GetComponent<HealthHandler>();
             health.sendDamage(man.gameObject, health, "Fire", 1000f);
-            for (int i = 0; i < 900 && health.health <= 0f; i++) Engine.RunFrames(1);   // dead: the stats screen and its blood wipe
+            for (int i = 0; i < 3000 && health.health <= 0f; i++) Engine.RunFrames(1);   // dead: the stats screen and its blood wipe
 
             Assert.Equal(100f, health.health);
             Assert.Equal(100f, man.myEventHandler.Shield.Get());

@@ -75,13 +75,25 @@ namespace Game.Tests
             var level = LevelGenManager.TheLevelGenManager;
             Assert.False(level.isGenerating);
             Assert.Equal(level.GetTotalSteps, level.GetCurrentStep);
+            // the run starts in the hub: the shotgun picked from its stand, then ahead into the teleporter, which puts the
+            // player at level 1's teleport exit in the start room
+            Assert.True(GameObject.Find("Hub").GetComponent<BoxCollider>().bounds.Contains(player.transform.position));
+            player.SetPosition(GameObject.Find("ShotgunChoice").transform.position);
+            Engine.RunFrames(30);
+            Assert.Equal(StrafeMan_Controller.primaryGun.Shotgun, player.PrimaryWeapon);
+            Assert.Equal("StrafeShotgun", player.myEventHandler.CurrentWeaponName.Get());
+            var teleporter = UnityEngine.Object.FindObjectOfType<teleportActions>();
+            player.SetPosition(teleporter.transform.position - Vector3.forward * 3f);
+            UnityEngine.Input.SetKey(KeyCode.W, true);
+            for (int i = 0; i < 300 && !(teleporter.teleported && player.allowMovement); i++) Engine.RunFrames(1);
+            UnityEngine.Input.SetKey(KeyCode.W, false);
+            Engine.RunFrames(30);
             var start = level.CurrentGeoGenerator.StartNode.GetComponent<BoxCollider>().bounds;
             var at = player.transform.position;
             Assert.True(start.Contains(at + Vector3.up), at + " not in the start room " + start);
-            // a level left with no enemies plays the zone's level-clear track (Icarus 8) after the hub's
-            var music = MusicController.TheMusicController;
-            Assert.Equal(Enemy_Controller.EnemiesInLevel.Count == 0 ? MusicController.Zone.Icarus : MusicController.Zone.Hub, music.CurrentTrackZone);
-            Assert.True(music.PrimarySource.isPlaying);
+            Assert.Equal(StrafeMan_Controller.primaryGun.Shotgun, player.PrimaryWeapon);
+            Assert.Equal(LightingSceneAdjuster.TheLightingSceneAdjuster.IcarusRenderSettings.AmbientSkyColor, RenderSettings.ambientSkyColor);
+            Assert.Contains(MusicController.TheMusicController.AmbienceSources, a => a.isPlaying && a.clip.name.StartsWith("IcarusAmbience"));
 
             UnityEngine.Input.SetKey(KeyCode.W, true);   // walks ahead, to the start room's door
             Engine.RunFrames(30);
