@@ -10,6 +10,7 @@ public static class MultiplayerTest
 {
     public const string Menu = "MPMainMenu", Test = "MPTest";
     public static BoltConnection Peer;
+    public static BoltEntity PeerEntity;   // what the peer brings: its player (on the host), the twin of this player (on a client)
 
     public static void Register()
     {
@@ -52,10 +53,10 @@ public static class MultiplayerTest
         Peer = BoltLoopback.Connect();
         if (BoltNetwork.isServer)
         {
-            BoltLoopback.Proxy(Peer, BoltPrefabs.StrafeMan, player.transform.position + Vector3.right * 5f, Quaternion.identity);
+            PeerEntity = BoltLoopback.Proxy(Peer, BoltPrefabs.StrafeMan, player.transform.position + Vector3.right * 5f, Quaternion.identity);
             BoltLoopback.Replica(Peer, player);
         }
-        else BoltLoopback.Proxy(Peer, BoltPrefabs.AuthNetworkPlayer, player.transform.position, player.transform.rotation, true);
+        else PeerEntity = BoltLoopback.Proxy(Peer, BoltPrefabs.AuthNetworkPlayer, player.transform.position, player.transform.rotation, true);
     }
 
     // The other peer leaves: its link goes (for a client, the host going returns it to the menu).

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -9,30 +11,52 @@ namespace Game.Tests
     {
         static void AssertNear(Vector3 expected, Vector3 actual) { Assert.True((expected - actual).magnitude < 1e-3f, expected + " != " + actual); }
 
-        // With no headset every eye pose is the identity: the strafe rig's eyes face the player's heading, level
-        // (the head's pitch is the headset's to give), and follow the body as it turns.
+        // The start run with these arguments and typed lines; returns what it printed.
+        static string Start(string input, params string[] args)
+        {
+            var (was, wasIn, log) = (Console.Out, Console.In, new StringWriter());
+            Console.SetIn(new StringReader(input + "\nquit\n"));
+            Console.SetOut(log);
+            try { typeof(FirstScene).Assembly.EntryPoint.Invoke(null, new object[] { args }); }
+            finally { Console.SetOut(was); Console.SetIn(wasIn); }
+            return log.ToString();
+        }
+
+        // With no headset every eye pose is the identity: the strafe rig added to the player's camera (here in the
+        // multiplayer test's host run) faces the player's heading as the mouse turns it, level (the head's pitch is the
+        // headset's to give), at the camera.
         [Fact]
         public void StrafeCameraWithNoHeadsetFollowsThePlayersHeading()
         {
-            var player = new GameObject("Player");
-            player.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
-            var head = FirstScene.Child(player, "Head", Vector3.up);
-            head.transform.localRotation = Quaternion.Euler(30f, 0f, 0f);
-            var rigObject = FirstScene.Child(head, "OVRCameraRig");
-            var rig = rigObject.AddComponent<OVRStrafeCamera>();
-            rigObject.AddComponent<OculusStrafecontroller>();
+            Start("click Host\nframes 3\nadd FPSCamera OVRStrafeCamera\naxis Mouse X 1\naxis Mouse Y 1\nframes 10\naxis Mouse X 0\naxis Mouse Y 0\nframes 20", "-scene", "MPMainMenu");
 
-            Engine.RunFrames(1);
+            var player = MPTestCallbacks.PlayerEntity.transform;
+            var camera = player.GetComponentInChildren<vp_FPCamera>().transform;
+            var rig = camera.GetComponent<OVRStrafeCamera>();
             Assert.False(OVRManager.isHmdPresent || OVRManager.tracker.isPresent);
+            Assert.InRange(player.eulerAngles.y, 10f, 350f);
+            Assert.NotEqual(0f, camera.eulerAngles.x);
             foreach (var eye in new[] { rig.leftEyeAnchor, rig.centerEyeAnchor, rig.rightEyeAnchor })
             {
-                AssertNear(Vector3.right, eye.forward);
-                AssertNear(head.transform.position, eye.position);
+                AssertNear(player.forward, eye.forward);
+                AssertNear(camera.position, eye.position);
             }
+        }
 
-            player.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
-            Engine.RunFrames(1);
-            AssertNear(Vector3.back, rig.centerEyeAnchor.forward);
+        // From the start, a room opened in edit mode takes tools through add: ticked, fixDoorways puts each doorway
+        // of the room under a holder of its own and levelnodechecker logs the rooms at the scene's root, once.
+        [Fact]
+        public void ToolsAddedToARoomOpenedInEditModeRunOnIt()
+        {
+            var log = Start("add Start fixDoorways perform=true\nadd Start levelnodechecker test=true\nframes 2", "-scene", "Room Start", "-edit");
+
+            var room = GameObject.Find("Start");
+            Assert.False(Application.isPlaying);
+            var door = room.GetComponentInChildren<DoorWay1>().transform;
+            Assert.Equal("DoorHolder", door.parent.name);
+            Assert.Same(room.transform, door.parent.parent);
+            Assert.Single(room.GetComponentsInChildren<Transform>(), t => t.name == "DoorHolder");
+            Assert.Single(log.Split('\n'), l => l.Trim() == "Start");
         }
 
         // The SDK's right-handed poses become Unity's left-handed ones (z of the position, x and y of the rotation

@@ -13,66 +13,16 @@ namespace Game.Tests
         {
             BoltLauncher.Shutdown();
             MPTestCallbacks.PlayerEntity = null;
-            foreach (var s in new[] { "MPTest", "MPMainMenu" }) { SceneManager.BuildScenes.Remove(s); SceneManager.SceneBuilders.Remove(s); }
             Dispose();
         }
 
-        // The Bolt prefabs: the networked player (the player rig with its networked gun, music, hitboxes, own and replicated
-        // parts) and the host's authoritative twin.
-        sealed class NetPrefabs : Bolt.IPrefabPool
-        {
-            public GameObject LoadPrefab(PrefabId id) { return null; }
-            public void Destroy(GameObject go) { UnityEngine.Object.Destroy(go); }
-            public GameObject Instantiate(PrefabId id, Vector3 position, Quaternion rotation)
-            {
-                if (id == BoltPrefabs.AuthNetworkPlayer)
-                {
-                    var twin = new GameObject("AuthNetworkPlayer");
-                    twin.AddComponent<BoltEntity>();
-                    twin.AddComponent<AuthNetworkedPlayer>();
-                    return twin;
-                }
-                var root = PlayerRig.Build(position);
-                root.transform.rotation = rotation;
-                FirstScene.BuildMusic().transform.SetParent(root.transform);
-                root.AddComponent<beenInRoom>(); root.AddComponent<BasicAudioControl>(); root.AddComponent<powerups>();
-                root.AddComponent<CustomResolution>(); root.AddComponent<vp_FootstepManager>(); root.AddComponent<e3MusicController>();
-                var gun = new GameObject("NetGun");   // active, as the prefab holds its guns until the weapon handler picks one
-                gun.transform.SetParent(root.GetComponentInChildren<vp_FPCamera>().transform, false);
-                gun.AddComponent<AudioSource>(); gun.AddComponent<vp_FPWeapon>();
-                var shooter = gun.AddComponent<NetworkedShooter>();
-                shooter.WeaponID = 1; shooter.ProjectileCount = 3; shooter.ProjectileSpread = 5f;
-                shooter.ProjectilePrefab = PlayerRig.Placeholder("PistolBullet", 0);
-                var bullet = shooter.ProjectilePrefab.AddComponent<PistolBullet>();
-                bullet.Damage = 25f; bullet.DamageMethodName = "Pistol";
-                var inv = root.GetComponent<vp_SimpleInventory>();
-                inv.m_WeaponTypes.Add(new vp_SimpleInventory.InventoryWeaponStatus { Name = "NetGun" });
-                inv.m_ItemStatusDictionary = null;
-                root.GetComponent<vp_FPWeaponHandler>().StrafeSort();
-                var body = new GameObject("Body");   // the third-person body: the first child, replicated and tilted
-                body.transform.SetParent(root.transform, false);
-                body.transform.SetAsFirstSibling();
-                var arms = new GameObject("Arms");
-                arms.transform.SetParent(root.transform, false);
-                var hitboxes = root.AddComponent<BoltHitboxBody>();
-                hitboxes.hitboxes = new[] { body.AddComponent<BoltHitbox>() };
-                var player = root.AddComponent<ClientNetworkedPlayer>();
-                player.ControllerObjects = new[] { arms };
-                player.ReplicatedObjects = new[] { body };
-                player.hitboxBody = hitboxes;
-                root.AddComponent<BoltEntity>();
-                return root;
-            }
-        }
-
+        // The multiplayer test's menu as the start registers it: Host starts the local Bolt host, Join joins it as a client;
+        // either loads MPTest, where the player spawns and the loopback peer comes in.
         static void Start(bool host)
         {
-            SceneManager.BuildScenes.Add("MPTest");
-            SceneManager.BuildScenes.Add("MPMainMenu");
-            SceneManager.SceneBuilders["MPTest"] = () => new GameObject("PlayerSpawn");
-            if (host) BoltLauncher.StartServer(); else BoltLauncher.StartClient();
-            BoltNetwork.SetPrefabPool(new NetPrefabs());
-            BoltNetwork.LoadScene("MPTest");
+            SceneManager.LoadScene(MultiplayerTest.Menu);
+            Engine.RunFrames(1);
+            GameObject.Find(host ? "Host" : "Join").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
             Engine.RunFrames(2);
         }
 
@@ -82,8 +32,8 @@ namespace Game.Tests
         public void AClientsPlayerOnTheHostGetsAnAuthoritativeTwinThatEndsWithItsDeath()
         {
             Start(true);
-            var client = BoltLoopback.Connect();
-            var remote = BoltLoopback.Proxy(client, BoltPrefabs.StrafeMan, new Vector3(5, 0, 0), Quaternion.identity);
+            var client = MultiplayerTest.Peer;
+            var remote = MultiplayerTest.PeerEntity;
             var body = remote.GetComponent<ClientNetworkedPlayer>();
             Assert.False(remote.isOwner);
             Assert.True(body.ReplicatedObjects[0].activeSelf);
@@ -118,8 +68,8 @@ namespace Game.Tests
             Start(false);
             var player = MPTestCallbacks.PlayerEntity;
             Assert.True(player.isOwner);
-            var server = BoltLoopback.Connect();
-            var twin = BoltLoopback.Proxy(server, BoltPrefabs.AuthNetworkPlayer, Vector3.zero, Quaternion.identity, true).GetComponent<AuthNetworkedPlayer>();
+            var server = MultiplayerTest.Peer;
+            var twin = MultiplayerTest.PeerEntity.GetComponent<AuthNetworkedPlayer>();
             Assert.Same(player.transform, twin.transform.parent);
             var health = player.GetComponent<HealthHandler>();
             Assert.True(health.serverHasAuthority);
@@ -149,9 +99,8 @@ namespace Game.Tests
         {
             Start(true);
             var host = MPTestCallbacks.PlayerEntity;
-            var client = BoltLoopback.Connect();
-            var remote = BoltLoopback.Proxy(client, BoltPrefabs.StrafeMan, new Vector3(5, 0, 0), Quaternion.identity);
-            BoltLoopback.Replica(client, host);
+            var client = MultiplayerTest.Peer;
+            var remote = MultiplayerTest.PeerEntity;
             Assert.IsType<NetworkedShooter>(PlayerRig.Arm(host.gameObject, "NetGun"));
             UnityEngine.Input.SetButton("Shoot", true);
             Engine.RunFrames(1);
@@ -170,10 +119,10 @@ namespace Game.Tests
             float before = health.health;
             BoltLoopback.Raise(client, new ProjectileHit { Target = host, Instigator = host, WeaponID = 1 });   // not the client's entity
             BoltLoopback.Raise(client, new ProjectileHit { Target = host, Instigator = remote, WeaponID = 7 });  // no such weapon
-            Engine.RunFrames(1);
+            Engine.RunFrames(2);
             Assert.Equal(before, health.health);
             BoltLoopback.Raise(client, new ProjectileHit { Target = host, Instigator = remote, WeaponID = 1 });
-            Engine.RunFrames(1);
+            Engine.RunFrames(2);   // a Bolt frame is a fixed step: one may not fall in a single frame
             Assert.Equal("Pistol", health.lastDamage);
             Assert.Equal(before - 25f, health.health);
         }
