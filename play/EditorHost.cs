@@ -19,7 +19,7 @@ public static class EditorHost
     }
 
     // add <object name> <component> [field=value ...]: a component of the game's code added to the named object, then its
-    // inspector fields set (a tool's tick box, e.g. perform=true).
+    // inspector fields set (a tool's tick box, e.g. perform=true, or an object of the scene, e.g. target=Floor).
     public static void Add(string[] w)
     {
         int n = w.Length;
@@ -33,9 +33,18 @@ public static class EditorHost
         {
             var f = type.GetField(setting[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy);
             if (f == null) { Console.WriteLine("! " + typeName + " has no field " + setting[0]); continue; }
-            f.SetValue(c, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, setting[1], true) : Convert.ChangeType(setting[1], f.FieldType, CultureInfo.InvariantCulture));
+            f.SetValue(c, Value(f.FieldType, setting[1]));
         }
         Console.WriteLine("added " + type.Name + " to " + go.name);
+    }
+
+    // A value typed for a field: a number, flag, text or enum name, or for an object field an object of the scene by name,
+    // as dragged into the inspector.
+    static object Value(Type type, string text)
+    {
+        if (type == typeof(GameObject)) return GameObject.Find(text);
+        if (typeof(Component).IsAssignableFrom(type)) { var go = GameObject.Find(text); return go != null ? go.GetComponent(type) : null; }
+        return type.IsEnum ? Enum.Parse(type, text, true) : Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
     }
 
     // show <object name>: its world position, rotation and facing, and its components' public values as the inspector lists them.
