@@ -1,13 +1,49 @@
 // The tutorial scene's parts as its scene holds them, built from the real classes: the movie screen, the subtitle line,
-// the centre text, the tutorial controller with its states, the move station with its checkpoints and the end menu.
+// the centre text, the tutorial controller with its states, the move station with its checkpoints and the end menu; and
+// the scene "Tutorial" that the main menu's book loads, laid out from them.
 using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using static MiniGameScenes;
 using T = TutorialController;
 
 public static class TutorialScene
 {
+    public const string Name = "Tutorial";
+
+    public static void Register()
+    {
+        SceneManager.SceneBuilders[Name] = Build;
+    }
+
+    // The tutorial scene: its floor and player, the screens, and its states - the intro movie, the move station (walk
+    // through its two checkpoints), the jump station, the outro movie with the end menu over it.
+    static void Build()
+    {
+        var floor = Go("Floor");
+        floor.AddComponent<BoxCollider>().size = new Vector3(80f, 1f, 80f);
+        floor.transform.position = new Vector3(0f, -0.5f, 0f);
+        var player = PlayerRig.Build(Vector3.zero);
+        PlayerHud.Add(player);
+        GiveDescriptionText(player.GetComponent<StrafeMan_Controller>());
+        Screens(Line("0001", 0.5f, 2f, false), Line("0002", 0f, 3f), Line("0003", 0f, 2f, false));
+        var move = Station("MoveStation", Vector3.zero);
+        MoveStation(move, new Vector3(0f, 1f, 4f), new Vector3(0f, 1f, 8f));
+        var moving = State(move);
+        moving.Audio = AudioClip.Create("MoveVoice", 44100 * 3, 1, 44100, false);
+        moving.SubtitleNumber = 1;
+        moving.TimeDelayToEndState = 0.5f;
+        var jump = Station("JumpStation", new Vector3(20f, 0f, 0f));
+        jump.AddComponent<JumpZoneController>();
+        var jumping = State(jump, look: false);
+        jumping.AllowJump = true;
+        jumping.TimeDelayToEndState = 0.5f;
+        var menu = EndMenu(new Vector3(0f, 0f, -10f));
+        Controller(0, menu.gameObject, 2f, MovieState(Movie("TutorialIntro", 4f), 1f), moving, jumping, MovieState(Movie("TutorialOutro", 4f), 0f, 2))
+            .gameObject.SetActive(true);
+    }
+
     // A movie asset: its texture with a sound track of the given length.
     public static CrossPlatformMovie Movie(string name, float seconds)
     {
