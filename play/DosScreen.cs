@@ -82,6 +82,7 @@ public static class DosScreen
         Set(dos, "MurderZoneEntryAnim", murderAnim);
         dos.SpeedZoneController = Filled(Menu<SpeedZoneMenuController>(screen, "SpeedZone"));
         dos.SpeedZoneController.baseMenu = dos;
+        dos.SpeedZoneController.FirstSelected = MenuPrefabs.Header(dos.SpeedZoneController.gameObject, "EnterSpeedzone", dos.SpeedZoneController.EnterSpeedzone).gameObject;
         dos.StrafeZoneController = Filled(DailyZone.Menu(Menu<StrafeZoneMenuController>(screen, "StrafeZone")));
         dos.StrafeZoneController.baseMenu = dos;
         var murder = Filled(Menu<MurderZoneMenuController>(screen, "MurderZone"));

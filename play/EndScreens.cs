@@ -35,7 +35,7 @@ public static class EndScreens
         wipeGo.AddComponent<RawImage>();
         var wipe = wipeGo.AddComponent<WipeMask>();
         var done = new UnityEvent();
-        done.AddListener(s.OnBloodWipeComplete);
+        UnityEditor.Events.UnityEventTools.AddPersistentListener(done, s.OnBloodWipeComplete);   // scene data: copied with the prefab
         typeof(WipeMask).GetField("OnCompletionValue", Fields).SetValue(wipe, done);
         typeof(StatsScreenMenuController).GetField("WipeMaskUIEffect", Fields).SetValue(s, wipe);
         s.FirstSelected = Child(go, "Continue");

@@ -1,5 +1,6 @@
 // The game scene's parts for the speed, murder and STRAFE zones, as the game's scenes and prefabs would hold them, built
-// from the real classes: the hub's bounds, the speed zone's load-in point in its level's start room, the speed zone room.
+// from the real classes: the hub's bounds, the speed zone levels' load-in and spawn points in their start room, the
+// speed zone room brought in at their end room, and the player's speed zone parts.
 using System.Linq;
 using DG.Tweening;
 using UnityEngine;
@@ -21,23 +22,58 @@ public static class ModeScenes
         return hub;
     }
 
+    static readonly string[] SpeedRooms = { "Speedzone Start A", "Speedzone Start B", "Speedzone Start C", "Speedzone End" };
+    static int Scene(string room) { return SceneManager.BuildScenes.IndexOf("Room " + room); }
+
     // Adds the zones' parts to the game scene as the start builds it (call after FirstScene.Register).
     public static void Register()
     {
         var game = SceneManager.SceneBuilders[Game];
-        SceneManager.SceneBuilders[Game] = () => { game(); Hub(); MiniGameScenes.BuildLighting(); };
-        // The speed zone levels' start room holds the point the player is put at once the level is built.
-        LevelRooms.Furnish("Start", room =>
+        // The speed zone levels' own rooms: three start rooms (the entry picks one by the weekly seed), each with the point
+        // the player is put at once the level is built and the point a run starts from; the end room, the place-holder
+        // of the speed zone room.
+        foreach (var (name, i) in SpeedRooms.Select((n, i) => (n, i)))
         {
-            if (LevelGenManager.CurrentLevel < 14 || LevelGenManager.CurrentLevel > 17) return;
-            var point = Child(room.gameObject, "SpeedZoneLoadIn", new Vector3(0f, 1f, -3f));
-            point.AddComponent<SpeedZoneLoadIn>();
-        });
+            if (Scene(name) < 0) SceneManager.BuildScenes.Add("Room " + name);
+            var end = i == SpeedRooms.Length - 1;
+            SceneManager.SceneBuilders["Room " + name] = () =>
+            {
+                var room = LevelRooms.BuildRoom(name, 12f, 12f, end ? "S" : "N");
+                if (end) { SpeedzoneDummy(room); return; }
+                Child(room.gameObject, "SpeedZoneLoadIn", new Vector3(0f, 1f, -3f)).AddComponent<SpeedZoneLoadIn>();
+                Child(room.gameObject, "SpeedzoneSpawnPosition", new Vector3(0f, 1f, 0f));
+                SpawnedEnemy(room.gameObject, new Vector3(3f, 1f, 3f));
+            };
+        }
+        SceneManager.SceneBuilders[Game] = () =>
+        {
+            game();
+            Hub();
+            MiniGameScenes.BuildLighting();
+            foreach (var geo in Object.FindObjectOfType<LevelGenManager>().GeoGenerator.Skip(13).Take(4))
+            {
+                geo.startingNode = Scene(SpeedRooms[0]);
+                geo.endingNode = Scene(SpeedRooms[3]);
+            }
+        };
     }
 
-    // The speed zone room prefab (TempSpeedZone): a door per zone with its opening tween, the force field, the teleporter
-    // pad and its trigger, the finish line, the leaderboard wall and its camera; and the player's speed zone HUD.
-    public static TempSpeedZone SpeedzoneRoom(Vector3 at)
+    // The speed zone levels' end room is the place-holder (DummySpeedzoneRoom) that, once the level is built, brings in
+    // the speed zone room in its place: its doorway into the level is the zone's portal, the other zones' doorways are its
+    // own (the level 14 + zone is built for zone 0-3).
+    static void SpeedzoneDummy(LevelNode1 room)
+    {
+        JoinPlayer();
+        int zone = LevelGenManager.CurrentLevel - 14;
+        var doorway = room.transform.Find("Door 4x4 S/DoorWay").GetComponent<SECTR_Portal>();
+        var dummy = room.gameObject.AddComponent<DummySpeedzoneRoom>();
+        dummy.RealSpeedzone = SpeedzonePrefab();
+        dummy.portals = Enumerable.Range(0, 4).Select(i => i == zone ? doorway
+            : Child(Child(Child(room.gameObject, "Doorway" + i), "Door"), "DoorWay").AddComponent<SECTR_Portal>()).ToArray();
+    }
+
+    // The player prefab's speed zone parts: the HUD, the loading bars, and each primary gun's upgrade set.
+    static void JoinPlayer()
     {
         var player = StrafeMan_Controller.playerComponent;
         if (player.SpeedzoneUIElements == null)
@@ -50,33 +86,52 @@ public static class ModeScenes
             player.SpeedzoneUIElements = hud;
         }
         if (player.LoadingBars == null) player.LoadingBars = LevelRooms.Prefab("LoadingBars", b => b.AddComponent<RectTransform>());
-        var room = new GameObject("Speedzone");
-        room.SetActive(false);
-        room.transform.position = at;
-        var zone = room.AddComponent<TempSpeedZone>();
-        StrafeMan_Controller.SpeedzoneRoom = room;          // as the level's DummySpeedzoneRoom places it
-        zone.StartingPositionPlaceholder = Child(room, "StartingPosition");
-        zone.Doors = Enumerable.Range(0, 4).Select(i => Child(room, "Door" + i, new Vector3(-6f + 4f * i, 0f, 10f))).ToArray();
-        zone.DoorMovements = zone.Doors.Select(d => { var t = d.AddComponent<DOTweenAnimation>(); t.autoPlay = false; return t; }).ToArray();
-        zone.ForceField = Child(room, "ForceField");
-        zone.Teleporter = Child(room, "Teleporter").AddComponent<DOTweenAnimation>();
-        zone.Teleporter.autoPlay = false;
-        zone.TriggerTeleporter = Trigger(room, "TeleporterTrigger", new Vector3(0f, 1f, 5f));
-        zone.FinishLine = Trigger(room, "FinishLine", new Vector3(0f, 1f, -5f));
-        zone.LeaderboardCamera = Child(room, "LeaderboardCamera").AddComponent<Camera>();
-        zone.LeaderboardCamera.gameObject.SetActive(false);
-        var board = Child(room, "Leaderboard");
-        board.AddComponent<RectTransform>();
-        var tally = Child(board, "Attempts");
-        tally.AddComponent<RectTransform>();
-        tally.AddComponent<UnityEngine.UI.Image>();
-        var spawn = Child(room, "SpeedzoneSpawnPosition", new Vector3(0f, 0.5f, -20f));
-        spawn.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
-        var leaderboard = board.AddComponent<SpeedzoneLeaderboardController>();
-        leaderboard.Attempts = tally;
-        zone.Leaderboard = DosScreen.Filled(leaderboard);
-        zone.Leaderboard.GunSprites = Enumerable.Range(0, 3).Select(i => Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero)).ToArray();
-        return zone;
+        var inventory = player.GetComponent<vp_SimpleInventory>();
+        foreach (var gun in player.GetComponentsInChildren<vp_FPWeaponShooter>(true).Where(g => Guns.Contains(g.name) && g.GetComponent<UpgradeWeaponTypes>() == null))
+            Upgradable(gun, inventory.GetWeaponStatus(gun.name).MaxAmmo);
+    }
+    static readonly string[] Guns = { "StrafeShotgun", "StrafeMachineGun", "StrafeRailgun" };
+
+    // The speed zone room prefab (TempSpeedZone), a room the size of the end room it stands in for, its door (south) into
+    // the level: a door per zone with its opening tween and portal, the force field, the finish line inside the door, the
+    // three guns to choose from, the teleporter pad and its trigger, the leaderboard wall and its camera.
+    static GameObject SpeedzonePrefab()
+    {
+        return LevelRooms.Prefab("Speedzone", room =>
+        {
+            room.AddComponent<SECTR_Sector>();
+            var floor = Child(room, "Floor", new Vector3(0f, -0.25f, 0f)).AddComponent<BoxCollider>();
+            floor.size = new Vector3(12f, 0.5f, 12f);
+            var zone = room.AddComponent<TempSpeedZone>();
+            zone.StartingPositionPlaceholder = Child(room, "StartingPosition", new Vector3(0f, 0f, -2f));
+            zone.Doors = Enumerable.Range(0, 4).Select(i => Child(room, "Door" + i, new Vector3(0f, 0f, -6f))).ToArray();
+            foreach (var door in zone.Doors) Child(door, "Portal").AddComponent<SECTR_Portal>();
+            zone.DoorMovements = zone.Doors.Select(d => { var t = d.AddComponent<DOTweenAnimation>(); t.autoPlay = false; return t; }).ToArray();
+            zone.ForceField = Child(room, "ForceField", new Vector3(0f, 1f, -5.5f));
+            zone.Teleporter = Child(room, "Teleporter", new Vector3(0f, 0f, 4f)).AddComponent<DOTweenAnimation>();
+            zone.Teleporter.autoPlay = false;
+            zone.TriggerTeleporter = Trigger(room, "TeleporterTrigger", new Vector3(0f, 1f, 4f));
+            zone.FinishLine = Trigger(room, "FinishLine", new Vector3(0f, 1f, -4.5f));
+            foreach (var (gun, i) in Guns.Select((g, i) => (g, i)))
+            {
+                var pick = Child(room, "Pick" + gun, new Vector3(-4f + 4f * i, 1f, 0f));
+                var box = pick.AddComponent<BoxCollider>();
+                box.isTrigger = true;
+                box.size = new Vector3(1f, 2f, 1f);
+                pick.AddComponent<gunPickUp>().gunName = gun;
+            }
+            zone.LeaderboardCamera = Child(room, "LeaderboardCamera").AddComponent<Camera>();
+            zone.LeaderboardCamera.gameObject.SetActive(false);
+            var board = Child(room, "Leaderboard", new Vector3(0f, 2f, 5.5f));
+            board.AddComponent<RectTransform>();
+            var tally = Child(board, "Attempts");
+            tally.AddComponent<RectTransform>();
+            tally.AddComponent<UnityEngine.UI.Image>();
+            var leaderboard = board.AddComponent<SpeedzoneLeaderboardController>();
+            leaderboard.Attempts = tally;
+            zone.Leaderboard = DosScreen.Filled(leaderboard);
+            zone.Leaderboard.GunSprites = Enumerable.Range(0, 3).Select(i => Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero)).ToArray();
+        });
     }
 
     // A gun of the player's rig with its upgrade set as the weapon prefabs hold it: one primary and one secondary fire.
@@ -96,12 +151,13 @@ public static class ModeScenes
     }
 
     // A level room's enemy as the speed zone levels hold them: held by its spawner until the spawner turns on.
-    public static Enemy_Controller SpawnedEnemy(Vector3 at)
+    static Enemy_Controller SpawnedEnemy(GameObject room, Vector3 at)
     {
-        var spawner = new GameObject("SectrSpawner").AddComponent<SectrSpawner>();
-        spawner.transform.position = at;
-        var enemy = EnemyPrefabs.Build(typeof(Enemy_Controller), at);
+        var spawner = Child(room, "SectrSpawner", at).AddComponent<SectrSpawner>();
+        spawner.gameObject.AddComponent<MeshRenderer>();   // its marker, which the culling camera watches
+        var enemy = EnemyPrefabs.Build(typeof(Enemy_Controller), spawner.transform.position);
         enemy.transform.SetParent(spawner.transform, true);
+        spawner.toControl = enemy;
         return enemy.GetComponent<Enemy_Controller>();
     }
 

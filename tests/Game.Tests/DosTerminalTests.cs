@@ -20,7 +20,7 @@ namespace Game.Tests
             return Object.FindObjectOfType<CommandLineText>();
         }
 
-        static void Type(string command)
+        internal static void Type(string command)
         {
             UnityEngine.Input.TypeText(command);
             Engine.RunFrames(1);

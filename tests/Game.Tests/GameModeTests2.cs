@@ -40,19 +40,22 @@ namespace Game.Tests
             Assert.Equal(OnlineData.data.WeeklySeed(), LevelGenManager.TheLevelGenManager.Seed);
         }
     
-        // The speed zone room on this week's level, its gun taken and the teleporter entered, the level cleared and the finish line crossed.
-        static (TempSpeedZone zone, Enemy_Controller enemy) StartRun(System.Action beforeTeleport = null)
+        // The speed zone room that this week's level brings in at its end room, entered from the terminal's menu.
+        internal static TempSpeedZone EnterSpeedzone()
         {
             var dos = OpenTerminal();
             dos.SpeedZoneController.gameObject.SetActive(true);
             dos.SpeedZoneController.EnterSpeedzone();
             Engine.RunFrames(600);
-            var zone = ModeScenes.SpeedzoneRoom(new Vector3(0f, 0f, 300f));
-            var enemy = ModeScenes.SpawnedEnemy(new Vector3(0f, 1f, 20f));
-            zone.gameObject.SetActive(true);
-            Engine.RunFrames(5);
-            ModeScenes.Upgradable(PlayerRig.Arm(StrafeMan_Controller.playerGameObject, "StrafeShotgun"), 6);
-            Engine.RunFrames(30);
+            return StrafeMan_Controller.SpeedzoneRoom.GetComponent<TempSpeedZone>();
+        }
+
+        // The speed zone room on this week's level, its gun taken and the teleporter entered, the level cleared and the finish line crossed.
+        static (TempSpeedZone zone, Enemy_Controller enemy) StartRun(System.Action beforeTeleport = null)
+        {
+            var zone = EnterSpeedzone();
+            var enemy = Object.FindObjectOfType<SectrSpawner>().GetComponentInChildren<Enemy_Controller>(true);   // the start room's
+            PlayerRig.Arm(StrafeMan_Controller.playerGameObject, "StrafeShotgun");
             beforeTeleport?.Invoke();
             StrafeMan_Controller.playerComponent.SetPosition(zone.TriggerTeleporter.transform.position);
             Engine.RunFrames(10);

@@ -16,16 +16,9 @@ namespace Game.Tests
         [Fact]
         public void SpeedzoneFinishRebuildsTheSavedLayoutForASecondRun()
         {
-            var dos = OpenTerminal();
-            dos.SpeedZoneController.gameObject.SetActive(true);
-            dos.SpeedZoneController.EnterSpeedzone();
-            Engine.RunFrames(600);
-            var zone = ModeScenes.SpeedzoneRoom(new Vector3(0f, 0f, 300f));
-            var enemy = ModeScenes.SpawnedEnemy(new Vector3(0f, 1f, 20f));
-            zone.gameObject.SetActive(true);
-            Engine.RunFrames(5);
-            ModeScenes.Upgradable(PlayerRig.Arm(StrafeMan_Controller.playerGameObject, "StrafeShotgun"), 6);
-            Engine.RunFrames(30);
+            var zone = EnterSpeedzone();
+            var enemy = Object.FindObjectOfType<SectrSpawner>().GetComponentInChildren<Enemy_Controller>(true);   // the start room's
+            PlayerRig.Arm(StrafeMan_Controller.playerGameObject, "StrafeShotgun");
             string Layout() => string.Join(";", LevelGenManager.TheLevelGenManager.CurrentGeoGenerator.CurrentlyPlacedNodes.Select(n => n.name + n.transform.position));
             var first = Layout();
             var player = StrafeMan_Controller.playerComponent;

@@ -14,7 +14,7 @@ namespace Game.Tests
         public GameModeTests4() { NextRun.Start(); }
 
         // What the event system does when the pointer clicks a UI object.
-        static void Click(string name)
+        internal static void Click(string name)
         {
             var go = GameObject.Find(name);
             var data = new PointerEventData(EventSystem.current);

@@ -168,22 +168,8 @@ namespace Game.Tests
         public void DyingInTheSpeedZoneRespawnsThePlayerAtItsStartWhole()
         {
             NextRun.Start();
-            FirstScene.Register();
-            UnityEngine.SceneManagement.SceneManager.LoadScene(0);
-            UnityEngine.SceneManagement.SceneManager.ProcessPendingLoads();
-            Engine.RunFrames(400);
-            StartTests.Press(KeyCode.RightArrow);
-            StartTests.Press("Submit", 200);
-            var dos = DOSScreenMenuController.Self;
-            dos.SpeedZoneController.gameObject.SetActive(true);
-            dos.SpeedZoneController.EnterSpeedzone();
-            Engine.RunFrames(600);
-            var zone = ModeScenes.SpeedzoneRoom(new Vector3(0f, 0f, 300f));
-            ModeScenes.SpawnedEnemy(new Vector3(0f, 1f, 20f));
-            zone.gameObject.SetActive(true);
-            Engine.RunFrames(5);
-            ModeScenes.Upgradable(PlayerRig.Arm(StrafeMan_Controller.playerGameObject, "StrafeShotgun"), 6);
-            Engine.RunFrames(30);
+            var zone = GameModeTests2.EnterSpeedzone();
+            PlayerRig.Arm(StrafeMan_Controller.playerGameObject, "StrafeShotgun");
             StrafeMan_Controller.playerComponent.SetPosition(zone.TriggerTeleporter.transform.position);
             Engine.RunFrames(10);
             var man = StrafeMan_Controller.playerComponent;

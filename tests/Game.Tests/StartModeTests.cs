@@ -33,5 +33,48 @@ namespace Game.Tests
             Assert.True(TutorialController.IsPlayingMovie());
             Assert.NotNull(GameObject.Find("EndTutorialMenu"));
         }
+        // The main menu's DOS computer, the terminal typed out.
+        static void OpenTerminal()
+        {
+            FirstScene.Load();
+            Engine.RunFrames(400);
+            Press(KeyCode.RightArrow);
+            Press("Submit", 200);
+        }
+
+        // SPEEDZONE typed at the terminal opens its menu (a key past the first visit's popup), whose Enter builds this
+        // week's level with the speed zone room brought in at its end; a gun taken there lights the teleporter, which
+        // starts the run at the level's start, and the finish line ends it on the leaderboard wall.
+        [Fact]
+        public void TheTerminalsSpeedzoneRunsFromAGunTakenToTheFinishScreen()
+        {
+            OpenTerminal();
+            DosTerminalTests.Type("speedzone");
+            Engine.RunFrames(60);
+            Press(KeyCode.Space);
+            GameModeTests4.Click("EnterSpeedzone");
+            Engine.RunFrames(900);
+            var zone = TempSpeedZone.SpeedzoneControl;
+            var player = StrafeMan_Controller.playerComponent;
+            Assert.Equal(OnlineData.data.WeeklySeed(), LevelGenManager.TheLevelGenManager.Seed);
+            Assert.Same(StrafeMan_Controller.SpeedzoneRoom, zone.gameObject);
+
+            player.SetPosition(GameObject.Find("PickStrafeShotgun").transform.position);
+            Engine.RunFrames(10);
+            Assert.Equal(0, zone.Gun);
+            Assert.True(zone.teleporterOn);
+            player.SetPosition(zone.TriggerTeleporter.transform.position);
+            Engine.RunFrames(10);
+            Assert.True(zone.InGame);
+            Assert.True(LevelGenManager.TheLevelGenManager.CurrentGeoGenerator.StartNode.GetComponent<BoxCollider>().bounds.Contains(player.transform.position));
+            Engine.RunSeconds(2f);
+            player.SetPosition(zone.FinishLine.transform.position);   // the start room's enemy left alive: an attempt, no time
+            Engine.RunFrames(10);
+
+            Assert.False(zone.InGame);
+            Assert.True(zone.LeaderboardCamera.gameObject.activeSelf && zone.ForceField.activeSelf);
+            Assert.Equal(1, OnlineData.data.GetCurretSpeedzoneStats(0).attempts);
+            Assert.Equal("1", zone.Leaderboard.AttemptsText.text);
+        }
     }
 }
