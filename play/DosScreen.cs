@@ -76,7 +76,10 @@ public static class DosScreen
         strafeAnim.transitionTo = SpeedZoneAnimController.Trans.StrafeZone;
         Animator(strafeAnim.gameObject);
         var murderAnim = Menu<MurderZoneAnimController>(screen, "MurderZoneAnim");
-        murderAnim.Animation = LevelRooms.Prefab("MurderZoneTransition", a => Animator(a));
+        var holder = MiniGameScenes.PrefabHolder("MurderZoneTransition prefab").gameObject;
+        LevelGenManager.AddToWhiteList(holder);
+        UnityEngine.Object.DontDestroyOnLoad(holder);
+        murderAnim.Animation = Transition(Child(holder, "MurderZoneTransition"));
         Set(dos, "SpeedZoneEntryAnim", speedAnim);
         Set(dos, "StrafeZoneEntryAnim", strafeAnim);
         Set(dos, "MurderZoneEntryAnim", murderAnim);
@@ -88,6 +91,7 @@ public static class DosScreen
         var murder = Filled(Menu<MurderZoneMenuController>(screen, "MurderZone"));
         murder.baseMenu = dos;
         MurderArena.Menu(murder);
+        murder.FirstSelected = MenuPrefabs.Header(murder.gameObject, "EnterMurderzone", murder.EnterMurderzone).gameObject;
         Set(dos, "MurderZoneController", murder);
 
         var image = Filled(Menu<DOSImageController>(screen, "Image"));
@@ -104,6 +108,19 @@ public static class DosScreen
         bar.SetActive(false);
         dos.ConnectingBar = Filled(bar.AddComponent<LoadingBar>());
         go.SetActive(true);
+    }
+
+    // The murder zone's transition prefab (an asset, under its own holder that no scene or level unload sweeps away): the
+    // animation, whose end event goes on to the zone's menu.
+    static GameObject Transition(GameObject a)
+    {
+        Animator(a);
+        a.AddComponent<Passthrough>();
+        var c = new UnityEditor.Animations.AnimatorController();
+        c.AddLayer("Base Layer");
+        c.layers[0].stateMachine.AddState("Transition").motion = new AnimationClip { name = "MurderZoneTransition", length = 1f, events = new[] { new AnimationEvent { functionName = "PassthroughFunction", time = 1f } } };
+        a.AddComponent<UnityEngine.Animator>().runtimeAnimatorController = c;
+        return a;
     }
 
     // A sub-screen under Screen (the controllers look for the terminal two levels up), kept off until the terminal shows it.

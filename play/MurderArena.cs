@@ -1,5 +1,5 @@
 // The murder zone's parts as the game's scenes and prefabs hold them, built from the real classes: the arena levels' rooms
-// (18-25): the hub (start room) with its controller, wave settings, enemy table, wave closet and spawn point, the airlock
+// (18-25): the hub (start room) with its controller, wave settings, enemy table, wave closet, spawn point and guns, the airlock
 // with its connector and the challenge room with its closet; the levels' spawn tasks; the zone menu's hub list; the player's murder zone HUD and shield; the death screen.
 using System.Linq;
 using DG.Tweening;
@@ -94,8 +94,17 @@ public static class MurderArena
         mz.ItemTubes = Enumerable.Range(0, 3).Select(i => Tween(arena, "ItemTube" + i)).ToArray();
         mz.Workbench = Enumerable.Range(0, 3).Select(i => Tween(arena, "Workbench" + i)).ToArray();
         mz.GunDuchess = Enumerable.Range(0, 3).Select(i => Tween(arena, "GunDuchess" + i)).ToArray();
-        mz.GunColliders = new CapsuleCollider[0];
-        mz.GunNodes = new GameObject[0]; mz.PrimaryGunNodes = new GameObject[0]; mz.ItemNodes = new GameObject[0];
+        // The three primary guns to take on the stage, the first pick starting round 0.
+        mz.PrimaryGunNodes = new[] { "StrafeShotgun", "StrafeMachineGun", "StrafeRailgun" }.Select((gun, i) =>
+        {
+            var node = Child(arena, "PrimaryGun" + i, new Vector3(-3f + 3f * i, 1f, 2f));
+            var pick = Child(node, "Pick" + gun);
+            pick.AddComponent<CapsuleCollider>().isTrigger = true;
+            pick.AddComponent<gunPickUp>().gunName = gun;
+            return node;
+        }).ToArray();
+        mz.GunColliders = mz.PrimaryGunNodes.Select(n => n.GetComponentInChildren<CapsuleCollider>()).ToArray();
+        mz.GunNodes = new GameObject[0]; mz.ItemNodes = new GameObject[0];
         mz.SpawnableGuns = new GameObject[0]; mz.GunPlacements = new MurderzoneController.GunPositions[0];
         mz.EndTrigger = Trigger(arena, "EndTrigger", Vector3.zero);
         arena.SetActive(true);

@@ -10,11 +10,9 @@ namespace Game.Tests
     {
         public GameModeTests2() { NextRun.Start(); }
 
-        // The game scene with the DOS terminal opened from the main menu, the mode scenes registered.
+        // The game scene with the DOS terminal opened from the main menu.
         internal static DOSScreenMenuController OpenTerminal()
         {
-            FirstScene.Register();
-            MurderArena.Register();
             SceneManager.LoadScene(0);
             SceneManager.ProcessPendingLoads();
             Engine.RunFrames(400);

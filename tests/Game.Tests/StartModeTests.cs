@@ -76,5 +76,38 @@ namespace Game.Tests
             Assert.Equal(1, OnlineData.data.GetCurretSpeedzoneStats(0).attempts);
             Assert.Equal("1", zone.Leaderboard.AttemptsText.text);
         }
+
+        // MURDERZONE typed at the terminal opens its menu, whose Enter lays the arena's first hub: a gun taken on its stage
+        // starts round 0, whose waves killed win
+        // the round (the room reads cleared, the connector lets the player in); then a death ends the run on the zone's
+        // death screen, whose Continue returns to the terminal.
+        [Fact]
+        public void TheTerminalsMurderzoneRoundIsWonThenLostToTheDeathScreen()
+        {
+            OpenTerminal();
+            DosTerminalTests.Type("murderzone");
+            Engine.RunFrames(300);                              // its entry animation
+            Press(KeyCode.Space);
+            GameModeTests4.Click("EnterMurderzone");
+            Engine.RunFrames(900);
+            var mz = MurderzoneController.TheMurderZoneController;
+            var player = StrafeMan_Controller.playerComponent;
+            Assert.Equal(18, LevelGenManager.CurrentLevel);
+            player.SetPosition(GameObject.Find("PickStrafeShotgun").transform.position);   // the stage's shotgun taken
+            Engine.RunSeconds(12f);
+            GameModeTests3.Kill(1);
+            Engine.RunSeconds(4f);
+            GameModeTests3.Kill();
+            Engine.RunSeconds(5.2f);
+            Assert.Equal(1, player.RoomCompletePos.transform.childCount);   // the round's banner
+            Assert.Equal(0, mz.CurrentRound);
+
+            player.hh.sendDamage(player.gameObject, player.hh, "Fire", 1000f);
+            Engine.RunSeconds(5f);
+            Assert.True(MurderzoneEndScreenController.Self.gameObject.activeInHierarchy);
+            Press("Submit", 300);
+            Assert.True(DOSScreenMenuController.Self.gameObject.activeInHierarchy);
+            Assert.Equal(1, STRAFESave.GetCachedSave().MurderzoneStats[0].Plays[0]);
+        }
     }
 }
