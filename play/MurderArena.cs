@@ -103,7 +103,7 @@ public static class MurderArena
             pick.AddComponent<gunPickUp>().gunName = gun;
             return node;
         }).ToArray();
-        mz.GunColliders = mz.PrimaryGunNodes.Select(n => n.GetComponentInChildren<CapsuleCollider>()).ToArray();
+        mz.GunColliders = mz.PrimaryGunNodes.Select(n => n.GetComponentInChildren<CapsuleCollider>(true)).ToArray();
         mz.GunNodes = new GameObject[0]; mz.ItemNodes = new GameObject[0];
         mz.SpawnableGuns = new GameObject[0]; mz.GunPlacements = new MurderzoneController.GunPositions[0];
         mz.EndTrigger = Trigger(arena, "EndTrigger", Vector3.zero);
