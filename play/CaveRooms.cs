@@ -37,6 +37,6 @@ public static class CaveRooms
             geo.roomIndexStart = StartScene + 2;
             geo.TotalRooms = Passes.Length + 2;
         }
-        return (T)manager.CurrentGeoGenerator;
+        return manager.CurrentGeoGenerator as T;
     }
 }

@@ -196,9 +196,9 @@ public static class LevelRooms
     }
 
     // The level generator object of the game scene: the manager with a geometry generator per level laying these rooms
-    // of geoType, the zone's own kind if given, (FirstPassCount rooms from the start room to the end room, SecondPassCount on a side branch), the zone roots,
+    // of geoType, the zone's own kind if given, or of levelGeoType's class for each level (1-based), (FirstPassCount rooms from the start room to the end room, SecondPassCount on a side branch), the zone roots,
     // the navigation graphs (recast graph 0, point graph 2), and the seed text the manager writes to.
-    public static LevelGenManager BuildGenerator(string seed = "", int startLevel = 1, int firstPass = 3, int secondPass = 1, Type geoType = null)
+    public static LevelGenManager BuildGenerator(string seed = "", int startLevel = 1, int firstPass = 3, int secondPass = 1, Type geoType = null, Func<int, Type> levelGeoType = null, bool activate = true)
     {
         Register();
         if (!SceneManager.GetActiveScene().IsValid())
@@ -238,7 +238,7 @@ public static class LevelRooms
         {
             var level = new GameObject("Level " + (i + 1));
             level.transform.SetParent(root.transform, false);
-            geo[i] = (LevelGeoGenerator)level.AddComponent(geoType ?? typeof(LevelGeoGenerator));
+            geo[i] = (LevelGeoGenerator)level.AddComponent(levelGeoType != null ? levelGeoType(i + 1) : geoType ?? typeof(LevelGeoGenerator));
             geo[i].startingNode = StartScene;
             geo[i].endingNode = EndScene;
             geo[i].roomIndexStart = FirstRoomScene;
@@ -274,7 +274,7 @@ public static class LevelRooms
         manager.ZoneGunGenerators = guns;
         manager.BloodGenerator = root.AddComponent<LevelBloodMapGenerator>();
         manager.RegenController = root.AddComponent<ReGeneratorController>();
-        root.SetActive(true);
+        root.SetActive(activate);
         return manager;
     }
 }

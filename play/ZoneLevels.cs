@@ -1,0 +1,155 @@
+// Each level of a run in its own zone, as the game scene's level generator holds them, built from the real classes: per
+// level the zone's generator class and room scenes, each zone's exit in its end rooms (Icarus exit tube, canyon exit
+// area, cave train, complex slide), the next level's landing in its start rooms, the scene lighting the loaders switch,
+// and the boss in level 13's end room.
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Zone = LevelGenManager.eCurrentZone;
+
+public static class ZoneLevels
+{
+    const string CanyonEnd = "Canyon End";
+    static bool s_Furnished;
+    static ZoneLevels() { Engine.ResetHooks += () => s_Furnished = false; }
+
+    // The zone of a level, as LevelGenManager.CurrentZone splits the levels (read here without its achievement side effects).
+    public static Zone ZoneOf(int level)
+    {
+        if (level <= 3) return Zone.Icarus;
+        if (level <= 6) return Zone.Canyon;
+        if (level <= 9) return Zone.Cave;
+        if (level <= 13) return Zone.Complex;
+        if (level <= 17) return Zone.SpeedZone;
+        return level < 26 ? Zone.Murderzone : Zone.Pete;
+    }
+
+    // The generator class of each level: Icarus's key-card generators on levels 2 and 3, the canyon's on 4-6, the cave's
+    // three on 7-9 (the cave loader reads the cave generator's lights), the sprawls on the complex's 10-12 (the complex
+    // generator caps a room with a free doorway, and the slide's doorway in the end room is one), the boss
+    // generator on 13, Pete's pizza generator from 26 on; the rest lay the common rooms with the plain generator.
+    public static Type GeneratorType(int level)
+    {
+        switch (level)
+        {
+            case 2: return typeof(LevelGeoGeneratorIcarusFour);
+            case 3: return typeof(LevelGeoGeneratorIcarusThree);
+            case 4: case 5: case 6: return typeof(LevelGeoGeneratorCanyon);
+            case 7: return typeof(LevelGeoGeneratorCave);
+            case 8: return typeof(LevelGeoGeneratorCaveTwo);
+            case 9: return typeof(LevelGeoGeneratorCaveThree);
+            case 10: case 12: return typeof(LevelGeoGeneratorSprawl);
+            case 11: return typeof(LevelGeoGeneratorPartialSprawl);
+            case 13: return typeof(BossGenerator);
+        }
+        return level >= 26 ? typeof(LevelGeoGeneratorPizza) : typeof(LevelGeoGenerator);
+    }
+
+    // The zone rooms' scenes, the canyon's end room (in by one doorway, on by the other), and what the common start and end
+    // rooms hold in each zone: its exit in the end room, the landing of the way in in the start room.
+    public static void Register()
+    {
+        CanyonRooms.Register();
+        CaveRooms.Register();
+        Resources.HostAssets["Save Tube/save_tube_loading_in"] = () => LevelRooms.Prefab("save_tube_loading_in", go => go.AddComponent<SaveTubeController>());   // where a quick-save load starts
+        if (!SceneManager.BuildScenes.Contains(CanyonEnd)) SceneManager.BuildScenes.Add(CanyonEnd);
+        SceneManager.SceneBuilders[CanyonEnd] = () => LevelRooms.BuildRoom("End", 12, 12, "SN");
+        if (s_Furnished) return;
+        s_Furnished = true;
+        LevelRooms.Furnish("End", FurnishEnd);
+        LevelRooms.Furnish("Start", FurnishStart);
+    }
+
+    static void FurnishEnd(LevelNode1 room)
+    {
+        int level = LevelGenManager.CurrentLevel;
+        if (level != 13) room.transform.position = Vector3.down * 1000f;   // the scene's room lies away from the level until the generator lays it, its exit's triggers off the player's way
+        switch (LevelGenManager.CurrentZone)
+        {
+            case Zone.Icarus: ExitPieces.Tube(room.transform, new Vector3(0f, 0f, 2f)); break;
+            case Zone.Canyon: JumpMap.CanyonExit(room.transform); break;
+            case Zone.Cave: CaveTrain.Station(room, 9f); break;
+            case Zone.Complex:
+                if (level == 13) BossFight.Build();
+                else ComplexSlides.Exit(room, StrafeMan_Controller.playerGameObject);
+                break;
+        }
+    }
+
+    // The pod's landing spot in Icarus levels and the canyon's first (where the pod from level 3 crashes, beside the barrel
+    // its blast throws), the train's rails in the cave, the slide's landing in the complex.
+    static void FurnishStart(LevelNode1 room)
+    {
+        int level = LevelGenManager.CurrentLevel;
+        switch (LevelGenManager.CurrentZone)
+        {
+            case Zone.Icarus: ExitPieces.LandingSpot(room.transform, level, new Vector3(0f, 0f, -2f)); break;
+            case Zone.Canyon:
+                if (level != 4) break;
+                ExitPieces.LandingSpot(room.transform, level, new Vector3(0f, 0f, -2f));
+                var barrel = GameObject.CreatePrimitive(PrimitiveType.Cube);
+                barrel.name = "BarrelThatFlies";
+                barrel.transform.SetParent(room.transform, false);
+                barrel.transform.localPosition = new Vector3(2f, 0.5f, -2f);
+                barrel.AddComponent<Rigidbody>().isKinematic = true;
+                break;
+            case Zone.Cave: CaveTrain.Landing(room); break;
+            case Zone.Complex: ComplexSlides.Landing(room); break;
+        }
+    }
+
+    // The game scene's level generator: LevelRooms' generator object with each level's generator class, each pointed at
+    // its zone's rooms, the zone's enemy spawner on the cave levels, and the scene lighting the exits switch. In the game
+    // scene it is switched on once the scene is loaded, as all of a scene's objects exist before their OnEnable (the
+    // manager's reads the player for a quick-save load); built alone, at once.
+    public static LevelGenManager BuildGenerator(string seed = "", bool onSceneLoaded = true)
+    {
+        Register();
+        var manager = LevelRooms.BuildGenerator(seed, levelGeoType: GeneratorType, activate: false);
+        for (int i = 0; i < manager.GeoGenerator.Length; i++) Equip(manager, i + 1);
+        MiniGameScenes.BuildLighting().transform.SetParent(manager.transform);
+        if (!onSceneLoaded) { manager.gameObject.SetActive(true); return manager; }
+        Action<Scene, LoadSceneMode> loaded = null;
+        loaded = (scene, mode) => { SceneManager.sceneLoaded -= loaded; if (manager != null) manager.gameObject.SetActive(true); };
+        SceneManager.sceneLoaded += loaded;
+        return manager;
+    }
+
+    static void Equip(LevelGenManager manager, int level)
+    {
+        var geo = manager.GeoGenerator[level - 1];
+        switch (ZoneOf(level))
+        {
+            case Zone.Icarus:
+                var four = geo as LevelGeoGeneratorIcarusFour;
+                var three = geo as LevelGeoGeneratorIcarusThree;
+                if (four != null)
+                {
+                    IcarusRooms.Equip(geo, ref four.DOORBLOCKER, ref four.KeyCard, ref four.DOORBLOCKER2, ref four.KeyCard2);
+                    four.MinDistanceForSecondBranch = four.MinDistanceForThirdBranch = 1;
+                    four.MaxDistanceForSecondBranch = four.MaxDistanceForThirdBranch = 3;
+                    geo.FirstPassCount = geo.MinNumOfNodes = 4;
+                    geo.SecondPassCount = 2;
+                }
+                if (three != null)
+                {
+                    IcarusRooms.Equip(geo, ref three.DOORBLOCKER, ref three.KeyCard, ref three.DOORBLOCKER2, ref three.KeyCard2);
+                    geo.SecondPassCount = 13;
+                }
+                if (geo.VendorNodes.Count > 0 && geo.VendorNodes[0].GetComponentInChildren<ExitTube>(true) == null)
+                    ExitPieces.Tube(geo.VendorNodes[0].transform, new Vector3(0f, 0f, 2f));   // the vendor room that ends the level holds the tube
+                break;
+            case Zone.Canyon:
+                geo.startingNode = CanyonRooms.StartScene;
+                geo.endingNode = SceneManager.BuildScenes.IndexOf(CanyonEnd);
+                geo.roomIndexStart = CanyonRooms.StartScene + 1;
+                geo.TotalRooms = SceneManager.BuildScenes.Count(s => s.StartsWith("Canyon ")) - 2;   // the passes, less the start and end rooms
+                break;
+            case Zone.Cave:
+                geo.gameObject.AddComponent<LevelEnemySpawningCave>();
+                break;
+        }
+        if (ZoneOf(level) == Zone.Cave) CaveRooms.Setup<LevelGeoGeneratorCave>(manager);
+    }
+}
