@@ -12,7 +12,9 @@ public static class ZoneLevels
 {
     const string CanyonEnd = "Canyon End";
     static bool s_Furnished;
-    static ZoneLevels() { Engine.ResetHooks += () => s_Furnished = false; }
+    static LevelGenManager s_Manager;   // the generator this builds: the zones' furnishings are for its levels only
+    static ZoneLevels() { Engine.ResetHooks += () => { s_Furnished = false; s_Manager = null; }; }
+    static bool OwnLevel { get { return s_Manager != null && LevelGenManager.TheLevelGenManager == s_Manager; } }
 
     // The zone of a level, as LevelGenManager.CurrentZone splits the levels (read here without its achievement side effects).
     public static Zone ZoneOf(int level)
@@ -63,6 +65,7 @@ public static class ZoneLevels
 
     static void FurnishEnd(LevelNode1 room)
     {
+        if (!OwnLevel) return;
         int level = LevelGenManager.CurrentLevel;
         if (level != 13) room.transform.position = Vector3.down * 1000f;   // the scene's room lies away from the level until the generator lays it, its exit's triggers off the player's way
         switch (LevelGenManager.CurrentZone)
@@ -81,6 +84,7 @@ public static class ZoneLevels
     // its blast throws), the train's rails in the cave, the slide's landing in the complex.
     static void FurnishStart(LevelNode1 room)
     {
+        if (!OwnLevel) return;
         int level = LevelGenManager.CurrentLevel;
         switch (LevelGenManager.CurrentZone)
         {
@@ -106,7 +110,7 @@ public static class ZoneLevels
     public static LevelGenManager BuildGenerator(string seed = "", bool onSceneLoaded = true)
     {
         Register();
-        var manager = LevelRooms.BuildGenerator(seed, levelGeoType: GeneratorType, activate: false);
+        var manager = s_Manager = LevelRooms.BuildGenerator(seed, levelGeoType: GeneratorType, activate: false);
         for (int i = 0; i < manager.GeoGenerator.Length; i++) Equip(manager, i + 1);
         MiniGameScenes.BuildLighting().transform.SetParent(manager.transform);
         if (!onSceneLoaded) { manager.gameObject.SetActive(true); return manager; }
