@@ -37,7 +37,7 @@ public static class ExitPieces
 	// The Icarus exit tube in an end room: the room trigger that calls the pod and stops the level, the pod (its hiss source,
 	// its centre the player is drawn to, the tube trigger there), the tube glass, the stars outside and the stat screen.
 	// The pod's animator: Up -GoDown-> Arrive -> Open -GoUp-> Rise -> Travel -GoDown-> Land ("Ready", lands and opens);
-	// from Travel, Crash-> Crashed ("Ready": the pod falls into the canyon and its doors are blown off).
+	// from Rise or Travel, Crash-> Crashed ("Ready": the pod falls into the canyon and its doors are blown off).
 	public static ExitTube Tube(Transform room, Vector3 at)
 	{
 		var go = Go("ExitTube", room, at);
@@ -88,7 +88,7 @@ public static class ExitPieces
 		land.tag = "Ready";
 		var crashed = State(sm, "Crashed", 1f, true);
 		crashed.tag = "Ready";
-		travel.AddTransition(crashed).AddCondition(AnimatorConditionMode.If, 0f, "Crash");
+		foreach (var from in new[] { rise, travel }) from.AddTransition(crashed).AddCondition(AnimatorConditionMode.If, 0f, "Crash");
 		up.AddTransition(arrive).AddCondition(AnimatorConditionMode.If, 0f, "GoDown");
 		Then(arrive, open);
 		open.AddTransition(rise).AddCondition(AnimatorConditionMode.If, 0f, "GoUp");

@@ -27,7 +27,9 @@ public static class ZoneLevels
         return level < 26 ? Zone.Murderzone : Zone.Pete;
     }
 
-    // The generator class of each level: Icarus's key-card generators on levels 2 and 3, the canyon's on 4-6, the cave's
+    // The generator class of each level: Icarus's key-card generator on level 2 (its vendor
+    // room, hung under the room before it, outlives the level: so the zone's last level, whose tube leads out of it, ends
+    // on the common end room), the canyon's on 4-6, the cave's
     // three on 7-9 (the cave loader reads the cave generator's lights), the sprawls on the complex's 10-12 (the complex
     // generator caps a room with a free doorway, and the slide's doorway in the end room is one), the boss
     // generator on 13, Pete's pizza generator from 26 on; the rest lay the common rooms with the plain generator.
@@ -35,8 +37,7 @@ public static class ZoneLevels
     {
         switch (level)
         {
-            case 2: return typeof(LevelGeoGeneratorIcarusFour);
-            case 3: return typeof(LevelGeoGeneratorIcarusThree);
+            case 2: return typeof(LevelGeoGeneratorIcarusThree);
             case 4: case 5: case 6: return typeof(LevelGeoGeneratorCanyon);
             case 7: return typeof(LevelGeoGeneratorCave);
             case 8: return typeof(LevelGeoGeneratorCaveTwo);

@@ -15,6 +15,7 @@ namespace Game.Tests
             LevelGenManager.QuickRestart = LevelGenManager.LoadQuickSave = false;
             Tilde.DebugConsole.RunCommand("setLevel " + level);
             player = FirstScene.BuildPlayer(new Vector3(0f, 1f, 500f)).GetComponent<StrafeMan_Controller>();
+            Object.Destroy(player.GetComponentInChildren<DoomStyleWipe>(true).gameObject);   // the run is on: the menu's wipe no longer holds the view
             DoorPrefabs.KeyCardIcons(player.gameObject);
             FirstScene.BuildMusic();
             var manager = ZoneLevels.BuildGenerator(seed, false);
@@ -50,6 +51,47 @@ namespace Game.Tests
                 Assert.True(Object.FindObjectOfType<BossController>().DamageBlocker.activeSelf);
             }
             else Assert.NotNull(geo.EndNode.GetComponentInChildren(exit));
+        }
+    
+        // Level 3's exit tube, in its end room: walking in and stepping into the pod builds level 4, the canyon,
+        // and the pod crashes into its start room, where its doors are blown off and the player stands at the landing spot.
+        [Fact]
+        public void LevelThreeTubeCrashesIntoTheCanyon()
+        {
+            var manager = ZoneLevel(3, out var player);
+            var tube = manager.CurrentGeoGenerator.EndNode.GetComponentInChildren<ExitTube>();
+            manager.StartLevelTimer();
+            player.SetPosition(tube.enterRoomTrigger.transform.position);
+            RunUntil(() => tube.statScreen.Locked, 10);
+            Engine.RunFrames(60);
+            player.SetPosition(tube.enterTubeTrigger.transform.position);
+            RunUntil(() => player.transform.parent == tube.pod, 10);
+            RunUntil(() => player.transform.parent == null && player.myInput.enabled, 6000);
+            Assert.Equal(4, LevelGenManager.CurrentLevel);
+            Assert.IsType<LevelGeoGeneratorCanyon>(manager.CurrentGeoGenerator);
+            var spot = GameObject.Find("tube4").transform;
+            Assert.Same(manager.CurrentGeoGenerator.StartNode.transform, spot.parent);
+            Assert.True(Vector3.Distance(player.transform.position, spot.position) < 2f);
+        }
+
+        // Level 6's end room is the canyon exit area: once the player is in, level 7 is built around it in the cave, the
+        // lighting switches to the cave's and the rain stops; the exit door's button opens the way on.
+        [Fact]
+        public void CanyonExitOfLevelSixBuildsTheCaveAroundIt()
+        {
+            var manager = ZoneLevel(6, out var player);
+            var exit = manager.CurrentGeoGenerator.EndNode.GetComponentInChildren<CanyonLoader>();
+            player.SetPosition(exit.EntranceDoor.transform.position);
+            Engine.RunFrames(20);
+            player.SetPosition(exit.transform.position);
+            RunUntil(() => exit.Screen.Locked, 10);
+            RunUntil(() => MiniGameScenes.Get<float>(manager, "_Time") != -1f, 6000);
+            Assert.Equal(7, LevelGenManager.CurrentLevel);
+            Assert.IsType<LevelGeoGeneratorCave>(manager.CurrentGeoGenerator);
+            Assert.Same(exit.transform.root.GetComponent<LevelNode1>(), manager.CurrentGeoGenerator.StartNode);
+            Assert.False(player.RainEffect.activeSelf);
+            Engine.RunSeconds(7f);
+            Assert.Equal(LightingSceneAdjuster.TheLightingSceneAdjuster.CaveRenderSettings.AmbientSkyColor, RenderSettings.ambientSkyColor);
         }
     }
 }
