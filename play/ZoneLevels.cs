@@ -105,19 +105,14 @@ public static class ZoneLevels
     }
 
     // The game scene's level generator: LevelRooms' generator object with each level's generator class, each pointed at
-    // its zone's rooms, the zone's enemy spawner on the cave levels, and the scene lighting the exits switch. In the game
-    // scene it is switched on once the scene is loaded, as all of a scene's objects exist before their OnEnable (the
-    // manager's reads the player for a quick-save load); built alone, at once.
-    public static LevelGenManager BuildGenerator(string seed = "", bool onSceneLoaded = true)
+    // its zone's rooms, the zone's enemy spawner on the cave levels, and the scene lighting the exits switch.
+    public static LevelGenManager BuildGenerator(string seed = "")
     {
         Register();
         var manager = s_Manager = LevelRooms.BuildGenerator(seed, levelGeoType: GeneratorType, activate: false);
         for (int i = 0; i < manager.GeoGenerator.Length; i++) Equip(manager, i + 1);
         MiniGameScenes.BuildLighting().transform.SetParent(manager.transform);
-        if (!onSceneLoaded) { manager.gameObject.SetActive(true); return manager; }
-        Action<Scene, LoadSceneMode> loaded = null;
-        loaded = (scene, mode) => { SceneManager.sceneLoaded -= loaded; if (manager != null) manager.gameObject.SetActive(true); };
-        SceneManager.sceneLoaded += loaded;
+        manager.gameObject.SetActive(true);
         return manager;
     }
 

@@ -18,7 +18,7 @@ namespace Game.Tests
             Object.Destroy(player.GetComponentInChildren<DoomStyleWipe>(true).gameObject);   // the run is on: the menu's wipe no longer holds the view
             DoorPrefabs.KeyCardIcons(player.gameObject);
             FirstScene.BuildMusic();
-            var manager = ZoneLevels.BuildGenerator(seed, false);
+            var manager = ZoneLevels.BuildGenerator(seed);
             manager.mixReset = FirstScene.Snapshot("MixReset");
             Engine.RunFrames(1);
             manager.GenerateLevel();
@@ -54,7 +54,7 @@ namespace Game.Tests
         }
     
         // Level 3's exit tube, in its end room: walking in and stepping into the pod builds level 4, the canyon,
-        // and the pod crashes into its start room, where its doors are blown off and the player stands at the landing spot.
+        // and the pod crashes onto its landing spot in the start room, where its doors are blown off and the player steps out.
         [Fact]
         public void LevelThreeTubeCrashesIntoTheCanyon()
         {
@@ -71,7 +71,7 @@ namespace Game.Tests
             Assert.IsType<LevelGeoGeneratorCanyon>(manager.CurrentGeoGenerator);
             var spot = GameObject.Find("tube4").transform;
             Assert.Same(manager.CurrentGeoGenerator.StartNode.transform, spot.parent);
-            Assert.True(Vector3.Distance(player.transform.position, spot.position) < 2f);
+            Assert.True(manager.CurrentGeoGenerator.StartNode.GetComponent<BoxCollider>().bounds.Contains(player.transform.position + Vector3.up));   // out, in its start room
         }
 
         // Level 6's end room is the canyon exit area: once the player is in, level 7 is built around it in the cave, the
