@@ -27,14 +27,12 @@ namespace Game.Tests
         }
 
         // The first level of each zone is laid by its zone's generator class on its rooms, with the zone's root switched on and
-        // the zone's exit in its end room: the exit tube (Icarus), the canyon exit area, the cave train, the complex slide; the
-        // boss level's end room holds the boss, who wakes.
+        // the zone's exit in its end room: the exit tube (Icarus), the canyon exit area, the cave train, the complex slide.
         [Theory]
         [InlineData(1, typeof(LevelGeoGenerator), typeof(ExitTube))]
         [InlineData(4, typeof(LevelGeoGeneratorCanyon), typeof(CanyonLoader))]
         [InlineData(7, typeof(LevelGeoGeneratorCave), typeof(CaveLoader))]
         [InlineData(10, typeof(LevelGeoGeneratorSprawl), typeof(ComplexLoader))]
-        [InlineData(13, typeof(BossGenerator), typeof(BossController))]
         public void EachZonesFirstLevelIsLaidByItsGeneratorWithItsExit(int level, System.Type generator, System.Type exit)
         {
             var manager = ZoneLevel(level, out _);
@@ -44,15 +42,30 @@ namespace Game.Tests
             Assert.True(manager.ZoneGameObjects[(int)LevelGenManager.CurrentZone].activeSelf);
             Assert.Single(manager.ZoneGameObjects, z => z.activeSelf);
             Assert.Equal("Start", geo.StartNode.name);
-            Assert.NotNull(Object.FindObjectOfType(exit));
-            if (level == 13)
-            {
-                Engine.RunFrames(120);
-                Assert.True(Object.FindObjectOfType<BossController>().DamageBlocker.activeSelf);
-            }
-            else Assert.NotNull(geo.EndNode.GetComponentInChildren(exit));
+            Assert.NotNull(geo.EndNode.GetComponentInChildren(exit));
         }
     
+        // The boss level: the boss generator lays its start room high above the end room, whose scene holds the boss; he wakes
+        // with the level (his shield up), and the player's damage to his cogs kills him.
+        [Fact]
+        public void BossLevelWakesTheBossWhoDiesOfHisCogsDamage()
+        {
+            var manager = ZoneLevel(13, out var player);
+            Assert.IsType<BossGenerator>(manager.CurrentGeoGenerator);
+            var boss = Object.FindObjectOfType<BossController>();
+            Engine.RunFrames(120);
+            Assert.True(boss.DamageBlocker.activeSelf);
+            var health = boss.GetComponent<BossHealthHandler>();
+            for (int i = 0; i < 4; i++)
+            {
+                var cog = health.CogHealths[i % 2];
+                cog.sendDamage(player.gameObject, cog, "Bullet", 50f);
+                Engine.RunFrames(60);
+            }
+            Assert.Equal(0f, health.health);
+            Assert.True(boss.GetComponent<Animator>() == null);   // dead
+        }
+
         // Level 3's exit tube, in its end room: walking in and stepping into the pod builds level 4, the canyon,
         // and the pod crashes onto its landing spot in the start room, where its doors are blown off and the player steps out.
         [Fact]
