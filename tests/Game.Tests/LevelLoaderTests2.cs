@@ -5,8 +5,9 @@ namespace Game.Tests
 {
     public class LevelLoaderTests2 : SceneTest
     {
-        // The first cave level's end room is the train station: boarding starts the train (its doors close, the end room's
-        // rails are its track, cut from the rooms behind); a little way out the level is unloaded and the next one built
+        // The first cave level's end room, as the start builds it, is the train station: boarding starts the train (its doors
+        // close, the end room's rails are its track, cut from the rooms behind); a little way out the level is unloaded and
+        // the next one (the second cave generator's) built
         // while the train lays track, and once it is built the train's track is snapped to the new level's start room and
         // the train rides in and opens its exit. Past the music trigger the cave's level-2 music plays and, the power
         // being off on zone level 2, the cave's lights ease to the loader's power-off settings, and back on once the
@@ -14,24 +15,10 @@ namespace Game.Tests
         [Fact]
         public void TrainRidesIntoTheNextLevelWhoseLightsGoOutUntilTheGeneratorIsOn()
         {
-            var loaders = new System.Collections.Generic.List<CaveLoader>();
-            LevelRooms.Furnishings["End"] = n => loaders.Add(CaveTrain.Station(n, 9f));
-            LevelRooms.Furnishings["Start"] = CaveTrain.Landing;
-            LevelGenManager.TheLevelGenManager = null;
-            LevelGenManager.forcedLevel = -1;
-            LevelGenManager.QuickRestart = LevelGenManager.LoadQuickSave = false;
-            var player = FirstScene.BuildPlayer(new Vector3(0f, 1f, 500f)).GetComponent<StrafeMan_Controller>();
-            player.LoadingBars = LevelRooms.Prefab("LoadingBars", bars => new GameObject("Tip").transform.SetParent(bars.transform));
-            DoorPrefabs.KeyCardIcons(player.gameObject);
-            var music = FirstScene.BuildMusic();
-            MiniGameScenes.BuildLighting();
-            var manager = LevelRooms.BuildGenerator("1003", 7, 3, 1, typeof(LevelGeoGeneratorCave));
-            var cave = CaveRooms.Setup<LevelGeoGeneratorCave>(manager);
-            manager.mixReset = FirstScene.Snapshot("MixReset");
-            Engine.RunFrames(1);
-            manager.GenerateLevel();
-            LevelHost.RunSteps(manager);
-            var loader = loaders[loaders.Count - 1];
+            var manager = ZoneLevelTests.ZoneLevel(7, out var player, "1003");
+            var cave = (LevelGeoGeneratorCave)manager.CurrentGeoGenerator;
+            var loader = cave.EndNode.GetComponentInChildren<CaveLoader>();
+            var music = MusicController.TheMusicController;
             var train = loader.Train;
 
             player.SetPosition(loader.transform.position);

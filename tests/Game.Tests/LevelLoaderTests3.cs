@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -13,31 +12,17 @@ namespace Game.Tests
             Assert.True(done());
         }
 
-        // At the end of a Complex level the end room lays a seeded run of slide pieces under its chute, down to one that
-        // breaks the view; the chute's mouth hands the player to his track rider and unloads the level; once the next
+        // At the end of a Complex level, as the start builds it, the end room lays a seeded run of slide pieces under its
+        // chute, down to one that breaks the view; the chute's mouth hands the player to his track rider and unloads the level; once the next
         // level is built the whole slide is snapped onto its start room's slide doorway, whose track runs on into the
         // room, the whitelist is cleared, and the ride carries the player down into that room. The ride runs while the
         // next level is built: each trigger piece it reaches lays more pieces down to the next one.
         [Fact]
         public void ComplexSlideCarriesThePlayerDownIntoTheNextLevel()
         {
-            LevelGenManager.TheLevelGenManager = null;
-            LevelGenManager.forcedLevel = -1;
-            LevelGenManager.QuickRestart = LevelGenManager.LoadQuickSave = false;
-            var player = FirstScene.BuildPlayer(new Vector3(0f, 1f, 500f)).GetComponent<StrafeMan_Controller>();
-            player.LoadingBars = LevelRooms.Prefab("LoadingBars", bars => new GameObject("Tip").transform.SetParent(bars.transform));
+            var manager = ZoneLevelTests.ZoneLevel(10, out var player, "1010");
             PlayerRig.Arm(player.gameObject, PlayerRig.Guns[0][0]);
-            FirstScene.BuildMusic();
-            var loaders = new List<ComplexLoader>();
-            var landings = new List<TrackData>();
-            LevelRooms.Furnishings["End"] = n => loaders.Add(ComplexSlides.Exit(n, player.gameObject));
-            LevelRooms.Furnishings["Start"] = n => landings.Add(ComplexSlides.Landing(n));
-            var manager = LevelRooms.BuildGenerator("1010", 10);
-            manager.mixReset = FirstScene.Snapshot("MixReset");
-            Engine.RunFrames(1);
-            manager.GenerateLevel();
-            LevelHost.RunSteps(manager);
-            var slides = loaders[0].slide[0];
+            var slides = manager.CurrentGeoGenerator.EndNode.GetComponentInChildren<ComplexLoader>().slide[0];
             var endRoom = slides.transform.root.gameObject;
 
             player.SetPosition(endRoom.transform.Find("SlideStart").position);
@@ -61,7 +46,7 @@ namespace Game.Tests
             Assert.Null(slides.LowestSlide.GetComponentInChildren<PlayerTrigger>());   // its trigger was reached once the chain was snapped,
             Assert.Equal(grown, slides.slideList.Count);                             // and laid no more
             Assert.NotEqual(0f, player.PhysicsGravityModifier);
-            var landing = landings.Last();
+            var landing = manager.CurrentGeoGenerator.StartNode.GetComponentInChildren<TrackData>();
             Assert.Same(manager.CurrentGeoGenerator.PlacedNodes[0][0].transform, landing.transform.root);
             var door = landing.GetComponentInChildren<DoorWay1>();
             Assert.Same(slides.LowestSlide, door.attachedTo.GetComponentInParent<LevelNode1>().gameObject);
