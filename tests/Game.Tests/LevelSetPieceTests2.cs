@@ -33,11 +33,8 @@ namespace Game.Tests
         [Fact]
         public void ExitTubeLocksTheStatsAndCarriesThePlayerIntoTheNextLevel()
         {
-            var tubes = new System.Collections.Generic.List<ExitTube>();
-            LevelRooms.Furnishings["End"] = n => tubes.Add(ExitPieces.Tube(n.transform, new Vector3(0f, 0f, 2f)));
-            LevelRooms.Furnishings["Start"] = n => ExitPieces.LandingSpot(n.transform, LevelGenManager.CurrentLevel, new Vector3(0f, 0f, -2f));
-            var manager = Level("4242", out var player);
-            var tube = tubes[0];
+            var manager = ZoneLevelTests.ZoneLevel(1, out var player, "4242");
+            var tube = manager.CurrentGeoGenerator.EndNode.GetComponentInChildren<ExitTube>();
             manager.StartLevelTimer();
             Engine.RunFrames(30);
 
