@@ -27,17 +27,16 @@ public static class ZoneLevels
         return level < 26 ? Zone.Murderzone : Zone.Pete;
     }
 
-    // The generator class of each level: Icarus's key-card generator on level 2 (its vendor
-    // room, hung under the room before it, outlives the level: so the zone's last level, whose tube leads out of it, ends
-    // on the common end room), the canyon's on 4-6, the cave's
-    // three on 7-9 (the cave loader reads the cave generator's lights), the sprawls on the complex's 10-12 (the complex
-    // generator caps a room with a free doorway, and the slide's doorway in the end room is one), the boss
-    // generator on 13, Pete's pizza generator from 26 on; the rest lay the common rooms with the plain generator.
+    // The generator class of each level: the canyon's on 4-6, the cave's three on 7-9 (the cave loader reads the cave
+    // generator's lights), the sprawls on the complex's 10-12 (the complex generator caps a room with a free doorway, and
+    // the slide's doorway in the end room is one), the boss generator on 13, Pete's pizza generator from 26 on; the rest,
+    // Icarus's levels among them, lay the common rooms with the plain generator. (Icarus's key-card generators end their
+    // level on a vendor room hung under the room before it: that room outlives the level as a stray room, which the next
+    // level's generator takes for its start room, so they are not joined.)
     public static Type GeneratorType(int level)
     {
         switch (level)
         {
-            case 2: return typeof(LevelGeoGeneratorIcarusThree);
             case 4: case 5: case 6: return typeof(LevelGeoGeneratorCanyon);
             case 7: return typeof(LevelGeoGeneratorCave);
             case 8: return typeof(LevelGeoGeneratorCaveTwo);
@@ -121,25 +120,6 @@ public static class ZoneLevels
         var geo = manager.GeoGenerator[level - 1];
         switch (ZoneOf(level))
         {
-            case Zone.Icarus:
-                var four = geo as LevelGeoGeneratorIcarusFour;
-                var three = geo as LevelGeoGeneratorIcarusThree;
-                if (four != null)
-                {
-                    IcarusRooms.Equip(geo, ref four.DOORBLOCKER, ref four.KeyCard, ref four.DOORBLOCKER2, ref four.KeyCard2);
-                    four.MinDistanceForSecondBranch = four.MinDistanceForThirdBranch = 1;
-                    four.MaxDistanceForSecondBranch = four.MaxDistanceForThirdBranch = 3;
-                    geo.FirstPassCount = geo.MinNumOfNodes = 4;
-                    geo.SecondPassCount = 2;
-                }
-                if (three != null)
-                {
-                    IcarusRooms.Equip(geo, ref three.DOORBLOCKER, ref three.KeyCard, ref three.DOORBLOCKER2, ref three.KeyCard2);
-                    geo.SecondPassCount = 13;
-                }
-                if (geo.VendorNodes.Count > 0 && geo.VendorNodes[0].GetComponentInChildren<ExitTube>(true) == null)
-                    ExitPieces.Tube(geo.VendorNodes[0].transform, new Vector3(0f, 0f, 2f));   // the vendor room that ends the level holds the tube
-                break;
             case Zone.Canyon:
                 geo.startingNode = CanyonRooms.StartScene;
                 geo.endingNode = SceneManager.BuildScenes.IndexOf(CanyonEnd);
@@ -148,8 +128,8 @@ public static class ZoneLevels
                 break;
             case Zone.Cave:
                 geo.gameObject.AddComponent<LevelEnemySpawningCave>();
+                CaveRooms.Setup<LevelGeoGeneratorCave>(manager);
                 break;
         }
-        if (ZoneOf(level) == Zone.Cave) CaveRooms.Setup<LevelGeoGeneratorCave>(manager);
     }
 }
