@@ -190,6 +190,7 @@ public static class LevelRooms
     {
         var holder = Engine.AllObjects.OfType<GameObject>().FirstOrDefault(g => g.name == "[prefabs]" && g.transform.parent == null);
         if (holder == null) { holder = new GameObject("[prefabs]"); holder.SetActive(false); }
+        if (holder.scene.name != "DontDestroyOnLoad") UnityEngine.Object.DontDestroyOnLoad(holder);   // assets outlive the scene that first loads them (the loader's)
         var p = new GameObject(name);
         p.transform.SetParent(holder.transform, false);
         return p;

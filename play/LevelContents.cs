@@ -1,0 +1,169 @@
+// What fills the start's levels, as the game's room prefabs and level generator hold it, built from the real classes:
+// each level's spawn tasks (enemies of its zone, crates, barrels, machines) with its scrap and credits, and per room the
+// spawner of each thing the level spawns, baked on its floor or walls.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BehaviorDesigner.Runtime;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using static FirstScene;
+
+public static class LevelContents
+{
+    public static readonly string[] Rooms = { "Start", "End", "Hall", "Long Hall", "Corner Left", "Corner Right", "Tee", "Cross", "Big Room", "Closet" };
+
+    // The rooms' spawners for what their level spawns, and the game scene's generator with each level's tasks.
+    public static void Register()
+    {
+        foreach (var room in Rooms) LevelRooms.Furnish(room, Spawners);
+        var game = SceneManager.SceneBuilders[Game];
+        SceneManager.SceneBuilders[Game] = () =>
+        {
+            game();
+            var manager = UnityEngine.Object.FindObjectOfType<LevelGenManager>();
+            EnemyPrefabs.JoinPlayer(StrafeMan_Controller.playerComponent.gameObject);
+            EnemyPrefabs.Loot();
+            LevelPopulation.Register();
+            for (int level = 1; level <= 13; level++) Tasks(manager, level);
+        };
+    }
+
+    // A room holds one spawner a thing its level spawns (the level's tasks and early tasks), baked as its prefab holds it.
+    static void Spawners(LevelNode1 room)
+    {
+        var manager = LevelGenManager.TheLevelGenManager;
+        int i = LevelGenManager.CurrentLevel - 1;
+        if (manager == null || i < 0 || i >= manager.EnemySpawner.Length) return;
+        var things = manager.EnemySpawner[i].ToSpawnInLevel.Concat(manager.EarlySpawnablesForPathing[i].ToSpawnInLevel).Select(t => t.Spawnable);
+        if (!things.Any()) return;
+        // The room's art: its floor's material (some enemies stand on given materials only) and its section builder.
+        var floor = room.transform.Find("Floor");
+        if (floor != null && floor.GetComponent<MeshRenderer>() == null) floor.gameObject.AddComponent<MeshRenderer>().sharedMaterial = Floor;
+        if (room.GetComponentInChildren<LevelNodeSectionBuilder>() == null) room.gameObject.AddComponent<LevelNodeSectionBuilder>();
+        foreach (var thing in things.Distinct().ToList())
+            if (thing != null && thing.GetComponent(typeof(ISpawnable)) != null && !room.GetComponents<Spawner1>().Any(s => s.ObjectToSpawn == thing))
+                LevelRooms.BakeSpawner(room, thing, 2f);
+    }
+
+    // A level's tasks by its zone (1-3 Icarus, 4-6 Canyon, 7-9 Cave, 10-13 Complex), with its scrap and credits to hand out.
+    static void Tasks(LevelGenManager manager, int level)
+    {
+        // Canyon and cave levels place their enemies early (before the graph scan), so the level's scrap and credits find
+        // them started; Icarus and the complex place them last, after the share-out, so theirs hold none.
+        bool early = level >= 4 && level <= 9;
+        var spawning = manager.EnemySpawner[level - 1];
+        if (early)
+        {
+            spawning.scrapMin = 975; spawning.scrapMax = 1625;
+            spawning.creditsMin = 15; spawning.creditsMax = 30;
+            spawning.creditDropsMin = 2; spawning.creditDropsMax = 3;
+        }
+        var tasks = (early ? manager.EarlySpawnablesForPathing[level - 1] : spawning).ToSpawnInLevel;
+        var player = StrafeMan_Controller.playerComponent.transform;
+        if (level <= 3)
+            tasks.AddRange(new[] { new SpawnTask(Mitch(), 3, 5), new SpawnTask(RifleSoldier(), 2, 3),
+                new SpawnTask(Joby(), 0, 1), new SpawnTask(Turret(), 1, 1), new SpawnTask(TrappyDrone(), 1, 2) });
+        else if (level <= 6)
+            tasks.AddRange(new[] { new SpawnTask(Glutton2(), 3, 5), new SpawnTask(Brick(), 1, 2), new SpawnTask(BioZombie(), 2, 3) });
+        else if (level <= 9)
+            tasks.AddRange(new[] { new SpawnTask(Glutton(), 3, 5), new SpawnTask(Harvester(), 1, 2), new SpawnTask(Stalker2(), 1, 2) });
+        else
+            tasks.AddRange(new[] { new SpawnTask(Scientist(), 3, 5), new SpawnTask(SurvivorRifle(), 2, 3), new SpawnTask(TurretNew(player), 1, 1),
+                new SpawnTask(WarMachine(player), 1, 1) });
+        spawning.ToSpawnInLevel.AddRange(new[] { new SpawnTask(ScrapCrate(), 1, 2), new SpawnTask(WoodenCrate(), 1, 2) });
+    }
+
+    static Material s_Floor;
+    static Material Floor { get { return s_Floor != null ? s_Floor : s_Floor = Mat("Floor"); } }
+
+    // An asset: under an inactive holder that no level unload sweeps away.
+    static readonly Dictionary<string, GameObject> Assets = new Dictionary<string, GameObject>();
+    static LevelContents() { Engine.ResetHooks += Assets.Clear; }
+    static GameObject Asset(string name, Func<GameObject> build)
+    {
+        GameObject a;
+        if (Assets.TryGetValue(name, out a) && a != null) return a;
+        var holder = MiniGameScenes.PrefabHolder(name + " prefab");
+        LevelGenManager.AddToWhiteList(holder.gameObject);
+        a = build();
+        a.name = name;
+        a.transform.SetParent(holder, false);
+        a.transform.localPosition = Vector3.zero;
+        a.SetActive(true);
+        return Assets[name] = a;
+    }
+
+    // The Icarus grunt: armour on its head, its melee tree, its sparks and blood.
+    public static GameObject Mitch() => Asset("Mitch", () =>
+    {
+        var go = Scrap(EnemyPrefabs.Build(typeof(Mitch_Controller), Vector3.zero));
+        var mitch = go.GetComponent<Mitch_Controller>();
+        mitch.ArmorPieces = new GameObject[6];
+        mitch.ArmorPieces[0] = Child(go, "Helmet");
+        mitch.sparksForArmor = PlayerRig.Placeholder("Sparks", 0);
+        mitch.bodyshotblood = PlayerRig.Placeholder("Blood", 0);
+        EnemyPrefabs.BodyPart(go, "Head", new Vector3(0, 2.2f, 0));
+        EnemyPrefabs.MeleeTree(go);
+        return go;
+    });
+
+    // The rifle soldier: its muzzle flash and the ranged tree firing its bullet.
+    public static GameObject RifleSoldier() => Asset("SoldierRifle", () =>
+    {
+        var go = Scrap(EnemyPrefabs.Build(typeof(SoldierRifle_Controller), Vector3.zero));
+        var flash = go.GetComponent<SoldierRifle_Controller>().MuzzleFlash = Child(go, "MuzzleFlash");
+        flash.SetActive(false);
+        EnemyPrefabs.RangedTree(go, PlayerRig.Placeholder("RifleBullet", 0));
+        return go;
+    });
+
+    public static GameObject Brick() => Asset("Brick", () =>
+    {
+        var go = Scrap(EnemyPrefabs.Build(typeof(Brick_Controller), Vector3.zero));
+        go.GetComponent<Brick_Controller>().MatsICanSpawnOn = new[] { Floor };
+        Child(go, "Tummy").AddComponent<TummyBodyPart>();
+        EnemyPrefabs.MeleeTree(go);
+        return go;
+    });
+
+    public static GameObject Joby() => Asset("Joby", () =>
+    {
+        var go = Scrap(EnemyPrefabs.Build(typeof(Joby_Controller), Vector3.zero));
+        go.GetComponent<Joby_Controller>().gibs = EnemyPrefabs.Gibs(go);
+        EnemyPrefabs.MeleeTree(go);
+        return go;
+    });
+
+    public static GameObject BioZombie() => Asset("BioZombie", () =>
+    {
+        var go = Scrap(EnemyPrefabs.Build(typeof(BioZombie_Controller), Vector3.zero, 50f));
+        var zombie = go.GetComponent<BioZombie_Controller>();
+        zombie.Gibs = EnemyPrefabs.Gibs(go);
+        zombie.rocketBodyHit = PlayerRig.Placeholder("Splat", 0);
+        EnemyPrefabs.MeleeTree(go);
+        return go;
+    });
+
+    public static GameObject Turret() => Asset("Turret", () => Scrap(EnemyPrefabs.WalkingTurret(typeof(Turret_Controller), Vector3.zero)));
+    public static GameObject TrappyDrone() => Asset("TrappyDrone", () => EnemyPrefabs.TrappyDrone(Vector3.zero));
+    public static GameObject Glutton2() => Asset("Glutton2", () => { var go = Scrap(EnemyPrefabs.Glutton(typeof(Glutton2_Controller), Vector3.zero)); EnemyPrefabs.MeleeTree(go); return go; });
+    public static GameObject Glutton() => Asset("Glutton", () => Scrap(EnemyPrefabs.Glutton(typeof(Glutton_Controller), Vector3.zero)));
+    public static GameObject Harvester() => Asset("Harvester", () => Scrap(EnemyPrefabs.Harvester(Vector3.zero)));
+    public static GameObject Stalker2() => Asset("Stalker2", () => Scrap(EnemyPrefabs.Stalker2(Vector3.zero, PlayerRig.Placeholder("StalkerBullet", 0))));
+    public static GameObject Scientist() => Asset("Scientist", () => Scrap(EnemyPrefabs.Scientist(typeof(Scientist_Controller), Vector3.zero, PlayerRig.Placeholder("ScientistBullet", 0))));
+    public static GameObject SurvivorRifle() => Asset("SurvivorRifle", () => Scrap(EnemyPrefabs.SurvivorRifle(Vector3.zero, PlayerRig.Placeholder("SurvivorBullet", 0))));
+    public static GameObject TurretNew(Transform player) => Asset("TurretNew", () => Scrap(EnemyPrefabs.TurretNew(Vector3.zero, player)));
+    public static GameObject WarMachine(Transform player) => Asset("WarMachine", () => Scrap(EnemyPrefabs.WarMachine(Vector3.zero, Quaternion.identity, player)));
+
+    // An enemy's chance to hold scrap, as its prefab sets it (its credits chance is the class's own).
+    static GameObject Scrap(GameObject enemy)
+    {
+        enemy.GetComponent<Enemy_Controller>().DropChance = 0.5f;
+        return enemy;
+    }
+
+    public static GameObject ScrapCrate() => Asset("ScrapCrate", () => PropPrefabs.ScrapCrate(Vector3.zero).gameObject);
+
+    public static GameObject WoodenCrate() => Asset("WoodenCrate", () => PropPrefabs.WoodenCrate(Vector3.zero, PropPrefabs.ScrapPrefab()).gameObject);
+}
