@@ -147,7 +147,14 @@ public static class LevelContents
 
     public static GameObject Turret() => Asset("Turret", () => Scrap(EnemyPrefabs.WalkingTurret(typeof(Turret_Controller), Vector3.zero)));
     public static GameObject TrappyDrone() => Asset("TrappyDrone", () => EnemyPrefabs.TrappyDrone(Vector3.zero));
-    public static GameObject Glutton2() => Asset("Glutton2", () => { var go = Scrap(EnemyPrefabs.Glutton(typeof(Glutton2_Controller), Vector3.zero)); EnemyPrefabs.MeleeTree(go); return go; });
+    public static GameObject Glutton2() => Asset("Glutton2", () =>
+    {
+        var go = Scrap(EnemyPrefabs.Glutton(typeof(Glutton2_Controller), Vector3.zero));
+        var g = go.GetComponent<Glutton2_Controller>();
+        g.NormalFootsteps = g.ArmoredFootsteps = g.PaleFootsteps = new[] { EnemyPrefabs.Silence };
+        EnemyPrefabs.MeleeTree(go);
+        return go;
+    });
     public static GameObject Glutton() => Asset("Glutton", () => Scrap(EnemyPrefabs.Glutton(typeof(Glutton_Controller), Vector3.zero)));
     public static GameObject Harvester() => Asset("Harvester", () => Scrap(EnemyPrefabs.Harvester(Vector3.zero)));
     public static GameObject Stalker2() => Asset("Stalker2", () => Scrap(EnemyPrefabs.Stalker2(Vector3.zero, PlayerRig.Placeholder("StalkerBullet", 0))));
