@@ -170,7 +170,13 @@ public static class LevelContents
         return enemy;
     }
 
-    public static GameObject ScrapCrate() => Asset("ScrapCrate", () => PropPrefabs.ScrapCrate(Vector3.zero).gameObject);
+    // The scrap crate, its bottom's body held as the prefab serializes it (PlacedByGeneration wakes it before Start runs).
+    public static GameObject ScrapCrate() => Asset("ScrapCrate", () =>
+    {
+        var crate = PropPrefabs.ScrapCrate(Vector3.zero);
+        crate.myRB = crate.CrateBottom.GetComponent<Rigidbody>();
+        return crate.gameObject;
+    });
 
     public static GameObject WoodenCrate() => Asset("WoodenCrate", () => PropPrefabs.WoodenCrate(Vector3.zero, PropPrefabs.ScrapPrefab()).gameObject);
 }
