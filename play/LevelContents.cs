@@ -17,13 +17,15 @@ public static class LevelContents
     public static void Register()
     {
         foreach (var room in Rooms) LevelRooms.Furnish(room, Spawners);
+        // What a dead enemy drops, as the Resources folder holds it: the scrap piece and the credit card to pick up.
+        Resources.HostAssets["Economy/scrapfab"] = () => Asset("scrapfab", () => { var s = PropPrefabs.ScrapPrefab(); s.transform.parent = null; return s; });
+        Resources.HostAssets["Economy/credit_card"] = () => Asset("credit_card", CreditCard);
         var game = SceneManager.SceneBuilders[Game];
         SceneManager.SceneBuilders[Game] = () =>
         {
             game();
             var manager = UnityEngine.Object.FindObjectOfType<LevelGenManager>();
             EnemyPrefabs.JoinPlayer(StrafeMan_Controller.playerComponent.gameObject);
-            EnemyPrefabs.Loot();
             LevelPopulation.Register();
             for (int level = 1; level <= 13; level++) Tasks(manager, level);
         };
@@ -47,7 +49,7 @@ public static class LevelContents
     }
 
     // A level's tasks by its zone (1-3 Icarus, 4-6 Canyon, 7-9 Cave, 10-13 Complex), with its scrap and credits to hand out.
-    static void Tasks(LevelGenManager manager, int level)
+    public static void Tasks(LevelGenManager manager, int level)
     {
         // Canyon and cave levels place their enemies early (before the graph scan), so the level's scrap and credits find
         // them started; Icarus and the complex place them last, after the share-out, so theirs hold none.
@@ -171,6 +173,24 @@ public static class LevelContents
     }
 
     // The scrap crate, its bottom's body held as the prefab serializes it (PlacedByGeneration wakes it before Start runs).
+    // The credit card: its body, and the value it shows per credits held (5, 10, 25), picked up near the player.
+    static GameObject CreditCard()
+    {
+        var card = new GameObject("credit_card");
+        card.SetActive(false);
+        card.AddComponent<SphereCollider>().radius = 0.1f;
+        card.AddComponent<Rigidbody>();
+        card.AddComponent<MeshRenderer>();
+        Child(card, "Sparkle").AddComponent<ParticleSystem>();
+        var c = card.AddComponent<Credits>();
+        c.CreditValues = new[] { 5, 10, 25 };
+        c.Colors = new[] { Mat("Credit5"), Mat("Credit10"), Mat("Credit25") };
+        c.particleColors = new[] { Color.white, Color.yellow, Color.cyan };
+        c.pickupDistance = 8f;
+        c.sfx = EnemyPrefabs.Silence;
+        return card;
+    }
+
     public static GameObject ScrapCrate() => Asset("ScrapCrate", () =>
     {
         var crate = PropPrefabs.ScrapCrate(Vector3.zero);

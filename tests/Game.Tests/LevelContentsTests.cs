@@ -33,5 +33,27 @@ namespace Game.Tests
             Assert.All(Object.FindObjectsOfType<Enemy_Controller>().Where(e => e.name.EndsWith("(Clone)")), e => Assert.Contains(rooms,
                 r => r.GetComponent<BoxCollider>().bounds.Contains(e.transform.position)));
         }
+
+        // A canyon level places its enemies early (before the graph scan), so the level's scrap share-out finds them.
+        [Fact]
+        public void CanyonLevelPlacesEnemiesEarlyAndHandsThemItsScrap()
+        {
+            var manager = LevelHost.NewManager("1234", 4);   // the generator alone, its level 4 filled as the game scene fills it
+            var player = StrafeMan_Controller.playerComponent.gameObject;
+            player.AddComponent<PlayerSounds>();
+            EnemyPrefabs.JoinPlayer(player);
+            LevelContents.Tasks(manager, 4);
+            manager.GenerateLevel();
+            LevelHost.RunSteps(manager);
+            var enemies = Object.FindObjectsOfType<Enemy_Controller>();
+            Assert.InRange(enemies.Sum(e => e.scrapAmount), 3, 5);   // 975 to 1625 in units of 325
+
+            var holder = enemies.OfType<Glutton2_Controller>().OrderByDescending(e => e.scrapAmount).First();   // shot dead, it drops its scrap
+            var health = HealthHandler.getHandler(holder.gameObject);
+            health.sendDamage(player, health, "Bullet", 10000f);
+            Engine.RunFrames(2);
+            Assert.True(holder.isDead);
+            Assert.Equal(holder.scrapAmount, Object.FindObjectsOfType<Scrap>().Count(p => p.gameObject.activeInHierarchy));
+        }
     }
 }
