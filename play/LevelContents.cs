@@ -27,6 +27,9 @@ public static class LevelContents
             var manager = UnityEngine.Object.FindObjectOfType<LevelGenManager>();
             EnemyPrefabs.JoinPlayer(StrafeMan_Controller.playerComponent.gameObject);
             LevelPopulation.Register();
+            var hud = StrafeMan_Controller.playerComponent.HudGameObject;
+            if (hud.GetComponentInChildren<KeyCardIcons>(true) == null) DoorPrefabs.KeyCardIcons(StrafeMan_Controller.playerComponent.gameObject);
+            if (StrafeMan_Controller.playerComponent.MyDescriptionText == null) MiniGameScenes.GiveDescriptionText(StrafeMan_Controller.playerComponent);   // the bench's hints
             for (int level = 1; level <= 13; level++) Tasks(manager, level);
         };
     }
@@ -43,6 +46,13 @@ public static class LevelContents
         var floor = room.transform.Find("Floor");
         if (floor != null && floor.GetComponent<MeshRenderer>() == null) floor.gameObject.AddComponent<MeshRenderer>().sharedMaterial = Floor;
         if (room.GetComponentInChildren<LevelNodeSectionBuilder>() == null) room.gameObject.AddComponent<LevelNodeSectionBuilder>();
+        // A level with a key card locks its end room's door (the door TestKeyCard finds by name).
+        if (room.name == "End" && things.Contains(Assets.ContainsKey("KeyCard") ? Assets["KeyCard"] : null))
+        {
+            var door = DoorPrefabs.KeyDoor("Blocker", Vector3.zero);
+            door.transform.SetParent(room.transform, false);
+            door.transform.localPosition = new Vector3(0f, 0f, -room.GetComponent<BoxCollider>().size.z / 2 + 0.5f);
+        }
         foreach (var thing in things.Distinct().ToList())
             if (thing != null && thing.GetComponent(typeof(ISpawnable)) != null && !room.GetComponents<Spawner1>().Any(s => s.ObjectToSpawn == thing))
                 LevelRooms.BakeSpawner(room, thing, 2f);
@@ -73,7 +83,9 @@ public static class LevelContents
         else
             tasks.AddRange(new[] { new SpawnTask(Scientist(), 3, 5), new SpawnTask(SurvivorRifle(), 2, 3), new SpawnTask(TurretNew(player), 1, 1),
                 new SpawnTask(WarMachine(player), 1, 1) });
-        spawning.ToSpawnInLevel.AddRange(new[] { new SpawnTask(ScrapCrate(), 1, 2), new SpawnTask(WoodenCrate(), 1, 2) });
+        spawning.ToSpawnInLevel.AddRange(new[] { new SpawnTask(ScrapCrate(), 1, 2), new SpawnTask(WoodenCrate(), 1, 2), new SpawnTask(Barrel(), 2, 3),
+            new SpawnTask(Bench(), 1, 1) });
+        if (level <= 3) spawning.ToSpawnInLevel.Add(new SpawnTask(KeyCard(), 1, 1));   // the card at the side branch's tail opens the end room
     }
 
     static Material s_Floor;
@@ -173,6 +185,20 @@ public static class LevelContents
     }
 
     // The scrap crate, its bottom's body held as the prefab serializes it (PlacedByGeneration wakes it before Start runs).
+    // The red barrel with its spawn rules (a corner, a ledge or open floor).
+    public static GameObject Barrel() => Asset("Barrel", () => { var b = PropPrefabs.Barrel(Vector3.zero).gameObject; b.AddComponent<BarrelSpawn>(); return b; });
+
+    // A blue key card (its colour is rolled as it is placed).
+    public static GameObject KeyCard() => Asset("KeyCard", () =>
+    {
+        var card = DoorPrefabs.KeyCard(Vector3.zero, 0);
+        card.Laying = Child(Child(card.gameObject, "LayingPivot"), "Laying");   // the model lying on the floor, shown once placed
+        card.Laying.SetActive(false);
+        return card.gameObject;
+    });
+
+    public static GameObject Bench() => Asset("Bench", () => PropPrefabs.Bench(Vector3.zero).gameObject);
+
     // The credit card: its body, and the value it shows per credits held (5, 10, 25), picked up near the player.
     static GameObject CreditCard()
     {
