@@ -46,6 +46,13 @@ public static class LevelContents
         var floor = room.transform.Find("Floor");
         if (floor != null && floor.GetComponent<MeshRenderer>() == null) floor.gameObject.AddComponent<MeshRenderer>().sharedMaterial = Floor;
         if (room.GetComponentInChildren<LevelNodeSectionBuilder>() == null) room.gameObject.AddComponent<LevelNodeSectionBuilder>();
+        // The start room holds a Doom lift in its far left corner, rising 3 m (the first room stays where it is built).
+        if (room.name == "Start")
+        {
+            var lift = SetPieces.DoomLift(Vector3.zero, 3f);
+            lift.transform.SetParent(room.transform, false);
+            lift.transform.localPosition = new Vector3(-3.5f, -0.05f, -3.5f);
+        }
         // A level with a key card locks its end room's door (the door TestKeyCard finds by name).
         if (room.name == "End" && things.Contains(Assets.ContainsKey("KeyCard") ? Assets["KeyCard"] : null))
         {
@@ -84,7 +91,7 @@ public static class LevelContents
             tasks.AddRange(new[] { new SpawnTask(Scientist(), 3, 5), new SpawnTask(SurvivorRifle(), 2, 3), new SpawnTask(TurretNew(player), 1, 1),
                 new SpawnTask(WarMachine(player), 1, 1) });
         spawning.ToSpawnInLevel.AddRange(new[] { new SpawnTask(ScrapCrate(), 1, 2), new SpawnTask(WoodenCrate(), 1, 2), new SpawnTask(Barrel(), 2, 3),
-            new SpawnTask(Bench(), 1, 1) });
+            new SpawnTask(Bench(), 1, 1), new SpawnTask(PowerUpCrate(), 1, 1), new SpawnTask(UpgradeMachine(), 1, 1) });
         if (level <= 3) spawning.ToSpawnInLevel.Add(new SpawnTask(KeyCard(), 1, 1));   // the card at the side branch's tail opens the end room
     }
 
@@ -192,10 +199,25 @@ public static class LevelContents
     public static GameObject KeyCard() => Asset("KeyCard", () =>
     {
         var card = DoorPrefabs.KeyCard(Vector3.zero, 0);
-        card.Laying = Child(Child(card.gameObject, "LayingPivot"), "Laying");   // the model lying on the floor, shown once placed
-        card.Laying.SetActive(false);
+        // Its poses, shown once placed: lying on the floor or sitting against a wall, as a card or as a severed head (for
+        // a head-scanner door), each on a pivot the placing turns.
+        Func<string, GameObject> pose = n => { var m = Child(Child(card.gameObject, n + "Pivot"), n); m.SetActive(false); return m; };
+        card.Laying = pose("Laying");
+        card.Sitting = pose("Sitting");
+        card.HeadlessLaying = new[] { pose("HeadLaying") };
+        card.HeadlessSitting = new[] { pose("HeadSitting") };
         return card.gameObject;
     });
+
+    // The power-up crate: the power-up it rolls, and the food a player with fists gets instead.
+    public static GameObject PowerUpCrate() => Asset("PowerUpCrate", () =>
+    {
+        var food = PropPrefabs.Loose("Food");
+        food.AddComponent<FoodPickUp>();
+        return PropPrefabs.PowerUpCrate(Vector3.zero, PropPrefabs.Loose("PowerUp"), food).gameObject;
+    });
+
+    public static GameObject UpgradeMachine() => Asset("UpgradeMachine", () => PropPrefabs.UpgradeMachine(Vector3.zero).gameObject);
 
     public static GameObject Bench() => Asset("Bench", () => PropPrefabs.Bench(Vector3.zero).gameObject);
 
