@@ -34,6 +34,21 @@ namespace Game.Tests
                 r => r.GetComponent<BoxCollider>().bounds.Contains(e.transform.position)));
         }
 
+        // Level 1's key card lies at the side branch's tail; touched, it opens the end room's door of its colour.
+        [Fact]
+        public void IcarusKeyCardOpensTheEndRoomsDoor()
+        {
+            Run(1);
+            var card = Object.FindObjectsOfType<TestKeyCard>().Single(c => c.name.EndsWith("(Clone)"));
+            var door = GameObject.Find("Blocker").GetComponent<KeyDoor>();
+            Assert.True(door.BufferBlocker != null);
+            StrafeMan_Controller.playerComponent.SetPosition(card.transform.position);
+            Engine.RunFrames(120);
+            Assert.True(card.PickedUp);
+            Assert.True(door.BufferBlocker == null);
+            Assert.True(door.GetComponentInChildren<ScriptedMovement>().transform.localPosition.y > 2f);
+        }
+
         // A canyon level places its enemies early (before the graph scan), so the level's scrap share-out finds them.
         [Fact]
         public void CanyonLevelPlacesEnemiesEarlyAndHandsThemItsScrap()
