@@ -31,10 +31,12 @@ public static class LevelContents
             if (hud.GetComponentInChildren<KeyCardIcons>(true) == null) DoorPrefabs.KeyCardIcons(StrafeMan_Controller.playerComponent.gameObject);
             if (StrafeMan_Controller.playerComponent.MyDescriptionText == null) MiniGameScenes.GiveDescriptionText(StrafeMan_Controller.playerComponent);   // the bench's hints
             for (int level = 1; level <= 13; level++) Tasks(manager, level);
+            manager.DoneGenerating += Rehome;
         };
     }
 
-    // A room holds one spawner a thing its level spawns (the level's tasks and early tasks), baked as its prefab holds it.
+    // A room holds one spawner a thing its level spawns (the level's tasks and early tasks), baked as its prefab holds it;
+    // the start room holds the lift instead, the end room the key card's door.
     static void Spawners(LevelNode1 room)
     {
         var manager = LevelGenManager.TheLevelGenManager;
@@ -60,6 +62,7 @@ public static class LevelContents
             door.transform.SetParent(room.transform, false);
             door.transform.localPosition = new Vector3(0f, 0f, -room.GetComponent<BoxCollider>().size.z / 2 + 0.5f);
         }
+        if (room.name == "Start") return;   // the player's spawn room holds no spawners
         foreach (var thing in things.Distinct().ToList())
             if (thing != null && thing.GetComponent(typeof(ISpawnable)) != null && !room.GetComponents<Spawner1>().Any(s => s.ObjectToSpawn == thing))
                 LevelRooms.BakeSpawner(room, thing, 2f);
@@ -100,19 +103,34 @@ public static class LevelContents
 
     // An asset: under an inactive holder that no level unload sweeps away.
     static readonly Dictionary<string, GameObject> Assets = new Dictionary<string, GameObject>();
-    static LevelContents() { Engine.ResetHooks += Assets.Clear; }
+    static LevelContents() { Engine.ResetHooks += Assets.Clear; Engine.ResetHooks += Homes.Clear; }
     static GameObject Asset(string name, Func<GameObject> build)
     {
         GameObject a;
         if (Assets.TryGetValue(name, out a) && a != null) return a;
         var holder = MiniGameScenes.PrefabHolder(name + " prefab");
+        holder.position = Vector3.down * 1000f;   // out of the level's way (see Rehome)
         LevelGenManager.AddToWhiteList(holder.gameObject);
         a = build();
         a.name = name;
         a.transform.SetParent(holder, false);
         a.transform.localPosition = Vector3.zero;
         a.SetActive(true);
+        Homes[a] = holder;
         return Assets[name] = a;
+    }
+
+    // A spawnable's placing test may move the prefab it is handed into the level (the scrap crate takes the wall it
+    // leans on as parent, which Unity refuses for a prefab asset); once the level is done, each asset goes back home.
+    static readonly Dictionary<GameObject, Transform> Homes = new Dictionary<GameObject, Transform>();
+    static void Rehome()
+    {
+        foreach (var home in Homes.Where(h => h.Key != null && h.Value != null && h.Key.transform.parent != h.Value).ToList())
+        {
+            home.Key.transform.SetParent(home.Value, false);
+            home.Key.transform.localPosition = Vector3.zero;
+            home.Key.transform.localRotation = Quaternion.identity;
+        }
     }
 
     // The Icarus grunt: armour on its head, its melee tree, its sparks and blood.
