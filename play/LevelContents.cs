@@ -69,7 +69,7 @@ public static class LevelContents
     }
 
     // A level's tasks by its zone (1-3 Icarus, 4-6 Canyon, 7-9 Cave, 10-13 Complex), with its scrap and credits to hand out.
-    public static void Tasks(LevelGenManager manager, int level)
+    static void Tasks(LevelGenManager manager, int level)
     {
         // Canyon and cave levels place their enemies early (before the graph scan), so the level's scrap and credits find
         // them started; Icarus and the complex place them last, after the share-out, so theirs hold none.

@@ -49,23 +49,24 @@ namespace Game.Tests
             Assert.True(door.GetComponentInChildren<ScriptedMovement>().transform.localPosition.y > 2f);
         }
 
-        // A canyon level places its enemies early (before the graph scan), so the level's scrap share-out finds them.
+        // The canyon's first level, reached as the teleporter does (the level unloaded, the next one built), places its
+        // enemies early, so the level's scrap goes to them; one shot dead drops its share as scrap pieces.
         [Fact]
-        public void CanyonLevelPlacesEnemiesEarlyAndHandsThemItsScrap()
+        public void CanyonEnemiesHoldTheLevelsScrapAndDropItWhenKilled()
         {
-            var manager = LevelHost.NewManager("1234", 4);   // the generator alone, its level 4 filled as the game scene fills it
-            var player = StrafeMan_Controller.playerComponent.gameObject;
-            player.AddComponent<PlayerSounds>();
-            EnemyPrefabs.JoinPlayer(player);
-            LevelContents.Tasks(manager, 4);
-            manager.GenerateLevel();
-            LevelHost.RunSteps(manager);
-            var enemies = Object.FindObjectsOfType<Enemy_Controller>();
+            var manager = Run(1);
+            manager.UnloadLevelForTeleport();
+            for (int i = 0; i < 3000 && manager.isUnloading; i++) Engine.RunFrames(1);
+            LevelGenManager.CurrentLevel = 3;
+            manager.BuildNextLevel();
+            for (int i = 0; i < 3000 && manager.isGenerating; i++) Engine.RunFrames(1);
+            var enemies = Object.FindObjectsOfType<Enemy_Controller>().Where(e => e.name.EndsWith("(Clone)")).ToList();
+            Assert.Contains(enemies, e => e is Glutton2_Controller);
             Assert.InRange(enemies.Sum(e => e.scrapAmount), 3, 5);   // 975 to 1625 in units of 325
 
-            var holder = enemies.OfType<Glutton2_Controller>().OrderByDescending(e => e.scrapAmount).First();   // shot dead, it drops its scrap
+            var holder = enemies.OfType<Glutton2_Controller>().OrderByDescending(e => e.scrapAmount).First();
             var health = HealthHandler.getHandler(holder.gameObject);
-            health.sendDamage(player, health, "Bullet", 10000f);
+            health.sendDamage(StrafeMan_Controller.playerGameObject, health, "Bullet", 10000f);
             Engine.RunFrames(2);
             Assert.True(holder.isDead);
             Assert.Equal(holder.scrapAmount, Object.FindObjectsOfType<Scrap>().Count(p => p.gameObject.activeInHierarchy));
