@@ -1,0 +1,268 @@
+// What fills the start's levels, as the game's room prefabs and level generator hold it, built from the real classes:
+// each level's spawn tasks (enemies of its zone, crates, barrels, machines) with its scrap and credits, and per room the
+// spawner of each thing the level spawns, baked on its floor or walls.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BehaviorDesigner.Runtime;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using static FirstScene;
+
+public static class LevelContents
+{
+    public static readonly string[] Rooms = { "Start", "End", "Hall", "Long Hall", "Corner Left", "Corner Right", "Tee", "Cross", "Big Room", "Closet" };
+
+    // The rooms' spawners for what their level spawns, and the game scene's generator with each level's tasks.
+    public static void Register()
+    {
+        foreach (var room in Rooms) LevelRooms.Furnish(room, Spawners);
+        // What a dead enemy drops, as the Resources folder holds it: the scrap piece and the credit card to pick up.
+        Resources.HostAssets["Economy/scrapfab"] = () => Asset("scrapfab", () => { var s = PropPrefabs.ScrapPrefab(); s.transform.parent = null; return s; });
+        Resources.HostAssets["Economy/credit_card"] = () => Asset("credit_card", CreditCard);
+        var game = SceneManager.SceneBuilders[Game];
+        SceneManager.SceneBuilders[Game] = () =>
+        {
+            game();
+            var manager = UnityEngine.Object.FindObjectOfType<LevelGenManager>();
+            EnemyPrefabs.JoinPlayer(StrafeMan_Controller.playerComponent.gameObject);
+            LevelPopulation.Register();
+            var hud = StrafeMan_Controller.playerComponent.HudGameObject;
+            if (hud.GetComponentInChildren<KeyCardIcons>(true) == null) DoorPrefabs.KeyCardIcons(StrafeMan_Controller.playerComponent.gameObject);
+            if (StrafeMan_Controller.playerComponent.MyDescriptionText == null) MiniGameScenes.GiveDescriptionText(StrafeMan_Controller.playerComponent);   // the bench's hints
+            for (int level = 1; level <= 13; level++) Tasks(manager, level);
+            manager.DoneGenerating += Rehome;
+        };
+    }
+
+    // A room holds one spawner a thing its level spawns (the level's tasks and early tasks), baked as its prefab holds it;
+    // the start room holds the lift instead, the end room the key card's door.
+    static void Spawners(LevelNode1 room)
+    {
+        var manager = LevelGenManager.TheLevelGenManager;
+        int i = LevelGenManager.CurrentLevel - 1;
+        if (manager == null || i < 0 || i >= manager.EnemySpawner.Length) return;
+        var things = manager.EnemySpawner[i].ToSpawnInLevel.Concat(manager.EarlySpawnablesForPathing[i].ToSpawnInLevel).Select(t => t.Spawnable);
+        if (!things.Any()) return;
+        // The room's art: its floor's material (some enemies stand on given materials only) and its section builder.
+        var floor = room.transform.Find("Floor");
+        if (floor != null && floor.GetComponent<MeshRenderer>() == null) floor.gameObject.AddComponent<MeshRenderer>().sharedMaterial = Floor;
+        if (room.GetComponentInChildren<LevelNodeSectionBuilder>() == null) room.gameObject.AddComponent<LevelNodeSectionBuilder>();
+        // The start room holds a Doom lift in its far left corner, rising 3 m (the first room stays where it is built).
+        if (room.name == "Start")
+        {
+            var lift = SetPieces.DoomLift(Vector3.zero, 3f);
+            lift.transform.SetParent(room.transform, false);
+            lift.transform.localPosition = new Vector3(-3.5f, -0.05f, -3.5f);
+        }
+        // A level with a key card locks its end room's door (the door TestKeyCard finds by name).
+        if (room.name == "End" && things.Contains(Assets.ContainsKey("KeyCard") ? Assets["KeyCard"] : null))
+        {
+            var door = DoorPrefabs.KeyDoor("Blocker", Vector3.zero);
+            door.transform.SetParent(room.transform, false);
+            door.transform.localPosition = new Vector3(0f, 0f, -room.GetComponent<BoxCollider>().size.z / 2 + 0.5f);
+        }
+        if (room.name == "Start") return;   // the player's spawn room holds no spawners
+        foreach (var thing in things.Distinct().ToList())
+            if (thing != null && thing.GetComponent(typeof(ISpawnable)) != null && !room.GetComponents<Spawner1>().Any(s => s.ObjectToSpawn == thing))
+                LevelRooms.BakeSpawner(room, thing, 2f);
+    }
+
+    // A level's tasks by its zone (1-3 Icarus, 4-6 Canyon, 7-9 Cave, 10-13 Complex), with its scrap and credits to hand out.
+    static void Tasks(LevelGenManager manager, int level)
+    {
+        // Canyon and cave levels place their enemies early (before the graph scan), so the level's scrap and credits find
+        // them started; Icarus and the complex place them last, after the share-out, so theirs hold none.
+        bool early = level >= 4 && level <= 9;
+        var spawning = manager.EnemySpawner[level - 1];
+        if (early)
+        {
+            spawning.scrapMin = 975; spawning.scrapMax = 1625;
+            spawning.creditsMin = 15; spawning.creditsMax = 30;
+            spawning.creditDropsMin = 2; spawning.creditDropsMax = 3;
+        }
+        var tasks = (early ? manager.EarlySpawnablesForPathing[level - 1] : spawning).ToSpawnInLevel;
+        var player = StrafeMan_Controller.playerComponent.transform;
+        if (level <= 3)
+            tasks.AddRange(new[] { new SpawnTask(Mitch(), 3, 5), new SpawnTask(RifleSoldier(), 2, 3),
+                new SpawnTask(Joby(), 0, 1), new SpawnTask(Turret(), 1, 1), new SpawnTask(TrappyDrone(), 1, 2) });
+        else if (level <= 6)
+            tasks.AddRange(new[] { new SpawnTask(Glutton2(), 3, 5), new SpawnTask(Brick(), 1, 2), new SpawnTask(BioZombie(), 2, 3) });
+        else if (level <= 9)
+            tasks.AddRange(new[] { new SpawnTask(Glutton(), 3, 5), new SpawnTask(Harvester(), 1, 2), new SpawnTask(Stalker2(), 1, 2) });
+        else
+            tasks.AddRange(new[] { new SpawnTask(Scientist(), 3, 5), new SpawnTask(SurvivorRifle(), 2, 3), new SpawnTask(TurretNew(player), 1, 1),
+                new SpawnTask(WarMachine(player), 1, 1) });
+        spawning.ToSpawnInLevel.AddRange(new[] { new SpawnTask(ScrapCrate(), 1, 2), new SpawnTask(WoodenCrate(), 1, 2), new SpawnTask(Barrel(), 2, 3),
+            new SpawnTask(Bench(), 1, 1), new SpawnTask(PowerUpCrate(), 1, 1), new SpawnTask(UpgradeMachine(), 1, 1) });
+        if (level <= 3) spawning.ToSpawnInLevel.Add(new SpawnTask(KeyCard(), 1, 1));   // the card at the side branch's tail opens the end room
+    }
+
+    static Material s_Floor;
+    static Material Floor { get { return s_Floor != null ? s_Floor : s_Floor = Mat("Floor"); } }
+
+    // An asset: under an inactive holder that no level unload sweeps away.
+    static readonly Dictionary<string, GameObject> Assets = new Dictionary<string, GameObject>();
+    static LevelContents() { Engine.ResetHooks += Assets.Clear; Engine.ResetHooks += Homes.Clear; }
+    static GameObject Asset(string name, Func<GameObject> build)
+    {
+        GameObject a;
+        if (Assets.TryGetValue(name, out a) && a != null) return a;
+        var holder = MiniGameScenes.PrefabHolder(name + " prefab");
+        holder.position = Vector3.down * 1000f;   // out of the level's way (see Rehome)
+        LevelGenManager.AddToWhiteList(holder.gameObject);
+        a = build();
+        a.name = name;
+        a.transform.SetParent(holder, false);
+        a.transform.localPosition = Vector3.zero;
+        a.SetActive(true);
+        Homes[a] = holder;
+        return Assets[name] = a;
+    }
+
+    // A spawnable's placing test may move the prefab it is handed into the level (the scrap crate takes the wall it
+    // leans on as parent, which Unity refuses for a prefab asset); once the level is done, each asset goes back home.
+    static readonly Dictionary<GameObject, Transform> Homes = new Dictionary<GameObject, Transform>();
+    static void Rehome()
+    {
+        foreach (var home in Homes.Where(h => h.Key != null && h.Value != null && h.Key.transform.parent != h.Value).ToList())
+        {
+            home.Key.transform.SetParent(home.Value, false);
+            home.Key.transform.localPosition = Vector3.zero;
+            home.Key.transform.localRotation = Quaternion.identity;
+        }
+    }
+
+    // The Icarus grunt: armour on its head, its melee tree, its sparks and blood.
+    public static GameObject Mitch() => Asset("Mitch", () =>
+    {
+        var go = Scrap(EnemyPrefabs.Build(typeof(Mitch_Controller), Vector3.zero));
+        var mitch = go.GetComponent<Mitch_Controller>();
+        mitch.ArmorPieces = new GameObject[6];
+        mitch.ArmorPieces[0] = Child(go, "Helmet");
+        mitch.sparksForArmor = PlayerRig.Placeholder("Sparks", 0);
+        mitch.bodyshotblood = PlayerRig.Placeholder("Blood", 0);
+        EnemyPrefabs.BodyPart(go, "Head", new Vector3(0, 2.2f, 0));
+        EnemyPrefabs.MeleeTree(go);
+        return go;
+    });
+
+    // The rifle soldier: its muzzle flash and the ranged tree firing its bullet.
+    public static GameObject RifleSoldier() => Asset("SoldierRifle", () =>
+    {
+        var go = Scrap(EnemyPrefabs.Build(typeof(SoldierRifle_Controller), Vector3.zero));
+        var flash = go.GetComponent<SoldierRifle_Controller>().MuzzleFlash = Child(go, "MuzzleFlash");
+        flash.SetActive(false);
+        EnemyPrefabs.RangedTree(go, PlayerRig.Placeholder("RifleBullet", 0));
+        return go;
+    });
+
+    public static GameObject Brick() => Asset("Brick", () =>
+    {
+        var go = Scrap(EnemyPrefabs.Build(typeof(Brick_Controller), Vector3.zero));
+        go.GetComponent<Brick_Controller>().MatsICanSpawnOn = new[] { Floor };
+        Child(go, "Tummy").AddComponent<TummyBodyPart>();
+        EnemyPrefabs.MeleeTree(go);
+        return go;
+    });
+
+    public static GameObject Joby() => Asset("Joby", () =>
+    {
+        var go = Scrap(EnemyPrefabs.Build(typeof(Joby_Controller), Vector3.zero));
+        go.GetComponent<Joby_Controller>().gibs = EnemyPrefabs.Gibs(go);
+        EnemyPrefabs.MeleeTree(go);
+        return go;
+    });
+
+    public static GameObject BioZombie() => Asset("BioZombie", () =>
+    {
+        var go = Scrap(EnemyPrefabs.Build(typeof(BioZombie_Controller), Vector3.zero, 50f));
+        var zombie = go.GetComponent<BioZombie_Controller>();
+        zombie.Gibs = EnemyPrefabs.Gibs(go);
+        zombie.rocketBodyHit = PlayerRig.Placeholder("Splat", 0);
+        EnemyPrefabs.MeleeTree(go);
+        return go;
+    });
+
+    public static GameObject Turret() => Asset("Turret", () => Scrap(EnemyPrefabs.WalkingTurret(typeof(Turret_Controller), Vector3.zero)));
+    public static GameObject TrappyDrone() => Asset("TrappyDrone", () => EnemyPrefabs.TrappyDrone(Vector3.zero));
+    public static GameObject Glutton2() => Asset("Glutton2", () =>
+    {
+        var go = Scrap(EnemyPrefabs.Glutton(typeof(Glutton2_Controller), Vector3.zero));
+        var g = go.GetComponent<Glutton2_Controller>();
+        g.NormalFootsteps = g.ArmoredFootsteps = g.PaleFootsteps = new[] { EnemyPrefabs.Silence };
+        EnemyPrefabs.MeleeTree(go);
+        return go;
+    });
+    public static GameObject Glutton() => Asset("Glutton", () => Scrap(EnemyPrefabs.Glutton(typeof(Glutton_Controller), Vector3.zero)));
+    public static GameObject Harvester() => Asset("Harvester", () => Scrap(EnemyPrefabs.Harvester(Vector3.zero)));
+    public static GameObject Stalker2() => Asset("Stalker2", () => Scrap(EnemyPrefabs.Stalker2(Vector3.zero, PlayerRig.Placeholder("StalkerBullet", 0))));
+    public static GameObject Scientist() => Asset("Scientist", () => Scrap(EnemyPrefabs.Scientist(typeof(Scientist_Controller), Vector3.zero, PlayerRig.Placeholder("ScientistBullet", 0))));
+    public static GameObject SurvivorRifle() => Asset("SurvivorRifle", () => Scrap(EnemyPrefabs.SurvivorRifle(Vector3.zero, PlayerRig.Placeholder("SurvivorBullet", 0))));
+    public static GameObject TurretNew(Transform player) => Asset("TurretNew", () => Scrap(EnemyPrefabs.TurretNew(Vector3.zero, player)));
+    public static GameObject WarMachine(Transform player) => Asset("WarMachine", () => Scrap(EnemyPrefabs.WarMachine(Vector3.zero, Quaternion.identity, player)));
+
+    // An enemy's chance to hold scrap, as its prefab sets it (its credits chance is the class's own).
+    static GameObject Scrap(GameObject enemy)
+    {
+        enemy.GetComponent<Enemy_Controller>().DropChance = 0.5f;
+        return enemy;
+    }
+
+    // The scrap crate, its bottom's body held as the prefab serializes it (PlacedByGeneration wakes it before Start runs).
+    // The red barrel with its spawn rules (a corner, a ledge or open floor).
+    public static GameObject Barrel() => Asset("Barrel", () => { var b = PropPrefabs.Barrel(Vector3.zero).gameObject; b.AddComponent<BarrelSpawn>(); return b; });
+
+    // A blue key card (its colour is rolled as it is placed).
+    public static GameObject KeyCard() => Asset("KeyCard", () =>
+    {
+        var card = DoorPrefabs.KeyCard(Vector3.zero, 0);
+        // Its poses, shown once placed: lying on the floor or sitting against a wall, as a card or as a severed head (for
+        // a head-scanner door), each on a pivot the placing turns.
+        Func<string, GameObject> pose = n => { var m = Child(Child(card.gameObject, n + "Pivot"), n); m.SetActive(false); return m; };
+        card.Laying = pose("Laying");
+        card.Sitting = pose("Sitting");
+        card.HeadlessLaying = new[] { pose("HeadLaying") };
+        card.HeadlessSitting = new[] { pose("HeadSitting") };
+        return card.gameObject;
+    });
+
+    // The power-up crate: the power-up it rolls, and the food a player with fists gets instead.
+    public static GameObject PowerUpCrate() => Asset("PowerUpCrate", () =>
+    {
+        var food = PropPrefabs.Loose("Food");
+        food.AddComponent<FoodPickUp>();
+        return PropPrefabs.PowerUpCrate(Vector3.zero, PropPrefabs.Loose("PowerUp"), food).gameObject;
+    });
+
+    public static GameObject UpgradeMachine() => Asset("UpgradeMachine", () => PropPrefabs.UpgradeMachine(Vector3.zero).gameObject);
+
+    public static GameObject Bench() => Asset("Bench", () => PropPrefabs.Bench(Vector3.zero).gameObject);
+
+    // The credit card: its body, and the value it shows per credits held (5, 10, 25), picked up near the player.
+    static GameObject CreditCard()
+    {
+        var card = new GameObject("credit_card");
+        card.SetActive(false);
+        card.AddComponent<SphereCollider>().radius = 0.1f;
+        card.AddComponent<Rigidbody>();
+        card.AddComponent<MeshRenderer>();
+        Child(card, "Sparkle").AddComponent<ParticleSystem>();
+        var c = card.AddComponent<Credits>();
+        c.CreditValues = new[] { 5, 10, 25 };
+        c.Colors = new[] { Mat("Credit5"), Mat("Credit10"), Mat("Credit25") };
+        c.particleColors = new[] { Color.white, Color.yellow, Color.cyan };
+        c.pickupDistance = 8f;
+        c.sfx = EnemyPrefabs.Silence;
+        return card;
+    }
+
+    public static GameObject ScrapCrate() => Asset("ScrapCrate", () =>
+    {
+        var crate = PropPrefabs.ScrapCrate(Vector3.zero);
+        crate.myRB = crate.CrateBottom.GetComponent<Rigidbody>();
+        return crate.gameObject;
+    });
+
+    public static GameObject WoodenCrate() => Asset("WoodenCrate", () => PropPrefabs.WoodenCrate(Vector3.zero, PropPrefabs.ScrapPrefab()).gameObject);
+}
