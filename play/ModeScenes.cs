@@ -48,8 +48,6 @@ public static class ModeScenes
         SceneManager.SceneBuilders[Game] = () =>
         {
             game();
-            Hub();
-            MiniGameScenes.BuildLighting();
             foreach (var geo in Object.FindObjectOfType<LevelGenManager>().GeoGenerator.Skip(13).Take(4))
             {
                 geo.startingNode = Scene(SpeedRooms[0]);
