@@ -28,6 +28,8 @@ public static class ModeScenes
     // Adds the zones' parts to the game scene as the start builds it (call after FirstScene.Register).
     public static void Register()
     {
+        // The tube a quick save's load puts in the start room, the player standing in it as the level comes in.
+        Resources.HostAssets["Save Tube/save_tube_loading_in"] = () => LevelRooms.Prefab("save_tube_loading_in", go => go.AddComponent<MeshRenderer>());
         var game = SceneManager.SceneBuilders[Game];
         // The speed zone levels' own rooms: three start rooms (the entry picks one by the weekly seed), each with the point
         // the player is put at once the level is built and the point a run starts from; the end room, the place-holder
