@@ -7,7 +7,7 @@ namespace Game.Tests
 {
     public class EndScreenTests : SceneTest
     {
-        public EndScreenTests() { NextRun.Start(); MenuPrefabs.Register(); }
+        public EndScreenTests() { NextRun.Start(); }
 
         static StrafeMan_Controller Died(int level, int scrap, int kills)
         {

@@ -109,5 +109,68 @@ namespace Game.Tests
             Assert.True(DOSScreenMenuController.Self.gameObject.activeInHierarchy);
             Assert.Equal(1, STRAFESave.GetCachedSave().MurderzoneStats[0].Plays[0]);
         }
+
+        // STRAFEZONE typed at the terminal opens the daily zone's menu; its Enter builds level 1 from today's seed as a STRAFE
+        // zone run.
+        [Fact]
+        public void TheTerminalsStrafezoneBuildsLevelOneFromTodaysSeed()
+        {
+            STRAFESave.GetCachedSave().StrafezonePopupSeen = true;
+            OpenTerminal();
+            DosTerminalTests.Type("strafezone");
+            Engine.RunFrames(120);
+            GameModeTests4.Click("Enter");
+            Engine.RunFrames(900);
+            Assert.True(LevelGenManager.isStrafeZone);
+            Assert.Equal(OnlineData.data.DailySeed(), LevelGenManager.TheLevelGenManager.Seed);
+            Assert.False(LevelGenManager.TheLevelGenManager.isGenerating);
+        }
+
+        // A quick save made in a run (F5) is there at the next start: the main menu's Play loads it straight into its level,
+        // built from the seed after the saved one.
+        [Fact]
+        public void AQuickSaveMadeInARunIsLoadedByPlayAtTheNextStart()
+        {
+            FirstScene.Load();
+            Engine.RunFrames(300);
+            Press("Submit", 600);
+            Press(KeyCode.F5, 10);
+            var saved = STRAFESave.Load().quickSave.Seed;
+
+            Engine.Reset();
+            FirstScene.Load();
+            Engine.RunFrames(300);
+            Press("Submit", 900);
+            Assert.Equal((saved + 1).ToString(), LevelGenManager.TheLevelGenManager.Seed);
+            Assert.False(LevelGenManager.TheLevelGenManager.isGenerating);
+            var start = LevelGenManager.TheLevelGenManager.CurrentGeoGenerator.StartNode.GetComponent<BoxCollider>().bounds;
+            Assert.True(start.Contains(StrafeMan_Controller.playerComponent.transform.position + Vector3.up));
+        }
+
+        // The pause menu's quick restart in a speed zone run, confirmed, rebuilds the level and starts the run again from
+        // its start with the same gun and the clock at zero.
+        [Fact]
+        public void QuickRestartFromThePauseMenuStartsTheSpeedzoneRunAgain()
+        {
+            NextRun.Start();
+            var zone = GameModeTests2.EnterSpeedzone();
+            var player = StrafeMan_Controller.playerComponent;
+            player.SetPosition(GameObject.Find("PickStrafeShotgun").transform.position);
+            Engine.RunFrames(10);
+            player.SetPosition(zone.TriggerTeleporter.transform.position);
+            Engine.RunSeconds(3f);
+            Press("Pause", 40);
+            GameModeTests4.Click("QuickRestart");
+            Engine.RunFrames(40);
+            GameModeTests4.Click("Yes");
+            Engine.RunFrames(900);
+
+            Assert.True(zone.InGame);
+            Assert.InRange(zone.PlayTimer, 1f, 14.9f);            // timed from the restart, not from the first start (over 18 s)
+            Assert.Equal(0, zone.Gun);
+            Assert.Equal(1f, Time.timeScale);
+            var spawn = GameObject.Find("SpeedzoneSpawnPosition").transform.position;
+            Assert.Equal(new Vector2(spawn.x, spawn.z), new Vector2(player.transform.position.x, player.transform.position.z));
+        }
     }
 }
