@@ -1,4 +1,5 @@
-// The end-of-run stats screen as the game's UI prefab holds it, built by the host from the real classes: XP bar, stat texts, zone pips, upgrade bars, wipe and reveal bars.
+// The end-of-run stats screen as the game's UI prefab holds it, built by the host from the real classes: XP bar, stat texts, zone pips, upgrade bars, wipe and reveal bars;
+// and the credits scene that the win loads.
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.Events;
@@ -8,6 +9,35 @@ using UnityEngine.UI;
 public static class EndScreens
 {
     const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+    public static void Register()
+    {
+        UnityEngine.SceneManagement.SceneManager.SceneBuilders["Credits"] = BuildCredits;
+    }
+
+    // The credits scene: its camera, the scrolling text (section titles and names) with the art beside it, the blocker
+    // lowered before the scroll, the music.
+    static void BuildCredits()
+    {
+        var cam = new GameObject("Main Camera") { tag = "MainCamera" };
+        cam.AddComponent<Camera>();
+        cam.AddComponent<AudioListener>();
+        var text = new GameObject("Credits");
+        text.SetActive(false);
+        text.AddComponent<Text>().rectTransform.sizeDelta = new Vector2(1200, 100);
+        var credits = text.AddComponent<CreditsScreen>();
+        credits.CreditsText = new[]
+        {
+            new CreditsScreen.CreditsInfo { Type = CreditsScreen.TextType.SectionTitle, Text = "0001", EmptyLines = 1 },
+            new CreditsScreen.CreditsInfo { Type = CreditsScreen.TextType.Name, Text = "A. Coder" },
+        };
+        credits.Blocker = new GameObject("Blocker").transform;
+        credits.AsciiArt = new GameObject("Ascii").transform;
+        credits.Music = cam.AddComponent<AudioSource>();
+        credits.Music.clip = FirstScene.Silence;
+        credits.TextScrollSpeed = 20f;
+        text.SetActive(true);
+    }
 
     // Fills the stats screen's references on go (kept inactive until the menu shows it); alone, with its own event system.
     public static StatsScreenMenuController StatsScreen(GameObject go, bool alone = true)
