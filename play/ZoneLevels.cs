@@ -86,7 +86,7 @@ public static class ZoneLevels
     {
         if (!OwnLevel) return;
         int level = LevelGenManager.CurrentLevel;
-        if (level > 1 && LevelGenManager.zoneLevel == 1) EntranceTube(room);
+        ZoneSpawn(room, level);
         switch (LevelGenManager.CurrentZone)
         {
             case Zone.Icarus: ExitPieces.LandingSpot(room.transform, level, new Vector3(0f, 0f, -2f)); break;
@@ -104,18 +104,12 @@ public static class ZoneLevels
         }
     }
 
-    // The save tube a zone's first start room holds, which the hub's teleporter brings the player out of (level 1's start
-    // room has the teleporter's exit instead): an entrance, its centre where the player stands, the complex's third-level
-    // sign, no colliders that wait on the tube's animation.
-    static void EntranceTube(LevelNode1 room)
+    // The spot in a zone's first start room that the hub's teleporter puts the player at, by the name its code looks for
+    // (canyon "21Spawn", cave "3-1", complex "4-1"; level 1's start room has the teleporter's exit instead).
+    static void ZoneSpawn(LevelNode1 room, int level)
     {
-        var go = FirstScene.Child(room.gameObject, "save_tube_entrance", new Vector3(0f, 0f, -3f));
-        var tube = go.AddComponent<SaveTubeController>();
-        tube.isEntrance = true;
-        tube.ContingentColliders = new Collider[0];
-        tube.TubeCenter = FirstScene.Child(go, "TubeCenter", new Vector3(0f, 1f, 0f));
-        tube.Stage_4_3 = FirstScene.Child(go, "Stage_4_3");
-        tube.Stage_4_3.SetActive(false);
+        string name = level == 4 ? "21Spawn" : level == 7 ? "3-1" : level == 10 ? "4-1" : null;
+        if (name != null) FirstScene.Child(room.gameObject, name, new Vector3(0f, 0.1f, -3f));
     }
 
     // The game scene's level generator: LevelRooms' generator object with each level's generator class, each pointed at
