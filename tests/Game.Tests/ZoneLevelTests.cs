@@ -45,6 +45,28 @@ namespace Game.Tests
             Assert.NotNull(geo.EndNode.GetComponentInChildren(exit));
         }
     
+        // The game started on level 4 (the console's setLevel, read as the game scene loads): behind the menu the canyon
+        // level is built; after Play, the hub's teleporter puts the player at the canyon's spawn spot in its start room and
+        // switches to the canyon's lighting.
+        [Fact]
+        public void HubTeleporterEntersTheCanyonLevelSetFromTheConsole()
+        {
+            Tilde.DebugConsole.RunCommand("setLevel 4");
+            FirstScene.Load();
+            Engine.RunFrames(400);
+            StartTests.Press("Submit", 400);
+            var level = LevelGenManager.TheLevelGenManager;
+            RunUntil(() => !level.isGenerating);
+            Assert.IsType<LevelGeoGeneratorCanyon>(level.CurrentGeoGenerator);
+            var player = StrafeMan_Controller.playerComponent;
+            var teleporter = Object.FindObjectOfType<teleportActions>();
+            player.SetPosition(teleporter.transform.position);
+            RunUntil(() => teleporter.teleported && player.allowMovement, 300);
+            Engine.RunFrames(30);
+            Assert.True(level.CurrentGeoGenerator.StartNode.GetComponent<BoxCollider>().bounds.Contains(player.transform.position + Vector3.up));
+            Assert.Equal(LightingSceneAdjuster.TheLightingSceneAdjuster.CanyonRenderSettings.AmbientSkyColor, RenderSettings.ambientSkyColor);
+        }
+
         // The boss level: the boss generator lays its start room high above the end room, whose scene holds the boss; he wakes
         // with the level (his shield up), and the player's damage to his cogs kills him.
         [Fact]
