@@ -86,6 +86,7 @@ public static class ZoneLevels
     {
         if (!OwnLevel) return;
         int level = LevelGenManager.CurrentLevel;
+        ZoneSpawn(room, level);
         switch (LevelGenManager.CurrentZone)
         {
             case Zone.Icarus: ExitPieces.LandingSpot(room.transform, level, new Vector3(0f, 0f, -2f)); break;
@@ -101,6 +102,14 @@ public static class ZoneLevels
             case Zone.Cave: CaveTrain.Landing(room); break;
             case Zone.Complex: ComplexSlides.Landing(room); break;
         }
+    }
+
+    // The spot in a zone's first start room that the hub's teleporter puts the player at, by the name its code looks for
+    // (canyon "21Spawn", cave "3-1", complex "4-1"; level 1's start room has the teleporter's exit instead).
+    static void ZoneSpawn(LevelNode1 room, int level)
+    {
+        string name = level == 4 ? "21Spawn" : level == 7 ? "3-1" : level == 10 ? "4-1" : null;
+        if (name != null) FirstScene.Child(room.gameObject, name, new Vector3(0f, 0.1f, -3f));
     }
 
     // The game scene's level generator: LevelRooms' generator object with each level's generator class, each pointed at
