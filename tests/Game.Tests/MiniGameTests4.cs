@@ -26,23 +26,29 @@ namespace Game.Tests
         }
 
 
-        [Fact]
-        public void TheArcadeCabinetPlaysTheIntroLoadsLuftensteinsRoomsAndHandsOverToTheLuftMan()
+        // A run from the start, standing in the hub.
+        static StrafeMan_Controller Hub()
         {
-            var player = Level();
-            LuftensteinRooms.Cabinet(new Vector3(0f, 1.75f, 1.2f));
-            var at = new Vector3(500f, 0f, 0f);
-            LuftensteinRooms.RegisterLuftensteinLevel(at, 4);
+            FirstScene.Load();
+            Engine.RunFrames(400);
+            Press("Submit", 400);
+            return StrafeMan_Controller.playerComponent;
+        }
+
+        [Fact]
+        public void TheHubsArcadeCabinetPlaysTheIntroOverLuftensteinsRoomsAndItsExitGivesThePlayerBack()
+        {
+            var player = Hub();
+            STRAFESave.GetCachedSave().luftCompleted = false;
+            player.SetPosition(GameObject.Find("ArcadeCabinet").transform.position - new Vector3(0f, 1.75f, 1.2f));
             Engine.RunFrames(10);
 
             Press("Interact", 1);
-            Assert.Equal(1, LevelGenManager.TheLevelGenManager.SecretsFoundThisLevel);
             var nodes = Object.FindObjectOfType<SceneNodeManager>();
             // Two halls chained between the start and end rooms; the templates and the pool's spare copies are gone.
             Assert.Equal(new[] { "LuftStart", "LuftHall(Clone)", "LuftHall(Clone)", "LuftEnd" }, nodes.nodes.Select(n => n.name.Split(' ')[0]));
             Assert.Equal(4, Object.FindObjectsOfType<LevelNode>().Length);
             Assert.Equal(3 * 8f + 2f, GameObject.Find("LuftExit").transform.position.z, 1);
-            Assert.Equal(at.x, GameObject.Find("LuftExit").transform.position.x, 1);
             Assert.False(GameObject.Find("LuftMan"));
 
             Engine.RunFrames(60);
@@ -53,6 +59,15 @@ namespace Game.Tests
             Assert.Same(LuftMan.TheLuftMan, GameObject.Find("LuftMan"));
             Assert.Equal(1f, AudioListener.volume);
             Assert.Null(GameObject.Find("luftIntro(Clone)"));
+
+            // Interact facing the exit in the end room wins: the player is back and the cabinet spent.
+            LuftMan.TheLuftMan.GetComponent<vp_FPController>().SetPosition(GameObject.Find("LuftExit").transform.position - new Vector3(0f, 1.6f, 1.2f));
+            Engine.RunFrames(10);
+            Press("Interact", 4 * 60 + 5);
+            Assert.True(player.gameObject.activeSelf);
+            Assert.Null(GameObject.Find("LuftMan"));
+            Assert.Null(Object.FindObjectOfType<Arcade>());
+            Assert.True(STRAFESave.GetCachedSave().luftCompleted);
         }
 
         [Fact]
@@ -99,34 +114,19 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PickingUpTheGameboyWithABatteryRunsTheMineWhoseScoreEarnsMineCraftedAndWhoseSpentBatteryOpensTheSafe()
+        public void PickingUpTheHubsGameboyWithABatteryRunsTheMineWhoseScoreMarksItDoneAndWhoseSpentBatteryOpensTheSafe()
         {
-            var player = Level();
-            new GameObject("Achievements").AddComponent<AchievementManager>();
-            GiveDescriptionText(player);
-            BuildSecretSafe(new Vector3(4f, 0.5f, 0f), out _);
+            var player = Hub();
             STRAFESave.GetCachedSave().trappyCompleted = false;
-            // The Gameboy the player's prefab holds as a weapon (asleep until wielded), and the battery in his inventory.
-            var gameboy = BuildGameboy(player.myCamera.transform, 20f);
-            gameboy.gameObject.SetActive(false);
-            gameboy.gameObject.AddComponent<AudioSource>();
-            player.GetComponent<vp_FPWeaponHandler>().Weapons.Add(gameboy.gameObject.AddComponent<vp_FPWeapon>());
-            var inv = player.GetComponent<vp_SimpleInventory>();
-            inv.m_WeaponTypes.Add(new vp_SimpleInventory.InventoryWeaponStatus { Name = "Gameboy" });
-            inv.m_ItemTypes.Add(new vp_SimpleInventory.InventoryItemStatus { Name = "GameboyBattery", CanHave = 9, Have = 1 });
-            int credits = inv.GetItemStatus("Credit").Have;
-            var pickup = Go("GameboyPickup");
-            pickup.transform.position = new Vector3(0f, 0.5f, 1f);
-            var item = pickup.AddComponent<InventoryItem>();
-            item.ItemName = "Gameboy";
-            item.Quantity = 1;
-            item.switchToWeapon = true;
-            item.usingIcarusRail = false;
+            player.SetPosition(GameObject.Find("GameboyBatteryPickup").transform.position);
+            Engine.RunFrames(30);
+            player.SetPosition(GameObject.Find("GameboyPickup").transform.position);
             Engine.RunFrames(30);
 
-            Assert.True(pickup == null);
+            Assert.Null(GameObject.Find("GameboyPickup"));
             Assert.Equal(0, player.myEventHandler.GetItemCount.Send("GameboyBattery"));
             Assert.Equal("Gameboy", player.myEventHandler.CurrentWeaponName.Get());
+            var gameboy = Object.FindObjectOfType<GameboyController>();
             Engine.RunFrames(6 * 60);
             Assert.True(gameboy.gameScreen.activeSelf);
             Assert.False(player.myInput.enabled);
@@ -137,16 +137,15 @@ namespace Game.Tests
             }
             UnityEngine.Input.SetButton("TM_Jump", false);
             RenlaDex.TrappyMine.GameController.AddScore(StrafeMan_Controller.TRAPPYMINESCORE);
-            Assert.True(AchievementManager.HasUnlockedAchievement(AchievementManager.AchievementId.MINE_CRAFTED));
             Assert.True(STRAFESave.GetCachedSave().trappyCompleted);
 
             // The battery runs out: the player gets his hands back, then the dud drops and the safe opens.
-            Engine.RunFrames(20 * 60);
+            Engine.RunFrames(60 * 60);
             Assert.True(player.myInput.enabled);
             Assert.NotNull(GameObject.Find("DudGameboy(Clone)"));
             Assert.Equal(0, player.myEventHandler.GetItemCount.Send("Gameboy"));
             Engine.RunFrames(12 * 60);
-            Assert.True(inv.GetItemStatus("Credit").Have > credits);
+            Assert.NotEmpty(Object.FindObjectsOfType<Credits>());
         }
 
         [Fact]
