@@ -1,20 +1,63 @@
-// The hub's mini games joined to the start: the scenes and Resources assets that the hub's pieces load (Luftenstein's rooms
-// behind the arcade cabinet, the secret scenes' eyes, the jump map), registered with the start's one registration.
+// The hub's mini games joined to the start: the scenes and Resources assets that the hub's pieces and the secrets load
+// (Luftenstein's rooms behind the arcade cabinet, the secret scenes' eyes, the rats map, Going Home, the jump map), and
+// what the hub and the player prefab hold for them (the jump map's letters and trip parts, the win gun's grant).
 using System;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using TMGame = RenlaDex.TrappyMine.GameController;
 using static MiniGameScenes;
 
 public static class HubGames
 {
     // Where the mini games' own scenes stand, away from the hub and the level.
-    public static readonly Vector3 LuftAt = new Vector3(3000f, 0f, 0f);
+    public static readonly Vector3 LuftAt = new Vector3(3000f, 0f, 0f), GoingHomeAt = new Vector3(-3000f, 0f, 0f);
 
     public static void Register()
     {
         LuftensteinRooms.RegisterLuftensteinLevel(LuftAt, 4);
         RegisterSecretAssets();
+        RegisterGoingHome(GoingHomeAt);
+        // The rats map with its rat, a melee enemy that runs while the level's enemies are frozen, made as the scene loads.
+        SceneManager.BuildScenes.Remove("RatsMap");
+        SceneManager.BuildScenes.Add("RatsMap");
+        SceneManager.SceneBuilders["RatsMap"] = () =>
+        {
+            var rat = EnemyPrefabs.Build(typeof(Enemy_Controller), Vector3.zero, 20f, "Rat");
+            EnemyPrefabs.MeleeTree(rat);
+            rat.GetComponent<Enemy_Controller>().IgnoreFreeze = true;
+            rat.transform.SetParent(PrefabHolder("RatPrefab"), false);
+            rat.SetActive(true);
+            RegisterRatsMap(rat);
+            SceneManager.SceneBuilders["RatsMap"]();
+        };
         JumpMap.Register();
+    }
+
+    // The player prefab's parts for the jump map (no letters yet, the white fade and the transition) and the hands that carry
+    // the flowers (not held); the hub's win gun grant: a button whose press asks the store whether the bonus is owned, the
+    // lever it would show standing hidden; Going Home's entry: the flower to pick and the flower box to take it to.
+    public static void Join(GameObject player, Vector3 winGunAt, Vector3 flowerAt, Vector3 flowerBoxAt)
+    {
+        var inv = player.GetComponent<vp_SimpleInventory>();
+        if (inv.m_WeaponTypes.TrueForAll(w => w.Name != "FirewatchHands"))
+        {
+            GiveWeapon(player, "FirewatchHands");
+            inv.m_WeaponTypes[inv.m_WeaponTypes.Count - 1].Have = 0;
+        }
+        Button("Flower", flowerAt).AddComponent<FlowerPickup>();
+        var box = Button("FlowerBox", flowerBoxAt);
+        Go("Flowers", box.transform).SetActive(false);
+        box.AddComponent<LoadGoingHome>();
+        JumpMap.GiveLetters(player, 0);
+        JumpMap.GiveTripParts(player.GetComponent<StrafeMan_Controller>());
+        var grant = Button("WinGunGrant", winGunAt).AddComponent<GrantWinGun>();
+        grant.Lever = Go("WinGunLever", grant.transform);
+        grant.Lever.SetActive(false);
+        var b = grant.gameObject.AddComponent<StrafeButton>();
+        b.OnSelectedEvent = new UnityEngine.Events.UnityEvent();
+        b.OnDeselectedEvent = new UnityEngine.Events.UnityEvent();
+        b.OnPressedEvent = new UnityEngine.Events.UnityEvent();
+        b.OnPressedEvent.AddListener(grant.TryGrantGun);
     }
 
     // What the player sees of a mini game for the host's status line: the Game Boy's battery and the mine's run, the

@@ -91,5 +91,6 @@ public static class HubScene
         BuildSecretSafe(hub.position + new Vector3(12f, 0.5f, 8f), out _);
         LuftensteinRooms.Cabinet(hub.position + new Vector3(-12f, 1.75f, 12f));
         BuildLighting();
+        HubGames.Join(player, hub.position + new Vector3(12f, 1.75f, -8f), hub.position + new Vector3(4f, 1.75f, -8f), hub.position + new Vector3(-4f, 1.75f, -8f));
     }
 }
