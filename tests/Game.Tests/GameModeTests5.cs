@@ -20,7 +20,6 @@ namespace Game.Tests
             LevelGenManager.CurrentLevel = 5;
             JumpMap.GiveTripParts(player);
             JumpMap.GiveLetters(player.gameObject, letters);
-            JumpMap.Register();
             return player;
         }
 

@@ -151,13 +151,6 @@ namespace Game.Tests
             level.SetActive(false);
             LevelGenManager.TheLevelGenManager = level.AddComponent<LevelGenManager>();
             BuildSecretSafe(new Vector3(4f, 0.5f, 0f), out _);
-            RegisterSecretAssets();
-            var rat = EnemyPrefabs.Build(typeof(Enemy_Controller), Vector3.zero, 20f, "Rat");
-            EnemyPrefabs.MeleeTree(rat);
-            rat.GetComponent<Enemy_Controller>().IgnoreFreeze = true;   // the map's rats run while the level's enemies are frozen
-            rat.transform.SetParent(PrefabHolder("RatPrefab"), false);
-            rat.SetActive(true);
-            RegisterRatsMap(rat);
             STRAFESave.GetCachedSave().ratsCompleted = false;
             var wizard = new GameObject("GluttonWizard");
             wizard.AddComponent<AudioSource>();
@@ -194,31 +187,22 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheFlowerBoxTakesThePlayerWithTheHandsIntoGoingHomeWhereHePicksUpItems()
+        public void TheHubsFlowerBoxTakesThePlayerWithTheHandsIntoGoingHomeWhereHePicksUpItems()
         {
-            SceneManager.LoadScene("Level");
-            SceneManager.ProcessPendingLoads();
-            var floor = new GameObject("Floor");
-            floor.AddComponent<BoxCollider>().size = new Vector3(50f, 1f, 50f);
-            floor.transform.position = new Vector3(0f, -0.5f, 0f);
-            var player = PlayerRig.Build(Vector3.zero).GetComponent<StrafeMan_Controller>();
-            GiveWeapon(player.gameObject, "FirewatchHands");
-            var level = new GameObject("LevelGen");
-            level.SetActive(false);
-            LevelGenManager.TheLevelGenManager = level.AddComponent<LevelGenManager>();
-            RegisterSecretAssets();
-            RegisterGoingHome(new Vector3(300f, 0f, 0f));
-            var box = Button("FlowerBox", new Vector3(0f, 1.75f, 1.2f));
-            Go("Flowers", box.transform).SetActive(false);
-            box.AddComponent<LoadGoingHome>();
-            Engine.RunFrames(30);
-            Assert.Equal(1, LevelGenManager.TheLevelGenManager.SecretsInThisLevel);
+            var player = MiniGameTests4.Hub();
+            var box = GameObject.Find("FlowerBox");
+            player.SetPosition(box.transform.position - new Vector3(0f, 1.75f, 1.2f));
+            Engine.RunFrames(10);
             Assert.Same(box, player.selectedButton);
 
-            // Without the hands the box does nothing.
+            // Without the hands the box does nothing; the flower puts them on.
             Press("Interact", 1);
             Assert.False(box.transform.GetChild(0).gameObject.activeSelf);
-            player.myEventHandler.SetWeaponByName.Try("FirewatchHands");
+            player.SetPosition(GameObject.Find("Flower").transform.position - new Vector3(0f, 1.75f, 1.2f));
+            Engine.RunFrames(10);
+            Press("Interact", 10);
+            Assert.Equal("FirewatchHands", player.myEventHandler.CurrentWeaponName.Get());
+            player.SetPosition(box.transform.position - new Vector3(0f, 1.75f, 1.2f));
             Engine.RunFrames(10);
             Press("Interact", 1);
             Assert.True(box.transform.GetChild(0).gameObject.activeSelf);

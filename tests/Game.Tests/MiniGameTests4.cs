@@ -27,7 +27,7 @@ namespace Game.Tests
 
 
         // A run from the start, standing in the hub.
-        static StrafeMan_Controller Hub()
+        internal static StrafeMan_Controller Hub()
         {
             FirstScene.Load();
             Engine.RunFrames(400);

@@ -43,16 +43,17 @@ namespace Game.Tests
             Assert.False(AchievementManager.HasUnlockedAchievement(AchievementManager.AchievementId.ART_CRITIC));
         }
 
+        // The hub's win gun grant, pressed: the store stand-in answers not owned, so the lever stays hidden.
         [Fact]
-        public void WinGunStaysLockedWithoutOwnershipOrMarkerFile()
+        public void TheHubsWinGunStaysLockedWithoutOwnershipOrMarkerFile()
         {
-            var lever = new GameObject("Lever");
-            lever.SetActive(false);
-            var grant = new GameObject("WinGun").AddComponent<GrantWinGun>();
-            grant.Lever = lever;
-            Engine.RunFrames(1);
-            grant.TryGrantGun();
-            Assert.False(lever.activeSelf);
+            var player = MiniGameTests4.Hub();
+            var grant = UnityEngine.Object.FindObjectOfType<GrantWinGun>();
+            player.SetPosition(grant.transform.position - new Vector3(0f, 1.75f, 1.2f));
+            Engine.RunFrames(10);
+            Assert.Same(grant.gameObject, player.selectedButton);
+            StartTests.Press("Interact", 2);
+            Assert.False(grant.Lever.activeSelf);
             Assert.True(grant.gameObject.activeSelf);
         }
 
