@@ -53,11 +53,23 @@ public static class HubGames
         var grant = Button("WinGunGrant", winGunAt).AddComponent<GrantWinGun>();
         grant.Lever = Go("WinGunLever", grant.transform);
         grant.Lever.SetActive(false);
-        var b = grant.gameObject.AddComponent<StrafeButton>();
+        Press(grant.gameObject, grant.TryGrantGun);
+        // The jukebox's buttons in a row on its front (south) side: a zone each, loop, shuffle and power.
+        var jukebox = UnityEngine.Object.FindObjectOfType<JukeboxControl>();
+        var calls = new UnityEngine.Events.UnityAction[] { () => jukebox.ChangeSong(0), () => jukebox.ChangeSong(1), () => jukebox.ChangeSong(2), () => jukebox.ChangeSong(3), jukebox.ToggleLooping, jukebox.ToggleShuffle, jukebox.PowerOff };
+        var names = new[] { "Zone0", "Zone1", "Zone2", "Zone3", "Loop", "Shuffle", "Power" };
+        for (int i = 0; i < calls.Length; i++)
+            Press(Button("Jukebox" + names[i], jukebox.transform.position + new Vector3(-1.8f + 0.6f * i, 0.75f, -0.5f), jukebox.transform), calls[i]);
+    }
+
+    // A StrafeButton on the object whose press calls the given action.
+    static void Press(GameObject go, UnityEngine.Events.UnityAction action)
+    {
+        var b = go.AddComponent<StrafeButton>();
         b.OnSelectedEvent = new UnityEngine.Events.UnityEvent();
         b.OnDeselectedEvent = new UnityEngine.Events.UnityEvent();
         b.OnPressedEvent = new UnityEngine.Events.UnityEvent();
-        b.OnPressedEvent.AddListener(grant.TryGrantGun);
+        b.OnPressedEvent.AddListener(action);
     }
 
     // What the player sees of a mini game for the host's status line: the Game Boy's battery and the mine's run, the
@@ -72,6 +84,9 @@ public static class HubGames
                               (TMGame.Instance != null ? ", time " + Get<int>(TMGame.Instance, "currentTimeInt") + ", depth " + Get<int>(TMGame.Instance, "depthInt") + ", blocks " + TMGame.Instance.BlocksDestroyed +
                               (Get<bool>(TMGame.Instance, "treasureFound") ? ", treasure found" : "") + (TMGame.Instance.IsGameOver ? ", game over" : "") : "") + (over != null ? ", game over screen: " + Get<RenlaDex.TrappyMine.GameOverType>(over, "gameOverType") : "") +
                               (STRAFESave.GetCachedSave().trappyCompleted ? ", mine completed" : ""));
+        var jukebox = JukeboxControl.Jukebox;
+        if (jukebox != null && !string.IsNullOrEmpty(jukebox.SongName.text) && MusicController.TheMusicController != null)
+            Console.WriteLine("  jukebox: " + jukebox.ZoneName.text + " - " + jukebox.SongName.text + ", playing " + (MusicController.TheMusicController.PrimarySource.clip != null ? MusicController.TheMusicController.PrimarySource.clip.name : "nothing"));
         var luft = LuftMan.TheLuftMan;
         if (luft != null && luft.activeInHierarchy)
         {
