@@ -41,8 +41,12 @@ public static class HubGames
         var inv = player.GetComponent<vp_SimpleInventory>();
         if (inv.m_WeaponTypes.TrueForAll(w => w.Name != "FirewatchHands"))
         {
-            GiveWeapon(player, "FirewatchHands");
-            inv.m_WeaponTypes[inv.m_WeaponTypes.Count - 1].Have = 0;
+            var hands = Go("FirewatchHands", player.GetComponent<StrafeMan_Controller>().myCamera.transform);
+            hands.SetActive(false);
+            hands.AddComponent<AudioSource>();
+            hands.AddComponent<vp_FPWeapon>();
+            player.GetComponent<vp_FPWeaponHandler>().StrafeSort();   // joined to the handler's list in its sorted order
+            inv.m_WeaponTypes.Add(new vp_SimpleInventory.InventoryWeaponStatus { Name = "FirewatchHands" });
         }
         Button("Flower", flowerAt).AddComponent<FlowerPickup>();
         var box = Button("FlowerBox", flowerBoxAt);
