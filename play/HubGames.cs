@@ -1,0 +1,102 @@
+// The hub's mini games joined to the start: the scenes and Resources assets that the hub's pieces and the secrets load
+// (Luftenstein's rooms behind the arcade cabinet, the secret scenes' eyes, the rats map, Going Home, the jump map), and
+// what the hub and the player prefab hold for them (the jump map's letters and trip parts, the win gun's grant).
+using System;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using TMGame = RenlaDex.TrappyMine.GameController;
+using static MiniGameScenes;
+
+public static class HubGames
+{
+    // Where the mini games' own scenes stand, away from the hub and the level.
+    public static readonly Vector3 LuftAt = new Vector3(3000f, 0f, 0f), GoingHomeAt = new Vector3(-3000f, 0f, 0f);
+
+    public static void Register()
+    {
+        LuftensteinRooms.RegisterLuftensteinLevel(LuftAt, 4);
+        RegisterSecretAssets();
+        RegisterGoingHome(GoingHomeAt);
+        // The rats map with its rat, a melee enemy that runs while the level's enemies are frozen, made as the scene loads.
+        SceneManager.BuildScenes.Remove("RatsMap");
+        SceneManager.BuildScenes.Add("RatsMap");
+        SceneManager.SceneBuilders["RatsMap"] = () =>
+        {
+            var rat = EnemyPrefabs.Build(typeof(Enemy_Controller), Vector3.zero, 20f, "Rat");
+            EnemyPrefabs.MeleeTree(rat);
+            rat.GetComponent<Enemy_Controller>().IgnoreFreeze = true;
+            rat.transform.SetParent(PrefabHolder("RatPrefab"), false);
+            rat.SetActive(true);
+            RegisterRatsMap(rat);
+            SceneManager.SceneBuilders["RatsMap"]();
+        };
+        JumpMap.Register();
+    }
+
+    // The player prefab's parts for the jump map (no letters yet, the white fade and the transition) and the hands that carry
+    // the flowers (not held); the hub's win gun grant: a button whose press asks the store whether the bonus is owned, the
+    // lever it would show standing hidden; Going Home's entry: the flower to pick and the flower box to take it to.
+    public static void Join(GameObject player, Vector3 winGunAt, Vector3 flowerAt, Vector3 flowerBoxAt)
+    {
+        var inv = player.GetComponent<vp_SimpleInventory>();
+        if (inv.m_WeaponTypes.TrueForAll(w => w.Name != "FirewatchHands"))
+        {
+            var hands = Go("FirewatchHands", player.GetComponent<StrafeMan_Controller>().myCamera.transform);
+            hands.SetActive(false);
+            hands.AddComponent<AudioSource>();
+            hands.AddComponent<vp_FPWeapon>();
+            player.GetComponent<vp_FPWeaponHandler>().StrafeSort();   // joined to the handler's list in its sorted order
+            inv.m_WeaponTypes.Add(new vp_SimpleInventory.InventoryWeaponStatus { Name = "FirewatchHands" });
+        }
+        Button("Flower", flowerAt).AddComponent<FlowerPickup>();
+        var box = Button("FlowerBox", flowerBoxAt);
+        Go("Flowers", box.transform).SetActive(false);
+        box.AddComponent<LoadGoingHome>();
+        JumpMap.GiveLetters(player, 0);
+        JumpMap.GiveTripParts(player.GetComponent<StrafeMan_Controller>());
+        var grant = Button("WinGunGrant", winGunAt).AddComponent<GrantWinGun>();
+        grant.Lever = Go("WinGunLever", grant.transform);
+        grant.Lever.SetActive(false);
+        Press(grant.gameObject, grant.TryGrantGun);
+        // The jukebox's buttons in a row on its front (south) side: a zone each, loop, shuffle and power.
+        var jukebox = UnityEngine.Object.FindObjectOfType<JukeboxControl>();
+        var calls = new UnityEngine.Events.UnityAction[] { () => jukebox.ChangeSong(0), () => jukebox.ChangeSong(1), () => jukebox.ChangeSong(2), () => jukebox.ChangeSong(3), jukebox.ToggleLooping, jukebox.ToggleShuffle, jukebox.PowerOff };
+        var names = new[] { "Zone0", "Zone1", "Zone2", "Zone3", "Loop", "Shuffle", "Power" };
+        for (int i = 0; i < calls.Length; i++)
+            Press(Button("Jukebox" + names[i], jukebox.transform.position + new Vector3(-1.8f + 0.6f * i, 0.75f, -0.5f), jukebox.transform), calls[i]);
+    }
+
+    // A StrafeButton on the object whose press calls the given action.
+    static void Press(GameObject go, UnityEngine.Events.UnityAction action)
+    {
+        var b = go.AddComponent<StrafeButton>();
+        b.OnSelectedEvent = new UnityEngine.Events.UnityEvent();
+        b.OnDeselectedEvent = new UnityEngine.Events.UnityEvent();
+        b.OnPressedEvent = new UnityEngine.Events.UnityEvent();
+        b.OnPressedEvent.AddListener(action);
+    }
+
+    // What the player sees of a mini game for the host's status line: the Game Boy's battery and the mine's run, the
+    // LuftMan's place and HUD.
+    public static void Status()
+    {
+        var gb = UnityEngine.Object.FindObjectOfType<GameboyController>();
+        var tm = RenlaDex.TrappyMine.TrappyMine.Instance;
+        var over = UnityEngine.Object.FindObjectOfType<RenlaDex.TrappyMine.GameOver>();
+        if (gb != null || tm != null)
+            Console.WriteLine("  game boy:" + (gb != null ? " battery " + (int)gb.batteryCurrentLife + " of " + gb.batteryLife + " s" : "") + (tm != null ? ", mine score " + tm.CurrentScore + ", high " + tm.HighScore : "") +
+                              (TMGame.Instance != null ? ", time " + Get<int>(TMGame.Instance, "currentTimeInt") + ", depth " + Get<int>(TMGame.Instance, "depthInt") + ", blocks " + TMGame.Instance.BlocksDestroyed +
+                              (Get<bool>(TMGame.Instance, "treasureFound") ? ", treasure found" : "") + (TMGame.Instance.IsGameOver ? ", game over" : "") : "") + (over != null ? ", game over screen: " + Get<RenlaDex.TrappyMine.GameOverType>(over, "gameOverType") : "") +
+                              (STRAFESave.GetCachedSave().trappyCompleted ? ", mine completed" : ""));
+        var jukebox = JukeboxControl.Jukebox;
+        if (jukebox != null && !string.IsNullOrEmpty(jukebox.SongName.text) && MusicController.TheMusicController != null)
+            Console.WriteLine("  jukebox: " + jukebox.ZoneName.text + " - " + jukebox.SongName.text + ", playing " + (MusicController.TheMusicController.PrimarySource.clip != null ? MusicController.TheMusicController.PrimarySource.clip.name : "nothing"));
+        var luft = LuftMan.TheLuftMan;
+        if (luft != null && luft.activeInHierarchy)
+        {
+            var hud = UnityEngine.Object.FindObjectOfType<orthoHell>();
+            Console.WriteLine("  luftenstein: LuftMan at " + luft.transform.position + (hud != null ? ", time " + hud.Timer_text.Text + ", health " + hud.Health_text.Text + ", soldiers " + hud.SoldierCount_text.Text + ", ammo " + hud.Ammo_text.Text : ""));
+        }
+    }
+}
+
