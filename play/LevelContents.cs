@@ -30,9 +30,27 @@ public static class LevelContents
             var hud = StrafeMan_Controller.playerComponent.HudGameObject;
             if (hud.GetComponentInChildren<KeyCardIcons>(true) == null) DoorPrefabs.KeyCardIcons(StrafeMan_Controller.playerComponent.gameObject);
             if (StrafeMan_Controller.playerComponent.MyDescriptionText == null) MiniGameScenes.GiveDescriptionText(StrafeMan_Controller.playerComponent);   // the bench's hints
+            Kit(StrafeMan_Controller.playerComponent.gameObject);
             for (int level = 1; level <= 13; level++) Tasks(manager, level);
             manager.DoneGenerating += Rehome;
         };
+    }
+
+    // The player prefab's kit beside the rig's two guns (each added once): the railgun and fists (the hub's other
+    // primaries), the upgraded fires that the upgrade machine and the console's setPrimary pick, the consumables, and the
+    // spent primaries swung as clubs.
+    static void Kit(GameObject player)
+    {
+        var cam = player.GetComponentInChildren<vp_FPCamera>(true).transform;
+        if (cam.Find("StrafeRailgun") == null) PlayerRig.AddRailgun(player);
+        if (cam.Find("MeleeFists") == null) PlayerRig.AddFists(player);
+        if (cam.Find("StrafeShotgun").GetComponent<UpgradeWeaponTypes>() == null)
+            PlayerRig.AddPrimaryUpgrade<StrafeDoubleBarrelShotGunShooter>(player, "StrafeShotgun", 8, "muzzle1", "muzzle2");
+        if (cam.Find("StrafeMachineGun").GetComponent<UpgradeWeaponTypes>() == null)
+            PlayerRig.AddPrimaryUpgrade<MachinegunTriShotShooter>(player, "StrafeMachineGun", 30, "muzzleL", "muzzleR");
+        if (cam.Find("StrafeBloodbag") == null) PlayerRig.AddConsumables(player);
+        foreach (var club in new[] { "StrafeGenericShotgunNoAmmo", "StrafeGenericMachinegunNoAmmo" })
+            if (cam.Find(club) == null) PlayerRig.AddSwingingGun(player, club);
     }
 
     // A room holds one spawner a thing its level spawns (the level's tasks and early tasks), baked as its prefab holds it;

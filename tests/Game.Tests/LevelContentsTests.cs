@@ -71,5 +71,21 @@ namespace Game.Tests
             Assert.True(holder.isDead);
             Assert.Equal(holder.scrapAmount, Object.FindObjectsOfType<Scrap>().Count(p => p.gameObject.activeInHierarchy));
         }
+
+        // The start's player holds the upgraded fires: with the shotgun in hand, the console's setPrimary 1 picks the
+        // double barrel (as the upgrade machine does) and setPrimary 0 the gun's own fire again.
+        [Fact]
+        public void ConsoleSetPrimaryPicksTheShotgunsDoubleBarrel()
+        {
+            Run(1);
+            var player = StrafeMan_Controller.playerGameObject;
+            PlayerRig.Arm(player, "StrafeShotgun");
+            var gun = player.GetComponentInChildren<UpgradeWeaponTypes>();
+            Tilde.DebugConsole.RunCommand("setPrimary 1");
+            Assert.True(gun.GetComponent<StrafeDoubleBarrelShotGunShooter>().enabled);
+            Assert.False(gun.GetComponent<StrafeShotGunShooter>().enabled);
+            Tilde.DebugConsole.RunCommand("setPrimary 0");
+            Assert.False(gun.GetComponent<StrafeDoubleBarrelShotGunShooter>().enabled);
+        }
     }
 }
