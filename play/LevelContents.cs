@@ -31,7 +31,7 @@ public static class LevelContents
             if (hud.GetComponentInChildren<KeyCardIcons>(true) == null) DoorPrefabs.KeyCardIcons(StrafeMan_Controller.playerComponent.gameObject);
             if (StrafeMan_Controller.playerComponent.MyDescriptionText == null) MiniGameScenes.GiveDescriptionText(StrafeMan_Controller.playerComponent);   // the bench's hints
             Kit(StrafeMan_Controller.playerComponent.gameObject);
-            for (int level = 1; level <= 13; level++) Tasks(manager, level);
+            for (int level = 1; level <= 12; level++) Tasks(manager, level);   // 13 is the boss level
             manager.DoneGenerating += Rehome;
         };
     }
@@ -86,7 +86,7 @@ public static class LevelContents
                 LevelRooms.BakeSpawner(room, thing, 2f);
     }
 
-    // A level's tasks by its zone (1-3 Icarus, 4-6 Canyon, 7-9 Cave, 10-13 Complex), with its scrap and credits to hand out.
+    // A level's tasks by its zone (1-3 Icarus, 4-6 Canyon, 7-9 Cave, 10-12 Complex), with its scrap and credits to hand out.
     static void Tasks(LevelGenManager manager, int level)
     {
         // Canyon and cave levels place their enemies early (before the graph scan), so the level's scrap and credits find
