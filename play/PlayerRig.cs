@@ -10,8 +10,8 @@ public static partial class PlayerRig
     // weapon object name (the inventory's weapon name), clip item, clip size
     public static readonly string[][] Guns =
     {
-        new[] { "StrafeShotgun", "ShotgunAmmo", "8" },
-        new[] { "StrafeMachineGun", "MachineGunAmmo", "30" },
+        new[] { "StrafeShotgun", "Ammo", "8" },
+        new[] { "StrafeMachineGun", "Ammo", "30" },
     };
 
     // Builds the player at position (feet) and returns its root; its Awake/OnEnable run as the prefab's do when spawned.
@@ -120,19 +120,17 @@ public static partial class PlayerRig
         return root;
     }
 
-    // The usual inventory: scrap, credits, each gun with its clips.
+    // The usual inventory: the primaries' shared ammo first, 50 as a reset refills it, scrap, credits, each gun with its clips.
     static void Inventory(vp_SimpleInventory inv)
     {
+        inv.m_ItemTypes.Add(new vp_SimpleInventory.InventoryItemStatus { Name = "Ammo", CanHave = 999, Have = 50 });
         inv.m_ItemTypes.Add(new vp_SimpleInventory.InventoryItemStatus { Name = "Scrap", CanHave = 9999 });
         inv.m_ItemTypes.Add(new vp_SimpleInventory.InventoryItemStatus { Name = "Credit", CanHave = 9999 });
         inv.m_WeaponTypes.Add(new vp_SimpleInventory.InventoryWeaponStatus { Name = "StrafeBazooka", MaxAmmo = 8 });
         inv.m_WeaponTypes.Add(new vp_SimpleInventory.InventoryWeaponStatus { Name = "HeadKeyCards", MaxAmmo = 1 });
         inv.m_WeaponTypes.Add(new vp_SimpleInventory.InventoryWeaponStatus { Name = "StrafeBazookaNoAmmo", MaxAmmo = 1 });
         foreach (var g in Guns)
-        {
-            inv.m_ItemTypes.Add(new vp_SimpleInventory.InventoryItemStatus { Name = g[1], CanHave = 999 });
             inv.m_WeaponTypes.Add(new vp_SimpleInventory.InventoryWeaponStatus { Name = g[0], ClipType = g[1], MaxAmmo = int.Parse(g[2]) });
-        }
     }
 
     // A first-person gun: the weapon view, the game's shooter and its bullet prefab (kept inactive, as a prefab asset is).

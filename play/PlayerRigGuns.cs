@@ -94,13 +94,6 @@ public static partial class PlayerRig
         return Listed(player, needler, "NeedlerAmmo", 10);
     }
 
-    // The primaries' shared "Ammo" item the level's ammo pickups add to.
-    public static void AddAmmoItem(GameObject player)
-    {
-        player.GetComponent<vp_SimpleInventory>().m_ItemTypes.Add(new vp_SimpleInventory.InventoryItemStatus { Name = "Ammo", CanHave = 999 });
-        player.GetComponent<vp_SimpleInventory>().m_ItemStatusDictionary = null;
-    }
-
     // The fists: a right, a left, then an uppercut, each swing hitting what is in reach through the punch damager.
     public static MeleePunch AddFists(GameObject player)
     {

@@ -56,7 +56,7 @@ namespace Game.Tests
             MiniGameScenes.GiveDescriptionText(player.GetComponent<StrafeMan_Controller>());
             var pos = PropPrefabs.Merchant(new Vector3(0f, 0f, 0f), 1);
             Engine.RunFrames(2);
-            pos.SetItem(PropPrefabs.StoreItem("ShotgunAmmo", 30), 0);
+            pos.SetItem(PropPrefabs.StoreItem("Ammo", 30), 0);
             Engine.RunFrames(2);
             var item = pos.ItemHangers[0].PhysicsHook.GetComponentInChildren<InventoryItem>();
             Assert.Equal("30", pos.Computers[0].GetComponentInChildren<TextMesh>().text);
@@ -73,7 +73,7 @@ namespace Game.Tests
             Assert.Equal(10, events.GetItemCount.Send("Credit"));
             Engine.RunFrames(260);   // after 4 s on the hook the item may be taken: the player beside it takes it
             Assert.True(item == null);
-            Assert.Equal(1, events.GetItemCount.Send("ShotgunAmmo"));
+            Assert.Equal(1, events.GetItemCount.Send("Ammo"));
             Assert.Null(pos.Computers[0].GetComponentInChildren<NickAnimator>());
 
             Press();   // a bought item is not sold again

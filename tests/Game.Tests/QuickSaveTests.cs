@@ -47,7 +47,7 @@ namespace Game.Tests
             Assert.Equal(60f, man.hh.health);
             Assert.Equal(30f, man.GetComponent<PkShield>().shield);
             Assert.Equal(321, man.myEventHandler.GetItemCount.Send("Scrap"));
-            Assert.Equal(12, man.myEventHandler.GetItemCount.Send("ShotgunAmmo"));
+            Assert.Equal(12, man.myEventHandler.GetItemCount.Send("Ammo"));
             Assert.Equal(2, man.myEventHandler.DamageStat.Get());
         }
 

@@ -76,7 +76,6 @@ namespace Game.Tests
         {
             var player = WeaponTests.Player();
             var events = player.GetComponent<vp_FPPlayerEventHandler>();
-            PlayerRig.AddAmmoItem(player);
             var near = new GameObject("Ammo").AddComponent<Ammo>();
             near.transform.position = new Vector3(1f, 0f, 1f);
             var far = new GameObject("Ammo").AddComponent<Ammo>();
