@@ -10,17 +10,6 @@ namespace Game.Tests
     {
         public HudTests2() { NextRun.Start(); }
 
-        static void Type(string command)
-        {
-            UnityEngine.Input.TypeText(command);
-            Engine.RunFrames(1);
-            UnityEngine.Input.TypeText("\n");
-            UnityEngine.Input.SetKey(KeyCode.Return, true);
-            Engine.RunFrames(1);
-            UnityEngine.Input.SetKey(KeyCode.Return, false);
-            Engine.RunFrames(5);
-        }
-
         // FAMILY shows the terminal's picture revealed line by line under its loading sound; TAPE plays the movie with its
         // sound track and hands back to the start-up screen by itself when the track ends.
         [Fact]
@@ -33,7 +22,7 @@ namespace Game.Tests
             var start = Object.FindObjectOfType<DOSMenuController>();
             var bloom = GameObject.Find("DOSScreenUICamera(Clone)").GetComponent<UnityStandardAssets.ImageEffects.Bloom>();
 
-            Type("family");
+            DosTerminalTests.Type("family");
             var image = Object.FindObjectOfType<DOSImageController>();
             Assert.False(start.gameObject.activeInHierarchy);
             Assert.Same(image.Images[0], image.MyImage.sprite);
@@ -51,7 +40,7 @@ namespace Game.Tests
             Assert.False(image.gameObject.activeInHierarchy);
             Assert.Equal(0f, image.ImageBlocker.localPosition.y);
 
-            Type("tape");
+            DosTerminalTests.Type("tape");
             var video = Object.FindObjectOfType<DOSVideoController>();
             Assert.Equal("Tape", video.PlayerAudio.clip.name);
             Assert.True(video.PlayerAudio.isPlaying && video.Movies[0].isPlaying);

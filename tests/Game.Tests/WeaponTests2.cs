@@ -81,7 +81,7 @@ namespace Game.Tests
             var far = new GameObject("Ammo").AddComponent<Ammo>();
             far.transform.position = new Vector3(0f, 0f, 5f);
             Engine.RunFrames(2);
-            Assert.Equal(25, events.GetItemCount.Send("Ammo"));
+            Assert.Equal(50 + 25, events.GetItemCount.Send("Ammo"));   // the 50 the player starts with, and the near pickup
             Assert.True(near == null);
             Assert.False(far == null);
 
