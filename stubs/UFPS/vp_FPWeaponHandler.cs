@@ -102,10 +102,11 @@ public class vp_FPWeaponHandler : MonoBehaviour
 		m_Player.Attack.Stop(SetWeaponAttackSleepDuration);
 		m_Player.Reload.Stop(SetWeaponReloadSleepDuration);
 		m_Player.Zoom.Stop(SetWeaponZoomSleepDuration);
-		if (m_CurrentWeapon != null) m_CurrentWeapon.Wield(false);
+		if (m_CurrentWeapon == null) SetWeapon(target);   // nothing to unwield: the weapon is out at once
+		else m_CurrentWeapon.Wield(false);
 		vp_Timer.In(SetWeaponDuration, () =>
 		{
-			SetWeapon(target);
+			if (m_CurrentWeaponID != target) SetWeapon(target);
 			if (m_CurrentWeapon != null) m_CurrentWeapon.Wield(true);
 			m_Player.SetWeapon.Stop();
 		}, m_SetWeaponTimer);
