@@ -253,7 +253,7 @@ public static class LevelContents
         return PropPrefabs.PowerUpCrate(Vector3.zero, PropPrefabs.Loose("PowerUp"), food).gameObject;
     });
 
-    public static GameObject UpgradeMachine() => Asset("UpgradeMachine", () => PropPrefabs.UpgradeMachine(Vector3.zero).gameObject);
+    public static GameObject UpgradeMachine() => Asset("UpgradeMachine", () => LevelEconomy.UpgradeMachine(PropPrefabs.UpgradeMachine(Vector3.zero)).gameObject);
 
     public static GameObject Bench() => Asset("Bench", () => PropPrefabs.Bench(Vector3.zero).gameObject);
 
@@ -282,5 +282,5 @@ public static class LevelContents
         return crate.gameObject;
     });
 
-    public static GameObject WoodenCrate() => Asset("WoodenCrate", () => PropPrefabs.WoodenCrate(Vector3.zero, PropPrefabs.ScrapPrefab()).gameObject);
+    public static GameObject WoodenCrate() => Asset("WoodenCrate", () => LevelEconomy.Loot(PropPrefabs.WoodenCrate(Vector3.zero, PropPrefabs.ScrapPrefab())).gameObject);
 }

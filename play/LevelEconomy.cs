@@ -1,0 +1,156 @@
+// The loot and economy of the start's levels, built from the real classes: the player's store item pool (what merchants,
+// boxes and the glitch merchant hand out), the wooden crate's loot table (credits, food, shield battery, blood bag, scrap,
+// ammo, the teleporter's battery), the upgrade machine's offer halves and signs with the gun it swaps, and the glitch
+// merchant's scene that falling through the map loads.
+using System.Linq;
+using UnityEditor.Animations;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using static FirstScene;
+
+public static class LevelEconomy
+{
+    public const string GlitchMerchant = "merchant_glitch";
+
+    // The store items by the pool's indices as the code reads them: 0-12 the passive items, 13-15 the teleporter part that
+    // the Icarus terminal, the canyon and the cave merchants show first (parts 1, 5, 9), 16-18 the booster batteries
+    // (parts 4, 8, 12) that boxes force at a zone's third level.
+    static readonly string[] Passives = { "DoubleJumpBoots", "Steroids", "ScrapCollector", "Regen", "Poncho", "BulletTime", "BarrelThrow",
+        "ThrowAmmoOnReload", "ShoulderCannon", "SpikeShoes", "SecondShield", "ReloadBlast", "GroundPound" };
+
+    public static void Register()
+    {
+        if (!SceneManager.BuildScenes.Contains(GlitchMerchant)) SceneManager.BuildScenes.Add(GlitchMerchant);
+        SceneManager.SceneBuilders[GlitchMerchant] = BuildGlitchMerchant;
+        var game = SceneManager.SceneBuilders[Game];
+        SceneManager.SceneBuilders[Game] = () =>
+        {
+            game();
+            if (StrafeMan_Controller.itemPool.storeItems.Length == 0) StrafeMan_Controller.itemPool.storeItems = StoreItems(StrafeMan_Controller.playerGameObject);
+        };
+    }
+
+    static ItemsPool.StoreItems[] StoreItems(GameObject player)
+    {
+        var inv = player.GetComponent<vp_SimpleInventory>();
+        var items = Passives.Select((n, i) => Item(n, 100 + 25 * (i % 4), 0))
+            .Concat(new[] { 1, 5, 9 }.Select(p => Item("TeleporterPartInHand", 150, p)))
+            .Concat(new[] { 4, 8, 12 }.Select(p => Item("BoosterBattery" + p, 150, p))).ToArray();
+        foreach (var n in items.Select(i => i.name).Distinct())
+            if (inv.GetItemStatus(n) == null) inv.m_ItemTypes.Add(new vp_SimpleInventory.InventoryItemStatus { Name = n, CanHave = 1 });
+        inv.m_ItemStatusDictionary = null;
+        return items;
+    }
+
+    static ItemsPool.StoreItems Item(string name, int cost, int part)
+    {
+        var item = PropPrefabs.StoreItem(name, cost);
+        item.CanSpawnInCanyon = item.CanSpawnInBurbs = true;
+        item.CanSpawnInBoxes = part == 0;
+        item.teleporterPart = part;
+        item.obj.GetComponent<InventoryItem>().Description = name;
+        return item;
+    }
+
+    // The wooden crate's loot by the indices its code reads: 0-4 what a melee player's re-roll keeps (credits, food, a
+    // shield battery, a blood bag, scrap), then ammo for each primary, a second credit card, and 9 the teleporter's battery that
+    // a zone's third level forces while its part is missing.
+    public static WoodenCrate Loot(WoodenCrate crate)
+    {
+        var credits = Resources.Load<GameObject>("Economy/credit_card");
+        var food = PropPrefabs.Loose("Food");
+        food.AddComponent<FoodPickUp>().HealAmount = 10;
+        var battery = PropPrefabs.Loose("Battery");
+        battery.GetComponent<BoxCollider>().isTrigger = true;
+        battery.AddComponent<Battery>();
+        var bag = PropPrefabs.Loose("BloodbagPickup");
+        var bagItem = bag.AddComponent<InventoryItem>();
+        bagItem.ItemName = "StrafeBloodbag"; bagItem.Quantity = 1; bagItem.Description = "Blood bag";
+        var scrap = PropPrefabs.ScrapPrefab();
+        var ammo = new[] { StrafeMan_Controller.primaryGun.Shotgun, StrafeMan_Controller.primaryGun.Machinegun, StrafeMan_Controller.primaryGun.Railgun }
+            .Select(g => { var a = PropPrefabs.Loose(g + "Ammo"); a.AddComponent<Ammo>().AmmoType = g; return a; }).ToArray();
+        var part = PropPrefabs.Loose("TeleporterBattery");
+        var partItem = part.AddComponent<InventoryItem>();
+        partItem.ItemName = "TeleporterPartInHand"; partItem.Quantity = 1; partItem.Description = "Teleporter battery";
+        var loot = new[] { credits, food, battery, bag, scrap, ammo[0], ammo[1], ammo[2], credits, part };
+        var weights = new[] { 6, 3, 3, 2, 4, 3, 3, 1, 1, 0 };
+        crate.RandomLoot.PossibleObjects = loot.Select((o, i) => new WeightedRandom.WeightedObject { Obj = o, Weight = weights[i] }).ToArray();
+        return crate;
+    }
+
+    // The upgrade machine as its prefab holds it: the primary-offer and secondary-offer halves (children 0, 1; its code
+    // hides the one it does not offer) each with its sign, the sign pictures per gun and mode, the two hands' gun models
+    // (three guns of eight mode parts) and its animator: the gun put away (the trap opens, shuts, the rumble starts) and
+    // given back upgraded (the wait done).
+    public static UpgradeSpawnable UpgradeMachine(UpgradeSpawnable machine)
+    {
+        var go = machine.gameObject;
+        machine.Signs = Enumerable.Range(0, 2).Select(i => Child(go.transform.GetChild(i).gameObject, "Sign").AddComponent<MeshRenderer>()).ToArray();
+        foreach (var r in machine.Signs) r.sharedMaterial = Mat("UpgradeSign");
+        System.Func<string, Texture2D[]> pics = n => Enumerable.Range(1, 3).Select(m => new Texture2D(2, 2) { name = n + m }).ToArray();
+        machine.PrimaryTexShotgun = pics("PrimaryShotgun"); machine.PrimaryTexMachinegun = pics("PrimaryMachinegun"); machine.PrimaryTexRailun = pics("PrimaryRailgun");
+        machine.SecondaryTexShotgun = pics("SecondaryShotgun"); machine.SecondaryTexMachinegun = pics("SecondaryMachinegun"); machine.SecondaryTexRailgun = pics("SecondaryRailgun");
+        machine.GunPoints = new[] { "LeftHand", "RightHand" }.Select(h =>
+        {
+            var hand = Child(go, h);
+            foreach (var gun in new[] { "Shotgun", "Machinegun", "Railgun" })
+            {
+                var model = Child(hand, gun);
+                for (int j = 0; j < 8; j++) Child(model, gun + "Mode" + j);
+                model.SetActive(false);
+            }
+            return hand.transform;
+        }).ToArray();
+        go.AddComponent<Animator>().runtimeAnimatorController = Controller();
+        return machine;
+    }
+
+    static AnimatorController Controller()
+    {
+        var c = new AnimatorController();
+        c.AddLayer("Base Layer");
+        foreach (var p in new[] { "RandomInsert", "RandomWait" }) c.AddParameter(p, AnimatorControllerParameterType.Float);
+        foreach (var p in new[] { "PutGunAway", "GetUpgradedGun" }) c.AddParameter(p, AnimatorControllerParameterType.Trigger);
+        var sm = c.layers[0].stateMachine;
+        var idle = State(sm, "Idle", 1f);
+        var insert = State(sm, "PutGunAway", 1.5f, Event("AE_OpenTrap", 0.2f), Event("AE_CloseTrap", 1f), Event("AE_StartRumble", 1.2f));
+        var wait = State(sm, "Wait", 1f);
+        var back = State(sm, "GetUpgradedGun", 1.5f, Event("AE_DoneWait", 0.1f), Event("AE_OpenTrap", 0.5f));
+        idle.AddTransition(insert).AddCondition(AnimatorConditionMode.If, 0f, "PutGunAway");
+        var t = insert.AddTransition(wait); t.hasExitTime = true; t.exitTime = 1f;
+        wait.AddTransition(back).AddCondition(AnimatorConditionMode.If, 0f, "GetUpgradedGun");
+        t = back.AddTransition(idle); t.hasExitTime = true; t.exitTime = 1f;
+        return c;
+    }
+
+    static AnimatorState State(AnimatorStateMachine sm, string name, float length, params AnimationEvent[] events)
+    {
+        var s = sm.AddState(name);
+        s.motion = new AnimationClip { name = name, length = length, events = events };
+        return s;
+    }
+
+    static AnimationEvent Event(string function, float time) { return new AnimationEvent { functionName = function, time = time }; }
+
+    // The glitch merchant: the spot the falling player is put at (MerchantGlitchSpawn) and, down the fall below it, one store
+    // item drawn for boxes and its glitched copies, taken as the player falls past them; 2 s later the player is back.
+    static void BuildGlitchMerchant()
+    {
+        var root = new GameObject("GlitchMerchant");
+        root.transform.position = new Vector3(0f, -500f, 0f);   // away from the level's rooms
+        Child(root, "MerchantGlitchSpawn").AddComponent<MerchantGlitchSpawn>();
+        var context = PropPrefabs.Loose("ContextStoreItem");
+        var store = context.AddComponent<ContextStoreItem>();
+        store.spawnAudio = store.pickupAudio = EnemyPrefabs.Silence;
+        var items = root.AddComponent<GlitchItems>();
+        items.ContextItem = context;
+        items.Positions = Enumerable.Range(0, 4).Select(i => { var p = Child(root, "ItemSpot" + i); p.transform.localPosition = new Vector3(0f, -1f - 2f * i, 0f); return p; }).ToArray();
+    }
+
+    static GameObject Child(GameObject parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+}
