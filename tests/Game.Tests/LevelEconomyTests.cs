@@ -1,0 +1,45 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class LevelEconomyTests : SceneTest
+    {
+        static T Placed<T>() where T : Component { return Object.FindObjectsOfType<T>().First(c => c.name.EndsWith("(Clone)")); }
+
+        // Level 1 from the start: a wooden crate rolled (seeded) to hold the credit card and the scrap crate broken open;
+        // the player walking over what they spill takes it, and the HUD counts the credits and scrap.
+        [Fact]
+        public void LevelCratesSpillCreditsAndScrapThatTheHudCounts()
+        {
+            LevelContentsTests.Run(1);
+            var player = StrafeMan_Controller.playerComponent;
+            var hud = player.HudGameObject.GetComponent<HudAnimator>();
+            var wooden = Placed<WoodenCrate>();
+            LevelGenManager.Random = new SharpNeat.Utility.FastRandom(1);
+            wooden.PlacedByGeneration(null);
+            var hh = wooden.GetComponent<HealthHandler>();
+            hh.sendDamage(player.gameObject, hh, "Bullet", 50f);
+            Engine.RunFrames(2);
+            var card = Object.FindObjectsOfType<Credits>().Single(c => c.gameObject.activeInHierarchy);
+            player.SetPosition(card.transform.position);
+            Engine.RunFrames(30);
+            int credits = player.myEventHandler.GetItemCount.Send("Credit");
+            Assert.Contains(credits, new[] { 5, 10, 25 });
+            Assert.Equal(credits, hud.Cash.Num);
+
+            var crate = Placed<ScrapCrate>();
+            for (int i = 0; i < 4; i++) { crate.myHealth.sendDamage(player.gameObject, crate.myHealth, "Bullet", 400f); Engine.RunFrames(30); }
+            foreach (var scrap in Object.FindObjectsOfType<Scrap>().Where(s => s.gameObject.activeInHierarchy).ToList())
+            {
+                player.SetPosition(scrap.transform.position);
+                Engine.RunFrames(20);
+            }
+            int got = player.myEventHandler.GetItemCount.Send("Scrap");
+            Assert.True(got > 0);
+            Engine.RunFrames(60);
+            Assert.Equal(got, hud.Scrap.Num);
+        }
+    }
+}
