@@ -41,5 +41,37 @@ namespace Game.Tests
             Engine.RunFrames(60);
             Assert.Equal(got, hud.Scrap.Num);
         }
+
+        // Level 1's upgrade machine offers one half, as its code picks on placing, and once a primary is chosen (as the
+        // hub's stand sets it) its sign shows the offered mode's picture for that gun.
+        [Fact]
+        public void TheLevelsUpgradeMachineShowsTheOfferOfTheHalfItKeeps()
+        {
+            LevelContentsTests.Run(1);
+            var machine = Placed<UpgradeSpawnable>();
+            var halves = new[] { machine.transform.GetChild(0).gameObject, machine.transform.GetChild(1).gameObject };
+            Assert.Single(halves, h => h.activeSelf);
+            StrafeMan_Controller.playerComponent.PrimaryWeapon = StrafeMan_Controller.primaryGun.Shotgun;
+            Engine.RunFrames(2);
+            var shown = machine.Signs[0].material.mainTexture.name;
+            Assert.StartsWith(halves[0].activeSelf ? "PrimaryShotgun" : "SecondaryShotgun", shown);
+        }
+
+        // Falling through the map in a level loads the glitch merchant's scene: the player is put at its spawn, falls past
+        // its store item and the glitched copies, takes one, and 2 s later is back in the level.
+        [Fact]
+        public void FallingThroughTheMapVisitsTheGlitchMerchantAndTakesItsItem()
+        {
+            LevelContentsTests.Run(1);
+            var player = StrafeMan_Controller.playerComponent;
+            var safe = player.transform.position;
+            player.StartCoroutine(player.PlayerFellThroughTheMapGoNuts());
+            Engine.RunFrames(10);
+            Assert.True(player.transform.position.y < -400f);
+            Assert.False(LevelGenManager.AllowGlitchMerchantThisLevel);
+            Engine.RunFrames(200);
+            Assert.Equal(1, StrafeMan_Controller.itemPool.storeItems.Take(13).Sum(i => player.myEventHandler.GetItemCount.Send(i.name)));
+            Assert.True(Vector3.Distance(player.transform.position, safe) < 3f);
+        }
     }
 }
