@@ -73,7 +73,7 @@ namespace Game.Tests
             Assert.Equal(10, events.GetItemCount.Send("Credit"));
             Engine.RunFrames(260);   // after 4 s on the hook the item may be taken: the player beside it takes it
             Assert.True(item == null);
-            Assert.Equal(1, events.GetItemCount.Send("Ammo"));
+            Assert.Equal(51, events.GetItemCount.Send("Ammo"));   // the 50 the player's reset fills and the one bought
             Assert.Null(pos.Computers[0].GetComponentInChildren<NickAnimator>());
 
             Press();   // a bought item is not sold again
