@@ -132,19 +132,21 @@ public static class LevelEconomy
 
     static AnimationEvent Event(string function, float time) { return new AnimationEvent { functionName = function, time = time }; }
 
-    // The glitch merchant: the spot the falling player is put at (MerchantGlitchSpawn) and, down the fall below it, one store
-    // item drawn for boxes and its glitched copies, taken as the player falls past them; 2 s later the player is back.
+    // The glitch merchant: the spot the falling player is put at (MerchantGlitchSpawn) and, beside the fall below it, one
+    // store item drawn for boxes and its glitched copies, taken as the player falls past them; 2 s later the player is back.
     static void BuildGlitchMerchant()
     {
         var root = new GameObject("GlitchMerchant");
         root.transform.position = new Vector3(0f, -500f, 0f);   // away from the level's rooms
         Child(root, "MerchantGlitchSpawn").AddComponent<MerchantGlitchSpawn>();
         var context = PropPrefabs.Loose("ContextStoreItem");
+        context.GetComponent<Rigidbody>().isKinematic = true;   // the box the item comes out of stays where it hangs
+        context.GetComponent<BoxCollider>().isTrigger = true;
         var store = context.AddComponent<ContextStoreItem>();
         store.spawnAudio = store.pickupAudio = EnemyPrefabs.Silence;
         var items = root.AddComponent<GlitchItems>();
         items.ContextItem = context;
-        items.Positions = Enumerable.Range(0, 4).Select(i => { var p = Child(root, "ItemSpot" + i); p.transform.localPosition = new Vector3(0f, -1f - 2f * i, 0f); return p; }).ToArray();
+        items.Positions = Enumerable.Range(0, 4).Select(i => { var p = Child(root, "ItemSpot" + i); p.transform.localPosition = new Vector3(0.8f, -1f - 2f * i, 0f); return p; }).ToArray();
     }
 
     static GameObject Child(GameObject parent, string name)

@@ -58,18 +58,20 @@ namespace Game.Tests
         }
 
         // Falling through the map in a level loads the glitch merchant's scene: the player is put at its spawn, falls past
-        // its store item and the glitched copies, and takes one.
+        // its store item and the glitched copies, takes one, and 2 s later is back where it last stood.
         [Fact]
         public void FallingThroughTheMapVisitsTheGlitchMerchantAndTakesItsItem()
         {
             LevelContentsTests.Run(1);
             var player = StrafeMan_Controller.playerComponent;
+            var safe = player.transform.position;
             player.StartCoroutine(player.PlayerFellThroughTheMapGoNuts());
             Engine.RunFrames(10);
             Assert.True(player.transform.position.y < -400f);
             Assert.False(LevelGenManager.AllowGlitchMerchantThisLevel);
             Engine.RunFrames(200);
             Assert.Equal(1, StrafeMan_Controller.itemPool.storeItems.Take(13).Sum(i => player.myEventHandler.GetItemCount.Send(i.name)));
+            Assert.True(Vector3.Distance(player.transform.position, safe) < 2f);
         }
     }
 }
