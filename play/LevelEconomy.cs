@@ -27,6 +27,8 @@ public static class LevelEconomy
         {
             game();
             if (StrafeMan_Controller.itemPool.storeItems.Length == 0) StrafeMan_Controller.itemPool.storeItems = StoreItems(StrafeMan_Controller.playerGameObject);
+            var manager = Object.FindObjectOfType<LevelGenManager>();
+            for (int level = 1; level <= 12; level++) manager.EnemySpawner[level - 1].ToSpawnInLevel.Add(new SpawnTask(FoodDispenser(), 1, 1));
         };
     }
 
@@ -51,6 +53,25 @@ public static class LevelEconomy
         item.obj.GetComponent<InventoryItem>().Description = name;
         return item;
     }
+
+    // The food dispenser on a room's wall: its collider to look at, the sound whose first half is the dispense, the five
+    // poses of its stock (its clips, full to empty), the spot the food drops from and the food (10 health).
+    public static GameObject FoodDispenser() => LevelContents.Asset("FoodDispenser", () =>
+    {
+        var go = new GameObject("FoodDispenser");
+        go.AddComponent<BoxCollider>().size = new Vector3(1f, 1.5f, 0.5f);
+        go.GetComponent<BoxCollider>().center = new Vector3(0f, 1.5f, 0.75f);   // its front, out of the wall it is set 0.7 m into
+        go.AddComponent<AudioSource>().clip = AudioClip.Create("FoodDispense", 44100, 1, 44100, false);
+        var anim = go.AddComponent<Animation>();
+        for (int i = 5; i >= 1; i--) anim.AddClip(new AnimationClip { name = "Stock" + i, legacy = true }, "Stock" + i);
+        var dispenser = go.AddComponent<FoodDispenser>();
+        dispenser.foodSpawnPoint = Child(go, "FoodSpawnPoint").transform;
+        dispenser.foodSpawnPoint.localPosition = new Vector3(0f, 1f, 1.2f);
+        var food = PropPrefabs.Loose("Food");
+        food.AddComponent<FoodPickUp>().HealAmount = 10;
+        dispenser.food = food;
+        return go;
+    });
 
     // The wooden crate's loot by the indices its code reads: 0-4 what a melee player's re-roll keeps (credits, food, a
     // shield battery, a blood bag, scrap), then ammo for each primary, a second credit card, and 9 the teleporter's battery that

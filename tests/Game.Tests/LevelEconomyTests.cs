@@ -73,5 +73,23 @@ namespace Game.Tests
             Assert.Equal(1, StrafeMan_Controller.itemPool.storeItems.Take(13).Sum(i => player.myEventHandler.GetItemCount.Send(i.name)));
             Assert.True(Vector3.Distance(player.transform.position, safe) < 2f);
         }
+
+        // Level 1 places a food dispenser on a room's wall; the player facing it presses Interact: one food drops out and
+        // its stock goes down by one.
+        [Fact]
+        public void TheLevelsFoodDispenserDropsFoodWhenUsed()
+        {
+            LevelContentsTests.Run(1);
+            var dispenser = Placed<FoodDispenser>();
+            var player = StrafeMan_Controller.playerComponent;
+            player.SetPosition(dispenser.transform.position + dispenser.transform.forward * 1.6f);
+            player.myCamera.SetRotation(new Vector2(0f, Quaternion.LookRotation(-dispenser.transform.forward).eulerAngles.y));
+            Engine.RunFrames(10);
+            int stock = dispenser.startCount;
+            Assert.InRange(stock, 2, 5);
+            StartTests.Press("Interact");
+            Assert.Equal(stock - 1, dispenser.startCount);
+            Assert.Single(Object.FindObjectsOfType<FoodPickUp>(), f => f.name == "Food(Clone)");
+        }
     }
 }
