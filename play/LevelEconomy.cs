@@ -12,14 +12,19 @@ public static class LevelEconomy
 {
     public const string GlitchMerchant = "merchant_glitch";
 
-    // The store items by the pool's indices as the code reads them: 0-12 the passive items, 13-15 the teleporter part that
-    // the Icarus terminal, the canyon and the cave merchants show first (parts 1, 5, 9), 16-18 the booster batteries
-    // (parts 4, 8, 12) that boxes force at a zone's third level.
+    // The store items by the pool's indices as the code reads them: 0-12 the passive items, 13-15 each zone's first
+    // teleporter part that the Icarus terminal, the canyon and the cave merchants show first (parts 1, 5, 9, named as the
+    // shortcut pad reads them), 16-18 the booster batteries (parts 4, 8, 12) that boxes force at a zone's third level.
     static readonly string[] Passives = { "DoubleJumpBoots", "Steroids", "ScrapCollector", "Regen", "Poncho", "BulletTime", "BarrelThrow",
         "ThrowAmmoOnReload", "ShoulderCannon", "SpikeShoes", "SecondShield", "ReloadBlast", "GroundPound" };
 
+    static bool s_Furnished;
+    static LevelEconomy() { Engine.ResetHooks += () => s_Furnished = false; }
+
     public static void Register()
     {
+        if (!s_Furnished) LevelRooms.Furnish("End", Vendor);
+        s_Furnished = true;
         if (!SceneManager.BuildScenes.Contains(GlitchMerchant)) SceneManager.BuildScenes.Add(GlitchMerchant);
         SceneManager.SceneBuilders[GlitchMerchant] = BuildGlitchMerchant;
         var game = SceneManager.SceneBuilders[Game];
@@ -35,9 +40,9 @@ public static class LevelEconomy
     static ItemsPool.StoreItems[] StoreItems(GameObject player)
     {
         var inv = player.GetComponent<vp_SimpleInventory>();
-        var items = Passives.Select((n, i) => Item(n, 100 + 25 * (i % 4), 0))
-            .Concat(new[] { 1, 5, 9 }.Select(p => Item("TeleporterPartInHand", 150, p)))
-            .Concat(new[] { 4, 8, 12 }.Select(p => Item("BoosterBattery" + p, 150, p))).ToArray();
+        var items = Passives.Select((n, i) => Item(n, 30 + 10 * (i % 4), 0))
+            .Concat(new[] { "Icarus", "Canyon", "Burbs" }.Select((z, i) => Item(z + "TeleporterPart1", 50, 1 + 4 * i)))
+            .Concat(new[] { 4, 8, 12 }.Select(p => Item("BoosterBattery" + p, 50, p))).ToArray();
         foreach (var n in items.Select(i => i.name).Distinct())
             if (inv.GetItemStatus(n) == null) inv.m_ItemTypes.Add(new vp_SimpleInventory.InventoryItemStatus { Name = n, CanHave = 1 });
         inv.m_ItemStatusDictionary = null;
@@ -52,6 +57,20 @@ public static class LevelEconomy
         item.teleporterPart = part;
         item.obj.GetComponent<InventoryItem>().Description = name;
         return item;
+    }
+
+    // The vendor's terminals of an Icarus or complex level (1-12): three along the end room's east wall, each selling
+    // what MerchantPOS puts up once the level is done (in Icarus the first one the teleporter's first part).
+    static void Vendor(LevelNode1 room)
+    {
+        var zone = ZoneLevels.ZoneOf(LevelGenManager.CurrentLevel);
+        if (LevelGenManager.TheLevelGenManager == null || LevelGenManager.CurrentLevel > 12 || room.GetComponentInChildren<MerchantPOS>() != null
+            || zone != LevelGenManager.eCurrentZone.Icarus && zone != LevelGenManager.eCurrentZone.Complex) return;
+        var pos = PropPrefabs.Merchant(Vector3.zero, 3);
+        pos.zone = zone == LevelGenManager.eCurrentZone.Icarus ? MerchantPOS.Zone.Icarus : MerchantPOS.Zone.Complex;
+        pos.transform.SetParent(room.transform, false);
+        pos.transform.localPosition = new Vector3(room.GetComponent<BoxCollider>().size.x / 2 - 0.5f, 0f, -2f);
+        pos.transform.localRotation = Quaternion.Euler(0f, -90f, 0f);   // the terminals along the wall, the hangers towards the room
     }
 
     // The food dispenser on a room's wall: its collider to look at, the sound whose first half is the dispense, the five
