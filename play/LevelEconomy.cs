@@ -101,7 +101,8 @@ public static class LevelEconomy
         var food = PropPrefabs.Loose("Food");
         food.AddComponent<FoodPickUp>().HealAmount = 10;
         var battery = PropPrefabs.Loose("Battery");
-        battery.GetComponent<BoxCollider>().isTrigger = true;
+        var touch = Child(battery, "PickUpTrigger").AddComponent<SphereCollider>();   // the body rests on the floor, the trigger takes the touch
+        touch.radius = 1f; touch.isTrigger = true;
         battery.AddComponent<Battery>();
         var bag = PropPrefabs.Loose("BloodbagPickup");
         var bagItem = bag.AddComponent<InventoryItem>();

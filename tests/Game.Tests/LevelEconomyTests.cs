@@ -112,5 +112,31 @@ namespace Game.Tests
             Assert.True(pos.ItemHangers[0].BeenPurchased);
             Assert.Equal(10, player.myEventHandler.GetItemCount.Send("Credit"));
         }
+
+        // Each loot a level's wooden crate rolls, dropped by the player as the crate drops it, is taken as its code counts
+        // it: the credit card, food (health), a shield battery, a blood bag, scrap and ammo.
+        [Fact]
+        public void TheWoodenCratesLootIsTakenByThePlayer()
+        {
+            LevelContentsTests.Run(1);
+            var player = StrafeMan_Controller.playerComponent;
+            var events = player.myEventHandler;
+            var loot = Placed<WoodenCrate>().RandomLoot.PossibleObjects.Select(o => (GameObject)o.Obj).ToArray();
+            System.Func<int> health = () => Mathf.RoundToInt(player.hh.health);
+            System.Func<int> shield = () => Mathf.RoundToInt(events.Shield.Get());
+            var counts = new System.Func<int>[] { () => events.GetItemCount.Send("Credit"), health, shield,
+                () => events.GetItemCount.Send("StrafeBloodbag"), () => events.GetItemCount.Send("Scrap"), () => events.GetItemCount.Send("Ammo") };
+            var gains = new[] { 5, 10, 25, 1, 75, 25 };
+            player.hh.health = 50f;
+            events.Shield.Set(50f);
+            for (int i = 0; i < counts.Length; i++)
+            {
+                int before = counts[i]();
+                var drop = Object.Instantiate(loot[i], player.transform.position + Vector3.up, Quaternion.identity);
+                if (drop.GetComponent<Credits>() != null) drop.GetComponent<Credits>().SetValue(0);
+                Engine.RunFrames(150);
+                Assert.True(gains[i] == counts[i]() - before, loot[i].name);
+            }
+        }
     }
 }
