@@ -23,6 +23,8 @@ public static class LevelEconomy
 
     public static void Register()
     {
+        foreach (var clip in new[] { "Insert01", "TrapOpen", "TrapClose", "TaDaa", "InnerWorkings_Loopable", "DrumRollwHarp" })
+            Resources.HostAssets["AudioClips/GunUpgrade_" + clip] = () => EnemyPrefabs.Silence;   // the upgrade machine's sounds, loaded by name
         if (!s_Furnished) LevelRooms.Furnish("End", Vendor);
         s_Furnished = true;
         if (!SceneManager.BuildScenes.Contains(GlitchMerchant)) SceneManager.BuildScenes.Add(GlitchMerchant);

@@ -42,19 +42,33 @@ namespace Game.Tests
             Assert.Equal(got, hud.Scrap.Num);
         }
 
-        // Level 1's upgrade machine offers one half, as its code picks on placing, and once a primary is chosen (as the
-        // hub's stand sets it) its sign shows the offered mode's picture for that gun.
+        // Level 1's upgrade machine offers one half, as its code picks on placing, and once the hub's gun is taken its sign
+        // shows the offered mode's picture for that gun. The player, in through the teleporter, hands the gun in
+        // (Interact): fists meanwhile, then the gun back with the offered mode.
         [Fact]
-        public void TheLevelsUpgradeMachineShowsTheOfferOfTheHalfItKeeps()
+        public void TheLevelsUpgradeMachineGivesTheGunBackWithTheModeItOffers()
         {
             LevelContentsTests.Run(1);
+            var player = StrafeMan_Controller.playerComponent;
+            player.SetPosition(GameObject.Find("ShotgunChoice").transform.position);
+            Engine.RunFrames(30);
+            player.SetPosition(GameObject.Find("Teleporter").transform.position);
+            Engine.RunFrames(300);
             var machine = Placed<UpgradeSpawnable>();
-            var halves = new[] { machine.transform.GetChild(0).gameObject, machine.transform.GetChild(1).gameObject };
-            Assert.Single(halves, h => h.activeSelf);
-            StrafeMan_Controller.playerComponent.PrimaryWeapon = StrafeMan_Controller.primaryGun.Shotgun;
-            Engine.RunFrames(2);
+            bool primary = machine.transform.GetChild(0).gameObject.activeSelf;
+            Assert.NotEqual(primary, machine.transform.GetChild(1).gameObject.activeSelf);
             var shown = machine.Signs[0].material.mainTexture.name;
-            Assert.StartsWith(halves[0].activeSelf ? "PrimaryShotgun" : "SecondaryShotgun", shown);
+            Assert.StartsWith(primary ? "PrimaryShotgun" : "SecondaryShotgun", shown);
+
+            player.SetPosition(machine.transform.position);
+            Engine.RunFrames(10);
+            StartTests.Press("Interact", 60);
+            Assert.Equal("MeleeFists", player.myEventHandler.CurrentWeaponName.Get());
+            Engine.RunFrames(700);
+            Assert.Equal("StrafeShotgun", player.myEventHandler.CurrentWeaponName.Get());
+            var gun = player.UpgradeWeaponType;
+            int mode = shown[shown.Length - 1] - '0';
+            Assert.Equal(mode % (primary ? gun.PrimaryFires.Length : gun.SecondaryFires.Length), primary ? gun.currentPrimaryFire : gun.currentSecondaryFire);
         }
 
         // Falling through the map in a level loads the glitch merchant's scene: the player is put at its spawn, falls past
