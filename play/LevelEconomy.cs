@@ -34,6 +34,7 @@ public static class LevelEconomy
         {
             game();
             if (StrafeMan_Controller.itemPool.storeItems.Length == 0) StrafeMan_Controller.itemPool.storeItems = StoreItems(StrafeMan_Controller.playerGameObject);
+            Shortcuts(ModeScenes.Hub().transform.position);
             var manager = Object.FindObjectOfType<LevelGenManager>();
             for (int level = 1; level <= 12; level++) manager.EnemySpawner[level - 1].ToSpawnInLevel.Add(new SpawnTask(FoodDispenser(), 1, 1));
         };
@@ -59,6 +60,28 @@ public static class LevelEconomy
         item.teleporterPart = part;
         item.obj.GetComponent<InventoryItem>().Description = name;
         return item;
+    }
+
+    // The hub's shortcut teleporters behind the spawn: per teleporter (to the canyon, the cave, the complex: levels 4, 7,
+    // 10) the four sockets of its parts (ghostly until the save holds the part, installed by Interact with the part in
+    // hand), and its pad, in each of the groups that the ShorcutEnabler shows by how many teleporters are whole.
+    static void Shortcuts(Vector3 hub)
+    {
+        var root = new GameObject("Shortcuts");
+        root.SetActive(false);
+        root.transform.position = hub + new Vector3(0f, 0f, -15f);
+        var enabler = root.AddComponent<ShorcutEnabler>();
+        var groups = new[] { "NoTeleporters", "OneTeleporter", "TwoTeleporters", "ThreeTeleporters" }.Select(n => Child(root, n)).ToArray();
+        enabler.noTeleporters = groups[0]; enabler.oneTeleporter = groups[1]; enabler.twoTeleporters = groups[2]; enabler.threeTeleporters = groups[3];
+        var levels = new[] { 4, 7, 10 };
+        for (int t = 0; t < 3; t++)
+        {
+            var at = root.transform.position + new Vector3(-8f + 8f * t, 0f, 0f);
+            for (int part = 0; part < 4; part++)
+                DoorPrefabs.TeleporterPiece(at + new Vector3(-1.5f + part, 1.75f, -3f), (TeleporterShortcutControl.PartID)t, part).transform.parent.SetParent(root.transform, true);
+            for (int g = t + 1; g <= 3; g++) DoorPrefabs2.ShortcutPad(at + Vector3.up, levels[t]).transform.parent.SetParent(groups[g].transform, true);
+        }
+        root.SetActive(true);
     }
 
     // The vendor's terminals of an Icarus or complex level (1-12): three along the end room's east wall, each selling

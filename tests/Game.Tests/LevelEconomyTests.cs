@@ -152,5 +152,21 @@ namespace Game.Tests
                 Assert.True(gains[i] == counts[i]() - before, loot[i].name);
             }
         }
+
+        // The hub's shortcut teleporters: with the canyon teleporter's four parts saved, its sockets show installed, the
+        // cave's first socket stays a ghost, and the enabler shows the one-teleporter group with its pad to level 4.
+        [Fact]
+        public void TheHubShowsTheShortcutPadOfAWholeTeleporter()
+        {
+            var save = STRAFESave.GetCachedSave();
+            for (int i = 0; i < 4; i++) save.teleporterParts[i] = true;
+            LevelContentsTests.Run(1);
+            var sockets = Object.FindObjectsOfType<TeleporterShortcutControl>();
+            Assert.All(sockets.Where(c => c.teleporterID == TeleporterShortcutControl.PartID.Canyon), c => Assert.Equal("Fixed", c.GetComponent<Renderer>().material.name));
+            Assert.Equal("Ghost", sockets.Single(c => c.teleporterID == TeleporterShortcutControl.PartID.Burbs && c.thisPart == 0).GetComponent<Renderer>().material.name);
+            var pad = Object.FindObjectsOfType<ShortCutTeleporter>().Single();
+            Assert.Equal("OneTeleporter", pad.transform.parent.parent.name);
+            Assert.Equal(4, pad.levelToTeleportTo);
+        }
     }
 }
