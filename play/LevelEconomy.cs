@@ -1,7 +1,8 @@
 // The loot and economy of the start's levels, built from the real classes: the player's store item pool (what merchants,
 // boxes and the glitch merchant hand out), the wooden crate's loot table (credits, food, shield battery, blood bag, scrap,
-// ammo, the teleporter's battery), the upgrade machine's offer halves and signs with the gun it swaps, and the glitch
-// merchant's scene that falling through the map loads.
+// ammo, the teleporter's battery), the food dispenser of each level, the vendor's terminals in the Icarus and complex end
+// rooms, the upgrade machine's offer halves and signs with the gun it swaps, the hub's shortcut teleporters (part sockets
+// and pads), and the glitch merchant's scene that falling through the map loads.
 using System.Linq;
 using UnityEditor.Animations;
 using UnityEngine;
