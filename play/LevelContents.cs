@@ -122,7 +122,7 @@ public static class LevelContents
     // An asset: under an inactive holder that no level unload sweeps away.
     static readonly Dictionary<string, GameObject> Assets = new Dictionary<string, GameObject>();
     static LevelContents() { Engine.ResetHooks += Assets.Clear; Engine.ResetHooks += Homes.Clear; }
-    static GameObject Asset(string name, Func<GameObject> build)
+    internal static GameObject Asset(string name, Func<GameObject> build)
     {
         GameObject a;
         if (Assets.TryGetValue(name, out a) && a != null) return a;
@@ -253,7 +253,7 @@ public static class LevelContents
         return PropPrefabs.PowerUpCrate(Vector3.zero, PropPrefabs.Loose("PowerUp"), food).gameObject;
     });
 
-    public static GameObject UpgradeMachine() => Asset("UpgradeMachine", () => PropPrefabs.UpgradeMachine(Vector3.zero).gameObject);
+    public static GameObject UpgradeMachine() => Asset("UpgradeMachine", () => LevelEconomy.UpgradeMachine(PropPrefabs.UpgradeMachine(Vector3.zero)).gameObject);
 
     public static GameObject Bench() => Asset("Bench", () => PropPrefabs.Bench(Vector3.zero).gameObject);
 
@@ -282,5 +282,5 @@ public static class LevelContents
         return crate.gameObject;
     });
 
-    public static GameObject WoodenCrate() => Asset("WoodenCrate", () => PropPrefabs.WoodenCrate(Vector3.zero, PropPrefabs.ScrapPrefab()).gameObject);
+    public static GameObject WoodenCrate() => Asset("WoodenCrate", () => LevelEconomy.Loot(PropPrefabs.WoodenCrate(Vector3.zero, PropPrefabs.ScrapPrefab())).gameObject);
 }

@@ -1,0 +1,172 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class LevelEconomyTests : SceneTest
+    {
+        static T Placed<T>() where T : Component { return Object.FindObjectsOfType<T>().First(c => c.name.EndsWith("(Clone)")); }
+
+        // Level 1 from the start: a wooden crate rolled (seeded) to hold the credit card and the scrap crate broken open;
+        // the player walking over what they spill takes it, and the HUD counts the credits and scrap.
+        [Fact]
+        public void LevelCratesSpillCreditsAndScrapThatTheHudCounts()
+        {
+            LevelContentsTests.Run(1);
+            var player = StrafeMan_Controller.playerComponent;
+            var hud = player.HudGameObject.GetComponent<HudAnimator>();
+            var wooden = Placed<WoodenCrate>();
+            LevelGenManager.Random = new SharpNeat.Utility.FastRandom(1);
+            wooden.PlacedByGeneration(null);
+            var hh = wooden.GetComponent<HealthHandler>();
+            hh.sendDamage(player.gameObject, hh, "Bullet", 50f);
+            Engine.RunFrames(2);
+            var card = Object.FindObjectsOfType<Credits>().Single(c => c.gameObject.activeInHierarchy);
+            player.SetPosition(card.transform.position);
+            Engine.RunFrames(30);
+            int credits = player.myEventHandler.GetItemCount.Send("Credit");
+            Assert.Contains(credits, new[] { 5, 10, 25 });
+            Assert.Equal(credits, hud.Cash.Num);
+
+            var crate = Placed<ScrapCrate>();
+            for (int i = 0; i < 4; i++) { crate.myHealth.sendDamage(player.gameObject, crate.myHealth, "Bullet", 400f); Engine.RunFrames(30); }
+            foreach (var scrap in Object.FindObjectsOfType<Scrap>().Where(s => s.gameObject.activeInHierarchy).ToList())
+            {
+                player.SetPosition(scrap.transform.position);
+                Engine.RunFrames(20);
+            }
+            int got = player.myEventHandler.GetItemCount.Send("Scrap");
+            Assert.True(got > 0);
+            Engine.RunFrames(60);
+            Assert.Equal(got, hud.Scrap.Num);
+        }
+
+        // Level 1's upgrade machine offers one half, as its code picks on placing, and once the hub's gun is taken its sign
+        // shows the offered mode's picture for that gun. The player, in through the teleporter, hands the gun in
+        // (Interact): fists meanwhile, then the gun back with the offered mode.
+        [Fact]
+        public void TheLevelsUpgradeMachineGivesTheGunBackWithTheModeItOffers()
+        {
+            LevelContentsTests.Run(1);
+            var player = StrafeMan_Controller.playerComponent;
+            player.SetPosition(GameObject.Find("ShotgunChoice").transform.position);
+            Engine.RunFrames(30);
+            player.SetPosition(GameObject.Find("Teleporter").transform.position);
+            Engine.RunFrames(300);
+            var machine = Placed<UpgradeSpawnable>();
+            bool primary = machine.transform.GetChild(0).gameObject.activeSelf;
+            Assert.NotEqual(primary, machine.transform.GetChild(1).gameObject.activeSelf);
+            var shown = machine.Signs[0].material.mainTexture.name;
+            Assert.StartsWith(primary ? "PrimaryShotgun" : "SecondaryShotgun", shown);
+
+            player.SetPosition(machine.transform.position);
+            Engine.RunFrames(10);
+            StartTests.Press("Interact", 60);
+            Assert.Equal("MeleeFists", player.myEventHandler.CurrentWeaponName.Get());
+            Engine.RunFrames(700);
+            Assert.Equal("StrafeShotgun", player.myEventHandler.CurrentWeaponName.Get());
+            var gun = player.UpgradeWeaponType;
+            int mode = shown[shown.Length - 1] - '0';
+            Assert.Equal(mode % (primary ? gun.PrimaryFires.Length : gun.SecondaryFires.Length), primary ? gun.currentPrimaryFire : gun.currentSecondaryFire);
+        }
+
+        // Falling through the map in a level loads the glitch merchant's scene: the player is put at its spawn, falls past
+        // its store item and the glitched copies, takes one, and 2 s later is back where it last stood.
+        [Fact]
+        public void FallingThroughTheMapVisitsTheGlitchMerchantAndTakesItsItem()
+        {
+            LevelContentsTests.Run(1);
+            var player = StrafeMan_Controller.playerComponent;
+            var safe = player.transform.position;
+            player.StartCoroutine(player.PlayerFellThroughTheMapGoNuts());
+            Engine.RunFrames(10);
+            Assert.True(player.transform.position.y < -400f);
+            Assert.False(LevelGenManager.AllowGlitchMerchantThisLevel);
+            Engine.RunFrames(200);
+            Assert.Equal(1, StrafeMan_Controller.itemPool.storeItems.Take(13).Sum(i => player.myEventHandler.GetItemCount.Send(i.name)));
+            Assert.True(Vector3.Distance(player.transform.position, safe) < 2f);
+        }
+
+        // Level 1 places a food dispenser on a room's wall; the player facing it presses Interact: one food drops out and
+        // its stock goes down by one.
+        [Fact]
+        public void TheLevelsFoodDispenserDropsFoodWhenUsed()
+        {
+            LevelContentsTests.Run(1);
+            var dispenser = Placed<FoodDispenser>();
+            var player = StrafeMan_Controller.playerComponent;
+            player.SetPosition(dispenser.transform.position + dispenser.transform.forward * 1.6f);
+            player.myCamera.SetRotation(new Vector2(0f, Quaternion.LookRotation(-dispenser.transform.forward).eulerAngles.y));
+            Engine.RunFrames(10);
+            int stock = dispenser.startCount;
+            Assert.InRange(stock, 2, 5);
+            StartTests.Press("Interact");
+            Assert.Equal(stock - 1, dispenser.startCount);
+            Assert.Single(Object.FindObjectsOfType<FoodPickUp>(), f => f.name == "Food(Clone)");
+        }
+
+        // Level 1's end room holds the vendor's terminals, stocked once the level is done (the first one the teleporter's
+        // first part); the player facing it with the credits for it presses Interact and buys it.
+        [Fact]
+        public void TheIcarusVendorSellsTheTeleportersFirstPartForCredits()
+        {
+            LevelContentsTests.Run(1);
+            var pos = Object.FindObjectOfType<MerchantPOS>();
+            Assert.Equal("End", pos.GetComponentInParent<LevelNode1>().name);
+            var part = StrafeMan_Controller.itemPool.storeItems[13];
+            Assert.Equal(part.cost.ToString(), pos.Computers[0].GetComponentInChildren<TextMesh>().text);
+            var player = StrafeMan_Controller.playerComponent;
+            player.myEventHandler.AddItem.Try(new object[] { "Credit", part.cost + 10 });
+            var terminal = pos.Computers[0].transform.position;
+            player.SetPosition(new Vector3(terminal.x, pos.transform.position.y, terminal.z) + pos.transform.forward * 1.2f);
+            player.myCamera.SetRotation(new Vector2(0f, Quaternion.LookRotation(-pos.transform.forward).eulerAngles.y));
+            Engine.RunFrames(10);
+            StartTests.Press("Interact");
+            Assert.True(pos.ItemHangers[0].BeenPurchased);
+            Assert.Equal(10, player.myEventHandler.GetItemCount.Send("Credit"));
+        }
+
+        // Each loot a level's wooden crate rolls, dropped by the player as the crate drops it, is taken as its code counts
+        // it: the credit card, food (health), a shield battery, a blood bag, scrap and ammo.
+        [Fact]
+        public void TheWoodenCratesLootIsTakenByThePlayer()
+        {
+            LevelContentsTests.Run(1);
+            var player = StrafeMan_Controller.playerComponent;
+            var events = player.myEventHandler;
+            var loot = Placed<WoodenCrate>().RandomLoot.PossibleObjects.Select(o => (GameObject)o.Obj).ToArray();
+            System.Func<int> health = () => Mathf.RoundToInt(player.hh.health);
+            System.Func<int> shield = () => Mathf.RoundToInt(events.Shield.Get());
+            var counts = new System.Func<int>[] { () => events.GetItemCount.Send("Credit"), health, shield,
+                () => events.GetItemCount.Send("StrafeBloodbag"), () => events.GetItemCount.Send("Scrap"), () => events.GetItemCount.Send("Ammo") };
+            var gains = new[] { 5, 10, 25, 1, 75, 25 };
+            player.hh.health = 50f;
+            events.Shield.Set(50f);
+            for (int i = 0; i < counts.Length; i++)
+            {
+                int before = counts[i]();
+                var drop = Object.Instantiate(loot[i], player.transform.position + Vector3.up, Quaternion.identity);
+                if (drop.GetComponent<Credits>() != null) drop.GetComponent<Credits>().SetValue(0);
+                Engine.RunFrames(150);
+                Assert.True(gains[i] == counts[i]() - before, loot[i].name);
+            }
+        }
+
+        // The hub's shortcut teleporters: with the canyon teleporter's four parts saved, its sockets show installed, the
+        // cave's first socket stays a ghost, and the enabler shows the one-teleporter group with its pad to level 4.
+        [Fact]
+        public void TheHubShowsTheShortcutPadOfAWholeTeleporter()
+        {
+            var save = STRAFESave.GetCachedSave();
+            for (int i = 0; i < 4; i++) save.teleporterParts[i] = true;
+            LevelContentsTests.Run(1);
+            var sockets = Object.FindObjectsOfType<TeleporterShortcutControl>();
+            Assert.All(sockets.Where(c => c.teleporterID == TeleporterShortcutControl.PartID.Canyon), c => Assert.Equal("Fixed", c.GetComponent<Renderer>().material.name));
+            Assert.Equal("Ghost", sockets.Single(c => c.teleporterID == TeleporterShortcutControl.PartID.Burbs && c.thisPart == 0).GetComponent<Renderer>().material.name);
+            var pad = Object.FindObjectsOfType<ShortCutTeleporter>().Single();
+            Assert.Equal("OneTeleporter", pad.transform.parent.parent.name);
+            Assert.Equal(4, pad.levelToTeleportTo);
+        }
+    }
+}
