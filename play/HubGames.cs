@@ -1,6 +1,7 @@
 // The hub's mini games joined to the start: the scenes and Resources assets that the hub's pieces and the secrets load
-// (Luftenstein's rooms behind the arcade cabinet, the secret scenes' eyes, the rats map, Going Home, the jump map), and
-// what the hub and the player prefab hold for them (the jump map's letters and trip parts, the win gun's grant).
+// (Luftenstein's rooms behind the arcade cabinet, the secret scenes' eyes, the rats map, Going Home, the jump map, the
+// crossover dungeon game's cabinet scene "tt5"), and what the hub and the player prefab hold for them (the jump map's
+// letters and trip parts, the win gun's grant, the dungeon game's console, cartridge and gamepad).
 using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -9,8 +10,9 @@ using static MiniGameScenes;
 
 public static class HubGames
 {
-    // Where the mini games' own scenes stand, away from the hub and the level.
-    public static readonly Vector3 LuftAt = new Vector3(3000f, 0f, 0f), GoingHomeAt = new Vector3(-3000f, 0f, 0f);
+    // Where the mini games' own scenes stand, away from the hub and the level (Luftenstein's floor at the height its spawn
+    // manager sets barrels and pickups to).
+    public static readonly Vector3 LuftAt = new Vector3(3000f, 1000f, 0f), GoingHomeAt = new Vector3(-3000f, 0f, 0f);
 
     public static void Register()
     {
@@ -31,6 +33,53 @@ public static class HubGames
             SceneManager.SceneBuilders["RatsMap"]();
         };
         JumpMap.Register();
+        // The dungeon game's cabinet building that the console loads additively, and the music the console plays over it.
+        if (!SceneManager.BuildScenes.Contains("tt5")) SceneManager.BuildScenes.Add("tt5");
+        SceneManager.SceneBuilders["tt5"] = () => BuildStrafegeon();
+        Resources.HostAssets["AudioClips/bgm"] = () => Clip("bgm");
+    }
+
+    // The dungeon game's console in the hub (CheckForItems: the cartridge slot, its icons and the view it turns the player
+    // to), the cartridge lying beside it, and the gamepad the player's prefab holds as a weapon (asleep until handed over).
+    static void JoinDungeonGame(GameObject player, Vector3 hub)
+    {
+        var inv = player.GetComponent<vp_SimpleInventory>();
+        if (inv.m_WeaponTypes.TrueForAll(w => w.Name != "GungeonController"))
+        {
+            var pad = Go("GungeonController", player.GetComponent<StrafeMan_Controller>().myCamera.transform);
+            pad.SetActive(false);
+            pad.AddComponent<AudioSource>();
+            pad.AddComponent<vp_FPWeapon>();
+            var g = pad.AddComponent<GungeonGamepad>();
+            g.leftHand = Go("LeftHand", pad.transform).AddComponent<Animator>();
+            g.rightHand = Go("RightHand", pad.transform).AddComponent<Animator>();
+            g.fakeLeftHand = Go("FakeLeft", pad.transform).transform;
+            g.fakeRightHand = Go("FakeRight", pad.transform).transform;
+            player.GetComponent<vp_FPWeaponHandler>().StrafeSort();
+            inv.m_WeaponTypes.Add(new vp_SimpleInventory.InventoryWeaponStatus { Name = "GungeonController" });
+            inv.m_ItemTypes.Add(new vp_SimpleInventory.InventoryItemStatus { Name = "GungeonCart", CanHave = 1 });
+            inv.m_ItemStatusDictionary = null;   // rebuilt from the lists on next use
+        }
+        var cart = Go("GungeonCartPickup");
+        cart.transform.position = hub + new Vector3(12f, 1f, -3f);
+        var item = cart.AddComponent<InventoryItem>();
+        item.ItemName = "GungeonCart";
+        item.Quantity = 1;
+        item.usingIcarusRail = false;
+        item.Description = "";
+        var console = Button("GungeonConsole", hub + new Vector3(12f, 1.75f, 3f));
+        console.SetActive(false);
+        var screen = Go("ConsoleScreen", console.transform);
+        screen.transform.localPosition = new Vector3(0f, 0.5f, 1f);
+        var view = console.AddComponent<CinematicCameraMovement>();
+        view.CameraTarget = screen;
+        view.OnlyAllowForcedTrigger = true;
+        view.KeepPlayerLocked = true;   // held while the dungeon game plays, let go at its end
+        var items = console.AddComponent<CheckForItems>();
+        items.CartIcon = Go("CartIcon", console.transform);
+        items.ControllerIcon = Go("ControllerIcon", console.transform);
+        items.CartridgeInConsole = Go("CartridgeInConsole", console.transform);
+        console.SetActive(true);
     }
 
     // The player prefab's parts for the jump map (no letters yet, the white fade and the transition) and the hands that carry
@@ -58,6 +107,7 @@ public static class HubGames
         grant.Lever = Go("WinGunLever", grant.transform);
         grant.Lever.SetActive(false);
         Press(grant.gameObject, grant.TryGrantGun);
+        JoinDungeonGame(player, ModeScenes.Hub().transform.position);
         // The jukebox's buttons in a row on its front (south) side: a zone each, loop, shuffle and power.
         var jukebox = UnityEngine.Object.FindObjectOfType<JukeboxControl>();
         var calls = new UnityEngine.Events.UnityAction[] { () => jukebox.ChangeSong(0), () => jukebox.ChangeSong(1), () => jukebox.ChangeSong(2), () => jukebox.ChangeSong(3), jukebox.ToggleLooping, jukebox.ToggleShuffle, jukebox.PowerOff };
@@ -77,7 +127,7 @@ public static class HubGames
     }
 
     // What the player sees of a mini game for the host's status line: the Game Boy's battery and the mine's run, the
-    // LuftMan's place and HUD.
+    // dungeon game's state, the LuftMan's place and HUD.
     public static void Status()
     {
         var gb = UnityEngine.Object.FindObjectOfType<GameboyController>();
@@ -91,6 +141,8 @@ public static class HubGames
         var jukebox = JukeboxControl.Jukebox;
         if (jukebox != null && !string.IsNullOrEmpty(jukebox.SongName.text) && MusicController.TheMusicController != null)
             Console.WriteLine("  jukebox: " + jukebox.ZoneName.text + " - " + jukebox.SongName.text + ", playing " + (MusicController.TheMusicController.PrimarySource.clip != null ? MusicController.TheMusicController.PrimarySource.clip.name : "nothing"));
+        var dungeon = UnityEngine.Object.FindObjectOfType<StrafegeonTitleController>();
+        if (dungeon != null) Console.WriteLine("  dungeon game: " + GameManager.Instance.CurrentState + (dungeon.VictoryImage[1].color == Color.white ? ", victory" : ""));
         var luft = LuftMan.TheLuftMan;
         if (luft != null && luft.activeInHierarchy)
         {

@@ -1,5 +1,6 @@
 // The arcade cabinet's way into Luftenstein as the host holds it: the cabinet prefab, the "luftIntro" Resources prefab and
-// the Luftenstein scene's room set for its SceneNodeManager (rooms as LevelNodes with LuftDoors, start and end rooms).
+// the Luftenstein scene's room set for its SceneNodeManager (rooms as LevelNodes with LuftDoors, start and end rooms),
+// the "pSpawn" markers in its rooms and the spawn manager that fills them (soldiers, pilots, barrels, ammo, the machine gun).
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using static MiniGameScenes;
@@ -37,8 +38,9 @@ public static class LuftensteinRooms
 	}
 
 	// A room: the root LevelNode with its bounds (a trigger box 8 x 4 x 8) and a LuftDoor in a wall plug on each given
-	// side (+1 the far wall, -1 the near wall), the door facing into the room; the end room's door is an exit node.
-	static GameObject Room(string name, Vector3 at, bool exit, params int[] sides)
+	// side (+1 the far wall, -1 the near wall), the door facing into the room; the end room's door is an exit node; its
+	// spawn markers ("pSpawn" + what may stand there) along its side walls, a metre up.
+	static GameObject Room(string name, Vector3 at, bool exit, string[] markers, params int[] sides)
 	{
 		var room = Go(name);
 		room.transform.position = at;
@@ -54,6 +56,8 @@ public static class LuftensteinRooms
 			door.transform.localRotation = Quaternion.Euler(0f, s > 0 ? 180f : 0f, 0f);
 			if (exit) door.AddComponent<LuftDoorExitNode>(); else door.AddComponent<LuftDoor>();
 		}
+		for (int i = 0; i < markers.Length; i++)
+			Go("pSpawn" + markers[i] + i, room.transform).transform.localPosition = new Vector3(i % 2 == 0 ? -3f : 3f, 1f, -3f + 2f * (i / 2));
 		room.AddComponent<LevelNode>();
 		return room;
 	}
@@ -67,9 +71,9 @@ public static class LuftensteinRooms
 		SceneManager.SceneBuilders["Luftenstein"] = () =>
 		{
 			scene();
-			var start = Room("LuftStart", at, false, 1);
-			Room("LuftHall", at + new Vector3(0f, 0f, 300f), false, -1, 1);
-			var end = Room("LuftEnd", at + new Vector3(100f, 0f, 300f), true, -1);
+			var start = Room("LuftStart", at, false, new[] { "Barrel", "Ammo" }, 1);
+			Room("LuftHall", at + new Vector3(0f, 0f, 300f), false, new[] { "Soldier", "Barrel", "Pilot", "Ammo", "Gun", "Soldier", "Pilot" }, -1, 1);
+			var end = Room("LuftEnd", at + new Vector3(100f, 0f, 300f), true, new[] { "Barrel", "Ammo" }, -1);
 			var exit = GameObject.Find("LuftExit").transform;
 			exit.SetParent(end.transform, false);
 			exit.localPosition = new Vector3(0f, 1.6f, 2f);
@@ -85,7 +89,46 @@ public static class LuftensteinRooms
 			foreach (var g in SceneManager.GetActiveScene().GetRootGameObjects())
 				if (g.name == "LuftMan") nodes.LuftMan = g.GetComponent<vp_FPController>();
 			go.SetActive(true);
+			var door = ExitDoor(exit.position + new Vector3(3f, -0.6f, 1f));
+			door.transform.SetParent(end.transform, true);
+			SetPieces.Movement(door.gameObject, 60, Vector3.up * 3f);   // it slides up when pressed with every pilot gone
+			nodes.spawner = Spawner(nodes.LuftMan.transform);
 		};
+	}
+
+	// The spawn manager with what it places on the rooms' markers; it wakes with the LuftMan (the soldiers and pilots take
+	// him as their target as they start) and goes once it has placed them.
+	static LuftSpawnManager Spawner(Transform luftMan)
+	{
+		var holder = PrefabHolder("LuftSpawnables");
+		var soldier = MiniGameScenes.LuftSoldier(Vector3.zero);
+		var pilot = Pilot(Vector3.zero);
+		foreach (var e in new Component[] { soldier, pilot }) { e.transform.SetParent(holder, false); e.gameObject.SetActive(true); }
+		var barrel = Go("Barrel", holder);
+		barrel.AddComponent<BoxCollider>().size = new Vector3(0.8f, 1.5f, 0.8f);
+		barrel.AddComponent<HealthHandler>().health = 10f;
+		barrel.AddComponent<UnityEngine.Animator>();
+		barrel.AddComponent<LuftBarrel>().explosion = Clip("LuftBarrelBoom");
+		var ammo = Go("LuftAmmoBox", holder);
+		var pickup = Go("Pickup", ammo.transform);
+		pickup.AddComponent<SphereCollider>().radius = 0.3f;
+		pickup.AddComponent<LuftCurrentAmmoPickUp>().ammo = pickup.GetComponent<AudioSource>();   // the one it requires
+		var gun = Go("LFT_Machine Gun_Spawnable", holder);
+		var reach = gun.AddComponent<SphereCollider>();
+		reach.center = new Vector3(0f, 1.3f, 0f);   // the gun lies 0.8 below the floor's level, as the manager puts it
+		reach.radius = 0.6f;
+		gun.AddComponent<AudioSource>();
+		gun.AddComponent<Luft_MachineGun_Pickup>();
+		var go = Go("Spawn Manager", luftMan);
+		var spawn = go.AddComponent<LuftSpawnManager>();
+		System.Func<string, GameObject, int, int, LuftSpawnManager.LuftSpawnables> entry = (n, o, min, max) =>
+			new LuftSpawnManager.LuftSpawnables { name = n, obj = o, min = min, max = max, spawners = new System.Collections.Generic.List<GameObject>() };
+		spawn.luftSpawn = new System.Collections.Generic.List<LuftSpawnManager.LuftSpawnables>
+		{
+			entry("Soldier", soldier.gameObject, 2, 3), entry("Pilot", pilot.gameObject, 2, 3), entry("Barrel", barrel, 2, 4),
+			entry("Ammo", ammo, 2, 3), entry("Gun", gun, 1, 1),
+		};
+		return spawn;
 	}
 
 	// A Luftenstein pilot: the enemy body with its eight walking directions and its stand, die, shoot (a burst of four

@@ -79,31 +79,31 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void StrafegeonStartsFromItsTitleAndItsVictoryMarksItWonOpensTheSafeAndTearsTheCabinetDown()
+        public void TheHubsConsoleTakesTheCartridgeIntoTheDungeonGameWhoseTitleStartsAndWhoseVictoryGivesThePlayerBack()
         {
-            Floor();
-            var player = PlayerRig.Build(Vector3.zero).GetComponent<StrafeMan_Controller>();
-            GiveHubParts(player.gameObject);
-            var level = new GameObject("LevelGen");
-            level.SetActive(false);
-            LevelGenManager.TheLevelGenManager = level.AddComponent<LevelGenManager>();
-            BuildSecretSafe(new Vector3(4f, 0.5f, 0f), out _);
+            var player = MiniGameTests4.Hub();
             STRAFESave.GetCachedSave().gungeonCompleted = false;
-            var title = BuildStrafegeon();
+            player.SetPosition(GameObject.Find("GungeonCartPickup").transform.position);
+            Engine.RunFrames(30);
+            player.SetPosition(GameObject.Find("GungeonConsole").transform.position - new Vector3(0f, 1.75f, 1.2f));
+            Engine.RunFrames(10);
+            int secrets = LevelGenManager.TheLevelGenManager.SecretsFoundThisLevel;
+
+            // The cartridge goes in: the gamepad in hand, the cabinet building "tt5" loaded with its own listener.
+            StartTests.Press("Interact", 60);
+            var title = Object.FindObjectOfType<StrafegeonTitleController>();
             var fade = title.transform.root.GetComponentInChildren<GameStrafeUIHeartController>().FadeImage;
-            Engine.RunFrames(2);
+            Assert.Equal("GungeonController", player.myEventHandler.CurrentWeaponName.Get());
             Assert.False(player.MainAudioListener.enabled);
             Assert.True(title.Listener.enabled);
             Assert.Equal(GameManager.StrafegeonState.MAIN_MENU, GameManager.Instance.CurrentState);
 
-            UnityEngine.Input.SetButton("Shoot", true);
-            Engine.RunFrames(1);
-            UnityEngine.Input.SetButton("Shoot", false);
+            StartTests.Press("Shoot", 40);
             Assert.Equal(GameManager.StrafegeonState.GAMEPLAY, GameManager.Instance.CurrentState);
-            Engine.RunFrames(40);
             Assert.Equal(0f, title.TitleScreen.color.a, 2);
             Assert.Equal(0f, fade.color.a, 2);
 
+            // Its victory (called by the dungeon game's own code, which the first commit does not hold).
             title.DoVictory();
             Engine.RunFrames(5 * 60);
             Assert.Equal(GameManager.StrafegeonState.GAME_OVER, GameManager.Instance.CurrentState);
@@ -111,10 +111,10 @@ namespace Game.Tests
             Assert.True(STRAFESave.GetCachedSave().gungeonCompleted);
             Engine.RunFrames(5 * 60);
             Assert.True(title == null);
-            Assert.True(StrafegeonTitleController.DestroyGungeon);
             Assert.Null(GameObject.Find("_Lights"));
             Assert.True(player.MainAudioListener.enabled);
-            Assert.Equal(1, LevelGenManager.TheLevelGenManager.SecretsFoundThisLevel);
+            Assert.Equal(0, player.myEventHandler.GetItemCount.Send("GungeonController"));
+            Assert.Equal(secrets + 1, LevelGenManager.TheLevelGenManager.SecretsFoundThisLevel);
             Assert.NotEmpty(Object.FindObjectsOfType<Credits>());
         }
     }
