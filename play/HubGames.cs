@@ -108,12 +108,51 @@ public static class HubGames
         grant.Lever.SetActive(false);
         Press(grant.gameObject, grant.TryGrantGun);
         JoinDungeonGame(player, ModeScenes.Hub().transform.position);
+        // The hub's rewards for the secrets done (as the save holds them): a trophy a mini game in a row on the hub's south
+        // side, and the statue for all of them.
+        var rewards = Go("HubRewards").AddComponent<HubRewardController>();
+        var kinds = new[] { "joby", "luft", "jump", "trappy", "rats", "gungeon", "goingHome", "weltelix", "All" };
+        for (int i = 0; i < kinds.Length; i++)
+        {
+            var trophy = Go(char.ToUpper(kinds[i][0]) + kinds[i].Substring(1) + "Trophy", rewards.transform);
+            trophy.transform.position = ModeScenes.Hub().transform.position + new Vector3(-8f + 2f * i, 1f, -12f);
+            trophy.SetActive(false);
+            typeof(HubRewardController).GetField(kinds[i]).SetValue(rewards, new HubRewardController.HubReward { turnOn = new[] { trophy }, turnOff = new GameObject[0] });
+        }
         // The jukebox's buttons in a row on its front (south) side: a zone each, loop, shuffle and power.
         var jukebox = UnityEngine.Object.FindObjectOfType<JukeboxControl>();
         var calls = new UnityEngine.Events.UnityAction[] { () => jukebox.ChangeSong(0), () => jukebox.ChangeSong(1), () => jukebox.ChangeSong(2), () => jukebox.ChangeSong(3), jukebox.ToggleLooping, jukebox.ToggleShuffle, jukebox.PowerOff };
         var names = new[] { "Zone0", "Zone1", "Zone2", "Zone3", "Loop", "Shuffle", "Power" };
         for (int i = 0; i < calls.Length; i++)
             Press(Button("Jukebox" + names[i], jukebox.transform.position + new Vector3(-1.8f + 0.6f * i, 0.75f, -0.5f), jukebox.transform), calls[i]);
+    }
+
+    // The Game Boy's screen as the player reads it: the mine's rows round the player (P), each cell its tile's kind (d dirt,
+    // s stone, o obsidian, c coal, v diamond, C chest, X explosive crate or chest, T time, + combo and B bomb crates, #
+    // bedrock, $ the treasure's chests), '.' dug or empty, '?' not yet seen, '*' loot; column 0 on the left.
+    static void MineScreen(TMGame game)
+    {
+        var map = Get<RenlaDex.TrappyMine.Map>(game, "map");
+        var seen = Get<Texture2D>(map, "visibilityTexture");
+        var container = Get<Transform>(game, "spawnContainer");
+        var player = UnityEngine.Object.FindObjectOfType<RenlaDex.TrappyMine.Player>();
+        if (seen == null || player == null) return;
+        var kinds = new System.Collections.Generic.Dictionary<string, char> { { "Dirt", 'd' }, { "Stone", 's' }, { "Obsidian", 'o' }, { "CoalTile", 'c' }, { "DiamondTile", 'v' }, { "Chest", 'C' }, { "ExplosiveChest", 'X' }, { "ExplosiveCrate", 'X' },
+            { "TimeCrate", 'T' }, { "ComboCrate", '+' }, { "BombCrate", 'B' }, { "Indestructible", '#' }, { "EndExplosiveChest", '$' }, { "EndChest", '$' } };
+        var cells = new char[10, map.Height];
+        for (int x = 0; x < 10; x++) for (int y = 0; y < map.Height; y++) cells[x, y] = seen.GetPixel(x, y).a > 0 ? '?' : '.';
+        foreach (var t in container.GetComponentsInChildren<RenlaDex.TrappyMine.Tile>())
+            if (t.y >= 0 && t.y < map.Height) cells[t.x, t.y] = kinds.TryGetValue(t.name.Replace("(Clone)", ""), out var k) ? k : 't';
+        Func<Vector3, (int x, int y)> cell = w => { var l = container.InverseTransformPoint(w); return (Mathf.FloorToInt(l.x), Mathf.FloorToInt(l.y) + map.Height); };
+        foreach (var l in UnityEngine.Object.FindObjectsOfType<RenlaDex.TrappyMine.Loot>()) { var c = cell(l.transform.position); if (c.x >= 0 && c.x < 10 && c.y >= 0 && c.y < map.Height) cells[c.x, c.y] = '*'; }
+        var p = cell(player.transform.position + Vector3.up * 0.5f);
+        Console.WriteLine("  mine screen (row " + map.Height + " the surface's air):");
+        for (int y = Math.Min(map.Height, p.y + 2); y >= Math.Max(0, p.y - 6); y--)
+        {
+            var row = new char[10];
+            for (int x = 0; x < 10; x++) row[x] = x == p.x && y == p.y ? 'P' : y == map.Height ? '.' : cells[x, y];
+            Console.WriteLine("    " + y.ToString("00") + " " + new string(row));
+        }
     }
 
     // A StrafeButton on the object whose press calls the given action.
@@ -138,6 +177,7 @@ public static class HubGames
                               (TMGame.Instance != null ? ", time " + Get<int>(TMGame.Instance, "currentTimeInt") + ", depth " + Get<int>(TMGame.Instance, "depthInt") + ", blocks " + TMGame.Instance.BlocksDestroyed +
                               (Get<bool>(TMGame.Instance, "treasureFound") ? ", treasure found" : "") + (TMGame.Instance.IsGameOver ? ", game over" : "") : "") + (over != null ? ", game over screen: " + Get<RenlaDex.TrappyMine.GameOverType>(over, "gameOverType") : "") +
                               (STRAFESave.GetCachedSave().trappyCompleted ? ", mine completed" : ""));
+        if (TMGame.Instance != null && !TMGame.Instance.IsGameOver) MineScreen(TMGame.Instance);
         var jukebox = JukeboxControl.Jukebox;
         if (jukebox != null && !string.IsNullOrEmpty(jukebox.SongName.text) && MusicController.TheMusicController != null)
             Console.WriteLine("  jukebox: " + jukebox.ZoneName.text + " - " + jukebox.SongName.text + ", playing " + (MusicController.TheMusicController.PrimarySource.clip != null ? MusicController.TheMusicController.PrimarySource.clip.name : "nothing"));
