@@ -243,7 +243,7 @@ public static class LevelRooms
             geo[i].startingNode = StartScene;
             geo[i].endingNode = EndScene;
             geo[i].roomIndexStart = FirstRoomScene;
-            geo[i].TotalRooms = RoomCount;
+            geo[i].TotalRooms = geo[i] is BossGenerator ? 0 : RoomCount; // the boss level's scenes are its start and end rooms only
             geo[i].Skip = new int[0];
             geo[i].FirstPassCount = firstPass;
             geo[i].SecondPassCount = secondPass;
