@@ -72,6 +72,34 @@ namespace Game.Tests
             Assert.Equal(holder.scrapAmount, Object.FindObjectsOfType<Scrap>().Count(p => p.gameObject.activeInHierarchy));
         }
 
+        // From the start: the shotgun taken in the hub, reloaded from the shared Ammo; in the canyon the player stands
+        // before the glutton holding the most scrap and fires until it dies: its scrap falls as pieces.
+        [Fact]
+        public void HubShotgunKillsACanyonEnemyThatDropsItsScrap()
+        {
+            var manager = Run(1);
+            StrafeMan_Controller.playerComponent.SetPosition(GameObject.Find("ShotgunChoice").transform.position);
+            Engine.RunFrames(30);
+            manager.UnloadLevelForTeleport();
+            for (int i = 0; i < 3000 && manager.isUnloading; i++) Engine.RunFrames(1);
+            LevelGenManager.CurrentLevel = 3;
+            manager.BuildNextLevel();
+            for (int i = 0; i < 3000 && manager.isGenerating; i++) Engine.RunFrames(1);
+            StartTests.Press("Reload", 60);
+            var hud = StrafeMan_Controller.playerComponent.HudGameObject.GetComponent<HudAnimator>();
+            Assert.Equal(8, hud.LoadedAmmo.Num);
+
+            var holder = Object.FindObjectsOfType<Glutton2_Controller>().Where(e => e.name.EndsWith("(Clone)")).OrderByDescending(e => e.scrapAmount).First();
+            Assert.True(holder.scrapAmount > 0);
+            UnityEngine.Input.SetButton("Shoot", true);
+            for (int i = 0; i < 450 && !holder.isDead; i++) { if (i % 45 == 0) LevelEnemyContents.StandBefore(holder.gameObject); Engine.RunFrames(1); }
+            UnityEngine.Input.SetButton("Shoot", false);
+            Assert.True(holder.isDead);
+            Assert.True(hud.LoadedAmmo.Num < 8);
+            Engine.RunFrames(1);
+            Assert.Equal(holder.scrapAmount, Object.FindObjectsOfType<Scrap>().Count(p => p.gameObject.activeInHierarchy));
+        }
+
         // The start's player holds the upgraded fires: with the shotgun in hand, the console's setPrimary 1 picks the
         // double barrel (as the upgrade machine does) and setPrimary 0 the gun's own fire again.
         [Fact]
