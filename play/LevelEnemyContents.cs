@@ -1,11 +1,66 @@
-// What a level's enemies meet from the start, built from the real classes: the player brought before an enemy to shoot it.
+// What else fills a level's rooms for its enemies, built from the real classes: the rooms' monster closets with their
+// glutton spots, each level's closet contents (its zone's glutton), and the player brought before an enemy to shoot it.
 using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using static FirstScene;
 
 public static class LevelEnemyContents
 {
+    // The rooms that hold a monster closet in a far corner.
+    public static readonly string[] ClosetRooms = { "Big Room", "Cross", "Long Hall" };
+
     public static void Register()
     {
+        foreach (var room in ClosetRooms) LevelRooms.Furnish(room, Closet);
+        var game = SceneManager.SceneBuilders[Game];
+        SceneManager.SceneBuilders[Game] = () =>
+        {
+            game();
+            var manager = Object.FindObjectOfType<LevelGenManager>();
+            for (int level = 1; level <= 12; level++) Tasks(manager, level);
+        };
+    }
+
+    // A level's closets (1 to 2) are filled with its zone's glutton.
+    static void Tasks(LevelGenManager manager, int level)
+    {
+        var closets = manager.MonsterClosetGenerator[level - 1];
+        closets.minSpawn = 1; closets.maxSpawn = 2;
+        closets.MonsterClosetContents.Add(new LevelMonsterClosetSpawner.MonsterClosetRate { toSpawn = ClosetGlutton(level) });
+    }
+
+    // The glutton a zone's closets hide: the old glutton in Icarus and the cave, the new one in the canyon and the complex.
+    static GameObject ClosetGlutton(int level)
+    {
+        return level >= 4 && level <= 6 || level >= 10 ? LevelContents.Glutton2() : LevelContents.Glutton();
+    }
+
+    // A monster closet in the room's far right corner, with the glutton spots baked inside it (on the room's glutton
+    // spawner, the one the closet spawner reads).
+    static void Closet(LevelNode1 room)
+    {
+        var manager = LevelGenManager.TheLevelGenManager;
+        int level = LevelGenManager.CurrentLevel;
+        if (manager == null || level < 1 || level > 12 || manager.MonsterClosetGenerator[level - 1].MonsterClosetContents.Count == 0) return;
+        if (room.GetComponentInChildren<MonsterCloset>(true) != null) return;
+        var size = room.GetComponent<BoxCollider>().size;
+        var closet = Child(room.gameObject, "MonsterCloset", new Vector3(size.x / 2 - 1.5f, 0f, size.z / 2 - 1.5f));
+        closet.AddComponent<MonsterCloset>();
+        var spots = room.GetComponents<Spawner1>().FirstOrDefault(s => s.ObjectToSpawn != null && s.ObjectToSpawn.name.Contains("lutton"));
+        if (spots == null)
+        {
+            spots = room.gameObject.AddComponent<Spawner1>();
+            spots.ObjectToSpawn = ClosetGlutton(level);
+            spots.MyNode = room;
+        }
+        // Every spot the room's prefab bakes lies in a section of the room: the spots baked on its open floor, in its play area.
+        var play = new LevelSection(room.transform.position, room.GetComponent<BoxCollider>().bounds, room) { MyType = LevelSection.SectionType.PlayArea };
+        foreach (var spot in spots.spawnsBySector.SelectMany(l => l.myList).Where(v => v.mySection == null)) spot.mySection = play;
+        var section = new LevelSection(closet.transform.position, room.GetComponent<BoxCollider>().bounds, room) { contingentObject = closet, MyType = LevelSection.SectionType.MonsterCloset };
+        var list = new Serializable.SerializableList();
+        list.myList.AddRange(new[] { -1f, 0f, 1f }.Select(x => new ValidSpawn(Quaternion.identity, closet.transform.TransformPoint(new Vector3(x, 0f, 0.5f)), spots) { mySection = section }));
+        spots.spawnsBySector.Add(list);
     }
 
     // A thing with health (an enemy, a barrel) is not stood in: the player stands 3 m from it, on its room's inner side,

@@ -19,6 +19,16 @@ namespace Game.Tests
             return manager;
         }
 
+        // The canyon's first level, reached as the teleporter does: the level unloaded, the next one built.
+        static void Canyon(LevelGenManager manager)
+        {
+            manager.UnloadLevelForTeleport();
+            for (int i = 0; i < 3000 && manager.isUnloading; i++) Engine.RunFrames(1);
+            LevelGenManager.CurrentLevel = 3;
+            manager.BuildNextLevel();
+            for (int i = 0; i < 3000 && manager.isGenerating; i++) Engine.RunFrames(1);
+        }
+
         static int Placed<T>() where T : Component { return Object.FindObjectsOfType<T>().Count(c => c.name.EndsWith("(Clone)")); }
 
         // Level 1 (Icarus) spawns its task's grunts, rifle soldiers and crates on the placed rooms' baked spots.
@@ -55,11 +65,7 @@ namespace Game.Tests
         public void CanyonEnemiesHoldTheLevelsScrapAndDropItWhenKilled()
         {
             var manager = Run(1);
-            manager.UnloadLevelForTeleport();
-            for (int i = 0; i < 3000 && manager.isUnloading; i++) Engine.RunFrames(1);
-            LevelGenManager.CurrentLevel = 3;
-            manager.BuildNextLevel();
-            for (int i = 0; i < 3000 && manager.isGenerating; i++) Engine.RunFrames(1);
+            Canyon(manager);
             var enemies = Object.FindObjectsOfType<Enemy_Controller>().Where(e => e.name.EndsWith("(Clone)")).ToList();
             Assert.Contains(enemies, e => e is Glutton2_Controller);
             Assert.InRange(enemies.Sum(e => e.scrapAmount), 3, 5);   // 975 to 1625 in units of 325
@@ -80,11 +86,7 @@ namespace Game.Tests
             var manager = Run(1);
             StrafeMan_Controller.playerComponent.SetPosition(GameObject.Find("ShotgunChoice").transform.position);
             Engine.RunFrames(30);
-            manager.UnloadLevelForTeleport();
-            for (int i = 0; i < 3000 && manager.isUnloading; i++) Engine.RunFrames(1);
-            LevelGenManager.CurrentLevel = 3;
-            manager.BuildNextLevel();
-            for (int i = 0; i < 3000 && manager.isGenerating; i++) Engine.RunFrames(1);
+            Canyon(manager);
             StartTests.Press("Reload", 60);
             var hud = StrafeMan_Controller.playerComponent.HudGameObject.GetComponent<HudAnimator>();
             Assert.Equal(8, hud.LoadedAmmo.Num);
@@ -98,6 +100,18 @@ namespace Game.Tests
             Assert.True(hud.LoadedAmmo.Num < 8);
             Engine.RunFrames(1);
             Assert.Equal(holder.scrapAmount, Object.FindObjectsOfType<Scrap>().Count(p => p.gameObject.activeInHierarchy));
+        }
+
+        // The canyon's monster closets, picked by the level's closet spawner, hide the zone's gluttons on their baked spots
+        // (on a fresh start's level 1 they are filled while the loader scene is still the active one, whose unload takes them).
+        [Fact]
+        public void CanyonClosetsHideTheirGluttons()
+        {
+            Canyon(Run(1));
+            var closets = Object.FindObjectsOfType<MonsterCloset>().Where(c => c.myInsides.Count > 0).ToList();
+            Assert.NotEmpty(closets);
+            Assert.All(closets, c => Assert.Equal(LevelMonsterClosetSpawner.ClosetTypes.DeathOrPickup, c.TypeOfTrigger));
+            Assert.All(closets.SelectMany(c => c.myInsides), g => { Assert.NotNull(g.GetComponent<Glutton2_Controller>()); Assert.False(g.activeSelf); });
         }
 
         // The start's player holds the upgraded fires: with the shotgun in hand, the console's setPrimary 1 picks the
