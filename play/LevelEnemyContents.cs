@@ -19,8 +19,34 @@ public static class LevelEnemyContents
             game();
             var manager = Object.FindObjectOfType<LevelGenManager>();
             for (int level = 1; level <= 12; level++) Tasks(manager, level);
+            AirBud(StrafeMan_Controller.playerComponent);
         };
     }
+
+    // The player prefab's companion drone, held inactive over his head: what the game gives (the AirBud pickup, the
+    // travelling merchant's AirBud, a save holding one) is a copy of it, set free; and the AirBud item it counts as.
+    static void AirBud(StrafeMan_Controller player)
+    {
+        if (player.airBud != null) return;
+        var bud = EnemyPrefabs.EmpathyDrone(player.transform.position);
+        bud.transform.SetParent(player.transform, false);
+        bud.transform.localPosition = new Vector3(0f, 2.5f, -0.5f);
+        player.airBud = bud.GetComponent<EmpathyDroneControl>();
+        var inv = player.GetComponent<vp_SimpleInventory>();
+        inv.m_ItemTypes.Add(new vp_SimpleInventory.InventoryItemStatus { Name = "AirBud", CanHave = 1 });
+        inv.m_ItemStatusDictionary = null;
+    }
+
+    // The AirBud pickup (as the merchant's stock or a level holds it): its body and its item, which frees the drone.
+    public static GameObject AirBudPickup() => LevelContents.Asset("AirBudPickup", () =>
+    {
+        var go = new GameObject("AirBudPickup");
+        go.AddComponent<BoxCollider>().isTrigger = true;
+        go.AddComponent<MeshRenderer>();
+        var item = go.AddComponent<InventoryItem>();
+        item.ItemName = "AirBud"; item.Quantity = 1; item.Description = "AirBud";
+        return go;
+    });
 
     // A level's closets (1 to 2) are filled with its zone's glutton.
     static void Tasks(LevelGenManager manager, int level)
