@@ -89,8 +89,9 @@ public static class LevelEnemyContents
         spots.spawnsBySector.Add(list);
     }
 
-    // A thing with health (an enemy, a barrel) is not stood in: the player stands 3 m from it, on its room's inner side,
-    // looking at the middle of its body, so the gun's shot (`button Shoot`) meets it.
+    // A thing with health (an enemy, a barrel) is not stood in: the player stands 3 m from it, on its room's inner side
+    // or, if something stands in the way there, the first side (turning by 45 degrees) with a free spot and a clear line
+    // to it, looking at the middle of its body, so the gun's shot (`button Shoot`) meets it.
     public static void StandBefore(GameObject target)
     {
         var player = StrafeMan_Controller.playerComponent;
@@ -100,8 +101,17 @@ public static class LevelEnemyContents
         var room = Object.FindObjectsOfType<LevelNode1>().Select(n => n.GetComponent<BoxCollider>()).FirstOrDefault(b => b != null && b.bounds.Contains(at + Vector3.up * 0.5f));
         var away = Vector3.ProjectOnPlane((room != null ? room.bounds.center : at) - at, Vector3.up);
         if (away.magnitude < 1f) away = Vector3.ProjectOnPlane(target.transform.forward, Vector3.up);
+        var eye = player.myCamera.transform.position - player.transform.position;
+        int others = ~(1 << player.gameObject.layer);
         var stand = at + away.normalized * 3f;
-        var look = aim - stand - (player.myCamera.transform.position - player.transform.position);
+        for (int turn = 0; turn < 8; turn++)
+        {
+            var spot = at + Quaternion.Euler(0f, 45f * turn, 0f) * away.normalized * 3f;
+            RaycastHit hit;
+            bool clear = Physics.Raycast(spot + eye, aim - spot - eye, out hit, 5f, others, QueryTriggerInteraction.Ignore) && hit.transform.root == target.transform.root;
+            if (clear && !Physics.CheckSphere(spot + Vector3.up, 0.4f, others, QueryTriggerInteraction.Ignore)) { stand = spot; break; }
+        }
+        var look = aim - stand - eye;
         player.SetPosition(stand);
         player.myCamera.SetRotation(new Vector2(Mathf.Atan2(-look.y, new Vector2(look.x, look.z).magnitude), Mathf.Atan2(look.x, look.z)) * Mathf.Rad2Deg);
     }

@@ -94,11 +94,15 @@ namespace Game.Tests
             var holder = Object.FindObjectsOfType<Glutton2_Controller>().Where(e => e.name.EndsWith("(Clone)")).OrderByDescending(e => e.scrapAmount).First();
             Assert.True(holder.scrapAmount > 0);
             UnityEngine.Input.SetButton("Shoot", true);
-            for (int i = 0; i < 450 && !holder.isDead; i++) { if (i % 45 == 0) LevelEnemyContents.StandBefore(holder.gameObject); Engine.RunFrames(1); }
+            for (int i = 0; i < 900 && !holder.isDead; i++)
+            {
+                if (i % 45 == 0) LevelEnemyContents.StandBefore(holder.gameObject);
+                if (hud.LoadedAmmo.Num == 0) StartTests.Press("Reload", 40);   // the clip spent: reloaded from the Ammo
+                Engine.RunFrames(1);
+            }
             UnityEngine.Input.SetButton("Shoot", false);
             Assert.True(holder.isDead);
-            Assert.True(hud.LoadedAmmo.Num < 8);
-            Engine.RunFrames(1);
+            Assert.True(hud.LoadedAmmo.Num + hud.ClipCount.Num < 50);   // shots spent from the Ammo
             Assert.Equal(holder.scrapAmount, Object.FindObjectsOfType<Scrap>().Count(p => p.gameObject.activeInHierarchy));
         }
 
