@@ -19,6 +19,16 @@ namespace Game.Tests
             return manager;
         }
 
+        // The canyon's first level, reached as the teleporter does: the level unloaded, the next one built.
+        static void Canyon(LevelGenManager manager)
+        {
+            manager.UnloadLevelForTeleport();
+            for (int i = 0; i < 3000 && manager.isUnloading; i++) Engine.RunFrames(1);
+            LevelGenManager.CurrentLevel = 3;
+            manager.BuildNextLevel();
+            for (int i = 0; i < 3000 && manager.isGenerating; i++) Engine.RunFrames(1);
+        }
+
         static int Placed<T>() where T : Component { return Object.FindObjectsOfType<T>().Count(c => c.name.EndsWith("(Clone)")); }
 
         // Level 1 (Icarus) spawns its task's grunts, rifle soldiers and crates on the placed rooms' baked spots.
@@ -55,11 +65,7 @@ namespace Game.Tests
         public void CanyonEnemiesHoldTheLevelsScrapAndDropItWhenKilled()
         {
             var manager = Run(1);
-            manager.UnloadLevelForTeleport();
-            for (int i = 0; i < 3000 && manager.isUnloading; i++) Engine.RunFrames(1);
-            LevelGenManager.CurrentLevel = 3;
-            manager.BuildNextLevel();
-            for (int i = 0; i < 3000 && manager.isGenerating; i++) Engine.RunFrames(1);
+            Canyon(manager);
             var enemies = Object.FindObjectsOfType<Enemy_Controller>().Where(e => e.name.EndsWith("(Clone)")).ToList();
             Assert.Contains(enemies, e => e is Glutton2_Controller);
             Assert.InRange(enemies.Sum(e => e.scrapAmount), 3, 5);   // 975 to 1625 in units of 325
@@ -70,6 +76,61 @@ namespace Game.Tests
             Engine.RunFrames(2);
             Assert.True(holder.isDead);
             Assert.Equal(holder.scrapAmount, Object.FindObjectsOfType<Scrap>().Count(p => p.gameObject.activeInHierarchy));
+        }
+
+        // From the start: the shotgun taken in the hub, reloaded from the shared Ammo; in the canyon the player stands
+        // before the glutton holding the most scrap and fires until it dies: its scrap falls as pieces.
+        [Fact]
+        public void HubShotgunKillsACanyonEnemyThatDropsItsScrap()
+        {
+            var manager = Run(1);
+            StrafeMan_Controller.playerComponent.SetPosition(GameObject.Find("ShotgunChoice").transform.position);
+            Engine.RunFrames(30);
+            Canyon(manager);
+            StartTests.Press("Reload", 60);
+            var hud = StrafeMan_Controller.playerComponent.HudGameObject.GetComponent<HudAnimator>();
+            Assert.Equal(8, hud.LoadedAmmo.Num);
+
+            var holder = Object.FindObjectsOfType<Glutton2_Controller>().Where(e => e.name.EndsWith("(Clone)")).OrderByDescending(e => e.scrapAmount).First();
+            Assert.True(holder.scrapAmount > 0);
+            UnityEngine.Input.SetButton("Shoot", true);
+            for (int i = 0; i < 900 && !holder.isDead; i++)
+            {
+                if (i % 45 == 0) LevelEnemyContents.StandBefore(holder.gameObject);
+                if (hud.LoadedAmmo.Num == 0) StartTests.Press("Reload", 40);   // the clip spent: reloaded from the Ammo
+                Engine.RunFrames(1);
+            }
+            UnityEngine.Input.SetButton("Shoot", false);
+            Assert.True(holder.isDead);
+            Assert.True(hud.LoadedAmmo.Num + hud.ClipCount.Num < 50);   // shots spent from the Ammo
+            Assert.Equal(holder.scrapAmount, Object.FindObjectsOfType<Scrap>().Count(p => p.gameObject.activeInHierarchy));
+        }
+
+        // The canyon's monster closets, picked by the level's closet spawner, hide the zone's gluttons on their baked spots
+        // (on a fresh start's level 1 they are filled while the loader scene is still the active one, whose unload takes them).
+        [Fact]
+        public void CanyonClosetsHideTheirGluttons()
+        {
+            Canyon(Run(1));
+            var closets = Object.FindObjectsOfType<MonsterCloset>().Where(c => c.myInsides.Count > 0).ToList();
+            Assert.NotEmpty(closets);
+            Assert.All(closets, c => Assert.Equal(LevelMonsterClosetSpawner.ClosetTypes.DeathOrPickup, c.TypeOfTrigger));
+            Assert.All(closets.SelectMany(c => c.myInsides), g => { Assert.NotNull(g.GetComponent<Glutton2_Controller>()); Assert.False(g.activeSelf); });
+        }
+
+        // The companion drone: the AirBud picked up frees a copy of the drone the player prefab holds.
+        [Fact]
+        public void AirBudPickedUpFreesTheCompanionDrone()
+        {
+            Run(1);
+            var player = StrafeMan_Controller.playerComponent;
+            Object.Instantiate(LevelEnemyContents.AirBudPickup(), player.transform.position + Vector3.forward, Quaternion.identity);
+            Engine.RunFrames(30);
+            Assert.Equal(1, player.myEventHandler.GetItemCount.Send("AirBud"));
+            var bud = GameObject.Find("Current Air Bud");
+            Assert.NotNull(bud.GetComponent<EmpathyDroneControl>());
+            Assert.Null(bud.transform.parent);
+            Assert.False(player.airBud.gameObject.activeSelf);
         }
 
         // The start's player holds the upgraded fires: with the shotgun in hand, the console's setPrimary 1 picks the

@@ -1,0 +1,118 @@
+// What else fills a level's rooms for its enemies, built from the real classes: the rooms' monster closets with their
+// glutton spots, each level's closet contents (its zone's glutton), and the player brought before an enemy to shoot it.
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using static FirstScene;
+
+public static class LevelEnemyContents
+{
+    // The rooms that hold a monster closet in a far corner.
+    public static readonly string[] ClosetRooms = { "Big Room", "Cross", "Long Hall" };
+
+    public static void Register()
+    {
+        foreach (var room in ClosetRooms) LevelRooms.Furnish(room, Closet);
+        var game = SceneManager.SceneBuilders[Game];
+        SceneManager.SceneBuilders[Game] = () =>
+        {
+            game();
+            var manager = Object.FindObjectOfType<LevelGenManager>();
+            for (int level = 1; level <= 12; level++) Tasks(manager, level);
+            AirBud(StrafeMan_Controller.playerComponent);
+        };
+    }
+
+    // The player prefab's companion drone, held inactive over his head: what the game gives (the AirBud pickup, the
+    // travelling merchant's AirBud, a save holding one) is a copy of it, set free; and the AirBud item it counts as.
+    static void AirBud(StrafeMan_Controller player)
+    {
+        if (player.airBud != null) return;
+        var bud = EnemyPrefabs.EmpathyDrone(player.transform.position);
+        bud.transform.SetParent(player.transform, false);
+        bud.transform.localPosition = new Vector3(0f, 2.5f, -0.5f);
+        player.airBud = bud.GetComponent<EmpathyDroneControl>();
+        var inv = player.GetComponent<vp_SimpleInventory>();
+        inv.m_ItemTypes.Add(new vp_SimpleInventory.InventoryItemStatus { Name = "AirBud", CanHave = 1 });
+        inv.m_ItemStatusDictionary = null;
+    }
+
+    // The AirBud pickup (as the merchant's stock or a level holds it): its body and its item, which frees the drone.
+    public static GameObject AirBudPickup() => LevelContents.Asset("AirBudPickup", () =>
+    {
+        var go = new GameObject("AirBudPickup");
+        go.AddComponent<BoxCollider>().isTrigger = true;
+        go.AddComponent<MeshRenderer>();
+        var item = go.AddComponent<InventoryItem>();
+        item.ItemName = "AirBud"; item.Quantity = 1; item.Description = "AirBud";
+        return go;
+    });
+
+    // A level's closets (1 to 2) are filled with its zone's glutton.
+    static void Tasks(LevelGenManager manager, int level)
+    {
+        var closets = manager.MonsterClosetGenerator[level - 1];
+        closets.minSpawn = 1; closets.maxSpawn = 2;
+        closets.MonsterClosetContents.Add(new LevelMonsterClosetSpawner.MonsterClosetRate { toSpawn = ClosetGlutton(level) });
+    }
+
+    // The glutton a zone's closets hide: the old glutton in Icarus and the cave, the new one in the canyon and the complex.
+    static GameObject ClosetGlutton(int level)
+    {
+        return level >= 4 && level <= 6 || level >= 10 ? LevelContents.Glutton2() : LevelContents.Glutton();
+    }
+
+    // A monster closet in the room's far right corner, with the glutton spots baked inside it (on the room's glutton
+    // spawner, the one the closet spawner reads).
+    static void Closet(LevelNode1 room)
+    {
+        var manager = LevelGenManager.TheLevelGenManager;
+        int level = LevelGenManager.CurrentLevel;
+        if (manager == null || level < 1 || level > 12 || manager.MonsterClosetGenerator[level - 1].MonsterClosetContents.Count == 0) return;
+        if (room.GetComponentInChildren<MonsterCloset>(true) != null) return;
+        var size = room.GetComponent<BoxCollider>().size;
+        var closet = Child(room.gameObject, "MonsterCloset", new Vector3(size.x / 2 - 1.5f, 0f, size.z / 2 - 1.5f));
+        closet.AddComponent<MonsterCloset>();
+        var spots = room.GetComponents<Spawner1>().FirstOrDefault(s => s.ObjectToSpawn != null && s.ObjectToSpawn.name.Contains("lutton"));
+        if (spots == null)
+        {
+            spots = room.gameObject.AddComponent<Spawner1>();
+            spots.ObjectToSpawn = ClosetGlutton(level);
+            spots.MyNode = room;
+        }
+        // Every spot the room's prefab bakes lies in a section of the room: the spots baked on its open floor, in its play area.
+        var play = new LevelSection(room.transform.position, room.GetComponent<BoxCollider>().bounds, room) { MyType = LevelSection.SectionType.PlayArea };
+        foreach (var spot in spots.spawnsBySector.SelectMany(l => l.myList).Where(v => v.mySection == null)) spot.mySection = play;
+        var section = new LevelSection(closet.transform.position, room.GetComponent<BoxCollider>().bounds, room) { contingentObject = closet, MyType = LevelSection.SectionType.MonsterCloset };
+        var list = new Serializable.SerializableList();
+        list.myList.AddRange(new[] { -1f, 0f, 1f }.Select(x => new ValidSpawn(Quaternion.identity, closet.transform.TransformPoint(new Vector3(x, 0f, 0.5f)), spots) { mySection = section }));
+        spots.spawnsBySector.Add(list);
+    }
+
+    // A thing with health (an enemy, a barrel) is not stood in: the player stands 3 m from it, on its room's inner side
+    // or, if something stands in the way there, the first side (turning by 45 degrees) with a free spot and a clear line
+    // to it, looking at the middle of its body, so the gun's shot (`button Shoot`) meets it.
+    public static void StandBefore(GameObject target)
+    {
+        var player = StrafeMan_Controller.playerComponent;
+        var col = target.GetComponent<Collider>();
+        var aim = col != null ? col.bounds.center : target.transform.position;
+        var at = target.transform.position;
+        var room = Object.FindObjectsOfType<LevelNode1>().Select(n => n.GetComponent<BoxCollider>()).FirstOrDefault(b => b != null && b.bounds.Contains(at + Vector3.up * 0.5f));
+        var away = Vector3.ProjectOnPlane((room != null ? room.bounds.center : at) - at, Vector3.up);
+        if (away.magnitude < 1f) away = Vector3.ProjectOnPlane(target.transform.forward, Vector3.up);
+        var eye = player.myCamera.transform.position - player.transform.position;
+        int others = ~(1 << player.gameObject.layer);
+        var stand = at + away.normalized * 3f;
+        for (int turn = 0; turn < 8; turn++)
+        {
+            var spot = at + Quaternion.Euler(0f, 45f * turn, 0f) * away.normalized * 3f;
+            RaycastHit hit;
+            bool clear = Physics.Raycast(spot + eye, aim - spot - eye, out hit, 5f, others, QueryTriggerInteraction.Ignore) && hit.transform.root == target.transform.root;
+            if (clear && !Physics.CheckSphere(spot + Vector3.up, 0.4f, others, QueryTriggerInteraction.Ignore)) { stand = spot; break; }
+        }
+        var look = aim - stand - eye;
+        player.SetPosition(stand);
+        player.myCamera.SetRotation(new Vector2(Mathf.Atan2(-look.y, new Vector2(look.x, look.z).magnitude), Mathf.Atan2(look.x, look.z)) * Mathf.Rad2Deg);
+    }
+}
