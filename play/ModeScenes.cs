@@ -42,7 +42,9 @@ public static class ModeScenes
             {
                 var room = LevelRooms.BuildRoom(name, 12f, 12f, end ? "S" : "N");
                 if (end) { SpeedzoneDummy(room); return; }
-                Child(room.gameObject, "SpeedZoneLoadIn", new Vector3(0f, 1f, -3f)).AddComponent<SpeedZoneLoadIn>();
+                foreach (var part in new[] { "Floor", "Ceiling" }) Slab(room.transform.Find(part));
+                var loadIn = Child(room.gameObject, "SpeedZoneLoadIn", new Vector3(0f, 1f, -3f));
+                loadIn.AddComponent<SpeedZoneLoadIn>().transform.rotation = Quaternion.Euler(0f, 180f, 0f);   // facing the back wall
                 Child(room.gameObject, "SpeedzoneSpawnPosition", new Vector3(0f, 1f, 0f));
                 SpawnedEnemy(room.gameObject, new Vector3(3f, 1f, 3f));
             };
@@ -148,6 +150,15 @@ public static class ModeScenes
         up.PrimaryReloadTime = new[] { 1f };
         up.IncreasePerAmmoCapacity = new[] { 1 };
         return up;
+    }
+
+    // A floor or ceiling slab's mesh, as the room's scene holds it: its renderers give the room's sector its extent, in which
+    // the culling camera sees the spawners' markers.
+    static void Slab(Transform part)
+    {
+        var box = part.GetComponent<BoxCollider>();
+        part.gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh { bounds = new Bounds(box.center, box.size) };
+        part.gameObject.AddComponent<MeshRenderer>();
     }
 
     // A level room's enemy as the speed zone levels hold them: held by its spawner until the spawner turns on.

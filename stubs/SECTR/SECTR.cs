@@ -239,6 +239,25 @@ public class SECTR_CullingCamera : MonoBehaviour
     readonly HashSet<SECTR_Member> culledLastFrame = new HashSet<SECTR_Member>();
 
     public void ClearPrev() { culledLastFrame.Clear(); }
+
+    // The game's hack in the culling pass: a spawner's marker renderer that the camera comes to see (in a sector the
+    // camera stands in, within its view) turns its spawner on, whose TurnOn releases the enemy it holds (the spawner is a
+    // game type, so it is reached by message). Portals to further sectors are not followed.
+    List<SECTR_Sector> cameraSectors = new List<SECTR_Sector>(4);
+    List<SECTR_Sector> markerSectors = new List<SECTR_Sector>(4);
+    void LateUpdate()
+    {
+        var cam = GetComponent<Camera>();
+        if (cam == null || !cam.enabled || RendererToSectrSpawner.Count == 0) return;
+        SECTR_Sector.GetContaining(ref cameraSectors, transform.position);
+        var planes = GeometryUtility.CalculateFrustumPlanes(cam.projectionMatrix * cam.worldToCameraMatrix);
+        foreach (var pair in new List<KeyValuePair<Renderer, MonoBehaviour>>(RendererToSectrSpawner))
+        {
+            if (pair.Key == null || pair.Value == null || !pair.Key.gameObject.activeInHierarchy || !GeometryUtility.TestPlanesAABB(planes, pair.Key.bounds)) continue;
+            SECTR_Sector.GetContaining(ref markerSectors, pair.Key.bounds.center);
+            if (markerSectors.Exists(cameraSectors.Contains)) pair.Value.SendMessage("TurnOn", SendMessageOptions.DontRequireReceiver);
+        }
+    }
     public bool WasCulledLastFrame(SECTR_Member member) { return culledLastFrame.Contains(member); }
     public void AddCulledLastFrame(SECTR_Member member) { culledLastFrame.Add(member); }
 

@@ -44,7 +44,8 @@ namespace Game.Tests
 
         // SPEEDZONE typed at the terminal opens its menu (a key past the first visit's popup), whose Enter builds this
         // week's level with the speed zone room brought in at its end; a gun taken there lights the teleporter, which
-        // starts the run at the level's start, and the finish line ends it on the leaderboard wall.
+        // starts the run at the level's start; the start room's enemy shot, the finish line ends it on the leaderboard
+        // wall with the run's time.
         [Fact]
         public void TheTerminalsSpeedzoneRunsFromAGunTakenToTheFinishScreen()
         {
@@ -67,14 +68,25 @@ namespace Game.Tests
             Engine.RunFrames(10);
             Assert.True(zone.InGame);
             Assert.True(LevelGenManager.TheLevelGenManager.CurrentGeoGenerator.StartNode.GetComponent<BoxCollider>().bounds.Contains(player.transform.position));
-            Engine.RunSeconds(2f);
-            player.SetPosition(zone.FinishLine.transform.position);   // the start room's enemy left alive: an attempt, no time
+            // the start room's enemy, seen by the culling camera, is let out by its spawner: turned to (45 degrees right) and shot
+            Press("Reload", 30);
+            UnityEngine.Input.SetAxis("Mouse X", 1f);
+            Engine.RunFrames(9);
+            UnityEngine.Input.SetAxis("Mouse X", 0f);
+            Engine.RunFrames(30);
+            UnityEngine.Input.SetButton("Shoot", true);
+            Engine.RunFrames(120);
+            UnityEngine.Input.SetButton("Shoot", false);
+            player.SetPosition(zone.FinishLine.transform.position);
             Engine.RunFrames(10);
 
             Assert.False(zone.InGame);
             Assert.True(zone.LeaderboardCamera.gameObject.activeSelf && zone.ForceField.activeSelf);
-            Assert.Equal(1, OnlineData.data.GetCurretSpeedzoneStats(0).attempts);
+            var stats = OnlineData.data.GetCurretSpeedzoneStats(0);
+            Assert.Equal(1, stats.attempts);
             Assert.Equal("1", zone.Leaderboard.AttemptsText.text);
+            Assert.InRange(stats.bestTime, 2f, 10f);                                    // the run's time, on the finish screen
+            Assert.Equal(zone.Leaderboard.SpeedTimeData.GetMinutes(), zone.Leaderboard.Speed.text);
         }
 
         // MURDERZONE typed at the terminal opens its menu, whose Enter lays the arena's first hub: a gun taken on its stage
