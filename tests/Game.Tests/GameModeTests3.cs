@@ -85,6 +85,20 @@ namespace Game.Tests
             Assert.All(mz.Connections, c => Assert.Equal("AllowEntry", typeof(MurderzoneConnection).GetField("CurrentState", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(c).ToString()));
         }
 
+        // The zone's enemies run at the player and hit him: one who does not shoot loses round 0 to its waves, on the zone's
+        // death screen.
+        [Fact]
+        public void MurderzoneWavesKillAPlayerWhoDoesNotShoot()
+        {
+            EnterArena();
+            var player = StrafeMan_Controller.playerComponent;
+            PlayerRig.Arm(StrafeMan_Controller.playerGameObject, "StrafeShotgun");
+            Engine.RunSeconds(45f);
+            Assert.Equal("MELEE", player.hh.lastDamage);
+            Assert.True(player.hh.health <= 0f);
+            Assert.True(MurderzoneEndScreenController.Self.gameObject.activeInHierarchy);
+        }
+
         static string Capture(System.Action body)
         {
             var was = System.Console.Out;
