@@ -50,6 +50,15 @@ public static class JumpMap
     {
         if (!SceneManager.BuildScenes.Contains(Scene)) SceneManager.BuildScenes.Add(Scene);
         SceneManager.SceneBuilders[Scene] = Build;
+        // The canyon's lighting preset holds its sun, the directional light the exit switches off as the map takes over.
+        var game = SceneManager.SceneBuilders[FirstScene.Game];
+        SceneManager.SceneBuilders[FirstScene.Game] = () =>
+        {
+            game();
+            foreach (var lighting in Object.FindObjectsOfType<LightingSceneAdjuster>())
+                if (lighting.CanyonRenderSettings != null && lighting.CanyonRenderSettings.DirectionalLight == null)
+                    lighting.CanyonRenderSettings.DirectionalLight = LevelRooms.Prefab("CanyonSun", g => g.AddComponent<Light>().type = LightType.Directional);
+        };
     }
 
     // Root "JumpMap": a start platform with a checkpoint at its end, a second platform beyond a gap with the other checkpoint
@@ -70,6 +79,12 @@ public static class JumpMap
         Box("FallZone", root, new Vector3(0f, -30f, 20f), new Vector3(200f, 10f, 200f), true).AddComponent<ReturnToCheckpoint>();
         var end = Box("EndTrigger", root, new Vector3(0f, 1f, 45f), new Vector3(10f, 2f, 1f), true).AddComponent<PlayerTrigger>();
         var items = Enumerable.Range(0, 11).Select(i => Box(i == 0 ? "BazookaPickUp" : "Item" + i, root, new Vector3(3f, 0.5f, 2f + i), Vector3.one * 0.3f, true)).ToArray();
+        // Items 1-7 are the map's letters, S to the registered mark, which the end asks for.
+        foreach (var (letter, i) in Letters.Select((l, i) => (l, i)))
+        {
+            var pickup = items[i + 1].AddComponent<InventoryItem>();
+            pickup.ItemName = letter; pickup.Quantity = 1; pickup.usingIcarusRail = false; pickup.allowDescription = false;
+        }
 
         var prefab = ScenePlayer("StrafePlasmaGun", "Ammo", null);
         GiveLetters(prefab, 0);
