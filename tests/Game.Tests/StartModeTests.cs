@@ -122,6 +122,39 @@ namespace Game.Tests
             Assert.Equal(1, STRAFESave.GetCachedSave().MurderzoneStats[0].Plays[0]);
         }
 
+        // The terminal's debug login (LOGIN, then the password) lets the game's debug keys count: a run on level 4 whose
+        // canyon exit is entered with V held goes to the jump map, whose own player takes over.
+        [Fact]
+        public void TheDebugLoginAndVHeldAtTheCanyonExitOpenTheJumpMap()
+        {
+            Tilde.DebugConsole.RunCommand("setLevel 4");
+            OpenTerminal();
+            DosTerminalTests.Type("login");
+            Engine.RunFrames(60);
+            DosTerminalTests.Type("910727");
+            Engine.RunFrames(60);
+            Assert.True(global::Input.AllowDebug);
+            Press("Cancel", 200);
+            Press("Cancel", 200);
+            Press(KeyCode.LeftArrow, 60);
+            Press("Submit", 400);
+            LevelSetPieceTests2.RunUntil(() => !LevelGenManager.TheLevelGenManager.isGenerating);
+            var player = StrafeMan_Controller.playerComponent;
+            player.SetPosition(Object.FindObjectOfType<teleportActions>().transform.position);
+            Engine.RunFrames(300);
+            UnityEngine.Input.SetKey(KeyCode.V, true);
+            player.SetPosition(GameObject.Find("CanyonExit").transform.position);
+            Engine.RunFrames(60);
+            UnityEngine.Input.SetKey(KeyCode.V, false);
+            Engine.RunSeconds(13f);
+
+            Assert.NotNull(JumpMapController.TheController);
+            Assert.Equal("StrafeMan_jumpmap", StrafeMan_Controller.playerGameObject.name);
+            Assert.Equal(JumpMap.Scene, SceneManager.GetActiveScene().name);
+            Assert.False(player.gameObject.activeSelf);
+            global::Input.AllowDebug = false;                    // the game's static, left as a new start finds it
+        }
+
         // STRAFEZONE typed at the terminal opens the daily zone's menu; its Enter builds level 1 from today's seed as a STRAFE
         // zone run.
         [Fact]
