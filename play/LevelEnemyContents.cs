@@ -1,5 +1,6 @@
 // What else fills a level's rooms for its enemies, built from the real classes: the rooms' monster closets with their
-// glutton spots, each level's closet contents (its zone's glutton), and the player brought before an enemy to shoot it.
+// glutton spots, each level's closet contents (its zone's glutton), the Icarus and complex rooms' own grunts held by
+// their SECTR spawners, and the player brought before an enemy to shoot it.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -13,6 +14,7 @@ public static class LevelEnemyContents
     public static void Register()
     {
         foreach (var room in ClosetRooms) LevelRooms.Furnish(room, Closet);
+        foreach (var room in LevelContents.Rooms.Skip(1)) LevelRooms.Furnish(room, Held);
         var game = SceneManager.SceneBuilders[Game];
         SceneManager.SceneBuilders[Game] = () =>
         {
@@ -54,6 +56,33 @@ public static class LevelEnemyContents
         var closets = manager.MonsterClosetGenerator[level - 1];
         closets.minSpawn = 1; closets.maxSpawn = 2;
         closets.MonsterClosetContents.Add(new LevelMonsterClosetSpawner.MonsterClosetRate { toSpawn = ClosetGlutton(level) });
+        if (level > 3 && level < 10) return;
+        var spawning = manager.EnemySpawner[level - 1];   // Icarus and the complex: the scrap and credits their rooms' grunts share
+        spawning.scrapMin = 975; spawning.scrapMax = 1625;
+        spawning.creditsMin = 15; spawning.creditsMax = 30;
+        spawning.creditDropsMin = 2; spawning.creditDropsMax = 3;
+    }
+
+    // A room of an Icarus or complex level holds its zone's grunt (Mitch, the scientist) under a SectrSpawner off its
+    // middle, as the room prefabs do: started with the room, it is among the enemies the level's scrap and credits are
+    // shared to; the level's end arms the spawner (the grunt held inactive), and the culling camera, seeing the spawner's
+    // marker from inside the room (its floor and ceiling slabs give the room's sector its extent), lets the grunt out.
+    static void Held(LevelNode1 room)
+    {
+        int level = LevelGenManager.CurrentLevel;
+        if (LevelGenManager.TheLevelGenManager == null || level < 1 || level > 3 && level < 10 || level > 12 || room.GetComponentInChildren<SectrSpawner>(true) != null) return;
+        foreach (var part in new[] { "Floor", "Ceiling" }.Select(n => room.transform.Find(n)))
+        {
+            var box = part.GetComponent<BoxCollider>();
+            if (part.GetComponent<MeshRenderer>() == null) part.gameObject.AddComponent<MeshRenderer>();
+            if (part.GetComponent<MeshFilter>() == null) part.gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh { bounds = new Bounds(box.center, box.size) };
+        }
+        var spawner = Child(room.gameObject, "SectrSpawner", new Vector3(1.5f, 0f, 1.5f)).AddComponent<SectrSpawner>();
+        spawner.gameObject.AddComponent<MeshRenderer>();   // its marker, which the culling camera watches
+        var grunt = Object.Instantiate(level <= 3 ? LevelContents.Mitch() : LevelContents.Scientist(), spawner.transform.position, room.transform.rotation);
+        grunt.transform.SetParent(spawner.transform, true);
+        spawner.toControl = grunt;
+        room.GetComponent<SECTR_Sector>().ForceUpdate(false);
     }
 
     // The glutton a zone's closets hide: the old glutton in Icarus and the cave, the new one in the canyon and the complex.

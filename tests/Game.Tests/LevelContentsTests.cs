@@ -78,6 +78,30 @@ namespace Game.Tests
             Assert.Equal(holder.scrapAmount, Object.FindObjectsOfType<Scrap>().Count(p => p.gameObject.activeInHierarchy));
         }
 
+        // Icarus's rooms hold their grunt under a SECTR spawner: started with the room, it holds the level's scrap; the
+        // player come into its room, looking at the spawner, lets it out, and dead it drops that scrap as pieces.
+        [Fact]
+        public void IcarusRoomGruntHeldByItsSpawnerHoldsScrapAndDropsIt()
+        {
+            Run(1);
+            var spawner = Object.FindObjectsOfType<SectrSpawner>().Where(s => s.Armed)
+                .OrderByDescending(s => s.transform.GetChild(0).GetComponent<Mitch_Controller>().scrapAmount).First();
+            var holder = spawner.transform.GetChild(0).GetComponent<Mitch_Controller>();
+            Assert.False(holder.gameObject.activeSelf);
+            Assert.True(holder.scrapAmount > 0);
+            LevelEnemyContents.StandBefore(spawner.gameObject);
+            Engine.RunFrames(2);
+            Assert.True(holder.gameObject.activeInHierarchy);
+            var player = StrafeMan_Controller.playerComponent.myEventHandler;
+            int scrap = player.GetItemCount.Send("Scrap");
+            var health = HealthHandler.getHandler(holder.gameObject);
+            health.sendDamage(StrafeMan_Controller.playerGameObject, health, "Bullet", 10000f);
+            Engine.RunFrames(2);
+            Assert.True(holder.isDead);
+            Assert.Equal(holder.scrapAmount, Object.FindObjectsOfType<Scrap>().Count(p => p.gameObject.activeInHierarchy)
+                + (player.GetItemCount.Send("Scrap") - scrap) / 75);   // dropped, or already walked into by the player 3 m away
+        }
+
         // From the start: the shotgun taken in the hub, reloaded from the shared Ammo; in the canyon the player stands
         // before the glutton holding the most scrap and fires until it dies: its scrap falls as pieces.
         [Fact]
