@@ -80,6 +80,7 @@ public static class LevelEnemyContents
         var spawner = Child(room.gameObject, "SectrSpawner", new Vector3(1.5f, 0f, 1.5f)).AddComponent<SectrSpawner>();
         spawner.gameObject.AddComponent<MeshRenderer>();   // its marker, which the culling camera watches
         var grunt = Object.Instantiate(level <= 3 ? LevelContents.Mitch() : LevelContents.Scientist(), spawner.transform.position, room.transform.rotation);
+        grunt.name = grunt.name.Replace("(Clone)", "");   // a prefab instance of the room, as its scene names it
         grunt.transform.SetParent(spawner.transform, true);
         spawner.toControl = grunt;
         room.GetComponent<SECTR_Sector>().ForceUpdate(false);
