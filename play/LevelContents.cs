@@ -122,7 +122,7 @@ public static class LevelContents
     // An asset: under an inactive holder that no level unload sweeps away.
     static readonly Dictionary<string, GameObject> Assets = new Dictionary<string, GameObject>();
     static LevelContents() { Engine.ResetHooks += Assets.Clear; Engine.ResetHooks += Homes.Clear; }
-    static GameObject Asset(string name, Func<GameObject> build)
+    internal static GameObject Asset(string name, Func<GameObject> build)
     {
         GameObject a;
         if (Assets.TryGetValue(name, out a) && a != null) return a;

@@ -159,6 +159,12 @@ public static class SetPieces
 		var room = LevelRooms.BuildRoom("Big Room");
 		room.nodeClass = nodeClass;
 		room.transform.position = at;
+		FireRoomParts(room);
+		return room;
+	}
+	// What a Complex office room's prefab holds for its fires: the sprinkler, the alarm light and a fire on the floor.
+	public static void FireRoomParts(LevelNode1 room)
+	{
 		var water = Go("Sprinkler", room.transform, Vector3.up * (LevelRooms.Height - 0.2f)).AddComponent<ParticleSystem>();
 		var emission = water.emission;
 		emission.enabled = false;
@@ -173,7 +179,6 @@ public static class SetPieces
 		alarm.Spotlight = Go("Spotlight", alarm.transform);
 		alarm.Spotlight.AddComponent<Light>();
 		Go("Fire", room.transform, new Vector3(3f, 0.3f, 3f)).AddComponent<ComplexFire>();
-		return room;
 	}
 
 	// The player's fire-alarm part (on his root, as the rig holds it): the alarm's red pulse, the zone's floor tints,

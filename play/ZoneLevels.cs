@@ -14,7 +14,7 @@ public static class ZoneLevels
     static bool s_Furnished;
     static LevelGenManager s_Manager;   // the generator this builds: the zones' furnishings are for its levels only
     static ZoneLevels() { Engine.ResetHooks += () => { s_Furnished = false; s_Manager = null; }; }
-    static bool OwnLevel { get { return s_Manager != null && LevelGenManager.TheLevelGenManager == s_Manager; } }
+    public static bool OwnLevel { get { return s_Manager != null && LevelGenManager.TheLevelGenManager == s_Manager; } }
 
     // The zone of a level, as LevelGenManager.CurrentZone splits the levels (read here without its achievement side effects).
     public static Zone ZoneOf(int level)

@@ -7,7 +7,7 @@ namespace Game.Tests
     public class LevelContentsTests : SceneTest
     {
         // The start's game scene at the given level (as `console setLevel` asks before it starts), Play pressed, run to its end.
-        static LevelGenManager Run(int level)
+        internal static LevelGenManager Run(int level)
         {
             LevelGenManager.forcedLevel = level;
             FirstScene.Load();

@@ -1,0 +1,53 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using static Game.Tests.LevelContentsTests;
+
+namespace Game.Tests
+{
+    public class LevelSetPieceContentsTests : SceneTest
+    {
+        // A barrel that level 1 placed in its rooms, shot, blows up and hurts the player standing beside it.
+        [Fact]
+        public void ABarrelOfLevelOneBlowsUpAndHurtsThePlayerBesideIt()
+        {
+            Run(1);
+            var barrel = Object.FindObjectsOfType<Barrel>().First(b => b.name == "Barrel(Clone)");
+            var player = StrafeMan_Controller.playerGameObject;
+            var events = player.GetComponent<vp_FPPlayerEventHandler>();
+            StrafeMan_Controller.playerComponent.SetPosition(barrel.transform.position + Vector3.right * 2f);
+            Engine.RunFrames(10);
+            float before = HealthHandler.getHandler(player).health + events.Shield.Get();
+            var hh = barrel.GetComponent<HealthHandler>();
+            hh.sendDamage(player, hh, "Bullet", 50f);
+            Engine.RunFrames(5);
+            Assert.True(barrel == null);
+            Assert.True(HealthHandler.getHandler(player).health + events.Shield.Get() < before);
+        }
+
+        // A complex hall (as the level's generator loads its scene on level 10) holds a laser lockdown across its far doorway:
+        // locked while an enemy stands in the hall; holding Interact 7 s at its monitor overrides it.
+        [Fact]
+        public void AComplexHallsLockdownHoldsWhileItsEnemyLivesAndItsOverrideOpensIt()
+        {
+            Run(10);
+            SceneManager.LoadScene("Room Hall", LoadSceneMode.Additive);
+            SceneManager.ProcessPendingLoads();
+            var grid = Object.FindObjectsOfType<LaserGrid>().Single(g => g.transform.position == new Vector3(0f, 0f, 7.4f));
+            grid.LockDownNode.transform.position = new Vector3(500f, 0f, 0f);
+            EnemyPrefabs.Build(typeof(Enemy_Controller), new Vector3(500f, 0f, -4f), 100f).SetActive(true);
+            StrafeMan_Controller.playerComponent.SetPosition(new Vector3(502.5f, 0f, 5.4f));
+            Engine.RunFrames(30);
+            Assert.Equal(1, grid.EnemyCount);
+            Assert.True(grid.Disable[0].activeSelf);
+
+            UnityEngine.Input.SetButton("Interact", true);
+            Engine.RunFrames(460);
+            UnityEngine.Input.SetButton("Interact", false);
+            Engine.RunFrames(30);
+            Assert.False(grid.Disable[0].activeSelf);
+            Assert.Equal(1, grid.EnemyCount);
+        }
+    }
+}
