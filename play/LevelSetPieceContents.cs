@@ -87,14 +87,14 @@ public static class LevelSetPieceContents
         Place(DoorPrefabs.LaserGrid(room, Vector3.zero, Vector3.forward), room, new Vector3(0f, 0f, z), Vector3.forward);
     }
 
-    // A monorail looping round the room's floor.
+    // A monorail looping round the room's floor, its train standing at the rail's start (where it finds the rail).
     static void Monorail(LevelNode1 room)
     {
-        var rail = new[] { new Vector3(-5f, 0.05f, -5f), new Vector3(-5f, 0.05f, 5f), new Vector3(5f, 0.05f, 5f), new Vector3(5f, 0.05f, -5f), new Vector3(-5f, 0.05f, -5f) };
+        var rail = new[] { new Vector3(0f, 0.05f, 0f), new Vector3(0f, 0.05f, 10f), new Vector3(10f, 0.05f, 10f), new Vector3(10f, 0.05f, 0f), new Vector3(0f, 0.05f, 0f) };
         var train = SetPieces.Monorail(Vector3.zero, 4f, rail);
         var track = System.Linq.Enumerable.First(Object.FindObjectsOfType<TrackData>(), t => t.name == "Rail" && t.transform.parent == null && t.TrackPoints[1] == rail[1]);
-        track.transform.SetParent(room.transform, false);
-        Place(train, room, rail[0], Vector3.forward);
+        Place(track, room, new Vector3(-5f, 0f, -5f), Vector3.forward);
+        Place(train, room, new Vector3(-5f, 0.05f, -5f), Vector3.forward);
     }
 
     // An elevator platform in the room's far corner, rising 3 m and back, with its call triggers.
