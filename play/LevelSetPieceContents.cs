@@ -1,5 +1,5 @@
 // The props, puzzles and set pieces that the zones' room prefabs hold beside what the levels spawn, built from the real
-// classes: the gore stamps and ceiling drips the blood map loads, paintings in Icarus rooms, the escape pod's fuse barrels
+// classes: the gore stamps and ceiling drip that blood splats load, paintings in Icarus rooms, the escape pod's fuse barrels
 // in the canyon's first start room, the complex's toxic barrels, fire rooms (sprinkler, alarm light, fire), laser
 // lockdowns, elevator and monorail, and the player prefab's barrel hands and fire-alarm part that these reach.
 using UnityEngine;
