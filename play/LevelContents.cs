@@ -242,6 +242,8 @@ public static class LevelContents
         card.Sitting = pose("Sitting");
         card.HeadlessLaying = new[] { pose("HeadLaying") };
         card.HeadlessSitting = new[] { pose("HeadSitting") };
+        card.HeadPositions = new[] { Child(card.HeadlessLaying[0], "HeadSpot").transform, Child(card.HeadlessSitting[0], "HeadSpot").transform };   // where a head card shows its head
+        card.Heads = LevelSetPieceContents.Heads();
         return card.gameObject;
     });
 

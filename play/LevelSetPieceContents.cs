@@ -28,7 +28,12 @@ public static class LevelSetPieceContents
         };
         if (s_Furnished) return;
         s_Furnished = true;
-        LevelRooms.Furnish("End", room => { if (In(Zone.Icarus)) Painting(room, new Vector3(-5.7f, 1.75f, 0f)); });
+        LevelRooms.Furnish("End", room =>
+        {
+            if (!In(Zone.Icarus)) return;
+            Painting(room, new Vector3(-5.7f, 1.75f, 0f));
+            if (LevelGenManager.CurrentLevel >= 2) HeadDoor(room);
+        });
         LevelRooms.Furnish("Big Room", room =>
         {
             if (In(Zone.Icarus)) Painting(room, new Vector3(-9.7f, 1.75f, 0f));
@@ -51,6 +56,30 @@ public static class LevelSetPieceContents
         part.transform.SetParent(room.transform, false);
         part.transform.localPosition = at;
         part.transform.localRotation = Quaternion.LookRotation(forward);
+    }
+
+    // On Icarus's later levels the end room's key card door takes severed heads: it mounts its scanner on the wall by the
+    // doorway (which turns the level's key cards into heads, two more of them), the scanner staying with the room.
+    static void HeadDoor(LevelNode1 room)
+    {
+        var door = System.Linq.Enumerable.FirstOrDefault(room.GetComponentsInChildren<KeyDoor>(), d => d.name == "Blocker");
+        if (door == null) return;
+        door.KeyCardSpawnable = LevelContents.KeyCard();
+        if (!door.SpawnScanner(room.GetComponentInChildren<DoorWay1>())) return;
+        foreach (var scanner in Object.FindObjectsOfType<Scanner>())
+            if (scanner.transform.parent == null) scanner.transform.SetParent(room.transform, true);
+    }
+
+    // The three severed heads a head card shows (faces 0, 1, 2), as prefabs.
+    public static GameObject[] Heads()
+    {
+        var heads = new GameObject[3];
+        for (int i = 0; i < 3; i++)
+        {
+            heads[i] = PropPrefabs.Head(Vector3.zero, i).gameObject;
+            heads[i].transform.SetParent(LevelRooms.NewPrefab("[head" + i + "]").transform, false);
+        }
+        return heads;
     }
 
     // A painting hung on the room's west wall, facing into the room.

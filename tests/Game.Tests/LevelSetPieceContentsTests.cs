@@ -49,5 +49,22 @@ namespace Game.Tests
             Assert.False(grid.Disable[0].activeSelf);
             Assert.Equal(1, grid.EnemyCount);
         }
+
+        // On level 2 the end room's door takes severed heads: its scanner hangs on the end room's wall by the doorway, and the
+        // level's key cards (raised to three) lie as the three heads, one of them the face the scanner asks for.
+        [Fact]
+        public void IcarusLevelTwosEndDoorTakesTheSeveredHeadsTheLevelPlaces()
+        {
+            var manager = Run(2);
+            var end = manager.CurrentGeoGenerator.CurrentlyPlacedNodes.First(n => n.name == "End");
+            Assert.Same(end.transform.Find("Blocker").GetComponent<KeyDoor>(), KeyDoor.HeadKeyDoor);
+            var scanner = Object.FindObjectOfType<Scanner>();
+            Assert.Same(end.transform, scanner.transform.parent);
+            Assert.True(end.GetComponent<BoxCollider>().bounds.Contains(scanner.transform.position));
+            var cards = Object.FindObjectsOfType<TestKeyCard>().Where(c => c.name.EndsWith("(Clone)")).ToList();
+            Assert.Equal(3, cards.Count);
+            Assert.All(cards, c => Assert.True(c.isHeadKeyCard));
+            Assert.Contains(Object.FindObjectsOfType<HeadGrab>(), h => h.HeadID == scanner.ChosenFace);
+        }
     }
 }
