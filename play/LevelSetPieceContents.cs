@@ -32,6 +32,7 @@ public static class LevelSetPieceContents
         {
             if (!In(Zone.Icarus)) return;
             Painting(room, new Vector3(-5.7f, 1.75f, 0f));
+            Breakable(room, new Vector3(4.5f, 0f, -4.5f));
             if (LevelGenManager.CurrentLevel >= 2) HeadDoor(room);
         });
         LevelRooms.Furnish("Big Room", room =>
@@ -80,6 +81,21 @@ public static class LevelSetPieceContents
             heads[i].transform.SetParent(LevelRooms.NewPrefab("[head" + i + "]").transform, false);
         }
         return heads;
+    }
+
+    // A breakable prop standing in the room (a supply box: health, its body, and the shrapnel it leaves when broken).
+    static void Breakable(LevelNode1 room, Vector3 at)
+    {
+        var go = FirstScene.Child(room.gameObject, "SupplyBox", at);
+        go.SetActive(false);
+        go.AddComponent<BoxCollider>().center = new Vector3(0f, 0.5f, 0f);
+        var hh = go.AddComponent<HealthHandler>();
+        hh.health = hh.MaxHealth = 15f;
+        go.AddComponent<Exploder>().LayersToNotCollideWith = new int[0];
+        var shrapnel = PlayerRig.Placeholder("SupplyBoxShards", 3);
+        go.AddComponent<WeightedRandom>().PossibleObjects = new[] { new WeightedRandom.WeightedObject { Obj = shrapnel, Weight = 1 } };
+        go.AddComponent<GenericBreakable>();
+        go.SetActive(true);
     }
 
     // A painting hung on the room's west wall, facing into the room.

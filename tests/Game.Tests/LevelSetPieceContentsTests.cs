@@ -26,6 +26,19 @@ namespace Game.Tests
             Assert.True(HealthHandler.getHandler(player).health + events.Shield.Get() < before);
         }
 
+        // Level 1's end room holds a breakable supply box: shot to pieces, it gives way to its shrapnel.
+        [Fact]
+        public void ABreakableOfLevelOneBreaksIntoItsShrapnel()
+        {
+            Run(1);
+            var box = Object.FindObjectsOfType<GenericBreakable>().First(b => b.name == "SupplyBox");
+            var hh = box.GetComponent<HealthHandler>();
+            hh.sendDamage(StrafeMan_Controller.playerGameObject, hh, "Bullet", 50f);
+            Engine.RunFrames(2);
+            Assert.True(box == null);
+            Assert.NotNull(GameObject.Find("SupplyBoxShards(Clone)"));
+        }
+
         // A complex hall (as the level's generator loads its scene on level 10) holds a laser lockdown across its far doorway:
         // locked while an enemy stands in the hall; holding Interact 7 s at its monitor overrides it.
         [Fact]
