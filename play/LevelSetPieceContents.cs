@@ -104,6 +104,7 @@ public static class LevelSetPieceContents
     // The crashed escape pod's fusion cells (fuse barrels held in the pod until grabbed), beside the barrel its blast throws.
     static void PodCells(LevelNode1 room)
     {
+        if (StrafeMan_Controller.barrelThrow == null) return;   // a player without barrel hands (a rig built alone) gets no cells to carry
         var holder = FirstScene.Child(room.gameObject, "EscapePodCells", new Vector3(3.5f, 0f, -4f)).AddComponent<FuseBarrelHolder>();
         holder.fusionCells = new Transform[2];
         for (int i = 0; i < 2; i++)
