@@ -1,7 +1,8 @@
 // The props, puzzles and set pieces that the zones' room prefabs hold beside what the levels spawn, built from the real
-// classes: the gore stamps and ceiling drip that blood splats load, paintings in Icarus rooms, the escape pod's fuse barrels
-// in the canyon's first start room, the complex's toxic barrels, fire rooms (sprinkler, alarm light, fire), laser
-// lockdowns, elevator and monorail, and the player prefab's barrel hands and fire-alarm part that these reach.
+// classes: the gore stamps and ceiling drip that blood splats load; in Icarus rooms paintings, a breakable supply box and, on
+// levels 2-3, the end door's head scanner; the escape pod's fuse barrels in the canyon's first start room; the complex's
+// toxic barrels, fire rooms (sprinkler, alarm light, fire), laser lockdowns, elevator and monorail; and the player prefab's
+// barrel hands and fire-alarm part that these reach.
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Zone = LevelGenManager.eCurrentZone;
