@@ -98,7 +98,7 @@ public static class LevelEnemyContents
     {
         var manager = LevelGenManager.TheLevelGenManager;
         int level = LevelGenManager.CurrentLevel;
-        if (manager == null || level < 1 || level > 12 || manager.MonsterClosetGenerator[level - 1].MonsterClosetContents.Count == 0) return;
+        if (manager == null || level < 1 || level > 12 || level > manager.MonsterClosetGenerator.Length || manager.MonsterClosetGenerator[level - 1].MonsterClosetContents.Count == 0) return;
         if (room.GetComponentInChildren<MonsterCloset>(true) != null) return;
         var size = room.GetComponent<BoxCollider>().size;
         var closet = Child(room.gameObject, "MonsterCloset", new Vector3(size.x / 2 - 1.5f, 0f, size.z / 2 - 1.5f));
