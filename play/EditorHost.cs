@@ -59,7 +59,8 @@ public static class EditorHost
             var values = c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public)
                 .Where(f => f.FieldType.IsPrimitive || f.FieldType.IsEnum || f.FieldType == typeof(string))
                 .Select(f => f.Name + "=" + f.GetValue(c));
-            Console.WriteLine("  " + c.GetType().Name + " " + string.Join(" ", values));
+            var text = c as UnityEngine.UI.Text;   // a text's words, as the inspector's Text box shows them
+            Console.WriteLine("  " + c.GetType().Name + " " + string.Join(" ", values) + (text != null ? " text=" + text.text : ""));
         }
     }
 }

@@ -68,7 +68,7 @@ public static class EndScreens
         UnityEditor.Events.UnityEventTools.AddPersistentListener(done, s.OnBloodWipeComplete);   // scene data: copied with the prefab
         typeof(WipeMask).GetField("OnCompletionValue", Fields).SetValue(wipe, done);
         typeof(StatsScreenMenuController).GetField("WipeMaskUIEffect", Fields).SetValue(s, wipe);
-        s.FirstSelected = Child(go, "Continue");
+        s.FirstSelected = MenuPrefabs.Header(go, "Continue", s.OnContinueConfirm).gameObject;   // saves and goes back to the menu
         return s;
     }
 

@@ -131,6 +131,8 @@ public static class LevelContents
         LevelGenManager.AddToWhiteList(holder.gameObject);
         a = build();
         a.name = name;
+        var enemy = a.GetComponent<Enemy_Controller>();
+        if (enemy != null && enemy.EnemyName == "") enemy.EnemyName = name;   // the name the stats screen gives a killer
         a.transform.SetParent(holder, false);
         a.transform.localPosition = Vector3.zero;
         a.SetActive(true);
@@ -162,6 +164,8 @@ public static class LevelContents
         mitch.bodyshotblood = PlayerRig.Placeholder("Blood", 0);
         EnemyPrefabs.BodyPart(go, "Head", new Vector3(0, 2.2f, 0));
         EnemyPrefabs.MeleeTree(go);
+        mitch.MeleeAttacks[0].TriggerIsBool = true;   // its swing, as the murder zone's grunt: the blow lands half-way
+        go.GetComponent<Animator>().runtimeAnimatorController = MurderArena.MeleeAnimator();
         return go;
     });
 

@@ -64,7 +64,7 @@ public static class MurderArena
     }
 
     // Its animator: the Melee bool plays the swing (tagged as melee attack 0), whose blow half-way calls AE_OnMeleeAttack.
-    static UnityEditor.Animations.AnimatorController MeleeAnimator()
+    internal static UnityEditor.Animations.AnimatorController MeleeAnimator()
     {
         var c = new UnityEditor.Animations.AnimatorController();
         c.AddLayer("Base Layer");
