@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -75,6 +76,28 @@ namespace Game.Tests
             Assert.Equal(StrafeMan_Controller.primaryGun.Machinegun, LevelGenManager.QuickWeapon);
             Assert.NotNull(STRAFESave.GetCachedSave().quickSave);
             Assert.Equal(0f, STRAFESave.GetCachedSave().UnlockableXP);    // no XP until the run is over
+        }
+
+        // From the start: in through the teleporter, the player left beside a grunt of level 1, whose swings kill him; the
+        // stats screen names the killer and the run's time, and Continue saves and goes back to the menu.
+        [Fact]
+        public void GruntKillsThePlayerInALevelTheStatsNameItAndContinueGoesBackToTheMenu()
+        {
+            LevelContentsTests.Run(1);
+            var player = StrafeMan_Controller.playerComponent;
+            player.SetPosition(GameObject.Find("Teleporter").transform.position);
+            Engine.RunFrames(300);
+            var mitch = Object.FindObjectsOfType<Mitch_Controller>().First(m => m.name.EndsWith("(Clone)"));
+            player.SetPosition(mitch.transform.position + mitch.transform.forward * 3f);
+            StatsScreenMenuController screen = null;
+            for (int i = 0; i < 600 && screen == null; i++) { Engine.RunFrames(10); screen = Object.FindObjectOfType<StatsScreenMenuController>(); }
+            Assert.NotNull(screen);
+            Assert.Equal("MITCH", Field<Text>(screen, "KilledByStatText").text);
+            Assert.NotEqual("00:00", Field<Text>(screen, "TimeStatText").text);
+            Assert.Contains("A MITCH", Field<Text>(screen, "AdlibbedDeathDescriptionText").text);
+            Engine.RunFrames(300);
+            StartTests.Press("Submit", 300);
+            Assert.NotNull(MainMenuController.TheMainMenuController);
         }
 
         [Fact]
