@@ -155,11 +155,13 @@ public static class MenuPrefabs
         var options = Canvas<FullOptionsMenuController>(go);
         var version = Child(go, "Version").AddComponent<Text>();
         options.VersionNumber = version;
+        options.prevSFX = options.fwdSFX = options.navSFX = Silence;   // the page turns' sounds, played on entering a page
+        options.group = Group("Menu");
         Header first = null;
         foreach (var part in new[] { "Audio", "Controls", "Gameplay", "Video", "Stats" })
         {
             var select = (UnityAction)Delegate.CreateDelegate(typeof(UnityAction), options, (part == "Controls" ? "Control" : part) + "OptionsSelect");
-            var sub = part == "Gameplay" ? OptionsPages.Gameplay(go) : Child(go, part + "Menu").AddComponent<BaseMenuController>();
+            var sub = part == "Gameplay" ? OptionsPages.Gameplay(go) : part == "Stats" ? OptionsPages.Stats(go) : Child(go, part + "Menu").AddComponent<BaseMenuController>();
             sub.DeselectProxy = Child(sub.gameObject, "DeselectProxy");
             sub.FirstSelected = Header(sub.gameObject, part + "First", null).gameObject;
             var h = Header(go, part, select);

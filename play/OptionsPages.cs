@@ -55,4 +55,17 @@ public static class OptionsPages
         page.FemaleSliderVoices = new[] { Silence };
         return page;
     }
+
+    // The stats page: the save's totals, its last run and that run's items, each a text (or icon) the page fills on opening.
+    public static StatsMenuController Stats(GameObject canvas)
+    {
+        var go = Child(canvas, "StatsMenu");
+        go.AddComponent<RectTransform>();
+        var page = go.AddComponent<StatsMenuController>();
+        foreach (var f in typeof(StatsMenuController).GetFields())
+            if (f.FieldType == typeof(Text)) f.SetValue(page, Child(go, f.Name).AddComponent<Text>());
+        page.Items = new Image[6];
+        for (int i = 0; i < page.Items.Length; i++) page.Items[i] = Child(go, "Item" + i).AddComponent<Image>();
+        return page;
+    }
 }

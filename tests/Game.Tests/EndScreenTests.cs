@@ -79,9 +79,10 @@ namespace Game.Tests
         }
 
         // From the start: in through the teleporter, the player left beside a grunt of level 1, whose swings kill him; the
-        // stats screen names the killer and the run's time, and Continue saves and goes back to the menu.
+        // stats screen names the killer and the run's time; Continue saves and goes back to the menu, whose options Stats
+        // page shows that run.
         [Fact]
-        public void GruntKillsThePlayerInALevelTheStatsNameItAndContinueGoesBackToTheMenu()
+        public void GruntKillsThePlayerInALevelTheStatsNameItAndTheOptionsStatsPageKeepsTheRun()
         {
             LevelContentsTests.Run(1);
             var player = StrafeMan_Controller.playerComponent;
@@ -98,6 +99,17 @@ namespace Game.Tests
             Engine.RunFrames(300);
             StartTests.Press("Submit", 300);
             Assert.NotNull(MainMenuController.TheMainMenuController);
+
+            // The options lamp's Stats page shows the run as the save kept it.
+            StartTests.Press(KeyCode.LeftArrow, 10);
+            StartTests.Press(KeyCode.LeftArrow, 10);
+            StartTests.Press("Submit", 60);
+            GameModeTests4.Click("Stats");
+            Engine.RunFrames(30);
+            var page = Object.FindObjectOfType<StatsMenuController>();
+            Assert.Equal("MITCH", page.LastKilledByText.text);
+            Assert.Equal("1-1", page.LastLevelText.text);
+            Assert.Equal("1", page.DeathsText.text);
         }
 
         [Fact]
