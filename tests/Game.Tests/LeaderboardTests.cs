@@ -94,9 +94,8 @@ namespace Game.Tests
         [Fact]
         public void AchievementUnlockedInPlayGoesThroughSteamAndIsReadBack()
         {
-            new GameObject("Controllers").AddComponent<AchievementManager>();
-            SaveTests.AddInstallingNotice();
-            Engine.RunFrames(1);
+            FirstScene.Load();                                   // the game scene holds the manager
+            Engine.RunFrames(400);
             Assert.False(AchievementManager.HasUnlockedAchievement(AchievementManager.AchievementId.STRADDICTED));
             SettingsController.TotalDeaths = 999;
             Assert.False(AchievementManager.HasUnlockedAchievement(AchievementManager.AchievementId.STRADDICTED));
