@@ -61,6 +61,22 @@ namespace Game.Tests
             Assert.False(MenuManager.Instance.IsPaused());
         }
 
+        // The options lamp: a page entered plays its page turn and is left by Cancel back to its header.
+        [Fact]
+        public void OptionsLampOpensAPageAndCancelGoesBackToItsHeader()
+        {
+            FirstScene.Load();
+            Engine.RunFrames(400);
+            Press(KeyCode.LeftArrow, 10);
+            Press(KeyCode.LeftArrow, 10);
+            Press("Submit", 60);
+            GameModeTests4.Click("Video");
+            Engine.RunFrames(10);
+            Assert.Equal("VideoFirst", Selected);
+            Press("Cancel", 30);
+            Assert.Equal("Video", Selected);
+        }
+
         [Fact]
         public void MainMenuNavFirstPressSelectsDefaultAndMissingNeighbourKeepsSelection()
         {
