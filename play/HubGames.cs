@@ -39,26 +39,35 @@ public static class HubGames
         Resources.HostAssets["AudioClips/bgm"] = () => Clip("bgm");
     }
 
+    // A weapon the player's prefab holds asleep until handed over, joined to the handler's list in its sorted order, with
+    // its inventory entry; null if the player has it already.
+    static GameObject HeldWeapon(GameObject player, string name)
+    {
+        var inv = player.GetComponent<vp_SimpleInventory>();
+        if (!inv.m_WeaponTypes.TrueForAll(w => w.Name != name)) return null;
+        var go = Go(name, player.GetComponent<StrafeMan_Controller>().myCamera.transform);
+        go.SetActive(false);
+        go.AddComponent<AudioSource>();
+        go.AddComponent<vp_FPWeapon>();
+        player.GetComponent<vp_FPWeaponHandler>().StrafeSort();
+        inv.m_WeaponTypes.Add(new vp_SimpleInventory.InventoryWeaponStatus { Name = name });
+        inv.m_ItemStatusDictionary = null;   // rebuilt from the lists on next use
+        return go;
+    }
+
     // The dungeon game's console in the hub (CheckForItems: the cartridge slot, its icons and the view it turns the player
     // to), the cartridge lying beside it, and the gamepad the player's prefab holds as a weapon (asleep until handed over).
     static void JoinDungeonGame(GameObject player, Vector3 hub)
     {
-        var inv = player.GetComponent<vp_SimpleInventory>();
-        if (inv.m_WeaponTypes.TrueForAll(w => w.Name != "GungeonController"))
+        var pad = HeldWeapon(player, "GungeonController");
+        if (pad != null)
         {
-            var pad = Go("GungeonController", player.GetComponent<StrafeMan_Controller>().myCamera.transform);
-            pad.SetActive(false);
-            pad.AddComponent<AudioSource>();
-            pad.AddComponent<vp_FPWeapon>();
             var g = pad.AddComponent<GungeonGamepad>();
             g.leftHand = Go("LeftHand", pad.transform).AddComponent<Animator>();
             g.rightHand = Go("RightHand", pad.transform).AddComponent<Animator>();
             g.fakeLeftHand = Go("FakeLeft", pad.transform).transform;
             g.fakeRightHand = Go("FakeRight", pad.transform).transform;
-            player.GetComponent<vp_FPWeaponHandler>().StrafeSort();
-            inv.m_WeaponTypes.Add(new vp_SimpleInventory.InventoryWeaponStatus { Name = "GungeonController" });
-            inv.m_ItemTypes.Add(new vp_SimpleInventory.InventoryItemStatus { Name = "GungeonCart", CanHave = 1 });
-            inv.m_ItemStatusDictionary = null;   // rebuilt from the lists on next use
+            player.GetComponent<vp_SimpleInventory>().m_ItemTypes.Add(new vp_SimpleInventory.InventoryItemStatus { Name = "GungeonCart", CanHave = 1 });
         }
         var cart = Go("GungeonCartPickup");
         cart.transform.position = hub + new Vector3(12f, 1f, -3f);
@@ -87,16 +96,7 @@ public static class HubGames
     // lever it would show standing hidden; Going Home's entry: the flower to pick and the flower box to take it to.
     public static void Join(GameObject player, Vector3 winGunAt, Vector3 flowerAt, Vector3 flowerBoxAt)
     {
-        var inv = player.GetComponent<vp_SimpleInventory>();
-        if (inv.m_WeaponTypes.TrueForAll(w => w.Name != "FirewatchHands"))
-        {
-            var hands = Go("FirewatchHands", player.GetComponent<StrafeMan_Controller>().myCamera.transform);
-            hands.SetActive(false);
-            hands.AddComponent<AudioSource>();
-            hands.AddComponent<vp_FPWeapon>();
-            player.GetComponent<vp_FPWeaponHandler>().StrafeSort();   // joined to the handler's list in its sorted order
-            inv.m_WeaponTypes.Add(new vp_SimpleInventory.InventoryWeaponStatus { Name = "FirewatchHands" });
-        }
+        HeldWeapon(player, "FirewatchHands");
         Button("Flower", flowerAt).AddComponent<FlowerPickup>();
         var box = Button("FlowerBox", flowerBoxAt);
         Go("Flowers", box.transform).SetActive(false);
