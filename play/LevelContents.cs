@@ -161,8 +161,9 @@ public static class LevelContents
         mitch.ArmorPieces = new GameObject[6];
         mitch.ArmorPieces[0] = Child(go, "Helmet");
         mitch.sparksForArmor = PlayerRig.Placeholder("Sparks", 0);
-        mitch.bodyshotblood = PlayerRig.Placeholder("Blood", 0);
+        mitch.bodyshotblood = BloodMaps.BodyShotBlood();
         EnemyPrefabs.BodyPart(go, "Head", new Vector3(0, 2.2f, 0));
+        EnemyPrefabs.BodyPart(go, "Core", new Vector3(0, 1.1f, 0), 1.2f);   // its chest, bare: a hit there bleeds
         EnemyPrefabs.MeleeTree(go);
         mitch.MeleeAttacks[0].TriggerIsBool = true;   // its swing, as the murder zone's grunt: the blow lands half-way
         go.GetComponent<Animator>().runtimeAnimatorController = MurderArena.MeleeAnimator();

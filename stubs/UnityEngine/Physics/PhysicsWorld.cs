@@ -178,6 +178,8 @@ namespace UnityEngine
             Vector3[] v = m.vertices; int[] tri = m.triangles; Vector2[] uv = m.uv, uv2 = m.uv2;
             Transform tr = mc.transform;
             float best = maxDistance; bool found = false;
+            Vector3 ls = tr.lossyScale;
+            bool mirrored = ls.x * ls.y * ls.z < 0f;   // a mirrored mesh keeps its outward faces (its winding turns with it)
             for (int i = 0; i + 2 < tri.Length; i += 3)
             {
                 Vector3 a = tr.TransformPoint(v[tri[i]]), e1 = tr.TransformPoint(v[tri[i + 1]]) - a, e2 = tr.TransformPoint(v[tri[i + 2]]) - a;
@@ -191,6 +193,7 @@ namespace UnityEngine
                 float w = Vector3.Dot(d, q) / det, t = Vector3.Dot(e2, q) / det;
                 if (w < 0 || u + w > 1 || t < 0 || t > best) continue;
                 Vector3 n = Vector3.Cross(e1, e2).normalized;
+                if (mirrored) n = -n;
                 if (Vector3.Dot(n, d) > 0) continue;
                 best = t; found = true;
                 Vector3 bary = new Vector3(1 - u - w, u, w);
