@@ -84,7 +84,7 @@ namespace Game.Tests
         [Fact]
         public void GruntKillsThePlayerInALevelTheStatsNameItAndTheOptionsStatsPageKeepsTheRun()
         {
-            LevelContentsTests.Run(1);
+            LevelContentsTests.Run(1, "1");
             var player = StrafeMan_Controller.playerComponent;
             player.SetPosition(GameObject.Find("Teleporter").transform.position);
             Engine.RunFrames(300);
@@ -98,6 +98,7 @@ namespace Game.Tests
             Assert.Contains("A MITCH", Field<Text>(screen, "AdlibbedDeathDescriptionText").text);
             Engine.RunFrames(300);
             StartTests.Press("Submit", 300);
+            for (int i = 0; i < 3000 && MainMenuController.TheMainMenuController == null; i++) Engine.RunFrames(1);
             Assert.NotNull(MainMenuController.TheMainMenuController);
 
             // The options lamp's Stats page shows the run as the save kept it.

@@ -6,12 +6,14 @@ namespace Game.Tests
 {
     public class LevelContentsTests : SceneTest
     {
-        // The start's game scene at the given level (as `console setLevel` asks before it starts), Play pressed, run to its end.
-        internal static LevelGenManager Run(int level)
+        // The start's game scene at the given level (as `console setLevel` asks before it starts), Play pressed, run to its end;
+        // a seed, as `-seed` gives it, fixes the layout for a test that needs a given room.
+        internal static LevelGenManager Run(int level, string seed = null)
         {
             LevelGenManager.forcedLevel = level;
             FirstScene.Load();
             Engine.RunFrames(400);
+            if (seed != null) LevelGenManager.TheLevelGenManager.Seed = seed;
             StartTests.Press("Submit");
             var manager = LevelGenManager.TheLevelGenManager;
             for (int i = 0; i < 3000 && manager.isGenerating; i++) Engine.RunFrames(1);
@@ -83,7 +85,7 @@ namespace Game.Tests
         [Fact]
         public void IcarusRoomGruntHeldByItsSpawnerHoldsScrapAndDropsIt()
         {
-            Run(1);
+            Run(1, "1");
             var spawner = Object.FindObjectsOfType<SectrSpawner>().Where(s => s.Armed)
                 .OrderByDescending(s => s.transform.GetChild(0).GetComponent<Mitch_Controller>().scrapAmount).First();
             var holder = spawner.transform.GetChild(0).GetComponent<Mitch_Controller>();

@@ -66,6 +66,7 @@ namespace Game.Tests
                 Press(KeyCode.RightArrow);
                 Assert.False(lamp.enabled);
                 Press("Submit", 400);
+                for (int i = 0; i < 3000 && LevelGenManager.TheLevelGenManager.isGenerating; i++) Engine.RunFrames(1);   // steps run on a slice of real time
             }));
 
             Assert.Null(MainMenuController.TheMainMenuController);
