@@ -99,6 +99,22 @@ public static class LevelEconomy
         pos.transform.localRotation = Quaternion.Euler(0f, -90f, 0f);   // the terminals along the wall, the hangers towards the room
     }
 
+    // `goto` a shop's part (a bench button, a vendor terminal): the player stands on the shop's floor 1.2 m before it, on
+    // the side it is used from (the bench's -X side, away from its wall; the terminals' forward), looking at it.
+    public static void StandAtShop(GameObject part)
+    {
+        var player = StrafeMan_Controller.playerComponent;
+        var bench = part.GetComponentInParent<Bench>();
+        var shop = bench != null ? bench.transform : part.GetComponentInParent<MerchantPOS>().transform;
+        var front = bench != null ? -shop.right : shop.forward;
+        var aim = part.GetComponent<Collider>() != null ? part.GetComponent<Collider>().bounds.center : part.transform.position;
+        var stand = aim + front * 1.2f;
+        stand.y = shop.position.y;
+        var look = aim - stand - (player.myCamera.transform.position - player.transform.position);
+        player.SetPosition(stand);
+        player.myCamera.SetRotation(new Vector2(Mathf.Atan2(-look.y, new Vector2(look.x, look.z).magnitude), Mathf.Atan2(look.x, look.z)) * Mathf.Rad2Deg);
+    }
+
     // The food dispenser on a room's wall: its collider to look at, the sound whose first half is the dispense, the five
     // poses of its stock (its clips, full to empty), the spot the food drops from and the food (10 health).
     public static GameObject FoodDispenser() => LevelContents.Asset("FoodDispenser", () =>

@@ -38,7 +38,7 @@ public static class PropPrefabs
         crate.EndRot = new Vector3(-100f, 0f, 0f);
         crate.CrateBottom = Child(go, "CrateBottom", Vector3.zero);
         crate.CrateBottom.AddComponent<BoxCollider>().size = new Vector3(2f, 1f, 1f);
-        crate.CrateBottom.AddComponent<Rigidbody>();
+        crate.CrateBottom.AddComponent<Rigidbody>().mass = 700f;   // a crate's weight: the pop's impulse (3500) hops it about a metre
         crate.layers = new GameObject[4];
         for (int i = 0; i < 4; i++) crate.layers[i] = Child(crate.CrateBottom, "Layer" + i, new Vector3(0f, 0.2f * i, 0f));
         crate.ScrapFab = ScrapPrefab();
@@ -175,23 +175,26 @@ public static class PropPrefabs
         bench.SmallAmmoScrap = scrap;
         bench.SmallAmmoCost = 100; bench.BigAmmoCost = 200; bench.SmallArmorCost = 150; bench.BigArmorCost = 300;
         bench.dropPoint = Child(go, "DropPoint", new Vector3(-1f, 1f, 0f));
-        bench.birthPoint = Child(go, "BirthPoint", new Vector3(1f, 1f, 0f));
+        bench.birthPoint = Child(go, "BirthPoint", new Vector3(0.4f, 1f, 0f));   // on the bench, in front of its wall: the belt brings the goods out to the player
         bench.Light = Animated(go, "Light"); bench.Gears = Animated(go, "Gears");
         bench.LeftConveyor = Animated(go, "LeftConveyor"); bench.RightConveyor = Animated(go, "RightConveyor");
         bench.TopLight = Child(go, "TopLight", Vector3.up * 2f).AddComponent<Light>();
         bench.BenchBuilding = bench.ConveyorBelt = bench.ItemFinish = bench.ItemScrollClick = bench.ItemSelect = bench.ItemSelectTooPoor = EnemyPrefabs.Silence;
         bench.ScrapDrop.Add(EnemyPrefabs.Silence);
         var names = new[] { "Button TopLeft", "Button TopRight", "Button BottomLeft", "Button BottomRight", "UndoGun" };
+        var presses = new UnityEngine.Events.UnityAction[] { bench.MakeSmallAmmo, bench.MakeSmallArmor, bench.MakeBigAmmo, bench.MakeBigArmor, bench.UndoGun };
         for (int i = 0; i < names.Length; i++)
         {
             var b = Animated(go, names[i]).gameObject;
-            b.transform.localPosition = new Vector3(0.4f * i - 0.8f, 1f, -0.5f);
+            b.layer = 12;   // the layer the player's look selects buttons on
+            b.transform.localPosition = new Vector3(-0.5f, 1.5f, 0.8f - 0.4f * i);   // a row on its -X face, the side away from the wall
             b.AddComponent<BoxCollider>().size = Vector3.one * 0.3f;
-            b.AddComponent<StrafeButton>();
+            // Interact on the button looked at runs its bench call (scene data: a clone calls its own bench)
+            UnityEditor.Events.UnityEventTools.AddPersistentListener(b.AddComponent<StrafeButton>().OnPressedEvent, presses[i]);
             Child(b, "Cost", Vector3.zero).AddComponent<TextMesh>();
         }
         bench.UndoGunCol = bench.transform.Find("UndoGun").GetComponent<Collider>();
-        var question = Child(go, "QuestionMark", new Vector3(0f, 1.5f, -0.5f));
+        var question = Child(go, "QuestionMark", new Vector3(-0.5f, 1.9f, 0f));
         question.AddComponent<BoxCollider>().size = Vector3.one * 0.3f;
         bench.QuestionMark = question.GetComponent<Collider>();
         Animated(question, "Hint");
