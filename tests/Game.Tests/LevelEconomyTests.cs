@@ -127,6 +127,23 @@ namespace Game.Tests
             Assert.Equal(10, player.myEventHandler.GetItemCount.Send("Credit"));
         }
 
+        // Level 1's bench: the player before its top-left button (`goto Button TopLeft`), looking at it, presses Interact: the
+        // bench takes its 100 scrap and its belt brings the shells out to him (25 more of the common Ammo).
+        [Fact]
+        public void TheLevelsBenchSellsShellsForScrapAtItsButton()
+        {
+            LevelContentsTests.Run(1);
+            var events = StrafeMan_Controller.playerComponent.myEventHandler;
+            events.AddItem.Try(new object[] { "Scrap", 150 });
+            int ammo = events.GetItemCount.Send("Ammo");
+            LevelEconomy.StandAtShop(Placed<Bench>().transform.Find("Button TopLeft").gameObject);
+            Engine.RunFrames(30);
+            StartTests.Press("Interact");
+            Assert.Equal(50, events.GetItemCount.Send("Scrap"));
+            Engine.RunFrames(600);
+            Assert.Equal(ammo + 25, events.GetItemCount.Send("Ammo"));
+        }
+
         // Each loot a level's wooden crate rolls, dropped by the player as the crate drops it, is taken as its code counts
         // it: the credit card, food (health), a shield battery, a blood bag, scrap and ammo.
         [Fact]
