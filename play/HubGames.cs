@@ -41,7 +41,7 @@ public static class HubGames
 
     // A weapon the player's prefab holds asleep until handed over, joined to the handler's list in its sorted order, with
     // its inventory entry; null if the player has it already.
-    static GameObject HeldWeapon(GameObject player, string name)
+    internal static GameObject HeldWeapon(GameObject player, string name)
     {
         var inv = player.GetComponent<vp_SimpleInventory>();
         if (!inv.m_WeaponTypes.TrueForAll(w => w.Name != name)) return null;
@@ -169,6 +169,7 @@ public static class HubGames
     // dungeon game's state, the LuftMan's place and HUD.
     public static void Status()
     {
+        PizzaLevels.Status();
         var gb = UnityEngine.Object.FindObjectOfType<GameboyController>();
         var tm = RenlaDex.TrappyMine.TrappyMine.Instance;
         var over = UnityEngine.Object.FindObjectOfType<RenlaDex.TrappyMine.GameOver>();

@@ -92,5 +92,6 @@ public static class HubScene
         LuftensteinRooms.Cabinet(hub.position + new Vector3(-12f, 1.75f, 12f));
         BuildLighting();
         HubGames.Join(player, hub.position + new Vector3(12f, 1.75f, -8f), hub.position + new Vector3(4f, 1.75f, -8f), hub.position + new Vector3(-4f, 1.75f, -8f));
+        PizzaLevels.Join(player);
     }
 }
