@@ -133,6 +133,7 @@ public static class PizzaLevels
         t.isRelative = true;
         t.endValueV3 = by;
         t.duration = 1f;
+        t.CreateTween();   // from the fields set, as the scene's data has them on waking
         return t;
     }
 
