@@ -1,7 +1,8 @@
 // Pete's levels joined to the start: the pizza hands the player's prefab holds (asleep until picked up in the hub), with
 // their bag animation's five phases; Pete's door in the hub (DoorOpenFlag, door_when_open); the hub's PeteLoader on the
 // hub's root with its loading and mutator screens, the "Teleporter Trigger" it turns off, the perk monitor and the
-// directional light it turns back on; level 26's pizza generator with Pete's prefab, and "PizzaStart" in its start room.
+// directional light it turns back on; level 26's pizza generator with Pete's prefab, and its entrance (start) room:
+// "PizzaStart", the PizzaExitController with the pizza cutter and exit door, the ingredient deposits and the oven.
 using System.Collections.Generic;
 using UnityEngine;
 using static MiniGameScenes;
@@ -13,7 +14,7 @@ public static class PizzaLevels
     static bool s_Furnished;
     static PizzaLevels() { Engine.ResetHooks += () => s_Furnished = false; }
 
-    // The hands' sounds, and Pete's spot in the start room of his levels (the generator puts him there once it is done).
+    // The hands' sounds, and the rooms of Pete's levels: the entrance (start) room's pieces, the end room's gate.
     public static void Register()
     {
         foreach (var n in HandsSounds) { var name = n; Resources.HostAssets["AudioClips/" + n] = () => Clip(name); }
