@@ -7,13 +7,13 @@ namespace Game.Tests
     public class LevelContentsTests : SceneTest
     {
         // The start's game scene at the given level (as `console setLevel` asks before it starts), Play pressed, run to its end;
-        // a seed, as `-seed` gives it, fixes the layout for a test that needs a given room.
+        // a seed, from the save folder's seeds.txt as the game reads it, fixes the layout for a test that needs a given room.
         internal static LevelGenManager Run(int level, string seed = null)
         {
             LevelGenManager.forcedLevel = level;
+            if (seed != null) System.IO.File.WriteAllText(Application.persistentDataPath + "/seeds.txt", seed);
             FirstScene.Load();
             Engine.RunFrames(400);
-            if (seed != null) LevelGenManager.TheLevelGenManager.Seed = seed;
             StartTests.Press("Submit");
             var manager = LevelGenManager.TheLevelGenManager;
             for (int i = 0; i < 3000 && manager.isGenerating; i++) Engine.RunFrames(1);

@@ -53,6 +53,7 @@ namespace Game.Tests
         public void KeysMoveTheMenuAndPlayStartsARunThroughTheWipe()
         {
             StrafeMan_Controller player = null;
+            System.IO.File.WriteAllText(Application.persistentDataPath + "/seeds.txt", "1");   // the game's seed list: one layout
             NoStack(Run(() =>
             {
                 FirstScene.Load();
