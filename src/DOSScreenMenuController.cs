@@ -280,7 +280,8 @@ public class DOSScreenMenuController : BaseMenuController
     public void GoToRatsMap()
     {
         ReturnToMainMenu();
-        StartCoroutine(EnterSecretScene("RatsMap", "RatsMap"));
+        // Run by the menu manager: the terminal goes inactive on the next frame, which stops its own coroutines.
+        MenuManager.Instance.StartCoroutine(EnterSecretScene("RatsMap", "RatsMap"));
     }
     // As picking up the Gameboy with a battery: it is wielded and powers up the mine game.
     public void GoToTrappyMine()

@@ -83,5 +83,38 @@ namespace Game.Tests
             Assert.Equal("RUNNING", answers[System.Array.LastIndexOf(answers, "TRAPPYMINE") + 1]);
             Assert.False(DOSScreenMenuController.Self.gameObject.activeInHierarchy);
         }
+
+        // RADRATS, unlocked as the save records three RadRats packets, loads the rats map and hands over to its player (the
+        // level's player asleep), who walks with the rats gun; a lethal hit is the map's loss: he is taken out, the map
+        // unloads and the level's player is back.
+        [Fact]
+        public void TypedRadratsHandsOverToTheRatsMapsPlayerAndItsLossBringsBackTheLevelsPlayer()
+        {
+            STRAFESave.GetCachedSave().DOSUnlocks[(int)InstallingNotice.PacketTypes.RadRats] = 3;
+            OpenTerminal();
+            var player = StrafeMan_Controller.playerComponent;
+            Type("radrats");
+            Engine.RunFrames(120);
+            var small = StrafeMan_Controller.playerComponent;
+            Assert.NotSame(player, small);
+            Assert.False(player.gameObject.activeInHierarchy);
+            Assert.Equal("RatsMap", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.Equal("StrafeRatsGun", small.myEventHandler.CurrentWeaponName.Get());
+            var at = small.transform.position;
+            UnityEngine.Input.SetKey(KeyCode.W, true);
+            Engine.RunFrames(60);
+            UnityEngine.Input.SetKey(KeyCode.W, false);
+            Assert.True(small.transform.position.z > at.z + 3f, small.transform.position.ToString());
+
+            small.hh.sendDamage(Object.FindObjectOfType<RatsMapSpawner>().gameObject, small.hh, "Melee", 200f);
+            Engine.RunFrames(60);
+            Assert.True(RatsMapController.TheController.AlreadyLeaving);
+            Assert.True(small.hh.health > 0f);
+            Engine.RunFrames(8 * 60);
+            Assert.Same(player, StrafeMan_Controller.playerComponent);
+            Assert.True(player.gameObject.activeInHierarchy);
+            Assert.Null(GameObject.Find("RatsMap"));
+            Assert.False(STRAFESave.GetCachedSave().ratsCompleted);
+        }
     }
 }
