@@ -253,11 +253,12 @@ public class DOSScreenMenuController : BaseMenuController
         EventSystem.SetSelectedGameObject(DeselectProxy);
         return true;
     }
-    // The mini games start the way their in-world entries start them.
+    // The mini games start the way their in-world entries start them, run by the menu manager: the terminal goes
+    // inactive on the next frame, which stops its own coroutines.
     public void GoToLuftenstein()
     {
         ReturnToMainMenu();
-        StartCoroutine(EnterLuftenstein());
+        MenuManager.Instance.StartCoroutine(EnterLuftenstein());
     }
     // As the arcade cabinet: the player steps out, the Luftenstein scene comes in beside the level
     // and its LuftMan takes over.
@@ -280,7 +281,6 @@ public class DOSScreenMenuController : BaseMenuController
     public void GoToRatsMap()
     {
         ReturnToMainMenu();
-        // Run by the menu manager: the terminal goes inactive on the next frame, which stops its own coroutines.
         MenuManager.Instance.StartCoroutine(EnterSecretScene("RatsMap", "RatsMap"));
     }
     // As picking up the Gameboy with a battery: it is wielded and powers up the mine game.
@@ -295,7 +295,7 @@ public class DOSScreenMenuController : BaseMenuController
     public void GoToGoingHome()
     {
         ReturnToMainMenu();
-        StartCoroutine(EnterSecretScene("Going Home", "GoingHome"));
+        MenuManager.Instance.StartCoroutine(EnterSecretScene("Going Home", "GoingHome"));
     }
     public void GoToJumpMap()
     {
