@@ -11,7 +11,7 @@ namespace Game.Tests
         [Fact]
         public void ShotGruntsBloodLandsInItsRoomsFloorBloodMap()
         {
-            LevelContentsTests.Run(1);
+            LevelContentsTests.Run(1, "1");
             StrafeMan_Controller.playerComponent.SetPosition(GameObject.Find("ShotgunChoice").transform.position);
             Engine.RunFrames(30);
             StartTests.Press("Reload", 60);

@@ -53,6 +53,7 @@ namespace Game.Tests
         public void KeysMoveTheMenuAndPlayStartsARunThroughTheWipe()
         {
             StrafeMan_Controller player = null;
+            System.IO.File.WriteAllText(Application.persistentDataPath + "/seeds.txt", "1");   // the game's seed list: one layout
             NoStack(Run(() =>
             {
                 FirstScene.Load();
@@ -66,6 +67,7 @@ namespace Game.Tests
                 Press(KeyCode.RightArrow);
                 Assert.False(lamp.enabled);
                 Press("Submit", 400);
+                for (int i = 0; i < 3000 && LevelGenManager.TheLevelGenManager.isGenerating; i++) Engine.RunFrames(1);   // steps run on a slice of real time
             }));
 
             Assert.Null(MainMenuController.TheMainMenuController);
