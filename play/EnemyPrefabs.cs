@@ -67,6 +67,25 @@ public static class EnemyPrefabs
         return Tree(enemy, sight, true);
     }
 
+    // A shooter's animator: the Shoot trigger plays its shot (tagged as ranged attack 0), whose shot frame a third of the
+    // way in calls AE_OnRangedAttack; then it goes back to standing.
+    public static UnityEditor.Animations.AnimatorController RangedAnimator()
+    {
+        var c = new UnityEditor.Animations.AnimatorController();
+        c.AddLayer("Base Layer");
+        c.AddParameter("Shoot", AnimatorControllerParameterType.Trigger);
+        var sm = c.layers[0].stateMachine;
+        var idle = sm.AddState("Idle");
+        idle.motion = new AnimationClip { name = "Idle", length = 1f, wrapMode = WrapMode.Loop };
+        var shot = sm.AddState("Shoot");
+        shot.tag = "RangedAttack0";
+        shot.motion = new AnimationClip { name = "Shoot", length = 0.6f, events = new[] { new AnimationEvent { functionName = "AE_OnRangedAttack", time = 0.2f, intParameter = 0 } } };
+        idle.AddTransition(shot).AddCondition(UnityEditor.Animations.AnimatorConditionMode.If, 0f, "Shoot");
+        var back = shot.AddTransition(idle);
+        back.hasExitTime = true; back.exitTime = 1f;
+        return c;
+    }
+
     static BehaviorTree Tree(GameObject enemy, float sight, bool ranged)
     {
         var ec = enemy.GetComponent<Enemy_Controller>();

@@ -169,13 +169,20 @@ public static class LevelContents
         return go;
     });
 
-    // The rifle soldier: its muzzle flash and the ranged tree firing its bullet.
+    // The rifle soldier: its muzzle flash, the ranged tree firing its bullet (a plain round that hurts what it hits) and
+    // its animator, whose shot calls AE_OnRangedAttack.
     public static GameObject RifleSoldier() => Asset("SoldierRifle", () =>
     {
         var go = Scrap(EnemyPrefabs.Build(typeof(SoldierRifle_Controller), Vector3.zero));
         var flash = go.GetComponent<SoldierRifle_Controller>().MuzzleFlash = Child(go, "MuzzleFlash");
         flash.SetActive(false);
-        EnemyPrefabs.RangedTree(go, PlayerRig.Placeholder("RifleBullet", 0));
+        var bullet = PlayerRig.Placeholder("RifleBullet", 0);
+        bullet.AddComponent<AudioSource>();
+        var round = bullet.AddComponent<PistolBullet>();
+        round.Damage = 10f;
+        round.m_ImpactPrefab = PlayerRig.Placeholder("BulletHole", 0);
+        EnemyPrefabs.RangedTree(go, bullet);
+        go.GetComponent<Animator>().runtimeAnimatorController = EnemyPrefabs.RangedAnimator();
         return go;
     });
 
