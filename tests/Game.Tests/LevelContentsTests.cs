@@ -19,12 +19,13 @@ namespace Game.Tests
             return manager;
         }
 
-        // The canyon's first level, reached as the teleporter does: the level unloaded, the next one built.
-        static void Canyon(LevelGenManager manager)
+        // The canyon's first level (or the level after the given one), reached as the teleporter does: the level unloaded,
+        // the next one built.
+        internal static void Canyon(LevelGenManager manager, int before = 3)
         {
             manager.UnloadLevelForTeleport();
             for (int i = 0; i < 3000 && manager.isUnloading; i++) Engine.RunFrames(1);
-            LevelGenManager.CurrentLevel = 3;
+            LevelGenManager.CurrentLevel = before;
             manager.BuildNextLevel();
             for (int i = 0; i < 3000 && manager.isGenerating; i++) Engine.RunFrames(1);
         }

@@ -6,6 +6,25 @@ namespace Game.Tests
 {
     public class TallRoomTests : SceneTest
     {
+        static int Placed<T>() where T : Component { return Object.FindObjectsOfType<T>().Count(c => c.name.EndsWith("(Clone)")); }
+
+        // From the start, the canyon's first level (reached as the teleporter does) places its acid wretch, wall hives and
+        // big jellyfish in its raised rooms, and the cave's first its carriers, all by the levels' own spawning.
+        [Fact]
+        public void CanyonAndCaveRaisedRoomsHoldTheirTallEnemies()
+        {
+            var manager = LevelContentsTests.Run(1);
+            LevelContentsTests.Canyon(manager);
+            Assert.Equal(1, Placed<AcidWretch_Controller>());
+            Assert.InRange(Placed<Hive1>(), 1, 2);
+            Assert.InRange(Placed<BigJellyFish>(), 1, 2);
+            var wretch = Object.FindObjectsOfType<AcidWretch_Controller>().Single(w => w.name.EndsWith("(Clone)"));
+            Assert.Contains(manager.CurrentGeoGenerator.CurrentlyPlacedNodes, r => r.GetComponent<BoxCollider>().size.y == TallRooms.CanyonHeight
+                && r.GetComponent<BoxCollider>().bounds.Contains(wretch.transform.position));
+            LevelContentsTests.Canyon(manager, 6);
+            Assert.InRange(Placed<Carrier_Controller>(), 1, 3);
+        }
+
         // Level 1 from the start (the other enemies kept still): a rifle soldier the player stands before sees him, its
         // animator's shot fires its round, which hurts him.
         [Fact]
