@@ -87,10 +87,13 @@ public static class TallRooms
         spawner.spawnsBySector = new List<Serializable.SerializableList> { spots };
     }
 
+    // The acid wretch, a flyer: no gravity pulls it off its perch.
     public static GameObject AcidWretch() => LevelContents.Asset("AcidWretch", () =>
     {
         var go = EnemyPrefabs.AcidWretch(Vector3.zero);
-        go.GetComponent<Enemy_Controller>().DropChance = 0.5f;
+        var wretch = go.GetComponent<Enemy_Controller>();
+        wretch.DropChance = 0.5f;
+        wretch.PhysicsGravityModifier = 0f;
         return go;
     });
 

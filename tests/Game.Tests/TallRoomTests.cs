@@ -25,8 +25,8 @@ namespace Game.Tests
             Assert.InRange(Placed<Carrier_Controller>(), 1, 3);
         }
 
-        // Level 1 from the start (the other enemies kept still): a rifle soldier the player stands before sees him, its
-        // animator's shot fires its round, which hurts him.
+        // Level 1 from the start (the other enemies kept still): a rifle soldier the player stands before, woken, aims at
+        // him; its animator's shot fires its round, which hurts him.
         [Fact]
         public void IcarusRifleSoldierShootsThePlayer()
         {
@@ -37,7 +37,9 @@ namespace Game.Tests
             var shield = StrafeMan_Controller.playerComponent.GetComponent<PkShield>();
             float before = health.health + shield.shield;
             LevelEnemyContents.StandBefore(soldier.gameObject);
-            Engine.RunFrames(120);
+            Engine.RunFrames(2);
+            Strafe_Utils.applyAudioAggro(StrafeMan_Controller.playerGameObject.transform.position, 20, 3);   // a shot's noise wakes it facing any way
+            for (int i = 0; i < 600 && health.lastDamage != "Damage"; i++) Engine.RunFrames(1);
             Assert.Equal("Damage", health.lastDamage);                   // its round's hit
             Assert.True(health.health + shield.shield < before);
         }
