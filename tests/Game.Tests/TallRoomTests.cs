@@ -8,12 +8,12 @@ namespace Game.Tests
     {
         static int Placed<T>() where T : Component { return Object.FindObjectsOfType<T>().Count(c => c.name.EndsWith("(Clone)")); }
 
-        // From the start, the canyon's first level (reached as the teleporter does) places its acid wretch, wall hives and
+        // From the start (seed 1), the canyon's first level (reached as the teleporter does) places its acid wretch, wall hives and
         // big jellyfish in its raised rooms, and the cave's first its carriers, all by the levels' own spawning.
         [Fact]
         public void CanyonAndCaveRaisedRoomsHoldTheirTallEnemies()
         {
-            var manager = LevelContentsTests.Run(1);
+            var manager = LevelContentsTests.Run(1, "1");
             LevelContentsTests.Canyon(manager);
             Assert.Equal(1, Placed<AcidWretch_Controller>());
             Assert.InRange(Placed<Hive1>(), 1, 2);
@@ -25,12 +25,12 @@ namespace Game.Tests
             Assert.InRange(Placed<Carrier_Controller>(), 1, 3);
         }
 
-        // Level 1 from the start (the other enemies kept still): a rifle soldier the player stands before, woken, aims at
+        // Level 1 from the start (seed 1; the other enemies kept still): a rifle soldier the player stands before, woken, aims at
         // him; its animator's shot fires its round, which hurts him.
         [Fact]
         public void IcarusRifleSoldierShootsThePlayer()
         {
-            LevelContentsTests.Run(1);
+            LevelContentsTests.Run(1, "1");
             var soldier = Object.FindObjectsOfType<SoldierRifle_Controller>().First(s => s.name.EndsWith("(Clone)"));
             foreach (var other in Object.FindObjectsOfType<Enemy_Controller>().Where(e => e != soldier)) other.gameObject.SetActive(false);
             var health = HealthHandler.getHandler(StrafeMan_Controller.playerGameObject);
