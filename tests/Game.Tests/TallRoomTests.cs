@@ -1,0 +1,47 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class TallRoomTests : SceneTest
+    {
+        static int Placed<T>() where T : Component { return Object.FindObjectsOfType<T>().Count(c => c.name.EndsWith("(Clone)")); }
+
+        // From the start (seed 1), the canyon's first level (reached as the teleporter does) places its acid wretch, wall hives and
+        // big jellyfish in its raised rooms, and the cave's first its carriers, all by the levels' own spawning.
+        [Fact]
+        public void CanyonAndCaveRaisedRoomsHoldTheirTallEnemies()
+        {
+            var manager = LevelContentsTests.Run(1, "1");
+            LevelContentsTests.Canyon(manager);
+            Assert.Equal(1, Placed<AcidWretch_Controller>());
+            Assert.InRange(Placed<Hive1>(), 1, 2);
+            Assert.InRange(Placed<BigJellyFish>(), 1, 2);
+            var wretch = Object.FindObjectsOfType<AcidWretch_Controller>().Single(w => w.name.EndsWith("(Clone)"));
+            Assert.Contains(manager.CurrentGeoGenerator.CurrentlyPlacedNodes, r => r.GetComponent<BoxCollider>().size.y == TallRooms.CanyonHeight
+                && r.GetComponent<BoxCollider>().bounds.Contains(wretch.transform.position));
+            LevelContentsTests.Canyon(manager, 6);
+            Assert.InRange(Placed<Carrier_Controller>(), 1, 3);
+        }
+
+        // Level 1 from the start (seed 1; the other enemies kept still): a rifle soldier the player stands before, woken, aims at
+        // him; its animator's shot fires its round, which hurts him.
+        [Fact]
+        public void IcarusRifleSoldierShootsThePlayer()
+        {
+            LevelContentsTests.Run(1, "1");
+            var soldier = Object.FindObjectsOfType<SoldierRifle_Controller>().First(s => s.name.EndsWith("(Clone)"));
+            foreach (var other in Object.FindObjectsOfType<Enemy_Controller>().Where(e => e != soldier)) other.gameObject.SetActive(false);
+            var health = HealthHandler.getHandler(StrafeMan_Controller.playerGameObject);
+            var shield = StrafeMan_Controller.playerComponent.GetComponent<PkShield>();
+            float before = health.health + shield.shield;
+            LevelEnemyContents.StandBefore(soldier.gameObject);
+            Engine.RunFrames(2);
+            Strafe_Utils.applyAudioAggro(StrafeMan_Controller.playerGameObject.transform.position, 20, 3);   // a shot's noise wakes it facing any way
+            for (int i = 0; i < 600 && health.lastDamage != "Damage"; i++) Engine.RunFrames(1);
+            Assert.Equal("Damage", health.lastDamage);                   // its round's hit
+            Assert.True(health.health + shield.shield < before);
+        }
+    }
+}
