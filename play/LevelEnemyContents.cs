@@ -117,6 +117,18 @@ public static class LevelEnemyContents
         var list = new Serializable.SerializableList();
         list.myList.AddRange(new[] { -1f, 0f, 1f }.Select(x => new ValidSpawn(Quaternion.identity, closet.transform.TransformPoint(new Vector3(x, 0f, 0.5f)), spots) { mySection = section }));
         spots.spawnsBySector.Add(list);
+        LevelGenManager.SubscribeToStep("PickMonsterClosets", () => KeepInsides(closet.GetComponent<MonsterCloset>()));
+    }
+
+    // The closet spawner makes its gluttons in the active scene. In the game, Unity's room loads take long enough that the
+    // loader scene is gone by then and the game scene is the active one; the start lays a fresh level 1 in fewer frames,
+    // while the loader (unloaded 1 s after the game scene comes in) is still the active scene, so the closet's gluttons go
+    // to the game scene, as the generator does with its own pool made then.
+    static void KeepInsides(MonsterCloset closet)
+    {
+        if (closet == null || SceneManager.GetActiveScene().name != Loader) return;
+        foreach (var inside in closet.myInsides.Where(g => g != null))
+            SceneManager.MoveGameObjectToScene(inside, SceneManager.GetSceneByName(Game));
     }
 
     // A thing with health (an enemy, a barrel) is not stood in: the player stands 3 m from it, on its room's inner side
