@@ -244,6 +244,10 @@ public static class LevelContents
         Func<string, GameObject> pose = n => { var m = Child(Child(card.gameObject, n + "Pivot"), n); m.SetActive(false); return m; };
         card.Laying = pose("Laying");
         card.Sitting = pose("Sitting");
+        // The card models its code colours, hides when taken, and a monster closet in its room watches (the shown pose's):
+        // the sitting and the laying card, then the body's own.
+        foreach (var model in new[] { card.Sitting, card.Laying }) model.AddComponent<MeshRenderer>();
+        card.KeyCards = new[] { card.Sitting, card.Laying }.Concat(card.KeyCards).ToArray();
         card.HeadlessLaying = new[] { pose("HeadLaying") };
         card.HeadlessSitting = new[] { pose("HeadSitting") };
         card.HeadPositions = new[] { Child(card.HeadlessLaying[0], "HeadSpot").transform, Child(card.HeadlessSitting[0], "HeadSpot").transform };   // where a head card shows its head

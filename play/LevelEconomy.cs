@@ -56,6 +56,7 @@ public static class LevelEconomy
     static ItemsPool.StoreItems Item(string name, int cost, int part)
     {
         var item = PropPrefabs.StoreItem(name, cost);
+        item.obj.AddComponent<MeshRenderer>();   // its model (the travelling merchant holds it out by its middle)
         item.CanSpawnInCanyon = item.CanSpawnInBurbs = true;
         item.CanSpawnInBoxes = part == 0;
         item.teleporterPart = part;

@@ -20,7 +20,7 @@ namespace Game.Tests
         }
 
         // The canyon's first level, reached as the teleporter does: the level unloaded, the next one built.
-        static void Canyon(LevelGenManager manager)
+        internal static void Canyon(LevelGenManager manager)
         {
             manager.UnloadLevelForTeleport();
             for (int i = 0; i < 3000 && manager.isUnloading; i++) Engine.RunFrames(1);

@@ -1,0 +1,96 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+    public class LevelExtrasTests : SceneTest
+    {
+        // The start on the given seed and level (as `console setLevel` asks), Play pressed, the level run to its end.
+        static LevelGenManager Run(string seed, int level = 1)
+        {
+            var game = SceneManager.SceneBuilders[FirstScene.Game];
+            SceneManager.SceneBuilders[FirstScene.Game] = () => { game(); Object.FindObjectOfType<LevelGenManager>().Seed = seed; };
+            LevelGenManager.forcedLevel = level;
+            SceneManager.LoadScene(0);
+            SceneManager.ProcessPendingLoads();
+            Engine.RunFrames(400);
+            StartTests.Press("Submit");
+            var manager = LevelGenManager.TheLevelGenManager;
+            for (int i = 0; i < 3000 && manager.isGenerating; i++) Engine.RunFrames(1);
+            return manager;
+        }
+
+        // A fresh start's level 1 is laid while the loader scene is still the active one: its closets keep their hidden
+        // gluttons through the loader's unload and the teleporter, and the player come near one lets them out.
+        [Fact]
+        public void FreshLevelOneClosetsKeepTheirGluttonsAndLetThemOut()
+        {
+            Run("4");
+            var closet = Object.FindObjectsOfType<MonsterCloset>().First(c => c.myInsides.Count > 0);
+            var gluttons = closet.myInsides.ToList();
+            Assert.All(gluttons, g => { Assert.True(g != null); Assert.False(g.activeSelf); });
+            var player = StrafeMan_Controller.playerComponent;
+            player.SetPosition(GameObject.Find("Teleporter").transform.position);
+            Engine.RunFrames(200);
+            player.SetPosition(closet.transform.position + Vector3.up);
+            Engine.RunFrames(5);
+            Assert.True(closet.isOpened);
+            Assert.All(gluttons, g => Assert.True(g != null && g.activeSelf));
+        }
+
+        // A closet in the key card's room watches the card it shows (the pose placed: sitting or lying); taken, it is hidden.
+        [Fact]
+        public void ClosetInTheKeyCardsRoomWatchesTheCard()
+        {
+            Run("4");
+            var card = Object.FindObjectsOfType<TestKeyCard>().Single(c => c.name.EndsWith("(Clone)"));
+            var closet = Object.FindObjectsOfType<MonsterCloset>().Single(c => c.willBeDeathOrPickup && c.myLevelNode.isKeyCardNode);
+            var shown = Assert.Single(closet.DieOrPickup);
+            Assert.Contains(shown, card.KeyCards);
+            Assert.True(shown.activeSelf);
+            StrafeMan_Controller.playerComponent.SetPosition(card.transform.position);
+            Engine.RunFrames(60);
+            Assert.True(card.PickedUp);
+            Assert.False(shown.activeSelf);
+        }
+    
+        // The travelling merchant (level 4's task made certain, as his own code does for one merchant level): held by his
+        // spawner in a room's corner, let out when the player looks at it; once his room is clear and the player near, he
+        // holds out a store item, which the player takes by walking into it.
+        [Fact]
+        public void TravellingMerchantHoldsOutAStoreItemThePlayerTakes()
+        {
+            var manager = Run("1");
+            var task = manager.EnemySpawner[3].ToSpawnInLevel.Single(t => t.Spawnable.GetComponent<TravelingMerchantSpawner>() != null);
+            task.Min = task.Max = 1;
+            LevelContentsTests.Canyon(manager);
+            var spawner = Object.FindObjectsOfType<TravelingMerchantSpawner>().Single();
+            var merchant = spawner.GetComponentInChildren<TravelingMerchant>(true);
+            Assert.False(merchant.gameObject.activeSelf);
+            LevelEnemyContents.StandBefore(spawner.gameObject);
+            Engine.RunFrames(2);
+            Assert.True(merchant.gameObject.activeInHierarchy);
+            var animator = merchant.GetComponent<Animator>();
+            for (int i = 0; i < 1500 && !animator.GetBool("PlayerClose"); i++)   // 8 s after the level, then until his room is clear
+            {
+                if (i % 30 == 0) foreach (var enemy in Object.FindObjectsOfType<Enemy_Controller>()) Object.Destroy(enemy.gameObject);   // the room cleared
+                Engine.RunFrames(1);
+            }
+            InventoryItem item = null;
+            var player = StrafeMan_Controller.playerComponent;
+            for (int i = 0; i < 600 && !animator.GetBool("ItemTaken"); i++)   // held out, then taken as the player walks into it
+            {
+                item = item ?? merchant.ItemHand.GetComponentInChildren<InventoryItem>();
+                if (item != null) player.SetPosition(item.transform.position);
+                Engine.RunFrames(1);
+            }
+            Assert.NotNull(item);
+            Assert.Equal(1, player.myEventHandler.GetItemCount.Send(item.ItemName));
+            Assert.True(animator.GetBool("ItemTaken"));
+            Assert.True(item.InTravelingMerchantHand);
+        }
+    }
+}
