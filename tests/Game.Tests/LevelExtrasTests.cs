@@ -92,5 +92,22 @@ namespace Game.Tests
             Assert.True(animator.GetBool("ItemTaken"));
             Assert.True(item.InTravelingMerchantHand);
         }
+    
+        // The canyon's teleporter piece three (the save holds the piece before it, as the hub's shortcut enabler gives it):
+        // the level places it in a room on an openable crate's spot, and the player walking into it takes the item that the
+        // hub's socket installs.
+        [Fact]
+        public void CanyonLevelPlacesItsTeleporterPieceThePlayerTakes()
+        {
+            var manager = Run("1");
+            LevelContentsTests.Canyon(manager);
+            var piece = Object.FindObjectsOfType<TeleporterPiece>().Single(p => p.name.EndsWith("(Clone)"));
+            Assert.Equal(TeleporterPiece.TeleID.three, piece.PieceID);
+            Assert.Contains(manager.CurrentGeoGenerator.CurrentlyPlacedNodes, r => r.GetComponent<BoxCollider>().bounds.Contains(piece.transform.position));
+            var player = StrafeMan_Controller.playerComponent;
+            player.SetPosition(piece.transform.position);
+            Engine.RunFrames(30);
+            Assert.Equal(1, player.myEventHandler.GetItemCount.Send("CanyonTeleporterPart3"));
+        }
     }
 }
