@@ -130,8 +130,7 @@ namespace Game.Tests
             Assert.Equal(holder.scrapAmount, Object.FindObjectsOfType<Scrap>().Count(p => p.gameObject.activeInHierarchy));
         }
 
-        // The canyon's monster closets, picked by the level's closet spawner, hide the zone's gluttons on their baked spots
-        // (on a fresh start's level 1 they are filled while the loader scene is still the active one, whose unload takes them).
+        // The canyon's monster closets, picked by the level's closet spawner, hide the zone's gluttons on their baked spots.
         [Fact]
         public void CanyonClosetsHideTheirGluttons()
         {
