@@ -6,10 +6,12 @@ namespace Game.Tests
 {
     public class LevelContentsTests : SceneTest
     {
-        // The start's game scene at the given level (as `console setLevel` asks before it starts), Play pressed, run to its end.
-        internal static LevelGenManager Run(int level)
+        // The start's game scene at the given level (as `console setLevel` asks before it starts), Play pressed, run to its end;
+        // a seed, from the save folder's seeds.txt as the game reads it, fixes the layout for a test that needs a given room.
+        internal static LevelGenManager Run(int level, string seed = null)
         {
             LevelGenManager.forcedLevel = level;
+            if (seed != null) System.IO.File.WriteAllText(Application.persistentDataPath + "/seeds.txt", seed);
             FirstScene.Load();
             Engine.RunFrames(400);
             StartTests.Press("Submit");
@@ -83,7 +85,7 @@ namespace Game.Tests
         [Fact]
         public void IcarusRoomGruntHeldByItsSpawnerHoldsScrapAndDropsIt()
         {
-            Run(1);
+            Run(1, "1");
             var spawner = Object.FindObjectsOfType<SectrSpawner>().Where(s => s.Armed)
                 .OrderByDescending(s => s.transform.GetChild(0).GetComponent<Mitch_Controller>().scrapAmount).First();
             var holder = spawner.transform.GetChild(0).GetComponent<Mitch_Controller>();

@@ -8,20 +8,7 @@ namespace Game.Tests
 {
     public class LevelExtrasTests : SceneTest
     {
-        // The start on the given seed and level (as `console setLevel` asks), Play pressed, the level run to its end.
-        static LevelGenManager Run(string seed, int level = 1)
-        {
-            var game = SceneManager.SceneBuilders[FirstScene.Game];
-            SceneManager.SceneBuilders[FirstScene.Game] = () => { game(); Object.FindObjectOfType<LevelGenManager>().Seed = seed; };
-            LevelGenManager.forcedLevel = level;
-            SceneManager.LoadScene(0);
-            SceneManager.ProcessPendingLoads();
-            Engine.RunFrames(400);
-            StartTests.Press("Submit");
-            var manager = LevelGenManager.TheLevelGenManager;
-            for (int i = 0; i < 3000 && manager.isGenerating; i++) Engine.RunFrames(1);
-            return manager;
-        }
+        static LevelGenManager Run(string seed) { return LevelContentsTests.Run(1, seed); }
 
         // A fresh start's level 1 is laid while the loader scene is still the active one: its closets keep their hidden
         // gluttons through the loader's unload and the teleporter, and the player come near one lets them out.
