@@ -71,17 +71,24 @@ public static class EnemyPrefabs
     // way in calls AE_OnRangedAttack; then it goes back to standing.
     public static UnityEditor.Animations.AnimatorController RangedAnimator()
     {
+        return AttackAnimator("Shoot", AnimatorControllerParameterType.Trigger, "RangedAttack0", 0.6f, "AE_OnRangedAttack", 0.2f);
+    }
+
+    // An attacker's animator: the parameter plays the attack state (tagged for the attack's index 0), whose event at the
+    // given time calls the attack; then it goes back to standing.
+    internal static UnityEditor.Animations.AnimatorController AttackAnimator(string parameter, AnimatorControllerParameterType type, string tag, float length, string function, float time)
+    {
         var c = new UnityEditor.Animations.AnimatorController();
         c.AddLayer("Base Layer");
-        c.AddParameter("Shoot", AnimatorControllerParameterType.Trigger);
+        c.AddParameter(parameter, type);
         var sm = c.layers[0].stateMachine;
         var idle = sm.AddState("Idle");
         idle.motion = new AnimationClip { name = "Idle", length = 1f, wrapMode = WrapMode.Loop };
-        var shot = sm.AddState("Shoot");
-        shot.tag = "RangedAttack0";
-        shot.motion = new AnimationClip { name = "Shoot", length = 0.6f, events = new[] { new AnimationEvent { functionName = "AE_OnRangedAttack", time = 0.2f, intParameter = 0 } } };
-        idle.AddTransition(shot).AddCondition(UnityEditor.Animations.AnimatorConditionMode.If, 0f, "Shoot");
-        var back = shot.AddTransition(idle);
+        var attack = sm.AddState(parameter);
+        attack.tag = tag;
+        attack.motion = new AnimationClip { name = parameter, length = length, events = new[] { new AnimationEvent { functionName = function, time = time, intParameter = 0 } } };
+        idle.AddTransition(attack).AddCondition(UnityEditor.Animations.AnimatorConditionMode.If, 0f, parameter);
+        var back = attack.AddTransition(idle);
         back.hasExitTime = true; back.exitTime = 1f;
         return c;
     }

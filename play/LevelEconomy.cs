@@ -207,14 +207,14 @@ public static class LevelEconomy
         return c;
     }
 
-    static AnimatorState State(AnimatorStateMachine sm, string name, float length, params AnimationEvent[] events)
+    internal static AnimatorState State(AnimatorStateMachine sm, string name, float length, params AnimationEvent[] events)
     {
         var s = sm.AddState(name);
         s.motion = new AnimationClip { name = name, length = length, events = events };
         return s;
     }
 
-    static AnimationEvent Event(string function, float time) { return new AnimationEvent { functionName = function, time = time }; }
+    internal static AnimationEvent Event(string function, float time) { return new AnimationEvent { functionName = function, time = time }; }
 
     // The glitch merchant: the spot the falling player is put at (MerchantGlitchSpawn) and, beside the fall below it, one
     // store item drawn for boxes and its glitched copies, taken as the player falls past them; 2 s later the player is back.

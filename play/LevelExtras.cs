@@ -6,6 +6,7 @@ using System.Linq;
 using UnityEditor.Animations;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using static LevelEconomy;
 using static FirstScene;
 
 public static class LevelExtras
@@ -146,13 +147,4 @@ public static class LevelExtras
         t = dance.AddTransition(dancing); t.hasExitTime = true; t.exitTime = 1f;
         return c;
     }
-
-    static AnimatorState State(AnimatorStateMachine sm, string name, float length, params AnimationEvent[] events)
-    {
-        var s = sm.AddState(name);
-        s.motion = new AnimationClip { name = name, length = length, events = events };
-        return s;
-    }
-
-    static AnimationEvent Event(string function, float time) { return new AnimationEvent { functionName = function, time = time }; }
 }

@@ -66,19 +66,7 @@ public static class MurderArena
     // Its animator: the Melee bool plays the swing (tagged as melee attack 0), whose blow half-way calls AE_OnMeleeAttack.
     internal static UnityEditor.Animations.AnimatorController MeleeAnimator()
     {
-        var c = new UnityEditor.Animations.AnimatorController();
-        c.AddLayer("Base Layer");
-        c.AddParameter("Melee", AnimatorControllerParameterType.Bool);
-        var sm = c.layers[0].stateMachine;
-        var idle = sm.AddState("Idle");
-        idle.motion = new AnimationClip { name = "Idle", length = 1f, wrapMode = WrapMode.Loop };
-        var swing = sm.AddState("Melee");
-        swing.tag = "MeleeAttack0";
-        swing.motion = new AnimationClip { name = "Melee", length = 1f, events = new[] { new AnimationEvent { functionName = "AE_OnMeleeAttack", time = 0.5f, intParameter = 0 } } };
-        idle.AddTransition(swing).AddCondition(UnityEditor.Animations.AnimatorConditionMode.If, 0f, "Melee");
-        var back = swing.AddTransition(idle);
-        back.hasExitTime = true; back.exitTime = 1f;
-        return c;
+        return EnemyPrefabs.AttackAnimator("Melee", AnimatorControllerParameterType.Bool, "MeleeAttack0", 1f, "AE_OnMeleeAttack", 0.5f);
     }
     public const float Gallons = 5f;   // the blood an enemy of the zone is worth
     public static GameObject Glutton() { return s_Glutton != null ? s_Glutton : s_Glutton = Prefab(EnemyPrefabs.Glutton(typeof(Glutton2_Controller), Vector3.zero), "Glutton (Murderzone)"); }
