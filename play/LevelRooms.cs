@@ -229,7 +229,7 @@ public static class LevelRooms
             return zone;
         }).ToArray();
 
-        const int levels = 26;
+        const int levels = 27;   // Pete's second level, 27, last
         var geo = new LevelGeoGenerator[levels];
         var nav = new LevelNavGenerator[levels];
         var enemies = new LevelEnemySpawning[levels];

@@ -493,7 +493,7 @@ protected IEnumerator LoadRooms()
             while ((node = FindAndStoreAndReturnNewLevelNode()) != null)
             {
                 node.indexSelf();
-                if (index == startingNode && StartNode == null) StartNode = node;
+                if (index == startingNode && StartNode == null && node.gameObject.scene.buildIndex == index) StartNode = node;   // a room left from an earlier level is the start only if it is the start scene's
                 else if (index == endingNode && EndNode == null) EndNode = node;
             }
         }

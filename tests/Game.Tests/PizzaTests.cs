@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.StartTests;
@@ -42,6 +43,46 @@ namespace Game.Tests
             Assert.NotNull(GameObject.Find("Teleporter Trigger"));
             Assert.NotNull(GameObject.Find("MutatorScreen(Clone)"));
             Assert.Equal(1f, Time.timeScale);
+        }
+
+        // Level 26's exit room, laid on the entrance room, is the first exit: its trigger unloads the level but that room and
+        // builds level 27 on from it (the exit door opens on Pete's line); level 27's new copy of the room, laid on it, is
+        // sealed (the rubble), and Pete's bag check there, with fewer than ten bags, loses: the hub is given back.
+        [Fact]
+        public void PetesExitRoomBuildsLevel27OnFromItWhoseSealedRoomsBagCheckLosesWithTooFewBags()
+        {
+            var player = MiniGameTests4.Hub();
+            player.SetPosition(GameObject.Find("PizzaHandsPickup").transform.position);
+            Engine.RunFrames(60);
+            for (int i = 0; i < 5; i++) Press("Interact", 70);
+            var gen = LevelGenManager.TheLevelGenManager;
+            for (int i = 0; i < 3000 && (LevelGenManager.CurrentLevel != PizzaLevels.FirstLevel || gen.isGenerating); i++) Engine.RunFrames(1);
+            Engine.RunFrames(120);
+            Press("Submit", 10);
+            var pete = PizzaManController.ThePizzaMan;
+            var body = pete.GetComponent<vp_FPController>();
+            var exit = PizzaExitController.FirstExit;
+            var exitRoom = exit.transform.root.GetComponent<LevelNode1>();
+            Assert.Same(gen.CurrentGeoGenerator.PlacedNodes[0][0], exitRoom.getNeighbors[0].neighborNode);
+
+            body.SetPosition(exit.LevelGenTrigger.transform.position);
+            for (int i = 0; i < 3000 && (LevelGenManager.CurrentLevel != PizzaLevels.FirstLevel + 1 || gen.isGenerating); i++) Engine.RunFrames(1);
+            Engine.RunFrames(60);
+            Assert.Same(exitRoom, gen.CurrentGeoGenerator.PlacedNodes[0][0]);
+            Assert.Equal("PETE_LEVEL_END", pete.Dialogue.DialogueText.text);
+            Press("Submit", 10);
+
+            var sealedRoom = gen.CurrentGeoGenerator.EndNode.GetComponentInChildren<PizzaExitController>();
+            Assert.Contains(exitRoom.getNeighbors, link => link.neighborNode == sealedRoom.transform.root.GetComponent<LevelNode1>());
+            Assert.True(sealedRoom.CaveIn.activeSelf);
+            body.SetPosition(sealedRoom.CaveIn.transform.Find("BagCheckTrigger").position);
+            Engine.RunFrames(120);
+            Assert.Equal("PETE_NOT_ENOUGH 0", pete.Dialogue.DialogueText.text);
+            Press("Submit", 400);
+            Assert.True(pete == null);
+            Assert.False(LevelGenManager.WonWeltelix);
+            for (int i = 0; i < 3000 && (LevelGenManager.CurrentLevel != 1 || gen.isGenerating); i++) Engine.RunFrames(1);
+            Assert.True(player.gameObject.activeSelf);
         }
     }
 }
