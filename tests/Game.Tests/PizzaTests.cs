@@ -72,8 +72,8 @@ namespace Game.Tests
             Assert.Equal("PETE_LEVEL_END", pete.Dialogue.DialogueText.text);
             Press("Submit", 10);
 
-            var sealedRoom = gen.CurrentGeoGenerator.EndNode.GetComponentInChildren<PizzaExitController>();
-            Assert.Contains(exitRoom.getNeighbors, link => link.neighborNode == sealedRoom.transform.root.GetComponent<LevelNode1>());
+            var sealedRoom = exitRoom.getNeighbors.Single().neighborNode.GetComponentInChildren<PizzaExitController>();
+            Assert.NotSame(exit, sealedRoom);
             Assert.True(sealedRoom.CaveIn.activeSelf);
             body.SetPosition(sealedRoom.CaveIn.transform.Find("BagCheckTrigger").position);
             Engine.RunFrames(120);
