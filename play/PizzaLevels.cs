@@ -96,7 +96,8 @@ public static class PizzaLevels
             geo.pizzaman = pete.gameObject;
             geo.StartPreviouslyExists = true;
             // Level 26 lays the exit room on the entrance room; level 27 starts from the kept exit room (its scene's room from
-            // before) and lays one room on it, drawn among those standing: the scene's new copy, sealed, or the kept entrance.
+            // before) and lays one room on it, drawn among those standing: the kept entrance, redrawn as it never joins (its
+            // start doorway), or the scene's new copy, sealed.
             // The exit room is each level's end and only candidate scene (a class B room, never counted used: always drawn).
             int exit = SceneManager.BuildScenes.IndexOf(ExitScene);
             geo.startingNode = level == FirstLevel ? LevelRooms.StartScene : exit;

@@ -476,6 +476,7 @@ protected IEnumerator LoadRooms()
     if (loadedStart == null)
     {
         BuildValidNodeList();
+        LevelNode1[] standing = FindObjectsOfType<LevelNode1>();
         List<int> scenes = new List<int>();
         scenes.Add(startingNode);
         if (endingNode != startingNode) scenes.Add(endingNode);
@@ -493,8 +494,9 @@ protected IEnumerator LoadRooms()
             while ((node = FindAndStoreAndReturnNewLevelNode()) != null)
             {
                 node.indexSelf();
-                if (index == startingNode && StartNode == null && node.gameObject.scene.buildIndex == index) StartNode = node;   // a room left from an earlier level is the start only if it is the start scene's
-                else if (index == endingNode && EndNode == null) EndNode = node;
+                // Of the rooms left standing from an earlier level, one of the start scene's is the start (the first if none is).
+                if (index == startingNode && StartNode == null) StartNode = standing.FirstOrDefault(n => n.gameObject.scene.buildIndex == index) ?? node;
+                else if (index == endingNode && EndNode == null && node != StartNode) EndNode = node;
             }
         }
         loadedStart = StartNode;
