@@ -8,7 +8,7 @@ namespace Game.Tests
     {
         static int Placed<T>() where T : Component { return Object.FindObjectsOfType<T>().Count(c => c.name.EndsWith("(Clone)")); }
 
-        // From the start (seed 1), the canyon's first level (reached as the teleporter does) places its acid wretch, wall hives and
+        // From the start (seed 1), the canyon's first level (reached as the teleporter does) places its acid wretch, wall hives, old hive and
         // big jellyfish in its raised rooms, and the cave's first its carriers, all by the levels' own spawning.
         [Fact]
         public void CanyonAndCaveRaisedRoomsHoldTheirTallEnemies()
@@ -18,6 +18,10 @@ namespace Game.Tests
             Assert.Equal(1, Placed<AcidWretch_Controller>());
             Assert.InRange(Placed<Hive1>(), 1, 2);
             Assert.InRange(Placed<BigJellyFish>(), 1, 2);
+            Assert.Equal(1, Placed<Hive>());
+            LevelEnemyContents.StandBefore(Object.FindObjectsOfType<Hive>().Single(h => h.name.EndsWith("(Clone)")).gameObject);
+            Engine.RunFrames(600);   // the old hive, the player near, lets out jellies and blood bags
+            Assert.NotEmpty(Object.FindObjectsOfType<BloodBag_Controller>().Where(b => b.name == "BloodBag(Clone)"));
             var wretch = Object.FindObjectsOfType<AcidWretch_Controller>().Single(w => w.name.EndsWith("(Clone)"));
             Assert.Contains(manager.CurrentGeoGenerator.CurrentlyPlacedNodes, r => r.GetComponent<BoxCollider>().size.y == TallRooms.CanyonHeight
                 && r.GetComponent<BoxCollider>().bounds.Contains(wretch.transform.position));
