@@ -85,6 +85,7 @@ namespace Game.Tests
         public void GruntKillsThePlayerInALevelTheStatsNameItAndTheOptionsStatsPageKeepsTheRun()
         {
             LevelContentsTests.Run(1, "1");
+            foreach (var closet in Object.FindObjectsOfType<MonsterCloset>()) closet.enabled = false;   // their gluttons kept in: the grunt kills
             var player = StrafeMan_Controller.playerComponent;
             player.SetPosition(GameObject.Find("Teleporter").transform.position);
             Engine.RunFrames(300);

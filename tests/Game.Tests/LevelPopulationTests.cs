@@ -44,7 +44,7 @@ namespace Game.Tests
             rock.MatsICanSpawnOn = new[] { stone };
             var room = LevelRooms.BuildRoom("Big Room");
             room.transform.position = new Vector3(50, 0, 0);
-            room.transform.Find("Floor").gameObject.AddComponent<MeshRenderer>().sharedMaterial = stone;
+            room.transform.Find("Floor").GetComponent<MeshRenderer>().sharedMaterial = stone;   // the blood-mapped floor's renderer
             room.indexSelf();
             var spawner = room.gameObject.AddComponent<Spawner1>();
             spawner.ObjectToSpawn = rock.gameObject;
@@ -91,7 +91,7 @@ namespace Game.Tests
             foreach (var name in new[] { "Start", "End", "Hall", "Long Hall", "Corner Left", "Corner Right", "Tee", "Cross", "Big Room", "Closet" })
                 LevelRooms.Furnishings[name] = room =>
                 {
-                    room.transform.Find("Floor").gameObject.AddComponent<MeshRenderer>().sharedMaterial = stone;
+                    room.transform.Find("Floor").GetComponent<MeshRenderer>().sharedMaterial = stone;   // the blood-mapped floor's renderer
                     LevelRooms.BakeSpawner(room, rock);
                 };
             foreach (var spawning in manager.EnemySpawner)
