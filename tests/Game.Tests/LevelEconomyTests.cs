@@ -48,7 +48,8 @@ namespace Game.Tests
         [Fact]
         public void TheLevelsUpgradeMachineGivesTheGunBackWithTheModeItOffers()
         {
-            LevelContentsTests.Run(1);
+            LevelContentsTests.Run(1, "1");
+            PkShield.godMode(new[] { "1" });   // the console's god mode: the level's shooters don't end the wait
             var player = StrafeMan_Controller.playerComponent;
             player.SetPosition(GameObject.Find("ShotgunChoice").transform.position);
             Engine.RunFrames(30);

@@ -91,7 +91,7 @@ namespace Game.Tests
             foreach (var name in new[] { "Start", "End", "Hall", "Long Hall", "Corner Left", "Corner Right", "Tee", "Cross", "Big Room", "Closet" })
                 LevelRooms.Furnishings[name] = room =>
                 {
-                    room.transform.Find("Floor").GetComponent<MeshRenderer>().sharedMaterial = stone;   // the blood-mapped floor's renderer
+                    room.transform.Find("Floor").gameObject.AddComponent<MeshRenderer>().sharedMaterial = stone;
                     LevelRooms.BakeSpawner(room, rock);
                 };
             foreach (var spawning in manager.EnemySpawner)
