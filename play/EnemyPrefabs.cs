@@ -368,6 +368,8 @@ public static class EnemyPrefabs
     }
 
     // A wall hive (Hive1): its animator, health, the spawn point in front of it, what it releases and the husk it leaves.
+    // The spawn point is the centre of the clear 1 m sphere its placing test keeps before the wall (1.01 m out), so a
+    // jellyfish (0.5 m) leaves it clear of the wall rather than touching it and bursting (JellyFish.OnCollisionEnter).
     public static Hive1 WallHive(Vector3 position, Quaternion facing, GameObject spawn)
     {
         var go = new GameObject("Hive1") { layer = 14 };
@@ -377,7 +379,7 @@ public static class EnemyPrefabs
         var hh = go.AddComponent<HealthHandler>();
         hh.health = hh.MaxHealth = 50f;
         var h = go.AddComponent<Hive1>();
-        h.SpawnLocation = Child(go.transform, "SpawnLocation", Vector3.forward * 0.5f);
+        h.SpawnLocation = Child(go.transform, "SpawnLocation", Vector3.forward * 1.01f);
         h.JellyFish = spawn;
         h.DeadHive = PlayerRig.Placeholder("DeadHive", 0);
         return h;

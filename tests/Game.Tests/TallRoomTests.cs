@@ -29,6 +29,21 @@ namespace Game.Tests
             Assert.InRange(Placed<Carrier_Controller>(), 1, 3);
         }
 
+        // From the start (seed 1), in the canyon's first level a wall hive the player stands under lets out a jellyfish when
+        // its interval is up and it sees him, and the jellyfish flies off clear of the wall (it bursts only on what it meets).
+        [Fact]
+        public void CanyonWallHiveLetsOutAJellyfishThatFlies()
+        {
+            LevelContentsTests.Canyon(LevelContentsTests.Run(1, "1"));
+            var hive = Object.FindObjectsOfType<Hive1>().First(h => h.name.EndsWith("(Clone)"));
+            LevelEnemyContents.StandBefore(hive.gameObject);
+            for (int i = 0; i < 1200 && hive.mySpawns.Count == 0; i++) Engine.RunFrames(1);
+            var jelly = Assert.Single(hive.mySpawns);
+            Assert.Equal("JellyFish(Clone)", jelly.name);
+            Engine.RunFrames(10);
+            Assert.True(jelly != null && Vector3.Distance(jelly.transform.position, hive.SpawnLocation.position) > 0f);
+        }
+
         // Level 1 from the start (seed 1; the other enemies kept still): a rifle soldier the player stands before, woken, aims at
         // him; its animator's shot fires its round, which hurts him.
         [Fact]
