@@ -275,7 +275,8 @@ public static class LevelContents
 
     public static GameObject Bench() => Asset("Bench", () => PropPrefabs.Bench(Vector3.zero).gameObject);
 
-    // The credit card: its body, and the value it shows per credits held (5, 10, 25), picked up near the player.
+    // The credit card: its body, and the value it shows per credits held (5, 15, 25: the 5, then 10 and 10 more, that the
+    // level's share-out counts for a holder's first, second and third unit), picked up near the player.
     static GameObject CreditCard()
     {
         var card = new GameObject("credit_card");
@@ -285,7 +286,7 @@ public static class LevelContents
         card.AddComponent<MeshRenderer>();
         Child(card, "Sparkle").AddComponent<ParticleSystem>();
         var c = card.AddComponent<Credits>();
-        c.CreditValues = new[] { 5, 10, 25 };
+        c.CreditValues = new[] { 5, 15, 25 };
         c.Colors = new[] { Mat("Credit5"), Mat("Credit10"), Mat("Credit25") };
         c.particleColors = new[] { Color.white, Color.yellow, Color.cyan };
         c.pickupDistance = 8f;

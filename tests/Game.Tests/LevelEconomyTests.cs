@@ -26,7 +26,7 @@ namespace Game.Tests
             player.SetPosition(card.transform.position);
             Engine.RunFrames(30);
             int credits = player.myEventHandler.GetItemCount.Send("Credit");
-            Assert.Contains(credits, new[] { 5, 10, 25 });
+            Assert.Contains(credits, new[] { 5, 15, 25 });
             Assert.Equal(credits, hud.Cash.Num);
 
             var crate = Placed<ScrapCrate>();
