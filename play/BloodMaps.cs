@@ -1,6 +1,6 @@
 // The rooms' blood-mapped floors as the room prefabs hold them (the floor slab as a mesh with its collider, its blood
 // map and the baked UV helper mapping its top face at the stamps' scale: 24 texels a metre), which the level's bloodmap
-// step sets up; and the grunt's body-shot blood, a spray whose drops splat the surfaces they land on.
+// step sets up; the enemies' body-shot blood, a spray whose drops splat the surfaces they land on; and their gibs.
 using System;
 using System.Linq;
 using System.Runtime.InteropServices;
@@ -84,6 +84,44 @@ public static class BloodMaps
         var collision = ps.collision;
         collision.enabled = true; collision.sendCollisionMessages = true; collision.lifetimeLoss = 1f;
         go.AddComponent<BloodMapApplyer>();
+        go.AddComponent<PoolDestroyOnParticleFinish>();
+    });
+
+    // What a level enemy's prefab holds for its hits and its gore: a machine (the turrets, the war machine) the sparks
+    // its hits throw ("turret_impact", which the hit code copies as it is); flesh the body-shot blood (each weapon's own hit
+    // falls back to it where the prefab names none), its chest as a body part if it has none, and on each body part a
+    // gib spawner: a killing blow landing on the part breaks it off into a gib piece, with a spurt of the blood.
+    public static void Gore(Enemy_Controller enemy)
+    {
+        if (enemy is Turret_Controller || enemy is TurretNew_Controller || enemy is WarMachine_Controller)
+        {
+            if (enemy.bodyshotblood == null) enemy.bodyshotblood = Sparks();
+            return;
+        }
+        if (enemy.bodyshotblood == null) enemy.bodyshotblood = BodyShotBlood();
+        if (enemy.transform.Find("Core") == null) EnemyPrefabs.BodyPart(enemy.gameObject, "Core", new Vector3(0, 1.1f, 0), 1.2f);
+        foreach (var part in enemy.GetComponentsInChildren<BodyPartHealth>(true).Where(p => p.GetComponent<GibSpawner>() == null))
+        {
+            var gib = part.gameObject.AddComponent<GibSpawner>();
+            gib.Prune = true;   // the part is hidden (scaled to nothing) where it broke off
+            gib.Gibs = new[] { GibPiece() };
+            gib.blood = new[] { BodyShotBlood() };
+        }
+    }
+
+    // A gib piece: a chunk of meat with its body, which the spawner throws and whose splatter stamps the blood maps it hits.
+    public static GameObject GibPiece() => LevelRooms.Prefab("Gib", go =>
+    {
+        go.AddComponent<BoxCollider>().size = Vector3.one * 0.3f;
+        go.AddComponent<Rigidbody>();
+        go.AddComponent<MeshRenderer>();
+    });
+
+    // A machine's hit: a burst of sparks that goes once it is spent.
+    static GameObject Sparks() => LevelRooms.Prefab("turret_impact", go =>
+    {
+        var main = go.AddComponent<ParticleSystem>().main;
+        main.duration = 0.1f; main.loop = false; main.startLifetime = 0.3f;
         go.AddComponent<PoolDestroyOnParticleFinish>();
     });
 

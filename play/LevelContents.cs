@@ -133,6 +133,7 @@ public static class LevelContents
         a.name = name;
         var enemy = a.GetComponent<Enemy_Controller>();
         if (enemy != null && enemy.EnemyName == "") enemy.EnemyName = name;   // the name the stats screen gives a killer
+        if (enemy != null) BloodMaps.Gore(enemy);   // its hits' blood or sparks, and its gibs
         a.transform.SetParent(holder, false);
         a.transform.localPosition = Vector3.zero;
         a.SetActive(true);
@@ -153,7 +154,7 @@ public static class LevelContents
         }
     }
 
-    // The Icarus grunt: armour on its head, its melee tree, its sparks and blood.
+    // The Icarus grunt: armour on its head, its melee tree, its armour's sparks.
     public static GameObject Mitch() => Asset("Mitch", () =>
     {
         var go = Scrap(EnemyPrefabs.Build(typeof(Mitch_Controller), Vector3.zero));
@@ -161,9 +162,7 @@ public static class LevelContents
         mitch.ArmorPieces = new GameObject[6];
         mitch.ArmorPieces[0] = Child(go, "Helmet");
         mitch.sparksForArmor = PlayerRig.Placeholder("Sparks", 0);
-        mitch.bodyshotblood = BloodMaps.BodyShotBlood();
-        EnemyPrefabs.BodyPart(go, "Head", new Vector3(0, 2.2f, 0));
-        EnemyPrefabs.BodyPart(go, "Core", new Vector3(0, 1.1f, 0), 1.2f);   // its chest, bare: a hit there bleeds
+        EnemyPrefabs.BodyPart(go, "Head", new Vector3(0, 2.2f, 0));   // its chest, bare, is the gore's (BloodMaps.Gore)
         EnemyPrefabs.MeleeTree(go);
         mitch.MeleeAttacks[0].TriggerIsBool = true;   // its swing, as the murder zone's grunt: the blow lands half-way
         go.GetComponent<Animator>().runtimeAnimatorController = MurderArena.MeleeAnimator();
@@ -175,7 +174,9 @@ public static class LevelContents
     public static GameObject RifleSoldier() => Asset("SoldierRifle", () =>
     {
         var go = Scrap(EnemyPrefabs.Build(typeof(SoldierRifle_Controller), Vector3.zero));
-        var flash = go.GetComponent<SoldierRifle_Controller>().MuzzleFlash = Child(go, "MuzzleFlash");
+        var soldier = go.GetComponent<SoldierRifle_Controller>();
+        soldier.ArmorPieces = new GameObject[2];   // its helmet and chest slots, bare (its hits there bleed)
+        var flash = soldier.MuzzleFlash = Child(go, "MuzzleFlash");
         flash.SetActive(false);
         var bullet = PlayerRig.Placeholder("RifleBullet", 0);
         bullet.AddComponent<AudioSource>();

@@ -22,16 +22,42 @@ namespace Game.Tests
             Assert.Equal(BloodMapUtil._BloodMapResolution, map.Resolution);
             Assert.Equal(0, BloodMaps.BloodTexels(map));
 
+            Kill(grunt);
+            Assert.True(BloodMaps.BloodTexels(map) > 0);
+        }
+
+        // From the start: a level 1 rifle soldier (a family given its gore by the level assets' builder) shot dead, the
+        // killing blow landing on its chest: the game's death path breaks that body part off into a thrown gib piece.
+        [Fact]
+        public void LevelSoldierShotDeadBreaksItsHitChestIntoAGibPiece()
+        {
+            LevelContentsTests.Run(1, "1");
+            StrafeMan_Controller.playerComponent.SetPosition(GameObject.Find("ShotgunChoice").transform.position);
+            Engine.RunFrames(30);
+            StartTests.Press("Reload", 60);
+            var soldier = Object.FindObjectsOfType<SoldierRifle_Controller>().First(e => e.name.EndsWith("(Clone)"));
+            var core = soldier.transform.Find("Core").GetComponent<GibSpawner>();
+            Assert.Empty(Object.FindObjectsOfType<GibStampSplatter>());
+
+            Kill(soldier);
+            Assert.True(core.Gibed);
+            Assert.Null(core.GetComponent<Collider>());   // broken off: the part's hit box is gone
+            Assert.Contains(Object.FindObjectsOfType<GibStampSplatter>(), s => s.name.StartsWith("Gib") && s.GetComponent<Rigidbody>() != null);
+        }
+
+        // The shotgun fires at the enemy, the player brought before it every 45 frames, until it dies; then its last
+        // drops and pieces fall.
+        static void Kill(Enemy_Controller enemy)
+        {
             UnityEngine.Input.SetButton("Shoot", true);
-            for (int i = 0; i < 900 && !grunt.isDead; i++)
+            for (int i = 0; i < 900 && !enemy.isDead; i++)
             {
-                if (i % 45 == 0) LevelEnemyContents.StandBefore(grunt.gameObject);
+                if (i % 45 == 0) LevelEnemyContents.StandBefore(enemy.gameObject);
                 Engine.RunFrames(1);
             }
             UnityEngine.Input.SetButton("Shoot", false);
-            Engine.RunFrames(120);   // the last drops fall
-            Assert.True(grunt.isDead);
-            Assert.True(BloodMaps.BloodTexels(map) > 0);
+            Engine.RunFrames(120);
+            Assert.True(enemy.isDead);
         }
     }
 }
