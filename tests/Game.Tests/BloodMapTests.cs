@@ -35,7 +35,8 @@ namespace Game.Tests
             StrafeMan_Controller.playerComponent.SetPosition(GameObject.Find("ShotgunChoice").transform.position);
             Engine.RunFrames(30);
             StartTests.Press("Reload", 60);
-            var soldier = Object.FindObjectsOfType<SoldierRifle_Controller>().First(e => e.name.EndsWith("(Clone)"));
+            var rooms = Object.FindObjectsOfType<LevelNode1>();
+            var soldier = Object.FindObjectsOfType<SoldierRifle_Controller>().First(e => e.name.EndsWith("(Clone)") && rooms.Any(n => n.name != "End" && n.GetComponent<BoxCollider>().bounds.Contains(e.transform.position + Vector3.up)));
             var core = soldier.transform.Find("Core").GetComponent<GibSpawner>();
             Assert.Empty(Object.FindObjectsOfType<GibStampSplatter>());
 
