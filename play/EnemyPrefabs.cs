@@ -32,6 +32,13 @@ public static class EnemyPrefabs
         var go = new GameObject(name ?? controller.Name) { layer = 14 };
         go.SetActive(false);
         go.transform.position = position;
+        Equip(go, controller, health);
+        return go;
+    }
+
+    // An enemy's body, animator, health, pathing and controller with its default attacks, on the given object.
+    static void Equip(GameObject go, Type controller, float health)
+    {
         var cc = go.AddComponent<CharacterController>();
         cc.height = 2f;
         go.AddComponent<Animator>();
@@ -51,7 +58,6 @@ public static class EnemyPrefabs
             ec.ControlVectorAlwaysForwards = false;   // the seek drives the control vector
             ec.fovReferenceTransform = Child(go.transform, "Eyes", new Vector3(0, 1f, 0.6f));   // in front of its own body
         }
-        return go;
     }
 
     // The basic enemy's tree: wake (heard or sees the player) -> take the player as target -> seek to melee range -> melee.
@@ -229,7 +235,15 @@ public static class EnemyPrefabs
     public static GameObject TurretNew(Vector3 position, Transform target)
     {
         var go = Build(typeof(TurretNew_Controller), position);
-        var t = go.GetComponent<TurretNew_Controller>();
+        TurretHead(go.GetComponent<TurretNew_Controller>());
+        go.AddComponent<BehaviorTree>().SetVariable("Target", new SharedTransform { Value = target });
+        return go;
+    }
+
+    // The new turret's head and muzzle, the recoil on its head, its walking sound and bullet.
+    static void TurretHead(TurretNew_Controller t)
+    {
+        var go = t.gameObject;
         t.HeadTransform = Child(go.transform, "Head", new Vector3(0, 1.2f, 0));
         t.MuzzleTransform = Child(t.HeadTransform, "Muzzle", Vector3.forward * 0.5f);
         t.shootingAnimComponent = t.HeadTransform.gameObject.AddComponent<TurretHeadBlast>();
@@ -237,8 +251,6 @@ public static class EnemyPrefabs
         t.WalkingSource = go.AddComponent<AudioSource>();
         t.myBullet = PlayerRig.Placeholder("TurretBullet", 0);
         t.DeathPrefabs = new GameObject[0];
-        go.AddComponent<BehaviorTree>().SetVariable("Target", new SharedTransform { Value = target });
-        return go;
     }
 
     // The trappy drone: a hovering rigidbody with its trail, flashing screen, stripes, fan blades, body and the
@@ -322,16 +334,41 @@ public static class EnemyPrefabs
         return go;
     }
 
-    // The turret buddy prefab: a rigidbody thrown from the player's muzzle, its pickup switched off and its two screens lit.
+    // The turret buddy prefab: a rigidbody thrown from the player's muzzle, its pickup (the consumable it is again once
+    // switched off) off and its two screens lit; a new turret on the player's side (turretBud) whose tree, while the
+    // nearest enemy that HostileEnemy picks is in range, plays its shot, whose event fires its pistol bullet (Shoot2).
     public static GameObject TurretBuddy()
     {
         return LevelRooms.Prefab("TurretBuddy", go =>
         {
             go.AddComponent<BoxCollider>().size = Vector3.one * 0.4f;
             go.AddComponent<Rigidbody>();
-            go.AddComponent<InventoryItem>().enabled = false;
+            var item = go.AddComponent<InventoryItem>();
+            item.ItemName = "StrafeTurretBuddy"; item.Quantity = 1; item.consumable = true; item.Description = "Turret buddy";
+            item.enabled = false;
             var bud = go.AddComponent<TurretBuddyController>();
             bud.screens = new[] { Child(go.transform, "Screen0", Vector3.up * 0.2f).gameObject, Child(go.transform, "Screen1", Vector3.up * 0.3f).gameObject };
+            Equip(go, typeof(TurretNew_Controller), 50f);
+            var t = go.GetComponent<TurretNew_Controller>();
+            TurretHead(t);
+            t.turretBud = true;
+            t.myBullet = PlayerRig.Placeholder("BuddyBullet", 0);
+            t.myBullet.AddComponent<AudioSource>();
+            var b = t.myBullet.AddComponent<PistolBullet>();
+            b.Damage = 10f; b.Range = 30f; b.bulletspeed = 200f;
+            b.m_ImpactPrefab = PlayerRig.Placeholder("BulletHole", 0);
+            t.RangedAttacks = new[] { new RangedAttackData { AnimatorTriggerName = "Shoot", ProjectileEmitter = t.MuzzleTransform, AngleLimit = 180f, ProjectilePrefab = t.myBullet } };
+            go.GetComponent<Animator>().runtimeAnimatorController = AttackAnimator("Shoot", AnimatorControllerParameterType.Trigger, "RangedAttack0", 0.5f, "Shoot2", 0.2f);
+            go.AddComponent<HostileEnemy>().Radius = 15f;
+            var bt = go.AddComponent<BehaviorTree>();
+            bt.RestartWhenComplete = true;
+            var target = new SharedTransform { Name = "Target", IsShared = true };
+            bt.SetVariable("Target", target);
+            var controller = new SharedEnemyController { Value = t };
+            var root = new Sequence();
+            root.AddChild(new TargetWithinRange { Range = 15f, Controller = controller, TargetTransform = Shared(target) }, 0);
+            root.AddChild(new RangeAttack { Controller = controller, PlayerTarget = Shared(target), NumberOfAttacks = -1 }, 1);
+            bt.GetBehaviorSource().RootTask = root;
         });
     }
 

@@ -15,7 +15,8 @@ public static class LevelEconomy
 
     // The store items by the pool's indices as the code reads them: 0-12 the passive items, 13-15 each zone's first
     // teleporter part that the Icarus terminal, the canyon and the cave merchants show first (parts 1, 5, 9, named as the
-    // shortcut pad reads them), 16-18 the booster batteries (parts 4, 8, 12) that boxes force at a zone's third level.
+    // shortcut pad reads them), 16-18 the booster batteries (parts 4, 8, 12) that boxes force at a zone's third level,
+    // then the consumables (the turret buddy) that merchants, vendors and boxes hand out again and again.
     static readonly string[] Passives = { "DoubleJumpBoots", "Steroids", "ScrapCollector", "Regen", "Poncho", "BulletTime", "BarrelThrow",
         "ThrowAmmoOnReload", "ShoulderCannon", "SpikeShoes", "SecondShield", "ReloadBlast", "GroundPound" };
 
@@ -46,8 +47,9 @@ public static class LevelEconomy
         var inv = player.GetComponent<vp_SimpleInventory>();
         var items = Passives.Select((n, i) => Item(n, 30 + 10 * (i % 4), 0))
             .Concat(new[] { "Icarus", "Canyon", "Burbs" }.Select((z, i) => Item(z + "TeleporterPart1", 50, 1 + 4 * i)))
-            .Concat(new[] { 4, 8, 12 }.Select(p => Item("BoosterBattery" + p, 50, p))).ToArray();
-        foreach (var n in items.Select(i => i.name).Distinct())
+            .Concat(new[] { 4, 8, 12 }.Select(p => Item("BoosterBattery" + p, 50, p)))
+            .Concat(new[] { Consumable("StrafeTurretBuddy", 40) }).ToArray();
+        foreach (var n in items.Where(i => !i.consumable).Select(i => i.name).Distinct())
             if (inv.GetItemStatus(n) == null) inv.m_ItemTypes.Add(new vp_SimpleInventory.InventoryItemStatus { Name = n, CanHave = 1 });
         inv.m_ItemStatusDictionary = null;
         return items;
@@ -134,6 +136,14 @@ public static class LevelEconomy
         dispenser.food = food;
         return go;
     });
+
+    // A consumable store item (19 on): never owned, so sold again; taken, it adds a charge to the rig's consumable.
+    static ItemsPool.StoreItems Consumable(string name, int cost)
+    {
+        var item = Item(name, cost, 0);
+        item.consumable = item.obj.GetComponent<InventoryItem>().consumable = true;
+        return item;
+    }
 
     // The wooden crate's loot by the indices its code reads: 0-4 what a melee player's re-roll keeps (credits, food, a
     // shield battery, a blood bag, scrap), then ammo for each primary, a second credit card, and 9 the teleporter's battery that

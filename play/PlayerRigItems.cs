@@ -1,4 +1,4 @@
-// The player prefab's items, added after Build: the consumables (blood bag, trip bomb) as weapons with their icon row on the HUD, and the HUD's item icons.
+// The player prefab's items, added after Build: the consumables (blood bag, trip bomb, turret buddy) as weapons with their icon row on the HUD, and the HUD's item icons.
 using UnityEngine;
 
 public static partial class PlayerRig
@@ -25,6 +25,13 @@ public static partial class PlayerRig
         var bomb = Child(Camera(player), "StrafeTripBomb", Vector3.zero);
         bomb.SetActive(false);
         bomb.AddComponent<vp_FPWeapon>();
+        // the turret buddy: Shoot throws the buddy (its prefab) from the muzzle, then the weapon held before comes back
+        var buddy = Launcher<vp_FPWeaponShooter>(player, "StrafeTurretBuddy", EnemyPrefabs.TurretBuddy(), 1f, "", 5).gameObject;
+        inv.GetWeaponStatus("StrafeTurretBuddy").LoadedAmmo = 1;
+        var buddyModel = Child(buddy, "BuddyModel", Vector3.zero);
+        var throwAnim = buddy.AddComponent<ConsumableAnimation>();
+        throwAnim.startingConditions = new[] { new ConsumableAnimation.Objects { obj = buddyModel, toggle = true } };
+        throwAnim.sequenceConditions = new[] { new ConsumableAnimation.Objects { obj = buddyModel, toggle = false } };
         player.GetComponent<vp_FPWeaponHandler>().StrafeSort();
 
         // the icon row: a template icon copied once per item, lit while its item is the one held
@@ -38,7 +45,7 @@ public static partial class PlayerRig
         icons.controller = icon.GetComponent<ConsumablesIcon>().controller;
         icons.iconObject = icon;
         icons.objects = new System.Collections.Generic.List<ConsumablesIcon>();
-        icons.items = new[] { Consumable("StrafeBloodbag"), Consumable("StrafeTripBomb") };
+        icons.items = new[] { Consumable("StrafeBloodbag"), Consumable("StrafeTripBomb"), Consumable("StrafeTurretBuddy") };
         row.SetActive(true);
         return icons;
     }

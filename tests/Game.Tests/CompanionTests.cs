@@ -29,6 +29,41 @@ namespace Game.Tests
             Assert.All(bud.GetComponent<TurretBuddyController>().screens, s => Assert.False(s.activeSelf));
         }
 
+        // Level 1 from the start (seed 7): the vendor's terminal sells the turret buddy; bought and taken it joins the
+        // consumables, NextItem wields it, Shoot throws it and it shoots the enemy before it; what was held comes back.
+        [Fact]
+        public void TheVendorsTurretBuddyIsBoughtWieldedThrownAndShootsAnEnemy()
+        {
+            LevelContentsTests.Run(1, "7");
+            var pos = Object.FindObjectOfType<MerchantPOS>();
+            int i = System.Array.FindIndex(pos.ItemHangers, h => h.Item.name == "StrafeTurretBuddy");
+            var player = StrafeMan_Controller.playerComponent;
+            var events = player.myEventHandler;
+            events.AddItem.Try(new object[] { "Credit", pos.ItemHangers[i].Item.cost });
+            var terminal = pos.Computers[i].transform.position;
+            player.SetPosition(new Vector3(terminal.x, pos.transform.position.y, terminal.z) + pos.transform.forward * 1.2f);
+            player.myCamera.SetRotation(new Vector2(0f, Quaternion.LookRotation(-pos.transform.forward).eulerAngles.y));
+            Engine.RunFrames(10);
+            var item = pos.ItemHangers[i].GetComponentInChildren<InventoryItem>();
+            StartTests.Press("Interact", 300);
+            player.SetPosition(item.transform.position);
+            Engine.RunFrames(5);
+            Assert.Equal(1, events.GetItemCount.Send("StrafeTurretBuddy"));
+
+            player.myCamera.SetRotation(new Vector2(0f, Quaternion.LookRotation(pos.transform.forward).eulerAngles.y));
+            var enemy = EnemyPrefabs.Build(typeof(Enemy_Controller), player.transform.position + pos.transform.forward * 6f);
+            enemy.SetActive(true);
+            var held = events.CurrentWeaponName.Get();
+            StartTests.Press("NextItem");
+            Assert.Equal("StrafeTurretBuddy", events.CurrentWeaponName.Get());
+            StartTests.Press("Shoot", 240);
+            var bud = Assert.Single(Object.FindObjectsOfType<TurretBuddyController>());   // thrown: the pool's copy of the prefab
+            Assert.Null(bud.transform.parent);
+            Assert.True(HealthHandler.getHandler(enemy).health < 100f);
+            Assert.Equal(held, events.CurrentWeaponName.Get());
+            Assert.Equal(0, events.GetItemCount.Send("StrafeTurretBuddy"));   // its one charge thrown
+        }
+
         [Fact]
         public void CompanionDroneFollowsOverThePlayerShootsAVisibleEnemyAndHidesOnHisBody()
         {

@@ -85,7 +85,7 @@ namespace Game.Tests
             Assert.True(player.transform.position.y < -400f);
             Assert.False(LevelGenManager.AllowGlitchMerchantThisLevel);
             Engine.RunFrames(200);
-            Assert.Equal(1, StrafeMan_Controller.itemPool.storeItems.Take(13).Sum(i => player.myEventHandler.GetItemCount.Send(i.name)));
+            Assert.Equal(1, StrafeMan_Controller.itemPool.storeItems.Where(i => i.teleporterPart == 0).Sum(i => player.myEventHandler.GetItemCount.Send(i.name)));
             Assert.True(Vector3.Distance(player.transform.position, safe) < 2f);
         }
 
