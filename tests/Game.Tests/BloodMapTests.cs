@@ -11,11 +11,7 @@ namespace Game.Tests
         [Fact]
         public void ShotGruntsBloodLandsInItsRoomsFloorBloodMap()
         {
-            LevelContentsTests.Run(1, "1");
-            StrafeMan_Controller.playerComponent.SetPosition(GameObject.Find("ShotgunChoice").transform.position);
-            Engine.RunFrames(30);
-            StartTests.Press("Reload", 60);
-            var rooms = Object.FindObjectsOfType<LevelNode1>();
+            var rooms = StartArmed();
             System.Func<Component, LevelNode1> roomOf = c => rooms.FirstOrDefault(n => n.GetComponent<BoxCollider>().bounds.Contains(c.transform.position + Vector3.up));
             var grunt = Object.FindObjectsOfType<Mitch_Controller>().First(e => e.name.EndsWith("(Clone)") && roomOf(e) != null && roomOf(e).name != "End");   // the end room's exit would build the next level
             var map = roomOf(grunt).transform.Find("Floor").GetComponent<BloodMapTexture>();
@@ -31,11 +27,7 @@ namespace Game.Tests
         [Fact]
         public void LevelSoldierShotDeadBreaksItsHitChestIntoAGibPiece()
         {
-            LevelContentsTests.Run(1, "1");
-            StrafeMan_Controller.playerComponent.SetPosition(GameObject.Find("ShotgunChoice").transform.position);
-            Engine.RunFrames(30);
-            StartTests.Press("Reload", 60);
-            var rooms = Object.FindObjectsOfType<LevelNode1>();
+            var rooms = StartArmed();
             var soldier = Object.FindObjectsOfType<SoldierRifle_Controller>().First(e => e.name.EndsWith("(Clone)") && rooms.Any(n => n.name != "End" && n.GetComponent<BoxCollider>().bounds.Contains(e.transform.position + Vector3.up)));
             var core = soldier.transform.Find("Core").GetComponent<GibSpawner>();
             Assert.Empty(Object.FindObjectsOfType<GibStampSplatter>());
@@ -44,6 +36,16 @@ namespace Game.Tests
             Assert.True(core.Gibed);
             Assert.Null(core.GetComponent<Collider>());   // broken off: the part's hit box is gone
             Assert.Contains(Object.FindObjectsOfType<GibStampSplatter>(), s => s.name.StartsWith("Gib") && s.GetComponent<Rigidbody>() != null);
+        }
+
+        // Level 1 from the start on seed 1, the shotgun taken in the hub and loaded: its rooms.
+        static LevelNode1[] StartArmed()
+        {
+            LevelContentsTests.Run(1, "1");
+            StrafeMan_Controller.playerComponent.SetPosition(GameObject.Find("ShotgunChoice").transform.position);
+            Engine.RunFrames(30);
+            StartTests.Press("Reload", 60);
+            return Object.FindObjectsOfType<LevelNode1>();
         }
 
         // The shotgun fires at the enemy, the player brought before it every 45 frames, until it dies; then its last
