@@ -48,7 +48,7 @@ public static class LevelEconomy
         var items = Passives.Select((n, i) => Item(n, 30 + 10 * (i % 4), 0))
             .Concat(new[] { "Icarus", "Canyon", "Burbs" }.Select((z, i) => Item(z + "TeleporterPart1", 50, 1 + 4 * i)))
             .Concat(new[] { 4, 8, 12 }.Select(p => Item("BoosterBattery" + p, 50, p)))
-            .Concat(new[] { Consumable("StrafeTurretBuddy", 40) }).ToArray();
+            .Concat(new[] { Consumable("StrafeTurretBuddy", 40), AirBud() }).ToArray();
         foreach (var n in items.Where(i => !i.consumable).Select(i => i.name).Distinct())
             if (inv.GetItemStatus(n) == null) inv.m_ItemTypes.Add(new vp_SimpleInventory.InventoryItemStatus { Name = n, CanHave = 1 });
         inv.m_ItemStatusDictionary = null;
@@ -144,6 +144,11 @@ public static class LevelEconomy
         item.consumable = item.obj.GetComponent<InventoryItem>().consumable = true;
         return item;
     }
+
+    // The AirBud (20): the companion drone's pickup, stock for boxes and the travelling merchant alone, whose code frees the
+    // drone when it is taken.
+    static ItemsPool.StoreItems AirBud() => new ItemsPool.StoreItems { name = "AirBud", obj = LevelEnemyContents.AirBudPickup(), cost = 50,
+        CanSpawnInCanyon = true, CanSpawnInBurbs = true, CanSpawnInBoxes = true };
 
     // The wooden crate's loot by the indices its code reads: 0-4 what a melee player's re-roll keeps (credits, food, a
     // shield battery, a blood bag, scrap), then ammo for each primary, a second credit card, and 9 the teleporter's battery that

@@ -35,7 +35,7 @@ public static class LevelEnemyContents
         bud.transform.localPosition = new Vector3(0f, 2.5f, -0.5f);
         player.airBud = bud.GetComponent<EmpathyDroneControl>();
         var inv = player.GetComponent<vp_SimpleInventory>();
-        inv.m_ItemTypes.Add(new vp_SimpleInventory.InventoryItemStatus { Name = "AirBud", CanHave = 1 });
+        if (inv.GetItemStatus("AirBud") == null) inv.m_ItemTypes.Add(new vp_SimpleInventory.InventoryItemStatus { Name = "AirBud", CanHave = 1 });
         inv.m_ItemStatusDictionary = null;
     }
 

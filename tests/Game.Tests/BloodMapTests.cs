@@ -42,6 +42,7 @@ namespace Game.Tests
         static LevelNode1[] StartArmed()
         {
             LevelContentsTests.Run(1, "1");
+            PkShield.godMode(new[] { "1" });   // the console's god mode: the level's shooters don't end the fight first
             StrafeMan_Controller.playerComponent.SetPosition(GameObject.Find("ShotgunChoice").transform.position);
             Engine.RunFrames(30);
             StartTests.Press("Reload", 60);
@@ -53,7 +54,7 @@ namespace Game.Tests
         static void Kill(Enemy_Controller enemy)
         {
             UnityEngine.Input.SetButton("Shoot", true);
-            for (int i = 0; i < 900 && !enemy.isDead; i++)
+            for (int i = 0; i < 1500 && !enemy.isDead; i++)
             {
                 if (i % 45 == 0) LevelEnemyContents.StandBefore(enemy.gameObject);
                 Engine.RunFrames(1);

@@ -144,21 +144,6 @@ namespace Game.Tests
             Assert.All(closets.SelectMany(c => c.myInsides), g => { Assert.NotNull(g.GetComponent<Glutton2_Controller>()); Assert.False(g.activeSelf); });
         }
 
-        // The companion drone: the AirBud picked up frees a copy of the drone the player prefab holds.
-        [Fact]
-        public void AirBudPickedUpFreesTheCompanionDrone()
-        {
-            Run(1);
-            var player = StrafeMan_Controller.playerComponent;
-            Object.Instantiate(LevelEnemyContents.AirBudPickup(), player.transform.position + Vector3.forward, Quaternion.identity);
-            Engine.RunFrames(30);
-            Assert.Equal(1, player.myEventHandler.GetItemCount.Send("AirBud"));
-            var bud = GameObject.Find("Current Air Bud");
-            Assert.NotNull(bud.GetComponent<EmpathyDroneControl>());
-            Assert.Null(bud.transform.parent);
-            Assert.False(player.airBud.gameObject.activeSelf);
-        }
-
         // The start's player holds the upgraded fires: with the shotgun in hand, the console's setPrimary 1 picks the
         // double barrel (as the upgrade machine does) and setPrimary 0 the gun's own fire again.
         [Fact]

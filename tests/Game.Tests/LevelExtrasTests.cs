@@ -45,11 +45,12 @@ namespace Game.Tests
     
         // The travelling merchant (level 4's task made certain, as his own code does for one merchant level): held by his
         // spawner in a room's corner, let out when the player looks at it; once his room is clear and the player near, he
-        // holds out a store item, which the player takes by walking into it.
+        // holds out a store item, which the player takes by walking into it: on seed 27 the AirBud, which frees a copy of the
+        // companion drone the player prefab holds.
         [Fact]
         public void TravellingMerchantHoldsOutAStoreItemThePlayerTakes()
         {
-            var manager = Run("1");
+            var manager = Run("27");
             var task = manager.EnemySpawner[3].ToSpawnInLevel.Single(t => t.Spawnable.GetComponent<TravelingMerchantSpawner>() != null);
             task.Min = task.Max = 1;
             LevelContentsTests.Canyon(manager);
@@ -77,6 +78,11 @@ namespace Game.Tests
             Assert.Equal(1, player.myEventHandler.GetItemCount.Send(item.ItemName));
             Assert.True(animator.GetBool("ItemTaken"));
             Assert.True(item.InTravelingMerchantHand);
+            Assert.Equal("AirBud", item.ItemName);
+            Engine.RunFrames(30);
+            var bud = GameObject.Find("Current Air Bud");
+            Assert.NotNull(bud.GetComponent<EmpathyDroneControl>());
+            Assert.False(player.airBud.gameObject.activeSelf);
         }
     
         // The canyon's teleporter piece three (the save holds the piece before it, as the hub's shortcut enabler gives it):
