@@ -309,10 +309,7 @@ public static class EnemyPrefabs
         go.AddComponent<Rigidbody>().isKinematic = true;
         Child(go.transform, "Model", Vector3.zero).gameObject.AddComponent<MeshRenderer>();
         var d = go.AddComponent<EmpathyDroneControl>();
-        d.bullet = PlayerRig.Placeholder("DroneBullet", 0);
-        d.bullet.AddComponent<AudioSource>(); d.bullet.AddComponent<PistolBullet>();
-        d.bullet.GetComponent<PistolBullet>().Damage = 10f;
-        d.bullet.GetComponent<PistolBullet>().m_ImpactPrefab = PlayerRig.Placeholder("BulletHole", 0);
+        d.bullet = Round("DroneBullet").gameObject;
         d.muzzleFlash = PlayerRig.Placeholder("DroneFlash", 0);
         return go;
     }
@@ -334,6 +331,17 @@ public static class EnemyPrefabs
         return go;
     }
 
+    // A plain round that hurts what it hits (10), with its sound and the hole it leaves.
+    public static PistolBullet Round(string name)
+    {
+        var bullet = PlayerRig.Placeholder(name, 0);
+        bullet.AddComponent<AudioSource>();
+        var round = bullet.AddComponent<PistolBullet>();
+        round.Damage = 10f;
+        round.m_ImpactPrefab = PlayerRig.Placeholder("BulletHole", 0);
+        return round;
+    }
+
     // The turret buddy prefab: a rigidbody thrown from the player's muzzle, its pickup (the consumable it is again once
     // switched off) off and its two screens lit; a new turret on the player's side (turretBud) whose tree, while the
     // nearest enemy that HostileEnemy picks is in range, plays its shot, whose event fires its pistol bullet (Shoot2).
@@ -352,11 +360,9 @@ public static class EnemyPrefabs
             var t = go.GetComponent<TurretNew_Controller>();
             TurretHead(t);
             t.turretBud = true;
-            t.myBullet = PlayerRig.Placeholder("BuddyBullet", 0);
-            t.myBullet.AddComponent<AudioSource>();
-            var b = t.myBullet.AddComponent<PistolBullet>();
-            b.Damage = 10f; b.Range = 30f; b.bulletspeed = 200f;
-            b.m_ImpactPrefab = PlayerRig.Placeholder("BulletHole", 0);
+            var b = Round("BuddyBullet");
+            b.Range = 30f; b.bulletspeed = 200f;
+            t.myBullet = b.gameObject;
             t.RangedAttacks = new[] { new RangedAttackData { AnimatorTriggerName = "Shoot", ProjectileEmitter = t.MuzzleTransform, AngleLimit = 180f, ProjectilePrefab = t.myBullet } };
             go.GetComponent<Animator>().runtimeAnimatorController = AttackAnimator("Shoot", AnimatorControllerParameterType.Trigger, "RangedAttack0", 0.5f, "Shoot2", 0.2f);
             go.AddComponent<HostileEnemy>().Radius = 15f;

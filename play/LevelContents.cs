@@ -178,12 +178,7 @@ public static class LevelContents
         soldier.ArmorPieces = new GameObject[2];   // its helmet and chest slots, bare (its hits there bleed)
         var flash = soldier.MuzzleFlash = Child(go, "MuzzleFlash");
         flash.SetActive(false);
-        var bullet = PlayerRig.Placeholder("RifleBullet", 0);
-        bullet.AddComponent<AudioSource>();
-        var round = bullet.AddComponent<PistolBullet>();
-        round.Damage = 10f;
-        round.m_ImpactPrefab = PlayerRig.Placeholder("BulletHole", 0);
-        EnemyPrefabs.RangedTree(go, bullet);
+        EnemyPrefabs.RangedTree(go, EnemyPrefabs.Round("RifleBullet").gameObject);
         go.GetComponent<Animator>().runtimeAnimatorController = EnemyPrefabs.RangedAnimator();
         return go;
     });
