@@ -15,7 +15,7 @@ public static class EnemyPrefabs
         var sounds = player.GetComponent<PlayerSounds>();
         if (sounds.EnemiesMixer == null) sounds.EnemiesMixer = new AudioMixerGroup();
         if (sounds.EnemiesMixer.audioMixer == null) sounds.EnemiesMixer.audioMixer = new AudioMixer();
-        StrafeMan_Controller.playerComponent.sounds = sounds;
+        player.GetComponent<StrafeMan_Controller>().sounds = sounds;
     }
 
     // The loot prefabs that Resources would hold: scrap and a credit card, each a rigidbody.

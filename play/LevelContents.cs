@@ -25,12 +25,12 @@ public static class LevelContents
         {
             game();
             var manager = UnityEngine.Object.FindObjectOfType<LevelGenManager>();
-            EnemyPrefabs.JoinPlayer(StrafeMan_Controller.playerComponent.gameObject);
+            EnemyPrefabs.JoinPlayer(ScenePlayer.gameObject);
             LevelPopulation.Register();
-            var hud = StrafeMan_Controller.playerComponent.HudGameObject;
-            if (hud.GetComponentInChildren<KeyCardIcons>(true) == null) DoorPrefabs.KeyCardIcons(StrafeMan_Controller.playerComponent.gameObject);
-            if (StrafeMan_Controller.playerComponent.MyDescriptionText == null) MiniGameScenes.GiveDescriptionText(StrafeMan_Controller.playerComponent);   // the bench's hints
-            Kit(StrafeMan_Controller.playerComponent.gameObject);
+            var hud = ScenePlayer.HudGameObject;
+            if (hud.GetComponentInChildren<KeyCardIcons>(true) == null) DoorPrefabs.KeyCardIcons(ScenePlayer.gameObject);
+            if (ScenePlayer.MyDescriptionText == null) MiniGameScenes.GiveDescriptionText(ScenePlayer);   // the bench's hints
+            Kit(ScenePlayer.gameObject);
             for (int level = 1; level <= 12; level++) Tasks(manager, level);   // 13 is the boss level
             manager.DoneGenerating += Rehome;
         };
@@ -100,7 +100,7 @@ public static class LevelContents
             spawning.creditDropsMin = 2; spawning.creditDropsMax = 3;
         }
         var tasks = (early ? manager.EarlySpawnablesForPathing[level - 1] : spawning).ToSpawnInLevel;
-        var player = StrafeMan_Controller.playerComponent.transform;
+        var player = ScenePlayer.transform;
         if (level <= 3)
             tasks.AddRange(new[] { new SpawnTask(Mitch(), 3, 5), new SpawnTask(RifleSoldier(), 2, 3),
                 new SpawnTask(Joby(), 0, 1), new SpawnTask(Turret(), 1, 1), new SpawnTask(TrappyDrone(), 1, 2) });

@@ -35,7 +35,7 @@ public static class LevelEconomy
         SceneManager.SceneBuilders[Game] = () =>
         {
             game();
-            if (StrafeMan_Controller.itemPool.storeItems.Length == 0) StrafeMan_Controller.itemPool.storeItems = StoreItems(StrafeMan_Controller.playerGameObject);
+            if (StrafeMan_Controller.itemPool.storeItems.Length == 0) StrafeMan_Controller.itemPool.storeItems = StoreItems(ScenePlayer.gameObject);
             Shortcuts(ModeScenes.Hub().transform.position);
             var manager = Object.FindObjectOfType<LevelGenManager>();
             for (int level = 1; level <= 12; level++) manager.EnemySpawner[level - 1].ToSpawnInLevel.Add(new SpawnTask(FoodDispenser(), 1, 1));

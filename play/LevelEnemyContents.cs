@@ -21,7 +21,7 @@ public static class LevelEnemyContents
             game();
             var manager = Object.FindObjectOfType<LevelGenManager>();
             for (int level = 1; level <= 12; level++) Tasks(manager, level);
-            AirBud(StrafeMan_Controller.playerComponent);
+            AirBud(ScenePlayer);
         };
     }
 

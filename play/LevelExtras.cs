@@ -26,7 +26,7 @@ public static class LevelExtras
             for (int level = 1; level <= 9; level++)
                 foreach (var id in new[] { TeleporterPiece.TeleID.two, TeleporterPiece.TeleID.three })
                     manager.EnemySpawner[level - 1].ToSpawnInLevel.Add(new SpawnTask(Piece((TeleporterPiece.TeleZone)((level - 1) / 3), id), 1, 1));
-            var inv = StrafeMan_Controller.playerGameObject.GetComponent<vp_SimpleInventory>();
+            var inv = ScenePlayer.gameObject.GetComponent<vp_SimpleInventory>();
             foreach (var name in Zones.SelectMany(z => new[] { z + "TeleporterPart2", z + "TeleporterPart3" }))
                 if (inv.GetItemStatus(name) == null) inv.m_ItemTypes.Add(new vp_SimpleInventory.InventoryItemStatus { Name = name, CanHave = 1 });
             inv.m_ItemStatusDictionary = null;

@@ -20,7 +20,7 @@ public static class LevelSetPieceContents
         SceneManager.SceneBuilders[FirstScene.Game] = () =>
         {
             game();
-            var player = StrafeMan_Controller.playerComponent.gameObject;
+            var player = FirstScene.ScenePlayer.gameObject;
             if (player.GetComponent<TestAlarmColors>() == null) SetPieces.AlarmColors(player);
             if (player.GetComponentInChildren<BarrelThrow>(true) == null) PlayerRig.AddBarrelThrow(player);
             var manager = Object.FindObjectOfType<LevelGenManager>();

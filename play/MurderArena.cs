@@ -161,7 +161,7 @@ public static class MurderArena
     // The player prefab's murder zone parts: the shield, the room tracker, the stat pips, the blood and countdown HUD, the room-clear banner.
     static void JoinPlayer()
     {
-        var player = StrafeMan_Controller.playerComponent;
+        var player = ScenePlayer;
         EnemyPrefabs.JoinPlayer(player.gameObject);
         if (player.GetComponent<PkShield>() == null) player.gameObject.AddComponent<PkShield>();
         if (player.GetComponent<beenInRoom>() == null) player.gameObject.AddComponent<beenInRoom>();

@@ -81,7 +81,7 @@ public static class PizzaLevels
         loader.MutatorScreen = Go("MutatorScreen", Kept(PrefabHolder("MutatorScreen prefab"), hub));
 
         // Pete's levels: the pizza generator with Pete's prefab, laying its rooms off the start room that stays.
-        var gen = LevelGenManager.TheLevelGenManager;
+        var gen = UnityEngine.Object.FindObjectOfType<LevelGenManager>();   // the scene's (edit mode runs no Awake to set TheLevelGenManager)
         gen.Hub = hub.gameObject;   // the scene's hub, which the loader keeps through Pete's level and lights again after it
         for (int level = FirstLevel; level <= gen.GeoGenerator.Length; level++)
         {

@@ -101,6 +101,7 @@ public static partial class PlayerRig
 
         var player = root.AddComponent<StrafeMan_Controller>();
         player.HudGameObject = hud;
+        player.myCamera = fpCamera;   // as the prefab holds it (Awake sets the same; edit mode runs no Awake)
         player.HudCamera = hudCamera;
         player.Translator = Placeholder("Translator", 0);
         player.RewiredInput = Placeholder("RewiredInput", 0);

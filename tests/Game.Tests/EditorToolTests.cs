@@ -43,6 +43,18 @@ namespace Game.Tests
             }
         }
 
+        // The game scene opens in edit mode too, built as saved with no script awake: its hub and its player stand.
+        [Fact]
+        public void GameSceneOpensInEditModeWithItsHubAndPlayer()
+        {
+            Start("list", "-scene", "STRAFE1", "-edit");
+
+            Assert.False(Application.isPlaying);
+            Assert.NotNull(GameObject.Find("Teleporter"));
+            Assert.Null(StrafeMan_Controller.playerComponent);
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<StrafeMan_Controller>());
+        }
+
         // From the start, a room opened in edit mode takes tools through add: ticked, fixDoorways puts each doorway
         // of the room under a holder of its own and levelnodechecker logs the rooms at the scene's root, once.
         [Fact]
