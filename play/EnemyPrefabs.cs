@@ -577,7 +577,7 @@ public static class EnemyPrefabs
         new GameObject("LightingSceneAdjuster").AddComponent<LightingSceneAdjuster>().BossFightSettings = new LightingSceneAdjuster.SceneRenderSettings();
         MiniGameScenes.BuildMusicController();
         new GameObject("Overheat").AddComponent<testOverheat>().lights = new Light[0];
-        var go = new GameObject("Boss");
+        var go = new GameObject("Boss") { layer = 14 };
         go.SetActive(false);
         go.AddComponent<Animator>();
         var health = go.AddComponent<BossHealthHandler>();
@@ -586,9 +586,8 @@ public static class EnemyPrefabs
         boss.cogDamagers = new SelectiveDamager[cogs];
         for (int i = 0; i < cogs; i++)
         {
-            var cog = new GameObject("Cog" + i);
-            cog.transform.SetParent(go.transform, false);
-            var part = cog.AddComponent<BodyPartHealth>();
+            var part = BodyPart(go, "Cog" + i, new Vector3((i - (cogs - 1) / 2f) * 1.2f, 0.6f, 0f), 1.2f);   // side by side on the boss's front
+            var cog = part.gameObject;
             part.health = cogHealth;
             health.CogHealths[i] = part;
             boss.cogDamagers[i] = cog.AddComponent<SelectiveDamager>();
@@ -603,7 +602,12 @@ public static class EnemyPrefabs
         boss.Stage3Breakables = Breakables("Stage3", 2); boss.Stage4Breakables = Breakables("Stage4", 2);
         boss.Turrets = new TurretController[0];
         boss.Slides = new BossSlide[0];
-        boss.Door = new GameObject("BossDoor");
+        boss.Door = new GameObject("BossDoor");   // its panel slides up when the boss dies
+        var leaf = Child(boss.Door.transform, "DoorPanel", new Vector3(0f, 2f, 12f));
+        leaf.gameObject.AddComponent<BoxCollider>().size = new Vector3(4f, 4f, 0.5f);
+        var open = leaf.gameObject.AddComponent<DG.Tweening.DOTweenAnimation>();
+        open.animationType = DG.Tweening.DOTweenAnimationType.LocalMove;
+        open.endValueV3 = new Vector3(0f, 6f, 12f); open.duration = 1f; open.autoPlay = false; open.autoKill = false;
         boss.BloodFillUp = new GameObject("BloodFillUp");
         boss.DamageBlocker = new GameObject("DamageBlocker");
         boss.ShieldOn = go.AddComponent<AudioSource>(); boss.ShieldOff = go.AddComponent<AudioSource>(); boss.ShieldLoop = go.AddComponent<AudioSource>();

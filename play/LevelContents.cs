@@ -42,12 +42,12 @@ public static class LevelContents
     static void Kit(GameObject player)
     {
         var cam = player.GetComponentInChildren<vp_FPCamera>(true).transform;
-        if (cam.Find("StrafeRailgun") == null) PlayerRig.AddRailgun(player);
+        if (cam.Find("StrafeRailgun") == null) { PlayerRig.AddRailgun(player); PlayerRig.AddRailgunSecondaries(player); }
         if (cam.Find("MeleeFists") == null) PlayerRig.AddFists(player);
         if (cam.Find("StrafeShotgun").GetComponent<UpgradeWeaponTypes>() == null)
             PlayerRig.AddPrimaryUpgrade<StrafeDoubleBarrelShotGunShooter>(player, "StrafeShotgun", 8, "muzzle1", "muzzle2");
         if (cam.Find("StrafeMachineGun").GetComponent<UpgradeWeaponTypes>() == null)
-            PlayerRig.AddPrimaryUpgrade<MachinegunTriShotShooter>(player, "StrafeMachineGun", 30, "muzzleL", "muzzleR");
+            PlayerRig.AddMachinegunGrenades(player, PlayerRig.AddPrimaryUpgrade<MachinegunTriShotShooter>(player, "StrafeMachineGun", 30, "muzzleL", "muzzleR").Item1);
         if (cam.Find("StrafeBloodbag") == null) PlayerRig.AddConsumables(player);
         foreach (var club in new[] { "StrafeGenericShotgunNoAmmo", "StrafeGenericMachinegunNoAmmo" })
             if (cam.Find(club) == null) PlayerRig.AddSwingingGun(player, club);

@@ -19,7 +19,7 @@ public static partial class PlayerRig
         return shooter;
     }
 
-    // The railgun: one instant beam a shot (a line renderer that fades), five shots a clip.
+    // The railgun: one instant beam a shot (a line renderer that fades), five shots a clip, loaded from the common Ammo.
     public static StrafeRailGunShooter AddRailgun(GameObject player)
     {
         var camGo = Camera(player);
@@ -38,7 +38,7 @@ public static partial class PlayerRig
         r.Damage = 60f;
         r.NoDecalOnTheseLayers = new int[0];
         shooter.ProjectilePrefab = shot;
-        return Listed(player, shooter, "RailgunAmmo", 5);
+        return Listed(player, shooter, "Ammo", 5);
     }
 
     // The heavy machine gun: spins up before it fires, faster and wider as it warms.

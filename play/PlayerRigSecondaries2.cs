@@ -273,6 +273,7 @@ public static partial class PlayerRig
         var shooter = own.gameObject.AddComponent<T>();
         shooter.ProjectilePrefab = own.ProjectilePrefab;
         shooter.ProjectileFiringRate = own.ProjectileFiringRate;
+        if (shooter is StrafeMachineGunShooter mg) mg.CrossHair = ((StrafeMachineGunShooter)own).CrossHair;   // its crosshair while it is the fire
         up.PrimaryFires = new vp_Shooter[] { own, shooter };
         up.PrimaryBaseAmmoCapacity = new[] { clip, clip };
         up.PrimaryReloadTime = new[] { 1f, 1f };

@@ -475,7 +475,7 @@ protected IEnumerator LoadRooms()
 {
     if (loadedStart == null)
     {
-        BuildValidNodeList();
+        if (TotalRooms > 0) BuildValidNodeList();   // the boss generator has no rooms beyond its start and end
         LevelNode1[] standing = FindObjectsOfType<LevelNode1>();
         List<int> scenes = new List<int>();
         scenes.Add(startingNode);

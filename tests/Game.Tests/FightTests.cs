@@ -1,0 +1,98 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static Game.Tests.StartTests;
+
+namespace Game.Tests
+{
+    public class FightTests : SceneTest
+    {
+        static string Log(Action run)
+        {
+            var was = Console.Out;
+            var log = new StringWriter();
+            Console.SetOut(log);
+            try { run(); } finally { Console.SetOut(was); }
+            return log.ToString();
+        }
+
+        // The gun taken in the hub as the start's `goto` does, loaded from the common Ammo.
+        static vp_FPPlayerEventHandler Take(string choice)
+        {
+            StrafeMan_Controller.playerComponent.SetPosition(GameObject.Find(choice).transform.position);
+            Engine.RunFrames(30);
+            Press("Reload", 60);
+            return StrafeMan_Controller.playerComponent.myEventHandler;
+        }
+
+        // Level 13 from the start builds without the generator's exception; the shotgun's shots at each cog bring the boss
+        // down, and his door opens.
+        [Fact]
+        public void BossLevelBuildsAndTheShotgunsShotsAtItsCogsKillTheBossAndOpenItsDoor()
+        {
+            Assert.DoesNotContain("ArgumentOutOfRangeException", Log(() => LevelContentsTests.Run(13, "31")));
+            PkShield.godMode(new[] { "1" });
+            Take("ShotgunChoice");
+            var boss = UnityEngine.Object.FindObjectOfType<BossController>();
+            var health = boss.GetComponent<BossHealthHandler>();
+            var door = boss.Door.transform.GetChild(0);
+            float shut = door.position.y;
+            UnityEngine.Input.SetButton("Shoot", true);
+            foreach (var cog in health.CogHealths)
+                for (int i = 0; i < 600 && cog.health > 0; i++)
+                {
+                    if (i % 45 == 0) LevelEnemyContents.StandBefore(cog.gameObject);
+                    Engine.RunFrames(1);
+                }
+            UnityEngine.Input.SetButton("Shoot", false);
+            Engine.RunFrames(90);
+            Assert.Equal(0f, health.health);
+            Assert.True(boss.GetComponent<Animator>() == null);   // dead: he stops animating
+            Assert.True(door.position.y > shut + 3f);
+        }
+
+        // The railgun taken in the speed zone loads from the common Ammo, fires, and its secondary (the charged orb) fires.
+        [Fact]
+        public void SpeedzoneRailgunReloadsFiresAndItsSecondaryFires()
+        {
+            NextRun.Start();
+            GameModeTests2.EnterSpeedzone();
+            var events = Take("PickStrafeRailgun");
+            Assert.Equal("StrafeRailgun", events.CurrentWeaponName.Get());
+            int loaded = events.CurrentWeaponAmmoCount.Get();
+            Assert.True(loaded > 0);
+            Press("Shoot", 10);
+            Assert.Equal(loaded - 1, events.CurrentWeaponAmmoCount.Get());
+            Press("Reload", 90);
+            UnityEngine.Input.SetButton("Secondary", true);
+            Engine.RunFrames(60);
+            UnityEngine.Input.SetButton("Secondary", false);
+            Engine.RunFrames(2);
+            Assert.True(events.CurrentWeaponAmmoCount.Get() < loaded);
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<Railgunsecondary>(), o => o.name.EndsWith("(Clone)"));
+        }
+
+        // The machine gun taken in the hub and its tri-shot fire picked by the console come without an exception; its
+        // secondary launches its barrel round.
+        [Fact]
+        public void MachineGunAndItsTriShotAreTakenWithoutAnExceptionAndItsSecondaryFires()
+        {
+            LevelContentsTests.Run(1, "4");
+            vp_FPPlayerEventHandler events = null;
+            var log = Log(() =>
+            {
+                events = Take("MachinegunChoice");
+                Tilde.DebugConsole.RunCommand("setPrimary 1");
+                Engine.RunFrames(5);
+            });
+            Assert.DoesNotContain("Exception", log);
+            Assert.Equal("StrafeMachineGun", events.CurrentWeaponName.Get());
+            int loaded = events.CurrentWeaponAmmoCount.Get();
+            Press("Secondary", 5);
+            Assert.True(events.CurrentWeaponAmmoCount.Get() < loaded);
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<secondary_MachineGun>(), o => o.name.EndsWith("(Clone)"));
+        }
+    }
+}
