@@ -1,4 +1,4 @@
-// The splat and footstep stamps the project's art holds (Resources/GIBS/Splats): placeholders drawn as filled discs.
+// The splat and footstep stamps the project's art holds (Resources/GIBS/Splats, GIBS/blood): placeholders drawn as filled discs.
 using UnityEngine;
 
 public static class BloodSplats
@@ -10,6 +10,7 @@ public static class BloodSplats
             int s = size;
             Resources.HostAssets["GIBS/Splats/Splat" + s + "-1"] = () => Disc(s);
         }
+        foreach (var foot in new[] { "Left", "Right" }) Resources.HostAssets["GIBS/blood/" + foot + "Footstep"] = () => Disc(16);   // the bloody footprints
     }
 
     static Texture2D Disc(int size)
