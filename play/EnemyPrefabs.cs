@@ -603,11 +603,13 @@ public static class EnemyPrefabs
         boss.Turrets = new TurretController[0];
         boss.Slides = new BossSlide[0];
         boss.Door = new GameObject("BossDoor");   // its panel slides up when the boss dies
+        boss.Door.SetActive(false);
         var leaf = Child(boss.Door.transform, "DoorPanel", new Vector3(0f, 2f, 12f));
         leaf.gameObject.AddComponent<BoxCollider>().size = new Vector3(4f, 4f, 0.5f);
         var open = leaf.gameObject.AddComponent<DG.Tweening.DOTweenAnimation>();
         open.animationType = DG.Tweening.DOTweenAnimationType.LocalMove;
         open.endValueV3 = new Vector3(0f, 6f, 12f); open.duration = 1f; open.autoPlay = false; open.autoKill = false;
+        boss.Door.SetActive(true);
         boss.BloodFillUp = new GameObject("BloodFillUp");
         boss.DamageBlocker = new GameObject("DamageBlocker");
         boss.ShieldOn = go.AddComponent<AudioSource>(); boss.ShieldOff = go.AddComponent<AudioSource>(); boss.ShieldLoop = go.AddComponent<AudioSource>();

@@ -67,11 +67,10 @@ namespace Game.Tests
             Assert.Equal(loaded - 1, events.CurrentWeaponAmmoCount.Get());
             Press("Reload", 90);
             UnityEngine.Input.SetButton("Secondary", true);
-            Engine.RunFrames(60);
-            UnityEngine.Input.SetButton("Secondary", false);
-            Engine.RunFrames(2);
+            Engine.RunFrames(30);
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<Railgunsecondary>(), o => o.gameObject.activeInHierarchy);   // the orb grows before the muzzle
             Assert.True(events.CurrentWeaponAmmoCount.Get() < loaded);
-            Assert.Contains(UnityEngine.Object.FindObjectsOfType<Railgunsecondary>(), o => o.name.EndsWith("(Clone)"));
+            UnityEngine.Input.SetButton("Secondary", false);
         }
 
         // The machine gun taken in the hub and its tri-shot fire picked by the console come without an exception; its
@@ -92,7 +91,7 @@ namespace Game.Tests
             int loaded = events.CurrentWeaponAmmoCount.Get();
             Press("Secondary", 5);
             Assert.True(events.CurrentWeaponAmmoCount.Get() < loaded);
-            Assert.Contains(UnityEngine.Object.FindObjectsOfType<secondary_MachineGun>(), o => o.name.EndsWith("(Clone)"));
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<secondary_MachineGun>(), o => o.gameObject.activeInHierarchy && o.GetComponent<Rigidbody>().velocity.magnitude > 20f);   // launched
         }
     }
 }
