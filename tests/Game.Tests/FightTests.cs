@@ -93,5 +93,34 @@ namespace Game.Tests
             Assert.True(events.CurrentWeaponAmmoCount.Get() < loaded);
             Assert.Contains(UnityEngine.Object.FindObjectsOfType<secondary_MachineGun>(), o => o.gameObject.activeInHierarchy && o.GetComponent<Rigidbody>().velocity.magnitude > 20f);   // launched
         }
+    
+
+        // Level 4 from the start: the player stands 2 s in a pool of blood on a room's floor, then walks out of it: his
+        // bloody footprints are stamped into the floor's blood map, without an exception.
+        [Fact]
+        public void WalkingOutOfBloodOnLevel4StampsFootprintsWithoutAnException()
+        {
+            LevelContentsTests.Run(4, "2");
+            PkShield.godMode(new[] { "1" });
+            var player = StrafeMan_Controller.playerComponent;
+            var floor = UnityEngine.Object.FindObjectsOfType<BloodMapTexture>().First(m => m.name == "Floor" && m.transform.root.name != "Start");
+            player.SetPosition(floor.GetComponent<Collider>().bounds.center + Vector3.up * 0.5f);
+            Engine.RunFrames(10);
+            var pool = new Matrix4x4();   // a 64-px splat under his feet, as a blood drop lands
+            pool.SetRow(3, player.transform.position + Vector3.up * 0.25f);
+            pool.SetRow(2, Vector3.down); pool.SetRow(1, Vector3.forward); pool.SetRow(0, Vector3.right);
+            BloodMapUtil.Draw_Image(ref pool, BloodMapUtil.GetRandomSplat(BloodMapUtil.SplatSize._64), null, BloodMapPixel.Blood);
+            int before = BloodMaps.BloodTexels(floor);
+            Assert.True(before > 0);
+            var log = Log(() =>
+            {
+                Engine.RunFrames(150);
+                UnityEngine.Input.SetAxis("Vertical", 1f);
+                Engine.RunFrames(60);
+                UnityEngine.Input.SetAxis("Vertical", 0f);
+            });
+            Assert.DoesNotContain("Exception", log);
+            Assert.True(BloodMaps.BloodTexels(floor) > before, "texels " + before);
+        }
     }
 }
