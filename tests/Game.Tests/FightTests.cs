@@ -78,7 +78,7 @@ namespace Game.Tests
         [Fact]
         public void MachineGunAndItsTriShotAreTakenWithoutAnExceptionAndItsSecondaryFires()
         {
-            LevelContentsTests.Run(1, "4");
+            LevelContentsTests.Run(13, "31");   // the smallest level: the hub and its guns are the same
             vp_FPPlayerEventHandler events = null;
             var log = Log(() =>
             {
