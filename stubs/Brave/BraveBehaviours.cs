@@ -209,4 +209,15 @@ public class GameManager : BraveBehaviour
 	}
 
 	public void Unpause() { IsPaused = false; }
+
+	// The dungeon run played to its end (the dungeon's own game code is not here): the win or the loss is handed to the
+	// scripts that take it, as the game's end does (their DoVictory or DoGameOver).
+	public void EndGame(bool won)
+	{
+		if (CurrentState != StrafegeonState.GAMEPLAY) { Debug.Log("[Brave] no dungeon run is being played"); return; }
+		Debug.Log("[Brave] the dungeon run ends: " + (won ? "won" : "lost"));
+		var reached = new HashSet<GameObject>();
+		foreach (MonoBehaviour b in FindObjectsOfType<MonoBehaviour>())
+			if (reached.Add(b.gameObject)) b.gameObject.SendMessage(won ? "DoVictory" : "DoGameOver", SendMessageOptions.DontRequireReceiver);
+	}
 }

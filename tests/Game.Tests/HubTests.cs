@@ -103,8 +103,8 @@ namespace Game.Tests
             Assert.Equal(0f, title.TitleScreen.color.a, 2);
             Assert.Equal(0f, fade.color.a, 2);
 
-            // Its victory (called by the dungeon game's own code, which the first commit does not hold).
-            title.DoVictory();
+            // The run played to a win (the Brave stand-in's end of the dungeon game, as the host's `dungeon win`).
+            GameManager.Instance.EndGame(true);
             Engine.RunFrames(5 * 60);
             Assert.Equal(GameManager.StrafegeonState.GAME_OVER, GameManager.Instance.CurrentState);
             Assert.Equal(Color.white, title.VictoryImage[1].color);
@@ -116,6 +116,30 @@ namespace Game.Tests
             Assert.Equal(0, player.myEventHandler.GetItemCount.Send("GungeonController"));
             Assert.Equal(secrets + 1, LevelGenManager.TheLevelGenManager.SecretsFoundThisLevel);
             Assert.NotEmpty(Object.FindObjectsOfType<Credits>());
+        }
+
+        // A run played to a loss: the title's game over slams in, nothing is saved as won, and the building goes.
+        [Fact]
+        public void TheDungeonGamesLossShowsItsGameOverAndGivesThePlayerBackUnwon()
+        {
+            var player = MiniGameTests4.Hub();
+            STRAFESave.GetCachedSave().gungeonCompleted = false;
+            player.SetPosition(GameObject.Find("GungeonCartPickup").transform.position);
+            Engine.RunFrames(30);
+            player.SetPosition(GameObject.Find("GungeonConsole").transform.position - new Vector3(0f, 1.75f, 1.2f));
+            Engine.RunFrames(10);
+            StartTests.Press("Interact", 60);
+            var title = Object.FindObjectOfType<StrafegeonTitleController>();
+            StartTests.Press("Shoot", 40);
+
+            GameManager.Instance.EndGame(false);
+            Engine.RunFrames(60);
+            Assert.Equal(GameManager.StrafegeonState.GAME_OVER, GameManager.Instance.CurrentState);
+            Assert.Equal(Color.white, title.GameOverImage[0].color);
+            Engine.RunFrames(7 * 60);
+            Assert.True(title == null);
+            Assert.False(STRAFESave.GetCachedSave().gungeonCompleted);
+            Assert.True(player.MainAudioListener.enabled);
         }
     }
 }
