@@ -36,6 +36,7 @@ public static class MultiplayerTest
         floor.transform.position = new Vector3(0f, -0.5f, 0f);
         floor.AddComponent<BoxCollider>().size = new Vector3(40f, 1f, 40f);
         new GameObject("PlayerSpawn");
+        new GameObject("OnlineData").AddComponent<OnlineData>();   // the players' online stats that the stats menu reads
     }
 
     static void Start(bool host)
@@ -55,6 +56,10 @@ public static class MultiplayerTest
         {
             PeerEntity = BoltLoopback.Proxy(Peer, BoltPrefabs.StrafeMan, player.transform.position + Vector3.right * 5f, Quaternion.identity);
             BoltLoopback.Replica(Peer, player);
+            // The peer's copies would live on the peer's machine: this machine's player stays the one its own spawn made.
+            var own = player.GetComponent<StrafeMan_Controller>();
+            StrafeMan_Controller.playerComponent = own;
+            StrafeMan_Controller.playerGameObject = own.gameObject;
         }
         else PeerEntity = BoltLoopback.Proxy(Peer, BoltPrefabs.AuthNetworkPlayer, player.transform.position, player.transform.rotation, true);
     }
@@ -84,6 +89,7 @@ public static class MultiplayerTest
                 return twin;
             }
             var root = PlayerRig.Build(position);
+            FirstScene.Notice(root.GetComponent<StrafeMan_Controller>().HudGameObject);
             root.transform.rotation = rotation;
             FirstScene.BuildMusic().transform.SetParent(root.transform);
             root.AddComponent<beenInRoom>(); root.AddComponent<BasicAudioControl>(); root.AddComponent<powerups>();

@@ -43,7 +43,7 @@ public class BoltConnection
 		foreach (BoltEntity e in BoltNetwork.Entities.ToArray())
 		{
 			if (e == null) continue;
-			if (e.source == this) { e.Detach(); UnityEngine.Object.Destroy(e.gameObject); }
+			if (e.source == this) { e.Detach(); e.gameObject.SetActive(false); UnityEngine.Object.Destroy(e.gameObject); }   // gone: no more updates
 			else if (e.controller == this) e.RevokeControl();
 		}
 		foreach (GlobalEventListener l in BoltNetwork.LiveListeners()) l.Disconnected(this);

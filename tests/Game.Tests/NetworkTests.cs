@@ -92,6 +92,25 @@ namespace Game.Tests
             Assert.Equal("MPMainMenu", SceneManager.GetActiveScene().name);
         }
 
+        // Hosted, the peer's player and the copy of the host's own come in and go when the peer leaves, with no update after
+        // they leave; the host's own player stays the scene's player, and no spawn or leave logs an error.
+        [Fact]
+        public void WhenThePeerLeavesTheHostKeepsItsOwnPlayerWithNoErrors()
+        {
+            var (was, log) = (Console.Out, new StringWriter());
+            Console.SetOut(log);
+            try
+            {
+                Start(true);
+                var own = MPTestCallbacks.PlayerEntity.GetComponent<StrafeMan_Controller>();
+                MultiplayerTest.PeerLeaves();
+                Engine.RunFrames(5);
+                Assert.Same(own, StrafeMan_Controller.playerComponent);
+            }
+            finally { Console.SetOut(was); }
+            Assert.DoesNotContain("Exception", log.ToString());
+        }
+
         // The host's shot goes out as its origin, spread and seed; a peer's copy of the player replays the same projectiles.
         // A client's hit is damaged by the host's own weapon data, and only when the client owns the instigator.
         [Fact]
