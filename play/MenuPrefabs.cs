@@ -17,6 +17,7 @@ public static class MenuPrefabs
         Asset("UI/EventSystem", go => { go.AddComponent<EventSystem>(); go.AddComponent<StandaloneInputModule>(); });
         Asset("UI/PauseMenu", PauseMenu);
         Asset("UI/FullOptionsMenu", FullOptions);
+        Asset("Controllers/Controllers", OptionsPages.Controllers);
         Asset("UI/DOSSCreen", DosScreen.Build);
         Asset("UI/StatsScreen", go => { EndScreens.StatsScreen(go, false); go.AddComponent<Canvas>(); UICamera(go); });
         Asset("UI/MurderzoneDeathScreen", go => EndScreens.MurderzoneEndScreen(Screen<MurderzoneEndScreenController>(go, "Continue", true)));   // saved active: its OnEnable on being copied sets Self, which the DOS screen reads
@@ -128,7 +129,7 @@ public static class MenuPrefabs
         Set(pause, "FOVSlider", Slider(sliders, "FOVSlider", pause.FOVSliderChange));
         Set(pause, "HUDSizeSlider", Slider(sliders, "HUDSizeSlider", pause.GunSizeSliderChange));
         var fov = Child(card, "FOVText");
-        fov.AddComponent<Text>();
+        fov.AddComponent<Text>().font = OptionsPages.Pixelmix;
         Set(pause, "FOVHook", fov.AddComponent<TranslationHook>());
         var popup = Child(go, "Popup");
         var yes = Header(popup, "Yes", pause.PopupYes);
@@ -161,7 +162,8 @@ public static class MenuPrefabs
         foreach (var part in new[] { "Audio", "Controls", "Gameplay", "Video", "Stats" })
         {
             var select = (UnityAction)Delegate.CreateDelegate(typeof(UnityAction), options, (part == "Controls" ? "Control" : part) + "OptionsSelect");
-            var sub = part == "Gameplay" ? OptionsPages.Gameplay(go) : part == "Stats" ? OptionsPages.Stats(go) : Child(go, part + "Menu").AddComponent<BaseMenuController>();
+            var sub = part == "Gameplay" ? OptionsPages.Gameplay(go) : part == "Stats" ? OptionsPages.Stats(go) : part == "Audio" ? OptionsPages.Audio(go)
+                : part == "Controls" ? OptionsPages.Controls(go) : (BaseMenuController)OptionsPages.Video(go);
             sub.DeselectProxy = Child(sub.gameObject, "DeselectProxy");
             sub.FirstSelected = Header(sub.gameObject, part + "First", null).gameObject;
             var h = Header(go, part, select);

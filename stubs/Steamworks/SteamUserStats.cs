@@ -1,4 +1,4 @@
-// Stand-in for Steamworks.NET (Valve Steamworks wrapper): SteamUserStats - achievements, stats and leaderboards kept in memory for the run.
+// Stand-in for Steamworks.NET (Valve Steamworks wrapper): SteamUserStats - achievements, stats and leaderboards kept in memory for the run; each achievement unlocked is shown, as the overlay does, once the stats are stored.
 using System;
 using System.Collections.Generic;
 
@@ -18,6 +18,8 @@ namespace Steamworks
 		private struct Row { public LeaderboardEntry_t Entry; public int[] Details; }
 
 		private static readonly Dictionary<string, bool> s_achievements = new Dictionary<string, bool>();
+		// Unlocked since the last StoreStats: the overlay shows each once the stats are stored.
+		private static readonly List<string> s_newlyUnlocked = new List<string>();
 		private static readonly Dictionary<string, int> s_intStats = new Dictionary<string, int>();
 		private static readonly Dictionary<string, float> s_floatStats = new Dictionary<string, float>();
 		private static readonly List<Board> s_boards = new List<Board>();
@@ -27,6 +29,7 @@ namespace Steamworks
 		internal static void Clear()
 		{
 			s_achievements.Clear();
+			s_newlyUnlocked.Clear();
 			s_intStats.Clear();
 			s_floatStats.Clear();
 			s_boards.Clear();
@@ -45,6 +48,8 @@ namespace Steamworks
 		public static bool StoreStats()
 		{
 			if (!SteamAPI.IsInitialized) return false;
+			foreach (string name in s_newlyUnlocked) Console.WriteLine("[Steam overlay] Achievement unlocked: " + name);
+			s_newlyUnlocked.Clear();
 			SteamDispatch.Post(new UserStatsStored_t { m_nGameID = GameId, m_eResult = EResult.k_EResultOK });
 			return true;
 		}
@@ -58,6 +63,8 @@ namespace Steamworks
 		public static bool SetAchievement(string pchName)
 		{
 			if (!SteamAPI.IsInitialized || pchName == null) return false;
+			bool had;
+			if (!(s_achievements.TryGetValue(pchName, out had) && had) && !s_newlyUnlocked.Contains(pchName)) s_newlyUnlocked.Add(pchName);
 			s_achievements[pchName] = true;
 			return true;
 		}

@@ -117,16 +117,36 @@ namespace UnityEngine.SceneManagement
                 if (s_Loaded.Contains(scene.m_Handle)) { s_Copies[s_NextCopy] = scene.buildIndex; scene = new Scene { m_Handle = s_NextCopy++ }; }
                 s_Loaded.Add(scene.m_Handle);
                 s_Active = scene.m_Handle;
+                bool first = !s_Started && !Engine.EditMode;
+                if (first) RuntimeInitialize(RuntimeInitializeLoadType.BeforeSceneLoad);
                 if (SceneBuilders.TryGetValue(scene.name, out var build)) build();
                 else Debug.Log("Loaded scene '" + scene.name + "' (the host holds nothing for it)");
                 if (p.Value == LoadSceneMode.Additive && previous != 0) s_Active = previous;
                 sceneLoaded?.Invoke(scene, p.Value);
+                if (first) { s_Started = true; RuntimeInitialize(RuntimeInitializeLoadType.AfterSceneLoad); }
             }
             foreach (var op in s_PendingOps.ToArray()) { s_PendingOps.Remove(op); op.Complete(); }
         }
 
+        // The game's [RuntimeInitializeOnLoadMethod] static methods, called once a start as Unity does: before or after
+        // the first scene loads (after its objects' Awake), not in edit mode.
+        static bool s_Started;
+        static void RuntimeInitialize(RuntimeInitializeLoadType when)
+        {
+            var methods = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic && a.GetReferencedAssemblies().Any(r => r.Name == typeof(Object).Assembly.GetName().Name))
+                .SelectMany(a => { try { return a.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
+                .SelectMany(t => t.GetMethods(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                .Where(m => m.GetCustomAttributes(typeof(RuntimeInitializeOnLoadMethodAttribute), false).Cast<RuntimeInitializeOnLoadMethodAttribute>().Any(a => a.loadType == when));
+            foreach (var m in methods.ToArray())
+            {
+                try { m.Invoke(null, null); }
+                catch (System.Reflection.TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+            }
+        }
+
         internal static void Reset()
         {
+            s_Started = false;
             s_Loaded.Clear(); s_Copies.Clear(); s_Pending.Clear(); s_PendingOps.Clear(); s_Active = 0;
             BuildScenes.Clear(); SceneBuilders.Clear();
             sceneLoaded = null; sceneUnloaded = null; activeSceneChanged = null;
