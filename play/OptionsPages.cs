@@ -201,14 +201,14 @@ public static class OptionsPages
         Row(row, page, "LowSpec", "LowSpecSelect", "LowSpecOffOnText");
         Set(page, "LeftPaginatorHeader", Row(row, page, "ResolutionsLeft", "LeftResolutionPaginateOptionSelect", null));
         Set(page, "RightPaginatorHeader", Row(row, page, "ResolutionsRight", "RightResolutionPaginateOptionSelect", null));
-        // The grid of six resolutions a page, two a line.
+        // The grid of six resolutions a page, two a line; each header passes its place from 0 (the page steps on from the one before).
         var grid = Child(row, "ResolutionGrid");
         Set(page, "ResolutionGrid", grid);
         for (int i = 1; i <= 6; i++)
         {
             var h = MenuPrefabs.Header(grid, "Resolution" + i, null);
             h.transform.localPosition = new Vector3((i - 1) % 2 * 100f, -(i - 1) / 2 * 20f, 0f);
-            UnityEventTools.AddIntPersistentListener(h.OnSubmit, page.ResolutionGridOptionSelect, i);
+            UnityEventTools.AddIntPersistentListener(h.OnSubmit, page.ResolutionGridOptionSelect, i - 1);
         }
         return page;
     }
