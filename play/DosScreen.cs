@@ -216,7 +216,7 @@ public static class DosScreen
     {
         var go = Child(parent, name);
         go.AddComponent<RectTransform>();
-        if (type == typeof(TranslationHook)) go.AddComponent<Text>();
+        if (type == typeof(TranslationHook)) go.AddComponent<Text>().font = OptionsPages.Pixelmix;
         return go.AddComponent(type);
     }
 }

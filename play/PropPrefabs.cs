@@ -320,6 +320,7 @@ public static class PropPrefabs
     {
         var go = Child(parent, name, Vector3.zero);
         var text = go.AddComponent<UnityEngine.UI.Text>();
+        text.font = OptionsPages.Pixelmix;   // the translator swaps the pixel font per language
         go.AddComponent<TranslationHook>().ExtraKeys = new TranslationHook.KeyStruct[0];
         return text;
     }
