@@ -37,6 +37,7 @@ public static class MultiplayerTest
         floor.AddComponent<BoxCollider>().size = new Vector3(40f, 1f, 40f);
         new GameObject("PlayerSpawn");
         new GameObject("OnlineData").AddComponent<OnlineData>();   // the players' online stats that the stats menu reads
+        MiniGameScenes.BuildLighting();   // the scene's lighting, which the player's video settings reset
     }
 
     static void Start(bool host)
