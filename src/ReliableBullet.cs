@@ -7,13 +7,14 @@ using System.Collections.Generic;
 /// and is lerped onto the aimed path, so a shot never misses what the crosshair covers.
 /// </summary>
 [RequireComponent(typeof(AudioSource))]
-public abstract class ReliableBullet : MonoBehaviour, IPoolable_STRAFE, IBulletOwner, INetworkedProjectile
+public abstract class ReliableBullet : MonoBehaviour, IPoolable_STRAFE, IBulletOwner, INetworkedProjectile, IProjectileProperties
 {
 	public float Range = 100.0f;
 	public float Force = 100.0f;
 	public float Damage = 1.0f;
 	public string DamageMethodName = "Damage";
 	public float bulletspeed = 100.0f;
+	public float ProjectileSpeed { get { return bulletspeed; } }
 	public float BulletDiameter = 0.0f;
 	public float AutoAimDiameter = 0.0f;
 	public bool shouldLerp = true;
