@@ -167,4 +167,21 @@ public static class EnemyPrefabs2
     }
 
     static SharedTransform Shared(string name) { return new SharedTransform { Name = name, IsShared = true }; }
+
+    // A hive's husk, left where the hive died: it spills scrap, a piece every 0.3 to 1 s (one to three, one hive in two).
+    public static GameObject DeadHive()
+    {
+        var husk = PlayerRig.Placeholder("DeadHive", 0);
+        var scrap = husk.AddComponent<DeadHiveScrap>();
+        scrap.DropChance = 0.5f; scrap.minScrap = 1f; scrap.maxScrap = 3f;
+        scrap.Scrap = PropPrefabs.ScrapPrefab();
+        return husk;
+    }
+
+    // The new glutton's path: it stumbles now and then as it runs and turns aside from an enemy before it.
+    public static void GluttonPath(GameObject glutton)
+    {
+        UnityEngine.Object.DestroyImmediate(glutton.GetComponent<Enemy_Path>());
+        glutton.AddComponent<Glutton_Path>();
+    }
 }

@@ -43,5 +43,33 @@ namespace Game.Tests
             Engine.RunFrames(60);
             Assert.NotEqual("", HealthHandler.getHandler(player).lastDamage);   // its round
         }
+    
+        // A canyon wall hive, killed, leaves its husk, which spills scrap pieces.
+        [Fact]
+        public void ADeadWallHivesHuskSpillsScrap()
+        {
+            EnemyTests.Player();
+            var hive = Placed(TallRooms.WallHive(), new Vector3(0, 1, 0)).GetComponent<Hive1>();
+            hive.DeadHive.GetComponent<DeadHiveScrap>().DropChance = 1f;   // the one hive in two that spills
+            Engine.RunFrames(2);
+            var health = HealthHandler.getHandler(hive.gameObject);
+            health.sendDamage(health.gameObject, health, "Bullet", 100f);
+            Engine.RunFrames(240);
+            Assert.NotNull(GameObject.Find("DeadHive(Clone)"));
+            Assert.InRange(Object.FindObjectsOfType<Scrap>().Count(s => s.name == "Scrap(Clone)"), 1, 3);
+        }
+
+        // The canyon's glutton runs at the player on its own path, stumbling now and then.
+        [Fact]
+        public void CanyonGluttonStumblesAsItRunsAtThePlayer()
+        {
+            var player = EnemyTests.Player();
+            var go = Placed(LevelContents.Glutton2(), new Vector3(0, 0, 0));
+            Assert.NotNull(go.GetComponent<Glutton_Path>());
+            bool stumbled = false;
+            for (int i = 0; i < 120; i++) { Engine.RunFrames(1); stumbled |= go.GetComponent<Animator>().GetBool("Stumble"); }
+            Assert.True(stumbled);
+            Assert.True(go.transform.position.z > 2f);
+        }
     }
 }
