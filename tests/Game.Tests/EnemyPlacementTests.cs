@@ -71,5 +71,21 @@ namespace Game.Tests
             Assert.True(stumbled);
             Assert.True(go.transform.position.z > 2f);
         }
+    
+        // The complex's test tubes: the evolution row's empty tube stands broken, and out of it comes the primitive
+        // harvester (from Resources), which goes for the player.
+        [Fact]
+        public void ComplexTestTubesBrokenTubeLetsOutThePrimitiveHarvester()
+        {
+            var player = EnemyTests.Player();
+            var set = TestTubes.Set(new Vector3(0f, 3f, 0f));
+            Engine.RunFrames(2);
+            Assert.True(set.Tubes[2].TubeGlass[1].activeSelf);   // shattered
+            Assert.False(set.Tubes[0].TubeGlass[1].activeSelf);
+            var harvester = Object.FindObjectsOfType<PrimitiveHarvester_Controller>().Single(h => h.name == "primitive_harvester2(Clone)");
+            Engine.RunFrames(180);
+            System.Console.WriteLine("H " + harvester.transform.position + " " + HealthHandler.getHandler(player).lastDamage);
+            Assert.Equal("MELEE", HealthHandler.getHandler(player).lastDamage);
+        }
     }
 }
