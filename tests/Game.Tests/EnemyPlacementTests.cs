@@ -84,7 +84,6 @@ namespace Game.Tests
             Assert.False(set.Tubes[0].TubeGlass[1].activeSelf);
             var harvester = Object.FindObjectsOfType<PrimitiveHarvester_Controller>().Single(h => h.name == "primitive_harvester2(Clone)");
             Engine.RunFrames(180);
-            System.Console.WriteLine("H " + harvester.transform.position + " " + HealthHandler.getHandler(player).lastDamage);
             Assert.Equal("MELEE", HealthHandler.getHandler(player).lastDamage);
         }
     }
