@@ -38,7 +38,7 @@ public static class LevelContents
 
     // The player prefab's kit beside the rig's two guns (each added once): the railgun and fists (the hub's other
     // primaries), the upgraded fires that the upgrade machine and the console's setPrimary pick, the consumables, and the
-    // spent primaries swung as clubs.
+    // spent primaries swung as clubs, and the teleporter part carried in hand with the HUD's install bar.
     static void Kit(GameObject player)
     {
         var cam = player.GetComponentInChildren<vp_FPCamera>(true).transform;
@@ -51,6 +51,7 @@ public static class LevelContents
         if (cam.Find("StrafeBloodbag") == null) PlayerRig.AddConsumables(player);
         foreach (var club in new[] { "StrafeGenericShotgunNoAmmo", "StrafeGenericMachinegunNoAmmo" })
             if (cam.Find(club) == null) PlayerRig.AddSwingingGun(player, club);
+        if (cam.Find("TeleporterPartInHand") == null) PlayerRig.AddTeleporterPartHands(player);   // a part carried to the hub's sockets
     }
 
     // A room holds one spawner a thing its level spawns (the level's tasks and early tasks), baked as its prefab holds it;

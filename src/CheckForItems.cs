@@ -34,7 +34,8 @@ public class CheckForItems : MonoBehaviour
 
 	void OnDisable()
 	{
-		StrafeMan_Controller.playerComponent.myEventHandler.Unregister(this);
+		if (StrafeMan_Controller.playerComponent != null)   // the player goes first when the scene unloads
+			StrafeMan_Controller.playerComponent.myEventHandler.Unregister(this);
 	}
 
 	/// <summary>

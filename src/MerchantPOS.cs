@@ -53,6 +53,7 @@ public class MerchantPOS : MonoBehaviour {
 	
 	protected void SetItems(){
 		LevelGenManager.TheLevelGenManager.DoneGenerating -= SetItems;
+		if(this == null) return;   // unloaded with a level that was left before it was done
 		StrafeMan_Controller.itemPool.CheckAllOwned();
 		List<ItemsPool.StoreItems> possibleItems = new List<ItemsPool.StoreItems>();
 		for(int i = 0;i < StrafeMan_Controller.itemPool.storeItems.Length;i++){
