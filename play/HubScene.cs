@@ -60,6 +60,7 @@ public static class HubScene
         var machine = PropPrefabs.ModMachine(Enumerable.Range(0, 25).Select(i => (LevelGenManager.RunMod)(i == 20 ? (int)LevelGenManager.RunMod.Seed : i)).ToArray(), Enumerable.Range(1, 25).ToArray());
         machine.transform.position = hub.position + new Vector3(8f, 1f, 0f);
         foreach (var text in machine.GetComponentsInChildren<UnityEngine.UI.Text>(true)) text.font = OptionsPages.Pixelmix;
+        HubMachines.Buttons(machine);
         machine.gameObject.SetActive(true);
 
         var signs = Enum.GetNames(typeof(LevelGenManager.eCurrentZone)).Select(z => at(z + "Sign", new Vector3(0f, 3f, 11f))).ToArray();

@@ -54,9 +54,9 @@ public static class LevelRooms
         }
         Resources.HostAssets["DoorMapMesh"] = () => Prefab("DoorMapMesh", go => { go.AddComponent<MeshFilter>(); go.AddComponent<MeshRenderer>(); });   // a doorway on the mini-map
         Resources.HostAssets["UFPS Pool"] = () => Prefab("UFPS Pool", go => go.AddComponent<vp_PoolManager>());
-        Resources.HostAssets["Save Tube/save_tube"] = () => Prefab("save_tube", go => go.AddComponent<SaveTubeController>());
+        Resources.HostAssets["Save Tube/save_tube"] = () => Prefab("save_tube", HubMachines.SaveTube);
         foreach (var terminal in new[] { "save_terminal", "save_terminal1" })
-            Resources.HostAssets["Save Tube/" + terminal] = () => Prefab(terminal, go => go.AddComponent<StrafeButton>());
+            Resources.HostAssets["Save Tube/" + terminal] = () => Prefab(terminal, HubMachines.SaveTerminal);
     }
 
     // What a room's prefab holds besides its shell (its baked spawners...), per room name; set by the host or a test.

@@ -1,0 +1,110 @@
+// What the player works by looking and Interact, as the prefabs hold it, built by the host from the real classes: the
+// hub's mod machine's buttons (its slots, seed digits and page arrows, each a StrafeButton on layer 12 laid out on the
+// machine's face), a level's save tube (tube centre, door, the trigger that lets the player in, its opening) and its
+// terminal, and where `goto` stands the player to use one of them or a shortcut teleporter's socket.
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Events;
+
+public static class HubMachines
+{
+    // The slots of each page in two rows of five, the seed digits in a row under page 3's slots, the arrows at the sides;
+    // the face looks along -X (towards the hub's middle). Pressed, a slot toggles its modifier (the seed slot the seed and
+    // its digits), a digit counts up, an arrow turns the page; looked at, it grows and shows its title.
+    public static void Buttons(ModMachine machine)
+    {
+        foreach (var type in machine.GetComponentsInChildren<ModType>(true))
+        {
+            var go = type.gameObject;
+            int i = go.transform.GetSiblingIndex();
+            bool digit = go.name.StartsWith("SeedDigit");
+            go.transform.localPosition = digit ? new Vector3(-0.3f, 0.45f, -0.875f + 0.25f * (i - 5)) : new Vector3(-0.3f, i < 5 ? 1.05f : 0.65f, -1f + 0.5f * (i % 5));
+            if (!digit) { type.Title = type.Mod.ToString(); type.Description = ""; }
+            var button = Button(go, digit ? new Vector3(0.1f, 0.2f, 0.2f) : new Vector3(0.1f, 0.35f, 0.4f));
+            if (digit) button.OnPressedEvent.AddListener(() => machine.IncrementSeed(go));
+            else if (type.Mod == LevelGenManager.RunMod.Seed) button.OnPressedEvent.AddListener(() => machine.ToggleSeed(go));
+            else button.OnPressedEvent.AddListener(() => machine.ToggleMod(go));
+            button.OnSelectedEvent.AddListener(() => { if (digit) machine.HoverOverSeed(go); else machine.HoverOver(go); });
+            button.OnDeselectedEvent.AddListener(() => { if (digit) machine.HoverOffSeed(go); else machine.HoverOff(go); });
+        }
+        machine.PageBack.transform.localPosition = new Vector3(-0.3f, 0.85f, -1.6f);
+        machine.PageForward.transform.localPosition = new Vector3(-0.3f, 0.85f, 1.6f);
+        Button(machine.PageBack, new Vector3(0.1f, 0.3f, 0.3f)).OnPressedEvent.AddListener(() => machine.SetPageRelative(-1));
+        Button(machine.PageForward, new Vector3(0.1f, 0.3f, 0.3f)).OnPressedEvent.AddListener(() => machine.SetPageRelative(1));
+    }
+
+    static StrafeButton Button(GameObject go, Vector3 size)
+    {
+        go.layer = 12;
+        var col = go.AddComponent<BoxCollider>();
+        col.isTrigger = true; col.size = size;
+        var button = go.AddComponent<StrafeButton>();
+        button.OnPressedEvent = new UnityEvent(); button.OnSelectedEvent = new UnityEvent(); button.OnDeselectedEvent = new UnityEvent();
+        return button;
+    }
+
+    // The save tube at a level's end: its floor, the door across its mouth (down 2.8 m when open), the tube centre the player
+    // is drawn to (looking out along its forward), the trigger inside that lets him in, and the opening that the terminal
+    // starts (1 s). Entered, it quick-saves and goes back to the menu.
+    public static void SaveTube(GameObject go)
+    {
+        var tube = go.AddComponent<SaveTubeController>();
+        tube.isExit = true;
+        tube.ContingentColliders = new Collider[0];
+        tube.OpenDoor = tube.CloseDoor = tube.DoorFinished = EnemyPrefabs.Silence;
+        Child(go, "Floor", new Vector3(0f, -0.25f, 1f)).AddComponent<BoxCollider>().size = new Vector3(2f, 0.5f, 4f);   // and its landing before the door
+        tube.Door = Child(go, "Door", new Vector3(0f, 1.4f, 1f)).transform;
+        tube.Door.gameObject.AddComponent<BoxCollider>().size = new Vector3(2f, 2.8f, 0.1f);
+        tube.TubeCenter = Child(go, "TubeCenter", Vector3.zero);
+        tube.Stage_4_3 = Child(go, "Stage_4_3", Vector3.zero);
+        tube.Stage_4_3.SetActive(false);
+        var trigger = Child(go, "TubeTrigger", new Vector3(0f, 1f, 0f));
+        trigger.AddComponent<BoxCollider>().isTrigger = true;
+        trigger.GetComponent<BoxCollider>().size = new Vector3(1.5f, 2f, 1.5f);
+        var enter = trigger.AddComponent<PlayerTrigger>();
+        enter.OptionalEvent = new UnityEvent();
+        enter.OptionalEvent.AddListener(tube.PlayerEnter);
+        enter.OptionalExitEvent = new UnityEvent();
+        tube.StartTrigger = Child(go, "TubeAnim", Vector3.zero).AddComponent<TimedEvent>();
+        tube.StartTrigger.ReachedTime = new UnityEvent();
+        tube.StartTrigger.ReachedTime.AddListener(tube.AnimComplete);
+    }
+
+    // The tube's terminal: the screen the player looks at (layer 12); pressed, it opens the tube (LevelGenManager joins them).
+    public static void SaveTerminal(GameObject go)
+    {
+        Button(go, new Vector3(0.6f, 0.6f, 0.6f));
+    }
+
+    // `goto` a mod machine button, a shortcut teleporter's socket or a save terminal: the player stands 1.2 m before it on
+    // the side it is used from (a terminal: its tube's side), looking at it; a save tube: on its landing 2.2 m before its
+    // centre, looking in (false for anything else).
+    public static bool StandBefore(GameObject go)
+    {
+        var machine = go.GetComponentInParent<ModMachine>();
+        var tube = go.transform.parent != null ? go.transform.parent.GetComponentInChildren<SaveTubeController>() : null;
+        Vector3 front;
+        float away = 1.2f;
+        if (machine != null && go != machine.gameObject) front = -machine.transform.right;
+        else if (go.GetComponentInChildren<TeleporterShortcutControl>() != null) front = go.transform.forward;
+        else if (go.GetComponent<SaveTubeController>() != null) { front = go.transform.forward; away = 2.2f; }
+        else if (tube != null && go.GetComponent<StrafeButton>() != null) front = Vector3.ProjectOnPlane(tube.transform.position - go.transform.position, Vector3.up).normalized;
+        else return false;
+        var player = StrafeMan_Controller.playerComponent;
+        var aim = go.GetComponent<SaveTubeController>() != null ? go.transform.position : go.GetComponent<Collider>().bounds.center;
+        var eye = player.myCamera.transform.position - player.transform.position;
+        var stand = aim + front * away - (away > 2f ? Vector3.zero : eye);
+        var look = aim - stand - eye;
+        player.SetPosition(stand);
+        player.myCamera.SetRotation(new Vector2(Mathf.Atan2(-look.y, new Vector2(look.x, look.z).magnitude), Mathf.Atan2(look.x, look.z)) * Mathf.Rad2Deg);
+        return true;
+    }
+
+    static GameObject Child(GameObject parent, string name, Vector3 localPosition)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        go.transform.localPosition = localPosition;
+        return go;
+    }
+}
