@@ -53,7 +53,7 @@ public static class HubMachines
         tube.ContingentColliders = new Collider[0];
         tube.OpenDoor = tube.CloseDoor = tube.DoorFinished = EnemyPrefabs.Silence;
         Child(go, "Floor", new Vector3(0f, -0.25f, 1f)).AddComponent<BoxCollider>().size = new Vector3(2f, 0.5f, 4f);   // and its landing before the door
-        tube.Door = Child(go, "Door", new Vector3(0f, 1.4f, 1f)).transform;
+        tube.Door = Child(go, "TubeDoor", new Vector3(0f, 1.4f, 1f)).transform;
         tube.Door.gameObject.AddComponent<BoxCollider>().size = new Vector3(2f, 2.8f, 0.1f);
         tube.TubeCenter = Child(go, "TubeCenter", Vector3.zero);
         tube.Stage_4_3 = Child(go, "Stage_4_3", Vector3.zero);
@@ -63,17 +63,17 @@ public static class HubMachines
         trigger.GetComponent<BoxCollider>().size = new Vector3(1.5f, 2f, 1.5f);
         var enter = trigger.AddComponent<PlayerTrigger>();
         enter.OptionalEvent = new UnityEvent();
-        enter.OptionalEvent.AddListener(tube.PlayerEnter);
+        UnityEditor.Events.UnityEventTools.AddPersistentListener(enter.OptionalEvent, tube.PlayerEnter);   // prefab data: the copy calls its own tube
         enter.OptionalExitEvent = new UnityEvent();
         tube.StartTrigger = Child(go, "TubeAnim", Vector3.zero).AddComponent<TimedEvent>();
         tube.StartTrigger.ReachedTime = new UnityEvent();
-        tube.StartTrigger.ReachedTime.AddListener(tube.AnimComplete);
+        UnityEditor.Events.UnityEventTools.AddPersistentListener(tube.StartTrigger.ReachedTime, tube.AnimComplete);
     }
 
     // The tube's terminal: the screen the player looks at (layer 12); pressed, it opens the tube (LevelGenManager joins them).
     public static void SaveTerminal(GameObject go)
     {
-        Button(go, new Vector3(0.6f, 0.6f, 0.6f));
+        Button(go, Vector3.one);
     }
 
     // `goto` a mod machine button, a shortcut teleporter's socket or a save terminal: the player stands 1.2 m before it on
