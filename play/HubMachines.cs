@@ -19,7 +19,8 @@ public static class HubMachines
             int i = go.transform.GetSiblingIndex();
             bool digit = go.name.StartsWith("SeedDigit");
             go.transform.localPosition = digit ? new Vector3(-0.3f, 0.45f, -0.875f + 0.25f * (i - 5)) : new Vector3(-0.3f, i < 5 ? 1.05f : 0.65f, -1f + 0.5f * (i % 5));
-            if (!digit) { type.Title = type.Mod.ToString(); type.Description = ""; }
+            type.Title = digit ? "Seed" : type.Mod.ToString();   // the keys its hover shows
+            type.Description = "";
             var button = Button(go, digit ? new Vector3(0.1f, 0.2f, 0.2f) : new Vector3(0.1f, 0.35f, 0.4f));
             if (digit) button.OnPressedEvent.AddListener(() => machine.IncrementSeed(go));
             else if (type.Mod == LevelGenManager.RunMod.Seed) button.OnPressedEvent.AddListener(() => machine.ToggleSeed(go));
@@ -94,6 +95,8 @@ public static class HubMachines
         var aim = go.GetComponent<SaveTubeController>() != null ? go.transform.position : go.GetComponent<Collider>().bounds.center;
         var eye = player.myCamera.transform.position - player.transform.position;
         var stand = aim + front * away - (away > 2f ? Vector3.zero : eye);
+        RaycastHit floor;   // on the floor below, if there is one within reach
+        if (away < 2f && Physics.Raycast(aim + front * away, Vector3.down, out floor, eye.y + 0.5f, Strafe_Utils.OnlyTheseLayers(0))) stand.y = floor.point.y;
         var look = aim - stand - eye;
         player.SetPosition(stand);
         player.myCamera.SetRotation(new Vector2(Mathf.Atan2(-look.y, new Vector2(look.x, look.z).magnitude), Mathf.Atan2(look.x, look.z)) * Mathf.Rad2Deg);

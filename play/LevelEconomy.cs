@@ -74,6 +74,7 @@ public static class LevelEconomy
         var root = new GameObject("Shortcuts");
         root.SetActive(false);
         root.transform.position = hub + new Vector3(0f, 0f, -15f);
+        root.transform.SetParent(ModeScenes.Hub().transform, true);   // a pad keeps its root's (the hub's) bounds through the unload
         var enabler = root.AddComponent<ShorcutEnabler>();
         var groups = new[] { "NoTeleporters", "OneTeleporter", "TwoTeleporters", "ThreeTeleporters" }.Select(n => Child(root, n)).ToArray();
         enabler.noTeleporters = groups[0]; enabler.oneTeleporter = groups[1]; enabler.twoTeleporters = groups[2]; enabler.threeTeleporters = groups[3];

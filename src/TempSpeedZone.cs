@@ -71,6 +71,7 @@ public class TempSpeedZone : MonoBehaviour
 
 	void OnDisable ()
 	{
+		if (StrafeMan_Controller.playerComponent == null) { LevelGenManager.SpeedZoneRun = 0; return; }   // the player goes first when the scene unloads
 		StrafeMan_Controller.playerComponent.myEventHandler.Unregister(this);
 		LevelGenManager.SpeedZoneRun = 0;
 		// Gear is only reset when a gun was chosen, since the reset restores that gun's ammo.
