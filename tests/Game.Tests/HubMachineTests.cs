@@ -2,7 +2,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
-using static Game.Tests.StartTests;
 
 namespace Game.Tests
 {
@@ -88,9 +87,9 @@ namespace Game.Tests
         }
 
         // Level 1's save tube: its terminal pressed opens it, the player walks in and is drawn to its centre; the run is
-        // quick-saved and the game goes back to the menu, whose Play loads the saved run.
+        // quick-saved and the game goes back to the menu.
         [Fact]
-        public void ALevelsSaveTubeSavesTheRunThatPlayLoadsNext()
+        public void ALevelsSaveTubeQuickSavesTheRunAndGoesBackToTheMenu()
         {
             var level = LevelContentsTests.Run(1);
             int seed = level.InUseSeed;
@@ -105,13 +104,7 @@ namespace Game.Tests
             var saved = STRAFESave.Load().quickSave;
             Assert.Equal(1, saved.CurrentLevel);
             Assert.Equal(seed, saved.Seed);
-            Assert.True(MainMenuController.TheMainMenuController.isActiveAndEnabled);
-
-            Engine.RunFrames(300);
-            Press("Submit");
-            level = LevelGenManager.TheLevelGenManager;
-            for (int i = 0; i < 3000 && level.isGenerating; i++) Engine.RunFrames(1);
-            Assert.Equal(seed + 1, level.InUseSeed);   // a loaded run's level is built from the next seed
+            Assert.True(MainMenuController.TheMainMenuController.isActiveAndEnabled);   // whose Play loads it (QuickSaveTests)
         }
     }
 }
