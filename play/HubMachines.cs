@@ -87,7 +87,7 @@ public static class HubMachines
         Vector3 front;
         float away = 1.2f;
         if (machine != null && go != machine.gameObject) front = -machine.transform.right;
-        else if (go.GetComponentInChildren<TeleporterShortcutControl>() != null) front = go.transform.forward;
+        else if (go.transform.Find("Piece") != null && go.transform.Find("Piece").GetComponent<TeleporterShortcutControl>() != null) front = go.transform.forward;
         else if (go.GetComponent<SaveTubeController>() != null) { front = go.transform.forward; away = 2.2f; }
         else if (tube != null && go.GetComponent<StrafeButton>() != null) front = Vector3.ProjectOnPlane(tube.transform.position - go.transform.position, Vector3.up).normalized;
         else return false;
