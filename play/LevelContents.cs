@@ -33,6 +33,8 @@ public static class LevelContents
             Kit(StrafeMan_Controller.playerComponent.gameObject);
             for (int level = 1; level <= 12; level++) Tasks(manager, level);   // 13 is the boss level
             manager.DoneGenerating += Rehome;
+            // and before the level's last step measures its sectors, as Unity never puts a prefab asset in a room
+            manager.StartGenerating += () => { LevelGenManager.UnsubscribeFromStep("SpawnEnemies", Rehome); LevelGenManager.SubscribeToStep("SpawnEnemies", Rehome); };
         };
     }
 
