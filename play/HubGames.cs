@@ -182,6 +182,8 @@ public static class HubGames
         var jukebox = JukeboxControl.Jukebox;
         if (jukebox != null && !string.IsNullOrEmpty(jukebox.SongName.text) && MusicController.TheMusicController != null)
             Console.WriteLine("  jukebox: " + jukebox.ZoneName.text + " - " + jukebox.SongName.text + ", playing " + (MusicController.TheMusicController.PrimarySource.clip != null ? MusicController.TheMusicController.PrimarySource.clip.name : "nothing"));
+        else if (MusicController.TheMusicController != null && MusicController.TheMusicController.PrimarySource != null && MusicController.TheMusicController.PrimarySource.isPlaying)
+            Console.WriteLine("  music: " + MusicController.TheMusicController.PrimarySource.clip.name);
         var dungeon = UnityEngine.Object.FindObjectOfType<StrafegeonTitleController>();
         if (dungeon != null) Console.WriteLine("  dungeon game: " + GameManager.Instance.CurrentState + (dungeon.VictoryImage[1].color == Color.white ? ", victory" : ""));
         var luft = LuftMan.TheLuftMan;
