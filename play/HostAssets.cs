@@ -26,6 +26,6 @@ public static class HostAssets
                 return anim;
             }).ToArray();
         });
-        Resources.HostAssets["QuickRestart"] = () => LevelRooms.Prefab("QuickRestart", go => go.AddComponent<QuickRestartController>());
+        Resources.HostAssets["QuickRestart"] = () => LevelRooms.Prefab("QuickRestart", go => { go.AddComponent<QuickRestartController>(); MenuParts.LivesDisplay(go); });
     }
 }

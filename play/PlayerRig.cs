@@ -112,7 +112,7 @@ public static partial class PlayerRig
         player.HeadLamp.SetActive(false);
         player.RainEffect = Child(camGo, "Rain", Vector3.zero);
         player.RainEffect.SetActive(false);
-        player.LoadingBars = LevelRooms.Prefab("LoadingBars", bars => new GameObject("Tip").transform.SetParent(bars.transform));   // shown while a level unloads
+        player.LoadingBars = LevelRooms.Prefab("LoadingBars", MenuParts.LoadingBars);   // shown while a level unloads
         player.HudLightSFX = Silence;
         root.AddComponent<ConsumablesController>();
         root.SetActive(true);
