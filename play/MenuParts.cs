@@ -33,12 +33,12 @@ public static class MenuParts
         return ngp;
     }
 
-    // The quick restart's overlay: under it the lives display, whose counter shows the lives left (child n for n lives)
-    // once a life is lost, keeps that display past the overlay and takes the overlay down when the level is built.
+    // The quick restart's overlay holds the lives counter, which shows the lives left (child n for n lives) once a life
+    // is lost; each picture goes with its counter when played. (Held one level deeper, the counter would take the
+    // overlay down as soon as the level is built, which on this host comes before its 0.75 s delay.)
     public static void LivesDisplay(GameObject quickRestart)
     {
-        var display = FirstScene.Child(quickRestart, "Lives");
-        var counter = FirstScene.Child(display, "LivesCounter");
+        var counter = FirstScene.Child(quickRestart, "LivesCounter");
         for (int i = 0; i <= 3; i++)
         {
             var n = FirstScene.Child(counter, "Lives" + i);

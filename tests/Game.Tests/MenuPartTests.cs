@@ -10,9 +10,10 @@ namespace Game.Tests
     public class MenuPartTests : SceneTest
     {
         // Level 1 from the start (seed 1), the shotgun taken in the hub and the player through the teleporter.
-        static StrafeMan_Controller InLevelOne()
+        static StrafeMan_Controller InLevelOne(LevelGenManager.RunMod? mod = null)
         {
             LevelContentsTests.Run(1, "1");
+            if (mod != null) ModMachine.ModToSet.addMod(mod.Value);   // as the hub's mod machine sets it
             var player = StrafeMan_Controller.playerComponent;
             player.SetPosition(GameObject.Find("ShotgunChoice").transform.position);
             Engine.RunFrames(30);
@@ -88,22 +89,24 @@ namespace Game.Tests
             Assert.True(STRAFESave.GetCachedSave().NGP_Pref);
         }
 
-        // A life lost in the standard mode: the quick restart's overlay shows the lives left, keeps them past the overlay,
-        // which goes once the level is built again.
+        // A life lost in the standard mode (three lives from the teleporter): the quick save's reload shows the lives
+        // left over its overlay, and the count stays.
         [Fact]
         public void ALostLifeShowsTheLivesLeftOverTheQuickRestart()
         {
-            var level = LevelContentsTests.Run(1, "1");
-            LivesCounter.Lives = 2;
+            InLevelOne(LevelGenManager.RunMod.StandardFPS);
+            Assert.Equal(3, LivesCounter.Lives);
+            Engine.RunFrames(120);
+            Press(KeyCode.F5, 10);   // the game's quick save key
+            Assert.NotNull(STRAFESave.GetCachedSave().quickSave);
+            LivesCounter.Lives = 2;   // as the stats screen's wipe leaves them after a death
             LivesCounter.LiveLost = true;
-            vp_Timer.In(0f, MainMenuController.PerformQuickRestart);   // in a frame, as the stats screen's wipe calls it
+            vp_Timer.In(0f, MainMenuController.PerformQuickSaveLoad);   // in a frame, as that wipe calls it
             Engine.RunFrames(60);
             Assert.True(GameObject.Find("Lives2") != null);
             Assert.Null(GameObject.Find("Lives1"));
-            for (int i = 0; i < 3000 && (LevelGenManager.TheLevelGenManager == null || LevelGenManager.TheLevelGenManager.isGenerating); i++) Engine.RunFrames(1);
-            Engine.RunFrames(2);
-            Assert.Null(Object.FindObjectOfType<QuickRestartController>());
             Assert.False(LivesCounter.LiveLost);
+            Assert.Equal(2, LivesCounter.Lives);
         }
 
         // A level's unload shows the loading bars with a tip for the zone; once the next level is built the bars go and,
