@@ -78,8 +78,8 @@ namespace Game.Tests
             Assert.Contains(music.AmbienceSources, a => a.isPlaying && a.clip.name == "BurbsAmbience 1");
         }
 
-        [Fact]
-        public void TheHubsConsoleTakesTheCartridgeIntoTheDungeonGameWhoseTitleStartsAndWhoseVictoryGivesThePlayerBack()
+        // In the hub, the dungeon game's cartridge picked up (the game not yet won) and the player before its console.
+        static StrafeMan_Controller CartridgeAtTheConsole()
         {
             var player = MiniGameTests4.Hub();
             STRAFESave.GetCachedSave().gungeonCompleted = false;
@@ -87,6 +87,13 @@ namespace Game.Tests
             Engine.RunFrames(30);
             player.SetPosition(GameObject.Find("GungeonConsole").transform.position - new Vector3(0f, 1.75f, 1.2f));
             Engine.RunFrames(10);
+            return player;
+        }
+
+        [Fact]
+        public void TheHubsConsoleTakesTheCartridgeIntoTheDungeonGameWhoseTitleStartsAndWhoseVictoryGivesThePlayerBack()
+        {
+            var player = CartridgeAtTheConsole();
             int secrets = LevelGenManager.TheLevelGenManager.SecretsFoundThisLevel;
 
             // The cartridge goes in: the gamepad in hand, the cabinet building "tt5" loaded with its own listener.
@@ -122,12 +129,7 @@ namespace Game.Tests
         [Fact]
         public void TheDungeonGamesLossShowsItsGameOverAndGivesThePlayerBackUnwon()
         {
-            var player = MiniGameTests4.Hub();
-            STRAFESave.GetCachedSave().gungeonCompleted = false;
-            player.SetPosition(GameObject.Find("GungeonCartPickup").transform.position);
-            Engine.RunFrames(30);
-            player.SetPosition(GameObject.Find("GungeonConsole").transform.position - new Vector3(0f, 1.75f, 1.2f));
-            Engine.RunFrames(10);
+            var player = CartridgeAtTheConsole();
             StartTests.Press("Interact", 60);
             var title = Object.FindObjectOfType<StrafegeonTitleController>();
             StartTests.Press("Shoot", 40);
