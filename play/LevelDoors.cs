@@ -1,6 +1,6 @@
 // The doors and level props that the zones' room prefabs hold, built from the real classes: the start room's floor
-// hatches (the zone level's own one stands open), the canyon start room's jump pad (with the spline an enemy rides from it), the Icarus tee rooms' sliding door on
-// their south doorway, and the complex elevator's door at its foot.
+// hatches (the zone level's own one stands open), the canyon start room's jump pad (with the spline an enemy rides from it), the Icarus rooms' sliding door on their
+// south doorway, and the complex elevator's door at its foot.
 using System.Linq;
 using UnityEngine;
 using Zone = LevelGenManager.eCurrentZone;
@@ -12,6 +12,11 @@ public static class LevelDoors
 
     public static void Register()
     {
+        foreach (var clip in new[] { "JumpPad_Ambience_Loopable", "JumpPad_01", "JumpPad_02", "JumpPad_03" })   // the pad's sounds (blank)
+        {
+            var name = clip;
+            Resources.HostAssets["AudioClips/" + name] = () => AudioClip.Create(name, 4410, 1, 44100, false);
+        }
         if (s_Furnished) return;
         s_Furnished = true;
         LevelRooms.Furnish("Start", room =>
@@ -20,12 +25,13 @@ public static class LevelDoors
             Hatches(room);
             if (In(Zone.Canyon)) Pad(room, new Vector3(3.5f, 0f, 3.5f));
         });
-        LevelRooms.Furnish("Tee", room =>
-        {
-            if (!In(Zone.Icarus)) return;
-            var doorway = room.GetComponentsInChildren<DoorWay1>().FirstOrDefault(d => d.transform.parent.name.EndsWith("S"));
-            if (doorway != null) SlidingDoor(room, doorway.transform);
-        });
+        foreach (var kind in new[] { "Tee", "Cross", "Big Room" })
+            LevelRooms.Furnish(kind, room =>
+            {
+                if (!In(Zone.Icarus)) return;
+                var doorway = room.GetComponentsInChildren<DoorWay1>().FirstOrDefault(d => d.transform.parent.name.EndsWith("S"));
+                if (doorway != null) SlidingDoor(room, doorway.transform);
+            });
         LevelRooms.Furnish("Corner Left", room =>   // after LevelSetPieceContents has built the complex's elevator
         {
             var platform = room.GetComponentInChildren<ElevatorPlatform>();

@@ -178,7 +178,8 @@ namespace UnityEngine
                 s.time += Time.deltaTime * s.speed;
                 if (s.clip != null) s.clip.FireEvents(gameObject, from, s.time);
                 var mode = s.wrapMode == WrapMode.Default ? wrapMode : s.wrapMode;
-                if (s.time >= s.length && mode != WrapMode.Loop && mode != WrapMode.PingPong && mode != WrapMode.ClampForever) Stop(s);
+                // a clip played backward (negative speed) ends at its start, as one played forward ends at its end
+                if ((s.time >= s.length || s.time < 0f) && mode != WrapMode.Loop && mode != WrapMode.PingPong && mode != WrapMode.ClampForever) Stop(s);
                 any |= s.enabled;
             }
             if (!any) foreach (var s in states) if (s.queued) { Play(s.name); break; }

@@ -1,0 +1,48 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class LevelDoorTests : SceneTest
+    {
+        static AnimationState Clip(GameObject leaf) { return leaf.GetComponent<Animation>()["DoorOpenClose"]; }
+
+        // A zone's first level opens the start room's first hatch alone; the canyon's start room holds a jump pad that
+        // throws the player who steps on it up into the room.
+        [Fact]
+        public void StartRoomOpensItsLevelsHatchAndItsJumpPadThrowsThePlayerUp()
+        {
+            var manager = ZoneLevelTests.ZoneLevel(4, out var player);
+            var start = manager.CurrentGeoGenerator.StartNode;
+            var hatches = start.GetComponentInChildren<HatchController>().Hatches;
+            Assert.NotEqual(Quaternion.identity, hatches[0].transform.localRotation);
+            Assert.Equal(Quaternion.identity, hatches[1].transform.localRotation);
+
+            var pad = start.GetComponentInChildren<JumpPad>();
+            player.SetPosition(pad.transform.position + Vector3.up * 0.1f);
+            Engine.RunFrames(30);
+            Assert.True(pad.FxObject.activeSelf);
+            Assert.True(player.transform.position.y > pad.transform.position.y + 1f);
+        }
+
+        // The sliding door on an Icarus tee room's doorway opens its leaf's clip while the player stands in it and plays
+        // it back once he has left.
+        [Fact]
+        public void IcarusSlidingDoorOpensForThePlayerAndShutsBehindHim()
+        {
+            ZoneLevelTests.ZoneLevel(1, out var player);
+            var door = Object.FindObjectsOfType<Door_Open_Close>().First();
+            var clip = Clip(door.animToTrigger);
+            Engine.RunFrames(10);
+            Assert.Equal(0f, clip.time);
+            player.SetPosition(door.transform.position);
+            Engine.RunFrames(60);
+            Assert.True(clip.time > 0f && clip.time <= clip.length / 2 + 0.05f);
+            float open = clip.time;
+            player.SetPosition(door.transform.position + Vector3.up * 50f);
+            Engine.RunFrames(30);
+            Assert.True(clip.time < open);
+        }
+    }
+}
