@@ -44,5 +44,19 @@ namespace Game.Tests
             Engine.RunFrames(30);
             Assert.True(clip.time < open);
         }
+
+        // The complex elevator's door at its foot opens to the player while the platform stands there.
+        [Fact]
+        public void ComplexElevatorDoorOpensToThePlayerWhileThePlatformIsDown()
+        {
+            ZoneLevelTests.ZoneLevel(10, out var player, "99");
+            var door = Object.FindObjectsOfType<ElevatorDoor>().First();
+            var clip = Clip(door.animToTrigger);
+            Engine.RunFrames(10);
+            Assert.True(door.elevatorIsHere);
+            player.SetPosition(door.transform.position);
+            Engine.RunFrames(30);
+            Assert.True(clip.time > 0f);
+        }
     }
 }
