@@ -1,5 +1,5 @@
 // The doors and level props that the zones' room prefabs hold, built from the real classes: the start room's floor
-// hatches (the zone level's own one stands open), the canyon start room's jump pad (with the spline an enemy rides from it), the Icarus rooms' sliding door on their
+// hatches (the zone level's own one stands open) and doorway number plate, the canyon start room's jump pad (with the spline an enemy rides from it), the Icarus rooms' sliding door on their
 // south doorway, and the complex elevator's door at its foot.
 using System.Linq;
 using UnityEngine;
@@ -23,6 +23,7 @@ public static class LevelDoors
         {
             if (!ZoneLevels.OwnLevel) return;
             Hatches(room);
+            Numbers(room);
             if (In(Zone.Canyon)) Pad(room, new Vector3(3.5f, 0f, 3.5f));
         });
         foreach (var kind in new[] { "Tee", "Cross", "Big Room" })
@@ -67,6 +68,17 @@ public static class LevelDoors
         var hatches = holder.AddComponent<HatchController>();
         hatches.Hatches = Enumerable.Range(1, 3).Select(i => FirstScene.Child(holder, "Hatch" + i, new Vector3(0f, 0f, 2f * (i - 2)))).ToArray();
         holder.SetActive(true);
+    }
+
+    // The number plate over the start room's doorway; DoorNumbers shows the zone level's number on it.
+    static void Numbers(LevelNode1 room)
+    {
+        var plate = FirstScene.Child(room.gameObject, "DoorNumbers", new Vector3(0f, LevelRooms.DoorSize + 0.5f, 5.7f));
+        plate.SetActive(false);
+        var numbers = plate.AddComponent<DoorNumbers>();
+        numbers.MeshRenderers = new[] { plate.AddComponent<MeshRenderer>() };
+        numbers.Mats = Enumerable.Range(1, 3).Select(i => FirstScene.Mat("Door Number " + i)).ToArray();
+        plate.SetActive(true);
     }
 
     // A jump pad on the floor: its model, its burst, and the trigger over it that throws the player up.

@@ -8,16 +8,17 @@ namespace Game.Tests
     {
         static AnimationState Clip(GameObject leaf) { return leaf.GetComponent<Animation>()["DoorOpenClose"]; }
 
-        // A zone's first level opens the start room's first hatch alone; the canyon's start room holds a jump pad that
+        // A zone's first level opens the start room's first hatch alone and numbers its doorway 1; the canyon's start room holds a jump pad that
         // throws the player who steps on it up into the room.
         [Fact]
-        public void StartRoomOpensItsLevelsHatchAndItsJumpPadThrowsThePlayerUp()
+        public void StartRoomMarksItsLevelAndItsJumpPadThrowsThePlayerUp()
         {
             var manager = ZoneLevelTests.ZoneLevel(4, out var player);
             var start = manager.CurrentGeoGenerator.StartNode;
             var hatches = start.GetComponentInChildren<HatchController>().Hatches;
             Assert.NotEqual(Quaternion.identity, hatches[0].transform.localRotation);
             Assert.Equal(Quaternion.identity, hatches[1].transform.localRotation);
+            Assert.StartsWith("Door Number 1", start.GetComponentInChildren<DoorNumbers>().MeshRenderers[0].material.name);
 
             var pad = start.GetComponentInChildren<JumpPad>();
             player.SetPosition(pad.transform.position + Vector3.up * 0.1f);
