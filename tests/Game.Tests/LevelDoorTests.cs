@@ -1,0 +1,63 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class LevelDoorTests : SceneTest
+    {
+        static AnimationState Clip(GameObject leaf) { return leaf.GetComponent<Animation>()["DoorOpenClose"]; }
+
+        // A zone's first level opens the start room's first hatch alone and numbers its doorway 1; the canyon's start room holds a jump pad that
+        // throws the player who steps on it up into the room.
+        [Fact]
+        public void StartRoomMarksItsLevelAndItsJumpPadThrowsThePlayerUp()
+        {
+            var manager = ZoneLevelTests.ZoneLevel(4, out var player);
+            var start = manager.CurrentGeoGenerator.StartNode;
+            var hatches = start.GetComponentInChildren<HatchController>().Hatches;
+            Assert.NotEqual(Quaternion.identity, hatches[0].transform.localRotation);
+            Assert.Equal(Quaternion.identity, hatches[1].transform.localRotation);
+            Assert.StartsWith("Door Number 1", start.GetComponentInChildren<DoorNumbers>().MeshRenderers[0].material.name);
+
+            var pad = start.GetComponentInChildren<JumpPad>();
+            player.SetPosition(pad.transform.position + Vector3.up * 0.1f);
+            Engine.RunFrames(30);
+            Assert.True(pad.FxObject.activeSelf);
+            Assert.True(player.transform.position.y > pad.transform.position.y + 1f);
+        }
+
+        // The sliding door on an Icarus tee room's doorway opens its leaf's clip while the player stands in it and plays
+        // it back once he has left.
+        [Fact]
+        public void IcarusSlidingDoorOpensForThePlayerAndShutsBehindHim()
+        {
+            ZoneLevelTests.ZoneLevel(1, out var player);
+            var door = Object.FindObjectsOfType<Door_Open_Close>().First();
+            var clip = Clip(door.animToTrigger);
+            Engine.RunFrames(10);
+            Assert.Equal(0f, clip.time);
+            player.SetPosition(door.transform.position);
+            Engine.RunFrames(60);
+            Assert.True(clip.time > 0f && clip.time <= clip.length / 2 + 0.05f);
+            float open = clip.time;
+            player.SetPosition(door.transform.position + Vector3.up * 50f);
+            Engine.RunFrames(30);
+            Assert.True(clip.time < open);
+        }
+
+        // The complex elevator's door at its foot opens to the player while the platform stands there.
+        [Fact]
+        public void ComplexElevatorDoorOpensToThePlayerWhileThePlatformIsDown()
+        {
+            ZoneLevelTests.ZoneLevel(10, out var player, "99");
+            var door = Object.FindObjectsOfType<ElevatorDoor>().First();
+            var clip = Clip(door.animToTrigger);
+            Engine.RunFrames(10);
+            Assert.True(door.elevatorIsHere);
+            player.SetPosition(door.transform.position);
+            Engine.RunFrames(30);
+            Assert.True(clip.time > 0f);
+        }
+    }
+}
