@@ -122,6 +122,7 @@ public static class LevelRooms
         overlap.gameObject.layer = 2; // Ignore Raycast: only the generator's overlap test reads it
 
         int n = 0;
+        var groups = new List<GameObject>();
         foreach (char side in "NSEW")
         {
             bool alongX = side == 'N' || side == 'S';
@@ -140,6 +141,7 @@ public static class LevelRooms
             Box(root, "Lintel " + side, outward * half + Vector3.up * (DoorSize + Height) / 2, Abs(along * DoorSize + outward * 0.5f + Vector3.up * (Height - DoorSize)));
 
             var group = new GameObject("Door 4x4 " + side);
+            groups.Add(group);
             group.transform.SetParent(root.transform, false);
             group.transform.localPosition = outward * half;
             group.transform.localRotation = Quaternion.LookRotation(-outward); // doorways face into their room: a room built on one (DoorWay1.LevelNodeInstanceFabric) faces out
@@ -155,7 +157,14 @@ public static class LevelRooms
         }
         var map = new GameObject("Map");   // the room's outline on the mini-map (its art, the outline meshes, is absent)
         map.transform.SetParent(root.transform, false);
-        map.AddComponent<MapRoomController>().Data = new List<MapRoomController.MapGeoRelationshop>();
+        // Its doorway pieces, each paired with its door's plug group as the map's search bakes them (by the group's name).
+        map.AddComponent<MapRoomController>().Data = groups.Select(g =>
+        {
+            var piece = new GameObject(g.name.Replace(' ', '_'));
+            piece.transform.SetParent(map.transform, false);
+            piece.AddComponent<MeshRenderer>();
+            return new MapRoomController.MapGeoRelationshop(piece, g, false);
+        }).ToList();
         root.SetActive(true);
         Action<LevelNode1> furnish;
         if (Furnishings.TryGetValue(s.Name, out furnish)) furnish(node);

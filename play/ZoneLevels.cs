@@ -27,21 +27,22 @@ public static class ZoneLevels
         return level < 26 ? Zone.Murderzone : Zone.Pete;
     }
 
-    // The generator class of each level: the canyon's on 4-6, the cave's three on 7-9 (the cave loader reads the cave
-    // generator's lights), the sprawls on the complex's 10-12 (the complex generator caps a room with a free doorway, and
-    // the slide's doorway in the end room is one), the boss generator on 13, Pete's pizza generator from 26 on; the rest,
-    // Icarus's levels among them, lay the common rooms with the plain generator. (Icarus's key-card generators end their
-    // level on a vendor room hung under the room before it: that room outlives the level as a stray room, which the next
-    // level's generator takes for its start room, so they are not joined.)
+    // The generator class of each level: Icarus's key-card generators on 2 and 3 (each hangs a vendor room with the exit
+    // tube off its main path), the canyon's on 4-6, the cave's three on 7-9 (the cave loader reads the cave generator's
+    // lights), the complex generator on 10 (its end cap holds the slide), the sprawls on 11 and 12, the boss generator on
+    // 13, Pete's pizza generator from 26 on; the rest, level 1 among them, lay the common rooms with the plain generator.
     public static Type GeneratorType(int level)
     {
         switch (level)
         {
+            case 2: return typeof(LevelGeoGeneratorIcarusFour);
+            case 3: return typeof(LevelGeoGeneratorIcarusThree);
             case 4: case 5: case 6: return typeof(LevelGeoGeneratorCanyon);
             case 7: return typeof(LevelGeoGeneratorCave);
             case 8: return typeof(LevelGeoGeneratorCaveTwo);
             case 9: return typeof(LevelGeoGeneratorCaveThree);
-            case 10: case 12: return typeof(LevelGeoGeneratorSprawl);
+            case 10: return typeof(LevelGeoGeneratorComplex);
+            case 12: return typeof(LevelGeoGeneratorSprawl);
             case 11: return typeof(LevelGeoGeneratorPartialSprawl);
             case 13: return typeof(BossGenerator);
         }
@@ -81,7 +82,7 @@ public static class ZoneLevels
     }
 
     // The pod's landing spot in Icarus levels and the canyon's first (where the pod from level 3 crashes, beside the barrel
-    // its blast throws), the train's rails in the cave, the slide's landing in the complex.
+    // its blast throws), the train's rails in the cave and the complex's first, the slide's landing in the complex.
     static void FurnishStart(LevelNode1 room)
     {
         if (!OwnLevel) return;
@@ -100,15 +101,19 @@ public static class ZoneLevels
                 barrel.AddComponent<Rigidbody>().isKinematic = true;
                 break;
             case Zone.Cave: CaveTrain.Landing(room); break;
-            case Zone.Complex: ComplexSlides.Landing(room); break;
+            case Zone.Complex:
+                if (level == 10) CaveTrain.Landing(room);   // the cave's train brings the player into the complex
+                else ComplexSlides.Landing(room);
+                break;
         }
     }
 
-    // The spot in a zone's first start room that the hub's teleporter puts the player at, by the name its code looks for
-    // (canyon "21Spawn", cave "3-1", complex "4-1"; level 1's start room has the teleporter's exit instead).
+    // The spot in a zone level's start room that the hub's teleporter puts the player at, by the name its code looks for
+    // (canyon "21Spawn", cave "3-1", complex "4-1"; Icarus's start rooms have the teleporter's exit or the pod's tube).
     static void ZoneSpawn(LevelNode1 room, int level)
     {
-        string name = level == 4 ? "21Spawn" : level == 7 ? "3-1" : level == 10 ? "4-1" : null;
+        var zone = ZoneOf(level);
+        string name = level > 12 ? null : zone == Zone.Canyon ? "21Spawn" : zone == Zone.Cave ? "3-1" : zone == Zone.Complex ? "4-1" : null;
         if (name != null) FirstScene.Child(room.gameObject, name, new Vector3(0f, 0.1f, -3f));
     }
 
@@ -119,6 +124,7 @@ public static class ZoneLevels
         Register();
         var manager = s_Manager = LevelRooms.BuildGenerator(seed, levelGeoType: GeneratorType, activate: false);
         for (int i = 0; i < manager.GeoGenerator.Length; i++) Equip(manager, i + 1);
+        manager.StartGenerating += () => ZoneGenerators.Prepare(manager);
         MiniGameScenes.BuildLighting().transform.SetParent(manager.transform);
         manager.gameObject.SetActive(true);
         return manager;
@@ -127,6 +133,7 @@ public static class ZoneLevels
     static void Equip(LevelGenManager manager, int level)
     {
         var geo = manager.GeoGenerator[level - 1];
+        ZoneGenerators.Equip(geo);
         switch (ZoneOf(level))
         {
             case Zone.Canyon:

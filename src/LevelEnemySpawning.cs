@@ -49,10 +49,11 @@ public class LevelEnemySpawning : MonoBehaviour
         VerifySpawnRangeIntegrity();
         SpawnableToRebuildSet = new Dictionary<GameObject, List<RebuildSpawnable>>();
         List<LevelNode1> placedRooms = LevelGenManager.TheLevelGenManager.CurrentGeoGenerator.CurrentlyPlacedNodes;
-        // The spawning below and a rebuild find each spot's spawner through the room of its scene.
+        // The spawning below and a rebuild find each spot's spawner through the room of its scene (the end room too, where
+        // a generator hangs it off the main path).
         ReGeneratorController regen = LevelGenManager.TheLevelGenManager.RegenController;
         regen.BuildIndexToNode = new Dictionary<int, LevelNode1>();
-        foreach (LevelNode1 room in placedRooms)
+        foreach (LevelNode1 room in placedRooms.Concat(new[] { LevelGenManager.TheLevelGenManager.CurrentGeoGenerator.EndNode }).Where(r => r != null))
             regen.BuildIndexToNode[room.gameObject.scene.buildIndex] = room;
 
         // Picks each task's spots, one task per yield; the step length is 25 on quick restart and 3 otherwise.

@@ -476,7 +476,12 @@ protected IEnumerator LoadRooms()
     if (loadedStart == null)
     {
         BuildValidNodeList();
+        // Of the rooms left standing from an earlier level, one of the start scene's is the start; else one standing alone
+        // (the exit the player took let it go, as the canyon's exit area, and the level is built around it). One still
+        // joined to the way the player left by (the cave's station, its track laid on) is not: the start scene's is.
         LevelNode1[] standing = FindObjectsOfType<LevelNode1>();
+        LevelNode1 kept = standing.FirstOrDefault(n => n.gameObject.scene.buildIndex == startingNode)
+            ?? standing.FirstOrDefault(n => n.transform.parent == null && n.nodeClass == LevelNode1.NodeClass.A && !n.readonlyDoors.Any(d => d != null && d.attached));
         List<int> scenes = new List<int>();
         scenes.Add(startingNode);
         if (endingNode != startingNode) scenes.Add(endingNode);
@@ -494,8 +499,7 @@ protected IEnumerator LoadRooms()
             while ((node = FindAndStoreAndReturnNewLevelNode()) != null)
             {
                 node.indexSelf();
-                // Of the rooms left standing from an earlier level, one of the start scene's is the start (the first if none is).
-                if (index == startingNode && StartNode == null) StartNode = standing.FirstOrDefault(n => n.gameObject.scene.buildIndex == index) ?? node;
+                if (index == startingNode && StartNode == null && (kept != null || node.gameObject.scene.buildIndex == index)) StartNode = kept ?? node;
                 else if (index == endingNode && EndNode == null && node != StartNode) EndNode = node;
             }
         }
