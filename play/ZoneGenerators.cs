@@ -34,15 +34,16 @@ public static class ZoneGenerators
 
     // As a level starts generating: the end room its generator hangs (the key-card generators' vendor room, the complex's
     // end cap), furnished as the zone's end room (its exit, vendor...), its doorway as far back from its centre as the
-    // generator sets it out from the last room's doorway (Icarus 30, complex 35), so the two doorways meet.
+    // generator sets it out from the last room's doorway (Icarus Three 30, Icarus Four and complex 35), so the two doorways meet.
     public static void Prepare(LevelGenManager manager)
     {
         var geo = manager.CurrentGeoGenerator;
-        float reach = geo is LevelGeoGeneratorComplex ? 35f : geo is LevelGeoGeneratorIcarusThree || geo is LevelGeoGeneratorIcarusFour ? 30f : 0f;
+        float reach = geo is LevelGeoGeneratorComplex || geo is LevelGeoGeneratorIcarusFour ? 35f : geo is LevelGeoGeneratorIcarusThree ? 30f : 0f;
         if (reach == 0f) return;
         var holder = LevelRooms.NewPrefab("End Room " + LevelGenManager.CurrentLevel);
         var room = LevelRooms.BuildRoom("End", 12f, reach * 2f, "S", nodeType: typeof(LevelNodePropable));
         room.transform.SetParent(holder.transform, false);
+        if (room.GetComponent<NoFlip>() == null) room.gameObject.AddComponent<NoFlip>();   // unmirrored: its doorway stays where it meets
         if (geo is LevelGeoGeneratorComplex) geo.EndNodes = new System.Collections.Generic.List<GameObject> { room.gameObject };
         else
         {

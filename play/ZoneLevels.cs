@@ -27,8 +27,8 @@ public static class ZoneLevels
         return level < 26 ? Zone.Murderzone : Zone.Pete;
     }
 
-    // The generator class of each level: Icarus's key-card generators on 2 and 3 (each hangs a vendor room with the exit
-    // tube off its main path), the canyon's on 4-6, the cave's three on 7-9 (the cave loader reads the cave generator's
+    // The generator class of each level: Icarus Four on 2 (it hangs a vendor room with the exit tube off its main path;
+    // Icarus Three, from level 2's tube, searches its key branch forever), the canyon's on 4-6, the cave's three on 7-9 (the cave loader reads the cave generator's
     // lights), the complex generator on 10 (its end cap holds the slide), the sprawls on 11 and 12, the boss generator on
     // 13, Pete's pizza generator from 26 on; the rest, level 1 among them, lay the common rooms with the plain generator.
     public static Type GeneratorType(int level)
@@ -36,7 +36,6 @@ public static class ZoneLevels
         switch (level)
         {
             case 2: return typeof(LevelGeoGeneratorIcarusFour);
-            case 3: return typeof(LevelGeoGeneratorIcarusThree);
             case 4: case 5: case 6: return typeof(LevelGeoGeneratorCanyon);
             case 7: return typeof(LevelGeoGeneratorCave);
             case 8: return typeof(LevelGeoGeneratorCaveTwo);

@@ -48,7 +48,8 @@ public class LevelEnemySpawning : MonoBehaviour
 
         VerifySpawnRangeIntegrity();
         SpawnableToRebuildSet = new Dictionary<GameObject, List<RebuildSpawnable>>();
-        List<LevelNode1> placedRooms = LevelGenManager.TheLevelGenManager.CurrentGeoGenerator.CurrentlyPlacedNodes;
+        // (Icarus Four's list holds its merchant room, null where it placed none.)
+        List<LevelNode1> placedRooms = LevelGenManager.TheLevelGenManager.CurrentGeoGenerator.CurrentlyPlacedNodes.Where(r => r != null).ToList();
         // The spawning below and a rebuild find each spot's spawner through the room of its scene (the end room too, where
         // a generator hangs it off the main path).
         ReGeneratorController regen = LevelGenManager.TheLevelGenManager.RegenController;

@@ -1773,12 +1773,16 @@ public class LevelGenManager : MonoBehaviour
         }
 
         // After this, the old end room keeps its geometry but loses its SECTR sector and
-        // LevelNode1 component, so later node searches no longer find it.
+        // LevelNode1 component, so later node searches no longer find it; so does a room the
+        // generator hung under it (the key-card generators' vendor room, the complex's end cap).
         if (DestroyPreviousLevelEndComponent)
         {
             WhiteList.Remove(LevelEnd.gameObject);
-            Destroy(LevelEnd.gameObject.GetComponent<SECTR_Sector>());
-            Destroy(LevelEnd);
+            foreach (LevelNode1 end in LevelEnd.GetComponentsInChildren<LevelNode1>(true))
+            {
+                Destroy(end.gameObject.GetComponent<SECTR_Sector>());
+                Destroy(end);
+            }
         }
 
         List<UnityEngine.SceneManagement.Scene> ScenesToUnload = new List<UnityEngine.SceneManagement.Scene>();
