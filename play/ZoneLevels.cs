@@ -27,21 +27,20 @@ public static class ZoneLevels
         return level < 26 ? Zone.Murderzone : Zone.Pete;
     }
 
-    // The generator class of each level: Icarus Four on 2 (it hangs a vendor room with the exit tube off its main path;
-    // Icarus Three, from level 2's tube, searches its key branch forever), the canyon's on 4-6, the cave's three on 7-9 (the cave loader reads the cave generator's
-    // lights), the complex generator on 10 (its end cap holds the slide), the sprawls on 11 and 12, the boss generator on
-    // 13, Pete's pizza generator from 26 on; the rest, level 1 among them, lay the common rooms with the plain generator.
+    // The generator class of each level: the canyon's on 4-6, the cave's three on 7-9 (the cave loader reads the cave
+    // generator's lights), the sprawls on the complex's 10-12, the boss generator on 13, Pete's pizza generator from 26 on;
+    // the rest, Icarus's levels among them, lay the common rooms with the plain generator. Icarus's key-card generators and
+    // the complex generator, set up in ZoneGenerators, are not joined: after their end room the level's exit does not
+    // build the next level (see the README).
     public static Type GeneratorType(int level)
     {
         switch (level)
         {
-            case 2: return typeof(LevelGeoGeneratorIcarusFour);
             case 4: case 5: case 6: return typeof(LevelGeoGeneratorCanyon);
             case 7: return typeof(LevelGeoGeneratorCave);
             case 8: return typeof(LevelGeoGeneratorCaveTwo);
             case 9: return typeof(LevelGeoGeneratorCaveThree);
-            case 10: return typeof(LevelGeoGeneratorComplex);
-            case 12: return typeof(LevelGeoGeneratorSprawl);
+            case 10: case 12: return typeof(LevelGeoGeneratorSprawl);
             case 11: return typeof(LevelGeoGeneratorPartialSprawl);
             case 13: return typeof(BossGenerator);
         }

@@ -5,20 +5,17 @@ namespace Game.Tests
 {
     public class GeneratorTests : SceneTest
     {
-        // Icarus Four (level 2) and the complex generator (level 10, the cave train's) lay their level from the zone's start
-        // room and hang their own end room under the main path's last room, holding the zone's exit.
-        [Theory]
-        [InlineData(2, typeof(LevelGeoGeneratorIcarusFour), typeof(ExitTube))]
-        [InlineData(10, typeof(LevelGeoGeneratorComplex), typeof(ComplexLoader))]
-        public void ZoneGeneratorHangsItsEndRoomWithTheExit(int level, System.Type generator, System.Type exit)
+        // Level 10, which the cave's train brings the player to, is laid from the complex's own start room (not from a
+        // room kept from an earlier level), the train's rails in from its track door, where the train's track snaps on.
+        [Fact]
+        public void CaveTrainsLevelStartsFromItsStartRoomWithTheRailsIn()
         {
-            var manager = ZoneLevelTests.ZoneLevel(level, out _);
-            var geo = manager.CurrentGeoGenerator;
-            Assert.IsType(generator, geo);
-            Assert.Equal("Start", geo.StartNode.name);
-            Assert.NotNull(geo.EndNode.GetComponentInChildren(exit));
-            var last = geo.EndNode.transform.parent.parent.GetComponent<LevelNode1>();
-            Assert.Contains(last, geo.PlacedNodes[0]);
+            var manager = ZoneLevelTests.ZoneLevel(10, out _);
+            var start = manager.CurrentGeoGenerator.StartNode;
+            Assert.Equal("Start", start.name);
+            Assert.Same(start, manager.CurrentGeoGenerator.PlacedNodes[0][0]);
+            Assert.NotNull(start.transform.Find("Rails").GetComponent<TrackData>());
+            Assert.NotNull(start.getRandomUnattachedDoorOfType(1, 1));
         }
     }
 }
