@@ -1780,6 +1780,7 @@ public class LevelGenManager : MonoBehaviour
             WhiteList.Remove(LevelEnd.gameObject);
             foreach (LevelNode1 end in LevelEnd.GetComponentsInChildren<LevelNode1>(true))
             {
+                if (end.nodeClass == LevelNode1.NodeClass.E) continue;   // not a room: the slide's pieces the player rides on
                 Destroy(end.gameObject.GetComponent<SECTR_Sector>());
                 Destroy(end);
             }
