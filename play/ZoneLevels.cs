@@ -28,11 +28,9 @@ public static class ZoneLevels
     }
 
     // The generator class of each level: the canyon's on 4-6, the cave's three on 7-9 (the cave loader reads the cave
-    // generator's lights), the sprawls on the complex's 10-12 (the complex generator caps a room with a free doorway, and
-    // the slide's doorway in the end room is one), the boss generator on 13, Pete's pizza generator from 26 on; the rest,
-    // Icarus's levels among them, lay the common rooms with the plain generator. (Icarus's key-card generators end their
-    // level on a vendor room hung under the room before it: that room outlives the level as a stray room, which the next
-    // level's generator takes for its start room, so they are not joined.)
+    // generator's lights), the sprawls on the complex's 10-12, the boss generator on 13, Pete's pizza generator from 26 on;
+    // the rest, Icarus's levels among them, lay the common rooms with the plain generator. Icarus's key-card generators and
+    // the complex generator are not joined: after their end room the level's exit does not build the next level (README).
     public static Type GeneratorType(int level)
     {
         switch (level)
@@ -81,7 +79,7 @@ public static class ZoneLevels
     }
 
     // The pod's landing spot in Icarus levels and the canyon's first (where the pod from level 3 crashes, beside the barrel
-    // its blast throws), the train's rails in the cave, the slide's landing in the complex.
+    // its blast throws), the train's rails in the cave and the complex's first, the slide's landing in the complex.
     static void FurnishStart(LevelNode1 room)
     {
         if (!OwnLevel) return;
@@ -100,15 +98,19 @@ public static class ZoneLevels
                 barrel.AddComponent<Rigidbody>().isKinematic = true;
                 break;
             case Zone.Cave: CaveTrain.Landing(room); break;
-            case Zone.Complex: ComplexSlides.Landing(room); break;
+            case Zone.Complex:
+                if (level == 10) CaveTrain.Landing(room);   // the cave's train brings the player into the complex
+                else ComplexSlides.Landing(room);
+                break;
         }
     }
 
-    // The spot in a zone's first start room that the hub's teleporter puts the player at, by the name its code looks for
-    // (canyon "21Spawn", cave "3-1", complex "4-1"; level 1's start room has the teleporter's exit instead).
+    // The spot in a zone level's start room that the hub's teleporter puts the player at, by the name its code looks for
+    // (canyon "21Spawn", cave "3-1", complex "4-1"; Icarus's start rooms have the teleporter's exit or the pod's tube).
     static void ZoneSpawn(LevelNode1 room, int level)
     {
-        string name = level == 4 ? "21Spawn" : level == 7 ? "3-1" : level == 10 ? "4-1" : null;
+        var zone = ZoneOf(level);
+        string name = level > 12 ? null : zone == Zone.Canyon ? "21Spawn" : zone == Zone.Cave ? "3-1" : zone == Zone.Complex ? "4-1" : null;
         if (name != null) FirstScene.Child(room.gameObject, name, new Vector3(0f, 0.1f, -3f));
     }
 
