@@ -107,6 +107,7 @@ public static partial class PlayerRig
         player.RewiredInput.AddComponent<Rewired.InputManager>();
         player.DoubleJumpObj = Placeholder("DoubleJump", 0);
         player.DeathSounds = player.DeathSoundsFemale = player.DeathSoundsJoby = new[] { Silence };
+        camGo.AddComponent<UnityStandardAssets.ImageEffects.GlobalFog>();   // the view's fog image effect (the devil daggers darken it)
         player.HeadLamp = Child(camGo, "HeadLamp", Vector3.zero);   // the helmet's light, off until the level is dark
         player.HeadLamp.AddComponent<Light>();
         player.HeadLamp.SetActive(false);
