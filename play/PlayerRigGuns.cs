@@ -137,6 +137,7 @@ public static partial class PlayerRig
         swing.Discard_Gun = Placeholder(name + "Discarded", 0);
         Fill(swing);
         Listed(player, gun, "", 1);
+        player.GetComponent<vp_SimpleInventory>().GetWeaponStatus(name).LoadedAmmo = 1;   // its one swing, given back after each
         return swing;
     }
 }
