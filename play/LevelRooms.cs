@@ -32,7 +32,7 @@ public static class LevelRooms
     public static int FirstRoomScene { get { return StartScene + 2; } }
     public static int RoomCount { get { return Specs.Length - 2; } }
 
-    // The experimental weapon's room scene: its room is art the project doesn't hold, so the scene loads empty.
+    // The experimental weapon's room scene (built by WeaponRoom).
     public const string WeaponRoomScene = "Experimental Weapon Room";
 
     // The game scene that holds the level generator, the player and all that is not a room.
