@@ -51,6 +51,7 @@ namespace Game.Tests
             Assert.Equal(1, events.GetItemCount.Send("StrafeTurretBuddy"));
 
             player.myCamera.SetRotation(new Vector2(0f, Quaternion.LookRotation(pos.transform.forward).eulerAngles.y));
+            foreach (var other in Object.FindObjectsOfType<Enemy_Controller>()) Object.Destroy(other.gameObject);   // the room cleared: its one target
             var enemy = EnemyPrefabs.Build(typeof(Enemy_Controller), player.transform.position + pos.transform.forward * 6f);
             enemy.SetActive(true);
             var held = events.CurrentWeaponName.Get();
