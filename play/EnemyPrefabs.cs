@@ -99,7 +99,7 @@ public static class EnemyPrefabs
         return c;
     }
 
-    static BehaviorTree Tree(GameObject enemy, float sight, bool ranged)
+    static BehaviorTree Tree(GameObject enemy, float sight, bool ranged, int attacks = 1)
     {
         var ec = enemy.GetComponent<Enemy_Controller>();
         var bt = enemy.AddComponent<BehaviorTree>();
@@ -113,7 +113,7 @@ public static class EnemyPrefabs
         var root = new Sequence();
         root.AddChild(wake, 0);
         root.AddChild(new SetPlayerToTransform { TargetTransform = Shared(target) }, 1);
-        if (ranged) root.AddChild(new RangeAttack { Controller = controller, PlayerTarget = Shared(target) }, 2);
+        if (ranged) root.AddChild(new RangeAttack { Controller = controller, PlayerTarget = Shared(target), NumberOfAttacks = attacks }, 2);
         else
         {
             root.AddChild(new SeekTargetTransform { Controller = controller, TargetTransform = Shared(target), PathUpdateDistance = 50f, StoppingPointFromTargetDistance = 2f, SeekType = SeekType.RUN, UnreachableRandomPathing = false }, 2);
@@ -183,7 +183,7 @@ public static class EnemyPrefabs
         return go;
     }
 
-    // A harvester: its two floor casts, the pop-up burst, three prunable gib spawners and its tree's "In Cave" switch.
+    // A harvester: its two floor casts, the pop-up burst, three prunable gib spawners, its melee tree with its "In Cave" switch.
     public static GameObject Harvester(Vector3 position)
     {
         var go = Build(typeof(Harvester_Controller), position);
@@ -194,7 +194,9 @@ public static class EnemyPrefabs
         for (int i = 0; i < 3; i++) Child(go.transform, "Gib" + i, Vector3.up).gameObject.AddComponent<GibSpawner>().Prune = true;
         h.OriginalTransforms = new System.Collections.Generic.List<Transform>();
         h.Hurt_Small = h.Hurt_Large = new System.Collections.Generic.List<AudioClip> { Silence };
-        go.AddComponent<BehaviorTree>().SetVariable("In Cave", new SharedBool());
+        MeleeTree(go).SetVariable("In Cave", new SharedBool());   // wake -> seek the player -> its swing (bool held), whose blow hits
+        h.MeleeAttacks[0].TriggerIsBool = true;
+        go.GetComponent<Animator>().runtimeAnimatorController = AttackAnimator("Melee", AnimatorControllerParameterType.Bool, "MeleeAttack0", 1f, "AE_OnMeleeAttack", 0.5f);
         return go;
     }
 
@@ -231,12 +233,16 @@ public static class EnemyPrefabs
         return go;
     }
 
-    // The new turret: head and muzzle, the recoil on its head, its walking sound and the tree's target it aims at.
+    // The new turret: head and muzzle, the recoil on its head, its walking sound and the tree's target it aims at; its
+    // tree (wake -> the player as target -> a shot) plays its shot, whose event fires its bullet (Shoot2), time after time.
     public static GameObject TurretNew(Vector3 position, Transform target)
     {
         var go = Build(typeof(TurretNew_Controller), position);
-        TurretHead(go.GetComponent<TurretNew_Controller>());
-        go.AddComponent<BehaviorTree>().SetVariable("Target", new SharedTransform { Value = target });
+        var t = go.GetComponent<TurretNew_Controller>();
+        TurretHead(t);
+        t.RangedAttacks = new[] { new RangedAttackData { AnimatorTriggerName = "Shoot", ProjectileEmitter = t.MuzzleTransform, AngleLimit = 180f, ProjectilePrefab = t.myBullet } };
+        go.GetComponent<Animator>().runtimeAnimatorController = AttackAnimator("Shoot", AnimatorControllerParameterType.Trigger, "RangedAttack0", 0.5f, "Shoot2", 0.2f);
+        Tree(go, 10f, true, -1).GetVariable("Target").SetValue(target);
         return go;
     }
 
@@ -249,7 +255,7 @@ public static class EnemyPrefabs
         t.shootingAnimComponent = t.HeadTransform.gameObject.AddComponent<TurretHeadBlast>();
         t.myMuzzleFlash = Child(t.MuzzleTransform, "MuzzleFlash", Vector3.zero).gameObject;
         t.WalkingSource = go.AddComponent<AudioSource>();
-        t.myBullet = PlayerRig.Placeholder("TurretBullet", 0);
+        t.myBullet = Round("TurretBullet").gameObject;
         t.DeathPrefabs = new GameObject[0];
     }
 
@@ -507,13 +513,15 @@ public static class EnemyPrefabs
         return t;
     }
 
-    // The war machine: the spark its hits throw and the tree's target it turns to.
+    // The war machine: the spark its hits throw and the tree's target it turns to; its tree (wake -> the player as
+    // target -> fire from where it stands) plays its shot, whose event fires its round.
     public static GameObject WarMachine(Vector3 position, Quaternion facing, Transform target)
     {
         var go = Build(typeof(WarMachine_Controller), position);
         go.transform.rotation = facing;
         go.GetComponent<WarMachine_Controller>().Spark = PlayerRig.Placeholder("Spark", 0);
-        go.AddComponent<BehaviorTree>().SetVariable("Target", new SharedTransform { Value = target });
+        RangedTree(go, Round("WarMachineRound").gameObject).GetVariable("Target").SetValue(target);
+        go.GetComponent<Animator>().runtimeAnimatorController = RangedAnimator();
         return go;
     }
 

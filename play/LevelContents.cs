@@ -187,9 +187,13 @@ public static class LevelContents
     {
         var go = Scrap(EnemyPrefabs.Build(typeof(Brick_Controller), Vector3.zero));
         go.GetComponent<Brick_Controller>().MatsICanSpawnOn = new[] { Floor };
-        Child(go, "Tummy").AddComponent<TummyBodyPart>();
+        var tummy = Child(go, "Tummy");   // its one soft spot, out in front of its body, that shots reach
+        tummy.layer = go.layer;
+        tummy.transform.localPosition = new Vector3(0f, 1f, 0.45f);
+        tummy.AddComponent<BoxCollider>().size = Vector3.one * 0.6f;
+        tummy.AddComponent<TummyBodyPart>();
         EnemyPrefabs.MeleeTree(go);
-        return go;
+        return Swing(go);
     });
 
     public static GameObject Joby() => Asset("Joby", () =>
@@ -207,7 +211,7 @@ public static class LevelContents
         zombie.Gibs = EnemyPrefabs.Gibs(go);
         zombie.rocketBodyHit = PlayerRig.Placeholder("Splat", 0);
         EnemyPrefabs.MeleeTree(go);
-        return go;
+        return Swing(go);
     });
 
     public static GameObject Turret() => Asset("Turret", () => Scrap(EnemyPrefabs.WalkingTurret(typeof(Turret_Controller), Vector3.zero)));
@@ -218,13 +222,23 @@ public static class LevelContents
         var g = go.GetComponent<Glutton2_Controller>();
         g.NormalFootsteps = g.ArmoredFootsteps = g.PaleFootsteps = new[] { EnemyPrefabs.Silence };
         EnemyPrefabs.MeleeTree(go);
-        return go;
+        return Swing(go);
     });
+
+    // A melee enemy's swing, as the grunt's: the Melee bool held while it attacks plays the blow (AE_OnMeleeAttack) half-way.
+    static GameObject Swing(GameObject go)
+    {
+        go.GetComponent<Enemy_Controller>().MeleeAttacks[0].TriggerIsBool = true;
+        go.GetComponent<Animator>().runtimeAnimatorController = MurderArena.MeleeAnimator();
+        return go;
+    }
     public static GameObject Glutton() => Asset("Glutton", () => Scrap(EnemyPrefabs.Glutton(typeof(Glutton_Controller), Vector3.zero)));
     public static GameObject Harvester() => Asset("Harvester", () => Scrap(EnemyPrefabs.Harvester(Vector3.zero)));
-    public static GameObject Stalker2() => Asset("Stalker2", () => Scrap(EnemyPrefabs.Stalker2(Vector3.zero, PlayerRig.Placeholder("StalkerBullet", 0))));
-    public static GameObject Scientist() => Asset("Scientist", () => Scrap(EnemyPrefabs.Scientist(typeof(Scientist_Controller), Vector3.zero, PlayerRig.Placeholder("ScientistBullet", 0))));
-    public static GameObject SurvivorRifle() => Asset("SurvivorRifle", () => Scrap(EnemyPrefabs.SurvivorRifle(Vector3.zero, PlayerRig.Placeholder("SurvivorBullet", 0))));
+    public static GameObject Stalker2() => Asset("Stalker2", () => Shooter(EnemyPrefabs.Stalker2(Vector3.zero, EnemyPrefabs.Round("StalkerBullet").gameObject)));
+    // The complex's shooters: their animator's shot calls AE_OnRangedAttack, which fires their round, as the rifle soldier's.
+    public static GameObject Scientist() => Asset("Scientist", () => Shooter(EnemyPrefabs.Scientist(typeof(Scientist_Controller), Vector3.zero, EnemyPrefabs.Round("ScientistBullet").gameObject)));
+    public static GameObject SurvivorRifle() => Asset("SurvivorRifle", () => Shooter(EnemyPrefabs.SurvivorRifle(Vector3.zero, EnemyPrefabs.Round("SurvivorBullet").gameObject)));
+    static GameObject Shooter(GameObject go) { go.GetComponent<Animator>().runtimeAnimatorController = EnemyPrefabs.RangedAnimator(); return Scrap(go); }
     public static GameObject TurretNew(Transform player) => Asset("TurretNew", () => Scrap(EnemyPrefabs.TurretNew(Vector3.zero, player)));
     public static GameObject WarMachine(Transform player) => Asset("WarMachine", () => Scrap(EnemyPrefabs.WarMachine(Vector3.zero, Quaternion.identity, player)));
 
