@@ -94,7 +94,7 @@ public static class TallRooms
         var wretch = go.GetComponent<Enemy_Controller>();
         wretch.DropChance = 0.5f;
         wretch.PhysicsGravityModifier = 0f;
-        return go;
+        return EnemyTrees.AcidWretch(go);
     });
 
     // The wall hive: a new one every 2 to 4 s while it sees the player, each a jellyfish.
@@ -122,6 +122,6 @@ public static class TallRooms
     {
         var go = EnemyPrefabs.Carrier(Vector3.zero);
         go.GetComponent<Enemy_Controller>().DropChance = 0.5f;
-        return go;
+        return EnemyTrees.Carrier(go);
     });
 }
