@@ -522,8 +522,16 @@ public static class EnemyPrefabs
         go.transform.rotation = facing;
         go.GetComponent<WarMachine_Controller>().Spark = PlayerRig.Placeholder("Spark", 0);
         RangedTree(go, Round("WarMachineRound").gameObject).GetVariable("Target").SetValue(target);
-        go.GetComponent<Animator>().runtimeAnimatorController = RangedAnimator();
+        HeldShot(go);
         return go;
+    }
+
+    // A shooter's shot held while it attacks: the Shoot bool plays its shot (AE_OnRangedAttack) again and again until the
+    // attack ends, so a shot refused (the player past its aim) is followed by the next.
+    public static void HeldShot(GameObject go)
+    {
+        go.GetComponent<Enemy_Controller>().RangedAttacks[0].TriggerIsBool = true;
+        go.GetComponent<Animator>().runtimeAnimatorController = AttackAnimator("Shoot", AnimatorControllerParameterType.Bool, "RangedAttack0", 0.6f, "AE_OnRangedAttack", 0.2f);
     }
 
     // The old hive: its animator, health, the spawn point in front of it, its jelly and blood bag prefabs and its husk.

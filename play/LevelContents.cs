@@ -235,10 +235,11 @@ public static class LevelContents
     public static GameObject Glutton() => Asset("Glutton", () => Scrap(EnemyPrefabs.Glutton(typeof(Glutton_Controller), Vector3.zero)));
     public static GameObject Harvester() => Asset("Harvester", () => Scrap(EnemyPrefabs.Harvester(Vector3.zero)));
     public static GameObject Stalker2() => Asset("Stalker2", () => Shooter(EnemyPrefabs.Stalker2(Vector3.zero, EnemyPrefabs.Round("StalkerBullet").gameObject)));
-    // The complex's shooters: their animator's shot calls AE_OnRangedAttack, which fires their round, as the rifle soldier's.
+    // The complex's shooters and the cave's stalker: their animator's shot, held (a bool) while they attack, calls
+    // AE_OnRangedAttack, which fires their round; it fires again while a shot turned too far from the player is refused.
     public static GameObject Scientist() => Asset("Scientist", () => Shooter(EnemyPrefabs.Scientist(typeof(Scientist_Controller), Vector3.zero, EnemyPrefabs.Round("ScientistBullet").gameObject)));
     public static GameObject SurvivorRifle() => Asset("SurvivorRifle", () => Shooter(EnemyPrefabs.SurvivorRifle(Vector3.zero, EnemyPrefabs.Round("SurvivorBullet").gameObject)));
-    static GameObject Shooter(GameObject go) { go.GetComponent<Animator>().runtimeAnimatorController = EnemyPrefabs.RangedAnimator(); return Scrap(go); }
+    static GameObject Shooter(GameObject go) { EnemyPrefabs.HeldShot(go); return Scrap(go); }
     public static GameObject TurretNew(Transform player) => Asset("TurretNew", () => Scrap(EnemyPrefabs.TurretNew(Vector3.zero, player)));
     public static GameObject WarMachine(Transform player) => Asset("WarMachine", () => Scrap(EnemyPrefabs.WarMachine(Vector3.zero, Quaternion.identity, player)));
 
