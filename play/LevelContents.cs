@@ -84,6 +84,8 @@ public static class LevelContents
         foreach (var thing in things.Distinct().ToList())
             if (thing != null && thing.GetComponent(typeof(ISpawnable)) != null && !room.GetComponents<Spawner1>().Any(s => s.ObjectToSpawn == thing))
                 LevelRooms.BakeSpawner(room, thing, 2f);
+            else if (thing != null && thing.GetComponent<SectrSpawner>() != null && !room.GetComponents<Spawner1>().Any(s => s.ObjectToSpawn == thing))
+                LevelRooms.BakeSpawner(room, thing.GetComponent<SectrSpawner>().ToSpawn, 2f).ObjectToSpawn = thing;   // a held thing: its own spots
     }
 
     // A level's tasks by its zone (1-3 Icarus, 4-6 Canyon, 7-9 Cave, 10-12 Complex), with its scrap and credits to hand out.
@@ -103,7 +105,7 @@ public static class LevelContents
         var player = StrafeMan_Controller.playerComponent.transform;
         if (level <= 3)
             tasks.AddRange(new[] { new SpawnTask(Mitch(), 3, 5), new SpawnTask(RifleSoldier(), 2, 3),
-                new SpawnTask(Joby(), 0, 1), new SpawnTask(Turret(), 1, 1), new SpawnTask(TrappyDrone(), 1, 2) });
+                new SpawnTask(Joby(), 0, 1), new SpawnTask(Turret(), 1, 1), new SpawnTask(TrappyDroneSpawner(), 1, 2) });
         else if (level <= 6)
             tasks.AddRange(new[] { new SpawnTask(Glutton2(), 3, 5), new SpawnTask(Brick(), 1, 2), new SpawnTask(BioZombie(), 2, 3) });
         else if (level <= 9)
@@ -216,6 +218,15 @@ public static class LevelContents
 
     public static GameObject Turret() => Asset("Turret", () => Scrap(EnemyPrefabs.WalkingTurret(typeof(Turret_Controller), Vector3.zero)));
     public static GameObject TrappyDrone() => Asset("TrappyDrone", () => EnemyPrefabs.TrappyDrone(Vector3.zero));
+    // The drone as the level spawns it: held (its placing leaves it inactive) under a SectrSpawner, whose marker, seen by
+    // the culling camera once the level is done, lets it out.
+    public static GameObject TrappyDroneSpawner() => Asset("TrappyDroneSpawner", () =>
+    {
+        var go = new GameObject("TrappyDroneSpawner");
+        go.AddComponent<MeshRenderer>();
+        go.AddComponent<SectrSpawner>().ToSpawn = TrappyDrone();
+        return go;
+    });
     public static GameObject Glutton2() => Asset("Glutton2", () =>
     {
         var go = Scrap(EnemyPrefabs.Glutton(typeof(Glutton2_Controller), Vector3.zero));
