@@ -87,7 +87,7 @@ namespace Game.Tests
         public void IcarusRoomGruntHeldByItsSpawnerHoldsScrapAndDropsIt()
         {
             Run(1, "1");
-            var spawner = Object.FindObjectsOfType<SectrSpawner>().Where(s => s.Armed)
+            var spawner = Object.FindObjectsOfType<SectrSpawner>().Where(s => s.Armed && s.transform.GetChild(0).GetComponent<Mitch_Controller>() != null)   // a grunt's, not a drone's
                 .OrderByDescending(s => s.transform.GetChild(0).GetComponent<Mitch_Controller>().scrapAmount).First();
             var holder = spawner.transform.GetChild(0).GetComponent<Mitch_Controller>();
             Assert.False(holder.gameObject.activeSelf);
