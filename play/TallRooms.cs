@@ -77,7 +77,7 @@ public static class TallRooms
     {
         var jelly = BigJelly();
         var biped = room.GetComponents<Spawner1>().FirstOrDefault(s => s.ObjectToSpawn != null && s.ObjectToSpawn != jelly && s.spawnsBySector.Count > 0
-            && ((ISpawnable)s.ObjectToSpawn.GetComponent(typeof(ISpawnable))).SpawnID == "Standard-Biped");
+            && (s.ObjectToSpawn.GetComponent(typeof(ISpawnable)) as ISpawnable)?.SpawnID == "Standard-Biped");   // a held thing's wrapper has none
         if (biped == null) return;
         var spawner = room.GetComponents<Spawner1>().FirstOrDefault(s => s.ObjectToSpawn == jelly) ?? room.gameObject.AddComponent<Spawner1>();
         spawner.ObjectToSpawn = jelly;
