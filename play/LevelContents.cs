@@ -87,6 +87,8 @@ public static class LevelContents
         foreach (var thing in things.Distinct().ToList())
             if (thing != null && thing.GetComponent(typeof(ISpawnable)) != null && !room.GetComponents<Spawner1>().Any(s => s.ObjectToSpawn == thing))
                 LevelRooms.BakeSpawner(room, thing, 2f);
+            else if (thing != null && thing.GetComponent<SectrSpawner>() != null && !room.GetComponents<Spawner1>().Any(s => s.ObjectToSpawn == thing))
+                LevelRooms.BakeSpawner(room, thing.GetComponent<SectrSpawner>().ToSpawn, 2f).ObjectToSpawn = thing;   // a held thing: its own spots
     }
 
     // A level's tasks by its zone (1-3 Icarus, 4-6 Canyon, 7-9 Cave, 10-12 Complex), with its scrap and credits to hand out.
@@ -106,7 +108,7 @@ public static class LevelContents
         var player = ScenePlayer.transform;
         if (level <= 3)
             tasks.AddRange(new[] { new SpawnTask(Mitch(), 3, 5), new SpawnTask(RifleSoldier(), 2, 3),
-                new SpawnTask(Joby(), 0, 1), new SpawnTask(Turret(), 1, 1), new SpawnTask(TrappyDrone(), 1, 2) });
+                new SpawnTask(Joby(), 0, 1), new SpawnTask(Turret(), 1, 1), new SpawnTask(TrappyDroneSpawner(), 1, 2) });
         else if (level <= 6)
             tasks.AddRange(new[] { new SpawnTask(Glutton2(), 3, 5), new SpawnTask(Brick(), 1, 2), new SpawnTask(BioZombie(), 2, 3) });
         else if (level <= 9)
@@ -191,9 +193,13 @@ public static class LevelContents
     {
         var go = Scrap(EnemyPrefabs.Build(typeof(Brick_Controller), Vector3.zero));
         go.GetComponent<Brick_Controller>().MatsICanSpawnOn = new[] { Floor };
-        Child(go, "Tummy").AddComponent<TummyBodyPart>();
+        var tummy = Child(go, "Tummy");   // its one soft spot, out in front of its body, that shots reach
+        tummy.layer = go.layer;
+        tummy.transform.localPosition = new Vector3(0f, 1f, 0.45f);
+        tummy.AddComponent<BoxCollider>().size = Vector3.one * 0.6f;
+        tummy.AddComponent<TummyBodyPart>();
         EnemyPrefabs.MeleeTree(go);
-        return go;
+        return Swing(go);
     });
 
     public static GameObject Joby() => Asset("Joby", () =>
@@ -211,24 +217,44 @@ public static class LevelContents
         zombie.Gibs = EnemyPrefabs.Gibs(go);
         zombie.rocketBodyHit = PlayerRig.Placeholder("Splat", 0);
         EnemyPrefabs.MeleeTree(go);
-        return go;
+        return Swing(go);
     });
 
     public static GameObject Turret() => Asset("Turret", () => Scrap(EnemyPrefabs.WalkingTurret(typeof(Turret_Controller), Vector3.zero)));
     public static GameObject TrappyDrone() => Asset("TrappyDrone", () => EnemyPrefabs.TrappyDrone(Vector3.zero));
+    // The drone as the level spawns it: held (its placing leaves it inactive) under a SectrSpawner, whose marker, seen by
+    // the culling camera once the level is done, lets it out.
+    public static GameObject TrappyDroneSpawner() => Asset("TrappyDroneSpawner", () =>
+    {
+        var go = new GameObject("TrappyDroneSpawner");
+        go.AddComponent<MeshRenderer>();
+        go.AddComponent<SectrSpawner>().ToSpawn = TrappyDrone();
+        return go;
+    });
     public static GameObject Glutton2() => Asset("Glutton2", () =>
     {
         var go = Scrap(EnemyPrefabs.Glutton(typeof(Glutton2_Controller), Vector3.zero));
         var g = go.GetComponent<Glutton2_Controller>();
         g.NormalFootsteps = g.ArmoredFootsteps = g.PaleFootsteps = new[] { EnemyPrefabs.Silence };
         EnemyPrefabs.MeleeTree(go);
-        return go;
+        return Swing(go);
     });
+
+    // A melee enemy's swing, as the grunt's: the Melee bool held while it attacks plays the blow (AE_OnMeleeAttack) half-way.
+    static GameObject Swing(GameObject go)
+    {
+        go.GetComponent<Enemy_Controller>().MeleeAttacks[0].TriggerIsBool = true;
+        go.GetComponent<Animator>().runtimeAnimatorController = MurderArena.MeleeAnimator();
+        return go;
+    }
     public static GameObject Glutton() => Asset("Glutton", () => Scrap(EnemyPrefabs.Glutton(typeof(Glutton_Controller), Vector3.zero)));
     public static GameObject Harvester() => Asset("Harvester", () => Scrap(EnemyPrefabs.Harvester(Vector3.zero)));
-    public static GameObject Stalker2() => Asset("Stalker2", () => Scrap(EnemyPrefabs.Stalker2(Vector3.zero, PlayerRig.Placeholder("StalkerBullet", 0))));
-    public static GameObject Scientist() => Asset("Scientist", () => Scrap(EnemyPrefabs.Scientist(typeof(Scientist_Controller), Vector3.zero, PlayerRig.Placeholder("ScientistBullet", 0))));
-    public static GameObject SurvivorRifle() => Asset("SurvivorRifle", () => Scrap(EnemyPrefabs.SurvivorRifle(Vector3.zero, PlayerRig.Placeholder("SurvivorBullet", 0))));
+    public static GameObject Stalker2() => Asset("Stalker2", () => Shooter(EnemyPrefabs.Stalker2(Vector3.zero, EnemyPrefabs.Round("StalkerBullet").gameObject)));
+    // The complex's shooters and the cave's stalker: their animator's shot, held (a bool) while they attack, calls
+    // AE_OnRangedAttack, which fires their round; it fires again while a shot turned too far from the player is refused.
+    public static GameObject Scientist() => Asset("Scientist", () => Shooter(EnemyPrefabs.Scientist(typeof(Scientist_Controller), Vector3.zero, EnemyPrefabs.Round("ScientistBullet").gameObject)));
+    public static GameObject SurvivorRifle() => Asset("SurvivorRifle", () => Shooter(EnemyPrefabs.SurvivorRifle(Vector3.zero, EnemyPrefabs.Round("SurvivorBullet").gameObject)));
+    static GameObject Shooter(GameObject go) { EnemyPrefabs.HeldShot(go); return Scrap(go); }
     public static GameObject TurretNew(Transform player) => Asset("TurretNew", () => Scrap(EnemyPrefabs.TurretNew(Vector3.zero, player)));
     public static GameObject WarMachine(Transform player) => Asset("WarMachine", () => Scrap(EnemyPrefabs.WarMachine(Vector3.zero, Quaternion.identity, player)));
 

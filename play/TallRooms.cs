@@ -77,7 +77,7 @@ public static class TallRooms
     {
         var jelly = BigJelly();
         var biped = room.GetComponents<Spawner1>().FirstOrDefault(s => s.ObjectToSpawn != null && s.ObjectToSpawn != jelly && s.spawnsBySector.Count > 0
-            && ((ISpawnable)s.ObjectToSpawn.GetComponent(typeof(ISpawnable))).SpawnID == "Standard-Biped");
+            && (s.ObjectToSpawn.GetComponent(typeof(ISpawnable)) as ISpawnable)?.SpawnID == "Standard-Biped");   // a held thing's wrapper has none
         if (biped == null) return;
         var spawner = room.GetComponents<Spawner1>().FirstOrDefault(s => s.ObjectToSpawn == jelly) ?? room.gameObject.AddComponent<Spawner1>();
         spawner.ObjectToSpawn = jelly;
@@ -94,7 +94,7 @@ public static class TallRooms
         var wretch = go.GetComponent<Enemy_Controller>();
         wretch.DropChance = 0.5f;
         wretch.PhysicsGravityModifier = 0f;
-        return go;
+        return EnemyTrees.AcidWretch(go);
     });
 
     // The wall hive: a new one every 2 to 4 s while it sees the player, each a jellyfish.
@@ -122,6 +122,6 @@ public static class TallRooms
     {
         var go = EnemyPrefabs.Carrier(Vector3.zero);
         go.GetComponent<Enemy_Controller>().DropChance = 0.5f;
-        return go;
+        return EnemyTrees.Carrier(go);
     });
 }
