@@ -42,7 +42,7 @@ public static class LevelEconomy
         };
     }
 
-    static ItemsPool.StoreItems[] StoreItems(GameObject player)
+    public static ItemsPool.StoreItems[] StoreItems(GameObject player)
     {
         var inv = player.GetComponent<vp_SimpleInventory>();
         var items = Passives.Select((n, i) => Item(n, 30 + 10 * (i % 4), 0))
@@ -102,13 +102,14 @@ public static class LevelEconomy
         pos.transform.localRotation = Quaternion.Euler(0f, -90f, 0f);   // the terminals along the wall, the hangers towards the room
     }
 
-    // `goto` a shop's part (a bench button, a vendor terminal): the player stands on the shop's floor 1.2 m before it, on
-    // the side it is used from (the bench's -X side, away from its wall; the terminals' forward), looking at it.
+    // `goto` a shop's part (a bench button, a vendor terminal, a food dispenser): the player stands on the shop's floor 1.2 m
+    // before it, on the side it is used from (the bench's -X side, away from its wall; the terminals' and dispenser's
+    // forward), looking at it.
     public static void StandAtShop(GameObject part)
     {
         var player = StrafeMan_Controller.playerComponent;
         var bench = part.GetComponentInParent<Bench>();
-        var shop = bench != null ? bench.transform : part.GetComponentInParent<MerchantPOS>().transform;
+        var shop = bench != null ? bench.transform : part.GetComponent<FoodDispenser>() != null || part.GetComponent<MerchantItemSelect>() != null ? part.transform : part.GetComponentInParent<MerchantPOS>().transform;
         var front = bench != null ? -shop.right : shop.forward;
         var aim = part.GetComponent<Collider>() != null ? part.GetComponent<Collider>().bounds.center : part.transform.position;
         var stand = aim + front * 1.2f;

@@ -123,6 +123,7 @@ public static class PropPrefabs
         door.BufferBlocker = Child(go, "BufferBlocker", Vector3.zero);
         var leaf = Child(go, "Leaf", Vector3.zero);
         leaf.AddComponent<BoxCollider>().size = new Vector3(2f, 3f, 0.2f);
+        leaf.GetComponent<BoxCollider>().center = new Vector3(0f, 1.5f, 0f);   // from the floor up: raised 3 m, it clears the doorway
         var lift = leaf.AddComponent<ScriptedMovement>();
         lift.requireSpecialScripting = true;
         lift.Points.Add(new HeadlessTransform());
