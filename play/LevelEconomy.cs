@@ -102,18 +102,23 @@ public static class LevelEconomy
         pos.transform.localRotation = Quaternion.Euler(0f, -90f, 0f);   // the terminals along the wall, the hangers towards the room
     }
 
-    // `goto` a shop's part (a bench button, a vendor terminal, a food dispenser): the player stands on the shop's floor 1.2 m
-    // before it, on the side it is used from (the bench's -X side, away from its wall; the terminals' and dispenser's
-    // forward), looking at it.
+    // `goto` a shop's part (a bench button, a vendor terminal, a food dispenser, a merchant's sign) or a head: the player
+    // stands on the shop's floor 1.2 m before it, on the side it is used from (the bench's -X side, away from its wall; the
+    // others' forward; a head's side towards the player), looking at it.
     public static void StandAtShop(GameObject part)
     {
         var player = StrafeMan_Controller.playerComponent;
         var bench = part.GetComponentInParent<Bench>();
-        var shop = bench != null ? bench.transform : part.GetComponent<FoodDispenser>() != null || part.GetComponent<MerchantItemSelect>() != null ? part.transform : part.GetComponentInParent<MerchantPOS>().transform;
+        var shop = bench != null ? bench.transform : part.GetComponent<FoodDispenser>() != null || part.GetComponent<MerchantItemSelect>() != null || part.GetComponent<HeadGrab>() != null ? part.transform : part.GetComponentInParent<MerchantPOS>().transform;
         var front = bench != null ? -shop.right : shop.forward;
         var aim = part.GetComponent<Collider>() != null ? part.GetComponent<Collider>().bounds.center : part.transform.position;
+        if (part.GetComponent<HeadGrab>() != null)   // a head on the floor: from the player's side, on that floor
+        {
+            front = Vector3.ProjectOnPlane(player.transform.position - aim, Vector3.up).normalized;
+            if (front == Vector3.zero) front = Vector3.forward;
+        }
         var stand = aim + front * 1.2f;
-        stand.y = shop.position.y;
+        stand.y = part.GetComponent<HeadGrab>() != null ? part.GetComponent<Collider>().bounds.min.y : shop.position.y;
         var look = aim - stand - (player.myCamera.transform.position - player.transform.position);
         player.SetPosition(stand);
         player.myCamera.SetRotation(new Vector2(Mathf.Atan2(-look.y, new Vector2(look.x, look.z).magnitude), Mathf.Atan2(look.x, look.z)) * Mathf.Rad2Deg);
