@@ -46,5 +46,37 @@ namespace Game.Tests
             Assert.Equal(1, credits.GetItemCount.Send(part));   // thrown out by the merchant, to the player before him
             System.Console.WriteLine("merchant sale: " + sw.ElapsedMilliseconds + " ms");
         }
+
+        // The key card door (its leaf on its lift, as the level's end room holds it): walked into shut, it stops the player
+        // before the doorway; its card touched, the leaf rises clear of the doorway and the player walks through.
+        [Fact]
+        public void TheKeyCardDoorsRaisedLeafLetsThePlayerThroughItsDoorway()
+        {
+            var sw = System.Diagnostics.Stopwatch.StartNew();
+            new GameObject("Floor").AddComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
+            GameObject.Find("Floor").transform.position = new Vector3(0f, -0.5f, 0f);
+            var player = PlayerRig.Build(new Vector3(0f, 0f, 2f));
+            EnemyPrefabs.JoinPlayer(player);
+            SaveTests.AddInstallingNotice();
+            DoorPrefabs.KeyCardIcons(player);
+            var door = DoorPrefabs.KeyDoor("Blocker", new Vector3(0f, 0f, 5f));
+            door.SetColor(0);
+            var card = DoorPrefabs.KeyCard(new Vector3(10f, 1f, 0f), 0);
+            Engine.RunFrames(10);
+            var man = StrafeMan_Controller.playerComponent;
+            UnityEngine.Input.SetAxis("Vertical", 1f);
+            Engine.RunFrames(60);
+            Assert.InRange(man.transform.position.z, 3f, 5f);
+            UnityEngine.Input.SetAxis("Vertical", 0f);
+            man.SetPosition(card.transform.position);
+            Engine.RunFrames(120);
+            Assert.True(door.GetComponentInChildren<ScriptedMovement>().transform.position.y > 2.9f);
+            man.SetPosition(new Vector3(0f, 0f, 2f));
+            UnityEngine.Input.SetAxis("Vertical", 1f);
+            Engine.RunFrames(60);
+            UnityEngine.Input.SetAxis("Vertical", 0f);
+            Assert.True(man.transform.position.z > 6f, "stopped at z " + man.transform.position.z);
+            System.Console.WriteLine("doorway: " + sw.ElapsedMilliseconds + " ms");
+        }
     }
 }
