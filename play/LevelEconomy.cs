@@ -104,7 +104,7 @@ public static class LevelEconomy
 
     // `goto` a shop's part (a bench button, a vendor terminal, a food dispenser, a merchant's sign) or a head: the player
     // stands on the shop's floor 1.2 m before it, on the side it is used from (the bench's -X side, away from its wall; the
-    // others' forward; a head's side towards the player), looking at it.
+    // others' forward; a head's side towards its room's middle), looking at it.
     public static void StandAtShop(GameObject part)
     {
         var player = StrafeMan_Controller.playerComponent;
@@ -112,13 +112,14 @@ public static class LevelEconomy
         var shop = bench != null ? bench.transform : part.GetComponent<FoodDispenser>() != null || part.GetComponent<MerchantItemSelect>() != null || part.GetComponent<HeadGrab>() != null ? part.transform : part.GetComponentInParent<MerchantPOS>().transform;
         var front = bench != null ? -shop.right : shop.forward;
         var aim = part.GetComponent<Collider>() != null ? part.GetComponent<Collider>().bounds.center : part.transform.position;
-        if (part.GetComponent<HeadGrab>() != null)   // a head on the floor: from the player's side, on that floor
+        var room = part.GetComponent<HeadGrab>() != null ? Object.FindObjectsOfType<LevelNode1>().FirstOrDefault(n => n.GetComponent<BoxCollider>() != null && n.GetComponent<BoxCollider>().bounds.Contains(aim)) : null;
+        if (room != null)   // a head in a room: from the room's middle side, on its floor
         {
-            front = Vector3.ProjectOnPlane(player.transform.position - aim, Vector3.up).normalized;
-            if (front == Vector3.zero) front = Vector3.forward;
+            front = Vector3.ProjectOnPlane(room.GetComponent<Collider>().bounds.center - aim, Vector3.up).normalized;
+            shop = room.transform;
         }
         var stand = aim + front * 1.2f;
-        stand.y = part.GetComponent<HeadGrab>() != null ? part.GetComponent<Collider>().bounds.min.y : shop.position.y;
+        stand.y = shop.position.y;
         var look = aim - stand - (player.myCamera.transform.position - player.transform.position);
         player.SetPosition(stand);
         player.myCamera.SetRotation(new Vector2(Mathf.Atan2(-look.y, new Vector2(look.x, look.z).magnitude), Mathf.Atan2(look.x, look.z)) * Mathf.Rad2Deg);
