@@ -27,8 +27,13 @@ public class vp_FPInteractManager : MonoBehaviour
 	{
 		interactable = null;
 		if (m_Camera == null) return false;
-		RaycastHit hit;
-		if (!Physics.Raycast(m_Camera.transform.position, m_Camera.transform.forward, out hit, MaxInteractDistance)) return false;
+		// The nearest hit that is solid or an interactable: a trigger of something else (a pickup's touch sphere) is seen through.
+		var hits = Physics.RaycastAll(m_Camera.transform.position, m_Camera.transform.forward, MaxInteractDistance);
+		System.Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance));
+		int n = 0;
+		while (n < hits.Length && hits[n].collider.isTrigger && hits[n].collider.GetComponent<vp_Interactable>() == null) n++;
+		if (n == hits.Length) return false;
+		RaycastHit hit = hits[n];
 		interactable = hit.collider.GetComponent<vp_Interactable>();
 		if (interactable == null) return false;
 		float max = interactable.InteractDistance > 0 ? interactable.InteractDistance : InteractDistance;

@@ -78,5 +78,29 @@ namespace Game.Tests
             Assert.True(man.transform.position.z > 6f, "stopped at z " + man.transform.position.z);
             System.Console.WriteLine("doorway: " + sw.ElapsedMilliseconds + " ms");
         }
+
+        // A severed head on the floor inside its key card's touch sphere: the player 1.2 m from it, looking at it (`goto
+        // Head(Clone)`), presses Interact and holds it as his head key card.
+        [Fact]
+        public void AHeadLookedAtIsTakenWithInteract()
+        {
+            new GameObject("Floor").AddComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
+            GameObject.Find("Floor").transform.position = new Vector3(0f, -0.5f, 0f);
+            var player = PlayerRig.Build(new Vector3(0f, 0f, 0f));
+            EnemyPrefabs.JoinPlayer(player);
+            SaveTests.AddInstallingNotice();
+            MiniGameScenes.GiveDescriptionText(StrafeMan_Controller.playerComponent);
+            var card = new GameObject("KeyCard");   // a head card: the card's touch sphere round the head it shows
+            card.transform.position = new Vector3(0f, 0.5f, 1.2f);
+            var touch = card.AddComponent<SphereCollider>();
+            touch.isTrigger = true; touch.radius = 1f;
+            var head = PropPrefabs.Head(new Vector3(0f, 0.15f, 1.2f), 0);
+            head.transform.SetParent(card.transform, true);
+            Engine.RunFrames(130);   // a head under 2 s old is not taken
+            LevelEconomy.StandAtShop(head.gameObject);
+            Engine.RunFrames(10);
+            StartTests.Press("Interact");
+            Assert.Equal(1, StrafeMan_Controller.playerComponent.myEventHandler.GetItemCount.Send("HeadKeyCards"));
+        }
     }
 }
