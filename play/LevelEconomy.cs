@@ -42,7 +42,7 @@ public static class LevelEconomy
         };
     }
 
-    static ItemsPool.StoreItems[] StoreItems(GameObject player)
+    public static ItemsPool.StoreItems[] StoreItems(GameObject player)
     {
         var inv = player.GetComponent<vp_SimpleInventory>();
         var items = Passives.Select((n, i) => Item(n, 30 + 10 * (i % 4), 0))
@@ -103,15 +103,22 @@ public static class LevelEconomy
         pos.transform.localRotation = Quaternion.Euler(0f, -90f, 0f);   // the terminals along the wall, the hangers towards the room
     }
 
-    // `goto` a shop's part (a bench button, a vendor terminal): the player stands on the shop's floor 1.2 m before it, on
-    // the side it is used from (the bench's -X side, away from its wall; the terminals' forward), looking at it.
+    // `goto` a shop's part (a bench button, a vendor terminal, a food dispenser, a merchant's sign) or a head: the player
+    // stands on the shop's floor 1.2 m before it, on the side it is used from (the bench's -X side, away from its wall; the
+    // others' forward; a head's side towards its room's middle), looking at it.
     public static void StandAtShop(GameObject part)
     {
         var player = StrafeMan_Controller.playerComponent;
         var bench = part.GetComponentInParent<Bench>();
-        var shop = bench != null ? bench.transform : part.GetComponentInParent<MerchantPOS>().transform;
+        var shop = bench != null ? bench.transform : part.GetComponent<FoodDispenser>() != null || part.GetComponent<MerchantItemSelect>() != null || part.GetComponent<HeadGrab>() != null ? part.transform : part.GetComponentInParent<MerchantPOS>().transform;
         var front = bench != null ? -shop.right : shop.forward;
         var aim = part.GetComponent<Collider>() != null ? part.GetComponent<Collider>().bounds.center : part.transform.position;
+        var room = part.GetComponent<HeadGrab>() != null ? Object.FindObjectsOfType<LevelNode1>().FirstOrDefault(n => n.GetComponent<BoxCollider>() != null && n.GetComponent<BoxCollider>().bounds.Contains(aim)) : null;
+        if (room != null)   // a head in a room: from the room's middle side, on its floor
+        {
+            front = Vector3.ProjectOnPlane(room.GetComponent<Collider>().bounds.center - aim, Vector3.up).normalized;
+            shop = room.transform;
+        }
         var stand = aim + front * 1.2f;
         stand.y = shop.position.y;
         var look = aim - stand - (player.myCamera.transform.position - player.transform.position);

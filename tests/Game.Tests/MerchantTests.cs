@@ -1,0 +1,106 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static Game.Tests.LevelSetPieceTests2;
+
+namespace Game.Tests
+{
+    public class MerchantTests : SceneTest
+    {
+        // The start on level 4 (the console's setLevel): Play, then the hub's teleporter into the canyon's start room.
+        static StrafeMan_Controller CanyonLevel()
+        {
+            Tilde.DebugConsole.RunCommand("setLevel 4");
+            FirstScene.Load();
+            Engine.RunFrames(400);
+            StartTests.Press("Submit", 400);
+            RunUntil(() => !LevelGenManager.TheLevelGenManager.isGenerating);
+            var player = StrafeMan_Controller.playerComponent;
+            var teleporter = Object.FindObjectOfType<teleportActions>();
+            player.SetPosition(teleporter.transform.position);
+            RunUntil(() => teleporter.teleported && player.allowMovement, 300);
+            return player;
+        }
+
+        // Level 4's start room holds the canyon merchant's shop, stocked when the level is done (first case: the zone's
+        // teleporter part). Before its sign with too few credits, Interact is refused and takes none; with enough, it takes
+        // the price and the merchant throws the item out.
+        [Fact]
+        public void TheCanyonMerchantSellsForCreditsAndRefusesTooFew()
+        {
+            var sw = System.Diagnostics.Stopwatch.StartNew();
+            var player = CanyonLevel();
+            var sign = GameObject.Find("MerchantSign0").GetComponent<MerchantItemSelect>();
+            Assert.Equal("Start", sign.GetComponentInParent<LevelNode1>().name);
+            Assert.Equal(StrafeMan_Controller.itemPool.storeItems[14].cost, sign.itemCost);
+            var credits = player.myEventHandler;
+            credits.AddItem.Try(new object[] { "Credit", sign.itemCost - 1 });
+            LevelEconomy.StandAtShop(sign.gameObject);
+            Engine.RunFrames(20);
+                        StartTests.Press("Interact", 60);
+            Assert.Equal(sign.itemCost - 1, credits.GetItemCount.Send("Credit"));
+            credits.AddItem.Try(new object[] { "Credit", 11 });
+            StartTests.Press("Interact", 90);
+            Assert.Equal(10, credits.GetItemCount.Send("Credit"));
+            var part = sign.myItem.GetComponentInChildren<InventoryItem>().ItemName;
+            Assert.Equal(1, credits.GetItemCount.Send(part));   // thrown out by the merchant, to the player before him
+            System.Console.WriteLine("merchant sale: " + sw.ElapsedMilliseconds + " ms");
+        }
+
+        // The key card door (its leaf on its lift, as the level's end room holds it): walked into shut, it stops the player
+        // before the doorway; its card touched, the leaf rises clear of the doorway and the player walks through.
+        [Fact]
+        public void TheKeyCardDoorsRaisedLeafLetsThePlayerThroughItsDoorway()
+        {
+            var sw = System.Diagnostics.Stopwatch.StartNew();
+            new GameObject("Floor").AddComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
+            GameObject.Find("Floor").transform.position = new Vector3(0f, -0.5f, 0f);
+            var player = PlayerRig.Build(new Vector3(0f, 0f, 2f));
+            EnemyPrefabs.JoinPlayer(player);
+            SaveTests.AddInstallingNotice();
+            DoorPrefabs.KeyCardIcons(player);
+            var door = DoorPrefabs.KeyDoor("Blocker", new Vector3(0f, 0f, 5f));
+            door.SetColor(0);
+            var card = DoorPrefabs.KeyCard(new Vector3(10f, 1f, 0f), 0);
+            Engine.RunFrames(10);
+            var man = StrafeMan_Controller.playerComponent;
+            UnityEngine.Input.SetAxis("Vertical", 1f);
+            Engine.RunFrames(60);
+            Assert.InRange(man.transform.position.z, 3f, 5f);
+            UnityEngine.Input.SetAxis("Vertical", 0f);
+            man.SetPosition(card.transform.position);
+            Engine.RunFrames(120);
+            Assert.True(door.GetComponentInChildren<ScriptedMovement>().transform.position.y > 2.9f);
+            man.SetPosition(new Vector3(0f, 0f, 2f));
+            UnityEngine.Input.SetAxis("Vertical", 1f);
+            Engine.RunFrames(60);
+            UnityEngine.Input.SetAxis("Vertical", 0f);
+            Assert.True(man.transform.position.z > 6f, "stopped at z " + man.transform.position.z);
+            System.Console.WriteLine("doorway: " + sw.ElapsedMilliseconds + " ms");
+        }
+
+        // A severed head on the floor inside its key card's touch sphere: the player 1.2 m from it, looking at it (`goto
+        // Head(Clone)`), presses Interact and holds it as his head key card.
+        [Fact]
+        public void AHeadLookedAtIsTakenWithInteract()
+        {
+            new GameObject("Floor").AddComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
+            GameObject.Find("Floor").transform.position = new Vector3(0f, -0.5f, 0f);
+            var player = PlayerRig.Build(new Vector3(0f, 0f, 0f));
+            EnemyPrefabs.JoinPlayer(player);
+            SaveTests.AddInstallingNotice();
+            MiniGameScenes.GiveDescriptionText(StrafeMan_Controller.playerComponent);
+            var card = new GameObject("KeyCard");   // a head card: the card's touch sphere round the head it shows
+            card.transform.position = new Vector3(0f, 0.5f, 1.2f);
+            var touch = card.AddComponent<SphereCollider>();
+            touch.isTrigger = true; touch.radius = 1f;
+            var head = PropPrefabs.Head(new Vector3(0f, 0.15f, 1.2f), 0);
+            head.transform.SetParent(card.transform, true);
+            Engine.RunFrames(130);   // a head under 2 s old is not taken
+            LevelEconomy.StandAtShop(head.gameObject);
+            Engine.RunFrames(10);
+            StartTests.Press("Interact");
+            Assert.Equal(1, StrafeMan_Controller.playerComponent.myEventHandler.GetItemCount.Send("HeadKeyCards"));
+        }
+    }
+}
