@@ -101,24 +101,28 @@ public static class EnemyPrefabs
 
     static BehaviorTree Tree(GameObject enemy, float sight, bool ranged, int attacks = 1)
     {
-        var ec = enemy.GetComponent<Enemy_Controller>();
+        return Tree(enemy, sight, (controller, target) => ranged
+            ? new Task[] { new RangeAttack { Controller = controller, PlayerTarget = Shared(target), NumberOfAttacks = attacks } }
+            : new Task[] { new SeekTargetTransform { Controller = controller, TargetTransform = Shared(target), PathUpdateDistance = 50f, StoppingPointFromTargetDistance = 2f, SeekType = SeekType.RUN, UnreachableRandomPathing = false },
+                new MeleeAttack { Controller = controller, PlayerTarget = Shared(target) } });
+    }
+
+    // An enemy's tree: wake (heard, or sees the player within `sight`) -> take the player as target -> the given steps.
+    public static BehaviorTree Tree(GameObject enemy, float sight, Func<SharedEnemyController, SharedTransform, Task[]> steps)
+    {
         var bt = enemy.AddComponent<BehaviorTree>();
         bt.RestartWhenComplete = true;
         var target = new SharedTransform { Name = "Target", IsShared = true };
         bt.SetVariable("Target", target);
-        var controller = new SharedEnemyController { Value = ec };
+        var controller = new SharedEnemyController { Value = enemy.GetComponent<Enemy_Controller>() };
         var wake = new Selector();
         wake.AddChild(new HasAudioAggro { Controller = controller }, 0);
         wake.AddChild(new PlayerWithinSight { Controller = controller, MaxVisionDistance = sight }, 1);
         var root = new Sequence();
         root.AddChild(wake, 0);
         root.AddChild(new SetPlayerToTransform { TargetTransform = Shared(target) }, 1);
-        if (ranged) root.AddChild(new RangeAttack { Controller = controller, PlayerTarget = Shared(target), NumberOfAttacks = attacks }, 2);
-        else
-        {
-            root.AddChild(new SeekTargetTransform { Controller = controller, TargetTransform = Shared(target), PathUpdateDistance = 50f, StoppingPointFromTargetDistance = 2f, SeekType = SeekType.RUN, UnreachableRandomPathing = false }, 2);
-            root.AddChild(new MeleeAttack { Controller = controller, PlayerTarget = Shared(target) }, 3);
-        }
+        int i = 2;
+        foreach (var step in steps(controller, Shared(target))) root.AddChild(step, i++);
         bt.GetBehaviorSource().RootTask = root;
         return bt;
     }

@@ -59,7 +59,7 @@ public static class EnemyPrefabs2
         animator.AddParameter("Yaw Aim", AnimatorControllerParameterType.Float);
         go.GetComponent<Animator>().runtimeAnimatorController = animator;
         // wake -> take the player as target -> aim-idle with the laser on him -> fire.
-        Tree(go, 15f, (controller, target) => new Task[]
+        EnemyPrefabs.Tree(go, 15f, (controller, target) => new Task[]
         {
             new SetAimIdle { Controller = controller, AimIdle = true, EnableLaserSight = true, AimTarget = target },
             new RangeAttack { Controller = controller, PlayerTarget = target },
@@ -100,7 +100,7 @@ public static class EnemyPrefabs2
         };
         go.GetComponent<Animator>().runtimeAnimatorController = AcidAnimator();
         // wake -> target -> scream -> wait for the anger's end, facing him -> run at him -> the leap.
-        Tree(go, 15f, (controller, target) => new Task[]
+        EnemyPrefabs.Tree(go, 15f, (controller, target) => new Task[]
         {
             new MeleeAttack { Controller = controller, PlayerTarget = target, AttackType = 0 },
             Set(new WaitForAngerToEnd { Controller = controller }, "RotateTowardsTransform", target),
@@ -146,27 +146,6 @@ public static class EnemyPrefabs2
         return new AnimationEvent { functionName = function, time = time, intParameter = value };
     }
 
-    // An enemy's tree: wake (heard, or sees the player within `sight`) -> take the player as target -> the given steps.
-    static BehaviorTree Tree(GameObject enemy, float sight, Func<SharedEnemyController, SharedTransform, Task[]> steps)
-    {
-        var ec = enemy.GetComponent<Enemy_Controller>();
-        var bt = enemy.AddComponent<BehaviorTree>();
-        bt.RestartWhenComplete = true;
-        bt.SetVariable("Target", new SharedTransform { Name = "Target", IsShared = true });
-        var controller = new SharedEnemyController { Value = ec };
-        var wake = new Selector();
-        wake.AddChild(new HasAudioAggro { Controller = controller }, 0);
-        wake.AddChild(new PlayerWithinSight { Controller = controller, MaxVisionDistance = sight }, 1);
-        var root = new Sequence();
-        root.AddChild(wake, 0);
-        root.AddChild(new SetPlayerToTransform { TargetTransform = Shared("Target") }, 1);
-        int i = 2;
-        foreach (var step in steps(controller, Shared("Target"))) root.AddChild(step, i++);
-        bt.GetBehaviorSource().RootTask = root;
-        return bt;
-    }
-
-    static SharedTransform Shared(string name) { return new SharedTransform { Name = name, IsShared = true }; }
 
     // A hive's husk, left where the hive died: it spills scrap, a piece every 0.3 to 1 s (one to three, one hive in two).
     public static GameObject DeadHive()

@@ -11,7 +11,7 @@ using static MiniGameScenes;
 public static class HubScene
 {
     // Where the player spawns: on the hub's floor, facing the teleporter (north).
-    public static Vector3 Spawn { get { return ModeScenes.Hub().transform.position + Vector3.up; } }
+    public static Vector3 Spawn { get { return ModeScenes.Hub().transform.position; } }   // standing on the hub's floor
 
     // The start room of level 1 holds the point the teleporter puts the player at.
     public static void Register()

@@ -23,7 +23,7 @@ public static class WeaponRoom
         SceneManager.SceneBuilders[FirstScene.Game] = () =>
         {
             game();
-            PlayerRig.AddWeaponRoomGuns(StrafeMan_Controller.playerComponent.gameObject);
+            PlayerRig.AddWeaponRoomGuns(FirstScene.ScenePlayer.gameObject);
             foreach (var gen in Object.FindObjectOfType<LevelGenManager>().ZoneGunGenerators) gen.BloodBag = Breacher();
             CrateGuns(LevelContents.PowerUpCrate().GetComponent<WeightedRandom>());
         };
