@@ -70,9 +70,10 @@ public static class IcarusRooms
         closed.GetComponentsInChildren<DoorWay1>().First(d => d.transform.parent.name.EndsWith("N")).Dimension = KeypadDoor;
         foreach (var kind in new[] { "Cross", "Tee", "Big Room", "Long Hall" }) Room(kind);
         foreach (var node in Object.FindObjectsOfType<LevelNode1>()) { node.indexSelf(); node.gameObject.AddComponent<NoFlip>(); }
-        // The generator's room loading finds these rooms already in the scene: it loads no room scene of its own.
+        // The generator's room loading finds these rooms already in the scene: it loads no room scene of its own (an
+        // index past the build's scenes, that the host holds nothing for; the weapon room's scene now lays a room).
         var geo = manager.GeoGenerator[1];
-        geo.startingNode = geo.endingNode = UnityEngine.SceneManagement.SceneManager.BuildScenes.IndexOf(LevelRooms.WeaponRoomScene);
+        geo.startingNode = geo.endingNode = UnityEngine.SceneManagement.SceneManager.BuildScenes.Count;
         geo.TotalRooms = 0;
     }
 }

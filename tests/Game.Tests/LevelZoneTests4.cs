@@ -59,7 +59,7 @@ namespace Game.Tests
         {
             var geo = IcarusTwo("1234");
             var layout = Layout(geo);
-            var rooms = Object.FindObjectsOfType<LevelNode1>().Where(n => n.name != "Weapon Room").ToArray();   // the zone gun generator's, laid beside
+            var rooms = Object.FindObjectsOfType<LevelNode1>();
             Assert.Equal(rooms.OrderBy(n => n.name), geo.CurrentlyPlacedNodes.OrderBy(n => n.name));
             var open = rooms.Single(n => n.name.StartsWith("Open"));
             Assert.Contains(open.getNeighbors, l => l.neighborNode == LevelGenManager.TheLevelGenManager.gridLyout.TopNode);
