@@ -33,6 +33,8 @@ public static class WeaponRoom
     public static PickSpecialGun Build()
     {
         var room = LevelRooms.BuildRoom("Weapon Room", 12f, 12f, "S");
+        var map = room.GetComponentInChildren<MapRoomController>().gameObject;   // its mini-map outline hidden until the player stands in the room, as
+        room.MapUIOutline = map; map.SetActive(false);                           // FinalizePlacement leaves the generator's rooms (this one is placed later)
         var pick = room.gameObject.AddComponent<PickSpecialGun>();
         pick.MonitorLeft = Part(room.transform, "MonitorLeft", new Vector3(-3f, 2.5f, 5.5f)).AddComponent<MeshRenderer>();
         pick.MonitorRight = Part(room.transform, "MonitorRight", new Vector3(3f, 2.5f, 5.5f)).AddComponent<MeshRenderer>();
