@@ -124,6 +124,7 @@ namespace Game.Tests
             var first = Rocks();
 
             Engine.Reset();
+            FirstScene.Register();
             var again = LevelHost.NewManager("1234");
             FurnishRocks(again);
             again.GenerateLevel();
