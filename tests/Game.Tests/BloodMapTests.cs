@@ -49,14 +49,15 @@ namespace Game.Tests
             return Object.FindObjectsOfType<LevelNode1>();
         }
 
-        // The shotgun fires at the enemy, the player brought before it every 45 frames, until it dies; then its last
+        // The shotgun fires at the enemy, the player brought before it every 15 frames and reloading every 5 s, until it dies; then its last
         // drops and pieces fall.
         static void Kill(Enemy_Controller enemy)
         {
             UnityEngine.Input.SetButton("Shoot", true);
             for (int i = 0; i < 1500 && !enemy.isDead; i++)
             {
-                if (i % 45 == 0) LevelEnemyContents.StandBefore(enemy.gameObject);
+                if (i % 15 == 0) LevelEnemyContents.StandBefore(enemy.gameObject);
+                if (i % 300 == 299) StartTests.Press("Reload", 60);   // awake, it moves: shots miss and the clip runs dry
                 Engine.RunFrames(1);
             }
             UnityEngine.Input.SetButton("Shoot", false);
