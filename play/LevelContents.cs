@@ -34,7 +34,12 @@ public static class LevelContents
             for (int level = 1; level <= 12; level++) Tasks(manager, level);   // 13 is the boss level
             manager.DoneGenerating += Rehome;
             // and before the level's last step measures its sectors, as Unity never puts a prefab asset in a room
-            manager.StartGenerating += () => { LevelGenManager.UnsubscribeFromStep("SpawnEnemies", Rehome); LevelGenManager.SubscribeToStep("SpawnEnemies", Rehome); };
+            manager.StartGenerating += () =>
+        {
+            try { LevelGenManager.UnsubscribeFromStep("SpawnEnemies", Rehome); }
+            catch (ArgumentNullException) { return; }   // its steps not laid out yet (a start that loads a run)
+            LevelGenManager.SubscribeToStep("SpawnEnemies", Rehome);
+        };
         };
     }
 
