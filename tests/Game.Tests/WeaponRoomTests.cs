@@ -32,6 +32,16 @@ namespace Game.Tests
             Assert.InRange(player.myEventHandler.CurrentWeaponAmmoCount.Get(), 50, 58);   // held: its rapid fire, a round each 0.08 s after 0.2 s
         }
 
+        // Level 1's power-up crate shot open: the gun pickup it throws out.
+        static gunPickUp OpenPowerUpCrate(StrafeMan_Controller player)
+        {
+            var crate = Object.FindObjectsOfType<PowerUpCrate>().Single(c => c.name.EndsWith("(Clone)"));
+            var hh = crate.GetComponent<HealthHandler>();
+            hh.sendDamage(player.gameObject, hh, "Bullet", 50f);
+            Engine.RunFrames(30);
+            return Object.FindObjectsOfType<gunPickUp>().Single(p => p.transform.root.name.EndsWith("PowerUp(Clone)"));
+        }
+
         // Level 1's power-up crate, shot open, throws out the gun it rolled (seed 5: the plasma gun); walked into, it is
         // taken and wielded, and held Shoot fires it dry, when it gives way to the primary through its empty form.
         [Fact]
@@ -39,11 +49,7 @@ namespace Game.Tests
         {
             LevelContentsTests.Run(1, "5");
             var player = StrafeMan_Controller.playerComponent;
-            var crate = Object.FindObjectsOfType<PowerUpCrate>().Single(c => c.name.EndsWith("(Clone)"));
-            var hh = crate.GetComponent<HealthHandler>();
-            hh.sendDamage(player.gameObject, hh, "Bullet", 50f);
-            Engine.RunFrames(30);
-            var gun = Object.FindObjectsOfType<gunPickUp>().Single(p => p.transform.root.name.EndsWith("PowerUp(Clone)"));
+            var gun = OpenPowerUpCrate(player);
             Assert.Equal("StrafePlasmaGun", gun.gunName);
             player.SetPosition(gun.transform.position);
             Engine.RunFrames(40);
@@ -66,11 +72,7 @@ namespace Game.Tests
             LevelContentsTests.Run(1, "1");
             var player = StrafeMan_Controller.playerComponent;
             var events = player.myEventHandler;
-            var crate = Object.FindObjectsOfType<PowerUpCrate>().Single(c => c.name.EndsWith("(Clone)"));
-            var hh = crate.GetComponent<HealthHandler>();
-            hh.sendDamage(player.gameObject, hh, "Bullet", 50f);
-            Engine.RunFrames(30);
-            var gun = Object.FindObjectsOfType<gunPickUp>().Single(p => p.transform.root.name.EndsWith("PowerUp(Clone)"));
+            var gun = OpenPowerUpCrate(player);
             Assert.Equal("StrafeGenericShotgun", gun.gunName);
             player.SetPosition(gun.transform.position);
             Engine.RunFrames(40);
