@@ -52,10 +52,10 @@ public static class ComplexSlides
         slides.SlidePool = new[] { Piece("Slide Drop", true), Piece("Slide Straight", false) };
         var loader = room.gameObject.AddComponent<ComplexLoader>();
         loader.slide = new[] { slides, slides, slides };
-        slides.GetComponentInChildren<PlayerTrigger>().OptionalEvent.AddListener(loader.Unload);
+        UnityEditor.Events.UnityEventTools.AddPersistentListener(slides.GetComponentInChildren<PlayerTrigger>().OptionalEvent, loader.Unload);   // scene data: a copy of the room calls its own
         var approach = SetPieces.Trigger("SlideStart", room.transform, new Vector3(0f, 1f, -4f), new Vector3(4f, 2f, 2f));
         approach.OptionalEvent = new UnityEngine.Events.UnityEvent();
-        approach.OptionalEvent.AddListener(slides.Initialize);
+        UnityEditor.Events.UnityEventTools.AddPersistentListener(approach.OptionalEvent, slides.Initialize);
         return loader;
     }
 

@@ -229,7 +229,7 @@ public static class SetPieces
 		var mouth = Trigger("Mouth", go.transform, Vector3.up, new Vector3(3f, 2f, 3f));
 		mouth.DestroySelf = true;
 		mouth.OptionalEvent = new UnityEngine.Events.UnityEvent();
-		mouth.OptionalEvent.AddListener(slides.SetUpPlayerForSlide);
+		UnityEditor.Events.UnityEventTools.AddPersistentListener(mouth.OptionalEvent, slides.SetUpPlayerForSlide);
 		go.SetActive(true);
 		return slides;
 	}

@@ -28,9 +28,10 @@ public static class ZoneLevels
     }
 
     // The generator class of each level: the canyon's on 4-6, the cave's three on 7-9 (the cave loader reads the cave
-    // generator's lights), the sprawls on the complex's 10-12, the boss generator on 13, Pete's pizza generator from 26 on;
-    // the rest, Icarus's levels among them, lay the common rooms with the plain generator. Icarus's key-card generators and
-    // the complex generator are not joined: after their end room the level's exit does not build the next level (README).
+    // generator's lights), the sprawls on the complex's 10 and 11, the complex generator on 12 (its end cap the slide's
+    // room, ComplexEndRoom), the boss generator on 13, Pete's pizza generator from 26 on; the rest, Icarus's levels among
+    // them, lay the common rooms with the plain generator. Icarus's key-card generators are not joined: after their end
+    // room the level's exit does not build the next level (README).
     public static Type GeneratorType(int level)
     {
         switch (level)
@@ -39,7 +40,8 @@ public static class ZoneLevels
             case 7: return typeof(LevelGeoGeneratorCave);
             case 8: return typeof(LevelGeoGeneratorCaveTwo);
             case 9: return typeof(LevelGeoGeneratorCaveThree);
-            case 10: case 12: return typeof(LevelGeoGeneratorSprawl);
+            case 10: return typeof(LevelGeoGeneratorSprawl);
+            case 12: return typeof(LevelGeoGeneratorComplex);
             case 11: return typeof(LevelGeoGeneratorPartialSprawl);
             case 13: return typeof(BossGenerator);
         }
@@ -129,6 +131,7 @@ public static class ZoneLevels
     static void Equip(LevelGenManager manager, int level)
     {
         var geo = manager.GeoGenerator[level - 1];
+        if (geo is LevelGeoGeneratorComplex) ComplexEndRoom.Equip(manager, (LevelGeoGeneratorComplex)geo);
         switch (ZoneOf(level))
         {
             case Zone.Canyon:

@@ -1,0 +1,32 @@
+// The complex generator's end room as the game scene's generator object holds it, built from the real classes: the end
+// room prefab (EndNodes) that its end cap lays beyond a free doorway of the main path's last room, furnished as the zone's
+// end room (the slide, the vendor...), its doorway as far back from its centre as the cap sets it out (35).
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class ComplexEndRoom
+{
+    const float Reach = 35f;
+
+    // Points the level's complex generator at the common rooms, its scenes holding no end room (the cap lays its own), with
+    // no side branch nor the dead-end closet, so the main path's last room keeps a free doorway for the cap; no laser gates.
+    public static void Equip(LevelGenManager manager, LevelGeoGeneratorComplex geo)
+    {
+        geo.endingNode = geo.startingNode;
+        geo.SecondPassCount = 0;
+        geo.Skip = new[] { SceneManager.BuildScenes.IndexOf("Room Closet") };
+        geo.LaserDoorDepths = new int[0];
+        manager.StartGenerating += () => { if (manager.CurrentGeoGenerator == geo) geo.EndNodes = new List<GameObject> { Prefab() }; };
+    }
+
+    // The level's end room prefab, furnished for the level being built (its zone's end room pieces).
+    static GameObject Prefab()
+    {
+        return LevelRooms.Prefab("Complex End " + LevelGenManager.CurrentLevel, p =>
+        {
+            var room = LevelRooms.BuildRoom("End", 12f, Reach * 2f, "S", nodeType: typeof(LevelNodePropable));
+            room.transform.SetParent(p.transform, false);
+        }).transform.GetChild(0).gameObject;
+    }
+}

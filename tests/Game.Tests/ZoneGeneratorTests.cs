@@ -1,0 +1,29 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static Game.Tests.LevelSetPieceTests2;
+
+namespace Game.Tests
+{
+    public class ZoneGeneratorTests : SceneTest
+    {
+        // Level 12, as the start builds it, is laid by the complex generator: its end cap hangs a copy of the end room with
+        // the slide beyond the main path's last room; the copy's own slide takes the player down and level 13 is built.
+        [Fact]
+        public void ComplexGeneratorsEndRoomSlidesIntoTheNextLevel()
+        {
+            var manager = ZoneLevelTests.ZoneLevel(12, out var player, "1212");
+            var geo = Assert.IsType<LevelGeoGeneratorComplex>(manager.CurrentGeoGenerator);
+            var end = geo.EndNode;
+            Assert.Equal("End(Clone)", end.name);
+            Assert.Same(geo.PlacedNodes[0].Last().transform, end.transform.parent.parent);
+            var slides = end.GetComponentInChildren<ComplexLoader>().slide[0];
+
+            player.SetPosition(end.transform.Find("SlideStart").position);
+            RunUntil(() => slides.slideList.Count > 0, 10);
+            player.SetPosition(slides.transform.position);
+            RunUntil(() => LevelGenManager.CurrentLevel == 13 && !manager.isGenerating, 6000);
+            Assert.IsType<BossGenerator>(manager.CurrentGeoGenerator);
+        }
+    }
+}
