@@ -20,13 +20,15 @@ public static class ComplexEndRoom
         manager.StartGenerating += () => { if (manager.CurrentGeoGenerator == geo) geo.EndNodes = new List<GameObject> { Prefab() }; };
     }
 
-    // The level's end room prefab, furnished for the level being built (its zone's end room pieces).
+    // The level's end room prefab, furnished for the level being built (its zone's end room pieces, the player's slide
+    // rider), built again for each generation in place of the last one.
+    static GameObject s_Holder;
     static GameObject Prefab()
     {
-        return LevelRooms.Prefab("Complex End " + LevelGenManager.CurrentLevel, p =>
-        {
-            var room = LevelRooms.BuildRoom("End", 12f, Reach * 2f, "S", nodeType: typeof(LevelNodePropable));
-            room.transform.SetParent(p.transform, false);
-        }).transform.GetChild(0).gameObject;
+        if (s_Holder != null) Object.Destroy(s_Holder);
+        s_Holder = LevelRooms.NewPrefab("Complex End " + LevelGenManager.CurrentLevel);
+        var room = LevelRooms.BuildRoom("End", 12f, Reach * 2f, "S", nodeType: typeof(LevelNodePropable));
+        room.transform.SetParent(s_Holder.transform, false);
+        return room.gameObject;
     }
 }
