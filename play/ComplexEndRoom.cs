@@ -18,6 +18,20 @@ public static class ComplexEndRoom
         geo.Skip = new[] { SceneManager.BuildScenes.IndexOf("Room Closet") };
         geo.LaserDoorDepths = new int[0];
         manager.StartGenerating += () => { if (manager.CurrentGeoGenerator == geo) geo.EndNodes = new List<GameObject> { Prefab() }; };
+        if (s_Furnished) return;
+        s_Furnished = true;
+        foreach (var name in Rooms) LevelRooms.Furnish(name, Unmirrored);
+    }
+
+    // The complex generator's rooms are laid unmirrored: the cap sets its end room out along the last room's doorway's
+    // facing, which a mirrored room's side doorways turn into the room.
+    static readonly string[] Rooms = { "Hall", "Long Hall", "Corner Left", "Corner Right", "Tee", "Cross", "Big Room" };
+    static bool s_Furnished;
+    static ComplexEndRoom() { Engine.ResetHooks += () => s_Furnished = false; }
+    static void Unmirrored(LevelNode1 room)
+    {
+        if (ZoneLevels.OwnLevel && LevelGenManager.TheLevelGenManager.CurrentGeoGenerator is LevelGeoGeneratorComplex && room.GetComponent<NoFlip>() == null)
+            room.gameObject.AddComponent<NoFlip>();
     }
 
     // The level's end room prefab, furnished for the level being built (its zone's end room pieces, the player's slide

@@ -8,7 +8,7 @@ namespace Game.Tests
     public class ZoneGeneratorTests : SceneTest
     {
         // Level 12, as the start builds it, is laid by the complex generator: its end cap hangs a copy of the end room with
-        // the slide beyond the main path's last room; the copy's own slide takes the player down and level 13 is built.
+        // the slide beyond a doorway of the main path's last room (unmirrored); the copy's own slide takes the player down and level 13 is built.
         [Fact]
         public void ComplexGeneratorsEndRoomSlidesIntoTheNextLevel()
         {
@@ -17,6 +17,7 @@ namespace Game.Tests
             var end = geo.EndNode;
             Assert.Equal("End(Clone)", end.name);
             Assert.Same(geo.PlacedNodes[0].Last().transform, end.transform.parent.parent);
+            Assert.True(Vector3.Distance(geo.PlacedNodes[0].Last().transform.position, end.transform.position) > 35f);   // set out beyond the doorway, not back across the room
             var slides = end.GetComponentInChildren<ComplexLoader>().slide[0];
 
             player.SetPosition(end.transform.Find("SlideStart").position);
