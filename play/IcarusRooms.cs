@@ -5,6 +5,33 @@ using UnityEngine.SceneManagement;
 
 public static class IcarusRooms
 {
+    // The zone's levels that the game scene gives a key-card generator of its own (the first keeps the plain generator).
+    public static readonly System.Collections.Generic.Dictionary<int, System.Type> Generators = new System.Collections.Generic.Dictionary<int, System.Type>
+    {
+        { 2, typeof(LevelGeoGeneratorIcarusFour) },
+        { 3, typeof(LevelGeoGeneratorIcarusThree) },
+    };
+
+    // Sets up a level's key-card generator in the game scene: its rooms, doors, keys and vendor end room, and how deep its
+    // side rooms go (Icarus Three draws its second branch 6 to 13 rooms deep, Icarus Four both between 1 and 2).
+    public static void Setup(LevelGenManager manager, int level)
+    {
+        var four = manager.GeoGenerator[level - 1] as LevelGeoGeneratorIcarusFour;
+        var three = manager.GeoGenerator[level - 1] as LevelGeoGeneratorIcarusThree;
+        if (four != null)
+        {
+            Equip(four, ref four.DOORBLOCKER, ref four.KeyCard, ref four.DOORBLOCKER2, ref four.KeyCard2);
+            four.MinDistanceForSecondBranch = four.MinDistanceForThirdBranch = 1;
+            four.MaxDistanceForSecondBranch = four.MaxDistanceForThirdBranch = 3;
+            four.SecondPassCount = 2;
+        }
+        if (three != null)
+        {
+            Equip(three, ref three.DOORBLOCKER, ref three.KeyCard, ref three.DOORBLOCKER2, ref three.KeyCard2);
+            three.SecondPassCount = 13;
+        }
+    }
+
     // The zone's rooms: the shells of LevelRooms with every doorway the zone's plain "DoorWay", hubs of three doorways
     // or more (a side room keeps a doorway free for a key-card branch); one room a scene, several scenes of each kind,
     // so a level can go deep. The zone's level ends on a vendor room built onto the main path (VendorNodes), so its
@@ -48,7 +75,12 @@ public static class IcarusRooms
         door = door2 = LevelRooms.Prefab("Key Door", d => new GameObject("Door").AddComponent<LockedDoor>().transform.SetParent(d.transform));
         key = LevelRooms.Prefab("Yellow Key", k => new GameObject("YellowKeyCard").AddComponent<KeyCard>().transform.SetParent(k.transform));
         key2 = LevelRooms.Prefab("Red Key", k => new GameObject("RedKeyCard").AddComponent<KeyCard>().transform.SetParent(k.transform));
-        geo.VendorNodes.Add(LevelRooms.Prefab("Icarus Vendor Room", p => Room("Tee", typeof(LevelNodePropable)).transform.SetParent(p.transform)).transform.GetChild(0).gameObject);
+        geo.VendorNodes.Add(LevelRooms.Prefab("Icarus Vendor Room", p =>
+        {
+            var vendor = Room("Tee", typeof(LevelNodePropable));
+            vendor.transform.SetParent(p.transform);
+            ExitPieces.Tube(vendor.transform, new Vector3(0f, 0f, 2f));   // the level's exit
+        }).transform.GetChild(0).gameObject);
     }
 
     // The Icarus Two level's rooms, laid in its game scene (its generator loads none): the grid layout's top room

@@ -43,6 +43,7 @@ public static class ZoneLevels
             case 11: return typeof(LevelGeoGeneratorPartialSprawl);
             case 13: return typeof(BossGenerator);
         }
+        if (IcarusRooms.Generators.ContainsKey(level)) return IcarusRooms.Generators[level];
         return level >= 26 ? typeof(LevelGeoGeneratorPizza) : typeof(LevelGeoGenerator);
     }
 
@@ -131,6 +132,7 @@ public static class ZoneLevels
         var geo = manager.GeoGenerator[level - 1];
         switch (ZoneOf(level))
         {
+            case Zone.Icarus: IcarusRooms.Setup(manager, level); break;
             case Zone.Canyon:
                 geo.startingNode = CanyonRooms.StartScene;
                 geo.endingNode = SceneManager.BuildScenes.IndexOf(CanyonEnd);

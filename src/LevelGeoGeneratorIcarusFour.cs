@@ -37,7 +37,7 @@ public class LevelGeoGeneratorIcarusFour : LevelGeoGenerator
     private int doorColor2;
 
     /// <summary>
-    /// Merchant is appended even when it was never set, so the list can contain null.
+    /// The three path levels and the Merchant, once set.
     /// </summary>
     public override List<LevelNode1> CurrentlyPlacedNodes
     {
@@ -47,7 +47,7 @@ public class LevelGeoGeneratorIcarusFour : LevelGeoGenerator
             temp.AddRange(PlacedNodes[0]);
             temp.AddRange(PlacedNodes[1]);
             temp.AddRange(PlacedNodes[2]);
-            temp.Add(Merchant);
+            if (Merchant != null) temp.Add(Merchant);   // never set here: a null room broke the blood map and weapon room steps
             return temp;
         }
     }
