@@ -8,7 +8,7 @@ public static class IcarusRooms
     // The zone's levels that the game scene gives a key-card generator of its own (the first keeps the plain generator).
     public static readonly System.Collections.Generic.Dictionary<int, System.Type> Generators = new System.Collections.Generic.Dictionary<int, System.Type>
     {
-        { 2, typeof(LevelGeoGeneratorIcarusFour) },
+        { 2, typeof(LevelGeoGeneratorIcarusTwo) },
         { 3, typeof(LevelGeoGeneratorIcarusThree) },
     };
 
@@ -18,6 +18,7 @@ public static class IcarusRooms
     {
         var four = manager.GeoGenerator[level - 1] as LevelGeoGeneratorIcarusFour;
         var three = manager.GeoGenerator[level - 1] as LevelGeoGeneratorIcarusThree;
+        if (manager.GeoGenerator[level - 1] is LevelGeoGeneratorIcarusTwo) SetupIcarusTwo(manager.GeoGenerator[level - 1]);
         if (four != null)
         {
             Equip(four, ref four.DOORBLOCKER, ref four.KeyCard, ref four.DOORBLOCKER2, ref four.KeyCard2);
@@ -83,15 +84,21 @@ public static class IcarusRooms
         }).transform.GetChild(0).gameObject);
     }
 
-    // The Icarus Two level's rooms, laid in its game scene (its generator loads none): the grid layout's top room
-    // "Start" (the manager's gridLyout.TopNode), the open keypad door room, whose keypad doorway is locked and framed to
+    // The Icarus Two level's rooms, as its scene holds them: the player's start room first (the generator's room loading
+    // takes the scene's first room as the level's start, its second as the end), then the grid layout's top room
+    // (the manager's gridLyout.TopNode: the room the generator builds from, kept as the level's end when it unloads, so it
+    // is the end room with the exit tube), the open keypad door room, whose keypad doorway is locked and framed to
     // fit only the keypad doorway of the closing keypad door room, that "Closed" room (a plain doorway on its other
     // end), and the rooms that fill the rest. Their doorways are indexed, as the scene bakes them; the rooms are kept
     // unmirrored (NoFlip), as a mirrored room's side doorways would face out of it.
     static readonly Vector2 KeypadDoor = new Vector2(LevelRooms.DoorSize, LevelRooms.DoorSize + 1);
-    public static void LayIcarusTwo(LevelGenManager manager)
+    const string TwoName = "Icarus Two";
+    static void IcarusTwoRooms(LevelGenManager manager)
     {
-        manager.gridLyout.TopNode = Room("Start");
+        var rooms = new System.Collections.Generic.List<LevelNode1> { StartRoom() };
+        var top = Room("End");
+        top.transform.position = new Vector3(0f, 0f, 200f);   // kept when the level unloads: away from where the next level starts
+        manager.gridLyout.TopNode = top;
         var open = Room("Cross");
         open.name = "Open Keypad Room";
         var keypad = open.GetComponentsInChildren<DoorWay1>().First(d => d.transform.parent.name.EndsWith("E"));
@@ -100,12 +107,36 @@ public static class IcarusRooms
         var closed = Room("Hall");
         closed.name = "Closed Keypad Room";
         closed.GetComponentsInChildren<DoorWay1>().First(d => d.transform.parent.name.EndsWith("N")).Dimension = KeypadDoor;
-        foreach (var kind in new[] { "Cross", "Tee", "Big Room", "Long Hall" }) Room(kind);
-        foreach (var node in Object.FindObjectsOfType<LevelNode1>()) { node.indexSelf(); node.gameObject.AddComponent<NoFlip>(); }
-        // The generator's room loading finds these rooms already in the scene: it loads no room scene of its own (an
-        // index past the build's scenes, that the host holds nothing for; the weapon room's scene now lays a room).
+        rooms.AddRange(new[] { top, open, closed });
+        foreach (var kind in new[] { "Cross", "Tee", "Big Room", "Long Hall" }) rooms.Add(Room(kind));
+        foreach (var node in rooms) { node.indexSelf(); node.gameObject.AddComponent<NoFlip>(); }
+    }
+
+    // The start room with doorways on three walls: a dead end would leave the generator's last rooms no doorway to fill.
+    static LevelNode1 StartRoom()
+    {
+        var node = LevelRooms.BuildRoom("Start", 12, 12, "NEW");
+        foreach (var d in node.GetComponentsInChildren<DoorWay1>()) d.DoorID = "DoorWay";
+        return node;
+    }
+
+    // Level 2's generator in the game scene loads the level's scene, which lays these rooms.
+    static void SetupIcarusTwo(LevelGeoGenerator geo)
+    {
+        var scenes = SceneManager.BuildScenes;
+        if (!scenes.Contains(TwoName)) scenes.Add(TwoName);
+        SceneManager.SceneBuilders[TwoName] = () => IcarusTwoRooms(LevelGenManager.TheLevelGenManager);
+        geo.startingNode = geo.endingNode = scenes.IndexOf(TwoName);
+        geo.TotalRooms = 0;
+    }
+
+    // The rooms laid straight in the game scene, for a generator that loads no room scene of its own (an index past the
+    // build's scenes, that the host holds nothing for).
+    public static void LayIcarusTwo(LevelGenManager manager)
+    {
+        IcarusTwoRooms(manager);
         var geo = manager.GeoGenerator[1];
-        geo.startingNode = geo.endingNode = UnityEngine.SceneManagement.SceneManager.BuildScenes.Count;
+        geo.startingNode = geo.endingNode = SceneManager.BuildScenes.Count;
         geo.TotalRooms = 0;
     }
 }
