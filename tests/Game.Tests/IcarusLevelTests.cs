@@ -1,0 +1,34 @@
+using UnityEngine;
+using Xunit;
+using static Game.Tests.LevelSetPieceTests2;
+
+namespace Game.Tests
+{
+    public class IcarusLevelTests : SceneTest
+    {
+        // Level 2 of the game scene is laid by Icarus Two from its scene's rooms, the keypad room on the grid's top room,
+        // which is the level's end with the exit tube; the tube builds level 3, laid by Icarus Three, whose vendor end room
+        // holds the next exit, and the pod lands on level 3's start room.
+        [Fact]
+        public void IcarusTwosExitTubeBuildsIcarusThreesLevelWithItsVendorExit()
+        {
+            var manager = ZoneLevelTests.ZoneLevel(2, out var player);
+            var two = Assert.IsType<LevelGeoGeneratorIcarusTwo>(manager.CurrentGeoGenerator);
+            Assert.Same(manager.gridLyout.TopNode, two.EndNode);
+            Assert.NotNull(two.ClosingKeyNode);
+            var tube = two.EndNode.GetComponentInChildren<ExitTube>();
+            manager.StartLevelTimer();
+            player.SetPosition(tube.enterRoomTrigger.transform.position);
+            RunUntil(() => tube.statScreen.Locked, 10);
+            Engine.RunFrames(60);
+            player.SetPosition(tube.enterTubeTrigger.transform.position);
+            RunUntil(() => player.transform.parent == tube.pod, 10);
+            RunUntil(() => player.transform.parent == null && player.myInput.enabled, 6000);
+            Assert.Equal(3, LevelGenManager.CurrentLevel);
+            var three = Assert.IsType<LevelGeoGeneratorIcarusThree>(manager.CurrentGeoGenerator);
+            Assert.IsType<LevelNodePropable>(three.EndNode);
+            Assert.NotNull(three.EndNode.GetComponentInChildren<ExitTube>());
+            Assert.True(three.StartNode.GetComponent<BoxCollider>().bounds.Contains(player.transform.position + Vector3.up));
+        }
+    }
+}
