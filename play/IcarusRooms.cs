@@ -12,6 +12,13 @@ public static class IcarusRooms
         { 3, typeof(LevelGeoGeneratorIcarusThree) },
     };
 
+    // Whether the level's generator lays its own key cards and their doors (Icarus Three and Four).
+    public static bool OwnKeyCards(int level)
+    {
+        System.Type type;
+        return Generators.TryGetValue(level, out type) && type != typeof(LevelGeoGeneratorIcarusTwo);
+    }
+
     // Sets up a level's key-card generator in the game scene: its rooms, doors, keys and vendor end room, and how deep its
     // side rooms go (Icarus Three draws its second branch 6 to 13 rooms deep, Icarus Four both between 1 and 2).
     public static void Setup(LevelGenManager manager, int level)
