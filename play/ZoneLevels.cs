@@ -28,9 +28,9 @@ public static class ZoneLevels
     }
 
     // The generator class of each level: the canyon's on 4-6, the cave's three on 7-9 (the cave loader reads the cave
-    // generator's lights), the sprawls on the complex's 10-12, the boss generator on 13, Pete's pizza generator from 26 on;
-    // the rest, Icarus's levels among them, lay the common rooms with the plain generator. Icarus's key-card generators and
-    // the complex generator are not joined: after their end room the level's exit does not build the next level (README).
+    // generator's lights), the sprawls on the complex's 10-12, the boss generator on 13, Pete's pizza generator from 26 on,
+    // Icarus's own on 2 and 3 (IcarusRooms); the rest, Icarus's first level among them, lay the common rooms with the plain
+    // generator. The complex generator is not joined: after its end room the level's exit does not build the next level (README).
     public static Type GeneratorType(int level)
     {
         switch (level)
