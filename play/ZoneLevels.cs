@@ -29,9 +29,8 @@ public static class ZoneLevels
 
     // The generator class of each level: the canyon's on 4-6, the cave's three on 7-9 (the cave loader reads the cave
     // generator's lights), the sprawls on the complex's 10 and 11, the complex generator on 12 (its end cap the slide's
-    // room, ComplexEndRoom), the boss generator on 13, Pete's pizza generator from 26 on; the rest, Icarus's levels among
-    // them, lay the common rooms with the plain generator. Icarus's key-card generators are not joined: after their end
-    // room the level's exit does not build the next level (README).
+    // room, ComplexEndRoom), the boss generator on 13, Pete's pizza generator from 26 on, Icarus's own on 2 and 3
+    // (IcarusRooms); the rest, Icarus's first level among them, lay the common rooms with the plain generator.
     public static Type GeneratorType(int level)
     {
         switch (level)
@@ -45,6 +44,7 @@ public static class ZoneLevels
             case 11: return typeof(LevelGeoGeneratorPartialSprawl);
             case 13: return typeof(BossGenerator);
         }
+        if (IcarusRooms.Generators.ContainsKey(level)) return IcarusRooms.Generators[level];
         return level >= 26 ? typeof(LevelGeoGeneratorPizza) : typeof(LevelGeoGenerator);
     }
 
@@ -134,6 +134,7 @@ public static class ZoneLevels
         if (geo is LevelGeoGeneratorComplex) ComplexEndRoom.Equip(manager, (LevelGeoGeneratorComplex)geo);
         switch (ZoneOf(level))
         {
+            case Zone.Icarus: IcarusRooms.Setup(manager, level); break;
             case Zone.Canyon:
                 geo.startingNode = CanyonRooms.StartScene;
                 geo.endingNode = SceneManager.BuildScenes.IndexOf(CanyonEnd);
