@@ -89,7 +89,7 @@ public static class LevelContents
             door.transform.localPosition = new Vector3(0f, 0f, -room.GetComponent<BoxCollider>().size.z / 2 + 0.5f);
         }
         if (room.name == "Start") return;   // the player's spawn room holds no spawners
-        foreach (var thing in things.Distinct().ToList())
+        foreach (var thing in things.Distinct().OrderBy(t => t != null && t.GetComponent(typeof(ISpawnable)) == null).ToList())   // held things' spawners last, as the weapon room's biped search reads them
             if (thing != null && thing.GetComponent(typeof(ISpawnable)) != null && !room.GetComponents<Spawner1>().Any(s => s.ObjectToSpawn == thing))
                 LevelRooms.BakeSpawner(room, thing, 2f);
             else if (thing != null && thing.GetComponent<SectrSpawner>() != null && !room.GetComponents<Spawner1>().Any(s => s.ObjectToSpawn == thing))

@@ -133,9 +133,8 @@ public class ExperimentalGunGenerator : MonoBehaviour, IHandlesHealth
           DoorToFakeClose = myDoor;
           placedRoom = false;
           theGeoGen.CurrentlyPlacedNodes.Add(room);
-          // Inserted into the first placed list at index 2, which assumes that list already holds
-          // at least two nodes.
-          theGeoGen.PlacedNodes[0].Insert(2, room); // Cheating so the geo gen doesn't try to place it
+          // Inserted into the first placed list at index 2, or before its last node in a shorter list, which stays the branch's end.
+          theGeoGen.PlacedNodes[0].Insert(System.Math.Min(2, theGeoGen.PlacedNodes[0].Count - 1), room); // Cheating so the geo gen doesn't try to place it
         }
       }
 
