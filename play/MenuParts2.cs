@@ -59,9 +59,11 @@ public static class MenuParts2
         end.AnimToEnable.SetActive(false);
         end.ReturningHomeDoTweens = FirstScene.Child(rig, "ReturningHomeTweens");
         var ship = FirstScene.Child(end.ReturningHomeDoTweens, "HomeShip");
+        ship.SetActive(false);   // its tween is made as it wakes, from the values set here
         var fly = ship.AddComponent<DG.Tweening.DOTweenAnimation>();
         fly.animationType = DG.Tweening.DOTweenAnimationType.LocalMove;
         fly.endValueV3 = new Vector3(0f, 0f, 50f); fly.duration = 20f; fly.autoPlay = false; fly.autoKill = false;
+        ship.SetActive(true);
         end.TimeForDoTweens = 2f;
         end.ScreenToFade = FirstScene.Child(end.NewCameraParent.gameObject, "ScreenToFade", Vector3.forward).AddComponent<MeshRenderer>();
         end.ScreenToFade.material = Mat("Fade");
