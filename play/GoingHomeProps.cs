@@ -1,7 +1,7 @@
 // Going Home's props as its scene holds them, built by the host from the real classes: the manager's music player (its
 // low-pass filter muffling the club behind the door), ambience beds and rain; ahead of the player an ambience zone and a
 // music trigger, the radio whose press queues its song, and the garbage bin whose discards empty the inventory and
-// open the club's door.
+// open the club's door (the voice line before it makes it usable).
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -41,7 +41,6 @@ public static class GoingHomeProps
         // the inventory is empty the club's door opens and its music comes unmuffled.
         var bin = MiniGameScenes.Button("GarbageBin", at + new Vector3(0f, 1.75f, 9f), root.transform);
         var g = bin.AddComponent<GHGarbageBin>();
-        g.Usable = true;   // the scene's bin is in use from the start (no code of the first commit sets it)
         g.BerryBowl = Model(bin, "BerryBowl"); g.Champagne = Model(bin, "Champagne"); g.Chocolate = Model(bin, "Chocolate");
         g.Crystal = Model(bin, "Crystal"); g.Flowers = Model(bin, "Flowers"); g.Shell = Model(bin, "Shell"); g.Napkin = Model(bin, "Napkin");
         g.ActionString = "GH_Discard_Action"; g.DiscardString = "GH_Discarded";
@@ -52,6 +51,14 @@ public static class GoingHomeProps
         };
         g.DiscardSFX = new[] { Clip("GH_BinThud") };
         g.ClubFilter = filter;
+        // The voice line before the bin (walked into) makes it usable.
+        var line = Trigger("GHVoiceOverBin", root, at + new Vector3(0f, 1f, 7.5f));
+        line.AddComponent<AudioSource>();
+        var vo = line.AddComponent<GoingHomeVO>();
+        vo.VoiceOver = AudioClip.Create("GH_VO_Bin", 44100, 1, 44100, false);
+        vo.Subtitle = "GH_Sub_Bin";
+        vo.AddItemToInventory = string.Empty;
+        vo.SetBinUsable = g;
         var door = MiniGameScenes.Go("ClubDoor", root.transform);
         door.transform.position = at + new Vector3(0f, 1.5f, 11f);
         door.SetActive(false);   // its tween is made as it wakes, from the values set here

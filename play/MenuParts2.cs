@@ -15,16 +15,16 @@ public static class MenuParts2
         var floor = FirstScene.Child(room, "EndingFloor", Vector3.down * 0.5f);
         floor.AddComponent<BoxCollider>().size = new Vector3(12f, 1f, 12f);
         var end = room.AddComponent<TempEndGame>();
-        end.ScientistsToKill = new Enemy_Controller[4];
+        // The scientists wait inactive until EndScientist arms them with the end guns the player's primary leaves them.
+        var arm = room.AddComponent<EndScientist>();
+        arm.ScientistsWithCongingentWeapons = new Scientist_Controller[3];
+        end.ScientistsToKill = new Enemy_Controller[3];
         var bullet = PlayerRig.Placeholder("ScientistBullet", 0);
-        var types = new[] { Scientist_Controller.FinalScientistType.Shotgun, Scientist_Controller.FinalScientistType.Machinegun, Scientist_Controller.FinalScientistType.Railgun, Scientist_Controller.FinalScientistType.Pistol };
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < 3; i++)
         {
-            var go = EnemyPrefabs.Scientist(typeof(Scientist_Controller), room.transform.position + new Vector3(-4.5f + 3f * i, 0f, 3f), bullet);
+            var go = EnemyPrefabs.Scientist(typeof(Scientist_Controller), room.transform.position + new Vector3(-3f + 3f * i, 0f, 3f), bullet);
             go.name = "EndScientist" + i;
-            go.GetComponent<Scientist_Controller>().EndSequenceScientistType = types[i];
-            go.SetActive(true);
-            end.ScientistsToKill[i] = go.GetComponent<Scientist_Controller>();
+            end.ScientistsToKill[i] = arm.ScientistsWithCongingentWeapons[i] = go.GetComponent<Scientist_Controller>();
         }
         // The screen above the button: closed, "open me" once the room is clear, open once pressed; its texture per language.
         var screen = FirstScene.Child(room, "EndScreen", new Vector3(0f, 2.5f, 5.5f));
@@ -55,8 +55,7 @@ public static class MenuParts2
         end.ClosedDoor = FirstScene.Child(room, "EndClosedDoor", new Vector3(0f, 2f, 6f));
         end.OpenDoor = FirstScene.Child(room, "EndOpenDoor", new Vector3(0f, 2f, 6f));
         end.OpenDoor.SetActive(false);
-        end.AnimToEnable = FirstScene.Child(rig, "ReturningHome");
-        end.AnimToEnable.SetActive(false);
+        end.AnimToEnable = EndAnimation(rig, end.NewCameraParent);
         end.ReturningHomeDoTweens = FirstScene.Child(rig, "ReturningHomeTweens");
         var ship = FirstScene.Child(end.ReturningHomeDoTweens, "HomeShip");
         ship.SetActive(false);   // its tween is made as it wakes, from the values set here
@@ -70,6 +69,36 @@ public static class MenuParts2
         end.CreditsPrefab = CreditsPrefab();
         return end;
     }
+
+    // The ending's animation, woken once the camera is home: its lights cycle colours (AnimateEnding) and its clip's events
+    // ease the camera in, play the end sound and shake the view with a flash (EndCameraAnimator).
+    static GameObject EndAnimation(GameObject rig, Transform cameraParent)
+    {
+        var go = FirstScene.Child(rig, "ReturningHome");
+        go.SetActive(false);
+        var lights = go.AddComponent<AnimateEnding>();
+        lights.myLight = go.AddComponent<Light>();
+        lights.myRenderer = go.AddComponent<MeshRenderer>();
+        lights.myRenderer.sharedMaterial = Mat("EndLights");
+        var cam = go.AddComponent<EndCameraAnimator>();
+        cam.CameraParent = cameraParent;
+        cam.Shakers = new[] { rig.transform };
+        cam.FlashAnim = FirstScene.Child(go, "Flash");
+        cam.FlashAnim.SetActive(false);
+        cam.EndSequence = FirstScene.Silence;
+        var c = new UnityEditor.Animations.AnimatorController();
+        c.AddLayer("Base Layer");
+        var state = c.layers[0].stateMachine.AddState("Ending");
+        state.motion = new AnimationClip
+        {
+            name = "Ending", length = 6f,
+            events = new[] { Event("EndAnimation", 0.5f), Event("StartEndAudio", 1f), Event("StartShake", 4f) },
+        };
+        go.AddComponent<Animator>().runtimeAnimatorController = c;
+        return go;
+    }
+
+    static AnimationEvent Event(string function, float time) { return new AnimationEvent { functionName = function, time = time }; }
 
     // The credits as the ending instantiates them: a canvas whose text scrolls from its own origin, the blocker lowered
     // first; its end sequence fades out and hands over to the stats screen's win XP.
