@@ -1,4 +1,4 @@
-// Going Home's props as its scene holds them, built by the host from the real classes: the manager's music player (its
+// Going Home's props as its scene holds them, built by the host from the real classes: its lighting, the manager's music player (its
 // low-pass filter muffling the club behind the door), ambience beds and rain; ahead of the player an ambience zone and a
 // music trigger, the radio whose press queues its song, and the garbage bin whose discards empty the inventory and
 // open the club's door (the voice line before it makes it usable).
@@ -19,6 +19,12 @@ public static class GoingHomeProps
         gh.Ambience = new AudioSource[3];
         for (int i = 0; i < 3; i++) { gh.Ambience[i] = beds.AddComponent<AudioSource>(); gh.Ambience[i].volume = 0.5f; }
         gh.Rain = beds.AddComponent<AudioSource>();
+
+        // The scene's look (night sky, ambient colours, fog), held over its first 10 s and given back as it unloads.
+        var look = MiniGameScenes.Go("GHLighting", root.transform).AddComponent<SetLightingGH>();
+        look.GH_Skybox = new Material(Shader.Find("Standard")) { name = "GH_Skybox" };
+        look.Sky = new Color(0.1f, 0.12f, 0.25f); look.Equator = new Color(0.08f, 0.08f, 0.15f); look.Ground = new Color(0.05f, 0.05f, 0.05f);
+        look.Fog = new Color(0.1f, 0.1f, 0.2f); look.Density = 0.02f;
 
         // Walked into: the beds fade to new levels and the rain comes up; the zone's first child (its editor marker) goes.
         var zone = Trigger("GHAmbienceZone", root, at + new Vector3(0f, 1f, 4f)).AddComponent<GHAmbience>();
