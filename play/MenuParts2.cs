@@ -1,5 +1,5 @@
 // The boss level's ending as its end room holds it, built by the host from the real classes: behind the boss's door the
-// end room with its four armed scientists, the hostiles count and its screen, the button that ends the game, the camera's
+// end room with its three armed scientists, the hostiles count and its screen, the button that ends the game, the camera's
 // way home and the credits prefab that hands the win to the stats screen.
 using UnityEngine;
 using UnityEngine.UI;
