@@ -122,6 +122,7 @@ public class BossController : MonoBehaviour {
             item.DOPlayForward();
         }
         GameObject.Destroy(GetComponent<Animator>());
+        StopAllCoroutines();   // the stage cycle and the tubes drive the animator just destroyed
         MusicController.TheMusicController.StopAll();
     }
 
