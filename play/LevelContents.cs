@@ -290,6 +290,8 @@ public static class LevelContents
         card.HeadlessLaying = new[] { pose("HeadLaying") };
         card.HeadlessSitting = new[] { pose("HeadSitting") };
         card.HeadPositions = new[] { Child(card.HeadlessLaying[0], "HeadSpot").transform, Child(card.HeadlessSitting[0], "HeadSpot").transform };   // where a head card shows its head
+        card.HeadPositions[0].localPosition = new Vector3(0f, 0.2f, 0f);   // resting on the floor and against the wall, not in them
+        card.HeadPositions[1].localPosition = new Vector3(0f, 0f, 0.2f);
         card.Heads = LevelSetPieceContents.Heads();
         return card.gameObject;
     });

@@ -222,7 +222,7 @@ public static class PropPrefabs
         Child(go, "Broken", Vector3.zero).SetActive(false);
         var hh = go.AddComponent<HealthHandler>();
         hh.health = hh.MaxHealth = 30f;
-        go.AddComponent<BoxCollider>().center = new Vector3(0f, 0.5f, 0f);
+        go.AddComponent<BoxCollider>().center = new Vector3(0f, 0f, -0.6f);   // a Z-up model: its corner spot turns it -90 about X, its pivot 1.1 m up
         var crate = go.AddComponent<WoodenCrate>();
         crate.Peanut = Loose("Peanut");
         crate.PeanutCount = 3; crate.MiscStuffSpawning = 2;
