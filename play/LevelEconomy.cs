@@ -49,6 +49,7 @@ public static class LevelEconomy
             .Concat(new[] { "Icarus", "Canyon", "Burbs" }.Select((z, i) => Item(z + "TeleporterPart1", 50, 1 + 4 * i)))
             .Concat(new[] { 4, 8, 12 }.Select(p => Item("BoosterBattery" + p, 50, p)))
             .Concat(new[] { Consumable("StrafeTurretBuddy", 40), AirBud() }).ToArray();
+        for (int i = 0; i < 3; i++) items[16 + i].obj = TeleporterBatteries.Part(i);   // a booster battery is the teleporter's part in hand
         foreach (var n in items.Where(i => !i.consumable).Select(i => i.name).Distinct())
             if (inv.GetItemStatus(n) == null) inv.m_ItemTypes.Add(new vp_SimpleInventory.InventoryItemStatus { Name = n, CanHave = 1 });
         inv.m_ItemStatusDictionary = null;
@@ -103,17 +104,19 @@ public static class LevelEconomy
         pos.transform.localRotation = Quaternion.Euler(0f, -90f, 0f);   // the terminals along the wall, the hangers towards the room
     }
 
-    // `goto` a shop's part (a bench button, a vendor terminal, a food dispenser, a merchant's sign) or a head: the player
+    // `goto` a shop's part (a bench button, a vendor terminal, a food dispenser, a merchant's sign) or a head or teleporter part: the player
     // stands on the shop's floor 1.2 m before it, on the side it is used from (the bench's -X side, away from its wall; the
-    // others' forward; a head's side towards its room's middle), looking at it.
+    // others' forward; a head's or part's side towards its room's middle), looking at it.
+    static bool Grabbed(GameObject part) => part.GetComponent<HeadGrab>() != null || part.GetComponent<TeleporterPartGrab>() != null;   // a head or a part, taken in hand
+
     public static void StandAtShop(GameObject part)
     {
         var player = StrafeMan_Controller.playerComponent;
         var bench = part.GetComponentInParent<Bench>();
-        var shop = bench != null ? bench.transform : part.GetComponent<FoodDispenser>() != null || part.GetComponent<MerchantItemSelect>() != null || part.GetComponent<HeadGrab>() != null ? part.transform : part.GetComponentInParent<MerchantPOS>().transform;
+        var shop = bench != null ? bench.transform : part.GetComponent<FoodDispenser>() != null || part.GetComponent<MerchantItemSelect>() != null || Grabbed(part) ? part.transform : part.GetComponentInParent<MerchantPOS>().transform;
         var front = bench != null ? -shop.right : shop.forward;
         var aim = part.GetComponent<Collider>() != null ? part.GetComponent<Collider>().bounds.center : part.transform.position;
-        var room = part.GetComponent<HeadGrab>() != null ? Object.FindObjectsOfType<LevelNode1>().FirstOrDefault(n => n.GetComponent<BoxCollider>() != null && n.GetComponent<BoxCollider>().bounds.Contains(aim)) : null;
+        var room = Grabbed(part) ? Object.FindObjectsOfType<LevelNode1>().FirstOrDefault(n => n.GetComponent<BoxCollider>() != null && n.GetComponent<BoxCollider>().bounds.Contains(aim)) : null;
         if (room != null)   // a head in a room: from the room's middle side, on its floor
         {
             front = Vector3.ProjectOnPlane(room.GetComponent<Collider>().bounds.center - aim, Vector3.up).normalized;
@@ -176,9 +179,7 @@ public static class LevelEconomy
         var scrap = PropPrefabs.ScrapPrefab();
         var ammo = new[] { StrafeMan_Controller.primaryGun.Shotgun, StrafeMan_Controller.primaryGun.Machinegun, StrafeMan_Controller.primaryGun.Railgun }
             .Select(g => { var a = PropPrefabs.Loose(g + "Ammo"); a.AddComponent<Ammo>().AmmoType = g; return a; }).ToArray();
-        var part = PropPrefabs.Loose("TeleporterBattery");
-        var partItem = part.AddComponent<InventoryItem>();
-        partItem.ItemName = "TeleporterPartInHand"; partItem.Quantity = 1; partItem.Description = "Teleporter battery";
+        var part = TeleporterBatteries.Part(0);   // the first battery its code forces (Icarus's, checked first)
         var loot = new[] { credits, food, battery, bag, scrap, ammo[0], ammo[1], ammo[2], credits, part };
         var weights = new[] { 6, 3, 3, 2, 4, 3, 3, 1, 1, 0 };
         crate.RandomLoot.PossibleObjects = loot.Select((o, i) => new WeightedRandom.WeightedObject { Obj = o, Weight = weights[i] }).ToArray();
