@@ -43,6 +43,7 @@ namespace Game.Tests
 
             var socket = DoorPrefabs.TeleporterPiece(new Vector3(10f, 1.75f, 3f), TeleporterShortcutControl.PartID.Canyon, 3);
             StrafeMan_Controller.playerComponent.SetPosition(new Vector3(10f, 0f, 0f));
+            StrafeMan_Controller.playerComponent.myCamera.SetRotation(Vector2.zero);   // looking ahead at the socket
             Engine.RunFrames(30);
             UnityEngine.Input.SetButton("Interact", true); Engine.RunFrames(120); UnityEngine.Input.SetButton("Interact", false);
             Engine.RunFrames(30);
