@@ -198,9 +198,8 @@ public static class EnemyPrefabs
         for (int i = 0; i < 3; i++) Child(go.transform, "Gib" + i, Vector3.up).gameObject.AddComponent<GibSpawner>().Prune = true;
         h.OriginalTransforms = new System.Collections.Generic.List<Transform>();
         h.Hurt_Small = h.Hurt_Large = new System.Collections.Generic.List<AudioClip> { Silence };
-        MeleeTree(go).SetVariable("In Cave", new SharedBool());   // wake -> seek the player -> its swing (bool held), whose blow hits
-        h.MeleeAttacks[0].TriggerIsBool = true;
-        go.GetComponent<Animator>().runtimeAnimatorController = AttackAnimator("Melee", AnimatorControllerParameterType.Bool, "MeleeAttack0", 1f, "AE_OnMeleeAttack", 0.5f);
+        h.MeleeAttacks[0].TriggerIsBool = true;   // wake -> lob its spit -> seek the player -> its swing (bool held), whose blow hits
+        EnemyParts.HarvesterTree(go).SetVariable("In Cave", new SharedBool());
         return go;
     }
 

@@ -17,7 +17,8 @@ public static class EnemyTrees
         var root = new Sequence();
         root.AddChild(Wake(controller, 30f), 0);
         root.AddChild(new AcidWretchWakeUp { Controller = controller }, 1);
-        root.AddChild(new AcidWretchRangedAttack { Controller = controller, MinTimer = 1f, MaxTimer = 2f }, 2);
+        root.AddChild(EnemyParts.WretchSeek(go, controller), 2);
+        root.AddChild(new AcidWretchRangedAttack { Controller = controller, MinTimer = 1f, MaxTimer = 2f }, 3);
         Tree(go, root);
         var anim = EnemyPrefabs.AttackAnimator("ButtAttack", AnimatorControllerParameterType.Bool, "ButtAttack", 1f, "FireOffLobAttack", 0.3f);
         var clip = (AnimationClip)anim.layers[0].stateMachine.states[1].state.motion;
