@@ -100,3 +100,4 @@ public static class EnemyParts
         type.GetField(field, Fields).SetValue(target, value);
     }
 }
+

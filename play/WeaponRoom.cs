@@ -76,7 +76,8 @@ public static class WeaponRoom
         {
             if (door.transform.parent.Find("PlugMesh") != null) continue;
             var mesh = new Mesh { name = "Plug", bounds = new Bounds(new Vector3(0f, LevelRooms.DoorSize / 2, 0f), new Vector3(LevelRooms.DoorSize, LevelRooms.DoorSize, 0.7f)) };
-            Part(door.transform.parent, "PlugMesh", Vector3.zero).AddComponent<MeshCollider>().sharedMesh = mesh;
+            var plug = Part(door.transform.parent, "PlugMesh", Vector3.zero).AddComponent<MeshCollider>();
+            plug.sharedMesh = mesh; plug.convex = true;   // a blank mesh: its box is what rays and the breacher meet
         }
     }
 
