@@ -1,6 +1,7 @@
 // Parts of the placed enemy families as their prefabs hold them, built by the host from the real classes: the cave
 // harvester's lobbed spit (HarvesterProjectile) with its lob in tree and animator, the acid wretch's flying path
-// (AcidWretch_Path) and its seek, and the Icarus grunt's corpse that bursts as the level starts (Enemy_Exploder).
+// (AcidWretch_Path) and its seek, the Icarus grunt's corpse that bursts as the level starts (Enemy_Exploder) and the
+// complex's walking scientist (ScientistController, ScientistPather, ScientistAnimTrigger).
 using System.Linq;
 using System.Reflection;
 using BehaviorDesigner.Runtime;
@@ -68,6 +69,7 @@ public static class EnemyParts
     // head (and, one time in two, each other part) with a barrel's blast; the speed run's kill count leaves him out.
     public static void Register()
     {
+        foreach (var room in new[] { "Hall", "Long Hall" }) LevelRooms.Furnish(room, Scientists);
         var game = SceneManager.SceneBuilders[FirstScene.Game];
         SceneManager.SceneBuilders[FirstScene.Game] = () =>
         {
@@ -89,6 +91,67 @@ public static class EnemyParts
                 corpse.SetActive(true);
             };
         };
+    }
+
+    // A complex level's halls hold a scientist's walk, held by a SECTR spawner as the rooms' grunts are (armed as the
+    // level is done, let out when the player in the room sees its marker): its ScientistController lets out, 2 s on, the
+    // scientist, who walks (ScientistPather on his DOTweenPath, started and stopped by his animation's events) along the
+    // room's far wall with his clipboard; half-way, by its ScientistAnimTrigger, he stops, drops it and hurries on.
+    static void Scientists(LevelNode1 room)
+    {
+        int level = LevelGenManager.CurrentLevel;
+        if (LevelGenManager.TheLevelGenManager == null || level < 10 || level > 12 || room.transform.Find("ScientistSpawner") != null) return;
+        var size = room.GetComponent<BoxCollider>().size;
+        Vector3 from = new Vector3(-size.x / 2 + 1f, 0f, size.z / 2 - 1f), to = new Vector3(size.x / 2 - 1f, 0f, size.z / 2 - 1f);
+        var controller = new GameObject("ScientistController");
+        controller.transform.SetParent(room.transform, false);
+        var scientist = new GameObject("ScientistWalker");
+        scientist.SetActive(false);
+        scientist.transform.SetParent(controller.transform, false);
+        scientist.transform.localPosition = from;
+        new GameObject("Clipboard").transform.SetParent(scientist.transform, false);
+        var anim = scientist.AddComponent<Animator>();
+        anim.runtimeAnimatorController = ScientistAnimator();
+        var path = scientist.AddComponent<DG.Tweening.DOTweenPath>();
+        path.wps = new System.Collections.Generic.List<Vector3> { from, to };
+        path.isLocal = true; path.duration = 8f; path.easeType = DG.Tweening.Ease.Linear; path.autoKill = false;
+        var pather = scientist.AddComponent<ScientistPather>();
+        pather.myAnimator = anim;
+        pather.ObjectToDrop = scientist.transform.Find("Clipboard").gameObject;
+        var mark = new GameObject("ScientistAnimTrigger");
+        mark.transform.SetParent(controller.transform, false);
+        mark.transform.localPosition = (from + to) / 2f;
+        var trigger = mark.AddComponent<ScientistAnimTrigger>();
+        trigger.AnimatorToTrigger = anim; trigger.TriggerName = "Stop"; trigger.Distance = 0.5f;
+        var sc = controller.AddComponent<ScientistController>();
+        Set(sc, "ScientistsMove", new System.Collections.Generic.List<Animator> { anim });
+        Set(sc, "times", new System.Collections.Generic.List<float> { 2f });
+        controller.SetActive(false);   // its clock starts when the spawner lets it out
+        var spawner = new GameObject("ScientistSpawner");
+        spawner.transform.SetParent(room.transform, false);
+        spawner.AddComponent<MeshRenderer>();   // its marker, which the culling camera watches
+        spawner.AddComponent<SectrSpawner>().toControl = controller;
+    }
+
+    // The walking scientist's animator: walking (its step starts the path, AE_Move) until "Stop" plays the stop, whose
+    // events halt the path (AE_MoveStop), drop what he holds (AE_Drop) and set the new pace (AE_MoveNewSpeed 2); then he walks on.
+    static AnimatorController ScientistAnimator()
+    {
+        var c = new AnimatorController();
+        c.AddLayer("Base Layer");
+        c.AddParameter("Stop", AnimatorControllerParameterType.Trigger);
+        c.AddParameter("Start", AnimatorControllerParameterType.Trigger);
+        var sm = c.layers[0].stateMachine;
+        var walk = sm.AddState("Walk");
+        walk.motion = new AnimationClip { name = "Walk", length = 1f, wrapMode = WrapMode.Loop, events = new[] { new AnimationEvent { functionName = "AE_Move", time = 0.05f } } };
+        var stop = sm.AddState("Stop");
+        stop.motion = new AnimationClip { name = "Stop", length = 1.5f, events = new[] { new AnimationEvent { functionName = "AE_MoveStop", time = 0.01f },
+            new AnimationEvent { functionName = "AE_Drop", time = 0.7f }, new AnimationEvent { functionName = "AE_MoveNewSpeed", time = 1.4f, floatParameter = 2f } } };
+        walk.AddTransition(stop).AddCondition(AnimatorConditionMode.If, 0f, "Stop");
+        stop.AddTransition(walk).AddCondition(AnimatorConditionMode.If, 0f, "Start");
+        var on = stop.AddTransition(walk);
+        on.hasExitTime = true; on.exitTime = 1f;
+        return c;
     }
 
     static SharedTransform Shared(SharedTransform v) { return new SharedTransform { Name = v.Name, IsShared = true }; }
