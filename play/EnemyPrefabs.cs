@@ -187,7 +187,7 @@ public static class EnemyPrefabs
         return go;
     }
 
-    // A harvester: its two floor casts, the pop-up burst, three prunable gib spawners, its melee tree with its "In Cave" switch.
+    // A harvester: its two floor casts, the pop-up burst, three prunable gib spawners, its tree (spit, then melee) with its "In Cave" switch.
     public static GameObject Harvester(Vector3 position)
     {
         var go = Build(typeof(Harvester_Controller), position);

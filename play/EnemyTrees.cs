@@ -9,7 +9,7 @@ using UnityEditor.Animations;
 
 public static class EnemyTrees
 {
-    // The acid wretch: heard, or the player in sight within 30 m, it drops from its perch (AcidWretchWakeUp) and lobs at him
+    // The acid wretch: heard, or the player in sight within 30 m, it drops from its perch (AcidWretchWakeUp), flies to him (EnemyParts.WretchSeek) and lobs at him
     // every 1 to 2 s; its animator's butt attack fires the lob (FireOffLobAttack) and ends the attack (EndAttack).
     public static GameObject AcidWretch(GameObject go)
     {
