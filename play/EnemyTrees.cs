@@ -9,7 +9,7 @@ using UnityEditor.Animations;
 
 public static class EnemyTrees
 {
-    // The acid wretch: heard, or the player in sight within 30 m, it drops from its perch (AcidWretchWakeUp) and lobs at him
+    // The acid wretch: heard, or the player in sight within 30 m, it drops from its perch (AcidWretchWakeUp), flies to him (EnemyParts.WretchSeek) and lobs at him
     // every 1 to 2 s; its animator's butt attack fires the lob (FireOffLobAttack) and ends the attack (EndAttack).
     public static GameObject AcidWretch(GameObject go)
     {
@@ -17,7 +17,8 @@ public static class EnemyTrees
         var root = new Sequence();
         root.AddChild(Wake(controller, 30f), 0);
         root.AddChild(new AcidWretchWakeUp { Controller = controller }, 1);
-        root.AddChild(new AcidWretchRangedAttack { Controller = controller, MinTimer = 1f, MaxTimer = 2f }, 2);
+        root.AddChild(EnemyParts.WretchSeek(go, controller), 2);
+        root.AddChild(new AcidWretchRangedAttack { Controller = controller, MinTimer = 1f, MaxTimer = 2f }, 3);
         Tree(go, root);
         var anim = EnemyPrefabs.AttackAnimator("ButtAttack", AnimatorControllerParameterType.Bool, "ButtAttack", 1f, "FireOffLobAttack", 0.3f);
         var clip = (AnimationClip)anim.layers[0].stateMachine.states[1].state.motion;
