@@ -13,7 +13,7 @@ public static class WeaponRoom
     static readonly (string Gun, int Rounds)[] Specials = { ("DevilDagger", 60), ("SeriousCannon", 5) };
 
     // What the power-up crate rolls: the power-up guns, and a generic shotgun that is a club once emptied.
-    static readonly (string Gun, int Rounds)[] PowerUps = { ("StrafeBazooka", 8), ("StrafePlasmaGun", 20), ("StrafeGenericShotgun", 8) };
+    static readonly (string Gun, int Rounds)[] PowerUps = { ("StrafeBazooka", 8), ("StrafeScifiShotgun", 6), ("StrafePlasmaGun", 20), ("StrafeGenericSpinfusor", 8), ("StrafeGenericShotgun", 8) };
 
     public static void Register()
     {
@@ -24,6 +24,7 @@ public static class WeaponRoom
         {
             game();
             PlayerRig.AddWeaponRoomGuns(FirstScene.ScenePlayer.gameObject);
+            PlayerRig.AddLaunchers(FirstScene.ScenePlayer.gameObject);   // play/Launchers.cs
             foreach (var gen in Object.FindObjectOfType<LevelGenManager>().ZoneGunGenerators) gen.BloodBag = Breacher();
             CrateGuns(LevelContents.PowerUpCrate().GetComponent<WeightedRandom>());
         };

@@ -1,0 +1,60 @@
+// The power-up launchers that the power-up crate rolls beside the others, built from the real classes: the sci-fi
+// launcher (its cluster round, let fly, splits on the next Shoot) and the generic spinfusor (its disc bursts on the first
+// thing it sweeps into).
+using UnityEngine;
+
+public static partial class PlayerRig
+{
+    // Each added once: the sci-fi launcher "StrafeScifiShotgun" and the spinfusor "StrafeGenericSpinfusor", power-ups
+    // fired until spent.
+    public static void AddLaunchers(GameObject player)
+    {
+        var cam = Camera(player).transform;
+        if (cam.Find("StrafeScifiShotgun") == null) AddScifiLauncher(player);
+        if (cam.Find("StrafeGenericSpinfusor") == null) AddSpinfusor(player);
+    }
+
+    // The sci-fi launcher: one cluster round a shot, held back while one flies; the next Shoot splits it into four
+    // smaller rounds that fan out and burst where they strike.
+    public static ScifiLauncher AddScifiLauncher(GameObject player)
+    {
+        var gun = Gun<ScifiLauncher, ShotgunBullet>(Camera(player), "StrafeScifiShotgun", 1, 0.8f, 0f, 0f, typeof(vp_FPWeapon));
+        var round = Placeholder("ScifiBullet", 0);
+        round.AddComponent<SphereCollider>().radius = 0.15f;
+        var rb = round.AddComponent<Rigidbody>();
+        rb.useGravity = false;
+        var b = round.AddComponent<ScifiBullet>();
+        b.MyRB = rb; b.MyCenter = round.transform;
+        b.MyExploder = Blast(round, 3f, 50f, 10f, "ScifiBullet");
+        b.force = 25f; b.BlastSpeed = 12f; b.AmountInside = 4; b.reduction = 4; b.ProjectileSpread = 10f; b.UpAndDownSpread = 5f; b.UpAngleModifier = 0f;
+        b.SmokeEffect = Placeholder("ScifiSmoke", 0);
+        b.ExplosionDecal = Placeholder("ExplosionDecal", 0);
+        b.Cluster_Decompress = Silence;
+        Fill(b);
+        gun.ProjectilePrefab = round;
+        return Listed(player, gun, "", 6);
+    }
+
+    // The spinfusor: a disc flung from the muzzle at 40 m/s (plus the player's run), that bursts (3 m, up to 70) on the
+    // first thing it sweeps into.
+    public static vp_FPWeaponShooter AddSpinfusor(GameObject player)
+    {
+        var gun = Gun<vp_FPWeaponShooter, ShotgunBullet>(Camera(player), "StrafeGenericSpinfusor", 1, 0.9f, 0f, 0f, typeof(vp_FPWeapon));
+        var disc = Placeholder("SpinFusorDisc", 0);
+        var model = Child(disc, "DiscModel", Vector3.zero);
+        model.AddComponent<MeshRenderer>();
+        model.AddComponent<pb_Object>();
+        disc.AddComponent<TrailRenderer>();
+        var s = disc.AddComponent<SpinFusor>();
+        s.Speed = 40f; s.Radius = 0.3f; s.inHeritence_0To1 = 0.5f; s.maxDamage = 70f; s.Force = 300f;
+        s.explosionDamageRadius = s.explosionForceRadius = 3f;
+        s.ExplosionPrefab = Placeholder("SpinFusorExplosion", 0);
+        s.DecalPrefab = Placeholder("ExplosionDecal", 0);
+        Blast(disc, 3f, 70f, 10f, "SpinFusor");
+        var up = disc.AddComponent<SpinFusorUpgrader>();
+        up.DamagePer = 10f; up.ForcePer = 20;
+        Fill(s);
+        gun.ProjectilePrefab = disc;
+        return Listed(player, gun, "", 8);
+    }
+}
