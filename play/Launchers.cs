@@ -10,6 +10,7 @@ public static partial class PlayerRig
     public static void AddLaunchers(GameObject player)
     {
         var cam = Camera(player).transform;
+        Physics.IgnoreLayerCollision(LayerNumber.Bullets, LayerNumber.Bullets);   // the project's collision matrix: rounds pass through each other
         if (cam.Find("StrafeScifiShotgun") == null) AddScifiLauncher(player);
         if (cam.Find("StrafeGenericSpinfusor") == null) AddSpinfusor(player);
     }
@@ -20,6 +21,7 @@ public static partial class PlayerRig
     {
         var gun = Gun<ScifiLauncher, ShotgunBullet>(Camera(player), "StrafeScifiShotgun", 1, 0.8f, 0f, 0f, typeof(vp_FPWeapon));
         var round = Placeholder("ScifiBullet", 0);
+        round.layer = LayerNumber.Bullets;
         round.AddComponent<SphereCollider>().radius = 0.15f;
         var rb = round.AddComponent<Rigidbody>();
         rb.useGravity = false;
