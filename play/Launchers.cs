@@ -13,6 +13,31 @@ public static partial class PlayerRig
         Physics.IgnoreLayerCollision(LayerNumber.Bullets, LayerNumber.Bullets);   // the project's collision matrix: rounds pass through each other
         if (cam.Find("StrafeScifiShotgun") == null) AddScifiLauncher(player);
         if (cam.Find("StrafeGenericSpinfusor") == null) AddSpinfusor(player);
+        if (cam.Find("ShoulderCannon") == null) AddShoulderCannon(player);
+    }
+
+    // The shoulder cannon, the store's passive item "ShoulderCannon": idle until the item is held, then its three charges
+    // (the dots on the HUD) go with the next Shoot, one round a second, and come back one each 2 s.
+    public static ShoulderCannonControl AddShoulderCannon(GameObject player)
+    {
+        var go = Child(Camera(player), "ShoulderCannon", new Vector3(0.4f, 0.3f, 0f));
+        var round = Placeholder("ShoulderCannonBullet", 0);
+        round.AddComponent<AudioSource>();
+        var b = round.AddComponent<ShoulderCannonBullet>();
+        b.Damage = 25f; b.Range = 100f; b.bulletspeed = 200f;
+        b.m_ImpactPrefab = Placeholder("BulletHole", 0);
+        b.AlwaysSpawnedImpact = Placeholder("ShoulderCannonImpact", 0);
+        var flash = Placeholder("ShoulderCannonFlash", 0);
+        flash.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Particles/Additive"));
+        flash.AddComponent<StrafeMuzzleFlash>();
+        var dots = Child(player.GetComponent<StrafeMan_Controller>().HudGameObject, "ShoulderCannonDots", Vector3.zero);
+        var c = go.AddComponent<ShoulderCannonControl>();
+        c.bullet = round; c.muzzleFlash = flash;
+        c.dotsImage = dots.AddComponent<MeshRenderer>();
+        c.dotsImage.sharedMaterial = new Material(Shader.Find("Standard"));
+        c.dotsTextures = new Texture[4];
+        for (int i = 0; i < 4; i++) c.dotsTextures[i] = new Texture2D(1, 1) { name = "ShoulderCannonDots" + i };
+        return c;
     }
 
     // The sci-fi launcher: one cluster round a shot, held back while one flies; the next Shoot splits it into four

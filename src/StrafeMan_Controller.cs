@@ -2787,6 +2787,10 @@ public class StrafeMan_Controller : vp_FPController, IHandlesHealth
 			}
 		}
 
+		// The shoulder cannon, once its item is held, fires its charges with the Shoot that fires the weapon.
+		if (shoulderCannon != null && myInput.enabled && Input.GetButtonDown("Shoot"))
+			shoulderCannon.Shoot();
+
 		telefragTimer -= Time.deltaTime;
 		if (Input.GetButtonDown("Interact") && myEventHandler.GetItemCount.Send("GluttonTelefrag") >= 1 && telefragTimer <= 0)
 		{

@@ -53,5 +53,25 @@ namespace Game.Tests
             Assert.True(disc == null || disc.Speed == 0f);
             Assert.NotNull(GameObject.Find("SpinFusorExplosion"));
         }
+        // The store's shoulder cannon, once its item is held (as level 1's vendor sells it, seed 4), fires its three charges
+        // with one Shoot, a round a second, emptying the HUD's dots, and gets them back one each 2 s once the burst is over.
+        [Fact]
+        public void HeldShoulderCannonFiresItsThreeChargesWithOneShoot()
+        {
+            LevelContentsTests.Run(1, "4");
+            var player = StrafeMan_Controller.playerComponent;
+            player.myEventHandler.AddItem.Try(new object[] { "ShoulderCannon", 1 });
+            Engine.RunFrames(2);
+            var cannon = player.shoulderCannon;
+            Assert.True(cannon.dotsImage.enabled);
+            player.UnlockPlayer();   // the player's input, as the start hands it over once the level is entered
+            StartTests.Press("Shoot", 1);
+            Assert.True(player.usingShoulderCannon);
+            Assert.Equal("ShoulderCannonDots2", cannon.dotsImage.material.mainTexture?.name);
+            Engine.RunFrames(130);
+            Assert.Same(cannon.dotsTextures[0], cannon.dotsImage.material.mainTexture);
+            Engine.RunFrames(180);
+            Assert.Same(cannon.dotsTextures[1], cannon.dotsImage.material.mainTexture);
+        }
     }
 }
