@@ -24,7 +24,7 @@ public static class WeaponRoom
         {
             game();
             PlayerRig.AddWeaponRoomGuns(FirstScene.ScenePlayer.gameObject);
-            PlayerRig.AddLaunchers(FirstScene.ScenePlayer.gameObject);   // play/Launchers.cs
+            Launchers.Join(FirstScene.ScenePlayer.gameObject);   // play/Launchers.cs
             foreach (var gen in Object.FindObjectOfType<LevelGenManager>().ZoneGunGenerators) gen.BloodBag = Breacher();
             CrateGuns(LevelContents.PowerUpCrate().GetComponent<WeightedRandom>());
         };
