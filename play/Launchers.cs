@@ -16,7 +16,8 @@ public static class Launchers
 
     // The scientist as the level's prefab holds him (placed in the complex's rooms and under their spawners): after each
     // shot he takes out his grenade and lobs a hazmat grenade at the player (ranged attack 1), the farther the player
-    // the harder and higher; it bursts on the player or on what has health it strikes, else on its fuse.
+    // the harder and higher; it bursts on the player or on what has health it strikes, else on its fuse (a small blast,
+    // heard 10 m away).
     public static void Grenadier(GameObject scientist)
     {
         var s = scientist.GetComponent<Scientist_Controller>();
@@ -31,7 +32,7 @@ public static class Launchers
         h.myExploder.LayersToNotCollideWith = new int[0];
         h.myExploder.ExplosionMaxDamageRadius = h.myExploder.ExplosionMaxForceRadius = 4f;
         h.myExploder.MaxDamage = 30f; h.myExploder.MinDamage = 5f; h.myExploder.MaxForce = 300f;
-        h.myExploder.DamageID = "GrenadeHazmat"; h.myExploder.FuseTime = 1.5f;
+        h.myExploder.DamageID = "GrenadeHazmat"; h.myExploder.FuseTime = 1.5f; h.myExploder.AggroTravelDistance = 10f;
         typeof(ShotgunGrenade).GetField("enemyGrenade", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(h, true);
         h.minDist = 3f; h.maxDist = 20f; h.minUpAngle = 10f; h.maxUpAngle = 35f; h.minForce = 6f; h.maxForce = 16f;
         h.XSpinForce = 5f;
