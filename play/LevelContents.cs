@@ -242,6 +242,8 @@ public static class LevelContents
         var go = Scrap(EnemyPrefabs.Glutton(typeof(Glutton2_Controller), Vector3.zero));
         var g = go.GetComponent<Glutton2_Controller>();
         g.NormalFootsteps = g.ArmoredFootsteps = g.PaleFootsteps = new[] { EnemyPrefabs.Silence };
+        g.ArmorPieces = new[] { "Armor", "ArmorCore", "ArmorHelmet" }.Select(n => { var piece = Child(go, n); piece.SetActive(false); return piece; }).ToArray();   // worn by the armoured type: its core (1) and head (2) spark
+        g.sparksForArmor = PlayerRig.Placeholder("Sparks", 0);
         EnemyPrefabs.MeleeTree(go);
         return Swing(go);
     });
