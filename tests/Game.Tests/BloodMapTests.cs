@@ -42,6 +42,7 @@ namespace Game.Tests
         static LevelNode1[] StartArmed()
         {
             LevelContentsTests.Run(1, "1");
+            UnityEngine.Random.InitState(0);   // the seed list's pick seeds Unity's Random from the clock: the fight's draws fixed
             PkShield.godMode(new[] { "1" });   // the console's god mode: the level's shooters don't end the fight first
             StrafeMan_Controller.playerComponent.SetPosition(GameObject.Find("ShotgunChoice").transform.position);
             Engine.RunFrames(30);

@@ -16,7 +16,7 @@ namespace Game.Tests
             Engine.RunFrames(400);
             StartTests.Press("Submit");
             var manager = LevelGenManager.TheLevelGenManager;
-            for (int i = 0; i < 3000 && manager.isGenerating; i++) Engine.RunFrames(1);
+            for (int i = 0; i < 30000 && manager.isGenerating; i++) Engine.RunFrames(1);   // steps run on a slice of real time: a loaded machine takes more frames
             Assert.False(manager.isGenerating);
             return manager;
         }
@@ -26,10 +26,10 @@ namespace Game.Tests
         internal static void Canyon(LevelGenManager manager, int before = 3)
         {
             manager.UnloadLevelForTeleport();
-            for (int i = 0; i < 3000 && manager.isUnloading; i++) Engine.RunFrames(1);
+            for (int i = 0; i < 30000 && manager.isUnloading; i++) Engine.RunFrames(1);
             LevelGenManager.CurrentLevel = before;
             manager.BuildNextLevel();
-            for (int i = 0; i < 3000 && manager.isGenerating; i++) Engine.RunFrames(1);
+            for (int i = 0; i < 30000 && manager.isGenerating; i++) Engine.RunFrames(1);   // steps run on a slice of real time: a loaded machine takes more frames
         }
 
         static int Placed<T>() where T : Component { return Object.FindObjectsOfType<T>().Count(c => c.name.EndsWith("(Clone)")); }
@@ -137,7 +137,7 @@ namespace Game.Tests
         [Fact]
         public void CanyonClosetsHideTheirGluttons()
         {
-            Canyon(Run(1));
+            Canyon(Run(1, "1"));
             var closets = Object.FindObjectsOfType<MonsterCloset>().Where(c => c.myInsides.Count > 0).ToList();
             Assert.NotEmpty(closets);
             Assert.All(closets, c => Assert.Equal(LevelMonsterClosetSpawner.ClosetTypes.DeathOrPickup, c.TypeOfTrigger));

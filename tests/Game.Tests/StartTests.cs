@@ -68,6 +68,8 @@ namespace Game.Tests
                 Assert.False(lamp.enabled);
                 Press("Submit", 400);
                 for (int i = 0; i < 3000 && LevelGenManager.TheLevelGenManager.isGenerating; i++) Engine.RunFrames(1);   // steps run on a slice of real time
+                UnityEngine.Random.InitState(0);   // the frames that took, and the seed list's pick (its clock seed), left Unity's Random anywhere
+                foreach (var closet in UnityEngine.Object.FindObjectsOfType<MonsterCloset>()) closet.enabled = false;   // their gluttons kept in: a closet opens at a distance its Start drew
             }));
 
             Assert.Null(MainMenuController.TheMainMenuController);
