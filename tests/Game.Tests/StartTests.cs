@@ -58,6 +58,7 @@ namespace Game.Tests
             {
                 FirstScene.Load();
                 Engine.RunFrames(400);
+                foreach (var closet in UnityEngine.Object.FindObjectsOfType<MonsterCloset>()) closet.enabled = false;   // filled behind the menu: kept shut, as a closet opens at a distance drawn from a clock-seeded Random
                 var lamp = MainMenuController.TheMainMenuController.GetComponentsInChildren<SimpleFlicker>(true).Single();
                 player = StrafeMan_Controller.playerComponent;
                 Assert.False(player.GetComponent<vp_FPInput>().enabled);
@@ -69,7 +70,7 @@ namespace Game.Tests
                 Press("Submit", 400);
                 for (int i = 0; i < 3000 && LevelGenManager.TheLevelGenManager.isGenerating; i++) Engine.RunFrames(1);   // steps run on a slice of real time
                 UnityEngine.Random.InitState(0);   // the frames that took, and the seed list's pick (its clock seed), left Unity's Random anywhere
-                foreach (var closet in UnityEngine.Object.FindObjectsOfType<MonsterCloset>()) closet.enabled = false;   // their gluttons kept in: a closet opens at a distance its Start drew
+                foreach (var closet in UnityEngine.Object.FindObjectsOfType<MonsterCloset>()) closet.enabled = false;   // and those a slow layout placed later
             }));
 
             Assert.Null(MainMenuController.TheMainMenuController);

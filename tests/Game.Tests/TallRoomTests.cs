@@ -50,8 +50,10 @@ namespace Game.Tests
         public void IcarusRifleSoldierShootsThePlayer()
         {
             LevelContentsTests.Run(1, "1");
+            UnityEngine.Random.InitState(0);   // the seed list's pick seeds Unity's Random from the clock: the fight's draws fixed
             var soldier = Object.FindObjectsOfType<SoldierRifle_Controller>().First(s => s.name.EndsWith("(Clone)"));
             foreach (var other in Object.FindObjectsOfType<Enemy_Controller>().Where(e => e != soldier)) other.gameObject.SetActive(false);
+            foreach (var closet in Object.FindObjectsOfType<MonsterCloset>()) closet.enabled = false;   // their gluttons kept in: a closet opens at a distance its Start drew
             var health = HealthHandler.getHandler(StrafeMan_Controller.playerGameObject);
             var shield = StrafeMan_Controller.playerComponent.GetComponent<PkShield>();
             float before = health.health + shield.shield;
