@@ -58,6 +58,8 @@ namespace Game.Tests
             var shield = StrafeMan_Controller.playerComponent.GetComponent<PkShield>();
             float before = health.health + shield.shield;
             LevelEnemyContents.StandBefore(soldier.gameObject);
+            var toPlayer = StrafeMan_Controller.playerGameObject.transform.position - soldier.transform.position;
+            soldier.transform.rotation = Quaternion.LookRotation(new Vector3(toPlayer.x, 0, toPlayer.z));   // its spawn yaw drawn from the clock: a first shot past its 45 degrees misses
             Engine.RunFrames(2);
             Strafe_Utils.applyAudioAggro(StrafeMan_Controller.playerGameObject.transform.position, 20, 3);   // a shot's noise wakes it facing any way
             for (int i = 0; i < 600 && health.lastDamage != "Damage"; i++) Engine.RunFrames(1);
