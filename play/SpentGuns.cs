@@ -21,7 +21,7 @@ public static class SpentGuns
             game();
             PlayerRig.AddCorpseGuns(FirstScene.ScenePlayer.gameObject);
             var manager = Object.FindObjectOfType<LevelGenManager>();
-            for (int level = 1; level <= 12; level++) manager.EnemySpawner[level - 1].ToSpawnInLevel.Add(new SpawnTask(WeaponCorpse(), 1, 1));
+            for (int level = 2; level <= 12; level++) manager.EnemySpawner[level - 1].ToSpawnInLevel.Add(new SpawnTask(WeaponCorpse(), 1, 1));
         };
     }
 
