@@ -56,6 +56,7 @@ public static class LevelContents
         if (cam.Find("StrafeMachineGun").GetComponent<UpgradeWeaponTypes>() == null)
             PlayerRig.AddMachinegunGrenades(player, PlayerRig.AddPrimaryUpgrade<MachinegunTriShotShooter>(player, "StrafeMachineGun", 30, "muzzleL", "muzzleR").Item1);
         if (cam.Find("StrafeBloodbag") == null) PlayerRig.AddConsumables(player);
+        if (cam.Find("StrafeMindBall") == null) PlayerRig.AddMindBallAndAggroStick(player);
         foreach (var club in new[] { "StrafeGenericShotgunNoAmmo", "StrafeGenericMachinegunNoAmmo" })
             if (cam.Find(club) == null) PlayerRig.AddSwingingGun(player, club);
         if (cam.Find("TeleporterPartInHand") == null) PlayerRig.AddTeleporterPartHands(player);   // a part carried to the hub's sockets
@@ -125,6 +126,7 @@ public static class LevelContents
         spawning.ToSpawnInLevel.AddRange(new[] { new SpawnTask(ScrapCrate(), 1, 2), new SpawnTask(WoodenCrate(), 1, 2), new SpawnTask(Barrel(), 2, 3),
             new SpawnTask(Bench(), 1, 1), new SpawnTask(PowerUpCrate(), 1, 1), new SpawnTask(UpgradeMachine(), 1, 1) });
         if (level <= 3) spawning.ToSpawnInLevel.Add(new SpawnTask(KeyCard(), 1, 1));   // the card at the side branch's tail opens the end room
+        if (level == 2 || level == 3) spawning.ToSpawnInLevel.Add(new SpawnTask(EnemyPrefabs3.ShieldEnemy(), 1, 1));
     }
 
     static Material s_Floor;
