@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Issue 28's mind ball and shield enemy, built as the start builds them (EnemyPrefabs3).
+    // Issue 28's mind ball, aggro stick and shield enemy, built as the start builds them (EnemyPrefabs3).
     public class MindAndShieldTests : SceneTest
     {
         static GameObject Grunt(Vector3 at)
@@ -26,6 +26,24 @@ namespace Game.Tests
             Engine.RunFrames(30);
             Assert.Equal(host.transform, ball.transform.parent);
             Assert.Equal(other.transform, ((SharedTransform)host.GetComponent<BehaviorTree>().GetVariable("Target")).Value);
+        }
+
+        [Fact]
+        public void AggroStickLandsLitAndPullsTheNewGluttonsOffThePlayerOntoItsSpot()
+        {
+            var player = EnemyTests.Player();                      // at (0, 0, 10), looking ahead (+z)
+            var glutton = EnemyPrefabs.Glutton(typeof(Glutton2_Controller), new Vector3(6, 0, 14));   // off the throw
+            EnemyPrefabs.MeleeTree(glutton);
+            glutton.SetActive(true);
+            Engine.RunFrames(10);
+            var target = (SharedTransform)glutton.GetComponent<BehaviorTree>().GetVariable("Target");
+            Assert.Equal(player.transform, target.Value);
+            var stick = Object.Instantiate(EnemyPrefabs3.AggroStick()).GetComponentInChildren<AggroStickControl>();
+            for (int k = 0; k < 180 && !stick.isStuck; k++) Engine.RunFrames(1);
+            Assert.True(stick.isStuck && stick.effect.activeSelf);
+            Engine.RunFrames(12);
+            Assert.NotEqual(player.transform, target.Value);
+            Assert.True(Vector3.Distance(target.Value.position, stick.transform.position) < 2f);
         }
 
         [Fact]
