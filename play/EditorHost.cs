@@ -44,6 +44,7 @@ public static class EditorHost
     {
         if (type == typeof(GameObject)) return GameObject.Find(text);
         if (typeof(Component).IsAssignableFrom(type)) { var go = GameObject.Find(text); return go != null ? go.GetComponent(type) : null; }
+        if (type == typeof(LayerMask)) return (LayerMask)int.Parse(text, CultureInfo.InvariantCulture);   // a layer mask as its bits
         return type.IsEnum ? Enum.Parse(type, text, true) : Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
     }
 
