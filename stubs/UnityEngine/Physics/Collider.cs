@@ -16,15 +16,7 @@ namespace UnityEngine
             hitInfo = new RaycastHit { m_Collider = this, point = ray.origin + ray.direction.normalized * t, normal = n, distance = t };
             return true;
         }
-        public Bounds bounds { get { Vector3 c, e; LocalBox(out c, out e); var s = this as SphereCollider; return s != null ? s.WorldSphere() : this is CharacterController ? Upright(c, e) : PhysicsWorld.WorldBox(this, ref m_Box, c, e); } }
-        // A character controller's capsule stands upright whichever way its object turns (its radius scaled by the wider
-        // of x and z), so its box doesn't grow as it turns.
-        Bounds Upright(Vector3 c, Vector3 e)
-        {
-            Vector3 s = transform.lossyScale;
-            float w = Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.z));
-            return new Bounds(transform.TransformPoint(c), new Vector3(e.x * w, e.y * Mathf.Abs(s.y), e.z * w) * 2f);
-        }
+        public Bounds bounds { get { Vector3 c, e; LocalBox(out c, out e); var s = this as SphereCollider; return s != null ? s.WorldSphere() : PhysicsWorld.WorldBox(this, ref m_Box, c, e); } }
         PhysicsWorld.BoxCache m_Box;
         public Vector3 ClosestPoint(Vector3 position) { return bounds.ClosestPoint(position); }
         public Vector3 ClosestPointOnBounds(Vector3 position) { return bounds.ClosestPoint(position); }
