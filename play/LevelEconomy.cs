@@ -49,7 +49,6 @@ public static class LevelEconomy
             .Concat(new[] { "Icarus", "Canyon", "Burbs" }.Select((z, i) => Item(z + "TeleporterPart1", 50, 1 + 4 * i)))
             .Concat(new[] { 4, 8, 12 }.Select(p => Item("BoosterBattery" + p, 50, p)))
             .Concat(new[] { Consumable("StrafeTurretBuddy", 40), AirBud() }).Concat(EnemyPrefabs3.StoreItems()).ToArray();
-        for (int i = 0; i < 3; i++) items[16 + i].obj = TeleporterBatteries.Part(i);   // a booster battery is the teleporter's part in hand
         foreach (var n in items.Where(i => !i.consumable).Select(i => i.name).Distinct())
             if (inv.GetItemStatus(n) == null) inv.m_ItemTypes.Add(new vp_SimpleInventory.InventoryItemStatus { Name = n, CanHave = 1 });
         inv.m_ItemStatusDictionary = null;

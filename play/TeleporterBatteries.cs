@@ -1,7 +1,7 @@
 // The shortcut teleporters' batteries (each teleporter's fourth part): the part the player carries in hand to the hub's
-// fourth socket, which takes it only as a grabbed TeleporterPartGrab of that teleporter (its PartID). The store's booster
-// batteries (store items 16-18, one a teleporter, that vendors, boxes and merchants hand out) and the wooden crate's
-// forced battery (its loot 9, which a zone's second level forces in the short game) are these parts, as prefabs.
+// fourth socket, which takes it only as a grabbed TeleporterPartGrab of that teleporter (its PartID). The wooden crate's
+// forced battery (its loot 9, which a zone's second level forces in the short game) is this part, as a prefab; the store's
+// booster batteries stay store items, which a vendor's hook holds by their InventoryItem.
 using UnityEngine;
 
 public static class TeleporterBatteries
