@@ -30,12 +30,12 @@ namespace Game.Tests
             var rooms = StartArmed();
             var soldier = Object.FindObjectsOfType<SoldierRifle_Controller>().First(e => e.name.EndsWith("(Clone)") && rooms.Any(n => n.name != "End" && n.GetComponent<BoxCollider>().bounds.Contains(e.transform.position + Vector3.up)));
             var core = soldier.transform.Find("Core").GetComponent<GibSpawner>();
-            Assert.Empty(Object.FindObjectsOfType<GibStampSplatter>());
+            var before = Object.FindObjectsOfType<GibStampSplatter>();   // the start room's dead grunt's burst head among them
 
             Kill(soldier);
             Assert.True(core.Gibed);
             Assert.Null(core.GetComponent<Collider>());   // broken off: the part's hit box is gone
-            Assert.Contains(Object.FindObjectsOfType<GibStampSplatter>(), s => s.name.StartsWith("Gib") && s.GetComponent<Rigidbody>() != null);
+            Assert.Contains(Object.FindObjectsOfType<GibStampSplatter>(), s => !before.Contains(s) && s.name.StartsWith("Gib") && s.GetComponent<Rigidbody>() != null);
         }
 
         // Level 1 from the start on seed 1, the shotgun taken in the hub and loaded: its rooms.
