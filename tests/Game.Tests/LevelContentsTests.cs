@@ -110,7 +110,7 @@ namespace Game.Tests
         [Fact]
         public void HubShotgunKillsACanyonEnemyThatDropsItsScrap()
         {
-            var manager = Run(1);
+            var manager = Run(1, "1");
             StrafeMan_Controller.playerComponent.SetPosition(GameObject.Find("ShotgunChoice").transform.position);
             Engine.RunFrames(30);
             Canyon(manager);
