@@ -225,7 +225,8 @@ public class MurderzoneController : MonoBehaviour
 
     private void OnDisable()
     {
-        StrafeMan_Controller.playerComponent.myEventHandler.Unregister(this);
+        if (StrafeMan_Controller.playerComponent != null)   // the player goes first when the scene unloads
+            StrafeMan_Controller.playerComponent.myEventHandler.Unregister(this);
         StopAllCoroutines();
     }
 
