@@ -1,16 +1,73 @@
 // The launchers and rounds that reach the player beside the weapon room's, built from the real classes: the power-up
 // crate's sci-fi launcher (its cluster round, let fly, splits on the next Shoot) and generic spinfusor (its disc bursts on
-// the first thing it sweeps into), and the store's shoulder cannon.
+// the first thing it sweeps into), the store's shoulder cannon, and the hazmat grenade the scientists lob at the player.
 using BehaviorDesigner.Runtime.Tasks;
 using UnityEditor.Animations;
 using UnityEngine;
 
 public static class Launchers
 {
-    // The game's start: the player's launchers.
+    // The game's start: the player's launchers, and the scientists' grenade.
     public static void Join(GameObject player)
     {
         PlayerRig.AddLaunchers(player);
+        Grenadier(LevelContents.Scientist());
+    }
+
+    // The scientist as the level's prefab holds him (placed in the complex's rooms and under their spawners): after each
+    // shot he takes out his grenade and lobs a hazmat grenade at the player (ranged attack 1), the farther the player
+    // the harder and higher; it bursts on the player or on what has health it strikes, else on its fuse (a small blast,
+    // heard 10 m away).
+    public static void Grenadier(GameObject scientist)
+    {
+        var s = scientist.GetComponent<Scientist_Controller>();
+        if (s.RangedAttacks.Length > 1) return;
+        var g = PlayerRig.Placeholder("HazmatGrenade", 0);
+        g.layer = LayerNumber.Bullets;   // the layer the player's melee swing bats rounds back from
+        var capsule = g.AddComponent<CapsuleCollider>();
+        capsule.radius = 0.1f; capsule.height = 0.3f;
+        var h = g.AddComponent<HazmatGrenade>();
+        h.myRB = g.AddComponent<Rigidbody>();
+        h.myExploder = g.AddComponent<Exploder>();
+        h.myExploder.LayersToNotCollideWith = new int[0];
+        h.myExploder.ExplosionMaxDamageRadius = h.myExploder.ExplosionMaxForceRadius = 4f;
+        h.myExploder.MaxDamage = 30f; h.myExploder.MinDamage = 5f; h.myExploder.MaxForce = 300f;
+        h.myExploder.DamageID = "GrenadeHazmat"; h.myExploder.FuseTime = 1.5f; h.myExploder.AggroTravelDistance = 10f;
+        typeof(ShotgunGrenade).GetField("enemyGrenade", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(h, true);
+        h.minDist = 3f; h.maxDist = 20f; h.minUpAngle = 10f; h.maxUpAngle = 35f; h.minForce = 6f; h.maxForce = 16f;
+        h.XSpinForce = 5f;
+        h.Dinks = new System.Collections.Generic.List<AudioClip> { EnemyPrefabs.Silence };
+        var hand = scientist.transform.Find("Grenade");
+        s.RangedAttacks = new[] { s.RangedAttacks[0], new RangedAttackData { AnimatorTriggerName = "Throw", ProjectileEmitter = hand, AngleLimit = 45f, ProjectilePrefab = g } };
+        scientist.GetComponent<Animator>().runtimeAnimatorController = Animator();
+        var root = (ParentTask)scientist.GetComponent<BehaviorDesigner.Runtime.BehaviorTree>().GetBehaviorSource().RootTask;
+        var shot = (RangeAttack)root.Children[root.Children.Count - 1];
+        root.AddChild(new RangeAttack { Controller = shot.Controller, PlayerTarget = shot.PlayerTarget, NumberOfAttacks = 1, AttackType = 1 }, root.Children.Count);
+    }
+
+    // His animator: the held Shoot plays his shot (ranged attack 0); the Throw trigger shows the grenade, lets it fly a
+    // third of the way in and hides the hand's grenade (ranged attack 1); each goes back to standing.
+    static AnimatorController Animator()
+    {
+        var c = new AnimatorController();
+        c.AddLayer("Base Layer");
+        c.AddParameter("Shoot", AnimatorControllerParameterType.Bool);
+        c.AddParameter("Throw", AnimatorControllerParameterType.Trigger);
+        var sm = c.layers[0].stateMachine;
+        var idle = sm.AddState("Idle");
+        idle.motion = new AnimationClip { name = "Idle", length = 1f, wrapMode = WrapMode.Loop };
+        var attacks = new[] { ("Shoot", "RangedAttack0", new[] { ("AE_OnRangedAttack", 0.2f, 0) }),
+            ("Throw", "RangedAttack1", new[] { ("AE_ShowGrenade", 0.05f, 0), ("AE_OnRangedAttack", 0.3f, 1), ("AE_HideGrenade", 0.31f, 0) }) };
+        foreach (var (parameter, tag, events) in attacks)
+        {
+            var attack = sm.AddState(parameter);
+            attack.tag = tag;
+            attack.motion = new AnimationClip { name = parameter, length = 0.8f, events = System.Array.ConvertAll(events, e => new AnimationEvent { functionName = e.Item1, time = e.Item2, intParameter = e.Item3 }) };
+            idle.AddTransition(attack).AddCondition(AnimatorConditionMode.If, 0f, parameter);
+            var back = attack.AddTransition(idle);
+            back.hasExitTime = true; back.exitTime = 1f;
+        }
+        return c;
     }
 }
 
