@@ -49,6 +49,9 @@ namespace Game.Tests
             SceneManager.ProcessPendingLoads();
             var grid = Object.FindObjectsOfType<LaserGrid>().Single(g => g.transform.position == new Vector3(0f, 0f, 7.4f));
             grid.LockDownNode.transform.position = new Vector3(500f, 0f, 0f);
+            // The hall's own scientist (its SectrSpawner's, never armed: the level's end came before this load) is taken out:
+            // left awake under the room, the lockdown can't count him, and his grenade's blast shoves the player off the monitor.
+            Object.Destroy(grid.LockDownNode.GetComponentInChildren<SectrSpawner>().gameObject);
             EnemyPrefabs.Build(typeof(Enemy_Controller), new Vector3(500f, 0f, -4f), 100f).SetActive(true);
             StrafeMan_Controller.playerComponent.SetPosition(new Vector3(502.5f, 0f, 5.4f));
             Engine.RunFrames(30);
