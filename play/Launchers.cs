@@ -38,6 +38,7 @@ public static class Launchers
         h.XSpinForce = 5f;
         h.Dinks = new System.Collections.Generic.List<AudioClip> { EnemyPrefabs.Silence };
         var hand = scientist.transform.Find("Grenade");
+        hand.localPosition = new Vector3(-0.3f, 1.3f, 0.75f);   // out before his chest (its 1.2 m Core box), else the grenade bursts in his hand
         s.RangedAttacks = new[] { s.RangedAttacks[0], new RangedAttackData { AnimatorTriggerName = "Throw", ProjectileEmitter = hand, AngleLimit = 45f, ProjectilePrefab = g } };
         scientist.GetComponent<Animator>().runtimeAnimatorController = Animator();
         var root = (ParentTask)scientist.GetComponent<BehaviorDesigner.Runtime.BehaviorTree>().GetBehaviorSource().RootTask;
