@@ -18,7 +18,7 @@ public static class TutorialScene
     }
 
     // The tutorial scene: its floor and player, the screens, and its states - the intro movie, the move station (walk
-    // through its two checkpoints), the jump station, the outro movie with the end menu over it.
+    // through its two checkpoints), the jump station, the credits station (scrap turned into credits), the outro movie with the end menu over it.
     static void Build()
     {
         var floor = Go("Floor");
@@ -27,7 +27,10 @@ public static class TutorialScene
         var player = PlayerRig.Build(Vector3.zero);
         PlayerHud.Add(player);
         GiveDescriptionText(player.GetComponent<StrafeMan_Controller>());
-        Screens(Line("0001", 0.5f, 2f, false), Line("0002", 0f, 3f), Line("0003", 0f, 2f, false));
+        Screens(Line("0001", 0.5f, 2f, false), Line("0002", 0f, 3f), Line("0003", 0f, 2f, false), Line("0004", 0f, 2f, false), Line("0005", 0f, 2f, false),
+            Line("0006", 0f, 2f, false), Line("0007", 0f, 2f, false), Line("0008", 0f, 2f, false), Line("0009", 0f, 2f, false), Line("0010", 0f, 2f, false),
+            Line("0011", 0f, 2f, false), Line("0012", 0f, 2f, false), Line("0013", 0f, 2f, false));   // 12: the credits station's completion
+
         var move = Station("MoveStation", Vector3.zero);
         MoveStation(move, new Vector3(0f, 1f, 4f), new Vector3(0f, 1f, 8f));
         var moving = State(move);
@@ -39,8 +42,11 @@ public static class TutorialScene
         var jumping = State(jump, look: false);
         jumping.AllowJump = true;
         jumping.TimeDelayToEndState = 0.5f;
+        var crediting = State(CreditsStation.Build(new Vector3(-20f, 0f, 0f)), move: false);   // play/CreditsStation.cs
+        crediting.AllowUse = true;
+        crediting.TimeDelayToEndState = 3f;   // the drawer opens, shows the scrap and closes on the card first
         var menu = EndMenu(new Vector3(0f, 0f, -10f));
-        Controller(0, menu.gameObject, 2f, MovieState(Movie("TutorialIntro", 4f), 1f), moving, jumping, MovieState(Movie("TutorialOutro", 4f), 0f, 2))
+        Controller(0, menu.gameObject, 2f, MovieState(Movie("TutorialIntro", 4f), 1f), moving, jumping, crediting, MovieState(Movie("TutorialOutro", 4f), 0f, 2))
             .gameObject.SetActive(true);
     }
 

@@ -10,7 +10,7 @@ namespace Game.Tests
     public class StartModeTests : SceneTest
     {
         // The main menu's tutorial book loads the tutorial: its intro movie, the move station walked through, the jump
-        // station jumped, and the outro movie with the end menu over it.
+        // station jumped, the credits station's machine used, and the outro movie with the end menu over it.
         [Fact]
         public void TheTutorialBookRunsTheTutorialThroughItsStationsToItsEndMenu()
         {
@@ -29,7 +29,8 @@ namespace Game.Tests
             Engine.RunFrames(60);
             Assert.Equal(20f, player.transform.position.x, 1);   // through both checkpoints: on to the jump station
             Press("Jump", 60);
-            Engine.RunSeconds(2.5f);
+            Press("Interact", 5);   // the credits station's machine, straight ahead: scrap for a credit card
+            Engine.RunSeconds(5.5f);
             Assert.True(TutorialController.IsPlayingMovie());
             Assert.NotNull(GameObject.Find("EndTutorialMenu"));
         }
