@@ -75,6 +75,7 @@ public static class LevelContents
         var floor = room.transform.Find("Floor");
         if (floor != null && floor.GetComponent<MeshRenderer>() == null) floor.gameObject.AddComponent<MeshRenderer>().sharedMaterial = Floor;
         if (room.GetComponentInChildren<LevelNodeSectionBuilder>() == null) room.gameObject.AddComponent<LevelNodeSectionBuilder>();
+        if (room.name == "Start" && LevelGenManager.CurrentZone == LevelGenManager.eCurrentZone.Pete) return;   // Pete's entrance: his own room
         // The start room holds a Doom lift in its far left corner, rising 3 m (the first room stays where it is built).
         if (room.name == "Start")
         {

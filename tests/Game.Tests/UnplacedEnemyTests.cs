@@ -33,5 +33,42 @@ namespace Game.Tests
             Assert.False(station.activeSelf);   // the tutorial went on to its outro
             Assert.True(TutorialController.IsPlayingMovie());
         }
+
+        // Pete's shambler (the zombie of his levels' spawn tasks, as Pete's entrance room holds its spots): it wanders
+        // until Pete's machinegun goes off, whose sweep makes it hear him; it seeks him, swings on him, and his volleys
+        // kill it (its death takes it off his shots' layer).
+        [Fact]
+        public void PetesShamblerHearsHisShotSeeksHimSwingsAndDies()
+        {
+            EnemyTests.Player();
+            GameObject.Find("Floor").SetActive(false);
+            LevelRooms.BuildRoom("Start");
+            var pete = MiniGameScenes.BuildPizzaMan(new Vector3(0f, 0f, -3f));
+            var go = Object.Instantiate(PeteShamblers.Shambler(), new Vector3(0f, 0.1f, 3f), Quaternion.Euler(0f, 180f, 0f));
+            var shambler = go.GetComponent<Shambler_Controller>();
+            Engine.RunFrames(40);
+            Assert.True(go.GetComponent<Enemy_EventHandler>().Wander.Active);
+            Assert.False(shambler.HasBeenAudioAggrod);
+
+            pete.Events.AddItem.Try("Machinegun", 1);
+            pete.Events.SetWeaponByName.Try("Machinegun");
+            Engine.RunFrames(10);
+            Press("Shoot", 20);   // the shot lands 0.2 s on
+            Assert.True(shambler.HasBeenAudioAggrod);
+            Assert.True(go.GetComponent<Enemy_EventHandler>().Seek.Active);
+            for (int i = 0; i < 240 && pete.MyHealth.health >= 100f; i++) Engine.RunFrames(1);
+            Assert.True(pete.MyHealth.health < 100f);   // its swing's third frame
+
+            UnityEngine.Input.SetButton("Shoot", true);
+            for (int i = 0; i < 240 && go.layer != 29; i++)
+            {
+                var to = go.transform.position - pete.transform.position;   // Pete's aim kept on it
+                pete.myCamera.SetRotation(new Vector2(0f, Mathf.Atan2(to.x, to.z) * Mathf.Rad2Deg), true, true);
+                Engine.RunFrames(1);
+            }
+            UnityEngine.Input.SetButton("Shoot", false);
+            Assert.Equal(29, go.layer);
+            Assert.False(go.GetComponent<Enemy_Path>().enabled);
+        }
     }
 }
