@@ -1,10 +1,9 @@
 // Pete's shamblers, as his levels' data holds them, built from the real classes: the billboard zombie whose sprite
 // sheets PizzaEnemy plays (walk, swing, spit, death) over a Shambler_Controller body (layer 24, the layer Pete's shots
-// and barrels sweep), one or two a level (26 and 27), on the floor spots of Pete's entrance and exit rooms. The shambler bakes no spots
-// of its own (its BakedPlacementTest returns null), so the room's shambler spawner holds its spots as laid in the scene,
-// each 10 m clear of the other as its RuntimeSpawnTest asks.
+// and barrels sweep), one or two a level (26 and 27), on floor spots of Pete's entrance and exit rooms. The shambler
+// bakes no spots of its own (its BakedPlacementTest returns null), so the room's shambler spawner holds its spots as laid
+// in the scene, each 10 m clear of the other as its RuntimeSpawnTest asks.
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 public static class PeteShamblers
 {
@@ -15,20 +14,15 @@ public static class PeteShamblers
         {
             if (LevelGenManager.CurrentZone == LevelGenManager.eCurrentZone.Pete) Spots(room, new Vector3(-4f, 0.1f, -3.5f), new Vector3(3.5f, 0.1f, 4f));
         });
-        var game = SceneManager.SceneBuilders[FirstScene.Game];
-        SceneManager.SceneBuilders[FirstScene.Game] = () =>
-        {
-            game();
-            var manager = Object.FindObjectOfType<LevelGenManager>();
-            for (int level = PizzaLevels.FirstLevel; level <= PizzaLevels.FirstLevel + 1 && level <= manager.EnemySpawner.Length; level++)
-                manager.EnemySpawner[level - 1].ToSpawnInLevel.Add(new SpawnTask(Shambler(), 1, 2));
-        };
     }
 
     // A room's shambler spots: on the floor of Pete's entrance toward two far corners (level 26, whose only placed room it
     // is), and of his exit room by the side walls, past the way in and before the way on (level 27 places it).
     static void Spots(LevelNode1 room, params Vector3[] floor)
     {
+        // The level's task (made with Pete's first room, so no other level builds the shambler or draws for it).
+        var spawning = LevelGenManager.TheLevelGenManager.EnemySpawner[LevelGenManager.CurrentLevel - 1];
+        if (!spawning.ToSpawnInLevel.Exists(t => t.Spawnable == Shambler())) spawning.ToSpawnInLevel.Add(new SpawnTask(Shambler(), 1, 2));
         var spawner = room.gameObject.AddComponent<Spawner1>();
         spawner.ObjectToSpawn = Shambler();
         spawner.MyNode = room;
