@@ -159,7 +159,7 @@ public static class EnemyPrefabs
         var hh = go.AddComponent<HealthHandler>();
         hh.health = hh.MaxHealth = 20f;
         go.AddComponent<Seeker>();
-        go.AddComponent<RigidBody_Pather>();
+        go.AddComponent<BloodBagPather>();   // the blood bag's own pather: it rolls on the floor, pressed down as it goes
         var bag = go.AddComponent<BloodBag_Controller>();
         bag.minSize = bag.maxSize = 1f;
         bag.minForce = bag.maxForce = 20f;

@@ -1,6 +1,6 @@
 // The zones' tall rooms and the enemies that need their drop, built from the real classes: in canyon levels the wide
 // rooms rise to 40 m, their walls holding the acid wretch's, the wall hive's and the old hive's spots (the wall hive lets
-// out jellyfish, the old one jellies and blood bags) and their floors the big jellyfish's; in cave levels they rise to 10 m for the carrier's wall spots. Each family joins
+// out jellyfish, the old one jellies and blood bags, the insect hive bees) and their floors the big jellyfish's; in cave levels they rise to 10 m for the carrier's wall spots. Each family joins
 // its zone's early spawn tasks, so the level's own spawning places it.
 using System.Collections.Generic;
 using System.Linq;
@@ -25,7 +25,7 @@ public static class TallRooms
             var manager = Object.FindObjectOfType<LevelGenManager>();
             for (int level = 4; level <= 9; level++)
                 manager.EarlySpawnablesForPathing[level - 1].ToSpawnInLevel.AddRange(level <= 6
-                    ? new[] { new SpawnTask(AcidWretch(), 1, 1), new SpawnTask(WallHive(), 1, 2), new SpawnTask(OldHive(), 1, 1), new SpawnTask(BigJelly(), 1, 2) }
+                    ? new[] { new SpawnTask(AcidWretch(), 1, 1), new SpawnTask(WallHive(), 1, 2), new SpawnTask(OldHive(), 1, 1), new SpawnTask(BigJelly(), 1, 2), new SpawnTask(InsectHives.Hive(), 1, 1) }
                     : new[] { new SpawnTask(Carrier(), 2, 3) });
         };
         if (s_Furnished) return;
@@ -42,7 +42,7 @@ public static class TallRooms
         var zone = ZoneLevels.ZoneOf(LevelGenManager.CurrentLevel);
         if (zone != Zone.Canyon && zone != Zone.Cave) return;
         Raise(room, zone == Zone.Canyon ? CanyonHeight : CaveHeight);
-        foreach (var thing in zone == Zone.Canyon ? new[] { AcidWretch(), WallHive(), OldHive() } : new[] { Carrier() })
+        foreach (var thing in zone == Zone.Canyon ? new[] { AcidWretch(), WallHive(), OldHive(), InsectHives.Hive() } : new[] { Carrier() })
         {
             foreach (var low in room.GetComponents<Spawner1>().Where(s => s.ObjectToSpawn == thing).ToList()) Object.DestroyImmediate(low);
             LevelRooms.BakeSpawner(room, thing, zone == Zone.Canyon ? 4f : 3f);

@@ -279,8 +279,9 @@ namespace UnityEngine
             {
                 before[rb] = rb.velocity;
                 if (rb.isKinematic || rb.m_Sleeping) continue;
+                Vector3 from = rb.transform.position;
                 Integrate(rb, dt);
-                Resolve(rb, colliders, impulses);
+                Resolve(rb, rb.transform.position - from, colliders, impulses);
             }
 
             // Who touches whom now: pairs where one side is a rigidbody's or a character controller's collider.
@@ -345,10 +346,12 @@ namespace UnityEngine
             if (angle > 0f) t.rotation = Quaternion.AngleAxis(angle, w.normalized) * t.rotation;
         }
 
-        // A dynamic body's solid colliders are pushed out of other solid colliders along the shallowest axis,
-        // and lose the part of their velocity that goes into them.
-        static void Resolve(Rigidbody rb, List<Collider> colliders, Dictionary<long, Vector3> impulses)
+        // A dynamic body's solid colliders are pushed out of other solid colliders, back to the face they entered by in
+        // this step's move (a move that crossed a collider whole counts too), else along the shallowest axis, and lose
+        // the part of their velocity that goes into them.
+        static void Resolve(Rigidbody rb, Vector3 moved, List<Collider> colliders, Dictionary<long, Vector3> impulses)
         {
+            float step = moved.magnitude;
             foreach (var a in colliders)
             {
                 if (a.isTrigger || a.attachedRigidbody != rb) continue;
@@ -356,25 +359,36 @@ namespace UnityEngine
                 {
                     if (b.isTrigger || b == a || b.attachedRigidbody == rb || Ignored(a, b)) continue;
                     Bounds ba = a.bounds, bb = b.bounds;
-                    if (!ba.Intersects(bb)) continue;
                     int axis = -1; float depth = float.MaxValue, sign = 0f;
-                    for (int i = 0; i < 3; i++)
+                    Bounds g = Grow(bb, Vector3.Max(ba.extents - Vector3.one * Physics.defaultContactOffset, Vector3.zero));   // a touch at the start is no entry
+                    float t; Vector3 n; bool inside;
+                    if (step > 1e-6f && RayBox(ba.center - moved, moved / step, g.min, g.max, 3, out t, out n, out inside) && !inside && t <= step)
                     {
-                        float up = Axis(bb.max, i) - Axis(ba.min, i), down = Axis(ba.max, i) - Axis(bb.min, i);
-                        if (up < depth) { depth = up; axis = i; sign = 1f; }
-                        if (down < depth) { depth = down; axis = i; sign = -1f; }
+                        axis = Axis(n, 0) != 0f ? 0 : Axis(n, 1) != 0f ? 1 : 2;
+                        sign = Axis(n, axis);
+                        depth = sign > 0f ? Axis(bb.max, axis) - Axis(ba.min, axis) : Axis(ba.max, axis) - Axis(bb.min, axis);
+                    }
+                    else
+                    {
+                        if (!ba.Intersects(bb)) continue;
+                        for (int i = 0; i < 3; i++)
+                        {
+                            float up = Axis(bb.max, i) - Axis(ba.min, i), down = Axis(ba.max, i) - Axis(bb.min, i);
+                            if (up < depth) { depth = up; axis = i; sign = 1f; }
+                            if (down < depth) { depth = down; axis = i; sign = -1f; }
+                        }
                     }
                     if (depth <= 0f) continue;
-                    Vector3 n = Unit(axis, sign);
-                    rb.transform.position += n * depth;
+                    Vector3 push = Unit(axis, sign);
+                    rb.transform.position += push * depth;
                     Vector3 v = rb.velocity;
-                    float into = Vector3.Dot(v, n);
+                    float into = Vector3.Dot(v, push);
                     if (into < 0f)
                     {
-                        rb.SetVelocityRaw(v - n * into, rb.angularVelocity);
+                        rb.SetVelocityRaw(v - push * into, rb.angularVelocity);
                         long key = PairKey(a, b);
                         Vector3 prev; impulses.TryGetValue(key, out prev);
-                        impulses[key] = prev - n * (into * rb.mass);
+                        impulses[key] = prev - push * (into * rb.mass);
                     }
                 }
             }
