@@ -1,6 +1,5 @@
 using UnityEngine;
 using Xunit;
-using static Game.Tests.LevelSetPieceTests2;
 
 namespace Game.Tests
 {
@@ -16,14 +15,7 @@ namespace Game.Tests
             var two = Assert.IsType<LevelGeoGeneratorIcarusTwo>(manager.CurrentGeoGenerator);
             Assert.Same(manager.gridLyout.TopNode, two.EndNode);
             Assert.NotNull(two.ClosingKeyNode);
-            var tube = two.EndNode.GetComponentInChildren<ExitTube>();
-            manager.StartLevelTimer();
-            player.SetPosition(tube.enterRoomTrigger.transform.position);
-            RunUntil(() => tube.statScreen.Locked, 10);
-            Engine.RunFrames(60);
-            player.SetPosition(tube.enterTubeTrigger.transform.position);
-            RunUntil(() => player.transform.parent == tube.pod, 10);
-            RunUntil(() => player.transform.parent == null && player.myInput.enabled, 6000);
+            ZoneLevelTests.RideExitTube(manager, two.EndNode.GetComponentInChildren<ExitTube>(), player);
             Assert.Equal(3, LevelGenManager.CurrentLevel);
             var three = Assert.IsType<LevelGeoGeneratorIcarusThree>(manager.CurrentGeoGenerator);
             Assert.IsType<LevelNodePropable>(three.EndNode);

@@ -26,6 +26,18 @@ namespace Game.Tests
             return manager;
         }
 
+        // The exit tube ridden: walked in, the lock waited for, into the pod, until the pod lands the player on the next level.
+        internal static void RideExitTube(LevelGenManager manager, ExitTube tube, StrafeMan_Controller player)
+        {
+            manager.StartLevelTimer();
+            player.SetPosition(tube.enterRoomTrigger.transform.position);
+            RunUntil(() => tube.statScreen.Locked, 10);
+            Engine.RunFrames(60);
+            player.SetPosition(tube.enterTubeTrigger.transform.position);
+            RunUntil(() => player.transform.parent == tube.pod, 10);
+            RunUntil(() => player.transform.parent == null && player.myInput.enabled, 6000);
+        }
+
         // The first level of each zone is laid by its zone's generator class on its rooms, with the zone's root switched on and
         // the zone's exit in its end room: the exit tube (Icarus), the canyon exit area, the cave train, the complex slide.
         [Theory]
@@ -94,14 +106,7 @@ namespace Game.Tests
         public void LevelThreeTubeCrashesIntoTheCanyon()
         {
             var manager = ZoneLevel(3, out var player);
-            var tube = manager.CurrentGeoGenerator.EndNode.GetComponentInChildren<ExitTube>();
-            manager.StartLevelTimer();
-            player.SetPosition(tube.enterRoomTrigger.transform.position);
-            RunUntil(() => tube.statScreen.Locked, 10);
-            Engine.RunFrames(60);
-            player.SetPosition(tube.enterTubeTrigger.transform.position);
-            RunUntil(() => player.transform.parent == tube.pod, 10);
-            RunUntil(() => player.transform.parent == null && player.myInput.enabled, 6000);
+            RideExitTube(manager, manager.CurrentGeoGenerator.EndNode.GetComponentInChildren<ExitTube>(), player);
             Assert.Equal(4, LevelGenManager.CurrentLevel);
             Assert.IsType<LevelGeoGeneratorCanyon>(manager.CurrentGeoGenerator);
             var spot = GameObject.Find("tube4").transform;
