@@ -71,6 +71,23 @@ public static class CanyonRooms
             geo.Blockade = blockade;
             geo.DoorsToReset = new List<DoorWay1>();
         }
-        return (LevelGeoGeneratorCanyonBlockade)manager.CurrentGeoGenerator;
+        return manager.CurrentGeoGenerator as LevelGeoGeneratorCanyonBlockade;
+    }
+
+    // The blockade generator's level ends on its main branch's last room (its EndNode: the room its beacons lead to, the one
+    // the unload keeps as the next level's start); its rooms are drawn in a random order, so the exit area is brought into
+    // that room once the rooms are laid, out of the one a level laid again ended on.
+    public static void ExitAtEnd(LevelGenManager manager, LevelGeoGenerator geo)
+    {
+        CanyonLoader exit = null;
+        manager.StartGenerating += () =>
+        {
+            if (manager.CurrentGeoGenerator != geo || !ZoneLevels.OwnLevel) return;
+            LevelGenManager.SubscribeToStep("Generate Geo", () =>
+            {
+                if (exit != null) { UnityEngine.Object.Destroy(exit.Screen.gameObject); UnityEngine.Object.Destroy(exit.gameObject); }
+                exit = JumpMap.CanyonExit(geo.EndNode.transform);
+            });
+        };
     }
 }

@@ -27,7 +27,7 @@ public static class ZoneLevels
         return level < 26 ? Zone.Murderzone : Zone.Pete;
     }
 
-    // The generator class of each level: the canyon's on 4-6, the cave's three on 7-9 (the cave loader reads the cave
+    // The generator class of each level: the canyon's on 4 and 6, its blockade generator on 5 (CanyonRooms), the cave's three on 7-9 (the cave loader reads the cave
     // generator's lights), the sprawls on the complex's 10 and 11, the complex generator on 12 (its end cap the slide's
     // room, ComplexEndRoom), the boss generator on 13, Pete's pizza generator from 26 on, Icarus's own on 2 and 3
     // (IcarusRooms); the rest, Icarus's first level among them, lay the common rooms with the plain generator.
@@ -35,7 +35,8 @@ public static class ZoneLevels
     {
         switch (level)
         {
-            case 4: case 5: case 6: return typeof(LevelGeoGeneratorCanyon);
+            case 4: case 6: return typeof(LevelGeoGeneratorCanyon);
+            case 5: return typeof(LevelGeoGeneratorCanyonBlockade);
             case 7: return typeof(LevelGeoGeneratorCave);
             case 8: return typeof(LevelGeoGeneratorCaveTwo);
             case 9: return typeof(LevelGeoGeneratorCaveThree);
@@ -136,6 +137,7 @@ public static class ZoneLevels
         {
             case Zone.Icarus: IcarusRooms.Setup(manager, level); break;
             case Zone.Canyon:
+                if (geo is LevelGeoGeneratorCanyonBlockade) { CanyonRooms.Setup(manager); CanyonRooms.ExitAtEnd(manager, geo); break; }
                 geo.startingNode = CanyonRooms.StartScene;
                 geo.endingNode = SceneManager.BuildScenes.IndexOf(CanyonEnd);
                 geo.roomIndexStart = CanyonRooms.StartScene + 1;

@@ -477,13 +477,15 @@ protected IEnumerator LoadRooms()
     {
         if (TotalRooms > 0) BuildValidNodeList();   // the boss generator has no rooms beyond its start and end
         // Of the rooms left standing from an earlier level, one of the start scene's is the start; else one standing alone
-        // (the exit the player took let it go, as the canyon's exit area, and the level is built around it). One still
+        // (the exit the player took let it go, as the canyon's exit area, and the level is built around it, its start
+        // scene not loaded: a start room drawn among the rooms of the canyon blockade could join nowhere). One still
         // joined to the way the player left by (the cave's station, its track laid on) is not: the start scene's is.
         LevelNode1[] standing = FindObjectsOfType<LevelNode1>();
         LevelNode1 kept = standing.FirstOrDefault(n => n.gameObject.scene.buildIndex == startingNode)
             ?? standing.FirstOrDefault(n => n.transform.parent == null && n.nodeClass == LevelNode1.NodeClass.A && !n.readonlyDoors.Any(d => d != null && d.attached));
         List<int> scenes = new List<int>();
-        scenes.Add(startingNode);
+        if (kept != null && kept.gameObject.scene.buildIndex != startingNode) StartNode = kept;   // built around the room left standing: no start room of its own
+        else scenes.Add(startingNode);
         if (endingNode != startingNode) scenes.Add(endingNode);
         scenes.AddRange(ValidNodes.Distinct().Where(i => !scenes.Contains(i)));
         foreach (int index in scenes)

@@ -325,6 +325,10 @@ public class LevelGeoGeneratorCanyonBlockade : LevelGeoGenerator
 
                 Debug.Log(LevelGenManager.TheLevelGenManager.CurrentGeoGenerator.PlacedNodes[1][0].name);
 
+                // The level ends on the main branch's last room, the one the beacons lead to and the unload keeps; the
+                // manager's last step puts the save tube in it.
+                EndNode = PlacedNodes[0].Last();
+
             }
 
             break;

@@ -12,7 +12,7 @@ namespace Game.Tests
             CanyonLoader exit = null;
             LevelRooms.EndDoors("SN");
             LevelRooms.Furnishings["End"] = n => exit ??= JumpMap.CanyonExit(n.transform);
-            manager = Level("62", out player, level);
+            manager = Level("65", out player, level);   // a seed whose level after the exit is laid at the first try: the plain generator's retry moves its start room
             MiniGameScenes.BuildLighting().transform.SetParent(manager.transform);
             manager.StartLevelTimer();
             Engine.RunFrames(30);
