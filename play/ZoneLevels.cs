@@ -137,7 +137,13 @@ public static class ZoneLevels
         {
             case Zone.Icarus: IcarusRooms.Setup(manager, level); break;
             case Zone.Canyon:
-                if (geo is LevelGeoGeneratorCanyonBlockade) { CanyonRooms.Setup(manager); CanyonRooms.ExitAtEnd(manager, geo); break; }
+                if (geo is LevelGeoGeneratorCanyonBlockade)   // two rooms at least before the blockade: its main branch then ends past the
+                {                                               // start room; the pods' spread as wide as the rooms, or their draw finds too few
+                    CanyonRooms.Setup(manager, 2);
+                    ((LevelGeoGeneratorCanyonBlockade)geo).PodMax = 10;
+                    CanyonRooms.ExitAtEnd(manager, geo);
+                    break;
+                }
                 geo.startingNode = CanyonRooms.StartScene;
                 geo.endingNode = SceneManager.BuildScenes.IndexOf(CanyonEnd);
                 geo.roomIndexStart = CanyonRooms.StartScene + 1;
