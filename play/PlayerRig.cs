@@ -66,11 +66,7 @@ public static partial class PlayerRig
         var counter = Child(bazooka.gameObject, "RocketCounter", Vector3.zero);
         counter.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
         counter.AddComponent<textureAnimator>().columns = 9;
-        var empty = Child(camGo, "StrafeBazookaNoAmmo", Vector3.zero);
-        empty.SetActive(false);
-        var emptyWeapon = empty.AddComponent<PowerUpEmpty>();
-        emptyWeapon.EmptyWeapon = Guns[0][0]; // the primary gun, until one is chosen
-        emptyWeapon.switchTime = 0.8f;
+        AddSpentBazooka(camGo);   // play/SpentGuns.cs
 
         // the severed head carried as a key card: its view with the head model's animator
         var headCards = Child(camGo, "HeadKeyCards", Vector3.zero);
@@ -130,7 +126,7 @@ public static partial class PlayerRig
         inv.m_ItemTypes.Add(new vp_SimpleInventory.InventoryItemStatus { Name = "Credit", CanHave = 9999 });
         inv.m_WeaponTypes.Add(new vp_SimpleInventory.InventoryWeaponStatus { Name = "StrafeBazooka", MaxAmmo = 8 });
         inv.m_WeaponTypes.Add(new vp_SimpleInventory.InventoryWeaponStatus { Name = "HeadKeyCards", MaxAmmo = 1 });
-        inv.m_WeaponTypes.Add(new vp_SimpleInventory.InventoryWeaponStatus { Name = "StrafeBazookaNoAmmo", MaxAmmo = 1 });
+        inv.m_WeaponTypes.Add(new vp_SimpleInventory.InventoryWeaponStatus { Name = "StrafeBazookaNoAmmo", MaxAmmo = 1, LoadedAmmo = 1 });
         foreach (var g in Guns)
             inv.m_WeaponTypes.Add(new vp_SimpleInventory.InventoryWeaponStatus { Name = g[0], ClipType = g[1], MaxAmmo = int.Parse(g[2]) });
     }

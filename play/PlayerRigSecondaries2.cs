@@ -300,10 +300,9 @@ public static partial class PlayerRig
         var w = gun.GetComponent<PowerUpWeapon>();
         w.EmptyWeapon = "StrafePlasmaGunNoAmmo";
         w.switchTime = 0.3f;
-        var empty = Child(Camera(player), "StrafePlasmaGunNoAmmo", Vector3.zero);
-        empty.SetActive(false);
-        empty.AddComponent<PowerUpEmpty>().EmptyWeapon = Guns[0][0];
-        return Listed(player, gun, "", 20, "StrafePlasmaGunNoAmmo");
+        var shooter = Listed(player, gun, "", 20, "StrafePlasmaGunNoAmmo");
+        AddSpentPlasmaGun(player);   // play/SpentGuns.cs
+        return shooter;
     }
 }
 

@@ -45,7 +45,7 @@ public static class WeaponRoom
     }
 
     // A gun power-up to walk into: its trigger with the gun's name and rounds; thrown out of a crate, it has a body too.
-    static GameObject Pickup(GameObject go, string gun, int rounds, bool body = false)
+    internal static GameObject Pickup(GameObject go, string gun, int rounds, bool body = false)
     {
         var trigger = go;
         if (body)

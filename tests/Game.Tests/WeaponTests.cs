@@ -81,7 +81,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheBazookasRocketHurtsWhatIsNearItsBlastLessFartherOutAndTheSpentLauncherSwapsForItsEmpty()
+        public void TheBazookasRocketHurtsWhatIsNearItsBlastLessFartherOutAndTheSpentLauncherSwapsForItsEmptyThatIsSwung()
         {
             var player = Player();
             var wall = Target(new Vector3(0f, 1.75f, 10f));
@@ -101,7 +101,7 @@ namespace Game.Tests
             Assert.Equal(100f, far.health);
             Assert.Equal(0, events.GetItemCount.Send("StrafeBazooka"));
             Assert.Equal("StrafeBazookaNoAmmo", events.CurrentWeaponName.Get());
-            Engine.RunFrames(60);
+            StartTests.Press("Shoot", 90);   // its one swing, at nothing in reach
             Assert.Equal(0, events.GetItemCount.Send("StrafeBazookaNoAmmo"));
             Assert.Equal("StrafeShotgun", events.CurrentWeaponName.Get());
         }
