@@ -44,11 +44,13 @@ public static class SpentGuns
         corpse.GroundTop = Part(go, "GroundTop", new Vector3(0f, 0.1f, 0f));
         corpse.GroundLegs = Part(go, "GroundLegs", Vector3.zero);
         corpse.FullBodies = new GameObject[0];
+        // The drops are the corpse's own parts, kept out of reach below it: live only in a laid corpse, whose roll reads each
+        // one's gunPickUp and copies one to its spot.
         var drop = Part(go, "GunDrop", new Vector3(0f, 0.5f, 0.8f));
         var roll = drop.AddComponent<WeightedRandom>();
         roll.PossibleObjects = new WeightedRandom.WeightedObject[Drops.Length];
         for (int i = 0; i < Drops.Length; i++)
-            roll.PossibleObjects[i] = new WeightedRandom.WeightedObject { Obj = WeaponRoom.Pickup(Part(DropHolder(), Drops[i].Gun + "Drop", Vector3.zero), Drops[i].Gun, Drops[i].Rounds), Weight = Drops[i].Weight };
+            roll.PossibleObjects[i] = new WeightedRandom.WeightedObject { Obj = WeaponRoom.Pickup(Part(drop, Drops[i].Gun + "Drop", Vector3.down * 1000f), Drops[i].Gun, Drops[i].Rounds), Weight = Drops[i].Weight };
         drop.AddComponent<RandomGunPickUp>().ZoneGatedDrops = new[]
         {
             new RandomGunPickUp.ZoneGated { ItemIndex = 2, Zone = LevelGenManager.eCurrentZone.Canyon, Weight = 1 },
@@ -56,19 +58,6 @@ public static class SpentGuns
         };
         return go;
     });
-
-    // The drops' prefabs stand active (RandomGunPickUp reads each one's gunPickUp, which an inactive prefab hides on the
-    // stand-in engine), kept out of every level's way.
-    static GameObject DropHolder()
-    {
-        var holder = GameObject.Find("[corpse drops]");
-        if (holder != null) return holder;
-        holder = new GameObject("[corpse drops]");
-        holder.transform.position = Vector3.down * 5000f;
-        Object.DontDestroyOnLoad(holder);
-        LevelGenManager.AddToWhiteList(holder);
-        return holder;
-    }
 
     static GameObject Part(GameObject parent, string name, Vector3 local)
     {

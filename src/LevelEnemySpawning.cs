@@ -123,6 +123,8 @@ public class LevelEnemySpawning : MonoBehaviour
                 // the stored type; if none matches, MySpawner is set to null.
                 Spawner1 realInstance =
                 LevelGenManager.TheLevelGenManager.RegenController.BuildIndexToNode[arrayAtIndex[instance].SceneIndex].GetComponentsInChildren<Spawner1>().Where(n => n.ObjectToSpawn == arrayAtIndex[instance].VS.ObjectType).FirstOrDefault();
+                // A scene of several rooms (Icarus Two's) gives its node for them all: the spot keeps its own room's spawner.
+                if (realInstance != null && realInstance.MyNode != arrayAtIndex[instance].VS.Owner) realInstance = arrayAtIndex[instance].VS.MySpawner;
 
                 arrayAtIndex[instance].VS.MySpawner = realInstance;
 
