@@ -44,7 +44,8 @@ public static class HubMachines
         return button;
     }
 
-    // The save tube at a level's end: its floor, the door across its mouth (down 2.8 m when open), the tube centre the player
+    // The save tube at a level's end: its floor, its walls and roof, the door across its mouth (down 2.8 m when open, the only
+    // way in), the tube centre the player
     // is drawn to (looking out along its forward), the trigger inside that lets him in, and the opening that the terminal
     // starts (1 s). Entered, it quick-saves and goes back to the menu.
     public static void SaveTube(GameObject go)
@@ -56,6 +57,9 @@ public static class HubMachines
         Child(go, "Floor", new Vector3(0f, -0.25f, 1f)).AddComponent<BoxCollider>().size = new Vector3(2f, 0.5f, 4f);   // and its landing before the door
         tube.Door = Child(go, "TubeDoor", new Vector3(0f, 1.4f, 1f)).transform;
         tube.Door.gameObject.AddComponent<BoxCollider>().size = new Vector3(2f, 2.8f, 0.1f);
+        foreach (var wall in new[] { new { at = new Vector3(0f, 1.4f, -1f), size = new Vector3(2f, 2.8f, 0.1f) }, new { at = new Vector3(-1f, 1.4f, 0f), size = new Vector3(0.1f, 2.8f, 2f) },
+            new { at = new Vector3(1f, 1.4f, 0f), size = new Vector3(0.1f, 2.8f, 2f) }, new { at = new Vector3(0f, 2.85f, 0f), size = new Vector3(2f, 0.1f, 2f) } })
+            Child(go, "TubeWall", wall.at).AddComponent<BoxCollider>().size = wall.size;
         tube.TubeCenter = Child(go, "TubeCenter", Vector3.zero);
         tube.Stage_4_3 = Child(go, "Stage_4_3", Vector3.zero);
         tube.Stage_4_3.SetActive(false);
