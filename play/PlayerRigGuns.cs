@@ -123,21 +123,5 @@ public static partial class PlayerRig
     }
 
     // A spent gun swung as a club: its swing hurts what is in reach, breaks it and gives back the primary; Secondary throws it away.
-    public static BreakableGunSwing AddSwingingGun(GameObject player, string name)
-    {
-        var gun = Gun<vp_FPWeaponShooter, ShotgunBullet>(Camera(player), name, 1, 0.5f, 0f, 0f, typeof(vp_FPWeapon));
-        gun.ProjectilePrefab = null;
-        var model = Child(gun.gameObject, "Model", Vector3.zero);
-        model.AddComponent<Animator>();
-        Child(model, "GunModel", Vector3.zero);
-        var swing = gun.gameObject.AddComponent<BreakableGunSwing>();
-        swing.Type = name;
-        swing.AnimGunTransformName = "GunModel";
-        swing.BrokenModel = Placeholder(name + "Broken", 0);
-        swing.Discard_Gun = Placeholder(name + "Discarded", 0);
-        Fill(swing);
-        Listed(player, gun, "", 1);
-        player.GetComponent<vp_SimpleInventory>().GetWeaponStatus(name).LoadedAmmo = 1;   // its one swing, given back after each
-        return swing;
-    }
+    public static BreakableGunSwing AddSwingingGun(GameObject player, string name) => Club<BreakableGunSwing>(player, name);
 }

@@ -140,7 +140,7 @@ public static partial class PlayerRig
         Listed(player, gun, "", rounds);
     }
 
-    // A spent gun held as a club of the given kind, as AddSwingingGun builds the plain one.
+    // A spent gun held as a club of the given kind (AddSwingingGun: the plain one).
     static T Club<T>(GameObject player, string name) where T : BreakableGunSwing
     {
         var gun = Gun<vp_FPWeaponShooter, ShotgunBullet>(Camera(player), name, 1, 0.5f, 0f, 0f, typeof(vp_FPWeapon));
