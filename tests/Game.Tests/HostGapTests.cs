@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // The host's gaps that kept enemies of issue 28 unplaced: the insect hive's bees, the blood bag's own pather.
+    // The host's gaps that kept enemies of issue 28 unplaced or harmless: the insect hive's bees, the blood bag's pather and layer.
     public class HostGapTests : SceneTest
     {
         // The canyon's insect hive (the asset its levels place), 8 m up a wall before the player, sees him and lets out
@@ -21,18 +21,18 @@ namespace Game.Tests
             Assert.Equal(15f, hive.GetComponent<InsectHive>().totalInside);   // its first wave: one bee a launch point
         }
 
-        // The old hive's blood bag, woken by the player, seeks him on its own pather, which presses it down as it goes:
-        // it rolls along the floor to him rather than sinking through it.
+        // The old hive's blood bag, woken by the player, seeks him on its own pather along the floor and pops on reaching
+        // him: its contact check finds him on the project's "Player" layer (30), which the host's layer table names.
         [Fact]
-        public void BloodBagSeeksThePlayerAlongTheFloor()
+        public void BloodBagPopsOnThePlayer()
         {
             EnemyTests.Player();
             var bag = Object.Instantiate(TallRooms.OldHive().GetComponent<Hive>().bloodbag, new Vector3(0, 0.5f, 6), Quaternion.identity);
             bag.transform.SetParent(null, true);
-            Engine.RunFrames(120);
-            Assert.True(bag.GetComponent<BloodBag_Controller>().woken);
-            Assert.Equal(0.5f, bag.transform.position.y, 1);
-            Assert.InRange(bag.transform.position.z, 8.5f, 9.5f);   // against him
+            var controller = bag.GetComponent<BloodBag_Controller>();
+            for (int i = 0; i < 240 && bag != null; i++) Engine.RunFrames(1);
+            Assert.True(controller.woken);
+            Assert.True(bag == null);   // popped (destroyed) against him
         }
     }
 }
