@@ -321,8 +321,8 @@ namespace Game.Tests
 
             events.CurrentWeaponAmmoCount.Set(0);
             Engine.RunFrames(60);
-            Assert.Equal(0, events.GetItemCount.Send("StrafePlasmaGun"));    // spent, swapped for its empty, which gives back the primary
-            Assert.Equal("StrafeShotgun", events.CurrentWeaponName.Get());
+            Assert.Equal(0, events.GetItemCount.Send("StrafePlasmaGun"));    // spent, swapped for its empty (thrown, it gives back the primary)
+            Assert.Equal("StrafePlasmaGunNoAmmo", events.CurrentWeaponName.Get());
             Assert.True(gun.visibleCrosshair == null);
         }
 
