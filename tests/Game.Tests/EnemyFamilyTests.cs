@@ -160,6 +160,7 @@ namespace Game.Tests
             Engine.RunFrames(5);
             Assert.True(near.GetComponent<BloodBag_Controller>().woken);
             Assert.False(a.GetComponent<BloodBag_Controller>().woken);
+            near.SetActive(false);   // woken, it would roll on and pop on the player
 
             var health = HealthHandler.getHandler(a);
             health.sendDamage(player, health, "Bullet", 50f);
