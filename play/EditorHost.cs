@@ -62,7 +62,8 @@ public static class EditorHost
                 .Select(f => f.Name + "=" + f.GetValue(c));
             var text = c as UnityEngine.UI.Text;   // a text's words, as the inspector's Text box shows them
             var audio = c as AudioSource;   // and a sound's clip, volume and play state, a filter's cutoff
-            Console.WriteLine("  " + c.GetType().Name + " " + string.Join(" ", values) + (text != null ? " text=" + text.text : "") + (audio != null ? " clip=" + (audio.clip != null ? audio.clip.name : "") + " volume=" + audio.volume.ToString("0.##", CultureInfo.InvariantCulture) + " playing=" + audio.isPlaying : "") + (c is AudioLowPassFilter ? " cutoffFrequency=" + ((AudioLowPassFilter)c).cutoffFrequency.ToString(CultureInfo.InvariantCulture) : ""));
+            Console.WriteLine("  " + c.GetType().Name + " " + string.Join(" ", values) + (text != null ? " text=" + text.text : "") + (audio != null ? " clip=" + (audio.clip != null ? audio.clip.name : "") + " volume=" + audio.volume.ToString("0.##", CultureInfo.InvariantCulture) + " playing=" + audio.isPlaying : "") + (c is AudioLowPassFilter ? " cutoffFrequency=" + ((AudioLowPassFilter)c).cutoffFrequency.ToString(CultureInfo.InvariantCulture) : "")
+                + (c is Animator ? " clip=" + ((Animator)c).GetCurrentAnimatorClipInfo(0)[0].clip.name : ""));   // an animator's playing clip
         }
     }
 }

@@ -225,8 +225,7 @@ public static class LevelContents
         var zombie = go.GetComponent<BioZombie_Controller>();
         zombie.Gibs = EnemyPrefabs.Gibs(go);
         zombie.rocketBodyHit = PlayerRig.Placeholder("Splat", 0);
-        EnemyPrefabs.MeleeTree(go);
-        return Swing(go);
+        return BioZombieFakeDeath.Build(Swing(go));   // its tree and its animator's fake death and get-up
     });
 
     public static GameObject Turret() => Asset("Turret", () => Scrap(EnemyPrefabs.WalkingTurret(typeof(Turret_Controller), Vector3.zero)));
