@@ -95,7 +95,7 @@ public static class EnemyPrefabs3
         hh.health = hh.MaxHealth = 100f;
         var tip = new GameObject("WeaponTip").transform;
         tip.SetParent(go.transform, false);
-        tip.localPosition = new Vector3(0f, 1.2f, 1f);
+        tip.localPosition = new Vector3(0f, 1.2f, 1.75f);   // beyond the turned shield's box (the stand-in's physics takes its bounds)
         var s = go.AddComponent<BaseShieldEnemy>();
         s.WeaponTip = tip;
         s.VisionMask = ~((1 << 2) | (1 << 14) | (1 << 15) | (1 << LayerNumber.Bullets));   // all but Ignore Raycast, its own layers and rounds

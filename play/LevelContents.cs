@@ -306,7 +306,7 @@ public static class LevelContents
     public static GameObject PowerUpCrate() => Asset("PowerUpCrate", () =>
     {
         var food = PropPrefabs.Loose("Food");
-        food.AddComponent<FoodPickUp>();
+        food.AddComponent<FoodPickUp>().sound = EnemyPrefabs.Silence;
         return PropPrefabs.PowerUpCrate(Vector3.zero, PropPrefabs.Loose("PowerUp"), food).gameObject;
     });
 

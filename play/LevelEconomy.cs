@@ -142,7 +142,8 @@ public static class LevelEconomy
         dispenser.foodSpawnPoint = Child(go, "FoodSpawnPoint").transform;
         dispenser.foodSpawnPoint.localPosition = new Vector3(0f, 1f, 1.2f);
         var food = PropPrefabs.Loose("Food");
-        food.AddComponent<FoodPickUp>().HealAmount = 10;
+        var eat = food.AddComponent<FoodPickUp>();
+        eat.HealAmount = 10; eat.sound = EnemyPrefabs.Silence;   // its pick-up sound: a blank clip
         dispenser.food = food;
         return go;
     });
@@ -167,7 +168,8 @@ public static class LevelEconomy
     {
         var credits = Resources.Load<GameObject>("Economy/credit_card");
         var food = PropPrefabs.Loose("Food");
-        food.AddComponent<FoodPickUp>().HealAmount = 10;
+        var eat = food.AddComponent<FoodPickUp>();
+        eat.HealAmount = 10; eat.sound = EnemyPrefabs.Silence;
         var battery = PropPrefabs.Loose("Battery");
         var touch = Child(battery, "PickUpTrigger").AddComponent<SphereCollider>();   // the body rests on the floor, the trigger takes the touch
         touch.radius = 1f; touch.isTrigger = true;
