@@ -144,6 +144,7 @@ public static class LevelEconomy
         var food = PropPrefabs.Loose("Food");
         var eat = food.AddComponent<FoodPickUp>();
         eat.HealAmount = 10; eat.sound = EnemyPrefabs.Silence;   // its pick-up sound: a blank clip
+        eat.pickupDelay = 1f;   // taken once it has dropped out (as the power-up crate's food waits its foodPickupDelay)
         dispenser.food = food;
         return go;
     });
