@@ -142,9 +142,7 @@ public static class LevelEconomy
         dispenser.foodSpawnPoint = Child(go, "FoodSpawnPoint").transform;
         dispenser.foodSpawnPoint.localPosition = new Vector3(0f, 1f, 1.2f);
         var food = PropPrefabs.Loose("Food");
-        var eat = food.AddComponent<FoodPickUp>();
-        eat.HealAmount = 10; eat.sound = EnemyPrefabs.Silence;   // its pick-up sound: a blank clip
-        eat.pickupDelay = 1f;   // taken once it has dropped out (as the power-up crate's food waits its foodPickupDelay)
+        food.AddComponent<FoodPickUp>().HealAmount = 10;
         dispenser.food = food;
         return go;
     });
@@ -170,7 +168,7 @@ public static class LevelEconomy
         var credits = Resources.Load<GameObject>("Economy/credit_card");
         var food = PropPrefabs.Loose("Food");
         var eat = food.AddComponent<FoodPickUp>();
-        eat.HealAmount = 10; eat.sound = EnemyPrefabs.Silence;
+        eat.HealAmount = 10; eat.sound = EnemyPrefabs.Silence;   // its pick-up sound: a blank clip
         var battery = PropPrefabs.Loose("Battery");
         var touch = Child(battery, "PickUpTrigger").AddComponent<SphereCollider>();   // the body rests on the floor, the trigger takes the touch
         touch.radius = 1f; touch.isTrigger = true;
