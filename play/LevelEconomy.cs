@@ -167,7 +167,8 @@ public static class LevelEconomy
     {
         var credits = Resources.Load<GameObject>("Economy/credit_card");
         var food = PropPrefabs.Loose("Food");
-        food.AddComponent<FoodPickUp>().HealAmount = 10;
+        var eat = food.AddComponent<FoodPickUp>();
+        eat.HealAmount = 10; eat.sound = EnemyPrefabs.Silence;   // its pick-up sound: a blank clip
         var battery = PropPrefabs.Loose("Battery");
         var touch = Child(battery, "PickUpTrigger").AddComponent<SphereCollider>();   // the body rests on the floor, the trigger takes the touch
         touch.radius = 1f; touch.isTrigger = true;
