@@ -142,7 +142,9 @@ public static class LevelEconomy
         dispenser.foodSpawnPoint = Child(go, "FoodSpawnPoint").transform;
         dispenser.foodSpawnPoint.localPosition = new Vector3(0f, 1f, 1.2f);
         var food = PropPrefabs.Loose("Food");
-        food.AddComponent<FoodPickUp>().HealAmount = 10;
+        var eat = food.AddComponent<FoodPickUp>();
+        eat.HealAmount = 10; eat.sound = EnemyPrefabs.Silence;   // its pick-up sound: a blank clip
+        eat.pickupDelay = 1f;   // taken once it has dropped out (as the power-up crate's food waits its foodPickupDelay)
         dispenser.food = food;
         return go;
     });
