@@ -216,6 +216,7 @@ public static class LevelContents
         var go = Scrap(EnemyPrefabs.Build(typeof(Joby_Controller), Vector3.zero));
         go.GetComponent<Joby_Controller>().gibs = EnemyPrefabs.Gibs(go);
         EnemyPrefabs.MeleeTree(go);
+        go.AddComponent<BarrelNewGrab>().itemToPickUp = "StrafeJoby";   // taken up in the hands (JobyInHands)
         return go;
     });
 
