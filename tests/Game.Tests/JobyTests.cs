@@ -56,5 +56,28 @@ namespace Game.Tests
             var thrown = Object.FindObjectsOfType<Joby_Controller>().Single();
             Assert.Equal(thrown.GetComponent<HealthHandler>().MaxHealth / 3f, thrown.GetComponent<HealthHandler>().health, 2);
         }
+
+        // At the boss, Interact with the Joby in hand before the boss's front gives it over: the gun is back, the cutscene
+        // plays, and 2.5 s on the boss is dead by the Joby, its turrets stopped, the room's engines stopped (their lights
+        // out) and the save holds the Joby's win.
+        [Fact]
+        public void TheCarriedJobyHandedToTheBossBeatsIt()
+        {
+            var (player, _) = CarryJoby();
+            var events = player.GetComponent<vp_FPPlayerEventHandler>();
+            var boss = JobyBoss.Add(BossFight.Build());
+            boss.transform.position = new Vector3(0f, 0f, 6f);
+            boss.gameObject.SetActive(true);
+            Engine.RunFrames(30);
+            Press("Interact", 30);
+            Assert.Equal("StrafeShotgun", events.CurrentWeaponName.Get());
+            Assert.Equal(0, events.GetItemCount.Send("StrafeJoby"));
+            Engine.RunSeconds(3f);
+            Assert.True(boss.GetComponent<BossHealthHandler>().JobyKilled);
+            Assert.True(boss.GetComponent<BossHealthHandler>().health <= 0f);
+            Assert.All(boss.Turrets, t => Assert.False(t.activePhase));
+            Assert.All(boss.GetComponentsInChildren<CogController>(), c => Assert.False(c.myLight.enabled));
+            Assert.True(STRAFESave.GetCachedSave().jobyWin);
+        }
     }
 }
