@@ -90,7 +90,9 @@ public static class BloodMaps
     // What a level enemy's prefab holds for its hits and its gore: a machine (the turrets, the war machine) the sparks
     // its hits throw ("turret_impact", which the hit code copies as it is); flesh the body-shot blood (each weapon's own hit
     // falls back to it where the prefab names none), its chest as a body part if it has none, and on each body part a
-    // gib spawner: a killing blow landing on the part breaks it off into a gib piece, with a spurt of the blood.
+    // gib spawner: a killing blow landing on the part breaks it off into a gib piece, with a spurt of the blood. An enemy
+    // the player takes up by Interact (the Joby, carried whole, bursting into its own gibs) gets no chest box: standing out
+    // of its body, on the body's layer that the shots need, it would be what the interact ray meets before the body.
     public static void Gore(Enemy_Controller enemy)
     {
         if (enemy is Turret_Controller || enemy is TurretNew_Controller || enemy is WarMachine_Controller)
@@ -99,7 +101,7 @@ public static class BloodMaps
             return;
         }
         if (enemy.bodyshotblood == null) enemy.bodyshotblood = BodyShotBlood();
-        if (enemy.transform.Find("Core") == null) EnemyPrefabs.BodyPart(enemy.gameObject, "Core", new Vector3(0, 1.1f, 0), 1.2f);
+        if (enemy.transform.Find("Core") == null && enemy.GetComponent<vp_Interactable>() == null) EnemyPrefabs.BodyPart(enemy.gameObject, "Core", new Vector3(0, 1.1f, 0), 1.2f);
         foreach (var part in enemy.GetComponentsInChildren<BodyPartHealth>(true).Where(p => p.GetComponent<GibSpawner>() == null))
         {
             var gib = part.gameObject.AddComponent<GibSpawner>();

@@ -27,15 +27,14 @@ public class vp_FPInteractManager : MonoBehaviour
 	{
 		interactable = null;
 		if (m_Camera == null) return false;
-		// The nearest hit that is solid or an interactable: a trigger of something else (a pickup's touch sphere) is seen through;
-		// a solid part of an interactable (an enemy's body part before a Joby's own body) stands for it.
+		// The nearest hit that is solid or an interactable: a trigger of something else (a pickup's touch sphere) is seen through.
 		var hits = Physics.RaycastAll(m_Camera.transform.position, m_Camera.transform.forward, MaxInteractDistance);
 		System.Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance));
 		int n = 0;
 		while (n < hits.Length && hits[n].collider.isTrigger && hits[n].collider.GetComponent<vp_Interactable>() == null) n++;
 		if (n == hits.Length) return false;
 		RaycastHit hit = hits[n];
-		interactable = hit.collider.GetComponentInParent<vp_Interactable>();
+		interactable = hit.collider.GetComponent<vp_Interactable>();
 		if (interactable == null) return false;
 		float max = interactable.InteractDistance > 0 ? interactable.InteractDistance : InteractDistance;
 		if (hit.distance > max || interactable.InteractType != vp_Interactable.vp_InteractType.Normal) { interactable = null; return false; }
