@@ -18,6 +18,7 @@ public static partial class PlayerRig
         var model = Child(go, "Joby", Vector3.zero);
         model.AddComponent<Animator>();
         foreach (var n in new[] { "Hands", "Body", "Eyes" }) Child(model, n, Vector3.zero).AddComponent<SkinnedMeshRenderer>();
+        JobyEye(model);
         var hands = go.AddComponent<JobyInHands>();
         hands.jobyMeshes = new List<GameObject>();
         hands.MyAudioSource = go.GetComponent<AudioSource>();
@@ -30,6 +31,19 @@ public static partial class PlayerRig
         hands.jobyGibs = new[] { gib, gib, gib };
         Listed(player, shooter, "", 1);
         return hands;
+    }
+
+    // A Joby model's eye: the eye bone whose local z the model's animation moves (JobyEyeAnimation: z in (0,1] the first
+    // frame of the eye's sheet, (1,2] the second, ...) and the Eyes mesh whose texture it shifts; the bone rests on the first.
+    public static JobyEyeAnimation JobyEye(GameObject model)
+    {
+        var eyes = model.transform.Find("Eyes")?.GetComponent<SkinnedMeshRenderer>() ?? Child(model, "Eyes", Vector3.zero).AddComponent<SkinnedMeshRenderer>();
+        eyes.sharedMaterial = new Material(Shader.Find("Standard")) { name = "JobyEye" };
+        var eye = Child(model, "EyeBone", new Vector3(0f, 0f, 1f)).AddComponent<JobyEyeAnimation>();
+        eye.mat = eyes;
+        eye.xOffsets = new[] { 0f, 0.5f, 0f, 0.5f };   // its sheet: 2 x 2 frames
+        eye.yOffsets = new[] { 0f, 0f, 0.5f, 0.5f };
+        return eye;
     }
 }
 

@@ -217,6 +217,7 @@ public static class LevelContents
         go.GetComponent<Joby_Controller>().gibs = EnemyPrefabs.Gibs(go);
         EnemyPrefabs.MeleeTree(go);
         go.AddComponent<BarrelNewGrab>().itemToPickUp = "StrafeJoby";   // taken up in the hands (JobyInHands)
+        PlayerRig.JobyEye(go);
         return go;
     });
 

@@ -55,6 +55,10 @@ namespace Game.Tests
             Assert.Equal(0, events.GetItemCount.Send("StrafeJoby"));
             var thrown = Object.FindObjectsOfType<Joby_Controller>().Single();
             Assert.Equal(thrown.GetComponent<HealthHandler>().MaxHealth / 3f, thrown.GetComponent<HealthHandler>().health, 2);
+            // Its eye shows the frame its eye bone stands on, as the model's animation moves it: z 2.5, the third.
+            thrown.transform.Find("EyeBone").localPosition = new Vector3(0f, 0f, 2.5f);
+            Engine.RunFrames(1);
+            Assert.Equal(new Vector2(0f, 0.5f), thrown.transform.Find("Eyes").GetComponent<SkinnedMeshRenderer>().material.mainTextureOffset);
         }
 
         // At the boss, Interact with the Joby in hand before the boss's front gives it over: the gun is back, the cutscene
