@@ -18,7 +18,7 @@ public static partial class PlayerRig
         var model = Child(go, "Joby", Vector3.zero);
         model.AddComponent<Animator>();
         foreach (var n in new[] { "Hands", "Body", "Eyes" }) Child(model, n, Vector3.zero).AddComponent<SkinnedMeshRenderer>();
-        JobyEye(model);
+        JobyEye(model, model.transform.Find("Eyes").GetComponent<SkinnedMeshRenderer>());
         var hands = go.AddComponent<JobyInHands>();
         hands.jobyMeshes = new List<GameObject>();
         hands.MyAudioSource = go.GetComponent<AudioSource>();
@@ -34,10 +34,10 @@ public static partial class PlayerRig
     }
 
     // A Joby model's eye: the eye bone whose local z the model's animation moves (JobyEyeAnimation: z in (0,1] the first
-    // frame of the eye's sheet, (1,2] the second, ...) and the Eyes mesh whose texture it shifts; the bone rests on the first.
-    public static JobyEyeAnimation JobyEye(GameObject model)
+    // frame of the eye's sheet, (1,2] the second, ...) and the eye mesh whose texture it shifts; the bone rests on the first.
+    public static JobyEyeAnimation JobyEye(GameObject model, SkinnedMeshRenderer eyes = null)
     {
-        var eyes = model.transform.Find("Eyes")?.GetComponent<SkinnedMeshRenderer>() ?? Child(model, "Eyes", Vector3.zero).AddComponent<SkinnedMeshRenderer>();
+        if (eyes == null) eyes = Child(model, "EyeMesh", Vector3.zero).AddComponent<SkinnedMeshRenderer>();
         eyes.sharedMaterial = new Material(Shader.Find("Standard")) { name = "JobyEye" };
         var eye = Child(model, "EyeBone", new Vector3(0f, 0f, 1f)).AddComponent<JobyEyeAnimation>();
         eye.mat = eyes;

@@ -58,7 +58,7 @@ namespace Game.Tests
             // Its eye shows the frame its eye bone stands on, as the model's animation moves it: z 2.5, the third.
             thrown.transform.Find("EyeBone").localPosition = new Vector3(0f, 0f, 2.5f);
             Engine.RunFrames(1);
-            Assert.Equal(new Vector2(0f, 0.5f), thrown.transform.Find("Eyes").GetComponent<SkinnedMeshRenderer>().material.mainTextureOffset);
+            Assert.Equal(new Vector2(0f, 0.5f), thrown.GetComponentInChildren<JobyEyeAnimation>().mat.material.mainTextureOffset);
         }
 
         // At the boss, Interact with the Joby in hand before the boss's front gives it over: the gun is back, the cutscene
