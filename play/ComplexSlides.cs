@@ -56,6 +56,9 @@ public static class ComplexSlides
         var approach = SetPieces.Trigger("SlideStart", room.transform, new Vector3(0f, 1f, -4f), new Vector3(4f, 2f, 2f));
         approach.OptionalEvent = new UnityEngine.Events.UnityEvent();
         UnityEditor.Events.UnityEventTools.AddPersistentListener(approach.OptionalEvent, slides.Initialize);
+        var mouth = slides.GetComponentInChildren<PlayerTrigger>().gameObject;   // the mouth lies past the approach: a later level's end room laid over the riding player's body opens none
+        mouth.SetActive(false);
+        UnityEditor.Events.UnityEventTools.AddBoolPersistentListener(approach.OptionalEvent, mouth.SetActive, true);
         return loader;
     }
 
