@@ -55,5 +55,19 @@ namespace Game.Tests
             var end = landing.transform.TransformPoint(landing.TrackPoints.Last());
             Assert.True(Vector3.Distance(end, player.myCamera.transform.position) < 1.5f, player.myCamera.transform.position + " " + end);
         }
+
+        // The chute's mouth opens only once its approach has laid the slide: a body where it lies (as the riding player's is
+        // when the next level's end room is laid over it) starts neither a ride nor an unload.
+        [Fact]
+        public void ComplexChuteMouthStaysShutUntilItsApproach()
+        {
+            var manager = ZoneLevelTests.ZoneLevel(10, out var player, "1010");
+            var slides = manager.CurrentGeoGenerator.EndNode.GetComponentInChildren<ComplexLoader>().slide[0];
+            player.SetPosition(slides.transform.position);
+            Engine.RunFrames(10);
+            Assert.False(player.GetComponentInChildren<StrafeManTrackRider>(true).enabled);
+            Assert.Equal(10, LevelGenManager.CurrentLevel);
+            Assert.False(manager.isUnloading || manager.isGenerating);
+        }
     }
 }
