@@ -132,8 +132,8 @@ public static class LevelEnemyContents
     }
 
     // A thing with health (an enemy, a barrel) is not stood in: the player stands 3 m from it, on its room's inner side
-    // or, if something stands in the way there, the first side (turning by 45 degrees) with a free spot and a clear line
-    // to it, looking at the middle of its body, so the gun's shot (`button Shoot`) meets it.
+    // or, if something stands in the way there, the first side (turning by 45 degrees) inside that room with a free spot
+    // and a clear line to it, looking at the middle of its body, so the gun's shot (`button Shoot`) meets it.
     public static void StandBefore(GameObject target)
     {
         var player = StrafeMan_Controller.playerComponent;
@@ -151,7 +151,8 @@ public static class LevelEnemyContents
             var spot = at + Quaternion.Euler(0f, 45f * turn, 0f) * away.normalized * 3f;
             RaycastHit hit;
             bool clear = Physics.Raycast(spot + eye, aim - spot - eye, out hit, 5f, others, QueryTriggerInteraction.Ignore) && hit.transform.root == target.transform.root;
-            if (clear && !Physics.CheckSphere(spot + Vector3.up, 0.4f, others, QueryTriggerInteraction.Ignore)) { stand = spot; break; }
+            bool inside = room == null || room.bounds.Contains(spot + Vector3.up);   // not past a wall of its room, which the line would meet as part of the target
+            if (inside && clear && !Physics.CheckSphere(spot + Vector3.up, 0.4f, others, QueryTriggerInteraction.Ignore)) { stand = spot; break; }
         }
         var look = aim - stand - eye;
         player.SetPosition(stand);

@@ -45,14 +45,16 @@ namespace Game.Tests
     
         // The travelling merchant (level 4's task made certain, as his own code does for one merchant level): held by his
         // spawner in a room's corner, let out when the player looks at it; once his room is clear and the player near, he
-        // holds out a store item, which the player takes by walking into it: on seed 27 the AirBud, which frees a copy of the
-        // companion drone the player prefab holds.
+        // holds out a store item, which the player takes by walking into it: the AirBud (the only one the pool lets him
+        // offer: the draws before him vary with the layout), which frees a copy of the companion drone the player prefab holds.
         [Fact]
         public void TravellingMerchantHoldsOutAStoreItemThePlayerTakes()
         {
             var manager = Run("27");
             var task = manager.EnemySpawner[3].ToSpawnInLevel.Single(t => t.Spawnable.GetComponent<TravelingMerchantSpawner>() != null);
             task.Min = task.Max = 1;
+            var pool = StrafeMan_Controller.itemPool.storeItems;
+            for (int i = 0; i < pool.Length; i++) pool[i].CanSpawnInBoxes = pool[i].name == "AirBud";
             LevelContentsTests.Canyon(manager);
             var spawner = Object.FindObjectsOfType<TravelingMerchantSpawner>().Single();
             var merchant = spawner.GetComponentInChildren<TravelingMerchant>(true);
@@ -61,20 +63,24 @@ namespace Game.Tests
             Engine.RunFrames(2);
             Assert.True(merchant.gameObject.activeInHierarchy);
             var animator = merchant.GetComponent<Animator>();
-            for (int i = 0; i < 1500 && !animator.GetBool("PlayerClose"); i++)   // 8 s after the level, then until his room is clear
-            {
-                if (i % 30 == 0) foreach (var enemy in Object.FindObjectsOfType<Enemy_Controller>()) Object.Destroy(enemy.gameObject);   // the room cleared
-                Engine.RunFrames(1);
-            }
-            InventoryItem item = null;
             var player = StrafeMan_Controller.playerComponent;
-            for (int i = 0; i < 600 && !animator.GetBool("ItemTaken"); i++)   // held out, then taken as the player walks into it
+            var stand = player.transform.position;
+            InventoryItem item = null;
+            for (int i = 0; i < 3000 && item == null; i++)   // 8 s after the level, then until his room is clear; then held out
             {
-                item = item ?? merchant.ItemHand.GetComponentInChildren<InventoryItem>();
+                if (i % 30 == 0)   // the room cleared, and the hives that send bees at the player from other rooms
+                    foreach (var enemy in Object.FindObjectsOfType<Enemy_Controller>().Cast<Component>().Concat(Object.FindObjectsOfType<Hive1>())) Object.Destroy(enemy.gameObject);
+                player.SetPosition(stand);   // he waits where he stands (3 m off: near, yet out of reach of the food held out beside it)
+                Engine.RunFrames(1);
+                item = merchant.ItemHand.GetComponentInChildren<InventoryItem>();
+            }
+            Assert.True(animator.GetBool("PlayerClose"));
+            Assert.NotNull(item);
+            for (int i = 0; i < 60 && !animator.GetBool("ItemTaken"); i++)   // taken as the player walks into it
+            {
                 if (item != null) player.SetPosition(item.transform.position);
                 Engine.RunFrames(1);
             }
-            Assert.NotNull(item);
             Assert.Equal(1, player.myEventHandler.GetItemCount.Send(item.ItemName));
             Assert.True(animator.GetBool("ItemTaken"));
             Assert.True(item.InTravelingMerchantHand);
