@@ -145,7 +145,8 @@ namespace UnityEngine
             if (whole || !t.IsSerializable || typeof(Delegate).IsAssignableFrom(t)) return v;
             if (t.IsValueType && t.Namespace == "UnityEngine") return v;
             object n;
-            try { n = Activator.CreateInstance(t, true); } catch { return v; }
+            // Unity's serializer makes a serializable class without its constructor where it has no parameterless one.
+            try { n = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t); } catch { return v; }
             for (var bt = t; bt != null && bt != typeof(object); bt = bt.BaseType)
                 foreach (var f in bt.GetFields(Fields))
                     if (!f.IsInitOnly && !f.IsLiteral && Serialized(f)) f.SetValue(n, CopyValue(f.GetValue(v), map, false, depth + 1));
