@@ -58,9 +58,8 @@ namespace Game.Tests
             Assert.Equal(SettingsController.FieldOfView, cam.fieldOfView, 1);
         }
 
-        // The player on a floor in a level (the shield's rules read the level generator), armed with the shotgun and holding a
-        // grabbable barrel that stood on a crate ahead.
-        static (GameObject player, BarrelThrow thrower) CarryBarrel(float fuse = 0f)
+        // The player on a floor, the level generator standing by inactive, the installing notice in place.
+        internal static GameObject PlayerInLevel()
         {
             var floor = new GameObject("Floor");
             floor.AddComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
@@ -71,6 +70,14 @@ namespace Game.Tests
             var player = PlayerRig.Build(Vector3.zero);
             EnemyPrefabs.JoinPlayer(player);
             SaveTests.AddInstallingNotice();
+            return player;
+        }
+
+        // The player on a floor in a level (the shield's rules read the level generator), armed with the shotgun and holding a
+        // grabbable barrel that stood on a crate ahead.
+        static (GameObject player, BarrelThrow thrower) CarryBarrel(float fuse = 0f)
+        {
+            var player = PlayerInLevel();
             var thrower = PlayerRig.AddBarrelThrow(player);
             PlayerRig.Arm(player, "StrafeShotgun");
             var crate = new GameObject("Crate");

@@ -12,15 +12,7 @@ namespace Game.Tests
         // a level's Joby (its asset) at two thirds of its health; Interact on it past its first two seconds takes it up.
         static (GameObject player, JobyInHands hands) CarryJoby()
         {
-            var floor = new GameObject("Floor");
-            floor.AddComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
-            floor.transform.position = new Vector3(0f, -0.5f, 0f);
-            var gen = new GameObject("LevelGen");
-            gen.SetActive(false);
-            LevelGenManager.TheLevelGenManager = gen.AddComponent<LevelGenManager>();
-            var player = PlayerRig.Build(Vector3.zero);
-            EnemyPrefabs.JoinPlayer(player);
-            SaveTests.AddInstallingNotice();
+            var player = DoorTests2.PlayerInLevel();
             PlayerRig.AddBarrelThrow(player);
             var hands = PlayerRig.AddStrafeJoby(player);
             PlayerRig.Arm(player, "StrafeShotgun");
