@@ -78,7 +78,7 @@ namespace Game.Tests
             Assert.NotNull(item);
             for (int i = 0; i < 60 && !animator.GetBool("ItemTaken"); i++)   // taken as the player walks into it
             {
-                if (item != null) player.SetPosition(item.transform.position);
+                player.SetPosition(item.transform.position);
                 Engine.RunFrames(1);
             }
             Assert.Equal(1, player.myEventHandler.GetItemCount.Send(item.ItemName));
