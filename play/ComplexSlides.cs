@@ -59,6 +59,9 @@ public static class ComplexSlides
         var mouth = slides.GetComponentInChildren<PlayerTrigger>().gameObject;   // the mouth lies past the approach: a later level's end room laid over the riding player's body opens none
         mouth.SetActive(false);
         UnityEditor.Events.UnityEventTools.AddBoolPersistentListener(approach.OptionalEvent, mouth.SetActive, true);
+        // Spent, the approach and the mouth go, so the room kept standing over the next level holds none by their names
+        UnityEditor.Events.UnityEventTools.AddBoolPersistentListener(approach.OptionalEvent, approach.gameObject.SetActive, false);
+        UnityEditor.Events.UnityEventTools.AddBoolPersistentListener(mouth.GetComponent<PlayerTrigger>().OptionalEvent, mouth.SetActive, false);
         return loader;
     }
 

@@ -1,0 +1,35 @@
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class LevelChainTests : SceneTest
+    {
+        static void RunUntil(System.Func<bool> done, int frames)
+        {
+            for (int i = 0; i < frames && !done(); i++) Engine.RunFrames(1);
+            Assert.True(done());
+        }
+
+        // Levels follow one another by name: the complex end room the slide leaves stands over the next level (its
+        // geometry kept), but its spent approach and mouth go, so `SlideStart` and `Mouth` are the new end room's.
+        [Fact]
+        public void SpentSlideLeavesTheNextLevelsApproachAndMouthTheOnesByTheirNames()
+        {
+            var manager = ZoneLevelTests.ZoneLevel(10, out var player, "1010");
+            PlayerRig.Arm(player.gameObject, PlayerRig.Guns[0][0]);
+            var endRoom = manager.CurrentGeoGenerator.EndNode.transform;
+            player.SetPosition(endRoom.Find("SlideStart").position);
+            Engine.RunFrames(5);
+            player.SetPosition(GameObject.Find("Mouth").transform.position);
+            var rider = player.GetComponentInChildren<StrafeManTrackRider>();
+            RunUntil(() => rider.enabled, 10);
+            RunUntil(() => LevelGenManager.CurrentLevel == 11 && !manager.isGenerating, 6000);
+            RunUntil(() => !rider.enabled, 3000);   // landed
+            Assert.NotNull(endRoom);   // the old end room still stands
+            var approach = GameObject.Find("SlideStart");
+            Assert.Same(manager.CurrentGeoGenerator.EndNode.transform, approach.transform.root);
+            Assert.Null(GameObject.Find("Mouth"));   // the old one spent, the new one opens only from its approach
+        }
+    }
+}
