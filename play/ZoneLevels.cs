@@ -109,11 +109,11 @@ public static class ZoneLevels
     }
 
     // The spot in a zone level's start room that the hub's teleporter puts the player at, by the name its code looks for
-    // (canyon "21Spawn", cave "3-1", complex "4-1"; Icarus's start rooms have the teleporter's exit or the pod's tube).
+    // (canyon "21Spawn", cave "3-1", complex "4-1", the boss's level 13 too; Icarus's start rooms have the teleporter's exit or the pod's tube).
     static void ZoneSpawn(LevelNode1 room, int level)
     {
         var zone = ZoneOf(level);
-        string name = level > 12 ? null : zone == Zone.Canyon ? "21Spawn" : zone == Zone.Cave ? "3-1" : zone == Zone.Complex ? "4-1" : null;
+        string name = zone == Zone.Canyon ? "21Spawn" : zone == Zone.Cave ? "3-1" : zone == Zone.Complex ? "4-1" : null;
         if (name != null) FirstScene.Child(room.gameObject, name, new Vector3(0f, 0.1f, -3f));
     }
 

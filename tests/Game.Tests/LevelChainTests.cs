@@ -31,5 +31,24 @@ namespace Game.Tests
             Assert.Same(manager.CurrentGeoGenerator.EndNode.transform, approach.transform.root);
             Assert.Null(GameObject.Find("Mouth"));   // the old one spent, the new one opens only from its approach
         }
+
+        // Started on the boss's level 13 (the console's setLevel), the hub's teleporter puts the player in its start room,
+        // high above the arena, as it does on the other zone levels.
+        [Fact]
+        public void HubTeleporterEntersTheBossLevelsStartRoom()
+        {
+            Tilde.DebugConsole.RunCommand("setLevel 13");
+            FirstScene.Load();
+            Engine.RunFrames(400);
+            StartTests.Press("Submit", 400);
+            var level = LevelGenManager.TheLevelGenManager;
+            RunUntil(() => !level.isGenerating, 6000);
+            var player = StrafeMan_Controller.playerComponent;
+            var teleporter = Object.FindObjectOfType<teleportActions>();
+            player.SetPosition(teleporter.transform.position);
+            RunUntil(() => teleporter.teleported && player.allowMovement, 300);
+            Engine.RunFrames(30);
+            Assert.True(level.CurrentGeoGenerator.StartNode.GetComponent<BoxCollider>().bounds.Contains(player.transform.position + Vector3.up), player.transform.position.ToString());
+        }
     }
 }
