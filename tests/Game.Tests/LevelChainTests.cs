@@ -23,5 +23,51 @@ namespace Game.Tests
             feet.position = vendor.transform.Find("Floor").position + Vector3.up * 0.3f;
             Assert.Equal(BloodMapPixel.None, BloodMapUtil.GetBloodMapPixel(feet, 0.25f));
         }
+
+        static void RunUntil(System.Func<bool> done, int frames)
+        {
+            for (int i = 0; i < frames && !done(); i++) Engine.RunFrames(1);
+            Assert.True(done());
+        }
+
+        // Levels follow one another by name: the complex end room the slide leaves stands over the next level (its
+        // geometry kept), but its spent approach and mouth go, so `SlideStart` and `Mouth` are the new end room's.
+        [Fact]
+        public void SpentSlideLeavesTheNextLevelsApproachAndMouthTheOnesByTheirNames()
+        {
+            var manager = ZoneLevelTests.ZoneLevel(10, out var player, "1010");
+            PlayerRig.Arm(player.gameObject, PlayerRig.Guns[0][0]);
+            var endRoom = manager.CurrentGeoGenerator.EndNode.transform;
+            player.SetPosition(endRoom.Find("SlideStart").position);
+            Engine.RunFrames(5);
+            player.SetPosition(GameObject.Find("Mouth").transform.position);
+            var rider = player.GetComponentInChildren<StrafeManTrackRider>();
+            RunUntil(() => rider.enabled, 10);
+            RunUntil(() => LevelGenManager.CurrentLevel == 11 && !manager.isGenerating, 6000);
+            RunUntil(() => !rider.enabled, 3000);   // landed
+            Assert.NotNull(endRoom);   // the old end room still stands
+            var approach = GameObject.Find("SlideStart");
+            Assert.Same(manager.CurrentGeoGenerator.EndNode.transform, approach.transform.root);
+            Assert.Null(GameObject.Find("Mouth"));   // the old one spent, the new one opens only from its approach
+        }
+
+        // Started on the boss's level 13 (the console's setLevel), the hub's teleporter puts the player in its start room,
+        // high above the arena, as it does on the other zone levels.
+        [Fact]
+        public void HubTeleporterEntersTheBossLevelsStartRoom()
+        {
+            Tilde.DebugConsole.RunCommand("setLevel 13");
+            FirstScene.Load();
+            Engine.RunFrames(400);
+            StartTests.Press("Submit", 400);
+            var level = LevelGenManager.TheLevelGenManager;
+            RunUntil(() => !level.isGenerating, 6000);
+            var player = StrafeMan_Controller.playerComponent;
+            var teleporter = Object.FindObjectOfType<teleportActions>();
+            player.SetPosition(teleporter.transform.position);
+            RunUntil(() => teleporter.teleported && player.allowMovement, 300);
+            Engine.RunFrames(30);
+            Assert.True(level.CurrentGeoGenerator.StartNode.GetComponent<BoxCollider>().bounds.Contains(player.transform.position + Vector3.up), player.transform.position.ToString());
+        }
     }
 }
