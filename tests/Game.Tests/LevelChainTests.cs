@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.LevelLoaderTests3;
 
 namespace Game.Tests
 {
@@ -22,12 +23,6 @@ namespace Game.Tests
             var feet = new GameObject("Feet").transform;
             feet.position = vendor.transform.Find("Floor").position + Vector3.up * 0.3f;
             Assert.Equal(BloodMapPixel.None, BloodMapUtil.GetBloodMapPixel(feet, 0.25f));
-        }
-
-        static void RunUntil(System.Func<bool> done, int frames)
-        {
-            for (int i = 0; i < frames && !done(); i++) Engine.RunFrames(1);
-            Assert.True(done());
         }
 
         // Levels follow one another by name: the complex end room the slide leaves stands over the next level (its

@@ -6,7 +6,7 @@ namespace Game.Tests
 {
     public class LevelLoaderTests3 : SceneTest
     {
-        static void RunUntil(System.Func<bool> done, int frames)
+        internal static void RunUntil(System.Func<bool> done, int frames)
         {
             for (int i = 0; i < frames && !done(); i++) Engine.RunFrames(1);
             Assert.True(done());
