@@ -636,6 +636,7 @@ const float OrigSpeed = 2;
 		
 		facingDirection = dest.transform.forward;
 		
+		CancelInvoke("TurnOnStars");
 		stars.start = false;
 		Rumbling = false;
 		if(OverTube != null)
