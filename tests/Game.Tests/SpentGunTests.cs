@@ -29,6 +29,8 @@ namespace Game.Tests
             var cam = player.myCameraComponent.transform;
             var target = WeaponTests.Target(cam.position + player.CameraForward * 2f);   // an enemy's body, standing still
             target.gameObject.layer = LayerNumber.Enemies;
+            foreach (var body in Object.FindObjectsOfType<Collider>())   // the level's own enemies, which its draws may stand nearer in the stab's path
+                if (body.gameObject.layer == LayerNumber.Enemies && body.transform.root != target.transform.root) body.enabled = false;
             StartTests.Press("Shoot", 30);
             Assert.Equal(0f, target.health);
             Engine.RunFrames(60);   // the club given up a second after the stab
