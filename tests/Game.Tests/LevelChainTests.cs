@@ -32,18 +32,7 @@ namespace Game.Tests
         [Fact]
         public void HubTeleporterEntersTheBossLevelsStartRoom()
         {
-            Tilde.DebugConsole.RunCommand("setLevel 13");
-            FirstScene.Load();
-            Engine.RunFrames(400);
-            StartTests.Press("Submit", 400);
-            var level = LevelGenManager.TheLevelGenManager;
-            RunUntil(() => !level.isGenerating, 6000);
-            var player = StrafeMan_Controller.playerComponent;
-            var teleporter = Object.FindObjectOfType<teleportActions>();
-            player.SetPosition(teleporter.transform.position);
-            RunUntil(() => teleporter.teleported && player.allowMovement, 300);
-            Engine.RunFrames(30);
-            Assert.True(level.CurrentGeoGenerator.StartNode.GetComponent<BoxCollider>().bounds.Contains(player.transform.position + Vector3.up), player.transform.position.ToString());
+            ZoneLevelTests.TeleportIntoLevelSetFromTheConsole(13, 6000);
         }
 
         // Level 3's pod crashes into the canyon before its stars would come on (level 4 is built within the pod's minimum

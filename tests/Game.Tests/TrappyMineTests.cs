@@ -136,11 +136,8 @@ namespace Game.Tests
         [Fact]
         public void TheMinesSideWallStopsThePlayerOnTheSurface()
         {
-            UnityEngine.Random.InitState(1);
-            BuildTrappyMine().gameObject.SetActive(true);
-            for (int i = 0; i < 600 && Object.FindObjectOfType<MainMenu>() == null; i++) Engine.RunFrames(1);
-            Engine.RunFrames(300);
-            Press("TM_Jump", 120);
+            StartGame(1);
+            Engine.RunFrames(60);
             var player = Object.FindObjectOfType<Player>();
             Assert.NotNull(player);
 

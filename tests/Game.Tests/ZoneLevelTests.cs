@@ -57,25 +57,33 @@ namespace Game.Tests
             Assert.NotNull(geo.EndNode.GetComponentInChildren(exit));
         }
     
+        // The game started on a level set from the console: Play, the level built behind the menu, then the hub's teleporter;
+        // the player stands in the level's start room.
+        internal static LevelGenManager TeleportIntoLevelSetFromTheConsole(int levelNumber, int buildFrames = 3000)
+        {
+            Tilde.DebugConsole.RunCommand("setLevel " + levelNumber);
+            FirstScene.Load();
+            Engine.RunFrames(400);
+            StartTests.Press("Submit", 400);
+            var level = LevelGenManager.TheLevelGenManager;
+            RunUntil(() => !level.isGenerating, buildFrames);
+            var player = StrafeMan_Controller.playerComponent;
+            var teleporter = Object.FindObjectOfType<teleportActions>();
+            player.SetPosition(teleporter.transform.position);
+            RunUntil(() => teleporter.teleported && player.allowMovement, 300);
+            Engine.RunFrames(30);
+            Assert.True(level.CurrentGeoGenerator.StartNode.GetComponent<BoxCollider>().bounds.Contains(player.transform.position + Vector3.up), player.transform.position.ToString());
+            return level;
+        }
+
         // The game started on level 4 (the console's setLevel, read as the game scene loads): behind the menu the canyon
         // level is built; after Play, the hub's teleporter puts the player at the canyon's spawn spot in its start room and
         // switches to the canyon's lighting.
         [Fact]
         public void HubTeleporterEntersTheCanyonLevelSetFromTheConsole()
         {
-            Tilde.DebugConsole.RunCommand("setLevel 4");
-            FirstScene.Load();
-            Engine.RunFrames(400);
-            StartTests.Press("Submit", 400);
-            var level = LevelGenManager.TheLevelGenManager;
-            RunUntil(() => !level.isGenerating);
+            var level = TeleportIntoLevelSetFromTheConsole(4);
             Assert.IsType<LevelGeoGeneratorCanyon>(level.CurrentGeoGenerator);
-            var player = StrafeMan_Controller.playerComponent;
-            var teleporter = Object.FindObjectOfType<teleportActions>();
-            player.SetPosition(teleporter.transform.position);
-            RunUntil(() => teleporter.teleported && player.allowMovement, 300);
-            Engine.RunFrames(30);
-            Assert.True(level.CurrentGeoGenerator.StartNode.GetComponent<BoxCollider>().bounds.Contains(player.transform.position + Vector3.up));
             Assert.Equal(LightingSceneAdjuster.TheLightingSceneAdjuster.CanyonRenderSettings.AmbientSkyColor, RenderSettings.ambientSkyColor);
         }
 
