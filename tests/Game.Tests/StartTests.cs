@@ -100,7 +100,8 @@ namespace Game.Tests
             Assert.Equal(LightingSceneAdjuster.TheLightingSceneAdjuster.IcarusRenderSettings.AmbientSkyColor, RenderSettings.ambientSkyColor);
             Assert.Contains(MusicController.TheMusicController.AmbienceSources, a => a.isPlaying && a.clip.name.StartsWith("IcarusAmbience"));
 
-            UnityEngine.Input.SetKey(KeyCode.W, true);   // walks ahead, to the start room's door (a blast or a closet's glutton timed by the load may hold him a moment)
+            foreach (var enemy in UnityEngine.Object.FindObjectsOfType<Enemy_Controller>()) enemy.gameObject.SetActive(false);   // the start room's Mitch, whose walk timed by the load may stand in his way
+            UnityEngine.Input.SetKey(KeyCode.W, true);   // walks ahead, to the start room's door
             for (int i = 0; i < 90 && player.transform.position.z <= at.z + 1f; i++) Engine.RunFrames(1);
             Assert.True(player.transform.position.z > at.z + 1f, "walked from " + at + " to " + player.transform.position);
             Assert.Equal(at.x, player.transform.position.x, 1);
