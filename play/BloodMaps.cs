@@ -18,8 +18,8 @@ public static class BloodMaps
         foreach (var room in LevelContents.Rooms) LevelRooms.Furnish(room, Floor);
     }
 
-    // The floor slab's box as a mesh (top face first: triangles 0 and 1), collided as the box was; only the top face is
-    // in the blood map's helper, one UV island.
+    // The floor slab's box as a mesh (top face first: triangles 0 and 1), collided as the box was, in its place; only the top
+    // face is in the blood map's helper, one UV island.
     static void Floor(LevelNode1 room)
     {
         var floor = room.transform.Find("Floor");
@@ -55,7 +55,9 @@ public static class BloodMaps
         var renderer = floor.GetComponent<MeshRenderer>();
         if (renderer == null) renderer = floor.gameObject.AddComponent<MeshRenderer>();
         if (renderer.sharedMaterial == null) renderer.sharedMaterial = new Material(Shader.Find("Standard")) { name = "Floor" };
-        box.enabled = false;
+        // The slab's one collider is its mesh: a room hung under a doorway (the key-card generators' vendor room) has every
+        // collider under it turned back on as that doorway closes, and a box hit has no triangle to read the blood map by.
+        UnityEngine.Object.DestroyImmediate(box);
         floor.gameObject.AddComponent<MeshCollider>().sharedMesh = mesh;
 
         var map = floor.gameObject.AddComponent<BloodMapTexture>();
