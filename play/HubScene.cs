@@ -6,6 +6,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.SceneManagement;
 using static MiniGameScenes;
 
 public static class HubScene
@@ -25,9 +26,13 @@ public static class HubScene
     public static void Build(GameObject player)
     {
         var hub = ModeScenes.Hub().transform;
+        // The hub's parts go under the Hub, which alone (with the teleporter) Pete's loader keeps through his levels; a start
+        // past level 1 (the console's setLevel) lays them as scene roots, as the Hub goes when that level is built.
+        var parts = LevelGenManager.forcedLevel > 1 ? null : hub;
+        var roots = SceneManager.GetActiveScene().GetRootGameObjects();
         Func<string, Vector3, GameObject> at = (name, offset) =>
         {
-            var go = Go(name);
+            var go = Go(name, parts);
             go.transform.position = hub.position + offset;
             return go;
         };
@@ -94,5 +99,9 @@ public static class HubScene
         BuildLighting();
         HubGames.Join(player, hub.position + new Vector3(12f, 1.75f, -8f), hub.position + new Vector3(4f, 1.75f, -8f), hub.position + new Vector3(-4f, 1.75f, -8f));
         PizzaLevels.Join(player);
+        // The rest of the hub's parts, but for the teleporter (the loader keeps it apart), the lighting and the prefab holders.
+        foreach (var root in SceneManager.GetActiveScene().GetRootGameObjects().Except(roots))
+            if (parts != null && root.activeSelf && root.GetComponentInChildren<teleportActions>() == null && root.GetComponent<LightingSceneAdjuster>() == null)
+                root.transform.SetParent(parts, true);
     }
 }
