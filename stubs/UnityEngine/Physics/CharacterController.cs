@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.CharacterController and ControllerColliderHit (Unity engine): Move slides the capsule's box along other colliders' bounds.
+// Stand-in for UnityEngine.CharacterController and ControllerColliderHit (Unity engine): Move slides the upright capsule's box along other colliders' bounds.
 using System;
 using System.Collections.Generic;
 
@@ -21,6 +21,14 @@ namespace UnityEngine
         public Vector3 velocity { get { return m_Velocity; } }
 
         internal override void LocalBox(out Vector3 c, out Vector3 e) { c = center; e = PhysicsWorld.CapsuleExtents(radius, height, 1); }
+        // The capsule stands upright along world Y however the object turns (its radius scaled by the wider of x and z,
+        // its height by y), as Unity's controller does, so turning never grows its box.
+        internal Bounds Upright()
+        {
+            Vector3 s = transform.lossyScale;
+            float r = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.z));
+            return new Bounds(transform.TransformPoint(center), PhysicsWorld.CapsuleExtents(r, height * Mathf.Abs(s.y), 1) * 2f);
+        }
 
         public bool SimpleMove(Vector3 speed)
         {

@@ -16,7 +16,7 @@ namespace UnityEngine
             hitInfo = new RaycastHit { m_Collider = this, point = ray.origin + ray.direction.normalized * t, normal = n, distance = t };
             return true;
         }
-        public Bounds bounds { get { Vector3 c, e; LocalBox(out c, out e); var s = this as SphereCollider; return s != null ? s.WorldSphere() : PhysicsWorld.WorldBox(this, ref m_Box, c, e); } }
+        public Bounds bounds { get { Vector3 c, e; LocalBox(out c, out e); var s = this as SphereCollider; var cc = this as CharacterController; return s != null ? s.WorldSphere() : cc != null ? cc.Upright() : PhysicsWorld.WorldBox(this, ref m_Box, c, e); } }
         PhysicsWorld.BoxCache m_Box;
         public Vector3 ClosestPoint(Vector3 position) { return bounds.ClosestPoint(position); }
         public Vector3 ClosestPointOnBounds(Vector3 position) { return bounds.ClosestPoint(position); }
