@@ -20,7 +20,7 @@ namespace Game.Tests
         public void MindBallSticksToTheEnemyItStrikesAndTurnsItOnTheNearestOther()
         {
             EnemyTests.Player();                                   // at (0, 0, 10), looking ahead (+z)
-            var host = Grunt(new Vector3(0, 1, 16));
+            var host = Grunt(new Vector3(0, 1, 14));   // met by the ball before its seek takes it aside
             var other = Grunt(new Vector3(5, 0, 17));
             var ball = Object.Instantiate(EnemyPrefabs3.MindBall());
             Engine.RunFrames(30);
