@@ -75,6 +75,17 @@ public static class HubMachines
         UnityEditor.Events.UnityEventTools.AddPersistentListener(tube.StartTrigger.ReachedTime, tube.AnimComplete);
     }
 
+    // The tube a quick save's load puts in the level's start room: the same tube as an entrance, where the load stands the
+    // player; it holds him until the level is built, then opens. Its door's collider is contingent (an entrance turns it off).
+    public static void LoadTube(GameObject go)
+    {
+        SaveTube(go);
+        var tube = go.GetComponent<SaveTubeController>();
+        tube.isExit = false;
+        tube.isEntrance = true;
+        tube.ContingentColliders = new Collider[] { tube.Door.GetComponent<BoxCollider>() };
+    }
+
     // The tube's terminal: the screen the player looks at (layer 12); pressed, it opens the tube (LevelGenManager joins them).
     public static void SaveTerminal(GameObject go)
     {

@@ -55,7 +55,7 @@ public static class ZoneLevels
     {
         CanyonRooms.Register();
         CaveRooms.Register();
-        Resources.HostAssets["Save Tube/save_tube_loading_in"] = () => LevelRooms.Prefab("save_tube_loading_in", go => go.AddComponent<SaveTubeController>());   // where a quick-save load starts
+        Resources.HostAssets["Save Tube/save_tube_loading_in"] = () => LevelRooms.Prefab("save_tube_loading_in", HubMachines.LoadTube);   // where a quick-save load starts
         if (!SceneManager.BuildScenes.Contains(CanyonEnd)) SceneManager.BuildScenes.Add(CanyonEnd);
         SceneManager.SceneBuilders[CanyonEnd] = () => LevelRooms.BuildRoom("End", 12, 12, "SN");
         if (s_Furnished) return;
