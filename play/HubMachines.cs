@@ -84,6 +84,11 @@ public static class HubMachines
         tube.isExit = false;
         tube.isEntrance = true;
         tube.ContingentColliders = new Collider[] { tube.Door.GetComponent<BoxCollider>() };
+        // Its floor under the tube alone and 0.15 m low: the start rooms' tubes lean up to 8 degrees (the canyon's), and the
+        // engine stand-in's box, axis-aligned, would rise over the centre the player is put at and let him through.
+        var floor = go.transform.Find("Floor");
+        floor.localPosition = new Vector3(0f, -0.4f, 0f);
+        floor.GetComponent<BoxCollider>().size = new Vector3(2f, 0.5f, 2f);
     }
 
     // The tube's terminal: the screen the player looks at (layer 12); pressed, it opens the tube (LevelGenManager joins them).
