@@ -97,6 +97,7 @@ namespace Game.Tests
             LevelContentsTests.Run(1);
             var dispenser = Placed<FoodDispenser>();
             var player = StrafeMan_Controller.playerComponent;
+            foreach (var enemy in Object.FindObjectsOfType<Enemy_Controller>()) enemy.gameObject.SetActive(false);   // the level's own, which may walk into the press's ray (failed once in CI)
             player.SetPosition(dispenser.transform.position + dispenser.transform.forward * 1.6f);
             player.myCamera.SetRotation(new Vector2(0f, Quaternion.LookRotation(-dispenser.transform.forward).eulerAngles.y));
             Engine.RunFrames(10);
