@@ -27,10 +27,12 @@ namespace Game.Tests
         [Fact]
         public void LevelOnesMusicStartsWithThePlayersFirstHit()
         {
-            InLevelOne();
+            var player = InLevelOne();
             var music = MusicController.TheMusicController;
             Press("Reload", 60);
             Assert.False(music.PrimarySource.isPlaying);
+            var enemy = Object.FindObjectsOfType<Enemy_Controller>().OrderBy(e => Vector3.Distance(e.transform.position, player.transform.position)).First();
+            LevelEnemyContents.StandBefore(enemy.gameObject);   // the start room's Mitch, whose walk is timed by the load
             UnityEngine.Input.SetButton("Shoot", true);
             Engine.RunFrames(120);
             UnityEngine.Input.SetButton("Shoot", false);
