@@ -23,7 +23,7 @@ namespace UnityEngine
         internal override void LocalBox(out Vector3 c, out Vector3 e) { c = center; e = PhysicsWorld.CapsuleExtents(radius, height, 1); }
         // The capsule stands upright along world Y however the object turns (its radius scaled by the wider of x and z,
         // its height by y), as Unity's controller does, so turning never grows its box.
-        internal Bounds Upright()
+        internal override Bounds WorldBounds()
         {
             Vector3 s = transform.lossyScale;
             float r = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.z));

@@ -16,7 +16,9 @@ namespace UnityEngine
             hitInfo = new RaycastHit { m_Collider = this, point = ray.origin + ray.direction.normalized * t, normal = n, distance = t };
             return true;
         }
-        public Bounds bounds { get { Vector3 c, e; LocalBox(out c, out e); var s = this as SphereCollider; var cc = this as CharacterController; return s != null ? s.WorldSphere() : cc != null ? cc.Upright() : PhysicsWorld.WorldBox(this, ref m_Box, c, e); } }
+        public Bounds bounds { get { return WorldBounds(); } }
+        // World bounds of the shape: its local box carried by the transform (a sphere or an upright capsule overrides it).
+        internal virtual Bounds WorldBounds() { Vector3 c, e; LocalBox(out c, out e); return PhysicsWorld.WorldBox(this, ref m_Box, c, e); }
         PhysicsWorld.BoxCache m_Box;
         public Vector3 ClosestPoint(Vector3 position) { return bounds.ClosestPoint(position); }
         public Vector3 ClosestPointOnBounds(Vector3 position) { return bounds.ClosestPoint(position); }
@@ -43,7 +45,7 @@ namespace UnityEngine
         public float radius { get; set; } = 0.5f;
         internal override void LocalBox(out Vector3 c, out Vector3 e) { c = center; e = Vector3.one * radius; }
         // A sphere's bounds stay its radius however it is turned (scaled by the largest axis of its scale), as in Unity.
-        internal Bounds WorldSphere() { Vector3 s = transform.lossyScale; float r = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z))); return new Bounds(transform.TransformPoint(center), Vector3.one * 2f * r); }
+        internal override Bounds WorldBounds() { Vector3 s = transform.lossyScale; float r = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z))); return new Bounds(transform.TransformPoint(center), Vector3.one * 2f * r); }
     }
 
     public class CapsuleCollider : Collider
