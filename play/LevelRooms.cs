@@ -254,6 +254,11 @@ public static class LevelRooms
             geo[i].roomIndexStart = FirstRoomScene;
             geo[i].TotalRooms = geo[i] is BossGenerator ? 0 : RoomCount; // the boss level's scenes are its start and end rooms only
             geo[i].Skip = new int[0];
+            // Level 1's rooms again hold a side branch's root on a quick save's load: src's rebuild (AdjustValidNodes) keeps
+            // only the rooms the saved level left unused while more are left than it asks for, and of these eight only the
+            // Tee, Cross and Big Room have a third doorway. The Cross listed again as a bonus room asks for one more, so a
+            // save whose level took all three draws used rooms back in; a fresh level's rooms stay as they were.
+            if (i == 0 && geo[i].GetType() == typeof(LevelGeoGenerator)) geo[i].BonusRange = new[] { SceneManager.BuildScenes.IndexOf("Room Cross") };
             geo[i].FirstPassCount = firstPass;
             geo[i].SecondPassCount = secondPass;
             geo[i].MinNumOfNodes = firstPass;
