@@ -119,11 +119,17 @@ public static class IcarusRooms
         foreach (var node in rooms) { node.indexSelf(); node.gameObject.AddComponent<NoFlip>(); }
     }
 
-    // The start room with doorways on three walls: a dead end would leave the generator's last rooms no doorway to fill.
+    // The start room with doorways on three walls: a dead end would leave the generator's last rooms no doorway to fill. Its
+    // pivot lies where the room prefab has it: a quick save's load puts the loading-in tube (11.07, -2, -43.7) from it,
+    // facing +x (src/LevelGenManager.cs SpawnLoadTube, Icarus level 2), which stands on the floor 2 m in from the west and
+    // south walls, clear of the west doorway.
     static LevelNode1 StartRoom()
     {
         var node = LevelRooms.BuildRoom("Start", 12, 12, "NEW");
         foreach (var d in node.GetComponentsInChildren<DoorWay1>()) d.DoorID = "DoorWay";
+        var pivot = new Vector3(15.07f, -2f, -39.7f);
+        foreach (Transform part in node.transform) part.localPosition += pivot;
+        node.GetComponent<BoxCollider>().center += pivot;
         return node;
     }
 

@@ -616,12 +616,21 @@ protected virtual int PlaceNodes(int branch, bool chain)
         NonPlacedNodes.Remove(fitted);
         depth = chain && branch > 0 ? depth + 1 : branch;
         while (PlacedNodes.Count <= depth) PlacedNodes.Add(new List<LevelNode1>());
-        PlacedNodes[depth].Add(fitted);
+        Place(PlacedNodes[depth], fitted);
         tip = fitted;
         NumPlaced++;
         placed++;
     }
     return placed;
+}
+
+/// <summary>
+/// Adds a placed room to its branch; the level's start room, drawn among the others (Icarus Two lays every room of its
+/// scene from the grid's top room), goes first on the main branch, as the layout's first room is the start room.
+/// </summary>
+void Place(List<LevelNode1> branch, LevelNode1 node)
+{
+    if (node == StartNode) PlacedNodes[0].Insert(0, node); else branch.Add(node);
 }
 
 /// <summary>
@@ -736,7 +745,7 @@ protected virtual bool FillHoles(System.Func<int, int> attemptsForHoles)
         if (TryExhuastAllPermutations(hole.myLevelNode, candidate, PlacedRooms))
         {
             NonPlacedNodes.Remove(candidate);
-            PlacedNodes.Last().Add(candidate);
+            Place(PlacedNodes.Last(), candidate);
         }
         holes = holes.Where(d => !d.attached).ToList();
     }
