@@ -27,7 +27,7 @@ namespace Game.Tests
             var next = (LevelGeoGeneratorCave)manager.CurrentGeoGenerator;
             Assert.NotSame(cave, next);
             var start = next.PlacedNodes[0][0];
-            Assert.True(Vector3.Distance(train.transform.position, start.transform.TransformPoint(0f, 0f, -1f)) < 0.5f);
+            Assert.True(Vector3.Distance(train.transform.position, start.transform.TransformPoint(start.GetComponent<BoxCollider>().center + new Vector3(0f, -3f, -1f))) < 0.5f);
             Assert.True(Vector3.Distance(player.transform.position, train.transform.position) < 2f);
             Assert.Same(music.CaveZone[2], music.PrimarySource.clip);
 
