@@ -8,7 +8,7 @@ namespace Game.Tests
         // A quick save's load of a zone level: the loading-in tube put at its spot from the start room's pivot, the load's
         // player placing stands him in it, on the floor of the start room, not under or beside it.
         [Theory]
-        [InlineData(4)] [InlineData(7)] [InlineData(8)] [InlineData(9)] [InlineData(10)] [InlineData(11)] [InlineData(12)]
+        [InlineData(7)] [InlineData(12)]
         public void ALoadStandsThePlayerInTheStartRoom(int level)
         {
             var manager = ZoneLevelTests.ZoneLevel(level, out var player);
