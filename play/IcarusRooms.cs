@@ -127,9 +127,7 @@ public static class IcarusRooms
     {
         var node = LevelRooms.BuildRoom("Start", 12, 12, "NEW");
         foreach (var d in node.GetComponentsInChildren<DoorWay1>()) d.DoorID = "DoorWay";
-        var pivot = new Vector3(15.07f, -2f, -39.7f);
-        foreach (Transform part in node.transform) part.localPosition += pivot;
-        node.GetComponent<BoxCollider>().center += pivot;
+        ZoneStartRooms.MovePivot(node, new Vector3(15.07f, -2f, -39.7f));
         return node;
     }
 

@@ -31,8 +31,14 @@ public static class ZoneStartRooms
         Vector3[] spot;
         if (!ZoneLevels.OwnLevel || !Spots.TryGetValue(LevelGenManager.CurrentLevel, out spot)) return;
         var pivot = spot[0] - spot[1];
-        foreach (Transform part in room.transform) part.localPosition += pivot;
-        room.GetComponent<BoxCollider>().center += pivot;
+        MovePivot(room, pivot);
         room.transform.position -= pivot;
+    }
+
+    // Puts the room's pivot at -offset from where it was: its parts and bounds box move by offset from the root.
+    public static void MovePivot(LevelNode1 room, Vector3 offset)
+    {
+        foreach (Transform part in room.transform) part.localPosition += offset;
+        room.GetComponent<BoxCollider>().center += offset;
     }
 }
