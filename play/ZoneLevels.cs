@@ -91,8 +91,8 @@ public static class ZoneLevels
         switch (LevelGenManager.CurrentZone)
         {
             case Zone.Icarus: ExitPieces.LandingSpot(room.transform, level, new Vector3(0f, 0f, -2f)); break;
-            case Zone.Canyon:
-                if (level != 4) break;
+            case Zone.Canyon:   // past 4 a load stands in the exit area the previous level's end room left (SpawnLoadTube marks it loaded): by the south wall
+                if (level != 4) { if (LevelGenManager.LoadQuickSave) JumpMap.CanyonExit(room.transform).transform.localPosition = new Vector3(0f, 1f, -5f); break; }
                 ExitPieces.LandingSpot(room.transform, level, new Vector3(0f, 0f, -2f));
                 var barrel = GameObject.CreatePrimitive(PrimitiveType.Cube);
                 barrel.name = "BarrelThatFlies";
