@@ -20,5 +20,24 @@ namespace Game.Tests
             Engine.RunFrames(30);
             Assert.True(geo.StartNode.GetComponent<BoxCollider>().bounds.Contains(player.transform.position + Vector3.up), player.transform.position.ToString());
         }
+
+        // A canyon level past 4 loaded: its start room holds the exit area the load marks loaded (SpawnLoadTube, run by the
+        // level's own finish), and the tube it puts there stands the player on the start room's floor.
+        [Fact]
+        public void ACanyonLoadFindsTheExitAreaInTheStartRoom()
+        {
+            try
+            {
+                var manager = ZoneLevelTests.ZoneLevel(6, out var player, load: true);
+                var geo = manager.CurrentGeoGenerator;
+                Assert.NotNull(geo.StartNode.GetComponentInChildren<CanyonLoader>());
+                Assert.NotNull(geo.StartNode.GetComponentInChildren<SaveTubeController>());
+                MiniGameScenes.GiveHubParts(player.gameObject);
+                new GameObject("Teleporter").AddComponent<teleportActions>().SetPlayerPosFromSave();
+                Engine.RunFrames(30);
+                Assert.True(geo.StartNode.GetComponent<BoxCollider>().bounds.Contains(player.transform.position + Vector3.up), player.transform.position.ToString());
+            }
+            finally { LevelGenManager.LoadQuickSave = false; }
+        }
     }
 }
