@@ -18,7 +18,7 @@ public static class CanyonRooms
         LevelRooms.Register();
         if (StartScene < 0)
             foreach (var r in new[] { "Start" }.Concat(Passes)) SceneManager.BuildScenes.Add(Prefix + r);
-        SceneManager.SceneBuilders[Prefix + "Start"] = () => { var start = LevelRooms.BuildRoom("Start"); Mark(start, "N", typeof(Doorway1_StartDoor)); CanyonMerchant.Build(start); };
+        SceneManager.SceneBuilders[Prefix + "Start"] = () => { var start = LevelRooms.BuildRoom("Start"); Mark(start, "N", typeof(Doorway1_StartDoor)); CanyonMerchant.Build(start); ZoneStartRooms.Pivot(start); };
         foreach (var p in Passes)
         {
             var pass = p;

@@ -20,15 +20,15 @@ public static class ZoneStartRooms
     static bool s_Registered;
     static ZoneStartRooms() { Engine.ResetHooks += () => s_Registered = false; }
 
-    // After all else the start room holds (FirstScene registers this last).
+    // After all else the start room holds (FirstScene registers this last; the canyon's start room once its merchant stands in it).
     public static void Register()
     {
         if (s_Registered) return;
         s_Registered = true;
-        LevelRooms.Furnish("Start", Pivot);
+        LevelRooms.Furnish("Start", room => { if (ZoneLevels.ZoneOf(LevelGenManager.CurrentLevel) != LevelGenManager.eCurrentZone.Canyon) Pivot(room); });
     }
 
-    static void Pivot(LevelNode1 room)
+    public static void Pivot(LevelNode1 room)
     {
         Vector3[] spot;
         if (!ZoneLevels.OwnLevel || !Spots.TryGetValue(LevelGenManager.CurrentLevel, out spot)) return;

@@ -22,7 +22,7 @@ namespace Game.Tests
         }
 
         // A canyon level past 4 loaded: its start room holds the exit area the load marks loaded (SpawnLoadTube, run by the
-        // level's own finish), and the tube it puts there stands the player on the start room's floor.
+        // level's own finish), and the tube it puts there stands the player on the start room's floor, in the room with its merchant.
         [Fact]
         public void ACanyonLoadFindsTheExitAreaInTheStartRoom()
         {
@@ -35,7 +35,9 @@ namespace Game.Tests
                 MiniGameScenes.GiveHubParts(player.gameObject);
                 new GameObject("Teleporter").AddComponent<teleportActions>().SetPlayerPosFromSave();
                 Engine.RunFrames(30);
-                Assert.True(geo.StartNode.GetComponent<BoxCollider>().bounds.Contains(player.transform.position + Vector3.up), player.transform.position.ToString());
+                var room = geo.StartNode.GetComponent<BoxCollider>().bounds;
+                Assert.True(room.Contains(player.transform.position + Vector3.up), player.transform.position.ToString());
+                Assert.True(room.Contains(geo.StartNode.transform.Find("CanyonMerchant").position + Vector3.up));   // the shop laid before the pivot moved
             }
             finally { LevelGenManager.LoadQuickSave = false; }
         }
