@@ -43,9 +43,10 @@ public static class IcarusRooms
     // The zone's rooms: the shells of LevelRooms with every doorway the zone's plain "DoorWay", hubs of three doorways
     // or more (a side room keeps a doorway free for a key-card branch); one room a scene, several scenes of each kind,
     // so a level can go deep. The zone's level ends on a vendor room built onto the main path (VendorNodes), so its
-    // scenes hold no end room.
+    // scenes hold no end room. Seven of each: a quick save's load rebuilds the level asking src's AdjustValidNodes for
+    // its 3 + 13 rooms and 3 more, which it refills from the used ones until that many are distinct, so fewer rooms hang it.
     static readonly string[] Kinds = { "Tee", "Cross", "Big Room" };
-    const int Copies = 6;
+    const int Copies = 7;
     const string StartName = "Icarus Start";
     public static int StartScene { get { return SceneManager.BuildScenes.IndexOf(StartName); } }
     public static int RoomCount { get { return Kinds.Length * Copies; } }

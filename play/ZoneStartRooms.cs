@@ -1,4 +1,4 @@
-// The start rooms' pivots on zone levels 7-9 and 12, as their room prefabs have them: a quick save's load puts the loading-in tube
+// The start rooms' pivots on zone levels 3, 7-9 and 12, as their room prefabs have them: a quick save's load puts the loading-in tube
 // at a fixed spot from the start room's pivot (src/LevelGenManager.cs SpawnLoadTube), so each pivot lies where that spot
 // falls on the room's floor, 2.5 m in from two walls, its door facing the room, clear of the doorway and the room's
 // pieces. The room stands where it stood: its parts move by the pivot's offset and its root back by as much.
@@ -10,6 +10,7 @@ public static class ZoneStartRooms
     // Per level: the tube's spot from the pivot (SpawnLoadTube), and where on the 12x12 room's floor it stands.
     static readonly Dictionary<int, Vector3[]> Spots = new Dictionary<int, Vector3[]>
     {
+        { 3, new[] { new Vector3(-10.5f, 6f, 23.75f), new Vector3(3.5f, 0f, -3.5f) } },   // Icarus Three's, facing -x
         { 7, new[] { new Vector3(36.27f, -11.5f, -37.2f), new Vector3(-3.5f, 0f, -3.5f) } },
         { 8, new[] { new Vector3(1.04f, 7.98f, 60f), new Vector3(-3.5f, 0f, 3f) } },
         { 9, new[] { new Vector3(19.75f, 5.25f, 10.25f), new Vector3(3.5f, 0f, -3.5f) } },
