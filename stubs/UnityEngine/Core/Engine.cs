@@ -13,7 +13,7 @@ namespace UnityEngine
         static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
         static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
         static readonly List<KeyValuePair<float, Object>> s_DestroyQueue = new List<KeyValuePair<float, Object>>();
-        static readonly Dictionary<string, MethodInfo> s_Methods = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<(Type, string, int), MethodInfo> s_Methods = new Dictionary<(Type, string, int), MethodInfo>();
         static float s_FixedAccumulator;
 
         public static event Action FixedStepHooks;
@@ -69,7 +69,7 @@ namespace UnityEngine
         // Finds a message method by name on the type or its bases, private ones too.
         internal static MethodInfo FindMethod(Type type, string name, int args)
         {
-            string key = type.AssemblyQualifiedName + ":" + name + ":" + args;
+            var key = (type, name, args);
             lock (s_Methods)
             {
                 if (s_Methods.TryGetValue(key, out var cached)) return cached;
