@@ -135,11 +135,10 @@ namespace UnityEngine
             return q == QueryTriggerInteraction.Collide || (q == QueryTriggerInteraction.UseGlobal && Physics.queriesHitTriggers);
         }
 
-        internal static List<Collider> Candidates(int mask, QueryTriggerInteraction q)
+        // Read as the queries go (none of them adds or removes a collider on the way): no list of every collider per query.
+        internal static IEnumerable<Collider> Candidates(int mask, QueryTriggerInteraction q)
         {
-            var list = new List<Collider>();
-            foreach (var c in Colliders) if (Accepts(c, mask, q)) list.Add(c);
-            return list;
+            foreach (var c in Colliders) if (Accepts(c, mask, q)) yield return c;
         }
 
         // Moves a box of half-size ext from o along dir; a plain ray when ext is zero. Shapes already overlapping at the
