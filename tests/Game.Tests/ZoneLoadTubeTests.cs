@@ -5,20 +5,24 @@ namespace Game.Tests
 {
     public class ZoneLoadTubeTests : SceneTest
     {
-        // A quick save's load of a zone level: the loading-in tube put at its spot from the start room's pivot, the load's
-        // player placing stands him in it, on the floor of the start room, not under or beside it.
+        // A quick save's load of a zone level: the loading-in tube put at its spot from the start room's pivot (by the level's
+        // own finish), the load's player placing stands him in it, on the floor of the start room, not under or beside it
+        // (on 11 too, whose retried layout puts the start room's root back at the origin).
         [Theory]
-        [InlineData(7)] [InlineData(12)]
+        [InlineData(7)] [InlineData(11)] [InlineData(12)]
         public void ALoadStandsThePlayerInTheStartRoom(int level)
         {
-            var manager = ZoneLevelTests.ZoneLevel(level, out var player);
-            var geo = manager.CurrentGeoGenerator;
-            MiniGameScenes.GiveHubParts(player.gameObject);
-            manager.SpawnLoadTube();
-            new GameObject("Teleporter").AddComponent<teleportActions>().SetPlayerPosFromSave();
-            Assert.Same(geo.StartNode, geo.PlacedNodes[0][0]);
-            Engine.RunFrames(30);
-            Assert.True(geo.StartNode.GetComponent<BoxCollider>().bounds.Contains(player.transform.position + Vector3.up), player.transform.position.ToString());
+            try
+            {
+                var manager = ZoneLevelTests.ZoneLevel(level, out var player, load: true);
+                var geo = manager.CurrentGeoGenerator;
+                MiniGameScenes.GiveHubParts(player.gameObject);
+                new GameObject("Teleporter").AddComponent<teleportActions>().SetPlayerPosFromSave();
+                Assert.Same(geo.StartNode, geo.PlacedNodes[0][0]);
+                Engine.RunFrames(30);
+                Assert.True(geo.StartNode.GetComponent<BoxCollider>().bounds.Contains(player.transform.position + Vector3.up), player.transform.position.ToString());
+            }
+            finally { LevelGenManager.LoadQuickSave = false; }
         }
 
         // A canyon level past 4 loaded: its start room holds the exit area the load marks loaded (SpawnLoadTube, run by the
