@@ -1,4 +1,4 @@
-// The start rooms' pivots on zone levels 3, 5-9 and 12, as their room prefabs have them: a quick save's load puts the loading-in tube
+// The start rooms' pivots on zone levels 3-9 and 12, as their room prefabs have them: a quick save's load puts the loading-in tube
 // at a fixed spot from the start room's pivot (src/LevelGenManager.cs SpawnLoadTube), so each pivot lies where that spot
 // falls on the room's floor, 2.5 m in from two walls, its door facing the room, clear of the doorway and the room's
 // pieces. The room stands where it stood: its parts move by the pivot's offset and its root back by as much (while the
@@ -12,6 +12,7 @@ public static class ZoneStartRooms
     static readonly Dictionary<int, Vector3[]> Spots = new Dictionary<int, Vector3[]>
     {
         { 3, new[] { new Vector3(-10.5f, 6f, 23.75f), new Vector3(3.5f, 0f, -3.5f) } },   // Icarus Three's, facing -x
+        { 4, new[] { new Vector3(-27.18f, -11.6f, -34.2f), new Vector3(-3.5f, 0f, 3f) } },    // facing -z
         { 5, new[] { new Vector3(2.1f, -10.5f, -18.85f), new Vector3(-3.5f, 0f, -3.5f) } },
         { 6, new[] { new Vector3(-12.203f, 14.718f, -4.28f), new Vector3(-3.5f, 0f, 3.5f) } },
         { 7, new[] { new Vector3(36.27f, -11.5f, -37.2f), new Vector3(-3.5f, 0f, -3.5f) } },

@@ -21,16 +21,17 @@ namespace Game.Tests
             Assert.True(geo.StartNode.GetComponent<BoxCollider>().bounds.Contains(player.transform.position + Vector3.up), player.transform.position.ToString());
         }
 
-        // A canyon level past 4 loaded: its start room holds the exit area the load marks loaded (SpawnLoadTube, run by the
+        // A canyon level loaded: past 4 its start room holds the exit area the load marks loaded (SpawnLoadTube, run by the
         // level's own finish), and the tube it puts there stands the player on the start room's floor, in the room with its merchant.
-        [Fact]
-        public void ACanyonLoadFindsTheExitAreaInTheStartRoom()
+        [Theory]
+        [InlineData(4)] [InlineData(6)]
+        public void ACanyonLoadFindsTheExitAreaInTheStartRoom(int level)
         {
             try
             {
-                var manager = ZoneLevelTests.ZoneLevel(6, out var player, load: true);
+                var manager = ZoneLevelTests.ZoneLevel(level, out var player, load: true);
                 var geo = manager.CurrentGeoGenerator;
-                Assert.NotNull(geo.StartNode.GetComponentInChildren<CanyonLoader>());
+                Assert.Equal(level > 4, geo.StartNode.GetComponentInChildren<CanyonLoader>() != null);
                 Assert.NotNull(geo.StartNode.GetComponentInChildren<SaveTubeController>());
                 MiniGameScenes.GiveHubParts(player.gameObject);
                 new GameObject("Teleporter").AddComponent<teleportActions>().SetPlayerPosFromSave();
