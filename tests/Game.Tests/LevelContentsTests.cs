@@ -125,6 +125,8 @@ namespace Game.Tests
                 other.scrapAmount--;
                 holder.scrapAmount++;
             }
+            var player = StrafeMan_Controller.playerComponent.myEventHandler;
+            int scrap = player.GetItemCount.Send("Scrap");
             UnityEngine.Input.SetButton("Shoot", true);
             for (int i = 0; i < 900 && !holder.isDead; i++)
             {
@@ -135,7 +137,8 @@ namespace Game.Tests
             UnityEngine.Input.SetButton("Shoot", false);
             Assert.True(holder.isDead);
             Assert.True(hud.LoadedAmmo.Num + hud.ClipCount.Num < 50);   // shots spent from the Ammo
-            Assert.Equal(holder.scrapAmount, Object.FindObjectsOfType<Scrap>().Count(p => p.gameObject.activeInHierarchy));
+            Assert.Equal(holder.scrapAmount, Object.FindObjectsOfType<Scrap>().Count(p => p.gameObject.activeInHierarchy)
+                + (player.GetItemCount.Send("Scrap") - scrap) / 75);   // dropped, or already walked into by the player
         }
 
         // The canyon's monster closets, picked by the level's closet spawner, hide the zone's gluttons on their baked spots.
