@@ -20,6 +20,11 @@ public static class LevelContents
         // What a dead enemy drops, as the Resources folder holds it: the scrap piece and the credit card to pick up.
         Resources.HostAssets["Economy/scrapfab"] = () => Asset("scrapfab", () => { var s = PropPrefabs.ScrapPrefab(); s.transform.parent = null; return s; });
         Resources.HostAssets["Economy/credit_card"] = () => Asset("credit_card", CreditCard);
+        // A prefab that a placing test moved into a room goes home the same frame, before the frame's end starts what is
+        // new in the scene: Unity never starts a prefab asset (a bench prefab started so kept its zone's surcharge, which
+        // its clones copied and added again)
+        Engine.FrameHooks -= Rehome;
+        Engine.FrameHooks += Rehome;
         var game = SceneManager.SceneBuilders[Game];
         SceneManager.SceneBuilders[Game] = () =>
         {

@@ -146,6 +146,20 @@ namespace Game.Tests
             Assert.Equal(ammo + 25, events.GetItemCount.Send("Ammo"));
         }
 
+        // Level 8's bench, the first the run's game scene builds: the cave's price, 1100 scrap for the small ammo (100 and
+        // half the zone's 2000, once), so 1100 scrap buys it.
+        [Fact]
+        public void TheCaveLevelsBenchAsksItsZonesPriceOnce()
+        {
+            LevelContentsTests.Run(8);
+            var events = StrafeMan_Controller.playerComponent.myEventHandler;
+            events.AddItem.Try(new object[] { "Scrap", 1100 });
+            LevelEconomy.StandAtShop(Placed<Bench>().transform.Find("Button TopLeft").gameObject);
+            Engine.RunFrames(30);
+            StartTests.Press("Interact");
+            Assert.Equal(0, events.GetItemCount.Send("Scrap"));
+        }
+
         // Each loot a level's wooden crate rolls, dropped by the player as the crate drops it, is taken as its code counts
         // it: the credit card, food (health), a shield battery, a blood bag, scrap and ammo.
         [Fact]
