@@ -162,7 +162,7 @@ public static class LevelContents
     }
 
     // A spawnable's placing test may move the prefab it is handed into the level (the scrap crate takes the wall it
-    // leans on as parent, which Unity refuses for a prefab asset); once the level is done, each asset goes back home.
+    // leans on as parent, which Unity refuses for a prefab asset); each asset goes back home every frame, and within the frame at the enemy step and the level's end.
     static readonly Dictionary<GameObject, Transform> Homes = new Dictionary<GameObject, Transform>();
     static void Rehome()
     {
