@@ -105,6 +105,7 @@ public static class LevelDoors
         go.transform.position = doorway.position;   // the doorway stands on the floor
         go.SetActive(false);
         Trigger(go, new Vector3(0f, 2f, 0f), new Vector3(4f, 4f, 3f));
+        go.layer = 2;   // Ignore Raycast: its trigger reaches 1.5 m into each room, where a press's ray (a food dispenser's) would meet it
         var door = go.AddComponent<Door_Open_Close>();
         door.animToTrigger = Leaf(go);
         go.SetActive(true);

@@ -90,11 +90,11 @@ namespace Game.Tests
         }
 
         // Level 1 places a food dispenser on a room's wall; the player facing it presses Interact: one food drops out and
-        // its stock goes down by one.
+        // its stock goes down by one (seed 18: beside a doorway, whose door's trigger reaches in front of it).
         [Fact]
         public void TheLevelsFoodDispenserDropsFoodWhenUsed()
         {
-            LevelContentsTests.Run(1);
+            LevelContentsTests.Run(1, "18");
             var dispenser = Placed<FoodDispenser>();
             var player = StrafeMan_Controller.playerComponent;
             foreach (var enemy in Object.FindObjectsOfType<Enemy_Controller>()) enemy.gameObject.SetActive(false);   // the level's own, which may walk into the press's ray (failed once in CI)
