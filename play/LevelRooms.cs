@@ -53,7 +53,9 @@ public static class LevelRooms
             SceneManager.SceneBuilders[SceneName(s)] = () => BuildRoom(spec.Name);
         }
         Resources.HostAssets["DoorMapMesh"] = () => Prefab("DoorMapMesh", go => { go.AddComponent<MeshFilter>(); go.AddComponent<MeshRenderer>(); });   // a doorway on the mini-map
-        Resources.HostAssets["UFPS Pool"] = () => Prefab("UFPS Pool", go => go.AddComponent<vp_PoolManager>());
+        // The UFPS pool takes back no despawned object (it is destroyed): a spent bullet handed out again keeps its spent
+        // state, its Start not running again, so it never flew (every other shotgun shell hurt nothing).
+        Resources.HostAssets["UFPS Pool"] = () => Prefab("UFPS Pool", go => go.AddComponent<vp_PoolManager>().PoolOnDestroy = false);
         Resources.HostAssets["Save Tube/save_tube"] = () => Prefab("save_tube", HubMachines.SaveTube);
         foreach (var terminal in new[] { "save_terminal", "save_terminal1" })
             Resources.HostAssets["Save Tube/" + terminal] = () => Prefab(terminal, HubMachines.SaveTerminal);

@@ -43,6 +43,26 @@ namespace Game.Tests
             Assert.Equal("Damage", target.lastDamage);
         }
 
+        // With the level's UFPS pool about (LevelGenManager makes it), the second shell's pellets fly and hurt as the first's.
+        [Fact]
+        public void TheShotgunsSecondShellHurtsTheTargetAsTheFirstDid()
+        {
+            LevelRooms.Register();
+            Object.Instantiate(Resources.Load("UFPS Pool", typeof(GameObject)));
+            var player = Player();
+            var target = Target(new Vector3(0f, 1.75f, 10f));
+            target.health = 1000f;
+            PlayerRig.Arm(player, "StrafeShotgun");
+            for (int shot = 1; shot <= 2; shot++)
+            {
+                UnityEngine.Input.SetButton("Shoot", true);
+                Engine.RunFrames(2);
+                UnityEngine.Input.SetButton("Shoot", false);
+                Engine.RunFrames(90);
+                Assert.Equal(1000f - 80f * shot, target.health);
+            }
+        }
+
         [Fact]
         public void AnEmptyGunDryFiresAndReloadFillsItFromTheClips()
         {
