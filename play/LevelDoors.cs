@@ -42,8 +42,11 @@ public static class LevelDoors
 
     static bool In(Zone zone) { return ZoneLevels.OwnLevel && ZoneLevels.ZoneOf(LevelGenManager.CurrentLevel) == zone; }
 
+    // On the Ignore Raycast layer: the sliding door's reaches 1.5 m into each room, where a press's ray (a food
+    // dispenser's) would meet it; none is cast for, and shots and sight pass through them.
     static GameObject Trigger(GameObject go, Vector3 center, Vector3 size)
     {
+        go.layer = 2;
         var box = go.AddComponent<BoxCollider>();
         box.isTrigger = true;
         box.center = center;
@@ -105,7 +108,6 @@ public static class LevelDoors
         go.transform.position = doorway.position;   // the doorway stands on the floor
         go.SetActive(false);
         Trigger(go, new Vector3(0f, 2f, 0f), new Vector3(4f, 4f, 3f));
-        go.layer = 2;   // Ignore Raycast: its trigger reaches 1.5 m into each room, where a press's ray (a food dispenser's) would meet it
         var door = go.AddComponent<Door_Open_Close>();
         door.animToTrigger = Leaf(go);
         go.SetActive(true);

@@ -56,6 +56,7 @@ public static class SetPieces
 	public static PlayerTrigger Trigger(string name, Transform parent, Vector3 at, Vector3 size)
 	{
 		var go = Go(name, parent, at);
+		go.layer = 2;   // Ignore Raycast: nothing casts for it, and shots and sight pass through it
 		var box = go.AddComponent<BoxCollider>();
 		box.isTrigger = true;
 		box.size = size;

@@ -54,5 +54,31 @@ namespace Game.Tests
             Assert.True(player.enabled && player.myCamera.enabled);
             Assert.NotEqual(-1f, MiniGameScenes.Get<float>(manager, "_Time"));
         }
+
+        // Level 1 from the start, the shotgun taken in the hub: a grunt standing in the exit tube's room trigger, shot from
+        // 3.5 m before it, takes the pellets (the trigger, on Ignore Raycast, which rounds leave out, stops none).
+        [Fact]
+        public void AGruntStandingInTheExitTubesRoomTriggerIsHurtByAShotThroughIt()
+        {
+            LevelContentsTests.Run(1, "1");
+            var player = StrafeMan_Controller.playerComponent;
+            player.SetPosition(GameObject.Find("ShotgunChoice").transform.position);
+            Engine.RunFrames(30);
+            StartTests.Press("Reload", 60);
+            foreach (var enemy in Object.FindObjectsOfType<Enemy_Controller>()) enemy.gameObject.SetActive(false);
+            var room = LevelGenManager.TheLevelGenManager.CurrentGeoGenerator.EndNode.GetComponentInChildren<ExitTube>().enterRoomTrigger.transform;
+            player.SetPosition(room.position - room.forward * 3.5f + Vector3.down);
+            player.myCamera.SetRotation(new Vector2(0f, Quaternion.LookRotation(room.forward).eulerAngles.y));
+            Engine.RunFrames(10);
+            var grunt = (GameObject)Object.Instantiate(LevelContents.Mitch(), room.position + Vector3.down, room.rotation);
+            grunt.SetActive(true);
+            Engine.RunFrames(2);
+
+            UnityEngine.Input.SetButton("Shoot", true);
+            Engine.RunFrames(2);
+            UnityEngine.Input.SetButton("Shoot", false);
+            Engine.RunFrames(20);
+            Assert.True(grunt.GetComponent<HealthHandler>().health < 100f);
+        }
     }
 }
