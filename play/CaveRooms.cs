@@ -1,5 +1,6 @@
 // The cave zone's room scenes as the game's scenes would hold them, built from the real classes: LevelRooms' shells plus a
-// train track piece (class G) and a fuse room (class F), rooms the cave generators keep out of the random layout.
+// train track piece (class G) and a fuse room (class F), rooms the cave generators keep out of the random layout. The
+// rooms are kept unmirrored (NoFlip), as a mirrored room's side doorways would face out of it.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -20,7 +21,7 @@ public static class CaveRooms
         foreach (var p in new[] { "Start", "End" }.Concat(Passes))
         {
             var pass = p;
-            SceneManager.SceneBuilders[Prefix + p] = () => LevelRooms.BuildRoom(pass);
+            SceneManager.SceneBuilders[Prefix + p] = () => LevelRooms.BuildRoom(pass).gameObject.AddComponent<NoFlip>();
         }
         SceneManager.SceneBuilders[Prefix + "Track"] = () => LevelRooms.BuildRoom("Track", 8, 16, "SN", LevelNode1.NodeClass.G);
         SceneManager.SceneBuilders[Prefix + "Fuse Room"] = () => LevelRooms.BuildRoom("Fuse Room", 8, 8, "S", LevelNode1.NodeClass.F);

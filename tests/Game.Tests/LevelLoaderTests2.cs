@@ -42,5 +42,20 @@ namespace Game.Tests
             Assert.Equal(LightingSceneAdjuster.TheLightingSceneAdjuster.CaveRenderSettings.AmbientSkyColor, RenderSettings.ambientSkyColor);
             Assert.False(player.HeadLamp.activeSelf);
         }
+
+        // Level 7 on seed 34 leaves level 8 only the three passes it did not lay, all of them on 8's main path: the cave's
+        // rooms are kept unmirrored, as a mirrored corner's side doorway, facing out of it, would join nothing and the
+        // level would be built again and again while the train rides on.
+        [Fact]
+        public void TrainRidesIntoTheNextLevelBuiltOfTheRoomsTheLastOneLeft()
+        {
+            var manager = ZoneLevelTests.ZoneLevel(7, out var player, "34");
+            var loader = ((LevelGeoGeneratorCave)manager.CurrentGeoGenerator).EndNode.GetComponentInChildren<CaveLoader>();
+
+            player.SetPosition(loader.transform.position);
+            for (int i = 0; i < 3000 && !MiniGameScenes.Get<bool>(loader.Train, "exitOpened"); i++) Engine.RunFrames(1);
+            Assert.Equal(8, LevelGenManager.CurrentLevel);
+            Assert.Equal(manager.GetTotalSteps, manager.GetCurrentStep);
+        }
     }
 }
