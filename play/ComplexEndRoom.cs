@@ -23,14 +23,16 @@ public static class ComplexEndRoom
         foreach (var name in Rooms) LevelRooms.Furnish(name, Unmirrored);
     }
 
-    // The complex generator's rooms are laid unmirrored: the cap sets its end room out along the last room's doorway's
-    // facing, which a mirrored room's side doorways turn into the room.
+    // The complex zone's rooms are laid unmirrored, as a mirrored room's side doorways turn into the room: the cap sets its
+    // end room out along the last room's doorway's facing, and level 11, drawing only the rooms 10 did not lay (src's
+    // AdjustValidNodes: the five it left), could join no chain of them once each had been mirrored (a mirror is
+    // never undone, src/LevelNode1.cs:311) and was laid again without end.
     static readonly string[] Rooms = { "Hall", "Long Hall", "Corner Left", "Corner Right", "Tee", "Cross", "Big Room" };
     static bool s_Furnished;
     static ComplexEndRoom() { Engine.ResetHooks += () => s_Furnished = false; }
     static void Unmirrored(LevelNode1 room)
     {
-        if (ZoneLevels.OwnLevel && LevelGenManager.TheLevelGenManager.CurrentGeoGenerator is LevelGeoGeneratorComplex && room.GetComponent<NoFlip>() == null)
+        if (ZoneLevels.OwnLevel && ZoneLevels.ZoneOf(LevelGenManager.CurrentLevel) == LevelGenManager.eCurrentZone.Complex && room.GetComponent<NoFlip>() == null)
             room.gameObject.AddComponent<NoFlip>();
     }
 

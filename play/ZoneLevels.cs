@@ -28,9 +28,9 @@ public static class ZoneLevels
     }
 
     // The generator class of each level: the canyon's on 4 and 6, its blockade generator on 5 (CanyonRooms), the cave's three on 7-9 (the cave loader reads the cave
-    // generator's lights), the sprawls on the complex's 10 and 11, the complex generator on 12 (its end cap the slide's
-    // room, ComplexEndRoom), the boss generator on 13, Pete's pizza generator from 26 on, Icarus's own on 2 and 3
-    // (IcarusRooms); the rest, Icarus's first level among them, lay the common rooms with the plain generator.
+    // generator's lights), the complex generator on the complex's 10 (the cave train comes into it, its kept rooms
+    // skipped; its end cap the slide's room, ComplexEndRoom), the sprawls on 11 and 12, the boss generator on 13, Pete's
+    // pizza generator from 26 on, Icarus's own on 2 and 3 (IcarusRooms); the rest, Icarus's first level among them, lay the common rooms with the plain generator.
     public static Type GeneratorType(int level)
     {
         switch (level)
@@ -40,8 +40,8 @@ public static class ZoneLevels
             case 7: return typeof(LevelGeoGeneratorCave);
             case 8: return typeof(LevelGeoGeneratorCaveTwo);
             case 9: return typeof(LevelGeoGeneratorCaveThree);
-            case 10: return typeof(LevelGeoGeneratorSprawl);
-            case 12: return typeof(LevelGeoGeneratorComplex);
+            case 10: return typeof(LevelGeoGeneratorComplex);
+            case 12: return typeof(LevelGeoGeneratorSprawl);
             case 11: return typeof(LevelGeoGeneratorPartialSprawl);
             case 13: return typeof(BossGenerator);
         }

@@ -51,7 +51,7 @@ namespace Game.Tests
         [Fact]
         public void ComplexElevatorDoorOpensToThePlayerWhileThePlatformIsDown()
         {
-            ZoneLevelTests.ZoneLevel(10, out var player, "99");
+            ZoneLevelTests.ZoneLevel(12, out var player, "99");
             var door = Object.FindObjectsOfType<ElevatorDoor>().First();
             var clip = Clip(door.animToTrigger);
             Engine.RunFrames(10);

@@ -57,5 +57,28 @@ namespace Game.Tests
             Assert.Equal(8, LevelGenManager.CurrentLevel);
             Assert.Equal(manager.GetTotalSteps, manager.GetCurrentStep);
         }
+
+        // In the short game, which skips 9, the second cave level's train rides into level 10, the complex generator's: it
+        // leaves the station room and track that the train keeps from 8 to the train, so the track is snapped to 10's start
+        // room and the train stops at its platform with the player in it (the sprawl generator took them for its own rooms:
+        // on this layout the train rode off into the air and the player fell).
+        [Fact]
+        public void ShortGameTrainFromTheSecondCaveLevelStopsAtLevelTensPlatform()
+        {
+            var manager = ZoneLevelTests.ZoneLevel(8, out var player, "36");
+            LevelGenManager.CurrentMod.addMod(LevelGenManager.RunMod.ShortGame);
+            try
+            {
+                var loader = manager.CurrentGeoGenerator.EndNode.GetComponentInChildren<CaveLoader>();
+                var train = loader.Train;
+                player.SetPosition(loader.transform.position);
+                for (int i = 0; i < 3000 && !(LevelGenManager.CurrentLevel == 10 && MiniGameScenes.Get<bool>(train, "exitOpened")); i++) Engine.RunFrames(1);
+                Engine.RunFrames(300);
+                var start = manager.CurrentGeoGenerator.PlacedNodes[0][0];
+                Assert.True(Vector3.Distance(train.transform.position, start.transform.TransformPoint(start.GetComponent<BoxCollider>().center + new Vector3(0f, -3f, -1f))) < 0.5f);
+                Assert.True(Vector3.Distance(player.transform.position, train.transform.position) < 2f);
+            }
+            finally { LevelGenManager.CurrentMod.Clear(); }
+        }
     }
 }

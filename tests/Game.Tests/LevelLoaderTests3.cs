@@ -20,7 +20,7 @@ namespace Game.Tests
         [Fact]
         public void ComplexSlideCarriesThePlayerDownIntoTheNextLevel()
         {
-            var manager = ZoneLevelTests.ZoneLevel(10, out var player, "1010");
+            var manager = ZoneLevelTests.ZoneLevel(12, out var player, "1010");
             PlayerRig.Arm(player.gameObject, PlayerRig.Guns[0][0]);
             var slides = manager.CurrentGeoGenerator.EndNode.GetComponentInChildren<ComplexLoader>().slide[0];
             var endRoom = slides.transform.root.gameObject;
@@ -42,7 +42,7 @@ namespace Game.Tests
             RunUntil(() => slides.doneLoading, 3000);
             int grown = slides.slideList.Count;
             RunUntil(() => !rider.enabled, 3000);
-            Assert.Equal(11, LevelGenManager.CurrentLevel);
+            Assert.Equal(13, LevelGenManager.CurrentLevel);
             Assert.Null(slides.LowestSlide.GetComponentInChildren<PlayerTrigger>());   // its trigger was reached once the chain was snapped,
             Assert.Equal(grown, slides.slideList.Count);                             // and laid no more
             Assert.NotEqual(0f, player.PhysicsGravityModifier);

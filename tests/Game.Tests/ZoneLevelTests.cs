@@ -45,7 +45,7 @@ namespace Game.Tests
         [InlineData(1, typeof(LevelGeoGenerator), typeof(ExitTube))]
         [InlineData(4, typeof(LevelGeoGeneratorCanyon), typeof(CanyonLoader))]
         [InlineData(7, typeof(LevelGeoGeneratorCave), typeof(CaveLoader))]
-        [InlineData(10, typeof(LevelGeoGeneratorSprawl), typeof(ComplexLoader))]
+        [InlineData(10, typeof(LevelGeoGeneratorComplex), typeof(ComplexLoader))]
         public void EachZonesFirstLevelIsLaidByItsGeneratorWithItsExit(int level, System.Type generator, System.Type exit)
         {
             var manager = ZoneLevel(level, out _);
