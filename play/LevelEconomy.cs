@@ -121,7 +121,7 @@ public static class LevelEconomy
         var bench = part.GetComponentInParent<Bench>();
         var scanner = part.GetComponent<Scanner>() != null;   // on a wall, facing along it (its front its -right), 1.28 m over its room's floor
         var shop = bench != null ? bench.transform : scanner ? part.transform.parent : part.GetComponent<FoodDispenser>() != null || part.GetComponent<MerchantItemSelect>() != null || Grabbed(part) ? part.transform : part.GetComponentInParent<MerchantPOS>().transform;
-        var front = bench != null ? -shop.right : scanner ? -part.transform.right : shop.forward;
+        var front = bench != null ? -shop.right : scanner ? -part.transform.right : shop.TransformVector(Vector3.forward).normalized;   // a mirrored room's scale turns it
         var aim = part.GetComponent<Collider>() != null ? part.GetComponent<Collider>().bounds.center : part.transform.position;
         var room = Grabbed(part) ? Object.FindObjectsOfType<LevelNode1>().FirstOrDefault(n => n.GetComponent<BoxCollider>() != null && n.GetComponent<BoxCollider>().bounds.Contains(aim)) : null;
         if (room != null)   // a head in a room: from the room's middle side, on its floor
