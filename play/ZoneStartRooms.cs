@@ -3,7 +3,7 @@
 // falls on the room's floor, 2.5 m in from two walls, its door facing the room, clear of the doorway and the room's
 // pieces. The room stands where it stood: its parts move by the pivot's offset and its root back by as much (while the
 // layout's first pass holds: a retry puts the start room's root back at the origin, and the level then stands shifted).
-// The sprawls (10, 11), whose first pass fails on most seeds, are pivoted on a load only, their root left at the origin
+// The sprawls (11, 12), whose first pass fails on most seeds, are pivoted on a load only, their root left at the origin
 // where the retry puts it, the level shifted by the pivot from the start: the room moved later would leave its lift's
 // bottom trigger and path where the lift's Start found them.
 using System.Collections.Generic;
@@ -40,7 +40,8 @@ public static class ZoneStartRooms
     {
         Vector3[] spot;
         if (!ZoneLevels.OwnLevel || !Spots.TryGetValue(LevelGenManager.CurrentLevel, out spot)) return;
-        bool sprawl = LevelGenManager.CurrentLevel == 10 || LevelGenManager.CurrentLevel == 11;
+        var geo = LevelGenManager.TheLevelGenManager.GeoGenerator[LevelGenManager.CurrentLevel - 1];
+        bool sprawl = geo is LevelGeoGeneratorSprawl || geo is LevelGeoGeneratorPartialSprawl;
         if (sprawl && !LevelGenManager.LoadQuickSave) return;
         var pivot = spot[0] - spot[1];
         MovePivot(room, pivot);

@@ -25,6 +25,15 @@ namespace Game.Tests
             finally { LevelGenManager.LoadQuickSave = false; }
         }
 
+        // A new level 12, the sprawl's, without a load: its start room is not pivoted (its retried layout would put the moved
+        // root back at the origin and shift the level), so the room stands at the origin where the layout lays it.
+        [Fact]
+        public void ANewSprawlLevelKeepsItsStartRoomAtTheOrigin()
+        {
+            var geo = ZoneLevelTests.ZoneLevel(12, out _).CurrentGeoGenerator;
+            Assert.True(geo.StartNode.GetComponent<BoxCollider>().bounds.Contains(Vector3.up), geo.StartNode.GetComponent<BoxCollider>().bounds.center.ToString());
+        }
+
         // A canyon level loaded: past 4 its start room holds the exit area the load marks loaded (SpawnLoadTube, run by the
         // level's own finish), and the tube it puts there stands the player on the start room's floor, in the room with its merchant.
         [Theory]
