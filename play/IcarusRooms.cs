@@ -5,10 +5,9 @@ using UnityEngine.SceneManagement;
 
 public static class IcarusRooms
 {
-    // The zone's levels, each with the key-card generator of its own that the game scene gives it.
+    // The zone's levels that the game scene gives a key-card generator of its own (the first keeps the plain generator).
     public static readonly System.Collections.Generic.Dictionary<int, System.Type> Generators = new System.Collections.Generic.Dictionary<int, System.Type>
     {
-        { 1, typeof(LevelGeoGeneratorIcarusFour) },
         { 2, typeof(LevelGeoGeneratorIcarusTwo) },
         { 3, typeof(LevelGeoGeneratorIcarusThree) },
     };
@@ -74,7 +73,7 @@ public static class IcarusRooms
 
     // Points a key-card generator of the zone at these rooms and gives it what its object holds: its LockedDoor, the
     // yellow and red key-card door blockers and keys (the door's and the key's first child holds its part), the vendor
-    // room prefab that ends the level, its exit and the vendor's terminals.
+    // room prefab that ends the level.
     public static void Equip(LevelGeoGenerator geo, ref GameObject door, ref GameObject key, ref GameObject door2, ref GameObject key2)
     {
         Register();
@@ -90,9 +89,6 @@ public static class IcarusRooms
             var vendor = Room("Tee", typeof(LevelNodePropable));
             vendor.transform.SetParent(p.transform);
             ExitPieces.Tube(vendor.transform, new Vector3(0f, 0f, 2f));   // the level's exit
-            var pos = LevelEconomy.Terminals(vendor.transform, MerchantPOS.Zone.Icarus);   // along the north wall (the Tee's doorways are S, E, W), facing in
-            pos.transform.localPosition = new Vector3(2f, 0f, 5.5f);
-            pos.transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
         }).transform.GetChild(0).gameObject);
     }
 
