@@ -40,7 +40,7 @@ public static class ZoneStartRooms
     {
         Vector3[] spot;
         if (!ZoneLevels.OwnLevel || !Spots.TryGetValue(LevelGenManager.CurrentLevel, out spot)) return;
-        var geo = LevelGenManager.TheLevelGenManager.GeoGenerator[LevelGenManager.CurrentLevel - 1];
+        var geo = LevelGenManager.TheLevelGenManager.CurrentGeoGenerator;
         bool sprawl = geo is LevelGeoGeneratorSprawl || geo is LevelGeoGeneratorPartialSprawl;
         if (sprawl && !LevelGenManager.LoadQuickSave) return;
         var pivot = spot[0] - spot[1];
