@@ -73,7 +73,7 @@ public static class IcarusRooms
 
     // Points a key-card generator of the zone at these rooms and gives it what its object holds: its LockedDoor, the
     // yellow and red key-card door blockers and keys (the door's and the key's first child holds its part), the vendor
-    // room prefab that ends the level.
+    // room prefab that ends the level, its exit and the vendor's terminals.
     public static void Equip(LevelGeoGenerator geo, ref GameObject door, ref GameObject key, ref GameObject door2, ref GameObject key2)
     {
         Register();
@@ -89,6 +89,9 @@ public static class IcarusRooms
             var vendor = Room("Tee", typeof(LevelNodePropable));
             vendor.transform.SetParent(p.transform);
             ExitPieces.Tube(vendor.transform, new Vector3(0f, 0f, 2f));   // the level's exit
+            var pos = LevelEconomy.Terminals(vendor.transform, MerchantPOS.Zone.Icarus);   // along the north wall (the Tee's doorways are S, E, W), facing in
+            pos.transform.localPosition = new Vector3(2f, 0f, 5.5f);
+            pos.transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
         }).transform.GetChild(0).gameObject);
     }
 

@@ -96,11 +96,18 @@ public static class LevelEconomy
         var zone = ZoneLevels.ZoneOf(LevelGenManager.CurrentLevel);
         if (LevelGenManager.TheLevelGenManager == null || LevelGenManager.CurrentLevel > 12 || room.GetComponentInChildren<MerchantPOS>() != null
             || zone != LevelGenManager.eCurrentZone.Icarus && zone != LevelGenManager.eCurrentZone.Complex) return;
-        var pos = PropPrefabs.Merchant(Vector3.zero, 3);
-        pos.zone = zone == LevelGenManager.eCurrentZone.Icarus ? MerchantPOS.Zone.Icarus : MerchantPOS.Zone.Complex;
-        pos.transform.SetParent(room.transform, false);
+        var pos = Terminals(room.transform, zone == LevelGenManager.eCurrentZone.Icarus ? MerchantPOS.Zone.Icarus : MerchantPOS.Zone.Complex);
         pos.transform.localPosition = new Vector3(room.GetComponent<BoxCollider>().size.x / 2 - 0.5f, 0f, -2f);
         pos.transform.localRotation = Quaternion.Euler(0f, -90f, 0f);   // the terminals along the wall, the hangers towards the room
+    }
+
+    // The vendor's three terminals in a room (an end room, or the Icarus key-card generators' vendor room).
+    public static MerchantPOS Terminals(Transform room, MerchantPOS.Zone zone)
+    {
+        var pos = PropPrefabs.Merchant(Vector3.zero, 3);
+        pos.zone = zone;
+        pos.transform.SetParent(room, false);
+        return pos;
     }
 
     // `goto` a shop's part (a bench button, a vendor terminal, a food dispenser, a merchant's sign) or a head or teleporter part: the player
@@ -114,7 +121,7 @@ public static class LevelEconomy
         var bench = part.GetComponentInParent<Bench>();
         var scanner = part.GetComponent<Scanner>() != null;   // on a wall, facing along it (its front its -right), 1.28 m over its room's floor
         var shop = bench != null ? bench.transform : scanner ? part.transform.parent : part.GetComponent<FoodDispenser>() != null || part.GetComponent<MerchantItemSelect>() != null || Grabbed(part) ? part.transform : part.GetComponentInParent<MerchantPOS>().transform;
-        var front = bench != null ? -shop.right : scanner ? -part.transform.right : shop.forward;
+        var front = bench != null ? -shop.right : scanner ? -part.transform.right : shop.TransformVector(Vector3.forward).normalized;   // a mirrored room's scale turns it
         var aim = part.GetComponent<Collider>() != null ? part.GetComponent<Collider>().bounds.center : part.transform.position;
         var room = Grabbed(part) ? Object.FindObjectsOfType<LevelNode1>().FirstOrDefault(n => n.GetComponent<BoxCollider>() != null && n.GetComponent<BoxCollider>().bounds.Contains(aim)) : null;
         if (room != null)   // a head in a room: from the room's middle side, on its floor

@@ -7,7 +7,7 @@ namespace Game.Tests
     {
         // Level 2 of the game scene is laid by Icarus Two from its scene's rooms, the keypad room on the grid's top room,
         // which is the level's end with the exit tube; the tube builds level 3, laid by Icarus Three, whose vendor end room
-        // holds the next exit, and the pod lands on level 3's start room.
+        // holds the next exit and the vendor's terminals, and the pod lands on level 3's start room.
         [Fact]
         public void IcarusTwosExitTubeBuildsIcarusThreesLevelWithItsVendorExit()
         {
@@ -20,6 +20,7 @@ namespace Game.Tests
             var three = Assert.IsType<LevelGeoGeneratorIcarusThree>(manager.CurrentGeoGenerator);
             Assert.IsType<LevelNodePropable>(three.EndNode);
             Assert.NotNull(three.EndNode.GetComponentInChildren<ExitTube>());
+            Assert.Equal(MerchantPOS.Zone.Icarus, three.EndNode.GetComponentInChildren<MerchantPOS>().zone);   // the vendor's terminals
             Assert.True(three.StartNode.GetComponent<BoxCollider>().bounds.Contains(player.transform.position + Vector3.up));
         }
     }
