@@ -5,9 +5,10 @@ using UnityEngine.SceneManagement;
 
 public static class IcarusRooms
 {
-    // The zone's levels that the game scene gives a key-card generator of its own (the first keeps the plain generator).
+    // The zone's levels, each with the key-card generator of its own that the game scene gives it.
     public static readonly System.Collections.Generic.Dictionary<int, System.Type> Generators = new System.Collections.Generic.Dictionary<int, System.Type>
     {
+        { 1, typeof(LevelGeoGeneratorIcarusFour) },
         { 2, typeof(LevelGeoGeneratorIcarusTwo) },
         { 3, typeof(LevelGeoGeneratorIcarusThree) },
     };

@@ -42,11 +42,8 @@ public static class LevelDoors
 
     static bool In(Zone zone) { return ZoneLevels.OwnLevel && ZoneLevels.ZoneOf(LevelGenManager.CurrentLevel) == zone; }
 
-    // On the Ignore Raycast layer: the sliding door's reaches 1.5 m into each room, where a press's ray (a food
-    // dispenser's) would meet it; none is cast for, and shots and sight pass through them.
     static GameObject Trigger(GameObject go, Vector3 center, Vector3 size)
     {
-        go.layer = 2;
         var box = go.AddComponent<BoxCollider>();
         box.isTrigger = true;
         box.center = center;

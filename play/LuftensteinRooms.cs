@@ -37,8 +37,9 @@ public static class LuftensteinRooms
 		return arcade;
 	}
 
-	// A room: the root LevelNode with its bounds (a trigger box 8 x 4 x 8) and a LuftDoor in a wall plug on each given
-	// side (+1 the far wall, -1 the near wall), the door facing into the room; the end room's door is an exit node; its
+	// A room: the root LevelNode with its bounds (a trigger box 8 x 4 x 8), solid walls with a 2 m doorway on each given
+	// side (+1 the far wall, -1 the near wall) and there a LuftDoor in a wall plug that fills the doorway, the door facing
+	// into the room; the end room's door is an exit node; its
 	// spawn markers ("pSpawn" + what may stand there) along its side walls, a metre up.
 	static GameObject Room(string name, Vector3 at, bool exit, string[] markers, params int[] sides)
 	{
@@ -48,10 +49,18 @@ public static class LuftensteinRooms
 		box.isTrigger = true;
 		box.size = new Vector3(8f, 4f, 8f);
 		box.center = new Vector3(0f, 2f, 0f);
+		Solid(room.transform, new Vector3(-4f, 2f, 0f), new Vector3(0.2f, 4f, 8f));
+		Solid(room.transform, new Vector3(4f, 2f, 0f), new Vector3(0.2f, 4f, 8f));
+		for (int s = -1; s <= 1; s += 2)
+			if (System.Array.IndexOf(sides, s) < 0) Solid(room.transform, new Vector3(0f, 2f, 4f * s), new Vector3(8f, 4f, 0.2f));
+			else foreach (var x in new[] { -2.5f, 2.5f }) Solid(room.transform, new Vector3(x, 2f, 4f * s), new Vector3(3f, 4f, 0.2f));
 		foreach (var s in sides)
 		{
 			var plug = Go("Wall" + s, room.transform);
 			plug.transform.localPosition = new Vector3(0f, 0f, 4f * s);
+			var panel = plug.AddComponent<BoxCollider>();   // closes the 2 m doorway while no room is attached there
+			panel.size = new Vector3(2f, 4f, 0.2f);
+			panel.center = new Vector3(0f, 2f, 0f);
 			var door = Go("Door", plug.transform);
 			door.transform.localRotation = Quaternion.Euler(0f, s > 0 ? 180f : 0f, 0f);
 			if (exit) door.AddComponent<LuftDoorExitNode>(); else door.AddComponent<LuftDoor>();
@@ -60,6 +69,13 @@ public static class LuftensteinRooms
 			Go("pSpawn" + markers[i] + i, room.transform).transform.localPosition = new Vector3(i % 2 == 0 ? -3f : 3f, 1f, -3f + 2f * (i / 2));
 		room.AddComponent<LevelNode>();
 		return room;
+	}
+
+	static void Solid(Transform room, Vector3 at, Vector3 size)
+	{
+		var wall = Go("RoomWall", room);
+		wall.transform.localPosition = at;
+		wall.AddComponent<BoxCollider>().size = size;
 	}
 
 	// Luftenstein with its room set: the scene RegisterLuftenstein builds, the LuftMan's start room round him, two hall

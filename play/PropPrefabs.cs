@@ -12,7 +12,7 @@ public static class PropPrefabs
         var scrap = go.AddComponent<Scrap>();
         scrap.ScrapModels = new GameObject[6];
         for (int i = 0; i < 6; i++) scrap.ScrapModels[i] = go.transform.GetChild(i).gameObject;
-        var trigger = new GameObject("PickUpTrigger") { layer = 2 };   // Ignore Raycast: shots pass its 2 m reach
+        var trigger = new GameObject("PickUpTrigger");
         trigger.transform.SetParent(go.transform, false);
         var sphere = trigger.AddComponent<SphereCollider>();
         sphere.radius = 2f; sphere.isTrigger = true;

@@ -56,7 +56,6 @@ public static class SetPieces
 	public static PlayerTrigger Trigger(string name, Transform parent, Vector3 at, Vector3 size)
 	{
 		var go = Go(name, parent, at);
-		go.layer = 2;   // Ignore Raycast: nothing casts for it, and shots and sight pass through it
 		var box = go.AddComponent<BoxCollider>();
 		box.isTrigger = true;
 		box.size = size;
@@ -234,13 +233,15 @@ public static class SetPieces
 		go.SetActive(true);
 		return slides;
 	}
-	// A room's monorail: the rail (its TrackData points, with a collider the train finds it by) and the train on it (a
-	// car to stand on, a moving platform, shown by its renderer), which sets itself up on the rail once the level is done.
+	// A room's monorail: the rail (its TrackData points, with a collider the train finds it by: solid, as queries pass
+	// triggers, and buried in the floor under the rail's start) and the train on it (a car to stand on, a moving
+	// platform, shown by its renderer), which sets itself up on the rail once the level is done.
 	public static MonoRailRider Monorail(Vector3 at, float maxSpeed, params Vector3[] rail)
 	{
 		Resources.HostAssets["AudioClips/" + MonoRailRider.Movement] = () => AudioClip.Create(MonoRailRider.Movement, 44100, 1, 44100, false);
 		var track = Go("Rail", null, at);
-		track.AddComponent<SphereCollider>().isTrigger = true;
+		var find = track.AddComponent<SphereCollider>();
+		find.center = rail[0] + Vector3.down * 0.3f; find.radius = 0.2f;
 		track.AddComponent<TrackData>().TrackPoints = new List<Vector3>(rail);
 		var train = Go("Monorail", null, at + rail[0]);
 		train.SetActive(false);

@@ -30,7 +30,7 @@ public static class ZoneLevels
     // The generator class of each level: the canyon's on 4 and 6, its blockade generator on 5 (CanyonRooms), the cave's three on 7-9 (the cave loader reads the cave
     // generator's lights), the complex generator on the complex's 10 (the cave train comes into it, its kept rooms
     // skipped; its end cap the slide's room, ComplexEndRoom), the sprawls on 11 and 12, the boss generator on 13, Pete's
-    // pizza generator from 26 on, Icarus's own on 2 and 3 (IcarusRooms); the rest, Icarus's first level among them, lay the common rooms with the plain generator.
+    // pizza generator from 26 on, Icarus's own on 1-3 (IcarusRooms); the rest lay the common rooms with the plain generator.
     public static Type GeneratorType(int level)
     {
         switch (level)

@@ -21,8 +21,7 @@ public abstract class ReliableBullet : MonoBehaviour, IPoolable_STRAFE, IBulletO
 	// 1: impact decals face out along the hit normal; -1: into the surface.
 	public float NormalDirection = 1;
 	public int[] NoDecalOnTheseLayers = new int[0];
-	// Other rounds and the Ignore Raycast layer (2), where the trigger volumes lie (a round's cast hits triggers).
-	public int[] ignoreCollisionsOnTheseLayers = new int[] { LayerNumber.Bullets, 2 };
+	public int[] ignoreCollisionsOnTheseLayers = new int[] { LayerNumber.Bullets };
 	public GameObject ForcedMuzzle;
 	public AudioMixerGroup group;
 

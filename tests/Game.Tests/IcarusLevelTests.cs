@@ -23,5 +23,21 @@ namespace Game.Tests
             Assert.Equal(MerchantPOS.Zone.Icarus, three.EndNode.GetComponentInChildren<MerchantPOS>().zone);   // the vendor's terminals
             Assert.True(three.StartNode.GetComponent<BoxCollider>().bounds.Contains(player.transform.position + Vector3.up));
         }
+
+        // Level 1 of the game scene is laid by Icarus Four, its main path ending on the vendor room with the exit tube and the
+        // vendor's terminals; the tube builds level 2 (Icarus Two) and the pod lands the player in its start room. The vendor
+        // room, hung under the kept last room, is stripped of its room with it: no node search of level 2 finds it.
+        [Fact]
+        public void IcarusFoursVendorExitOnLevelOneBuildsLevelTwo()
+        {
+            var manager = ZoneLevelTests.ZoneLevel(1, out var player);
+            var vendor = Assert.IsType<LevelNodePropable>(Assert.IsType<LevelGeoGeneratorIcarusFour>(manager.CurrentGeoGenerator).EndNode);
+            Assert.Equal(MerchantPOS.Zone.Icarus, vendor.GetComponentInChildren<MerchantPOS>().zone);   // the vendor's terminals
+            ZoneLevelTests.RideExitTube(manager, vendor.GetComponentInChildren<ExitTube>(), player);
+            Assert.Equal(2, LevelGenManager.CurrentLevel);
+            var two = Assert.IsType<LevelGeoGeneratorIcarusTwo>(manager.CurrentGeoGenerator);
+            Assert.True(two.StartNode.GetComponent<BoxCollider>().bounds.Contains(player.transform.position + Vector3.up));
+            Assert.True(vendor == null);
+        }
     }
 }

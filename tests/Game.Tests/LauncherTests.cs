@@ -24,12 +24,12 @@ namespace Game.Tests
             return player.myEventHandler;
         }
 
-        // The crate's sci-fi launcher (seed 4) fires one cluster round; while it flies the launcher holds back, and the next
+        // The crate's sci-fi launcher (seed 11) fires one cluster round; while it flies the launcher holds back, and the next
         // Shoot splits it into four smaller rounds.
         [Fact]
         public void CrateScifiLauncherFiresAClusterRoundThatTheNextShootSplits()
         {
-            var events = TakeCrateGun("4", "StrafeScifiShotgun");
+            var events = TakeCrateGun("11", "StrafeScifiShotgun");
             StartTests.Press("Shoot", 2);
             var round = Object.FindObjectsOfType<ScifiBullet>().Single();
             Assert.True(round.root);

@@ -56,7 +56,7 @@ namespace Game.Tests
         }
 
         // Level 1 from the start, the shotgun taken in the hub: a grunt standing in the exit tube's room trigger, shot from
-        // 3.5 m before it, takes the pellets (the trigger, on Ignore Raycast, which rounds leave out, stops none).
+        // 3.5 m before it, takes the pellets (the trigger, which queries pass, stops none).
         [Fact]
         public void AGruntStandingInTheExitTubesRoomTriggerIsHurtByAShotThroughIt()
         {
@@ -71,6 +71,43 @@ namespace Game.Tests
             player.myCamera.SetRotation(new Vector2(0f, Quaternion.LookRotation(room.forward).eulerAngles.y));
             Engine.RunFrames(10);
             var grunt = (GameObject)Object.Instantiate(LevelContents.Mitch(), room.position + Vector3.down, room.rotation);
+            grunt.SetActive(true);
+            Engine.RunFrames(2);
+
+            UnityEngine.Input.SetButton("Shoot", true);
+            Engine.RunFrames(2);
+            UnityEngine.Input.SetButton("Shoot", false);
+            Engine.RunFrames(20);
+            Assert.True(grunt.GetComponent<HealthHandler>().health < 100f);
+        }
+
+        // Level 1 as above: a grunt 3 m into a room past its bounds, with a clear line to a spot 2 m before them, is shot from
+        // that spot: he takes the pellets (the room's bounds, a trigger box, stop no round).
+        [Fact]
+        public void AGruntInTheNextRoomIsHurtByAShotAcrossItsBounds()
+        {
+            LevelContentsTests.Run(1, "1");
+            var player = StrafeMan_Controller.playerComponent;
+            player.SetPosition(GameObject.Find("ShotgunChoice").transform.position);
+            Engine.RunFrames(30);
+            StartTests.Press("Reload", 60);
+            foreach (var enemy in Object.FindObjectsOfType<Enemy_Controller>()) enemy.gameObject.SetActive(false);
+            var rooms = Object.FindObjectsOfType<LevelNode1>();
+            Vector3 from = Vector3.zero, to = Vector3.zero;
+            bool found = false;
+            foreach (var a in rooms) foreach (var b in rooms)
+            {
+                Vector3 across = (b.transform.position - a.transform.position).normalized;
+                float entry;
+                if (found || a == b || !b.GetComponent<BoxCollider>().bounds.IntersectRay(new Ray(a.transform.position + Vector3.up, across), out entry)) continue;
+                from = a.transform.position + across * (entry - 2f); to = from + across * 5f;
+                found = !Physics.Linecast(from + Vector3.up, to + Vector3.up, ~0, QueryTriggerInteraction.Ignore) && !Physics.Linecast(from + Vector3.up * 1.7f, to + Vector3.up * 1.7f, ~0, QueryTriggerInteraction.Ignore);
+            }
+            Assert.True(found);
+            player.SetPosition(from);
+            player.myCamera.SetRotation(new Vector2(0f, Quaternion.LookRotation(to - from).eulerAngles.y));
+            Engine.RunFrames(10);
+            var grunt = (GameObject)Object.Instantiate(LevelContents.Mitch(), to, Quaternion.LookRotation(from - to));
             grunt.SetActive(true);
             Engine.RunFrames(2);
 

@@ -43,5 +43,22 @@ namespace Game.Tests
             Assert.Null(GameObject.Find("LuftMan"));
             Assert.False(STRAFESave.GetCachedSave().luftCompleted);
         }
+
+        [Fact]
+        public void LuftensteinsRoomWallsStopASoldiersShotsAtTheLuftManInTheRoomBehind()
+        {
+            var player = MiniGameTests4.Hub();
+            STRAFESave.GetCachedSave().luftCompleted = false;
+            player.SetPosition(GameObject.Find("ArcadeCabinet").transform.position - new Vector3(0f, 1.75f, 1.2f));
+            Engine.RunFrames(10);
+            Press("Interact", 14 * 60);
+            // A soldier's shots at the LuftMan a room back, behind the end wall beside its doorway: the wall takes them.
+            var soldier = Object.FindObjectOfType<LuftSoldier_Controller>();
+            var at = soldier.transform.position;
+            LuftMan.TheLuftMan.GetComponent<vp_FPController>().SetPosition(new Vector3(at.x, HubGames.LuftAt.y, at.z - 6f));
+            Engine.RunFrames(1);
+            for (int i = 0; i < 20; i++) soldier.shootThePlayer();
+            Assert.Equal(100f, HealthHandler.getHandler(LuftMan.TheLuftMan.gameObject).health);
+        }
     }
 }

@@ -7,12 +7,12 @@ namespace Game.Tests
 {
     public class SpentGunTests : SceneTest
     {
-        // Level 2 (seed 3) lays a weapon corpse; once the player has a primary its drop gives a gun outside that family
+        // Level 2 (seed 4) lays a weapon corpse; once the player has a primary its drop gives a gun outside that family
         // (the homing machine gun), taken by walking in; emptied, it is its stab club, which kills the enemy before it.
         [Fact]
         public void WeaponCorpseDropsAGunWhoseSpentFormStabsAnEnemy()
         {
-            LevelContentsTests.Run(2, "3");
+            LevelContentsTests.Run(2, "4");
             var player = StrafeMan_Controller.playerComponent;
             var events = player.myEventHandler;
             Assert.NotNull(GameObject.Find("WeaponCorpse(Clone)"));

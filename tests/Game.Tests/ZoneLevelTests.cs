@@ -42,7 +42,7 @@ namespace Game.Tests
         // The first level of each zone is laid by its zone's generator class on its rooms, with the zone's root switched on and
         // the zone's exit in its end room: the exit tube (Icarus), the canyon exit area, the cave train, the complex slide.
         [Theory]
-        [InlineData(1, typeof(LevelGeoGenerator), typeof(ExitTube))]
+        [InlineData(1, typeof(LevelGeoGeneratorIcarusFour), typeof(ExitTube))]
         [InlineData(4, typeof(LevelGeoGeneratorCanyon), typeof(CanyonLoader))]
         [InlineData(7, typeof(LevelGeoGeneratorCave), typeof(CaveLoader))]
         [InlineData(10, typeof(LevelGeoGeneratorComplex), typeof(ComplexLoader))]
