@@ -90,7 +90,10 @@ public static class LevelRooms
         room.transform.position = new Vector3(0, -10000, 0);
         room.GetComponent<BoxCollider>().isTrigger = true;
         Physics.queriesHitTriggers = false;
+        var others = UnityEngine.Object.FindObjectsOfType<Collider>().Where(c => c.enabled && !c.transform.IsChildOf(room.transform)).ToList();
+        foreach (var c in others) c.enabled = false;   // and the only room in the world while it bakes, as in its prefab
         spawner.BakeSpawns(false);
+        foreach (var c in others) c.enabled = true;
         Physics.queriesHitTriggers = hitTriggers;
         room.transform.position = at;
         return spawner;
