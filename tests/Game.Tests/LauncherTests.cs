@@ -24,12 +24,12 @@ namespace Game.Tests
             return player.myEventHandler;
         }
 
-        // The crate's sci-fi launcher (seed 11) fires one cluster round; while it flies the launcher holds back, and the next
+        // The crate's sci-fi launcher (seed 4) fires one cluster round; while it flies the launcher holds back, and the next
         // Shoot splits it into four smaller rounds.
         [Fact]
         public void CrateScifiLauncherFiresAClusterRoundThatTheNextShootSplits()
         {
-            var events = TakeCrateGun("11", "StrafeScifiShotgun");
+            var events = TakeCrateGun("4", "StrafeScifiShotgun");
             StartTests.Press("Shoot", 2);
             var round = Object.FindObjectsOfType<ScifiBullet>().Single();
             Assert.True(round.root);
@@ -40,11 +40,11 @@ namespace Game.Tests
             Assert.Equal(5, events.CurrentWeaponAmmoCount.Get());   // that Shoot split the round and fired nothing
         }
 
-        // The crate's spinfusor (seed 17) flings a disc that bursts on the first thing it sweeps into.
+        // The crate's spinfusor (seed 2) flings a disc that bursts on the first thing it sweeps into.
         [Fact]
         public void CrateSpinfusorFlingsADiscThatBurstsOnWhatItMeets()
         {
-            var events = TakeCrateGun("17", "StrafeGenericSpinfusor");
+            var events = TakeCrateGun("2", "StrafeGenericSpinfusor");
             StartTests.Press("Shoot", 1);
             Assert.Equal(7, events.CurrentWeaponAmmoCount.Get());
             var disc = Object.FindObjectsOfType<SpinFusor>().Single();

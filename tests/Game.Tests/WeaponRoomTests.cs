@@ -8,11 +8,11 @@ namespace Game.Tests
     public class WeaponRoomTests : SceneTest
     {
         // Level 1 lays the weapon room on a room's free doorway and seals that doorway with a wall that takes only explosive
-        // damage; the seed lights one special gun (seed 1: the devil daggers), taken by walking into it and fired.
+        // damage; the seed lights one special gun (seed 4: the devil daggers), taken by walking into it and fired.
         [Fact]
         public void WeaponRoomOnLevelOneOffersItsGunWhichIsTakenAndFired()
         {
-            LevelContentsTests.Run(1, "1");
+            LevelContentsTests.Run(1, "4");
             var room = Object.FindObjectOfType<PickSpecialGun>();
             Assert.Contains(room.GetComponent<LevelNode1>(), LevelGenManager.TheLevelGenManager.CurrentGeoGenerator.CurrentlyPlacedNodes);
             var wall = Object.FindObjectsOfType<HealthHandler>().Single(h => h.CompareTag("BloodBagWall"));
@@ -42,12 +42,12 @@ namespace Game.Tests
             return Object.FindObjectsOfType<gunPickUp>().Single(p => p.transform.root.name.EndsWith("PowerUp(Clone)"));
         }
 
-        // Level 1's power-up crate, shot open, throws out the gun it rolled (seed 13: the plasma gun); walked into, it is
+        // Level 1's power-up crate, shot open, throws out the gun it rolled (seed 1: the plasma gun); walked into, it is
         // taken and wielded, and held Shoot fires it dry, when it gives way to the primary through its empty form.
         [Fact]
         public void PowerUpCrateThrowsOutAGunWhichIsTakenAndFiredDry()
         {
-            LevelContentsTests.Run(1, "13");
+            LevelContentsTests.Run(1, "1");
             var player = StrafeMan_Controller.playerComponent;
             var gun = OpenPowerUpCrate(player);
             Assert.Equal("StrafePlasmaGun", gun.gunName);
@@ -64,12 +64,12 @@ namespace Game.Tests
             Assert.NotEqual("StrafePlasmaGun", player.myEventHandler.CurrentWeaponName.Get());
         }
 
-        // The crate's generic shotgun (seed 7) fired dry breaks into its club: the spent gun is wielded, and Secondary
+        // The crate's generic shotgun (seed 8) fired dry breaks into its club: the spent gun is wielded, and Secondary
         // throws it away, back to the primary (none chosen here: no weapon).
         [Fact]
         public void EmptiedGenericShotgunBecomesAClubThatIsThrown()
         {
-            LevelContentsTests.Run(1, "7");
+            LevelContentsTests.Run(1, "8");
             var player = StrafeMan_Controller.playerComponent;
             var events = player.myEventHandler;
             var gun = OpenPowerUpCrate(player);
