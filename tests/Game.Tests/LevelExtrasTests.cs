@@ -28,10 +28,11 @@ namespace Game.Tests
         }
 
         // A closet in the key card's room watches the card it shows (the pose placed: sitting or lying); taken, it is hidden.
+        // Seed 5 puts such a closet there, the plain key card's level 1 laid by Icarus Two.
         [Fact]
         public void ClosetInTheKeyCardsRoomWatchesTheCard()
         {
-            Run("4");
+            LevelContentsTests.RunPlainKeyCard("5");
             var card = Object.FindObjectsOfType<TestKeyCard>().Single(c => c.name.EndsWith("(Clone)"));
             var closet = Object.FindObjectsOfType<MonsterCloset>().Single(c => c.willBeDeathOrPickup && c.myLevelNode.isKeyCardNode);
             var shown = Assert.Single(closet.DieOrPickup);

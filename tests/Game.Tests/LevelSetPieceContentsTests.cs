@@ -26,11 +26,11 @@ namespace Game.Tests
             Assert.True(HealthHandler.getHandler(player).health + events.Shield.Get() < before);
         }
 
-        // Level 1's end room holds a breakable supply box: shot to pieces, it gives way to its shrapnel.
+        // Level 2's end room holds a breakable supply box: shot to pieces, it gives way to its shrapnel.
         [Fact]
-        public void ABreakableOfLevelOneBreaksIntoItsShrapnel()
+        public void ABreakableOfLevelTwoBreaksIntoItsShrapnel()
         {
-            Run(1);
+            Run(2);
             var box = Object.FindObjectsOfType<GenericBreakable>().First(b => b.name == "SupplyBox");
             var hh = box.GetComponent<HealthHandler>();
             hh.sendDamage(StrafeMan_Controller.playerGameObject, hh, "Bullet", 50f);
