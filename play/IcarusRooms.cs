@@ -89,6 +89,8 @@ public static class IcarusRooms
         {
             var vendor = Room("Tee", typeof(LevelNodePropable));
             vendor.transform.SetParent(p.transform);
+            var map = vendor.GetComponentInChildren<MapRoomController>(true).gameObject;   // its mini-map outline hidden until the player stands in the
+            vendor.MapUIOutline = map; map.SetActive(false);                          // room, as FinalizePlacement leaves the generator's rooms (this one is placed later)
             ExitPieces.Tube(vendor.transform, new Vector3(0f, 0f, 2f));   // the level's exit
             var pos = LevelEconomy.Terminals(vendor.transform, MerchantPOS.Zone.Icarus);   // along the north wall (the Tee's doorways are S, E, W), facing in
             pos.transform.localPosition = new Vector3(2f, 0f, 5.5f);

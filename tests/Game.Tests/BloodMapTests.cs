@@ -7,13 +7,17 @@ namespace Game.Tests
     public class BloodMapTests : SceneTest
     {
         // From the start: level 1's rooms have their floors blood-mapped by the level's bloodmap step; the shotgun taken in
-        // the hub, the player shoots a room's grunt dead, and the blood its hits spray lands in that room's floor's map.
+        // the hub, the player shoots a room's grunt dead, and the blood its hits spray lands in that room's floor's map. The
+        // grunt farthest from the start room: the corpse bursting there as the level starts throws gibs that can slide onto
+        // the next room's floor (seed 1: the Big Room's, whose grunts are nearest).
         [Fact]
         public void ShotGruntsBloodLandsInItsRoomsFloorBloodMap()
         {
             var rooms = StartArmed();
+            var geo = LevelGenManager.TheLevelGenManager.CurrentGeoGenerator;
             System.Func<Component, LevelNode1> roomOf = c => rooms.FirstOrDefault(n => n.GetComponent<BoxCollider>().bounds.Contains(c.transform.position + Vector3.up));
-            var grunt = Object.FindObjectsOfType<Mitch_Controller>().First(e => e.name.EndsWith("(Clone)") && roomOf(e) != null && roomOf(e).name != "End");   // the end room's exit would build the next level
+            var grunt = Object.FindObjectsOfType<Mitch_Controller>().Where(e => e.name.EndsWith("(Clone)") && roomOf(e) != null && roomOf(e) != geo.EndNode)   // the end room's exit would build the next level
+                .OrderByDescending(e => Vector3.Distance(e.transform.position, geo.StartNode.transform.position)).First();
             var map = roomOf(grunt).transform.Find("Floor").GetComponent<BloodMapTexture>();
             Assert.Equal(BloodMapUtil._BloodMapResolution, map.Resolution);
             Assert.Equal(0, BloodMaps.BloodTexels(map));

@@ -108,21 +108,20 @@ namespace Game.Tests
             Assert.Single(Object.FindObjectsOfType<FoodPickUp>(), f => f.name == "Food(Clone)");
         }
 
-        // Level 1's end room holds the vendor's terminals, stocked once the level is done (the first one the teleporter's
-        // first part); the player facing it with the credits for it presses Interact and buys it.
+        // Level 1's end room (Icarus Four's vendor room, the generator's EndNode) holds the vendor's terminals, stocked once
+        // the level is done (the first one the teleporter's first part); the player facing it with the credits for it
+        // presses Interact and buys it.
         [Fact]
         public void TheIcarusVendorSellsTheTeleportersFirstPartForCredits()
         {
-            LevelContentsTests.Run(1);
+            var manager = LevelContentsTests.Run(1);
             var pos = Object.FindObjectOfType<MerchantPOS>();
-            Assert.Equal("End", pos.GetComponentInParent<LevelNode1>().name);
+            Assert.Same(manager.CurrentGeoGenerator.EndNode, pos.GetComponentInParent<LevelNode1>());
             var part = StrafeMan_Controller.itemPool.storeItems[13];
             Assert.Equal(part.cost.ToString(), pos.Computers[0].GetComponentInChildren<TextMesh>().text);
             var player = StrafeMan_Controller.playerComponent;
             player.myEventHandler.AddItem.Try(new object[] { "Credit", part.cost + 10 });
-            var terminal = pos.Computers[0].transform.position;
-            player.SetPosition(new Vector3(terminal.x, pos.transform.position.y, terminal.z) + pos.transform.forward * 1.2f);
-            player.myCamera.SetRotation(new Vector2(0f, Quaternion.LookRotation(-pos.transform.forward).eulerAngles.y));
+            LevelEconomy.StandAtShop(pos.Computers[0]);
             Engine.RunFrames(10);
             StartTests.Press("Interact");
             Assert.True(pos.ItemHangers[0].BeenPurchased);
