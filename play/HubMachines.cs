@@ -108,7 +108,7 @@ public static class HubMachines
         float away = 1.2f;
         if (machine != null && go != machine.gameObject) front = -machine.transform.right;
         else if (go.transform.Find("Piece") != null && go.transform.Find("Piece").GetComponent<TeleporterShortcutControl>() != null) front = go.transform.forward;
-        else if (go.GetComponent<SaveTubeController>() != null) { front = go.transform.forward; away = 2.2f; }
+        else if (go.GetComponent<SaveTubeController>() != null) { front = go.transform.TransformVector(Vector3.forward).normalized; away = 2.2f; }   // a mirrored room's scale turns it
         else if (tube != null && go.GetComponent<StrafeButton>() != null) front = Vector3.ProjectOnPlane(tube.transform.position - go.transform.position, Vector3.up).normalized;
         else return false;
         var player = StrafeMan_Controller.playerComponent;
