@@ -55,10 +55,8 @@ namespace Game.Tests
             Assert.NotEqual(-1f, MiniGameScenes.Get<float>(manager, "_Time"));
         }
 
-        // Level 1 from the start, the shotgun taken in the hub: a grunt standing in the exit tube's room trigger, shot from
-        // 3.5 m before it, takes the pellets (the trigger, which queries pass, stops none).
-        [Fact]
-        public void AGruntStandingInTheExitTubesRoomTriggerIsHurtByAShotThroughIt()
+        // Level 1 (seed 1) from the start, the shotgun taken in the hub and reloaded, the level's enemies put away.
+        static StrafeMan_Controller ArmedWithNoEnemies()
         {
             LevelContentsTests.Run(1, "1");
             var player = StrafeMan_Controller.playerComponent;
@@ -66,11 +64,12 @@ namespace Game.Tests
             Engine.RunFrames(30);
             StartTests.Press("Reload", 60);
             foreach (var enemy in Object.FindObjectsOfType<Enemy_Controller>()) enemy.gameObject.SetActive(false);
-            var room = LevelGenManager.TheLevelGenManager.CurrentGeoGenerator.EndNode.GetComponentInChildren<ExitTube>().enterRoomTrigger.transform;
-            player.SetPosition(room.position - room.forward * 3.5f + Vector3.down);
-            player.myCamera.SetRotation(new Vector2(0f, Quaternion.LookRotation(room.forward).eulerAngles.y));
-            Engine.RunFrames(10);
-            var grunt = (GameObject)Object.Instantiate(LevelContents.Mitch(), room.position + Vector3.down, room.rotation);
+            return player;
+        }
+
+        // The grunt let out before the player, who fires once: the pellets hurt him.
+        static void ShotAt(GameObject grunt)
+        {
             grunt.SetActive(true);
             Engine.RunFrames(2);
 
@@ -81,17 +80,26 @@ namespace Game.Tests
             Assert.True(grunt.GetComponent<HealthHandler>().health < 100f);
         }
 
+        // Level 1 from the start, the shotgun taken in the hub: a grunt standing in the exit tube's room trigger, shot from
+        // 3.5 m before it, takes the pellets (the trigger, which queries pass, stops none).
+        [Fact]
+        public void AGruntStandingInTheExitTubesRoomTriggerIsHurtByAShotThroughIt()
+        {
+            var player = ArmedWithNoEnemies();
+            var room = LevelGenManager.TheLevelGenManager.CurrentGeoGenerator.EndNode.GetComponentInChildren<ExitTube>().enterRoomTrigger.transform;
+            player.SetPosition(room.position - room.forward * 3.5f + Vector3.down);
+            player.myCamera.SetRotation(new Vector2(0f, Quaternion.LookRotation(room.forward).eulerAngles.y));
+            Engine.RunFrames(10);
+            var grunt = (GameObject)Object.Instantiate(LevelContents.Mitch(), room.position + Vector3.down, room.rotation);
+            ShotAt(grunt);
+        }
+
         // Level 1 as above: a grunt 3 m into a room past its bounds, with a clear line to a spot 2 m before them, is shot from
         // that spot: he takes the pellets (the room's bounds, a trigger box, stop no round).
         [Fact]
         public void AGruntInTheNextRoomIsHurtByAShotAcrossItsBounds()
         {
-            LevelContentsTests.Run(1, "1");
-            var player = StrafeMan_Controller.playerComponent;
-            player.SetPosition(GameObject.Find("ShotgunChoice").transform.position);
-            Engine.RunFrames(30);
-            StartTests.Press("Reload", 60);
-            foreach (var enemy in Object.FindObjectsOfType<Enemy_Controller>()) enemy.gameObject.SetActive(false);
+            var player = ArmedWithNoEnemies();
             var rooms = Object.FindObjectsOfType<LevelNode1>();
             Vector3 from = Vector3.zero, to = Vector3.zero;
             bool found = false;
@@ -108,14 +116,7 @@ namespace Game.Tests
             player.myCamera.SetRotation(new Vector2(0f, Quaternion.LookRotation(to - from).eulerAngles.y));
             Engine.RunFrames(10);
             var grunt = (GameObject)Object.Instantiate(LevelContents.Mitch(), to, Quaternion.LookRotation(from - to));
-            grunt.SetActive(true);
-            Engine.RunFrames(2);
-
-            UnityEngine.Input.SetButton("Shoot", true);
-            Engine.RunFrames(2);
-            UnityEngine.Input.SetButton("Shoot", false);
-            Engine.RunFrames(20);
-            Assert.True(grunt.GetComponent<HealthHandler>().health < 100f);
+            ShotAt(grunt);
         }
     }
 }

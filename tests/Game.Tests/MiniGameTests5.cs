@@ -10,14 +10,21 @@ namespace Game.Tests
 
     public class MiniGameTests5 : SceneTest
     {
-        [Fact]
-        public void LuftensteinsSpawnManagerFillsTheRoomsAsTheLuftManWakesAndItsSoldiersShootHimToTheLoss()
+        // From the hub, the Luftenstein cabinet's game started (not yet won) and played 14 s in.
+        static StrafeMan_Controller PlayLuftenstein()
         {
             var player = MiniGameTests4.Hub();
             STRAFESave.GetCachedSave().luftCompleted = false;
             player.SetPosition(GameObject.Find("ArcadeCabinet").transform.position - new Vector3(0f, 1.75f, 1.2f));
             Engine.RunFrames(10);
             Press("Interact", 14 * 60);
+            return player;
+        }
+
+        [Fact]
+        public void LuftensteinsSpawnManagerFillsTheRoomsAsTheLuftManWakesAndItsSoldiersShootHimToTheLoss()
+        {
+            var player = PlayLuftenstein();
 
             // The manager placed the soldiers, pilots, barrels (at its barrel height), ammo and the machine gun on the
             // rooms' markers, then took the markers and itself away; the HUD counts the pilots.
@@ -47,11 +54,7 @@ namespace Game.Tests
         [Fact]
         public void LuftensteinsRoomWallsStopASoldiersShotsAtTheLuftManInTheRoomBehind()
         {
-            var player = MiniGameTests4.Hub();
-            STRAFESave.GetCachedSave().luftCompleted = false;
-            player.SetPosition(GameObject.Find("ArcadeCabinet").transform.position - new Vector3(0f, 1.75f, 1.2f));
-            Engine.RunFrames(10);
-            Press("Interact", 14 * 60);
+            var player = PlayLuftenstein();
             // A soldier's shots at the LuftMan a room back, behind the end wall beside its doorway: the wall takes them.
             var soldier = Object.FindObjectOfType<LuftSoldier_Controller>();
             var at = soldier.transform.position;
