@@ -29,7 +29,7 @@ public static class IcarusRooms
         if (manager.GeoGenerator[level - 1] is LevelGeoGeneratorIcarusTwo) SetupIcarusTwo(manager.GeoGenerator[level - 1]);
         if (four != null)
         {
-            Equip(four, ref four.DOORBLOCKER, ref four.KeyCard, ref four.DOORBLOCKER2, ref four.KeyCard2);
+            Equip(four, ref four.DOORBLOCKER, ref four.KeyCard, ref four.DOORBLOCKER2, ref four.KeyCard2, true);
             four.MinDistanceForSecondBranch = four.MinDistanceForThirdBranch = 1;
             four.MaxDistanceForSecondBranch = four.MaxDistanceForThirdBranch = 3;
             four.SecondPassCount = 2;
@@ -74,8 +74,8 @@ public static class IcarusRooms
 
     // Points a key-card generator of the zone at these rooms and gives it what its object holds: its LockedDoor, the
     // yellow and red key-card door blockers and keys (the door's and the key's first child holds its part), the vendor
-    // room prefab that ends the level, its exit and the vendor's terminals.
-    public static void Equip(LevelGeoGenerator geo, ref GameObject door, ref GameObject key, ref GameObject door2, ref GameObject key2)
+    // room prefab that ends the level, its exit and the vendor's terminals (Four's with the plain key card's door).
+    public static void Equip(LevelGeoGenerator geo, ref GameObject door, ref GameObject key, ref GameObject door2, ref GameObject key2, bool keyDoor = false)
     {
         Register();
         geo.startingNode = geo.endingNode = StartScene;
@@ -85,7 +85,7 @@ public static class IcarusRooms
         door = door2 = LevelRooms.Prefab("Key Door", d => new GameObject("Door").AddComponent<LockedDoor>().transform.SetParent(d.transform));
         key = LevelRooms.Prefab("Yellow Key", k => new GameObject("YellowKeyCard").AddComponent<KeyCard>().transform.SetParent(k.transform));
         key2 = LevelRooms.Prefab("Red Key", k => new GameObject("RedKeyCard").AddComponent<KeyCard>().transform.SetParent(k.transform));
-        geo.VendorNodes.Add(LevelRooms.Prefab("Icarus Vendor Room", p =>
+        geo.VendorNodes.Add(LevelRooms.Prefab(keyDoor ? "Icarus Four Vendor Room" : "Icarus Vendor Room", p =>
         {
             var vendor = Room("Tee", typeof(LevelNodePropable));
             vendor.transform.SetParent(p.transform);
@@ -95,6 +95,10 @@ public static class IcarusRooms
             var pos = LevelEconomy.Terminals(vendor.transform, MerchantPOS.Zone.Icarus);   // along the north wall (the Tee's doorways are S, E, W), facing in
             pos.transform.localPosition = new Vector3(2f, 0f, 5.5f);
             pos.transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
+            if (!keyDoor) return;   // Four's level lays the plain key card too (LevelContents), whose end room door is this room's
+            var blocker = DoorPrefabs.KeyDoor("Blocker", Vector3.zero);
+            blocker.transform.SetParent(vendor.transform, false);
+            blocker.transform.localPosition = new Vector3(0f, 0f, -5.5f);
         }).transform.GetChild(0).gameObject);
     }
 

@@ -131,7 +131,7 @@ public static class LevelContents
                 new SpawnTask(EnemyPrefabs2.AcidSurvivorAsset(), 1, 2), new SpawnTask(EnemyPrefabs2.CowardAsset(), 1, 1) });
         spawning.ToSpawnInLevel.AddRange(new[] { new SpawnTask(ScrapCrate(), 1, 2), new SpawnTask(WoodenCrate(), 1, 2), new SpawnTask(Barrel(), 2, 3),
             new SpawnTask(Bench(), 1, 1), new SpawnTask(PowerUpCrate(), 1, 1), new SpawnTask(UpgradeMachine(), 1, 1) });
-        if (level <= 3 && !IcarusRooms.OwnKeyCards(level))   // a key-card generator lays its own cards and doors
+        if (level <= 2)   // Three lays its own cards and doors; Four's vendor room holds this card's door
             spawning.ToSpawnInLevel.Add(new SpawnTask(KeyCard(), 1, 1));   // the card at the side branch's tail opens the end room
         if (level == 2 || level == 3) spawning.ToSpawnInLevel.Add(new SpawnTask(EnemyPrefabs3.ShieldEnemy(), 1, 1));
     }

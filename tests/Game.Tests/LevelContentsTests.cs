@@ -32,15 +32,6 @@ namespace Game.Tests
             for (int i = 0; i < 30000 && manager.isGenerating; i++) Engine.RunFrames(1);   // steps run on a slice of real time: a loaded machine takes more frames
         }
 
-        // Level 1 laid by Icarus Two, as level 2 is, for the plain key card: Icarus Four lays its own cards on level 1, and
-        // on level 2 the end door takes heads, which turns the card into them.
-        internal static LevelGenManager RunPlainKeyCard(string seed = null)
-        {
-            var generator = IcarusRooms.Generators[1];
-            IcarusRooms.Generators[1] = typeof(LevelGeoGeneratorIcarusTwo);
-            try { return Run(1, seed); } finally { IcarusRooms.Generators[1] = generator; }
-        }
-
         static int Placed<T>() where T : Component { return Object.FindObjectsOfType<T>().Count(c => c.name.EndsWith("(Clone)")); }
 
         // Level 1 (Icarus) spawns its task's grunts, rifle soldiers and crates on the placed rooms' baked spots.
@@ -56,12 +47,12 @@ namespace Game.Tests
                 r => r.GetComponent<BoxCollider>().bounds.Contains(e.transform.position)));
         }
 
-        // The plain key card (level 1 laid by Icarus Two) lies at the side branch's tail; touched, it opens the end room's
-        // door of its colour.
+        // Level 1's plain key card lies at the side branch's tail; touched, it opens the end room's door of its colour (the
+        // door of Icarus Four's vendor room).
         [Fact]
         public void IcarusKeyCardOpensTheEndRoomsDoor()
         {
-            RunPlainKeyCard();
+            Run(1);
             var card = Object.FindObjectsOfType<TestKeyCard>().Single(c => c.name.EndsWith("(Clone)"));
             var door = GameObject.Find("Blocker").GetComponent<KeyDoor>();
             Assert.True(door.BufferBlocker != null);

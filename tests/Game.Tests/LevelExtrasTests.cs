@@ -28,11 +28,11 @@ namespace Game.Tests
         }
 
         // A closet in the key card's room watches the card it shows (the pose placed: sitting or lying); taken, it is hidden.
-        // Seed 5 puts such a closet there, the plain key card's level 1 laid by Icarus Two.
+        // Seed 5 puts such a closet there on level 1.
         [Fact]
         public void ClosetInTheKeyCardsRoomWatchesTheCard()
         {
-            LevelContentsTests.RunPlainKeyCard("5");
+            LevelContentsTests.Run(1, "5");
             var card = Object.FindObjectsOfType<TestKeyCard>().Single(c => c.name.EndsWith("(Clone)"));
             var closet = Object.FindObjectsOfType<MonsterCloset>().Single(c => c.willBeDeathOrPickup && c.myLevelNode.isKeyCardNode);
             var shown = Assert.Single(closet.DieOrPickup);
