@@ -13,13 +13,6 @@ public static class IcarusRooms
         { 3, typeof(LevelGeoGeneratorIcarusThree) },
     };
 
-    // Whether the level's generator lays its own key cards and their doors (Icarus Three and Four).
-    public static bool OwnKeyCards(int level)
-    {
-        System.Type type;
-        return Generators.TryGetValue(level, out type) && type != typeof(LevelGeoGeneratorIcarusTwo);
-    }
-
     // Sets up a level's key-card generator in the game scene: its rooms, doors, keys and vendor end room, and how deep its
     // side rooms go (Icarus Three draws its second branch 6 to 13 rooms deep, Icarus Four both between 1 and 2).
     public static void Setup(LevelGenManager manager, int level)
@@ -29,7 +22,7 @@ public static class IcarusRooms
         if (manager.GeoGenerator[level - 1] is LevelGeoGeneratorIcarusTwo) SetupIcarusTwo(manager.GeoGenerator[level - 1]);
         if (four != null)
         {
-            Equip(four, ref four.DOORBLOCKER, ref four.KeyCard, ref four.DOORBLOCKER2, ref four.KeyCard2, true);
+            Equip(four, ref four.DOORBLOCKER, ref four.KeyCard, ref four.DOORBLOCKER2, ref four.KeyCard2);
             four.MinDistanceForSecondBranch = four.MinDistanceForThirdBranch = 1;
             four.MaxDistanceForSecondBranch = four.MaxDistanceForThirdBranch = 3;
             four.SecondPassCount = 2;
@@ -75,8 +68,9 @@ public static class IcarusRooms
     // Points a key-card generator of the zone at these rooms and gives it what its object holds: its LockedDoor, the
     // yellow and red key-card door blockers and keys (the door's and the key's first child holds its part), the vendor
     // room prefab that ends the level, its exit and the vendor's terminals (Four's with the plain key card's door).
-    public static void Equip(LevelGeoGenerator geo, ref GameObject door, ref GameObject key, ref GameObject door2, ref GameObject key2, bool keyDoor = false)
+    public static void Equip(LevelGeoGenerator geo, ref GameObject door, ref GameObject key, ref GameObject door2, ref GameObject key2)
     {
+        bool keyDoor = geo is LevelGeoGeneratorIcarusFour;
         Register();
         geo.startingNode = geo.endingNode = StartScene;
         geo.roomIndexStart = StartScene + 1;
