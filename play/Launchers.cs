@@ -80,9 +80,9 @@ public static partial class PlayerRig
     {
         var cam = Camera(player).transform;
         Physics.IgnoreLayerCollision(LayerNumber.Bullets, LayerNumber.Bullets);   // the project's collision matrix: rounds pass through each other
-        if (cam.Find("StrafeScifiShotgun") == null) AddScifiLauncher(player);
-        if (cam.Find("StrafeGenericSpinfusor") == null) AddSpinfusor(player);
-        if (cam.Find("ShoulderCannon") == null) AddShoulderCannon(player);
+        if (Held(cam, "StrafeScifiShotgun") == null) AddScifiLauncher(player);
+        if (Held(cam, "StrafeGenericSpinfusor") == null) AddSpinfusor(player);
+        if (Held(cam, "ShoulderCannon") == null) AddShoulderCannon(player);
     }
 
     // The shoulder cannon, the store's passive item "ShoulderCannon": idle until the item is held, then its three charges

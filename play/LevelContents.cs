@@ -54,17 +54,17 @@ public static class LevelContents
     static void Kit(GameObject player)
     {
         var cam = player.GetComponentInChildren<vp_FPCamera>(true).transform;
-        if (cam.Find("StrafeRailgun") == null) { PlayerRig.AddRailgun(player); PlayerRig.AddRailgunSecondaries(player); }
-        if (cam.Find("MeleeFists") == null) PlayerRig.AddFists(player);
-        if (cam.Find("StrafeShotgun").GetComponent<UpgradeWeaponTypes>() == null)
+        if (PlayerRig.Held(cam, "StrafeRailgun") == null) { PlayerRig.AddRailgun(player); PlayerRig.AddRailgunSecondaries(player); }
+        if (PlayerRig.Held(cam, "MeleeFists") == null) PlayerRig.AddFists(player);
+        if (PlayerRig.Held(cam, "StrafeShotgun").GetComponent<UpgradeWeaponTypes>() == null)
             PlayerRig.AddPrimaryUpgrade<StrafeDoubleBarrelShotGunShooter>(player, "StrafeShotgun", 8, "muzzle1", "muzzle2");
-        if (cam.Find("StrafeMachineGun").GetComponent<UpgradeWeaponTypes>() == null)
+        if (PlayerRig.Held(cam, "StrafeMachineGun").GetComponent<UpgradeWeaponTypes>() == null)
             PlayerRig.AddMachinegunGrenades(player, PlayerRig.AddPrimaryUpgrade<MachinegunTriShotShooter>(player, "StrafeMachineGun", 30, "muzzleL", "muzzleR").Item1);
-        if (cam.Find("StrafeBloodbag") == null) PlayerRig.AddConsumables(player);
-        if (cam.Find("StrafeMindBall") == null) PlayerRig.AddMindBallAndAggroStick(player);
+        if (PlayerRig.Held(cam, "StrafeBloodbag") == null) PlayerRig.AddConsumables(player);
+        if (PlayerRig.Held(cam, "StrafeMindBall") == null) PlayerRig.AddMindBallAndAggroStick(player);
         foreach (var club in new[] { "StrafeGenericShotgunNoAmmo", "StrafeGenericMachinegunNoAmmo" })
-            if (cam.Find(club) == null) PlayerRig.AddSwingingGun(player, club);
-        if (cam.Find("TeleporterPartInHand") == null) PlayerRig.AddTeleporterPartHands(player);   // a part carried to the hub's sockets
+            if (PlayerRig.Held(cam, club) == null) PlayerRig.AddSwingingGun(player, club);
+        if (PlayerRig.Held(cam, "TeleporterPartInHand") == null) PlayerRig.AddTeleporterPartHands(player);   // a part carried to the hub's sockets
     }
 
     // A room holds one spawner a thing its level spawns (the level's tasks and early tasks), baked as its prefab holds it;

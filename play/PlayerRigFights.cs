@@ -7,7 +7,7 @@ public static partial class PlayerRig
     // and the charged beam its secondaries, one enabled at a time, each with its tagged model.
     public static UpgradeWeaponTypes AddRailgunSecondaries(GameObject player)
     {
-        var rail = Camera(player).transform.Find("StrafeRailgun").GetComponent<StrafeRailGunShooter>();
+        var rail = Held(Camera(player).transform, "StrafeRailgun").GetComponent<StrafeRailGunShooter>();
         AddChargedOrb(player); AddLightning(player); AddChargedBeam(player);
         var up = ModeScenes.Upgradable(rail, 5);
         up.SecondaryFires = rail.GetComponents<vp_FPWeaponShooterSecondary>();

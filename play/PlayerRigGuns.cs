@@ -5,6 +5,8 @@ using UnityEngine;
 public static partial class PlayerRig
 {
     static GameObject Camera(GameObject player) { return player.GetComponentInChildren<vp_FPCamera>(true).gameObject; }
+    // A thing held on the camera by its name, a weapon also once it has woken under its holder (stubs/UFPS/vp_FPWeapon.cs).
+    public static Transform Held(Transform cam, string name) { return cam.Find(name) ?? cam.Find(name + " holder/" + name); }
 
     // Registers the gun (and its clips) in the inventory and lets the weapon handler see it.
     static T Listed<T>(GameObject player, T shooter, string clip, int size, string empty = null) where T : vp_FPWeaponShooter

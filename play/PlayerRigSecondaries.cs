@@ -7,7 +7,7 @@ public static partial class PlayerRig
     // (copies of itself, which don't split again); each bursts on what it strikes, through its exploder.
     public static ClusterBombLauncher AddClusterBombs(GameObject player, string gun)
     {
-        var launcher = Camera(player).transform.Find(gun).gameObject.AddComponent<ClusterBombLauncher>();
+        var launcher = Held(Camera(player).transform, gun).gameObject.AddComponent<ClusterBombLauncher>();
         var bomb = Placeholder("ClusterBomb", 0);
         bomb.AddComponent<SphereCollider>().radius = 0.15f;
         var rb = bomb.AddComponent<Rigidbody>();
@@ -31,7 +31,7 @@ public static partial class PlayerRig
     // there, which pulls what is in reach and, opened on a wall, crushes the enemies inside it when it closes.
     public static BlackHoleLauncher AddBlackHoles(GameObject player, string gun)
     {
-        var launcher = Camera(player).transform.Find(gun).gameObject.AddComponent<BlackHoleLauncher>();
+        var launcher = Held(Camera(player).transform, gun).gameObject.AddComponent<BlackHoleLauncher>();
         var hole = Placeholder("BlackHole", 0);
         var sphere = hole.AddComponent<SphereCollider>();
         sphere.radius = 4f; sphere.isTrigger = true;

@@ -72,7 +72,7 @@ public static partial class PlayerRig
         r.ImpactPrefab = Placeholder("RocketImpact", 0);
         r.ExplosionDecal = Placeholder("ExplosionDecal", 0);
         Fill(r);
-        var launcher = cam.transform.Find(gun).gameObject.AddComponent<vp_FPWeaponShooterSecondary>();
+        var launcher = Held(cam.transform, gun).gameObject.AddComponent<vp_FPWeaponShooterSecondary>();
         launcher.ProjectilePrefab = rocket;
         launcher.ProjectileCount = 4;
         launcher.ProjectileFiringRate = 1f;
@@ -122,7 +122,7 @@ public static partial class PlayerRig
         mine.myLight.enabled = false;
         mine.EnabledMat = new Material(Shader.Find("Standard")) { name = "MineArmed" };
         Blast(mine.gameObject, 3f, 60f, 10f, "C4").LayersToNotCollideWith = new[] { LayerNumber.Static };
-        var launcher = Camera(player).transform.Find(gun).gameObject.AddComponent<MineLauncher>();
+        var launcher = Held(Camera(player).transform, gun).gameObject.AddComponent<MineLauncher>();
         launcher.ProjectilePrefab = mine.gameObject;
         launcher.ProjectileFiringRate = 0.5f;
         Fill(launcher);
@@ -147,7 +147,7 @@ public static partial class PlayerRig
         ex.ExplosionMaxDamageRadius = ex.ExplosionMaxForceRadius = 2f;
         ex.MaxDamage = 80f; ex.MinDamage = 20f; ex.MaxForce = 300f; ex.Length = 5f;
         ex.DamageID = "TripBomb";
-        var held = Camera(player).transform.Find("StrafeTripBomb").gameObject;
+        var held = Held(Camera(player).transform, "StrafeTripBomb").gameObject;
         var model = Child(held, "TripBombModel", Vector3.zero);
         model.AddComponent<Animator>();
         var anim = held.AddComponent<ConsumableAnimation>();
@@ -210,7 +210,7 @@ public static partial class PlayerRig
         var l = beam.AddComponent<Lightning>();
         l.WallHitLightningFab = Placeholder("LightningWallHit", 0);
         l.damageRate = 0.1f; l.damage = 5f; l.Speed = 400f; l.ammoCost = new[] { 1f, 1f, 1f, 1f };
-        var launcher = Camera(player).transform.Find("StrafeRailgun").gameObject.AddComponent<vp_FPWeaponShooterSecondary>();
+        var launcher = Held(Camera(player).transform, "StrafeRailgun").gameObject.AddComponent<vp_FPWeaponShooterSecondary>();
         launcher.ProjectilePrefab = beam;
         launcher.ProjectileFiringRate = 0.5f;
         Fill(launcher);
@@ -229,7 +229,7 @@ public static partial class PlayerRig
         var s = beam.AddComponent<Splaser>();
         s.Life = 1f; s.damage = 10f; s.damageRate = 0.25f;
         s.LineDrawer = Placeholder("SplaserLine", 0);
-        var launcher = Camera(player).transform.Find("StrafeRailgun").gameObject.AddComponent<SplaserWeaponShooter>();
+        var launcher = Held(Camera(player).transform, "StrafeRailgun").gameObject.AddComponent<SplaserWeaponShooter>();
         launcher.ProjectilePrefab = beam;
         launcher.ProjectileFiringRate = 0.5f;
         launcher.ChargeUp = 0.7f;
@@ -252,7 +252,7 @@ public static partial class PlayerRig
         var bottom = Child(go, "Bottom", new Vector3(0f, -0.1f, 0f));
         bottom.transform.localRotation = Quaternion.LookRotation(Vector3.down);
         SetField(s, "StickyPoints", new[] { front.transform, bottom.transform });
-        var launcher = Camera(player).transform.Find(gun).gameObject.AddComponent<vp_FPWeaponShooterSecondary>();
+        var launcher = Held(Camera(player).transform, gun).gameObject.AddComponent<vp_FPWeaponShooterSecondary>();
         launcher.ProjectilePrefab = go;
         Fill(launcher);
         return s;
@@ -267,7 +267,7 @@ public static partial class PlayerRig
     {
         var cam = Camera(player);
         foreach (var m in muzzles) Child(cam, m, new Vector3(m.EndsWith("L") || m.EndsWith("2") ? -0.3f : 0.3f, -0.2f, 0.6f));
-        var own = cam.transform.Find(gun).GetComponent<vp_FPWeaponShooter>();
+        var own = Held(cam.transform, gun).GetComponent<vp_FPWeaponShooter>();
         var up = ModeScenes.Upgradable(own, clip);
         Child(own.GetComponent<vp_FPWeapon>().WeaponModel, "Upgrade", Vector3.zero).tag = "Primary1";
         var shooter = own.gameObject.AddComponent<T>();
@@ -314,7 +314,7 @@ public static partial class PlayerRig
     {
         var c4 = Charge<C4>("C4", 20f);
         Blast(c4.gameObject, 3f, 60f, 10f, "C4").LayersToNotCollideWith = new[] { LayerNumber.Static };
-        var launcher = Camera(player).transform.Find(gun).gameObject.AddComponent<vp_FPWeaponShooterSecondary>();
+        var launcher = Held(Camera(player).transform, gun).gameObject.AddComponent<vp_FPWeaponShooterSecondary>();
         launcher.ProjectilePrefab = c4.gameObject;
         launcher.ProjectileFiringRate = 0.5f;
         Fill(launcher);

@@ -20,7 +20,7 @@ public static partial class PlayerRig
         r.explodeSmall.AddComponent<EllipsoidParticleEmitter>();
         r.FailEffect = Placeholder("OrbFizzle", 0);
         Fill(r);
-        var launcher = Camera(player).transform.Find("StrafeRailgun").gameObject.AddComponent<vp_FPWeaponShooterSecondary>();
+        var launcher = Held(Camera(player).transform, "StrafeRailgun").gameObject.AddComponent<vp_FPWeaponShooterSecondary>();
         launcher.ProjectilePrefab = orb;
         launcher.ProjectileFiringRate = 0.5f;
         Fill(launcher);
@@ -35,7 +35,7 @@ public static partial class PlayerRig
         go.AddComponent<AudioSource>();
         var m = go.AddComponent<PlasmaMisfire>();
         m.OffSetFromMuzzle = offset; m.Damage = 10f;
-        var launcher = Camera(player).transform.Find(gun).gameObject.AddComponent<vp_FPWeaponShooterSecondary>();
+        var launcher = Held(Camera(player).transform, gun).gameObject.AddComponent<vp_FPWeaponShooterSecondary>();
         launcher.ProjectilePrefab = go;
         Fill(launcher);
         return m;

@@ -113,8 +113,8 @@ public static partial class PlayerRig
     public static void AddCorpseGuns(GameObject player)
     {
         var cam = Camera(player).transform;
-        if (cam.Find("StrafeGenericMachinegun") == null) Breakable(player, Gun<vp_FPWeaponShooter, ShotgunBullet>(Camera(player), "StrafeGenericMachinegun", 1, 0.1f, 8f, 1f, typeof(vp_FPWeapon)), 40);
-        if (cam.Find("StrafeHomingMachineGun") != null) return;
+        if (Held(cam, "StrafeGenericMachinegun") == null) Breakable(player, Gun<vp_FPWeaponShooter, ShotgunBullet>(Camera(player), "StrafeGenericMachinegun", 1, 0.1f, 8f, 1f, typeof(vp_FPWeapon)), 40);
+        if (Held(cam, "StrafeHomingMachineGun") != null) return;
         Breakable(player, Gun<vp_FPWeaponShooter, ShotgunBullet>(Camera(player), "StrafeHomingMachineGun", 1, 0.1f, 10f, 0.5f, typeof(vp_FPWeapon)), 40);
         Breakable(player, Gun<vp_FPWeaponShooter, ShotgunBullet>(Camera(player), "StrafeHomingShotgun", 8, 0.8f, 10f, 5f, typeof(vp_FPWeapon)), 8);
         var stab = Club<BreakableGunStab>(player, "StrafeHomingMachineGunNoAmmo");

@@ -129,7 +129,7 @@ public static partial class PlayerRig
     public static void AddWeaponRoomGuns(GameObject player)
     {
         var cam = Camera(player).transform;
-        if (cam.Find("DevilDagger") == null)
+        if (Held(cam, "DevilDagger") == null)
         {
             var daggers = Gun<DevilDaggers, ShotgunBullet>(Camera(player), "DevilDagger", 10, 0.77f, 10f, 14f, typeof(vp_FPWeapon));
             daggers.shotBullet = daggers.ProjectilePrefab;
@@ -137,9 +137,9 @@ public static partial class PlayerRig
             Listed(player, daggers, "", 60);
             FirstScene.Set(daggers, "audioPlaying", null);   // its rapid fire's looping sound, made while held, not a source of its own
         }
-        if (cam.Find("SeriousCannon") == null) AddCannon(player);
-        if (cam.Find("StrafePlasmaGun") == null) AddPlasmaGun(player);
-        if (cam.Find("StrafeGenericShotgun") == null)
+        if (Held(cam, "SeriousCannon") == null) AddCannon(player);
+        if (Held(cam, "StrafePlasmaGun") == null) AddPlasmaGun(player);
+        if (Held(cam, "StrafeGenericShotgun") == null)
         {
             var shotgun = Gun<StrafeShotGunShooter, ShotgunBullet>(Camera(player), "StrafeGenericShotgun", 8, 0.8f, 10f, 6f, typeof(vp_FPWeapon));
             shotgun.gameObject.AddComponent<BreakableGun>().EmptyWeapon = "StrafeGenericShotgunNoAmmo";

@@ -30,9 +30,19 @@ public class vp_FPWeapon : vp_Weapon
 	protected vp_FPPlayerEventHandler m_Player;
 	protected vp_FPPlayerEventHandler Player { get { if (m_Player == null && EventHandler != null) m_Player = EventHandler as vp_FPPlayerEventHandler; return m_Player; } }
 
+	// the weapon's own holder under the camera, made when the weapon first wakes: the game puts a gun away by hiding its
+	// parent (src/UpgradeSpawnable.cs), which must not be the camera; the handler shows it again when the weapon is set
+	public GameObject WeaponGroup { get; private set; }
+
 	protected override void Awake()
 	{
 		base.Awake();
+		if (transform.parent != null && transform.parent.GetComponent<vp_FPCamera>() != null)
+		{
+			WeaponGroup = new GameObject(name + " holder") { layer = gameObject.layer };
+			WeaponGroup.transform.SetParent(transform.parent, false);
+			transform.SetParent(WeaponGroup.transform, false);
+		}
 		m_Controller = Root.GetComponent<vp_FPController>();
 		if (WeaponModel == null && WeaponPrefab != null)
 		{

@@ -67,6 +67,7 @@ namespace Game.Tests
             Assert.Equal("MeleeFists", player.myEventHandler.CurrentWeaponName.Get());
             Engine.RunFrames(700);
             Assert.Equal("StrafeShotgun", player.myEventHandler.CurrentWeaponName.Get());
+            Assert.True(player.myEventHandler.CurrentWeapon.Get().gameObject.activeInHierarchy);   // in hand, the camera still on
             var gun = player.UpgradeWeaponType;
             int mode = shown[shown.Length - 1] - '0';
             Assert.Equal(mode % (primary ? gun.PrimaryFires.Length : gun.SecondaryFires.Length), primary ? gun.currentPrimaryFire : gun.currentSecondaryFire);
