@@ -29,6 +29,11 @@ public static class HostAssets
                 return anim;
             }).ToArray();
         });
+        // The sounds that the game's code plays by name (NoRefSFX) and no other part of the host gives: silent, their art absent.
+        foreach (var n in new[] { "AcidBurn_Loopable", "Complex_SkyScreen_Glitching", "Complex_SkyScreen_GlitchingEnd", "FusionRelease", "GunDuchess_Purchase",
+            "LevelUpDrums", "PrimitiveHarvester_JumpOffReaction", "PrimitiveHarvester_JumpOnReaction", "PrimitiveHarvester_MeatyJumpOff",
+            "PrimitiveHarvester_SkateboardingLoop", "Railgun_Bolt_Release", "SciFiShotty_GroundSnap", "ScrapCratePop", "SelectRPG", "ShepherdsTone" })
+            Resources.HostAssets["AudioClips/" + n] = () => EnemyPrefabs.Silence;
         Resources.HostAssets["QuickRestart"] = () => LevelRooms.Prefab("QuickRestart", go => { go.AddComponent<QuickRestartController>(); MenuParts.LivesDisplay(go); });
     }
 }

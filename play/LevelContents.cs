@@ -212,7 +212,7 @@ public static class LevelContents
         tummy.transform.localPosition = new Vector3(0f, 1f, 0.45f);
         tummy.AddComponent<BoxCollider>().size = Vector3.one * 0.6f;
         tummy.AddComponent<TummyBodyPart>();
-        EnemyPrefabs.MeleeTree(go);
+        EnemyPrefabs.MeleeTree(go).SetVariable("Reckless", new SharedBool());   // his tree's flag, that his damage and stumbles read
         return Swing(go);
     });
 

@@ -11,13 +11,9 @@ namespace Game.Tests
         public void BrickTakesDamageOnlyThroughItsTummyScaledUntilReckless()
         {
             var player = EnemyTests.Player();
-            var go = EnemyPrefabs.Build(typeof(Brick_Controller), new Vector3(0, 0, -10), 100f);
-            var reckless = new SharedBool();
-            go.AddComponent<BehaviorTree>().SetVariable("Reckless", reckless);
-            var tummy = new GameObject("Tummy");
-            tummy.transform.SetParent(go.transform, false);
-            var part = tummy.AddComponent<TummyBodyPart>();
-            go.SetActive(true);
+            var go = Object.Instantiate(LevelContents.Brick(), new Vector3(0, 0, -10), Quaternion.identity);   // as level 4 places him
+            var reckless = (SharedBool)go.GetComponent<BehaviorTree>().GetVariable("Reckless");
+            var part = go.GetComponentInChildren<TummyBodyPart>();
             Engine.RunFrames(3);
             var health = HealthHandler.getHandler(go);
 
