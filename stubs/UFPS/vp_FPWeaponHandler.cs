@@ -82,8 +82,11 @@ public class vp_FPWeaponHandler : MonoBehaviour
 		if (i > 0)
 		{
 			m_CurrentWeapon = m_Weapons[i - 1];
-			if (m_CurrentWeapon != null && m_CurrentWeapon.WeaponGroup != null) m_CurrentWeapon.WeaponGroup.SetActive(true);
-			if (m_CurrentWeapon != null) m_CurrentWeapon.gameObject.SetActive(true);
+			if (m_CurrentWeapon != null)
+			{
+				if (m_CurrentWeapon.WeaponGroup != null) m_CurrentWeapon.WeaponGroup.SetActive(true);
+				m_CurrentWeapon.gameObject.SetActive(true);
+			}
 		}
 		if (WeaponChangeCallback != null) WeaponChangeCallback(i);
 	}
