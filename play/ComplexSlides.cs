@@ -15,11 +15,12 @@ public static class ComplexSlides
         return g;
     }
 
-    // A 1x1 slide doorway facing into its piece, in its plug group (the side answering a link hides the group).
+    // A 1x1 slide doorway with its portal, facing into its piece, in its plug group (the side answering a link hides the group).
     static DoorWay1 Door(string name, Transform parent, Vector3 at, Vector3 forward)
     {
         var d = Go("DoorWay", Go(name, parent, at, forward).transform, Vector3.zero, Vector3.forward).AddComponent<DoorWay1>();
         d.Dimension = Vector2.one;
+        d.gameObject.AddComponent<SECTR_Portal>();
         return d;
     }
 
@@ -29,6 +30,7 @@ public static class ComplexSlides
     {
         return LevelRooms.Prefab(name, p =>
         {
+            p.AddComponent<SECTR_Sector>();   // its doorways' portals open onto it
             p.AddComponent<LevelNode1>().nodeClass = LevelNode1.NodeClass.E;   // not a room: the generator leaves class E nodes alone
             Door("Top", p.transform, Vector3.zero, Vector3.forward);
             Door("Bottom", p.transform, new Vector3(0f, -2f, 6f), Vector3.back);
