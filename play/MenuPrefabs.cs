@@ -27,9 +27,10 @@ public static class MenuPrefabs
         Asset("MouseScroller", go => { go.AddComponent<RectTransform>(); go.AddComponent<ScrollingSliders>(); });
     }
 
+    // Named by its file, as Unity names a loaded asset: the level's unload spares "Controllers(Clone)" by that name.
     static void Asset(string path, Action<GameObject> build)
     {
-        Resources.HostAssets[path] = () => LevelRooms.Prefab(path, build);
+        Resources.HostAssets[path] = () => LevelRooms.Prefab(path, go => { go.name = path.Substring(path.LastIndexOf('/') + 1); build(go); });
     }
 
     // A menu canvas: the canvas with the UI camera set up beside it, and the controller's selection proxy.

@@ -37,7 +37,7 @@ namespace Game.Tests
 
         // Level 3's pod crashes into the canyon before its stars would come on (level 4 is built within the pod's minimum
         // load time): the player, let out of the pod, drops onto the start room's floor and stands there, not held up
-        // by the pod's rumble.
+        // by the pod's rumble; the audio controller stays, so the volume still applies.
         [Fact]
         public void PlayerLetOutOfTheCrashedPodStandsOnTheFloor()
         {
@@ -46,6 +46,8 @@ namespace Game.Tests
             Engine.RunFrames(180);
             Assert.True(player.Grounded);
             Assert.InRange(player.transform.position.y, -0.05f, 0.05f);
+            AudioControllerStrafe.MusicVolume = 0.5f;   // the settings' controllers, spared by their name, outlive the tube's unload
+            Assert.Equal(0.5f, AudioControllerStrafe.MusicVolume, 3);
         }
     }
 }
