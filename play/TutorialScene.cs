@@ -26,6 +26,10 @@ public static class TutorialScene
         floor.transform.position = new Vector3(0f, -0.5f, 0f);
         var player = PlayerRig.Build(Vector3.zero);
         PlayerHud.Add(player);
+        FirstScene.WeaponCamera(player);
+        var vhs = Go("VHSEffectCamera");   // the pause screen's pixel effect over a movie
+        vhs.AddComponent<Camera>();
+        vhs.AddComponent<Pixelize>();
         GiveDescriptionText(player.GetComponent<StrafeMan_Controller>());
         Screens(Line("0001", 0.5f, 2f, false), Line("0002", 0f, 3f), Line("0003", 0f, 2f, false), Line("0004", 0f, 2f, false), Line("0005", 0f, 2f, false),
             Line("0006", 0f, 2f, false), Line("0007", 0f, 2f, false), Line("0008", 0f, 2f, false), Line("0009", 0f, 2f, false), Line("0010", 0f, 2f, false),

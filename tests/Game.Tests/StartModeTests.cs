@@ -9,8 +9,9 @@ namespace Game.Tests
     // The modes as the start reaches them: from the main menu's picks, the DOS terminal, the pause menu and a run's end.
     public class StartModeTests : SceneTest
     {
-        // The main menu's tutorial book loads the tutorial: its intro movie, the move station walked through, the jump
-        // station jumped, the credits station's machine used, and the outro movie with the end menu over it.
+        // The main menu's tutorial book loads the tutorial: its intro movie (paused with the game), the move station
+        // walked through, the jump station jumped, the credits station's machine used, and the outro movie with the end
+        // menu over it.
         [Fact]
         public void TheTutorialBookRunsTheTutorialThroughItsStationsToItsEndMenu()
         {
@@ -20,6 +21,10 @@ namespace Game.Tests
             Press("Submit", 60);
             Assert.Equal(TutorialScene.Name, SceneManager.GetActiveScene().name);
             Assert.True(TutorialController.IsPlayingMovie());
+            Press("Pause", 60);   // the pause menu opens over the movie, which waits for it
+            Assert.True(PauseMenuController.Paused);
+            Assert.False(TutorialController.IsPlayingMovie());
+            Press("Pause", 30);
 
             Engine.RunSeconds(4f);
             var player = StrafeMan_Controller.playerComponent;
