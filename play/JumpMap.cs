@@ -133,7 +133,7 @@ public static class JumpMap
         go.transform.position = at;
         go.AddComponent<BoxCollider>().isTrigger = true;
         go.GetComponent<BoxCollider>().size = new Vector3(4f, 2f, 1f);
-        go.AddComponent<PlayerTrigger>().DestroySelf = false;
+        go.AddComponent<PlayerTrigger>();
         var loader = go.AddComponent<CanyonLoader>();
         loader.EntranceDoor = Go("EntranceDoor", go.transform);
         loader.EntranceDoor.AddComponent<PlayerTrigger>();

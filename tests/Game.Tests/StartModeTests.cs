@@ -129,7 +129,8 @@ namespace Game.Tests
         }
 
         // The terminal's debug login (LOGIN, then the password) lets the game's debug keys count: a run on level 4 whose
-        // canyon exit is entered with V held goes to the jump map, whose own player takes over.
+        // canyon exit is entered with V held goes to the jump map, whose own player takes over; its end hands the level's
+        // player back.
         [Fact]
         public void TheDebugLoginAndVHeldAtTheCanyonExitOpenTheJumpMap()
         {
@@ -158,6 +159,22 @@ namespace Game.Tests
             Assert.Equal("StrafeMan_jumpmap", StrafeMan_Controller.playerGameObject.name);
             Assert.Equal(JumpMap.Scene, SceneManager.GetActiveScene().name);
             Assert.False(player.gameObject.activeSelf);
+
+            var me = StrafeMan_Controller.playerComponent;      // the map's letters taken, its end reached, Return
+            foreach (var name in new[] { "Item1", "Item2", "Item3", "Item4", "Item5", "Item6", "Item7", "Checkpoint1", "EndTrigger" })
+            {
+                var at = GameObject.Find(name);
+                if (at == null) continue;                       // a letter taken with the one beside it
+                me.SetPosition(at.transform.position);
+                Engine.RunFrames(20);
+            }
+            Engine.RunSeconds(10f);                             // its times and trophy shown
+            UnityEngine.Input.SetKey(KeyCode.Return, true);
+            Engine.RunFrames(2);
+            UnityEngine.Input.SetKey(KeyCode.Return, false);
+            Engine.RunFrames(300);
+            Assert.Same(player, StrafeMan_Controller.playerComponent);
+            Assert.True(player.AllowPause);                     // the fade back is over: he can pause again
             global::Input.AllowDebug = false;                    // the game's static, left as a new start finds it
         }
 
