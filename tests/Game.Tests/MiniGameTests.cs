@@ -221,6 +221,8 @@ namespace Game.Tests
             Assert.Equal("Photo", Assert.Single(GoingHome.TheGoingHome.Inventory).Name);
             Assert.StartsWith("Photo ", GoingHome.TheGoingHome.PromptText.text);
             Assert.Null(GameObject.Find("Photo"));
+            Press("Pause", 30);   // its player's pause menu, as the level's
+            Assert.True(PauseMenuController.Paused);
         }
 
         [Fact]
