@@ -10,11 +10,6 @@ public static class HostAssets
         // The project's layer names (Unity keeps them in its tag manager): only those that src names, each at the number
         // its own literals give it (the player is layer 30 in every check; "Ignore Raycast" is the engine's built-in 2).
         LayerMask.LayerNames[LayerNumber.Player] = "Player";
-        Resources.HostAssets["Audio/Strafe_UtilAudio"] = () => LevelRooms.Prefab("Strafe_UtilAudio", go =>
-        {
-            go.AddComponent<AudioSource>().playOnAwake = false;
-            go.AddComponent<AudioPoolable>().PooledSource = go.GetComponent<AudioSource>();
-        });
         // The eyes that close and open over the screen: the open animation, then the closing one.
         Resources.HostAssets["GH_Eyes"] = () => LevelRooms.Prefab("GH_Eyes", go =>
         {

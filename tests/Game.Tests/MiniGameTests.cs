@@ -110,6 +110,9 @@ namespace Game.Tests
         [Fact]
         public void LuftSpawnManagerPlacesEachEntryOnItsOwnMarkersAndClearsThem()
         {
+            SceneManager.SceneBuilders["Luftenstein"] = () => { };   // the mini game's scene, that the manager moves what it spawns to: empty here
+            SceneManager.LoadScene("Luftenstein", LoadSceneMode.Additive);
+            SceneManager.ProcessPendingLoads();
             var holder = PrefabHolder("Prefabs");
             var barrel = Go("Barrel", holder);
             var gun = Go("LFT_Machine Gun_Spawnable", holder);

@@ -11,7 +11,7 @@ namespace Game.Tests
     {
         // The main menu's tutorial book loads the tutorial: its intro movie (paused with the game), the move station
         // walked through, the jump station jumped, the credits station's machine used, and the outro movie with the end
-        // menu over it.
+        // menu over it; the run ended there from the pause menu, the game scene comes back.
         [Fact]
         public void TheTutorialBookRunsTheTutorialThroughItsStationsToItsEndMenu()
         {
@@ -38,6 +38,15 @@ namespace Game.Tests
             Engine.RunSeconds(5.5f);
             Assert.True(TutorialController.IsPlayingMovie());
             Assert.NotNull(GameObject.Find("EndTutorialMenu"));
+
+            Press("Pause", 60);   // the run ended from the pause menu: the game scene's menu comes back, time running
+            GameModeTests4.Click("EndRun");
+            Engine.RunFrames(40);
+            GameModeTests4.Click("Yes");
+            Engine.RunFrames(900);
+            Assert.Equal(FirstScene.Game, SceneManager.GetActiveScene().name);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(PauseMenuController.Paused);
         }
         // The main menu's DOS computer, the terminal typed out.
         static void OpenTerminal()

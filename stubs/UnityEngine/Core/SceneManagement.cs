@@ -73,7 +73,12 @@ namespace UnityEngine.SceneManagement
             return i >= 0 ? GetSceneByBuildIndex(i) : default(Scene);
         }
         public static Scene GetSceneByBuildIndex(int index) { return new Scene { m_Handle = s_Loaded.FirstOrDefault(h => new Scene { m_Handle = h }.buildIndex == index) }; }
-        public static void MoveGameObjectToScene(GameObject go, Scene scene) { go.transform.root.gameObject.m_Scene = scene; }
+        public static void MoveGameObjectToScene(GameObject go, Scene scene)
+        {
+            // As Unity: a scene that isn't loaded (GetSceneByName's invalid scene) is refused, the object left where it is.
+            if (!scene.IsValid()) throw new ArgumentException("Destination scene is not valid");
+            go.transform.root.gameObject.m_Scene = scene;
+        }
 
         // Unity loads a scene at the end of the frame; outside the frame loop it is done at once.
         public static void LoadScene(int index) { LoadScene(index, LoadSceneMode.Single); }
