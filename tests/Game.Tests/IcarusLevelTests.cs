@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
@@ -38,6 +39,24 @@ namespace Game.Tests
             var two = Assert.IsType<LevelGeoGeneratorIcarusTwo>(manager.CurrentGeoGenerator);
             Assert.True(two.StartNode.GetComponent<BoxCollider>().bounds.Contains(player.transform.position + Vector3.up));
             Assert.True(vendor == null);
+        }
+
+        // From the start, level 1's tube ridden to level 2, the run ended from the pause menu: level 1's tube, left
+        // standing on its own by the unload, goes with the game scene, as all of the level does.
+        [Fact]
+        public void EndingTheRunAfterLevelOnesTubeLeavesNothingOfTheLevels()
+        {
+            var level = ZoneLevelTests.TeleportIntoLevelSetFromTheConsole(1);
+            var player = StrafeMan_Controller.playerComponent;
+            ZoneLevelTests.RideExitTube(level, level.CurrentGeoGenerator.EndNode.GetComponentInChildren<ExitTube>(), player);
+            Assert.Equal(2, LevelGenManager.CurrentLevel);
+            StartTests.Press("Pause", 60);
+            GameModeTests4.Click("EndRun");
+            Engine.RunFrames(40);
+            GameModeTests4.Click("Yes");
+            Engine.RunFrames(1);
+            Assert.Equal(FirstScene.Loader, SceneManager.GetActiveScene().name);
+            Assert.Empty(Object.FindObjectsOfType<ExitTube>());
         }
     }
 }

@@ -62,8 +62,10 @@ namespace UnityEngine
             if (p == this || m_Parent == p && p != null) return;
             bool wasActive = gameObject.activeInHierarchy;
             Vector3 pos = position; Quaternion rot = rotation; Vector3 scale = lossyScale;
+            var scene = root.gameObject.m_Scene;   // as Unity: a detached child stays in the scene of the root it was under
             if (m_Parent != null) m_Parent.m_Children.Remove(this);
             m_Parent = p;
+            if (p == null) gameObject.m_Scene = scene;
             if (p != null) p.m_Children.Add(this);
             if (worldPositionStays)
             {
