@@ -8,6 +8,13 @@ namespace Game.Tests
     {
         static T Placed<T>() where T : Component { return Object.FindObjectsOfType<T>().First(c => c.name.EndsWith("(Clone)")); }
 
+        // The level's own enemies off before a press at a shop, as they move on real time: a press missed the dispenser once
+        // in CI, and the cave bench's price test once ended with a scrap piece (75) more, once with the press missed
+        static void EnemiesOff()
+        {
+            foreach (var enemy in Object.FindObjectsOfType<Enemy_Controller>()) enemy.gameObject.SetActive(false);
+        }
+
         // Level 1 from the start: a wooden crate rolled (seeded) to hold the credit card and the scrap crate broken open;
         // the player walking over what they spill takes it, and the HUD counts the credits and scrap.
         [Fact]
@@ -98,7 +105,7 @@ namespace Game.Tests
             LevelContentsTests.Run(1, "18");
             var dispenser = Placed<FoodDispenser>();
             var player = StrafeMan_Controller.playerComponent;
-            foreach (var enemy in Object.FindObjectsOfType<Enemy_Controller>()) enemy.gameObject.SetActive(false);   // the level's own, which may walk into the press's ray (failed once in CI)
+            EnemiesOff();
             player.SetPosition(dispenser.transform.position + dispenser.transform.forward * 1.6f);
             player.myCamera.SetRotation(new Vector2(0f, Quaternion.LookRotation(-dispenser.transform.forward).eulerAngles.y));
             Engine.RunFrames(10);
@@ -135,13 +142,14 @@ namespace Game.Tests
         public void TheLevelsBenchSellsShellsForScrapAtItsButton()
         {
             LevelContentsTests.Run(1);
+            EnemiesOff();
             var events = StrafeMan_Controller.playerComponent.myEventHandler;
             events.AddItem.Try(new object[] { "Scrap", 150 });
-            int ammo = events.GetItemCount.Send("Ammo");
             LevelEconomy.StandAtShop(Placed<Bench>().transform.Find("Button TopLeft").gameObject);
             Engine.RunFrames(30);
+            int scrap = events.GetItemCount.Send("Scrap"), ammo = events.GetItemCount.Send("Ammo");   // with what lay where he stands
             StartTests.Press("Interact");
-            Assert.Equal(50, events.GetItemCount.Send("Scrap"));
+            Assert.Equal(scrap - 100, events.GetItemCount.Send("Scrap"));
             Engine.RunFrames(600);
             Assert.Equal(ammo + 25, events.GetItemCount.Send("Ammo"));
         }
@@ -152,12 +160,14 @@ namespace Game.Tests
         public void TheCaveLevelsBenchAsksItsZonesPriceOnce()
         {
             LevelContentsTests.Run(8);
+            EnemiesOff();
             var events = StrafeMan_Controller.playerComponent.myEventHandler;
             events.AddItem.Try(new object[] { "Scrap", 1100 });
             LevelEconomy.StandAtShop(Placed<Bench>().transform.Find("Button TopLeft").gameObject);
             Engine.RunFrames(30);
+            int scrap = events.GetItemCount.Send("Scrap");   // with what lay where he stands
             StartTests.Press("Interact");
-            Assert.Equal(0, events.GetItemCount.Send("Scrap"));
+            Assert.Equal(scrap - 1100, events.GetItemCount.Send("Scrap"));
         }
 
         // Each loot a level's wooden crate rolls, dropped by the player as the crate drops it, is taken as its code counts
