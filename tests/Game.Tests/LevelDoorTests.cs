@@ -41,7 +41,7 @@ namespace Game.Tests
             Engine.RunFrames(60);
             Assert.True(clip.time > 0f && clip.time <= clip.length / 2 + 0.05f);
             float open = clip.time;
-            foreach (var enemy in Object.FindObjectsOfType<Enemy_Controller>()) enemy.gameObject.SetActive(false);   // a grunt come to him would hold it open
+            LevelEconomyTests.EnemiesOff();   // a grunt come to him would hold it open
             player.SetPosition(door.transform.position + Vector3.up * 50f);
             Engine.RunFrames(30);
             Assert.True(clip.time < open);

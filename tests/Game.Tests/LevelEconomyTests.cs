@@ -8,9 +8,10 @@ namespace Game.Tests
     {
         static T Placed<T>() where T : Component { return Object.FindObjectsOfType<T>().First(c => c.name.EndsWith("(Clone)")); }
 
-        // The level's own enemies off before a press at a shop, as they move on real time: a press missed the dispenser once
-        // in CI, and the cave bench's price test once ended with a scrap piece (75) more, once with the press missed
-        static void EnemiesOff()
+        // The level's own enemies off, as they move on real time (also for the door and set-piece tests): before a press at
+        // a shop, a press missed the dispenser once in CI, and the cave bench's price test once ended with a scrap piece
+        // (75) more, once with the press missed
+        internal static void EnemiesOff()
         {
             foreach (var enemy in Object.FindObjectsOfType<Enemy_Controller>()) enemy.gameObject.SetActive(false);
         }

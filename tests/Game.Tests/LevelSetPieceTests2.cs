@@ -63,7 +63,7 @@ namespace Game.Tests
             player.SetPosition(GameObject.Find("ShotgunChoice").transform.position);
             Engine.RunFrames(30);
             StartTests.Press("Reload", 60);
-            foreach (var enemy in Object.FindObjectsOfType<Enemy_Controller>()) enemy.gameObject.SetActive(false);
+            LevelEconomyTests.EnemiesOff();
             return player;
         }
 
