@@ -1,5 +1,5 @@
 // The hub of the game scene as the scene holds it, built from the real classes: the "Hub" bounds kept through unloads,
-// its floor and the player's spawn, the gun choice, the teleporter (with level 1's teleportExit in the start room), the
+// its floor and walls and the player's spawn, the gun choice, the teleporter (with level 1's teleportExit in the start room), the
 // mod machine, the zone enabler and its signs, the jukebox, the Game Boy and its battery, the secret safe, the arcade
 // cabinet and the lighting presets.
 using System;
@@ -37,6 +37,7 @@ public static class HubScene
             return go;
         };
         at("HubFloor", Vector3.down * 0.5f).AddComponent<BoxCollider>().size = new Vector3(40f, 1f, 40f);
+        Walls("HubWall", hub.position, 40f, parts);
         GiveHubParts(player);
         if (player.GetComponent<StrafeMan_Controller>().MyDescriptionText == null) GiveDescriptionText(player.GetComponent<StrafeMan_Controller>());
 

@@ -113,6 +113,7 @@ public static partial class PlayerRig
         player.LoadingBars = LevelRooms.Prefab("LoadingBars", MenuParts.LoadingBars);   // shown while a level unloads
         player.HudLightSFX = Silence;
         root.AddComponent<ConsumablesController>();
+        ConsumableIcons(root);
         root.SetActive(true);
         PlayerHud.Add(root);
         return root;

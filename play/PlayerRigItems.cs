@@ -1,4 +1,4 @@
-// The player prefab's items, added after Build: the consumables (blood bag, trip bomb, turret buddy) as weapons with their icon row on the HUD, and the HUD's item icons.
+// The player prefab's items, added after Build: the consumables (blood bag, trip bomb, turret buddy) as weapons, the HUD row of their icons (Build's), and the HUD's item icons.
 using UnityEngine;
 
 public static partial class PlayerRig
@@ -34,7 +34,13 @@ public static partial class PlayerRig
         throwAnim.sequenceConditions = new[] { new ConsumableAnimation.Objects { obj = buddyModel, toggle = false } };
         player.GetComponent<vp_FPWeaponHandler>().StrafeSort();
 
-        // the icon row: a template icon copied once per item, lit while its item is the one held
+        return player.GetComponent<StrafeMan_Controller>().HudGameObject.GetComponentInChildren<ConsumableIconController>(true);
+    }
+
+    // The rig's HUD row of the consumables' icons, beside its ConsumablesController: a template icon copied once per item,
+    // lit while its item is the one held.
+    static void ConsumableIcons(GameObject player)
+    {
         var hud = player.GetComponent<StrafeMan_Controller>().HudGameObject;
         var row = Child(hud, "ConsumableIcons", Vector3.zero);
         row.SetActive(false);
@@ -47,7 +53,6 @@ public static partial class PlayerRig
         icons.objects = new System.Collections.Generic.List<ConsumablesIcon>();
         icons.items = new[] { Consumable("StrafeBloodbag"), Consumable("StrafeTripBomb"), Consumable("StrafeTurretBuddy") };
         row.SetActive(true);
-        return icons;
     }
 
     static ConsumableIconController.Items Consumable(string name)

@@ -24,6 +24,7 @@ public static class TutorialScene
         var floor = Go("Floor");
         floor.AddComponent<BoxCollider>().size = new Vector3(80f, 1f, 80f);
         floor.transform.position = new Vector3(0f, -0.5f, 0f);
+        Walls("Wall", Vector3.zero, 80f, null);
         var player = PlayerRig.Build(Vector3.zero);
         PlayerHud.Add(player);
         FirstScene.WeaponCamera(player);

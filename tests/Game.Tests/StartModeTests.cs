@@ -28,6 +28,11 @@ namespace Game.Tests
 
             Engine.RunSeconds(4f);
             var player = StrafeMan_Controller.playerComponent;
+            var (was, log) = (System.Console.Out, new System.IO.StringWriter());   // the item keys, no consumable held: nothing
+            System.Console.SetOut(log);
+            try { Press("NextItem", 5); }
+            finally { System.Console.SetOut(was); }
+            Assert.DoesNotContain("Exception", log.ToString());
             UnityEngine.Input.SetKey(KeyCode.W, true);
             Engine.RunFrames(90);
             UnityEngine.Input.SetKey(KeyCode.W, false);
