@@ -1,5 +1,5 @@
 // Going Home's props as its scene holds them, built by the host from the real classes: its lighting, the manager's music player (its
-// low-pass filter muffling the club behind the door), ambience beds and rain; ahead of the player an ambience zone and a
+// low-pass filter muffling the club behind the door) and view blur, ambience beds and rain; ahead of the player an ambience zone and a
 // music trigger, the radio whose press queues its song, and the garbage bin whose discards empty the inventory and
 // open the club's door (the voice line before it makes it usable).
 using UnityEngine;
@@ -13,6 +13,8 @@ public static class GoingHomeProps
         player.name = "StrafeMan_GH";   // the name the ambience zones know the player by
         var music = MiniGameScenes.Go("GHMusic", root.transform);
         gh.MusicPlayer = music.AddComponent<AudioSource>();
+        gh.Blur = player.GetComponentInChildren<vp_FPCamera>(true).gameObject.AddComponent<UnityStandardAssets.ImageEffects.BlurOptimized>();   // the view's blur
+        gh.Blur.enabled = false;                                                                                                             // under the inventory
         var filter = music.AddComponent<AudioLowPassFilter>();
         filter.cutoffFrequency = 800f;
         var beds = MiniGameScenes.Go("GHAmbienceBeds", root.transform);

@@ -93,7 +93,7 @@ public static class LuftensteinRooms
 			var exit = GameObject.Find("LuftExit").transform;
 			exit.SetParent(end.transform, false);
 			exit.localPosition = new Vector3(0f, 1.6f, 2f);
-			var astar = Go("A*").AddComponent<AstarPath>();
+			var astar = AstarPath.active != null ? AstarPath.active : Go("A*").AddComponent<AstarPath>();   // over the game scene, its A* (which SceneNodeManager adds a graph to)
 			var go = Go("SceneNodeManager");
 			go.SetActive(false);
 			var nodes = go.AddComponent<SceneNodeManager>();

@@ -22,7 +22,7 @@ public static class MenuPrefabs
         Asset("UI/StatsScreen", go => { EndScreens.StatsScreen(go, false); go.AddComponent<Canvas>(); UICamera(go); });
         Asset("UI/MurderzoneDeathScreen", go => EndScreens.MurderzoneEndScreen(Screen<MurderzoneEndScreenController>(go, "Continue", true)));   // saved active: its OnEnable on being copied sets Self, which the DOS screen reads
         Asset("UI/MurderzoneVictoryScreen", go => Screen<MurderzoneVictoryScreen>(go, "Continue").MyAnimator = Child(go, "Animator").AddComponent<NickAnimator>());
-        Asset("UI/GH_Inventory", go => Screen<GHInventoryScreen>(go, "Item", true));
+        Asset("UI/GH_Inventory", GHInventory);
         Asset("UI/Drawer Console", go => { });
         Asset("MouseScroller", go => { go.AddComponent<RectTransform>(); go.AddComponent<ScrollingSliders>(); });
     }
@@ -57,6 +57,18 @@ public static class MenuPrefabs
         c.FirstSelected = Header(go, first, null).gameObject;
         go.SetActive(active);
         return c;
+    }
+
+    // Going Home's inventory: its twelve item slots with their outlines, the chosen item's picture and description, and
+    // the header that closes it.
+    static void GHInventory(GameObject go)
+    {
+        var screen = Canvas<GHInventoryScreen>(go);
+        screen.FirstSelected = Header(go, "Back", screen.ExitInventory).gameObject;
+        screen.ItemImages = Enumerable.Range(0, 12).Select(i => Child(go, "Item" + i).AddComponent<Image>()).ToArray();
+        screen.Outlines = Enumerable.Range(0, 12).Select(i => Child(go, "Outline" + i)).ToArray();
+        screen.ItemDescription = Child(go, "ItemDescription").AddComponent<Text>();
+        screen.BigImage = Child(go, "BigImage").AddComponent<Image>();
     }
 
     // A menu header: its text over its background, a button that submits it, and its hot key.

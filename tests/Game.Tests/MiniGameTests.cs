@@ -224,6 +224,10 @@ namespace Game.Tests
             Assert.Equal("Photo", Assert.Single(GoingHome.TheGoingHome.Inventory).Name);
             Assert.StartsWith("Photo ", GoingHome.TheGoingHome.PromptText.text);
             Assert.Null(GameObject.Find("Photo"));
+            Press(KeyCode.Tab, 5);   // the inventory shows the photo's description; its Back closes it
+            Assert.Equal("A photo of home", GameObject.Find("ItemDescription").GetComponent<UnityEngine.UI.Text>().text);
+            Press("Submit", 5);
+            Assert.False(GoingHome.TheGoingHome.InventoryOpen);
             Press("Pause", 30);   // its player's pause menu, as the level's
             Assert.True(PauseMenuController.Paused);
         }

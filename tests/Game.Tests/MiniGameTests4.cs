@@ -68,6 +68,7 @@ namespace Game.Tests
             Assert.Null(GameObject.Find("LuftMan"));
             Assert.Null(Object.FindObjectOfType<Arcade>());
             Assert.True(STRAFESave.GetCachedSave().luftCompleted);
+            Assert.Same(LevelGenManager.TheLevelGenManager.GetComponent<AstarPath>(), AstarPath.active);   // which the next level's build resets
         }
 
         [Fact]
