@@ -35,6 +35,7 @@ public static class MultiplayerTest
         var floor = new GameObject("Floor");
         floor.transform.position = new Vector3(0f, -0.5f, 0f);
         floor.AddComponent<BoxCollider>().size = new Vector3(40f, 1f, 40f);
+        MiniGameScenes.Walls("Wall", Vector3.zero, 40f, null);
         new GameObject("PlayerSpawn");
         new GameObject("OnlineData").AddComponent<OnlineData>();   // the players' online stats that the stats menu reads
         MiniGameScenes.BuildLighting();   // the scene's lighting, which the player's video settings reset
@@ -90,6 +91,7 @@ public static class MultiplayerTest
                 return twin;
             }
             var root = PlayerRig.Build(position);
+            FirstScene.WeaponCamera(root);   // the pause screen's pixel effect
             FirstScene.Notice(root.GetComponent<StrafeMan_Controller>().HudGameObject);
             root.transform.rotation = rotation;
             FirstScene.BuildMusic().transform.SetParent(root.transform);

@@ -94,7 +94,7 @@ namespace Game.Tests
         }
 
         // Hosted, the peer's player and the copy of the host's own come in and go when the peer leaves, with no update after
-        // they leave; the host's own player stays the scene's player, and no spawn or leave logs an error.
+        // they leave; the host's own player stays the scene's player, and no spawn, pause or leave logs an error.
         [Fact]
         public void WhenThePeerLeavesTheHostKeepsItsOwnPlayerWithNoErrors()
         {
@@ -104,6 +104,10 @@ namespace Game.Tests
             {
                 Start(true);
                 var own = MPTestCallbacks.PlayerEntity.GetComponent<StrafeMan_Controller>();
+                Engine.RunFrames(30);
+                StartTests.Press("Pause", 30);   // paused and back
+                Assert.True(PauseMenuController.Paused);
+                StartTests.Press("Pause", 30);
                 MultiplayerTest.PeerLeaves();
                 Engine.RunFrames(5);
                 Assert.Same(own, StrafeMan_Controller.playerComponent);
