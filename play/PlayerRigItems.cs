@@ -3,7 +3,7 @@ using UnityEngine;
 
 public static partial class PlayerRig
 {
-    // The consumables held as weapons, one charge each as the inventory holds them, and the HUD row of their icons.
+    // The consumables held as weapons, one charge each as the inventory holds them; returns the HUD row of their icons (Build's).
     public static ConsumableIconController AddConsumables(GameObject player)
     {
         var inv = player.GetComponent<vp_SimpleInventory>();
