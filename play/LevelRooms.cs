@@ -130,21 +130,8 @@ public static class LevelRooms
         var groups = new List<GameObject>();
         foreach (char side in "NSEW")
         {
-            bool alongX = side == 'N' || side == 'S';
-            float half = alongX ? s.Z / 2 : s.X / 2, length = alongX ? s.X : s.Z;
-            Vector3 outward = side == 'N' ? Vector3.forward : side == 'S' ? Vector3.back : side == 'E' ? Vector3.right : Vector3.left;
-            Vector3 along = alongX ? Vector3.right : Vector3.forward;
-            Vector3 wallCenter = outward * half + Vector3.up * (Height / 2);
-            if (s.Doors.IndexOf(side) < 0)
-            {
-                Box(root, "Wall " + side, wallCenter, Abs(along * length + outward * 0.5f + Vector3.up * Height));
-                continue;
-            }
-            float sideLength = (length - DoorSize) / 2;
-            foreach (int sign in new[] { -1, 1 })
-                Box(root, "Wall " + side + sign, wallCenter + along * sign * (DoorSize + sideLength) / 2, Abs(along * sideLength + outward * 0.5f + Vector3.up * Height));
-            Box(root, "Lintel " + side, outward * half + Vector3.up * (DoorSize + Height) / 2, Abs(along * DoorSize + outward * 0.5f + Vector3.up * (Height - DoorSize)));
-
+            var (outward, half) = Wall(root, side, s.X, s.Z, s.Doors);
+            if (s.Doors.IndexOf(side) < 0) continue;
             var group = new GameObject("Door 4x4 " + side);
             groups.Add(group);
             group.transform.SetParent(root.transform, false);
@@ -174,6 +161,27 @@ public static class LevelRooms
         Action<LevelNode1> furnish;
         if (Furnishings.TryGetValue(s.Name, out furnish)) furnish(node);
         return node;
+    }
+
+    // The wall on one side (N/S/E/W) of an x by z room: whole, or, on a side that doors names, two walls and a lintel about
+    // its door's opening. Returns the side's outward direction and its distance from the middle.
+    public static (Vector3 outward, float half) Wall(GameObject root, char side, float x, float z, string doors)
+    {
+        bool alongX = side == 'N' || side == 'S';
+        float half = alongX ? z / 2 : x / 2, length = alongX ? x : z;
+        Vector3 outward = side == 'N' ? Vector3.forward : side == 'S' ? Vector3.back : side == 'E' ? Vector3.right : Vector3.left;
+        Vector3 along = alongX ? Vector3.right : Vector3.forward;
+        Vector3 wallCenter = outward * half + Vector3.up * (Height / 2);
+        if (doors.IndexOf(side) < 0)
+        {
+            Box(root, "Wall " + side, wallCenter, Abs(along * length + outward * 0.5f + Vector3.up * Height));
+            return (outward, half);
+        }
+        float sideLength = (length - DoorSize) / 2;
+        foreach (int sign in new[] { -1, 1 })
+            Box(root, "Wall " + side + sign, wallCenter + along * sign * (DoorSize + sideLength) / 2, Abs(along * sideLength + outward * 0.5f + Vector3.up * Height));
+        Box(root, "Lintel " + side, outward * half + Vector3.up * (DoorSize + Height) / 2, Abs(along * DoorSize + outward * 0.5f + Vector3.up * (Height - DoorSize)));
+        return (outward, half);
     }
 
     static Vector3 Abs(Vector3 v) { return new Vector3(Mathf.Abs(v.x), Mathf.Abs(v.y), Mathf.Abs(v.z)); }

@@ -104,10 +104,7 @@ public static class ModeScenes
             room.AddComponent<SECTR_Sector>();
             var floor = Child(room, "Floor", new Vector3(0f, -0.25f, 0f)).AddComponent<BoxCollider>();
             floor.size = new Vector3(12f, 0.5f, 12f);
-            foreach (var (wall, at, size) in new[] { ("Wall N", new Vector3(0f, 3f, 6f), new Vector3(12f, 6f, 0.5f)), ("Wall E", new Vector3(6f, 3f, 0f), new Vector3(0.5f, 6f, 12f)),
-                ("Wall W", new Vector3(-6f, 3f, 0f), new Vector3(0.5f, 6f, 12f)), ("Wall S-1", new Vector3(-4f, 3f, -6f), new Vector3(4f, 6f, 0.5f)),
-                ("Wall S1", new Vector3(4f, 3f, -6f), new Vector3(4f, 6f, 0.5f)), ("Lintel S", new Vector3(0f, 5f, -6f), new Vector3(4f, 2f, 0.5f)) })
-                Child(room, wall, at).AddComponent<BoxCollider>().size = size;   // its walls, the door's opening in the south one
+            foreach (char side in "NSEW") LevelRooms.Wall(room, side, 12f, 12f, "S");   // its walls, the door's opening in the south one
             var zone = room.AddComponent<TempSpeedZone>();
             zone.StartingPositionPlaceholder = Child(room, "StartingPosition", new Vector3(0f, 0f, -2f));
             zone.Doors = Enumerable.Range(0, 4).Select(i => Child(room, "Door" + i, new Vector3(0f, 0f, -6f))).ToArray();
