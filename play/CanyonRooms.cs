@@ -22,7 +22,15 @@ public static class CanyonRooms
         foreach (var p in Passes)
         {
             var pass = p;
-            SceneManager.SceneBuilders[Prefix + p] = () => Mark(LevelRooms.BuildRoom(pass), pass == "Tee" ? "E" : null, typeof(Doorway1_EndDoor));
+            SceneManager.SceneBuilders[Prefix + p] = () =>
+            {
+                // Named by its scene: the generator books a room's uses by its name (src/LevelNode1.cs:774), so a pass named
+                // as an Icarus room had its uses booked to that room, and level 5's draw (src/LevelGenManager.cs:2179) then
+                // took the passes level 4 had laid for unused ones and left out the rest.
+                var room = LevelRooms.BuildRoom(pass);
+                room.name = Prefix + pass;
+                Mark(room, pass == "Tee" ? "E" : null, typeof(Doorway1_EndDoor));
+            };
         }
     }
 

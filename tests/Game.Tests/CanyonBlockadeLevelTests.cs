@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 using static Game.Tests.LevelSetPieceTests2;
 
@@ -24,6 +25,30 @@ namespace Game.Tests
             RunUntil(() => MiniGameScenes.Get<float>(manager, "_Time") != -1f, 6000);
             Assert.True(LevelGenManager.CurrentLevel > 5);
             Assert.Same(exit.transform.root.GetComponent<LevelNode1>(), manager.CurrentGeoGenerator.StartNode);
+        }
+
+        // In a run the Icarus levels book their rooms before the canyon's: level 4's passes are booked as their own, so its
+        // exit leads to a level 5 drawn from every pass (booked to the Icarus rooms of their kind, they seemed unused, the
+        // draw left out the rest, and the blockade ran out of rooms: level 5 never came).
+        [Fact]
+        public void LevelFoursPassesAreBookedAsTheirOwnAfterTheIcarusRoomsSoItsExitBuildsLevelFive()
+        {
+            var manager = ZoneLevelTests.ZoneLevel(4, out var player, before: m =>
+            {
+                foreach (var kind in new[] { "Tee", "Cross", "Big Room" })
+                    m.RecordLevelUseID(SceneManager.BuildScenes.IndexOf("Icarus " + kind + " 1"), kind, LevelNode1.NodeClass.A);
+            });
+            var passes = manager.CurrentGeoGenerator.CurrentlyPlacedNodes.Where(n => n != null && n.name != "Start" && n.name != "End");
+            var booked = manager.LevelsUsed.Where(u => u.TimesUsed > 0 && u.LevelIndex > CanyonRooms.StartScene && u.LevelIndex <= CanyonRooms.StartScene + 7);   // the seven passes
+            Assert.Equal(passes.Select(n => n.name).OrderBy(n => n), booked.Select(u => u.Name).OrderBy(n => n));
+            var exit = manager.CurrentGeoGenerator.EndNode.GetComponentInChildren<CanyonLoader>();
+            player.SetPosition(exit.EntranceDoor.transform.position);
+            Engine.RunFrames(20);
+            player.SetPosition(exit.transform.position);
+            RunUntil(() => exit.Screen.Locked, 10);
+            RunUntil(() => MiniGameScenes.Get<float>(manager, "_Time") != -1f, 6000);
+            Assert.Equal(5, LevelGenManager.CurrentLevel);
+            Assert.IsType<LevelGeoGeneratorCanyonBlockade>(manager.CurrentGeoGenerator);
         }
     }
 }

@@ -9,7 +9,7 @@ namespace Game.Tests
     {
         // Level N of a run as the start's game scene holds it (the level the console's setLevel asks for), built by the
         // registered zone-aware generator with the player away from the rooms, until the level is done.
-        internal static LevelGenManager ZoneLevel(int level, out StrafeMan_Controller player, string seed = "1234", bool load = false)
+        internal static LevelGenManager ZoneLevel(int level, out StrafeMan_Controller player, string seed = "1234", bool load = false, System.Action<LevelGenManager> before = null)
         {
             LevelGenManager.TheLevelGenManager = null;
             LevelGenManager.QuickRestart = LevelGenManager.LoadQuickSave = false;
@@ -22,6 +22,7 @@ namespace Game.Tests
             manager.mixReset = FirstScene.Snapshot("MixReset");
             Engine.RunFrames(1);
             LevelGenManager.LoadQuickSave = load;   // a quick save's load, as Play's, from the build on
+            before?.Invoke(manager);
             manager.GenerateLevel();
             RunUntil(() => manager.GetCurrentStep == manager.GetTotalSteps, 6000);
             return manager;
