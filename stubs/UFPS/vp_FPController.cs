@@ -406,6 +406,8 @@ public class vp_FPController : vp_Component
 		m_PrevPos = position;
 		m_SmoothPosition = position;
 		m_PredictedPos = position;
+		// a platform stood on carries him on from here: its carry is by how far it moved, not back to where he stood on it
+		if (m_Platform != null) m_PositionOnPlatform = m_Platform.InverseTransformPoint(position);
 	}
 
 	// pushes the rigidbodies the controller walks into

@@ -197,6 +197,12 @@ namespace Game.Tests
             Assert.Equal(-0.05f, lift.transform.position.y, 2);
             Assert.Equal(1, move.getPlayhead());
             Assert.True(player.transform.position.y < 0.5f, player.transform.position.ToString());
+
+            // Put elsewhere from it (the console's goto, the game's own teleports), he stays where he was put: the lift's
+            // carry drew him back onto it, out of an exit tube's trigger put him in (its pod then rose without end).
+            player.GetComponent<StrafeMan_Controller>().SetPosition(new Vector3(0f, 0f, -10f));
+            Engine.RunFrames(5);
+            Assert.True(Vector3.Distance(new Vector3(0f, 0f, -10f), player.transform.position) < 0.2f, player.transform.position.ToString());
         }
 
         // The player walks into a power lift's updraft and is carried up the shaft; a crate in it rises at the lift's
