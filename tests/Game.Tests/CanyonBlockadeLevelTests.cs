@@ -18,11 +18,7 @@ namespace Game.Tests
             Assert.Same(geo.PlacedNodes[0].Last(), geo.EndNode);
             var exit = geo.EndNode.GetComponentInChildren<CanyonLoader>();
             Assert.Single(Object.FindObjectsOfType<CanyonLoader>());
-            player.SetPosition(exit.EntranceDoor.transform.position);
-            Engine.RunFrames(20);
-            player.SetPosition(exit.transform.position);
-            RunUntil(() => exit.Screen.Locked, 10);
-            RunUntil(() => MiniGameScenes.Get<float>(manager, "_Time") != -1f, 6000);
+            ZoneLevelTests.TakeCanyonExit(manager, exit, player);
             Assert.True(LevelGenManager.CurrentLevel > 5);
             Assert.Same(exit.transform.root.GetComponent<LevelNode1>(), manager.CurrentGeoGenerator.StartNode);
         }
@@ -42,11 +38,7 @@ namespace Game.Tests
             var booked = manager.LevelsUsed.Where(u => u.TimesUsed > 0 && u.LevelIndex > CanyonRooms.StartScene && u.LevelIndex <= CanyonRooms.StartScene + 7);   // the seven passes
             Assert.Equal(passes.Select(n => n.name).OrderBy(n => n), booked.Select(u => u.Name).OrderBy(n => n));
             var exit = manager.CurrentGeoGenerator.EndNode.GetComponentInChildren<CanyonLoader>();
-            player.SetPosition(exit.EntranceDoor.transform.position);
-            Engine.RunFrames(20);
-            player.SetPosition(exit.transform.position);
-            RunUntil(() => exit.Screen.Locked, 10);
-            RunUntil(() => MiniGameScenes.Get<float>(manager, "_Time") != -1f, 6000);
+            ZoneLevelTests.TakeCanyonExit(manager, exit, player);
             Assert.Equal(5, LevelGenManager.CurrentLevel);
             Assert.IsType<LevelGeoGeneratorCanyonBlockade>(manager.CurrentGeoGenerator);
         }

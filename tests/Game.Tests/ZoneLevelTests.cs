@@ -40,6 +40,16 @@ namespace Game.Tests
             RunUntil(() => player.transform.parent == null && player.myInput.enabled, 6000);
         }
 
+        // The canyon exit area walked into: through its door, into its loading trigger, until the next level's timer runs.
+        internal static void TakeCanyonExit(LevelGenManager manager, CanyonLoader exit, StrafeMan_Controller player)
+        {
+            player.SetPosition(exit.EntranceDoor.transform.position);
+            Engine.RunFrames(20);
+            player.SetPosition(exit.transform.position);
+            RunUntil(() => exit.Screen.Locked, 10);
+            RunUntil(() => MiniGameScenes.Get<float>(manager, "_Time") != -1f, 6000);
+        }
+
         // The first level of each zone is laid by its zone's generator class on its rooms, with the zone's root switched on and
         // the zone's exit in its end room: the exit tube (Icarus), the canyon exit area, the cave train, the complex slide.
         [Theory]
@@ -131,11 +141,7 @@ namespace Game.Tests
         {
             var manager = ZoneLevel(6, out var player);
             var exit = manager.CurrentGeoGenerator.EndNode.GetComponentInChildren<CanyonLoader>();
-            player.SetPosition(exit.EntranceDoor.transform.position);
-            Engine.RunFrames(20);
-            player.SetPosition(exit.transform.position);
-            RunUntil(() => exit.Screen.Locked, 10);
-            RunUntil(() => MiniGameScenes.Get<float>(manager, "_Time") != -1f, 6000);
+            TakeCanyonExit(manager, exit, player);
             Assert.Equal(7, LevelGenManager.CurrentLevel);
             Assert.IsType<LevelGeoGeneratorCave>(manager.CurrentGeoGenerator);
             Assert.Same(exit.transform.root.GetComponent<LevelNode1>(), manager.CurrentGeoGenerator.StartNode);
