@@ -247,6 +247,7 @@ public static class EnemyPrefabs
         go.GetComponent<Animator>().runtimeAnimatorController = AttackAnimator("Shoot", AnimatorControllerParameterType.Trigger, "RangedAttack0", 0.5f, "Shoot2", 0.2f);
         Tree(go, 10f, true, -1).GetVariable("Target").SetValue(target);
         t.DeathPrefabs = new[] { PlayerRig.Placeholder("TurretNewParts", 0) };   // the parts it bursts into (its death needs one)
+        t.MerchantBullet = Round("MerchantBullet").gameObject;   // fired once the merchant is angered (TurretNew_Controller.Start)
         return go;
     }
 

@@ -77,6 +77,19 @@ namespace Game.Tests
             Assert.Equal(100f, health.health);
         }
 
+        // The merchant angered (it holds for the run), the new turrets placed after wear his skin and fire his bullet.
+        [Fact]
+        public void NewTurretOfAnAngeredMerchantFiresHisBullet()
+        {
+            var player = EnemyTests.Player();
+            Merchant_Controller.Angry = true;
+            var go = EnemyPrefabs.TurretNew(new Vector3(10, 0, 10), player.transform);
+            go.SetActive(true);
+            Engine.RunFrames(40);
+            go.GetComponent<TurretNew_Controller>().Shoot2();
+            Assert.Equal(1, Count("MerchantBullet(Clone)"));
+        }
+
         [Fact]
         public void TrappyDroneWakesRisesDashesAwayAndEscapesOrDropsItsBatteryWhenKilled()
         {
