@@ -60,7 +60,7 @@ public static partial class PlayerRig
         var pistol = Gun<vp_FPWeaponShooter, ShotgunBullet>(Camera(player), "StrafePistol", 1, 0.3f, 20f, 0f, typeof(Pistol_Weapon));
         var screen = Child(pistol.gameObject, "AmmoScreen", Vector3.zero);
         screen.AddComponent<TextMesh>();
-        screen.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+        screen.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
         screen.AddComponent<textureAnimator>().columns = 4;
         var w = pistol.GetComponent<PowerUpWeapon>();
         w.EmptyWeapon = "StrafePistolNoAmmo";

@@ -137,6 +137,20 @@ namespace Game.Tests
             Assert.Equal(10, player.myEventHandler.GetItemCount.Send("Credit"));
         }
 
+        // Once the merchant was angered, the next level's vendor terminals show his punishment price (x3) in red: the price
+        // text, a TextMesh, keeps the MeshRenderer the engine adds with it.
+        [Fact]
+        public void AnAngeredMerchantsNextVendorShowsTriplePricesInRed()
+        {
+            var manager = LevelContentsTests.Run(1);
+            Merchant_Controller.Angry = true;
+            LevelContentsTests.Canyon(manager, before: 1);
+            var pos = manager.CurrentGeoGenerator.EndNode.GetComponentInChildren<MerchantPOS>();
+            var price = pos.Computers[0].GetComponentInChildren<TextMesh>();
+            Assert.Equal((StrafeMan_Controller.itemPool.storeItems[13].cost * 3).ToString(), price.text);
+            Assert.Equal(Color.red, price.color);
+        }
+
         // Level 1's bench: the player before its top-left button (`goto Button TopLeft`), looking at it, presses Interact: the
         // bench takes its 100 scrap and its belt brings the shells out to him (25 more of the common Ammo).
         [Fact]

@@ -17,6 +17,7 @@ namespace UnityEngine
         public bool dynamic { get { return true; } }
     }
 
+    [RequireComponent(typeof(MeshRenderer))]
     public sealed class TextMesh : Component
     {
         public string text { get; set; } = "";
