@@ -102,8 +102,8 @@ public static class MultiplayerTest
             gun.AddComponent<AudioSource>(); gun.AddComponent<vp_FPWeapon>();
             var shooter = gun.AddComponent<NetworkedShooter>();
             shooter.WeaponID = 1; shooter.ProjectileCount = 3; shooter.ProjectileSpread = 5f;
-            shooter.ProjectilePrefab = PlayerRig.Placeholder("PistolBullet", 0);
-            var bullet = shooter.ProjectilePrefab.AddComponent<PistolBullet>();
+            var bullet = EnemyPrefabs.Round("PistolBullet");   // with the hole it leaves in a wall
+            shooter.ProjectilePrefab = bullet.gameObject;
             bullet.Damage = 25f; bullet.DamageMethodName = "Pistol";
             var inv = root.GetComponent<vp_SimpleInventory>();
             inv.m_WeaponTypes.Add(new vp_SimpleInventory.InventoryWeaponStatus { Name = "NetGun", Have = 1, LoadedAmmo = 10 });

@@ -150,6 +150,13 @@ namespace Game.Tests
             Engine.RunFrames(2);   // a Bolt frame is a fixed step: one may not fall in a single frame
             Assert.Equal("Pistol", health.lastDamage);
             Assert.Equal(before - 25f, health.health);
+
+            var (was, log) = (Console.Out, new StringWriter());   // the six rounds reach MPTest's wall
+            Console.SetOut(log);
+            try { Engine.RunFrames(30); }
+            finally { Console.SetOut(was); }
+            Assert.DoesNotContain("Exception", log.ToString());
+            Assert.Equal(6, UnityEngine.Object.FindObjectsOfType<Transform>().Count(t => t.name == "BulletHole(Clone)"));
         }
 
         // A "console <line>" typed at the start runs the line in the game's console: noClip 1 lets the player fly through the
