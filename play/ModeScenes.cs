@@ -78,6 +78,7 @@ public static class ModeScenes
     static void JoinPlayer()
     {
         var player = StrafeMan_Controller.playerComponent;
+        if (player == null) return;   // the room opened alone: no player to join
         if (player.SpeedzoneUIElements == null)
         {
             var hud = Child(player.gameObject, "SpeedzoneHUD").AddComponent<SpeedzoneHUD>();

@@ -21,8 +21,9 @@ public static class PeteShamblers
     static void Spots(LevelNode1 room, params Vector3[] floor)
     {
         // The level's task (made with Pete's first room, so no other level builds the shambler or draws for it).
-        var spawning = LevelGenManager.TheLevelGenManager.EnemySpawner[LevelGenManager.CurrentLevel - 1];
-        if (!spawning.ToSpawnInLevel.Exists(t => t.Spawnable == Shambler())) spawning.ToSpawnInLevel.Add(new SpawnTask(Shambler(), 1, 2));
+        var manager = LevelGenManager.TheLevelGenManager;   // none when the room is opened alone: no level, no task
+        var spawning = manager != null ? manager.EnemySpawner[LevelGenManager.CurrentLevel - 1] : null;
+        if (spawning != null && !spawning.ToSpawnInLevel.Exists(t => t.Spawnable == Shambler())) spawning.ToSpawnInLevel.Add(new SpawnTask(Shambler(), 1, 2));
         var spawner = room.gameObject.AddComponent<Spawner1>();
         spawner.ObjectToSpawn = Shambler();
         spawner.MyNode = room;

@@ -71,6 +71,18 @@ namespace Game.Tests
             Assert.Single(log.Split('\n'), l => l.Trim() == "Start");
         }
 
+        // The rooms a level in progress furnishes (the speed zone's end, Pete's exit) open alone as well, with no level.
+        [Fact]
+        public void LevelFurnishedRoomsOpenAloneInEditMode()
+        {
+            foreach (var room in new[] { "Speedzone End", "Pete Exit" })
+            {
+                var log = Start("list", "-scene", "Room " + room, "-edit");
+                Assert.NotNull(GameObject.Find(room));
+                Assert.DoesNotContain("Exception", log);
+            }
+        }
+
         // The SDK's right-handed poses become Unity's left-handed ones (z of the position, x and y of the rotation
         // negated) unless the caller asks to keep them.
         [Fact]
