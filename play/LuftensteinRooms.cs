@@ -33,7 +33,6 @@ public static class LuftensteinRooms
 				c.AddComponent<GUITexture>();
 			}
 		});
-		Resources.HostAssets["LuftDoorSandwich"] = () => LevelRooms.Prefab("LuftDoorSandwich", p => p.AddComponent<BoxCollider>());
 		return arcade;
 	}
 
@@ -83,6 +82,7 @@ public static class LuftensteinRooms
 	public static void RegisterLuftensteinLevel(Vector3 at, int halls)
 	{
 		RegisterLuftenstein(at);
+		Resources.HostAssets["LuftDoorSandwich"] = () => LevelRooms.Prefab("LuftDoorSandwich", p => p.AddComponent<BoxCollider>());
 		var scene = SceneManager.SceneBuilders["Luftenstein"];
 		SceneManager.SceneBuilders["Luftenstein"] = () =>
 		{

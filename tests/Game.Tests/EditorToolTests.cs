@@ -83,6 +83,16 @@ namespace Game.Tests
             }
         }
 
+        // Luftenstein opened alone lays its rooms: a door that snaps to a door already holding data gets the sandwich
+        // that Resources holds from the start, not only once the hub's cabinet is built.
+        [Fact]
+        public void LuftensteinOpenedAloneLaysItsRoomsWithTheirDoorSandwiches()
+        {
+            var log = Start("frames 2", "-scene", "Luftenstein");
+            Assert.DoesNotContain("Exception", log);
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<Transform>(), t => t.name == "LuftDoorSandwich(Clone)");
+        }
+
         // The SDK's right-handed poses become Unity's left-handed ones (z of the position, x and y of the rotation
         // negated) unless the caller asks to keep them.
         [Fact]
