@@ -10,7 +10,7 @@ namespace Game.Tests
 
         // The level's own enemies off, as they move on real time (also for the door and set-piece tests): before a press at
         // a shop, a press missed the dispenser once in CI, and the cave bench's price test once ended with a scrap piece
-        // (75) more, once with the press missed
+        // (75) more, once with the press missed; the Icarus vendor's press once missed under load
         internal static void EnemiesOff()
         {
             foreach (var enemy in Object.FindObjectsOfType<Enemy_Controller>()) enemy.gameObject.SetActive(false);
@@ -130,6 +130,7 @@ namespace Game.Tests
             Assert.Equal(part.cost.ToString(), pos.Computers[0].GetComponentInChildren<TextMesh>().text);
             var player = StrafeMan_Controller.playerComponent;
             player.myEventHandler.AddItem.Try(new object[] { "Credit", part.cost + 10 });
+            EnemiesOff();
             LevelEconomy.StandAtShop(pos.Computers[0]);
             Engine.RunFrames(10);
             StartTests.Press("Interact");
