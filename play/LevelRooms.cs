@@ -52,6 +52,7 @@ public static class LevelRooms
             var spec = s;
             SceneManager.SceneBuilders[SceneName(s)] = () => BuildRoom(spec.Name);
         }
+        Resources.HostAssets["plugDoorNodeTempFix"] = DoorPlug;
         Resources.HostAssets["DoorMapMesh"] = () => Prefab("DoorMapMesh", go => { go.AddComponent<MeshFilter>(); go.AddComponent<MeshRenderer>(); });   // a doorway on the mini-map
         // The UFPS pool takes back no despawned object (it is destroyed): a spent bullet handed out again keeps its spent
         // state, its Start not running again, so it never flew (every other shotgun shell hurt nothing).
@@ -60,6 +61,11 @@ public static class LevelRooms
         foreach (var terminal in new[] { "save_terminal", "save_terminal1" })
             Resources.HostAssets["Save Tube/" + terminal] = () => Prefab(terminal, HubMachines.SaveTerminal);
     }
+
+    // A doorway portal's hull, the opening it spans (the door's plug, 4 x 4 over the floor), as each room's portal holds
+    // it and as LevelNode1.indexDoors loads it for the Icarus rooms' 4-wide doorways; the copter mod's snaps and turns and
+    // the lock-and-load mod's door locks go by its bounds.
+    static Mesh DoorPlug() => new Mesh { name = "plugDoorNodeTempFix", bounds = new Bounds(new Vector3(0f, DoorSize / 2, 0f), new Vector3(DoorSize, DoorSize, 0.5f)) };
 
     // What a room's prefab holds besides its shell (its baked spawners...), per room name; set by the host or a test.
     public static readonly Dictionary<string, Action<LevelNode1>> Furnishings = new Dictionary<string, Action<LevelNode1>>();
@@ -145,7 +151,7 @@ public static class LevelRooms
             var door = doorway.AddComponent<DoorWay1>();
             door.Dimension = new Vector2(DoorSize, DoorSize);
             door.DoorID = s.Name + "$" + n++;
-            doorway.AddComponent<SECTR_Portal>();
+            doorway.AddComponent<SECTR_Portal>().HullMesh = DoorPlug();
         }
         var map = new GameObject("Map");   // the room's outline on the mini-map (its art, the outline meshes, is absent)
         map.transform.SetParent(root.transform, false);

@@ -55,6 +55,18 @@ public static class PlayerHud
             icons.statsScreen.SelectionBoxes[size] = new GameObject("Selection" + size);
             icons.statsScreen.SelectionBoxes[size].transform.SetParent(stats.transform, false);
         }
+        // The super hot line: its words one at a time (SetText), each with a white flash that fades out.
+        var superhot = new GameObject("SuperhotText");
+        superhot.transform.SetParent(hud.transform, false);
+        controller.superhotText = superhot.AddComponent<SuperhotTextEffect>();
+        controller.superhotText.text = superhot.AddComponent<Text>();
+        controller.superhotText.text.enabled = false;
+        var flash = new GameObject("WhiteFlash");
+        flash.transform.SetParent(superhot.transform, false);
+        controller.superhotText.whiteFlash = flash.AddComponent<SpriteRenderer>();
+        controller.superhotText.whiteFlash.color = new Color(1f, 1f, 1f, 0f);
+        controller.superhotText.whiteFlash.enabled = false;
+        flash.AddComponent<FadeOut>();
         hud.SetActive(true);
         GunKeys();
         return anim;

@@ -92,5 +92,32 @@ namespace Game.Tests
                 Assert.Contains("mods: " + LevelGenManager.RunMod.LowGrav + "\n", output);
             }
         }
+
+        // `-mod 9` (the copter mod): level 1, laid behind the menu, snaps its rooms by their doorway portals' hulls and
+        // turns each about its doorway; the level is done, its end room kept level.
+        [Fact]
+        public void TheCopterModLaysLevelOneByItsDoorwayHulls()
+        {
+            Assert.Null(CommandLineParser.Seed);   // the start's arguments parsed
+            CommandLineParser.mod.addMod(LevelGenManager.RunMod.Copter);   // as `-mod 9` is parsed
+            var manager = LevelContentsTests.Run(1, "2");
+            Assert.True(LevelGenManager.CurrentMod == LevelGenManager.RunMod.Copter);
+            Assert.Equal(0f, Mathf.DeltaAngle(0f, manager.CurrentGeoGenerator.EndNode.transform.eulerAngles.z), 1);
+        }
+
+        // `-mod 21` (super user hot): in the hub, the player standing still, time all but stops and the HUD flashes the
+        // super hot line word by word.
+        [Fact]
+        public void TheSuperUserHotModFlashesItsLineInTheHub()
+        {
+            Assert.Null(CommandLineParser.Seed);   // the start's arguments parsed
+            CommandLineParser.mod.addMod(LevelGenManager.RunMod.SuperUserHot);   // as `-mod 21` is parsed
+            LevelContentsTests.Run(1, "1");
+            var line = StrafeMan_Controller.playerComponent.superhotText;
+            for (int i = 0; i < 1200 && !line.text.enabled; i++) Engine.RunFrames(1);
+            Assert.Equal("SUPER", line.text.text);
+            Assert.True(line.whiteFlash.enabled);
+            Assert.True(Time.timeScale < 0.01f);
+        }
     }
 }
