@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -9,15 +8,6 @@ namespace Game.Tests
 {
     public class FightTests : SceneTest
     {
-        static string Log(Action run)
-        {
-            var was = Console.Out;
-            var log = new StringWriter();
-            Console.SetOut(log);
-            try { run(); } finally { Console.SetOut(was); }
-            return log.ToString();
-        }
-
         // The gun taken in the hub as the start's `goto` does, loaded from the common Ammo.
         static vp_FPPlayerEventHandler Take(string choice)
         {
@@ -32,7 +22,7 @@ namespace Game.Tests
         [Fact]
         public void BossLevelBuildsAndTheShotgunsShotsAtItsCogsKillTheBossAndOpenItsDoor()
         {
-            Assert.DoesNotContain("ArgumentOutOfRangeException", Log(() => LevelContentsTests.Run(13, "31")));
+            Assert.DoesNotContain("ArgumentOutOfRangeException", ServiceJobTests.CaptureLog(() => LevelContentsTests.Run(13, "31")));
             PkShield.godMode(new[] { "1" });
             Take("ShotgunChoice");
             var boss = UnityEngine.Object.FindObjectOfType<BossController>();
@@ -80,7 +70,7 @@ namespace Game.Tests
         {
             LevelContentsTests.Run(13, "31");   // the smallest level: the hub and its guns are the same
             vp_FPPlayerEventHandler events = null;
-            var log = Log(() =>
+            var log = ServiceJobTests.CaptureLog(() =>
             {
                 events = Take("MachinegunChoice");
                 Tilde.DebugConsole.RunCommand("setPrimary 1");
@@ -112,7 +102,7 @@ namespace Game.Tests
             BloodMapUtil.Draw_Image(ref pool, BloodMapUtil.GetRandomSplat(BloodMapUtil.SplatSize._64), null, BloodMapPixel.Blood);
             int before = BloodMaps.BloodTexels(floor);
             Assert.True(before > 0);
-            var log = Log(() =>
+            var log = ServiceJobTests.CaptureLog(() =>
             {
                 Engine.RunFrames(150);
                 UnityEngine.Input.SetAxis("Vertical", 1f);

@@ -151,11 +151,7 @@ namespace Game.Tests
             Assert.Equal("Pistol", health.lastDamage);
             Assert.Equal(before - 25f, health.health);
 
-            var (was, log) = (Console.Out, new StringWriter());   // the six rounds reach MPTest's wall
-            Console.SetOut(log);
-            try { Engine.RunFrames(30); }
-            finally { Console.SetOut(was); }
-            Assert.DoesNotContain("Exception", log.ToString());
+            Assert.DoesNotContain("Exception", ServiceJobTests.CaptureLog(() => Engine.RunFrames(30)));   // the six rounds reach MPTest's wall
             Assert.Equal(6, UnityEngine.Object.FindObjectsOfType<Transform>().Count(t => t.name == "BulletHole(Clone)"));
         }
 

@@ -14,7 +14,7 @@ namespace Game.Tests
     {
         void IDisposable.Dispose() { PluginsPlayer.Clear(); Dispose(); }
 
-        static string CaptureLog(Action run)
+        internal static string CaptureLog(Action run)
         {
             var before = Console.Out;
             var log = new StringWriter();
