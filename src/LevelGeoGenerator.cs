@@ -484,7 +484,12 @@ protected IEnumerator LoadRooms()
         LevelNode1 kept = standing.FirstOrDefault(n => n.gameObject.scene.buildIndex == startingNode)
             ?? standing.FirstOrDefault(n => n.transform.parent == null && n.nodeClass == LevelNode1.NodeClass.A && !n.readonlyDoors.Any(d => d != null && d.attached));
         List<int> scenes = new List<int>();
-        if (kept != null && kept.gameObject.scene.buildIndex != startingNode) StartNode = kept;   // built around the room left standing: no start room of its own
+        if (kept != null && kept.gameObject.scene.buildIndex != startingNode)
+        {
+            StartNode = kept;   // built around the room left standing: no start room of its own; stored under its own scene
+            sceneIndex = kept.gameObject.scene.buildIndex;
+            FindAndStoreAndReturnNewLevelNode();
+        }
         else scenes.Add(startingNode);
         if (endingNode != startingNode) scenes.Add(endingNode);
         scenes.AddRange(ValidNodes.Distinct().Where(i => !scenes.Contains(i)));

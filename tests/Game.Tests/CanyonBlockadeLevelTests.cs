@@ -9,7 +9,8 @@ namespace Game.Tests
     public class CanyonBlockadeLevelTests : SceneTest
     {
         // Level 5, as the start builds it, is laid by the canyon blockade generator: it ends on its main branch's last room,
-        // which holds the exit area; walking in, the next level is built around that room, the one the unload keeps.
+        // which holds the exit area; walking in, the next level is built around that room, the one the unload keeps, and
+        // books its own end room.
         [Fact]
         public void BlockadeLevelsExitRoomStandsAsTheNextLevelsStart()
         {
@@ -21,6 +22,8 @@ namespace Game.Tests
             ZoneLevelTests.TakeCanyonExit(manager, exit, player);
             Assert.True(LevelGenManager.CurrentLevel > 5);
             Assert.Same(exit.transform.root.GetComponent<LevelNode1>(), manager.CurrentGeoGenerator.StartNode);
+            var end = manager.CurrentGeoGenerator.EndNode;
+            Assert.Equal(end.name, manager.LevelsUsed.Single(u => u.LevelIndex == end.gameObject.scene.buildIndex).Name);
         }
 
         // In a run the Icarus levels book their rooms before the canyon's: level 4's passes are booked as their own, so its
