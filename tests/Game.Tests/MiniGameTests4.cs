@@ -40,6 +40,11 @@ namespace Game.Tests
         {
             var player = Hub();
             STRAFESave.GetCachedSave().luftCompleted = false;
+            player.SetPosition(GameObject.Find("ArcadeCabinet").transform.position - new Vector3(0f, 1.75f, 1.65f));   // the face in the Arcade's 1.5 m,
+            Engine.RunFrames(10);                                                                                     // the middle out of the button's
+            Press("Interact", 1);
+            Engine.RunFrames(60);
+            Assert.Null(GameObject.Find("luftIntro(Clone)"));   // no intro left waiting for a scene that was never loaded
             player.SetPosition(GameObject.Find("ArcadeCabinet").transform.position - new Vector3(0f, 1.75f, 1.2f));
             Engine.RunFrames(10);
 
