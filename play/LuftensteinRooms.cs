@@ -22,7 +22,7 @@ public static class LuftensteinRooms
 		b.DisableAfterUse = true;
 		// The Arcade reaches to the cabinet's face, the button to its middle: the Arcade's reach is the button's less the box's
 		// half diagonal, so a press that starts the intro is one that loads the scene the intro ends in.
-		arcade.activateDistance = b.MaxInteractDistance - 0.45f;
+		arcade.activateDistance = b.MaxInteractDistance - go.GetComponent<BoxCollider>().size.magnitude / 2f;
 		// The intro over the screen: a 4:3 camera with the title, load bar, hide layer and splash at local z 0 to 3.
 		Resources.HostAssets["luftIntro"] = () => LevelRooms.Prefab("luftIntro", p =>
 		{
