@@ -18,11 +18,17 @@ public static class LuftensteinRooms
 		b.OnSelectedEvent = new UnityEngine.Events.UnityEvent();
 		b.OnDeselectedEvent = new UnityEngine.Events.UnityEvent();
 		b.OnPressedEvent = new UnityEngine.Events.UnityEvent();
-		b.OnPressedEvent.AddListener(arcade.startLuft);
-		b.DisableAfterUse = true;
 		// The Arcade reaches to the cabinet's face, the button to its middle: the Arcade's reach is the button's less the box's
-		// half diagonal, so a press that starts the intro is one that loads the scene the intro ends in.
+		// half diagonal, so a press that starts the intro is one that loads the scene the intro ends in; and the button loads
+		// it only when the Arcade's own ray (a thin one, where the button's selection casts spheres) meets the cabinet.
 		arcade.activateDistance = b.MaxInteractDistance - go.GetComponent<BoxCollider>().size.magnitude / 2f;
+		b.OnPressedEvent.AddListener(() =>
+		{
+			var eye = Camera.main.transform;
+			if (!Physics.Raycast(new Ray(eye.position, eye.forward), out var hit, arcade.activateDistance) || hit.collider != go.GetComponent<Collider>()) return;
+			arcade.startLuft();
+			Object.Destroy(b);
+		});
 		// The intro over the screen: a 4:3 camera with the title, load bar, hide layer and splash at local z 0 to 3.
 		Resources.HostAssets["luftIntro"] = () => LevelRooms.Prefab("luftIntro", p =>
 		{

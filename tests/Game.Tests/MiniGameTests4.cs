@@ -40,11 +40,12 @@ namespace Game.Tests
         {
             var player = Hub();
             STRAFESave.GetCachedSave().luftCompleted = false;
-            player.SetPosition(GameObject.Find("ArcadeCabinet").transform.position - new Vector3(0f, 1.75f, 1.65f));   // the face in the Arcade's 1.5 m,
-            Engine.RunFrames(10);                                                                                     // the middle out of the button's
+            player.SetPosition(GameObject.Find("ArcadeCabinet").transform.position - new Vector3(0f, 1.75f, 1.5f));   // the middle in the button's 1.5 m,
+            Engine.RunFrames(10);                                                                                    // the face out of the Arcade's reach
             Press("Interact", 1);
             Engine.RunFrames(60);
-            Assert.Null(GameObject.Find("luftIntro(Clone)"));   // no intro left waiting for a scene that was never loaded
+            Assert.Null(GameObject.Find("luftIntro(Clone)"));   // no intro left waiting for a scene that was never loaded,
+            Assert.Null(Object.FindObjectOfType<SceneNodeManager>());   // nor the scene loaded, the button spent, with no intro
             player.SetPosition(GameObject.Find("ArcadeCabinet").transform.position - new Vector3(0f, 1.75f, 1.2f));
             Engine.RunFrames(10);
 
