@@ -118,6 +118,10 @@ namespace Game.Tests
             Assert.Equal("SUPER", line.text.text);
             Assert.True(line.whiteFlash.enabled);
             Assert.True(Time.timeScale < 0.01f);
+            UnityEngine.Input.SetKey(KeyCode.W, true);   // walking: time back to full speed
+            Engine.RunFrames(30);
+            UnityEngine.Input.SetKey(KeyCode.W, false);
+            Assert.True(Time.timeScale > 0.9f);
         }
     }
 }

@@ -26,6 +26,8 @@ namespace UnityEngine
         public static void SetButton(string button, bool pressed) { Set("button:" + button, pressed); }
         public static void SetMouseButton(int button, bool pressed) { SetKey(KeyCode.Mouse0 + button, pressed); }
         public static void SetAxis(string axis, float value) { s_Axes[axis] = value; }
+        // A button of the project's own Input Manager settings, held while one of its keys is.
+        public static void SetButtonKeys(string button, params KeyCode[] keys) { s_Buttons[button] = keys.Select(Key).ToArray(); }
         public static void SetMousePosition(Vector3 position) { mousePosition = position; }
         public static void TypeText(string text) { inputString += text; }
         static void Set(string id, bool pressed)
