@@ -140,7 +140,7 @@ public static class JumpMap
         loader.EntranceDoor.AddComponent<Animator>();
         loader.ExitDoor = Go("ExitDoor", go.transform);
         loader.ExitDoor.AddComponent<Animator>();
-        loader.Screen = Go("StatScreen").AddComponent<StatScreen>();
+        loader.Screen = ExitPieces.StatScreen(null);   // the exit area's stat screen as the Icarus exit's, its texts and face, kept off
         loader.Screen.enabled = false;
         loader.Screen.ParTimes = new[] { "90", "90", "90" };
         go.SetActive(true);

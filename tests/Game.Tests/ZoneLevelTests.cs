@@ -148,6 +148,11 @@ namespace Game.Tests
             Assert.False(player.RainEffect.activeSelf);
             Engine.RunSeconds(7f);
             Assert.Equal(LightingSceneAdjuster.TheLightingSceneAdjuster.CaveRenderSettings.AmbientSkyColor, RenderSettings.ambientSkyColor);
+
+            // The exit's stat screen, switched on as a doorway closed in its room switches on the room's behaviours, starts.
+            exit.Screen.enabled = true;
+            Engine.RunFrames(1);
+            Assert.False(string.IsNullOrEmpty(exit.Screen.Par_text.Text));
         }
     }
 }
