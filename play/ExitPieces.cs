@@ -52,11 +52,7 @@ public static class ExitPieces
 		tube.enterRoomTrigger = SetPieces.Trigger("EnterRoom", go.transform, new Vector3(0f, 1f, -3f), new Vector3(6f, 2f, 2f));
 		tube.enterTubeTrigger = SetPieces.Trigger("EnterTube", go.transform, new Vector3(0f, 1f, 0f), new Vector3(1f, 2f, 1f));
 		tube.TubeToToggle = Go("Tube", go.transform);
-		// The glass round the tube trigger, open only toward the room trigger, its sides reaching it: the tube is entered
-		// across that trigger, which calls the pod and unloads the level (the pod comes back down only after it).
-		var glass = Go("Glass", tube.TubeToToggle.transform);
-		foreach (var (c, size) in new[] { (new Vector3(-0.8f, 1.5f, -0.6f), new Vector3(0.1f, 3f, 2.8f)), (new Vector3(0.8f, 1.5f, -0.6f), new Vector3(0.1f, 3f, 2.8f)), (new Vector3(0f, 1.5f, 0.8f), new Vector3(1.7f, 3f, 0.1f)) })
-			Go("Pane", glass.transform, c).AddComponent<BoxCollider>().size = size;
+		Go("Glass", tube.TubeToToggle.transform);
 		var stars = Go("Stars", go.transform);
 		stars.AddComponent<MeshRenderer>().material = FirstScene.Mat("Stars");
 		tube.stars = stars.AddComponent<JumbleStars>();
