@@ -22,10 +22,10 @@ namespace Game.Tests
             return manager;
         }
 
-        internal static void RunUntil(System.Func<bool> done, int frames = 3000)
+        internal static void RunUntil(System.Func<bool> done, int frames = 3000, System.Func<string> state = null)
         {
             for (int i = 0; i < frames && !done(); i++) Engine.RunFrames(1);
-            Assert.True(done());
+            Assert.True(done(), state?.Invoke());
         }
 
         // Icarus's end room holds the exit tube: walking in stops the level's time and locks its stat screen; stepping into

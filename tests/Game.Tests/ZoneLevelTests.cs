@@ -36,7 +36,8 @@ namespace Game.Tests
             RunUntil(() => tube.statScreen.Locked, 10);
             Engine.RunFrames(60);
             player.SetPosition(tube.enterTubeTrigger.transform.position);
-            RunUntil(() => player.transform.parent == tube.pod, 10);
+            RunUntil(() => player.transform.parent == tube.pod, 10, () => "player at " + player.transform.position + " under " + player.transform.parent?.name + ", health " + player.GetComponent<HealthHandler>().health
+                + ", tube trigger " + (tube.enterTubeTrigger != null ? tube.enterTubeTrigger.transform.position.ToString() : "gone") + ", timeScale " + Time.timeScale + ", mods " + LevelGenManager.CurrentMod.modset + ", seed " + manager.InUseSeed + ", step " + manager.GetCurrentStep + " of " + manager.GetTotalSteps + (manager.isGenerating ? " generating" : ""));
             RunUntil(() => player.transform.parent == null && player.myInput.enabled, 6000);
         }
 
