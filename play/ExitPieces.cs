@@ -52,7 +52,16 @@ public static class ExitPieces
 		tube.enterRoomTrigger = SetPieces.Trigger("EnterRoom", go.transform, new Vector3(0f, 1f, -3f), new Vector3(6f, 2f, 2f));
 		tube.enterTubeTrigger = SetPieces.Trigger("EnterTube", go.transform, new Vector3(0f, 1f, 0f), new Vector3(1f, 2f, 1f));
 		tube.TubeToToggle = Go("Tube", go.transform);
-		Go("Glass", tube.TubeToToggle.transform);
+		// The glass round the tube trigger, open only toward the room trigger, its sides reaching it: the tube is entered
+		// across that trigger, which calls the pod and unloads the level (the pod comes back down only after it). The panes
+		// are on the Ignore Raycast layer (2): they stop bodies, and the level's rays (placements, drops) pass them.
+		var glass = Go("Glass", tube.TubeToToggle.transform);
+		foreach (var (c, size) in new[] { (new Vector3(-0.8f, 1.5f, -0.6f), new Vector3(0.1f, 3f, 2.8f)), (new Vector3(0.8f, 1.5f, -0.6f), new Vector3(0.1f, 3f, 2.8f)), (new Vector3(0f, 1.5f, 0.8f), new Vector3(1.7f, 3f, 0.1f)) })
+		{
+			var pane = Go("Pane", glass.transform, c);
+			pane.layer = 2;
+			pane.AddComponent<BoxCollider>().size = size;
+		}
 		var stars = Go("Stars", go.transform);
 		stars.AddComponent<MeshRenderer>().material = FirstScene.Mat("Stars");
 		tube.stars = stars.AddComponent<JumbleStars>();

@@ -37,6 +37,13 @@ namespace Game.Tests
             var tube = manager.CurrentGeoGenerator.EndNode.GetComponentInChildren<ExitTube>();
             manager.StartLevelTimer();
             Engine.RunFrames(30);
+            // From behind, the glass keeps the player out: the tube is entered only across the room trigger.
+            var ahead = (tube.enterTubeTrigger.transform.position - tube.enterRoomTrigger.transform.position).normalized;
+            player.SetPosition(tube.enterTubeTrigger.transform.position + ahead * 1.5f);
+            Engine.RunFrames(2);
+            for (int i = 0; i < 15; i++) { player.GetComponent<CharacterController>().Move(-ahead * 0.1f); Engine.RunFrames(1); }
+            Engine.RunFrames(5);
+            Assert.NotSame(tube.pod, player.transform.parent);
 
             player.SetPosition(tube.enterRoomTrigger.transform.position);
             RunUntil(() => tube.statScreen.Locked, 10);
