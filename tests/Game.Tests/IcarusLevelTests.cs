@@ -42,11 +42,14 @@ namespace Game.Tests
         }
 
         // From the start, level 1's tube ridden to level 2, the run ended from the pause menu: level 1's tube, left
-        // standing on its own by the unload, goes with the game scene, as all of the level does.
+        // standing on its own by the unload, goes with the game scene, as all of the level does. The level's enemies are
+        // taken off first: the unload that clears them is paced by the clock, so under load one may still stand at the
+        // tube as the player steps in (the ride once missed there).
         [Fact]
         public void EndingTheRunAfterLevelOnesTubeLeavesNothingOfTheLevels()
         {
             var level = ZoneLevelTests.TeleportIntoLevelSetFromTheConsole(1);
+            LevelEconomyTests.EnemiesOff();
             var player = StrafeMan_Controller.playerComponent;
             ZoneLevelTests.RideExitTube(level, level.CurrentGeoGenerator.EndNode.GetComponentInChildren<ExitTube>(), player);
             Assert.Equal(2, LevelGenManager.CurrentLevel);
