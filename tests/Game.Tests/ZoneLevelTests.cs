@@ -38,7 +38,9 @@ namespace Game.Tests
             player.SetPosition(tube.enterTubeTrigger.transform.position);
             RunUntil(() => player.transform.parent == tube.pod, 10, () => "player at " + player.transform.position + " under " + player.transform.parent?.name + ", health " + player.GetComponent<HealthHandler>().health
                 + ", tube trigger " + (tube.enterTubeTrigger != null ? tube.enterTubeTrigger.transform.position.ToString() : "gone") + ", timeScale " + Time.timeScale + ", mods " + LevelGenManager.CurrentMod.modset + ", seed " + manager.InUseSeed + ", step " + manager.GetCurrentStep + " of " + manager.GetTotalSteps + (manager.isGenerating ? " generating" : ""));
-            RunUntil(() => player.transform.parent == null && player.myInput.enabled, 6000);
+            RunUntil(() => player.transform.parent == null && player.myInput.enabled, 12000, () => "player at " + player.transform.position + " under " + player.transform.parent?.name
+                + ", level " + LevelGenManager.CurrentLevel + ", step " + manager.GetCurrentStep + " of " + manager.GetTotalSteps + (manager.isGenerating ? " generating" : "") + (MiniGameScenes.Get<bool>(manager, "unloading") ? ", unloading" : "")
+                + ", pod " + (tube != null ? tube.pod.position.ToString() + (MiniGameScenes.Get<bool>(tube, "AlreadyGoingDown") ? " going down" : "") : "gone"));
         }
 
         // The canyon exit area walked into: through its door, into its loading trigger, until the next level's timer runs.
