@@ -36,11 +36,14 @@ namespace Game.Tests
             RunUntil(() => tube.statScreen.Locked, 10);
             Engine.RunFrames(60);
             player.SetPosition(tube.enterTubeTrigger.transform.position);
-            RunUntil(() => player.transform.parent == tube.pod, 10, () => "player at " + player.transform.position + " under " + player.transform.parent?.name + ", health " + player.GetComponent<HealthHandler>().health
-                + ", tube trigger " + (tube.enterTubeTrigger != null ? tube.enterTubeTrigger.transform.position.ToString() : "gone") + ", timeScale " + Time.timeScale + ", mods " + LevelGenManager.CurrentMod.modset + ", seed " + manager.InUseSeed + ", step " + manager.GetCurrentStep + " of " + manager.GetTotalSteps + (manager.isGenerating ? " generating" : ""));
-            RunUntil(() => player.transform.parent == null && player.myInput.enabled, 12000, () => "player at " + player.transform.position + " under " + player.transform.parent?.name
-                + ", level " + LevelGenManager.CurrentLevel + ", step " + manager.GetCurrentStep + " of " + manager.GetTotalSteps + (manager.isGenerating ? " generating" : "") + (MiniGameScenes.Get<bool>(manager, "unloading") ? ", unloading" : "")
-                + ", pod " + (tube != null ? tube.pod.position.ToString() + (MiniGameScenes.Get<bool>(tube, "AlreadyGoingDown") ? " going down" : "") : "gone"));
+            RunUntil(() => player.transform.parent == tube.pod, 10, State);
+            RunUntil(() => player.transform.parent == null && player.myInput.enabled, 12000, State);
+
+            // What a failed wait says: the player, the tube, the time and run, and the level's build and unload.
+            string State() => "player at " + player.transform.position + " under " + player.transform.parent?.name + ", health " + player.GetComponent<HealthHandler>()?.health
+                + ", tube trigger " + (tube.enterTubeTrigger != null ? tube.enterTubeTrigger.transform.position.ToString() : "gone") + ", pod " + tube.pod.position + (MiniGameScenes.Get<bool>(tube, "AlreadyGoingDown") ? " going down" : "")
+                + ", timeScale " + Time.timeScale + ", mods " + LevelGenManager.CurrentMod.modset + ", seed " + manager.InUseSeed + ", level " + LevelGenManager.CurrentLevel
+                + ", step " + manager.GetCurrentStep + " of " + manager.GetTotalSteps + (manager.isGenerating ? " generating" : "") + (MiniGameScenes.Get<bool>(manager, "unloading") ? ", unloading" : "");
         }
 
         // The canyon exit area walked into: through its door, into its loading trigger, until the next level's timer runs.
