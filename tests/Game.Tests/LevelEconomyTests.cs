@@ -10,10 +10,14 @@ namespace Game.Tests
 
         // The level's own enemies off, as they move on real time (also for the door and set-piece tests): before a press at
         // a shop, a press missed the dispenser once in CI, and the cave bench's price test once ended with a scrap piece
-        // (75) more, once with the press missed; the Icarus vendor's press once missed under load
+        // (75) more, once with the press missed; the Icarus vendor's press once missed under load. Those still to come off
+        // too: the rooms' held grunts, let out when seen, and the closets' gluttons, let out at the player within 15-30 m
+        // (level 1, seed 12: three gluttons and a grunt out 17-21 m from the vendor, after the player was put there)
         internal static void EnemiesOff()
         {
             foreach (var enemy in Object.FindObjectsOfType<Enemy_Controller>()) enemy.gameObject.SetActive(false);
+            foreach (var spawner in Object.FindObjectsOfType<SectrSpawner>()) spawner.Armed = false;
+            foreach (var closet in Object.FindObjectsOfType<MonsterCloset>()) closet.enabled = false;
         }
 
         // Level 1 from the start: a wooden crate rolled (seeded) to hold the credit card and the scrap crate broken open;
@@ -133,8 +137,10 @@ namespace Game.Tests
             EnemiesOff();
             LevelEconomy.StandAtShop(pos.Computers[0]);
             Engine.RunFrames(10);
+            var eye = player.myCameraComponent.transform;
+            string seen = Physics.Raycast(eye.position, eye.forward, out var hit, 2.5f) ? hit.collider.name + " at " + hit.distance : "nothing";
             StartTests.Press("Interact");
-            Assert.True(pos.ItemHangers[0].BeenPurchased);
+            Assert.True(pos.ItemHangers[0].BeenPurchased, "Interact's ray met " + seen + " from " + eye.position + "; enemies out: " + Object.FindObjectsOfType<Enemy_Controller>().Length);
             Assert.Equal(10, player.myEventHandler.GetItemCount.Send("Credit"));
         }
 
