@@ -132,6 +132,7 @@ public static class IcarusRooms
     {
         var node = LevelRooms.BuildRoom("Start", 12, 12, "NEW");
         foreach (var d in node.GetComponentsInChildren<DoorWay1>()) d.DoorID = "DoorWay";
+        IcarusMerchant.Build(node);   // the merchant's shop under it
         ZoneStartRooms.MovePivot(node, new Vector3(15.07f, -2f, -39.7f));
         return node;
     }

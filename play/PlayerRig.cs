@@ -79,7 +79,7 @@ public static partial class PlayerRig
         // HUD, its camera and the screen overlays the health and shield animators fade
         var hud = Child(root, "HUD", Vector3.zero);
         var hudCamera = Child(hud, "HudCamera", Vector3.zero);
-        hudCamera.AddComponent<Camera>();
+        hudCamera.AddComponent<Camera>().depth = 2f;   // drawn last, over the view and the weapons
         var shakers = Child(camGo, "ScreenShakers", Vector3.zero);
         Child(shakers, "PrimaryScreenShake", Vector3.zero).AddComponent<ScreenShaker>();
         Child(shakers, "SecondaryScreenShake", Vector3.zero).AddComponent<ScreenShaker>();

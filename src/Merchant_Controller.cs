@@ -42,6 +42,7 @@ public class Merchant_Controller : Enemy_Controller, IHandlesHealth
         // each new merchant.
         AngryOnStart = Angry;
         Scared = false;
+        if (HologramScreen != null) holoScreenHeightScale = HologramScreen.transform.localScale.y;   // the height ActivateScreen grows the screen to
         base.Start();
     }
     protected override void die()
