@@ -1,11 +1,11 @@
 // The Icarus merchant's shop, built from the real classes as its prefab would hold it, under level 2's start room (Icarus
 // Two's): FirstMerchantSpawn on its root (kept on Icarus level 2 only); the entrance (MerchantEntrance: its sliding door on
 // a ScriptedMovement, its light and lamp, the WalkUp trigger before it) in the room's south-east corner with the ladder's
-// top behind it; below the floor the shop, the ladder's foot (GoDownLadder), the merchant (Merchant_Controller with
+// top and WalkOut behind it; below the floor the shop, the ladder's foot (GoDownLadder), the merchant (Merchant_Controller with
 // CosmoAttackListener) and his hologram beside him (HologramPrism, HologramScreen holding MerchantSelections: its row
 // templates with MerchantSelectionsText, MerchantLineSelector on the buttons' layer 12, the scroll nub; each line's event
 // turns on a pickup on the floor before it), turned on and off by its PlayerTriggers' events (TurnOnScreen, TurnOffScreen);
-// the exit door (a MerchantEntrance with exit set) with WalkOut before it, Exit1 and MerchantMusicExit past it and Exit2 at
+// the exit door (a MerchantEntrance with exit set), Exit1 and MerchantMusicExit past it and Exit2 at
 // the way out's ladder top in the room; and the unlock terminal (MerchantComputer, whose ScriptedMovement slides the
 // MerchantUnlock key into a GenericTrigger whose event calls MerchantEntrance.Unlock, by the UnlockTerminalScreen).
 // Icarus Two names a merchant (MerchantIndex, Merchant) but lays no room for him, so the start hangs the shop on the
@@ -44,10 +44,10 @@ public static class IcarusMerchant
         Child(shop, "LadderTop", new Vector3(4f, 0f, -5f));
         var ladder = Trigger(shop, "Ladder", new Vector3(4f, Down, -5f), new Vector3(2f, 2f, 2f));
 
-        // The way out: the exit door in the wall to the west, WalkOut before it, Exit1 and the music's exit past it, and the
-        // ladder up to the room, whose top holds Exit2.
+        // The way out: the exit door in the wall to the west (opened by WalkOut, in the entrance past its door, while the merchant
+        // is happy), Exit1 and the music's exit past it, and the ladder up to the room, whose top holds Exit2.
         var exit = Door(shop, "MerchantExitDoor", new Vector3(-3f, Down, 0f), -90f, true);
-        var walkOut = Trigger(shop, "WalkOut", new Vector3(-1.5f, Down, 0f), new Vector3(2f, 2f, 4f));
+        var walkOut = Trigger(shop, "WalkOut", new Vector3(4f, 0f, -5f), new Vector3(3.5f, 2f, 2f));   // past the entrance: the music kept, the way out opened
         var exit1 = Trigger(shop, "Exit1", new Vector3(-4.5f, Down, 0f), new Vector3(2f, 2f, 4f));
         var musicExit = Trigger(shop, "MerchantMusicExit", new Vector3(-4.5f, Down, -3f), new Vector3(2f, 2f, 2f));
         Child(shop, "ExitLadder", new Vector3(-5f, Down, 4f));
@@ -241,7 +241,7 @@ public static class IcarusMerchant
         var aim = go.GetComponent<Collider>().bounds.center;
         var front = go.transform.TransformVector(Vector3.forward);
         front = new Vector3(front.x, 0f, front.z).normalized;
-        var eye = player.myCamera.transform.position - player.transform.position;
+        var eye = Quaternion.LookRotation(-front) * player.transform.InverseTransformPoint(player.myCamera.transform.position);   // as he will face it
         var stand = aim + front * 1.2f - eye;
         RaycastHit floor;
         if (Physics.Raycast(aim + front * 1.2f, Vector3.down, out floor, eye.y + 1f, Strafe_Utils.OnlyTheseLayers(0))) stand.y = floor.point.y;
