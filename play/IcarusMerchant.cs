@@ -185,6 +185,11 @@ public static class IcarusMerchant
                 touch.radius = 1f; touch.isTrigger = true;
                 p.AddComponent<Battery>();
             })),
+            Selection(shop, "Blood Bag", 75, Pickup(shop, "HoloBloodbag", new Vector3(1f, Down + 0.1f, 2.4f), p =>
+            {
+                var bag = p.AddComponent<InventoryItem>();
+                bag.ItemName = "StrafeBloodbag"; bag.Quantity = 1; bag.Description = "Blood bag";
+            })),
         };
         return screen;
     }
