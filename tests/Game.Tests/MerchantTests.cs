@@ -8,9 +8,12 @@ namespace Game.Tests
     public class MerchantTests : SceneTest
     {
         // The start on level 4 (the console's setLevel): Play, then the hub's teleporter into the canyon's start room.
-        static StrafeMan_Controller CanyonLevel()
+        static StrafeMan_Controller CanyonLevel() => ZoneLevel(4);
+
+        // The start on a zone's first level: Play, then the hub's teleporter into the zone's start room.
+        static StrafeMan_Controller ZoneLevel(int level)
         {
-            Tilde.DebugConsole.RunCommand("setLevel 4");
+            Tilde.DebugConsole.RunCommand("setLevel " + level);
             FirstScene.Load();
             Engine.RunFrames(400);
             StartTests.Press("Submit", 400);
@@ -45,6 +48,86 @@ namespace Game.Tests
             var part = sign.myItem.GetComponentInChildren<InventoryItem>().ItemName;
             Assert.Equal(1, credits.GetItemCount.Send(part));   // thrown out by the merchant, to the player before him
             System.Console.WriteLine("merchant sale: " + sw.ElapsedMilliseconds + " ms");
+        }
+
+        // A robber shut in behind the canyon merchant's counter: in through his open door, he is shot and his door shuts
+        // before the player; the back exit's panel, looked at with Interact, makes the door happy and robbed (its animator
+        // forced open), the door opens to him and he walks out into the room.
+        [Fact]
+        public void TheCanyonShopsBackExitLetsARobberShutInWalkOut()
+        {
+            var sw = System.Diagnostics.Stopwatch.StartNew();
+            var player = CanyonLevel();
+            var door = GameObject.Find("MerchantDoor").GetComponent<MerchantTriggers>();
+            var shop = door.transform.parent;
+            System.Func<float> depth = () => shop.InverseTransformPoint(player.transform.position).z;   // < 0: behind the counter
+            player.SetPosition(shop.TransformPoint(new Vector3(0f, 0f, -0.8f)));
+            Engine.RunFrames(10);
+            GameObject.Find("CanyonMerchantMan").GetComponent<CosmoAttackListener>().Trigger();
+            Engine.RunFrames(20);
+            Assert.False(door.MerchantHappy);
+            player.myCamera.SetRotation(new Vector2(0f, shop.eulerAngles.y));   // to the door
+            UnityEngine.Input.SetAxis("Vertical", 1f);
+            Engine.RunFrames(60);
+            UnityEngine.Input.SetAxis("Vertical", 0f);
+            Assert.True(depth() < -0.2f, "shut in, yet at " + depth());
+            CanyonMerchant.StandBefore(GameObject.Find("MerchantExit"));
+            Engine.RunFrames(10);
+            StartTests.Press("Interact", 90);
+            Assert.True(door.MerchantHappy && door.SuccessfullyRobbed);
+            Assert.True(door.GetComponent<Animator>().GetBool("ForceOpen"));
+            player.SetPosition(shop.TransformPoint(new Vector3(0f, 0f, -0.8f)));
+            Engine.RunFrames(70);
+            player.myCamera.SetRotation(new Vector2(0f, shop.eulerAngles.y));
+            UnityEngine.Input.SetAxis("Vertical", 1f);
+            Engine.RunFrames(60);
+            UnityEngine.Input.SetAxis("Vertical", 0f);
+            Assert.True(depth() > 1f, "still behind the counter at " + depth());
+            System.Console.WriteLine("robber's exit: " + sw.ElapsedMilliseconds + " ms");
+        }
+
+        // The cave's merchant (level 7's start room): refused with too few credits; with enough, his first case's hammer
+        // knocks the bought item out to the buyer, who takes it; behind his counter (the steal area) the other case's item
+        // is taken by walking to it, unpaid; shot, he shuts his door on the robber, whose press of the shop's button makes
+        // it happy and robbed again.
+        [Fact]
+        public void TheCaveMerchantSellsIsRobbedAndHisButtonLetsTheRobberOut()
+        {
+            var sw = System.Diagnostics.Stopwatch.StartNew();
+            var player = ZoneLevel(7);
+            var signs = new[] { GameObject.Find("MerchantSign0"), GameObject.Find("MerchantSign1") }.Select(s => s.GetComponent<MerchantItemSelect>()).ToArray();
+            Assert.Equal("BurbsMerchant", signs[0].transform.parent.name);
+            var items = signs.Select(s => s.myItem.GetComponentInChildren<InventoryItem>()).ToArray();
+            Assert.False(items[0].canPickup);
+            var credits = player.myEventHandler;
+            credits.AddItem.Try(new object[] { "Credit", signs[0].itemCost - 1 });
+            LevelEconomy.StandAtShop(signs[0].gameObject);
+            Engine.RunFrames(20);
+            StartTests.Press("Interact", 60);
+            Assert.Equal(signs[0].itemCost - 1, credits.GetItemCount.Send("Credit"));   // too few: refused
+            credits.AddItem.Try(new object[] { "Credit", 1 });
+            StartTests.Press("Interact", 150);   // the hammer swings, the item is knocked down onto its case and taken
+            Assert.Equal(0, credits.GetItemCount.Send("Credit"));
+            Assert.Equal(1, credits.GetItemCount.Send(items[0].ItemName));
+            var door = GameObject.Find("MerchantDoor").GetComponent<MerchantTriggers>();
+            var shop = door.transform.parent;
+            player.SetPosition(shop.TransformPoint(new Vector3(0f, 0f, 1.2f)));
+            Engine.RunFrames(70);   // his door opens to the player
+            player.myCamera.SetRotation(new Vector2(0f, shop.eulerAngles.y + 180f));
+            UnityEngine.Input.SetAxis("Vertical", 1f);
+            Engine.RunFrames(25);
+            UnityEngine.Input.SetAxis("Vertical", 0f);
+            Engine.RunFrames(20);
+            Assert.True(shop.InverseTransformPoint(player.transform.position).z < -0.5f, "not behind the counter: " + shop.InverseTransformPoint(player.transform.position));
+            Assert.Equal(1, credits.GetItemCount.Send(items[1].ItemName));   // stolen
+            GameObject.Find("BurbsMerchantMan").GetComponent<CosmoAttackListener>().Trigger();
+            Engine.RunFrames(20);
+            Assert.False(door.MerchantHappy);
+            CanyonMerchant.StandBefore(GameObject.Find("MerchantExit"));
+            Engine.RunFrames(5);
+            StartTests.Press("Interact", 10);
+            Assert.True(door.MerchantHappy && door.SuccessfullyRobbed);
+            System.Console.WriteLine("cave merchant: " + sw.ElapsedMilliseconds + " ms");
         }
 
         // The key card door (its leaf on its lift, as the level's end room holds it): walked into shut, it stops the player
