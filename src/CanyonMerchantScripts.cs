@@ -334,7 +334,7 @@ public class MerchantEntrance : MonoBehaviour
 	public void ResetIcarusMusic()
 	{
 		ExitDoor.Lock();
-		if ((InMerchant || !IcarusSongPlaying) && track >= 0)   // a level still silent (its first-hit cue) saved no track: MusicController.CurrentTrack -1
+		if (InMerchant || !IcarusSongPlaying)
 		{
 			MusicController.TheMusicController.FadeTo(MusicController.Zone.Icarus, track, 1f, true, SongTime);
 		}
