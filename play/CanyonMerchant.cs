@@ -156,10 +156,8 @@ public static class CanyonMerchant
         c.AddLayer("Base Layer");
         c.AddParameter("ForceOpen", AnimatorControllerParameterType.Bool);
         var sm = c.layers[0].stateMachine;
-        var shut = sm.AddState("Shut");
-        shut.motion = new AnimationClip { name = "Shut", length = 1f, wrapMode = WrapMode.Loop };
-        var open = sm.AddState("ForcedOpen");
-        open.motion = new AnimationClip { name = "ForcedOpen", length = 0.5f, wrapMode = WrapMode.ClampForever };
+        var shut = LevelEconomy.State(sm, "Shut", 1f);
+        var open = LevelEconomy.State(sm, "ForcedOpen", 0.5f);
         shut.AddTransition(open).AddCondition(UnityEditor.Animations.AnimatorConditionMode.If, 0f, "ForceOpen");
         return c;
     }

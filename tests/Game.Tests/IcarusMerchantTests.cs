@@ -14,19 +14,8 @@ namespace Game.Tests
         public void TheIcarusMerchantSellsAHologramLineAndHisTerminalUnlocksTheAmbush()
         {
             var sw = System.Diagnostics.Stopwatch.StartNew();
-            Tilde.DebugConsole.RunCommand("setLevel 2");
-            FirstScene.Load();
-            Engine.RunFrames(400);
-            StartTests.Press("Submit", 400);
-            RunUntil(() => !LevelGenManager.TheLevelGenManager.isGenerating);
-            var player = StrafeMan_Controller.playerComponent;
-            var teleporter = Object.FindObjectOfType<teleportActions>();
-            player.SetPosition(teleporter.transform.position);
-            RunUntil(() => teleporter.teleported && player.allowMovement, 300);
-
-            foreach (var enemy in Object.FindObjectsOfType<Enemy_Controller>()) if (!(enemy is Merchant_Controller)) enemy.gameObject.SetActive(false);   // none aggroed by the door (EnemiesOff, the merchant kept)
-            foreach (var spawner in Object.FindObjectsOfType<SectrSpawner>()) spawner.Armed = false;
-            foreach (var closet in Object.FindObjectsOfType<MonsterCloset>()) closet.enabled = false;
+            var player = MerchantTests.ZoneLevel(2);
+            LevelEconomyTests.EnemiesOff();   // none aggroed by the door
             var entrance = GameObject.Find("MerchantEntrance").GetComponent<MerchantEntrance>();
             var exit = GameObject.Find("MerchantExitDoor").GetComponent<MerchantEntrance>();
             float shut = exit.transform.localPosition.y;

@@ -15,7 +15,7 @@ namespace Game.Tests
         // (level 1, seed 12: three gluttons and a grunt out 17-21 m from the vendor, after the player was put there)
         internal static void EnemiesOff()
         {
-            foreach (var enemy in Object.FindObjectsOfType<Enemy_Controller>()) enemy.gameObject.SetActive(false);
+            foreach (var enemy in Object.FindObjectsOfType<Enemy_Controller>()) if (!(enemy is Merchant_Controller)) enemy.gameObject.SetActive(false);
             foreach (var spawner in Object.FindObjectsOfType<SectrSpawner>()) spawner.Armed = false;
             foreach (var closet in Object.FindObjectsOfType<MonsterCloset>()) closet.enabled = false;
         }

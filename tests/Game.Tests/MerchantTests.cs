@@ -10,8 +10,8 @@ namespace Game.Tests
         // The start on level 4 (the console's setLevel): Play, then the hub's teleporter into the canyon's start room.
         static StrafeMan_Controller CanyonLevel() => ZoneLevel(4);
 
-        // The start on a zone's first level: Play, then the hub's teleporter into the zone's start room.
-        static StrafeMan_Controller ZoneLevel(int level)
+        // The start on a level (the console's setLevel): Play, then the hub's teleporter into its start room.
+        internal static StrafeMan_Controller ZoneLevel(int level)
         {
             Tilde.DebugConsole.RunCommand("setLevel " + level);
             FirstScene.Load();
@@ -58,6 +58,7 @@ namespace Game.Tests
         {
             var sw = System.Diagnostics.Stopwatch.StartNew();
             var player = CanyonLevel();
+            LevelEconomyTests.EnemiesOff();   // none aggroed near his door, which keeps it shut
             var door = GameObject.Find("MerchantDoor").GetComponent<MerchantTriggers>();
             var shop = door.transform.parent;
             System.Func<float> depth = () => shop.InverseTransformPoint(player.transform.position).z;   // < 0: behind the counter
@@ -77,7 +78,7 @@ namespace Game.Tests
             Assert.True(door.MerchantHappy && door.SuccessfullyRobbed);
             Assert.True(door.GetComponent<Animator>().GetBool("ForceOpen"));
             player.SetPosition(shop.TransformPoint(new Vector3(0f, 0f, -0.8f)));
-            Engine.RunFrames(70);
+            RunUntil(() => !door.GetComponent<BoxCollider>().enabled, 300);   // it opens to him
             player.myCamera.SetRotation(new Vector2(0f, shop.eulerAngles.y));
             UnityEngine.Input.SetAxis("Vertical", 1f);
             Engine.RunFrames(60);
@@ -95,6 +96,7 @@ namespace Game.Tests
         {
             var sw = System.Diagnostics.Stopwatch.StartNew();
             var player = ZoneLevel(7);
+            LevelEconomyTests.EnemiesOff();
             var signs = new[] { GameObject.Find("MerchantSign0"), GameObject.Find("MerchantSign1") }.Select(s => s.GetComponent<MerchantItemSelect>()).ToArray();
             Assert.Equal("BurbsMerchant", signs[0].transform.parent.name);
             var items = signs.Select(s => s.myItem.GetComponentInChildren<InventoryItem>()).ToArray();
