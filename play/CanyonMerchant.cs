@@ -161,18 +161,4 @@ public static class CanyonMerchant
         shut.AddTransition(open).AddCondition(UnityEditor.Animations.AnimatorConditionMode.If, 0f, "ForceOpen");
         return c;
     }
-
-    // `goto MerchantExit`: the player 1.2 m before the shop's way out (behind the counter), looking at it.
-    public static bool StandBefore(GameObject go)
-    {
-        if (go.GetComponent<CanyonMerchantUnlockExit>() == null && go.GetComponent<BurbsDoorUnlock>() == null) return false;
-        var player = StrafeMan_Controller.playerComponent;
-        var aim = go.GetComponent<Collider>().bounds.center;
-        var stand = aim + go.transform.forward * 1.2f;
-        stand.y = go.transform.parent.position.y;
-        var look = aim - stand - (player.myCamera.transform.position - player.transform.position);
-        player.SetPosition(stand);
-        player.myCamera.SetRotation(new Vector2(Mathf.Atan2(-look.y, new Vector2(look.x, look.z).magnitude), Mathf.Atan2(look.x, look.z)) * Mathf.Rad2Deg);
-        return true;
-    }
 }

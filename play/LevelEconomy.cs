@@ -120,7 +120,8 @@ public static class LevelEconomy
         var player = StrafeMan_Controller.playerComponent;
         var bench = part.GetComponentInParent<Bench>();
         var scanner = part.GetComponent<Scanner>() != null;   // on a wall, facing along it (its front its -right), 1.28 m over its room's floor
-        var shop = bench != null ? bench.transform : scanner ? part.transform.parent : part.GetComponent<FoodDispenser>() != null || part.GetComponent<MerchantItemSelect>() != null || Grabbed(part) ? part.transform : part.GetComponentInParent<MerchantPOS>().transform;
+        var exit = part.GetComponent<CanyonMerchantUnlockExit>() != null || part.GetComponent<BurbsDoorUnlock>() != null;   // a merchant's way out, on his shop's back wall
+        var shop = bench != null ? bench.transform : scanner || exit ? part.transform.parent : part.GetComponent<FoodDispenser>() != null || part.GetComponent<MerchantItemSelect>() != null || Grabbed(part) ? part.transform : part.GetComponentInParent<MerchantPOS>().transform;
         var front = bench != null ? -shop.right : scanner ? -part.transform.right : shop.TransformVector(Vector3.forward).normalized;   // a mirrored room's scale turns it
         var aim = part.GetComponent<Collider>() != null ? part.GetComponent<Collider>().bounds.center : part.transform.position;
         var room = Grabbed(part) ? Object.FindObjectsOfType<LevelNode1>().FirstOrDefault(n => n.GetComponent<BoxCollider>() != null && n.GetComponent<BoxCollider>().bounds.Contains(aim)) : null;

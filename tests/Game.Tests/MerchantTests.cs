@@ -72,7 +72,7 @@ namespace Game.Tests
             Engine.RunFrames(60);
             UnityEngine.Input.SetAxis("Vertical", 0f);
             Assert.True(depth() < -0.2f, "shut in, yet at " + depth());
-            CanyonMerchant.StandBefore(GameObject.Find("MerchantExit"));
+            LevelEconomy.StandAtShop(GameObject.Find("MerchantExit"));
             Engine.RunFrames(10);
             StartTests.Press("Interact", 90);
             Assert.True(door.MerchantHappy && door.SuccessfullyRobbed);
@@ -125,7 +125,7 @@ namespace Game.Tests
             GameObject.Find("BurbsMerchantMan").GetComponent<CosmoAttackListener>().Trigger();
             Engine.RunFrames(20);
             Assert.False(door.MerchantHappy);
-            CanyonMerchant.StandBefore(GameObject.Find("MerchantExit"));
+            LevelEconomy.StandAtShop(GameObject.Find("MerchantExit"));
             Engine.RunFrames(5);
             StartTests.Press("Interact", 10);
             Assert.True(door.MerchantHappy && door.SuccessfullyRobbed);
