@@ -12,7 +12,8 @@ namespace Game.Tests
         // a shop, a press missed the dispenser once in CI, and the cave bench's price test once ended with a scrap piece
         // (75) more, once with the press missed; the Icarus vendor's press once missed under load. Those still to come off
         // too: the rooms' held grunts, let out when seen, and the closets' gluttons, let out at the player within 15-30 m
-        // (level 1, seed 12: three gluttons and a grunt out 17-21 m from the vendor, after the player was put there)
+        // (level 1, seed 12: three gluttons and a grunt out 17-21 m from the vendor, after the player was put there). The
+        // merchants stay: their shops are what the merchant tests work.
         internal static void EnemiesOff()
         {
             foreach (var enemy in Object.FindObjectsOfType<Enemy_Controller>()) if (!(enemy is Merchant_Controller)) enemy.gameObject.SetActive(false);

@@ -114,7 +114,7 @@ namespace Game.Tests
             var door = GameObject.Find("MerchantDoor").GetComponent<MerchantTriggers>();
             var shop = door.transform.parent;
             player.SetPosition(shop.TransformPoint(new Vector3(0f, 0f, 1.2f)));
-            Engine.RunFrames(70);   // his door opens to the player
+            RunUntil(() => !door.GetComponent<BoxCollider>().enabled, 300);   // his door opens to the player
             player.myCamera.SetRotation(new Vector2(0f, shop.eulerAngles.y + 180f));
             UnityEngine.Input.SetAxis("Vertical", 1f);
             Engine.RunFrames(25);
