@@ -27,7 +27,8 @@ namespace Game.Tests
 
         // Level 1 of the game scene is laid by Icarus Four, its main path ending on the vendor room with the exit tube and the
         // vendor's terminals; the tube builds level 2 (Icarus Two) and the pod lands the player in its start room. The vendor
-        // room, hung under the kept last room, is stripped of its room with it: no node search of level 2 finds it.
+        // room, hung under the kept last room, is stripped of its room with it: no node search of level 2 finds it. The
+        // landing starts level 2's track on the music, which the unload keeps.
         [Fact]
         public void IcarusFoursVendorExitOnLevelOneBuildsLevelTwo()
         {
@@ -39,6 +40,8 @@ namespace Game.Tests
             var two = Assert.IsType<LevelGeoGeneratorIcarusTwo>(manager.CurrentGeoGenerator);
             Assert.True(two.StartNode.GetComponent<BoxCollider>().bounds.Contains(player.transform.position + Vector3.up));
             Assert.True(vendor == null);
+            Assert.True(MusicController.TheMusicController.PrimarySource.isPlaying);
+            Assert.Same(MusicController.TheMusicController.IcarusZone[2], MusicController.TheMusicController.PrimarySource.clip);
         }
 
         // From the start, level 1's tube ridden to level 2, the run ended from the pause menu: level 1's tube, left

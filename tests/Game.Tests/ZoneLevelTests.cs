@@ -17,8 +17,8 @@ namespace Game.Tests
             player = FirstScene.BuildPlayer(new Vector3(0f, 1f, 500f)).GetComponent<StrafeMan_Controller>();
             Object.Destroy(player.GetComponentInChildren<DoomStyleWipe>(true).gameObject);   // the run is on: the menu's wipe no longer holds the view
             DoorPrefabs.KeyCardIcons(player.gameObject);
-            FirstScene.BuildMusic();
             var manager = ZoneLevels.BuildGenerator(seed);
+            FirstScene.BuildMusic().transform.SetParent(manager.transform);   // as the game scene holds it
             manager.mixReset = FirstScene.Snapshot("MixReset");
             Engine.RunFrames(1);
             LevelGenManager.LoadQuickSave = load;   // a quick save's load, as Play's, from the build on
