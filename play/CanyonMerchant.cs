@@ -46,6 +46,7 @@ public static class CanyonMerchant
         pane.center = new Vector3(0f, 1.5f, 0f); pane.size = new Vector3(2f, 3f, 0.2f);
         var triggers = door.AddComponent<MerchantTriggers>();
         triggers.animationStyle = MerchantTriggers.AnimStyle.Fade;
+        if (burbs) triggers.zoneMusic = MusicController.Zone.Cave;   // the prefab's own: no src code sets the player's zone to the cave
         spawner.door = triggers;
         float side = (HalfWidth - 1f) / 2f + 1f;
         Wall(shop, "ShopGlass0", new Vector3(-side, 3f, 0f), new Vector3(HalfWidth - 1f, 6f, 0.2f));
