@@ -30,8 +30,30 @@ public static class CanyonRooms
                 var room = LevelRooms.BuildRoom(pass);
                 room.name = Prefix + pass;
                 Mark(room, pass == "Tee" ? "E" : null, typeof(Doorway1_EndDoor));
+                EscapePod(room);
             };
         }
+    }
+
+    // A crashed escape pod in the pass's south-west corner: the blockade generator picks some passes' pods, and each picked
+    // pod puts a bench and food on its two spots (EscapePodSpawnable.SpawnAllPods).
+    static void EscapePod(LevelNode1 room)
+    {
+        var bounds = room.GetComponent<BoxCollider>();
+        var pod = FirstScene.Child(room.gameObject, "EscapePod", new Vector3(bounds.center.x - bounds.size.x / 2 + 2f, bounds.center.y - bounds.size.y / 2, bounds.center.z - bounds.size.z / 2 + 2f));
+        pod.SetActive(false);
+        var spawnable = pod.AddComponent<EscapePodSpawnable>();
+        spawnable.BenchPosition = FirstScene.Child(pod, "BenchPosition").transform;
+        spawnable.FoodPosition = FirstScene.Child(pod, "FoodPosition", new Vector3(1.5f, 0f, 0f)).transform;
+        spawnable.BenchPrefab = LevelContents.Bench();
+        spawnable.FoodPrefab = LevelContents.Asset("Food", () =>
+        {
+            var food = PropPrefabs.Loose("Food");
+            var eat = food.AddComponent<FoodPickUp>();
+            eat.HealAmount = 10; eat.sound = EnemyPrefabs.Silence;
+            return food;
+        });
+        pod.SetActive(true);
     }
 
     // Makes the room's doorway on that side a start or end doorway; an end doorway's blocker spans the opening. The

@@ -10,13 +10,14 @@ namespace Game.Tests
     {
         // Level 5, as the start builds it, is laid by the canyon blockade generator: it ends on its main branch's last room,
         // which holds the exit area; walking in, the next level is built around that room, the one the unload keeps, and
-        // books its own end room.
+        // books its own end room. The passes' escape pods it picked hold their food (and a bench beside).
         [Fact]
         public void BlockadeLevelsExitRoomStandsAsTheNextLevelsStart()
         {
             var manager = ZoneLevelTests.ZoneLevel(5, out var player, "55");
             var geo = Assert.IsType<LevelGeoGeneratorCanyonBlockade>(manager.CurrentGeoGenerator);
             Assert.Same(geo.PlacedNodes[0].Last(), geo.EndNode);
+            Assert.Contains(Object.FindObjectsOfType<EscapePodSpawnable>(), pod => pod.GetComponentInChildren<FoodPickUp>() != null);
             var exit = geo.EndNode.GetComponentInChildren<CanyonLoader>();
             Assert.Single(Object.FindObjectsOfType<CanyonLoader>());
             ZoneLevelTests.TakeCanyonExit(manager, exit, player);
