@@ -46,13 +46,7 @@ public static class CanyonRooms
         spawnable.BenchPosition = FirstScene.Child(pod, "BenchPosition").transform;
         spawnable.FoodPosition = FirstScene.Child(pod, "FoodPosition", new Vector3(1.5f, 0f, 0f)).transform;
         spawnable.BenchPrefab = LevelContents.Bench();
-        spawnable.FoodPrefab = LevelContents.Asset("Food", () =>
-        {
-            var food = PropPrefabs.Loose("Food");
-            var eat = food.AddComponent<FoodPickUp>();
-            eat.HealAmount = 10; eat.sound = EnemyPrefabs.Silence;
-            return food;
-        });
+        spawnable.FoodPrefab = LevelContents.Asset("Food", LevelEconomy.Food);
         pod.SetActive(true);
     }
 

@@ -150,13 +150,21 @@ public static class LevelEconomy
         var dispenser = go.AddComponent<FoodDispenser>();
         dispenser.foodSpawnPoint = Child(go, "FoodSpawnPoint").transform;
         dispenser.foodSpawnPoint.localPosition = new Vector3(0f, 1f, 1.2f);
-        var food = PropPrefabs.Loose("Food");
-        var eat = food.AddComponent<FoodPickUp>();
-        eat.HealAmount = 10; eat.sound = EnemyPrefabs.Silence;   // its pick-up sound: a blank clip
-        eat.pickupDelay = 1f;   // taken once it has dropped out (as the power-up crate's food waits its foodPickupDelay)
+        var food = Food();
+        food.GetComponent<FoodPickUp>().pickupDelay = 1f;   // taken once it has dropped out (as the power-up crate's food waits its foodPickupDelay)
         dispenser.food = food;
         return go;
     });
+
+    // The food of the dispenser, the crates' loot, the travelling merchant's hand and the escape pods: 10 health, its
+    // pick-up sound a blank clip.
+    public static GameObject Food()
+    {
+        var food = PropPrefabs.Loose("Food");
+        var eat = food.AddComponent<FoodPickUp>();
+        eat.HealAmount = 10; eat.sound = EnemyPrefabs.Silence;
+        return food;
+    }
 
     // A consumable store item (19 on): never owned, so sold again; taken, it adds a charge to the rig's consumable.
     static ItemsPool.StoreItems Consumable(string name, int cost)
@@ -177,9 +185,7 @@ public static class LevelEconomy
     public static WoodenCrate Loot(WoodenCrate crate)
     {
         var credits = Resources.Load<GameObject>("Economy/credit_card");
-        var food = PropPrefabs.Loose("Food");
-        var eat = food.AddComponent<FoodPickUp>();
-        eat.HealAmount = 10; eat.sound = EnemyPrefabs.Silence;   // its pick-up sound: a blank clip
+        var food = Food();
         var battery = PropPrefabs.Loose("Battery");
         var touch = Child(battery, "PickUpTrigger").AddComponent<SphereCollider>();   // the body rests on the floor, the trigger takes the touch
         touch.radius = 1f; touch.isTrigger = true;

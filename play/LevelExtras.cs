@@ -110,11 +110,8 @@ public static class LevelExtras
         var m = go.AddComponent<TravelingMerchant>();
         m.ItemHand = Child(go, "ItemHand", new Vector3(0.4f, 1.2f, 0.6f)).transform;
         m.FoodHand = Child(go, "FoodHand", new Vector3(-0.4f, 1.2f, 0.6f)).transform;
-        var food = PropPrefabs.Loose("Food");
+        var food = LevelEconomy.Food();
         food.GetComponent<Rigidbody>().isKinematic = true;
-        var eat = food.AddComponent<FoodPickUp>();
-        eat.HealAmount = 10;
-        eat.sound = EnemyPrefabs.Silence;
         food.transform.SetParent(m.FoodHand, false);
         food.SetActive(false);
         m.HealthPack = food;
