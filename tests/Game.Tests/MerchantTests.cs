@@ -27,12 +27,14 @@ namespace Game.Tests
 
         // Level 4's start room holds the canyon merchant's shop, stocked when the level is done (first case: the zone's
         // teleporter part). Before its sign with too few credits, Interact is refused and takes none; with enough, it takes
-        // the price and the merchant throws the item out.
+        // the price and the merchant throws the item out. Enemies off: on some seeds a closet's aggroed gluttons behind the
+        // shop keep his door shut (MerchantTriggers.CheckForEnemies), and the thrown item strikes it.
         [Fact]
         public void TheCanyonMerchantSellsForCreditsAndRefusesTooFew()
         {
             var sw = System.Diagnostics.Stopwatch.StartNew();
             var player = CanyonLevel();
+            LevelEconomyTests.EnemiesOff();
             var sign = GameObject.Find("MerchantSign0").GetComponent<MerchantItemSelect>();
             Assert.Equal("Start", sign.GetComponentInParent<LevelNode1>().name);
             Assert.Equal(StrafeMan_Controller.itemPool.storeItems[14].cost, sign.itemCost);
@@ -40,7 +42,7 @@ namespace Game.Tests
             credits.AddItem.Try(new object[] { "Credit", sign.itemCost - 1 });
             LevelEconomy.StandAtShop(sign.gameObject);
             Engine.RunFrames(20);
-                        StartTests.Press("Interact", 60);
+            StartTests.Press("Interact", 60);
             Assert.Equal(sign.itemCost - 1, credits.GetItemCount.Send("Credit"));
             credits.AddItem.Try(new object[] { "Credit", 11 });
             StartTests.Press("Interact", 90);
