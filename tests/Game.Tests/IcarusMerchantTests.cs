@@ -15,7 +15,6 @@ namespace Game.Tests
         {
             var sw = System.Diagnostics.Stopwatch.StartNew();
             var player = MerchantTests.ZoneLevel(2);
-            LevelEconomyTests.EnemiesOff();   // none aggroed by the door
             var entrance = GameObject.Find("MerchantEntrance").GetComponent<MerchantEntrance>();
             var exit = GameObject.Find("MerchantExitDoor").GetComponent<MerchantEntrance>();
             float shut = exit.transform.localPosition.y;

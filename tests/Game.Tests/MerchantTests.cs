@@ -10,7 +10,8 @@ namespace Game.Tests
         // The start on level 4 (the console's setLevel): Play, then the hub's teleporter into the canyon's start room.
         static StrafeMan_Controller CanyonLevel() => ZoneLevel(4);
 
-        // The start on a level (the console's setLevel): Play, then the hub's teleporter into its start room.
+        // The start on a level (the console's setLevel): Play, then the hub's teleporter into its start room; its enemies
+        // then turned off, as an aggroed one near a merchant's door keeps it shut (MerchantTriggers.CheckForEnemies).
         internal static StrafeMan_Controller ZoneLevel(int level)
         {
             Tilde.DebugConsole.RunCommand("setLevel " + level);
@@ -22,19 +23,19 @@ namespace Game.Tests
             var teleporter = Object.FindObjectOfType<teleportActions>();
             player.SetPosition(teleporter.transform.position);
             RunUntil(() => teleporter.teleported && player.allowMovement, 300);
+            LevelEconomyTests.EnemiesOff();
             return player;
         }
 
         // Level 4's start room holds the canyon merchant's shop, stocked when the level is done (first case: the zone's
         // teleporter part). Before its sign with too few credits, Interact is refused and takes none; with enough, it takes
-        // the price and the merchant throws the item out. Enemies off: on some seeds a closet's aggroed gluttons behind the
-        // shop keep his door shut (MerchantTriggers.CheckForEnemies), and the thrown item strikes it.
+        // the price and the merchant throws the item out (on some seeds a closet's gluttons behind the shop are aggroed on
+        // arrival: left on, they keep his door shut and the thrown item strikes it).
         [Fact]
         public void TheCanyonMerchantSellsForCreditsAndRefusesTooFew()
         {
             var sw = System.Diagnostics.Stopwatch.StartNew();
             var player = CanyonLevel();
-            LevelEconomyTests.EnemiesOff();
             var sign = GameObject.Find("MerchantSign0").GetComponent<MerchantItemSelect>();
             Assert.Equal("Start", sign.GetComponentInParent<LevelNode1>().name);
             Assert.Equal(StrafeMan_Controller.itemPool.storeItems[14].cost, sign.itemCost);
@@ -60,7 +61,6 @@ namespace Game.Tests
         {
             var sw = System.Diagnostics.Stopwatch.StartNew();
             var player = CanyonLevel();
-            LevelEconomyTests.EnemiesOff();   // none aggroed near his door, which keeps it shut
             var door = GameObject.Find("MerchantDoor").GetComponent<MerchantTriggers>();
             var shop = door.transform.parent;
             System.Func<float> depth = () => shop.InverseTransformPoint(player.transform.position).z;   // < 0: behind the counter
@@ -101,7 +101,6 @@ namespace Game.Tests
         {
             var sw = System.Diagnostics.Stopwatch.StartNew();
             var player = ZoneLevel(7);
-            LevelEconomyTests.EnemiesOff();
             var signs = new[] { GameObject.Find("MerchantSign0"), GameObject.Find("MerchantSign1") }.Select(s => s.GetComponent<MerchantItemSelect>()).ToArray();
             Assert.Equal("BurbsMerchant", signs[0].transform.parent.name);
             var items = signs.Select(s => s.myItem.GetComponentInChildren<InventoryItem>()).ToArray();
