@@ -166,6 +166,16 @@ public static class LevelEconomy
         return food;
     }
 
+    // The shield battery of the crates' loot and the bench's armour: 25 shield, Battery's own count.
+    public static GameObject Battery()
+    {
+        var battery = PropPrefabs.Loose("Battery");
+        var touch = Child(battery, "PickUpTrigger").AddComponent<SphereCollider>();   // the body rests on the floor, the trigger takes the touch
+        touch.radius = 1f; touch.isTrigger = true;
+        battery.AddComponent<Battery>();
+        return battery;
+    }
+
     // A consumable store item (19 on): never owned, so sold again; taken, it adds a charge to the rig's consumable.
     static ItemsPool.StoreItems Consumable(string name, int cost)
     {
@@ -186,10 +196,7 @@ public static class LevelEconomy
     {
         var credits = Resources.Load<GameObject>("Economy/credit_card");
         var food = Food();
-        var battery = PropPrefabs.Loose("Battery");
-        var touch = Child(battery, "PickUpTrigger").AddComponent<SphereCollider>();   // the body rests on the floor, the trigger takes the touch
-        touch.radius = 1f; touch.isTrigger = true;
-        battery.AddComponent<Battery>();
+        var battery = Battery();
         var bag = PropPrefabs.Loose("BloodbagPickup");
         var bagItem = bag.AddComponent<InventoryItem>();
         bagItem.ItemName = "StrafeBloodbag"; bagItem.Quantity = 1; bagItem.Description = "Blood bag";

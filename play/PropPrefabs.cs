@@ -164,9 +164,9 @@ public static class PropPrefabs
         var bench = go.AddComponent<Bench>();
         bench.SmallAmmo = new[] { BenchGood("SmallMGAmmo", StrafeMan_Controller.primaryGun.Machinegun), BenchGood("SmallShotgunAmmo", StrafeMan_Controller.primaryGun.Shotgun) };
         bench.BigAmmo = new[] { BenchGood("BigMGAmmo", StrafeMan_Controller.primaryGun.Machinegun), BenchGood("BigShotgunAmmo", StrafeMan_Controller.primaryGun.Shotgun) };
-        bench.SmallArmor = BenchGood("SmallArmor", null);
-        bench.BigArmor = BenchGood("BigArmor", null);
-        bench.ScrapOutput = BenchGood("ScrapOut", null);
+        bench.SmallArmor = LevelEconomy.Battery(); bench.SmallArmor.name = "SmallArmor";   // the armour: a shield battery each
+        bench.BigArmor = LevelEconomy.Battery(); bench.BigArmor.name = "BigArmor";
+        bench.ScrapOutput = ScrapPrefab(); bench.ScrapOutput.name = "ScrapOut";   // what the undo-gun press gives back
         var scrap = PlayerRig.Placeholder("BenchScrap", 0);
         scrap.AddComponent<ScrapForBench>();
         var path = scrap.AddComponent<ScriptedMovement>();
@@ -326,11 +326,11 @@ public static class PropPrefabs
         return text;
     }
 
-    static GameObject BenchGood(string name, StrafeMan_Controller.primaryGun? ammoFor)
+    static GameObject BenchGood(string name, StrafeMan_Controller.primaryGun ammoFor)
     {
         var go = PlayerRig.Placeholder(name, 0);
         go.AddComponent<BoxCollider>().size = Vector3.one * 0.3f;
-        if (ammoFor.HasValue) go.AddComponent<Ammo>().AmmoType = ammoFor.Value;
+        go.AddComponent<Ammo>().AmmoType = ammoFor;
         return go;
     }
 

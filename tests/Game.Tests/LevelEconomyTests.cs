@@ -177,6 +177,32 @@ namespace Game.Tests
             Assert.Equal(ammo + 25, events.GetItemCount.Send("Ammo"));
         }
 
+        // Level 1's bench (seed 1): its small armour (`Button TopRight`, 150 scrap) comes out a shield battery (25 shield), and
+        // the undo-gun press, the upgraded shotgun stripped, brings out a scrap piece (75 scrap).
+        [Fact]
+        public void TheLevelsBenchGivesShieldForItsArmourAndScrapForAnUndoneGun()
+        {
+            LevelContentsTests.Run(1, "1");
+            EnemiesOff();
+            var events = StrafeMan_Controller.playerComponent.myEventHandler;
+            events.AddItem.Try(new object[] { "Scrap", 150 });
+            events.Shield.Set(12f);   // below full: a battery is left where it lies while the shield is full
+            LevelEconomy.StandAtShop(Placed<Bench>().transform.Find("Button TopRight").gameObject);
+            Engine.RunFrames(30);
+            float shield = events.Shield.Get(); int scrap = events.GetItemCount.Send("Scrap");
+            StartTests.Press("Interact");
+            Engine.RunFrames(600);
+            Assert.Equal(shield + 25, events.Shield.Get());
+            StrafeMan_Controller.playerComponent.PrimaryWeapon = StrafeMan_Controller.primaryGun.Shotgun;   // the hub's choice
+            PlayerRig.Arm(StrafeMan_Controller.playerGameObject, "StrafeShotgun");
+            Tilde.DebugConsole.RunCommand("setPrimary 1");
+            LevelEconomy.StandAtShop(Placed<Bench>().transform.Find("UndoGun").gameObject);
+            Engine.RunFrames(30);
+            StartTests.Press("Interact");
+            Engine.RunFrames(600);
+            Assert.Equal(scrap - 150 + 75, events.GetItemCount.Send("Scrap"));
+        }
+
         // Level 8's bench, the first the run's game scene builds: the cave's price, 1100 scrap for the small ammo (100 and
         // half the zone's 2000, once), so 1100 scrap buys it.
         [Fact]
