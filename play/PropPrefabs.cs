@@ -165,7 +165,7 @@ public static class PropPrefabs
         bench.SmallAmmo = new[] { BenchGood("SmallMGAmmo", StrafeMan_Controller.primaryGun.Machinegun), BenchGood("SmallShotgunAmmo", StrafeMan_Controller.primaryGun.Shotgun) };
         bench.BigAmmo = new[] { BenchGood("BigMGAmmo", StrafeMan_Controller.primaryGun.Machinegun), BenchGood("BigShotgunAmmo", StrafeMan_Controller.primaryGun.Shotgun) };
         bench.SmallArmor = LevelEconomy.Battery(); bench.SmallArmor.name = "SmallArmor";   // the armour: a shield battery each
-        bench.BigArmor = LevelEconomy.Battery(); bench.BigArmor.name = "BigArmor";
+        bench.BigArmor = LevelEconomy.Battery(); bench.BigArmor.name = "BigArmor"; bench.BigArmor.GetComponent<Battery>().count = 50;   // twice the small's, as it costs
         bench.ScrapOutput = ScrapPrefab(); bench.ScrapOutput.name = "ScrapOut";   // what the undo-gun press gives back
         var scrap = PlayerRig.Placeholder("BenchScrap", 0);
         scrap.AddComponent<ScrapForBench>();
