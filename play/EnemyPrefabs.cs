@@ -421,7 +421,8 @@ public static class EnemyPrefabs
         return go;
     }
 
-    // A wall hive (Hive1): its animator, health, the spawn point in front of it, what it releases and the husk it leaves.
+    // A wall hive (Hive1): its animator, the body the player's rounds strike (0.4 m out of the wall, clear of what it lets
+    // out), health, the spawn point in front of it, what it releases and the husk it leaves.
     // The spawn point is the centre of the clear 1 m sphere its placing test keeps before the wall (1.01 m out), so a
     // jellyfish (0.5 m) leaves it clear of the wall rather than touching it and bursting (JellyFish.OnCollisionEnter).
     public static Hive1 WallHive(Vector3 position, Quaternion facing, GameObject spawn)
@@ -430,6 +431,8 @@ public static class EnemyPrefabs
         go.SetActive(false);
         go.transform.SetPositionAndRotation(position, facing);
         go.AddComponent<Animator>();
+        var body = go.AddComponent<BoxCollider>();
+        body.center = new Vector3(0f, 0f, 0.2f); body.size = new Vector3(1f, 1f, 0.4f);
         var hh = go.AddComponent<HealthHandler>();
         hh.health = hh.MaxHealth = 50f;
         var h = go.AddComponent<Hive1>();
@@ -538,13 +541,16 @@ public static class EnemyPrefabs
         go.GetComponent<Animator>().runtimeAnimatorController = AttackAnimator("Shoot", AnimatorControllerParameterType.Bool, "RangedAttack0", 0.6f, "AE_OnRangedAttack", 0.2f);
     }
 
-    // The old hive: its animator, health, the spawn point in front of it, its jelly and blood bag prefabs and its husk.
+    // The old hive: its animator, the body the player's rounds strike (as the wall hive's), health, the spawn point in
+    // front of it, its jelly and blood bag prefabs and its husk.
     public static Hive OldHive(Vector3 position, GameObject jelly)
     {
         var go = new GameObject("Hive") { layer = 14 };
         go.SetActive(false);
         go.transform.position = position;
         go.AddComponent<Animator>();
+        var body = go.AddComponent<BoxCollider>();
+        body.center = new Vector3(0f, 0f, 0.2f); body.size = new Vector3(1f, 1f, 0.4f);
         var hh = go.AddComponent<HealthHandler>();
         hh.health = hh.MaxHealth = 50f;
         var h = go.AddComponent<Hive>();

@@ -43,6 +43,26 @@ namespace Game.Tests
             Assert.Equal(1, Count("DeadHive(Clone)"));
         }
 
+        // The canyon's wall hive and old hive, as its levels place them, shot with the shotgun: its rounds strike each, which
+        // dies by its own code and leaves its husk.
+        [Fact]
+        public void CanyonWallHivesShotWithTheShotgunDieAndLeaveTheirHusks()
+        {
+            PlayerRig.Arm(EnemyTests.Player(), "StrafeShotgun");
+            foreach (var (asset, x) in new[] { (TallRooms.WallHive(), 0f), (TallRooms.OldHive(), 8f) })
+            {
+                var hive = Object.Instantiate(asset, new Vector3(x, 1, 0), Quaternion.identity);
+                hive.transform.SetParent(null, true);
+                for (int i = 0; i < 300 && hive != null; i++)
+                {
+                    if (i % 30 == 0) { LevelEnemyContents.StandBefore(hive); StartTests.Press("Shoot", 0); }
+                    Engine.RunFrames(1);
+                }
+                Assert.True(hive == null);
+            }
+            Assert.Equal(2, Count("DeadHive(Clone)"));
+        }
+
         [Fact]
         public void Stalker2SeesThePlayerFiresAtHimWithAMuzzleFlashAndFallsStill()
         {
