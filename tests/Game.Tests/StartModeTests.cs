@@ -231,7 +231,7 @@ namespace Game.Tests
         }
 
         // The pause menu's quick restart in a speed zone run, confirmed, rebuilds the level and starts the run again from
-        // its start with the same gun and the clock at zero.
+        // its start with the same gun and the clock at zero; nothing throws but src's wipe (README: the player under the room).
         [Fact]
         public void QuickRestartFromThePauseMenuStartsTheSpeedzoneRunAgain()
         {
@@ -245,9 +245,10 @@ namespace Game.Tests
             Press("Pause", 40);
             GameModeTests4.Click("QuickRestart");
             Engine.RunFrames(40);
-            GameModeTests4.Click("Yes");
-            Engine.RunFrames(900);
+            var log = ServiceJobTests.CaptureLog(() => { GameModeTests4.Click("Yes"); Engine.RunFrames(900); });
 
+            Assert.DoesNotContain("Exception", System.Text.RegularExpressions.Regex.Replace(log, @"Exception: System.NullReferenceException.*\n   at DoomStyleWipe.Update\(\).*(\n   at .*)*", ""));
+            Assert.Null(player.transform.parent);                // the level in, the player is out of the speed zone room
             Assert.True(zone.InGame);
             Assert.InRange(zone.PlayTimer, 1f, 14.9f);            // timed from the restart, not from the first start (over 18 s)
             Assert.Equal(0, zone.Gun);
