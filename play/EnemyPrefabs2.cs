@@ -12,7 +12,9 @@ public static class EnemyPrefabs2
     // The level assets (one each, as LevelContents keeps them) that the complex's spawn tasks hand out.
     public static GameObject RangedSurvivorAsset() => LevelContents.Asset("SurvivorRanged", () => Drops(SurvivorRanged(Vector3.zero, Bullet("SurvivorRangedBullet"))));
     public static GameObject AcidSurvivorAsset() => LevelContents.Asset("SurvivorAcid", () => Drops(SurvivorAcid(Vector3.zero)));
-    public static GameObject CowardAsset() => LevelContents.Asset("ScientistCoward", () => Drops(EnemyPrefabs.Scientist(typeof(ScientistCoward_Controller), Vector3.zero, PlayerRig.Placeholder("ScientistBullet", 0))));
+    // The coward is a scientist (Scientist_Controller's gun, grenade and events; only its spawn rules are its own), built as
+    // LevelContents.Scientist: his round and held shot, and (Launchers.Join) his grenade.
+    public static GameObject CowardAsset() => LevelContents.Asset("ScientistCoward", () => LevelContents.Shooter(EnemyPrefabs.Scientist(typeof(ScientistCoward_Controller), Vector3.zero, EnemyPrefabs.Round("ScientistBullet").gameObject)));
 
     static GameObject Drops(GameObject enemy)
     {

@@ -7,11 +7,12 @@ using UnityEngine;
 
 public static class Launchers
 {
-    // The game's start: the player's launchers, and the scientists' grenade.
+    // The game's start: the player's launchers, and the scientists' grenade (the coward scientist's too).
     public static void Join(GameObject player)
     {
         PlayerRig.AddLaunchers(player);
         Grenadier(LevelContents.Scientist());
+        Grenadier(EnemyPrefabs2.CowardAsset());
     }
 
     // The scientist as the level's prefab holds him (placed in the complex's rooms and under their spawners): after each

@@ -271,7 +271,7 @@ public static class LevelContents
     // AE_OnRangedAttack, which fires their round; it fires again while a shot turned too far from the player is refused.
     public static GameObject Scientist() => Asset("Scientist", () => Shooter(EnemyPrefabs.Scientist(typeof(Scientist_Controller), Vector3.zero, EnemyPrefabs.Round("ScientistBullet").gameObject)));
     public static GameObject SurvivorRifle() => Asset("SurvivorRifle", () => Shooter(EnemyPrefabs.SurvivorRifle(Vector3.zero, EnemyPrefabs.Round("SurvivorBullet").gameObject)));
-    static GameObject Shooter(GameObject go) { EnemyPrefabs.HeldShot(go); return Scrap(go); }
+    internal static GameObject Shooter(GameObject go) { EnemyPrefabs.HeldShot(go); return Scrap(go); }
     public static GameObject TurretNew(Transform player) => Asset("TurretNew", () => Scrap(EnemyPrefabs.TurretNew(Vector3.zero, player)));
     public static GameObject WarMachine(Transform player) => Asset("WarMachine", () => Scrap(EnemyPrefabs.WarMachine(Vector3.zero, Quaternion.identity, player)));
 

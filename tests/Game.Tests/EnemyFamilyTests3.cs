@@ -231,6 +231,26 @@ namespace Game.Tests
             Assert.Null(At(6, 15));                                       // open floor
         }
 
+        // The complex's coward scientist, as the start joins him (Launchers.Join), 4 m before the player, facing him: he
+        // shoots his round at the player and lobs his grenade, and a killing blow ends him.
+        [Fact]
+        public void CowardScientistShootsAndThrowsAtThePlayerAndCanBeKilled()
+        {
+            var player = EnemyTests.Player();
+            Launchers.Join(player);
+            var at = new Vector3(0, 0, 6);
+            var go = Object.Instantiate(EnemyPrefabs2.CowardAsset(), at, Quaternion.LookRotation(player.transform.position - at));
+            var hh = HealthHandler.getHandler(player);
+            bool shot = false;
+            for (int i = 0; i < 400 && hh.lastDamage != "GrenadeHazmat"; i++) { Engine.RunFrames(1); shot |= Count("ScientistBullet(Clone)") > 0; }
+            Assert.True(shot);
+            Assert.Equal("GrenadeHazmat", hh.lastDamage);
+            var core = HealthHandler.getHandler(go.transform.Find("Core").gameObject);   // his chest, as a round finds it
+            core.sendDamage(player, core, "Bullet", 1000f);
+            Engine.RunFrames(2);
+            Assert.True(go.GetComponent<Enemy_Controller>().isDead);
+        }
+
         [Fact]
         public void Stalker2TakesItsZonesSkinAndSkullButLeavesADontOverrideSkin()
         {
