@@ -144,13 +144,15 @@ public static class LevelSetPieceContents
         Place(train, room, new Vector3(-5f, 0.05f, -5f), Vector3.forward);
     }
 
-    // An elevator platform in the room's far corner, rising 3 m and back, with its call triggers.
+    // An elevator platform in the room's far corner, rising a storey (the room's height, so that its door at the foot sees
+    // it away) and back, with its call triggers; the room is raised to two storeys over it.
     static void Elevator(LevelNode1 room)
     {
-        var platform = SetPieces.ElevatorShaft(Vector3.zero, 3f);
+        TallRooms.Raise(room, 2 * LevelRooms.Height);
+        var platform = SetPieces.ElevatorShaft(Vector3.zero, LevelRooms.Height);
         var shaft = platform.transform.parent;
         Place(shaft, room, new Vector3(3.5f, 0f, 3.5f), Vector3.forward);
         Place(platform.BottomOutsideTrigger, room, new Vector3(3.5f, 1f, 0.5f), Vector3.forward);
-        Place(platform.TopOutsideTrigger, room, new Vector3(3.5f, 4f, 5.5f), Vector3.forward);
+        Place(platform.TopOutsideTrigger, room, new Vector3(3.5f, LevelRooms.Height + 1f, 5.5f), Vector3.forward);
     }
 }

@@ -53,7 +53,7 @@ public static class TallRooms
     // The room's shell raised to the given height: its bounds, overlap box, walls and lintels reach up to it, the ceiling
     // on top. Its bounds trigger goes on the Ignore Raycast layer, as its overlap box: the level geometry queries (layer 0,
     // the big jellyfish's hover room) see its walls, not its volume.
-    static void Raise(LevelNode1 room, float height)
+    internal static void Raise(LevelNode1 room, float height)
     {
         room.gameObject.layer = 2;
         var rise = Vector3.up * (height - LevelRooms.Height);

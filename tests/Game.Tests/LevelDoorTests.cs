@@ -47,9 +47,10 @@ namespace Game.Tests
             Assert.True(clip.time < open);
         }
 
-        // The complex elevator's door at its foot opens to the player while the platform stands there.
+        // The complex elevator's door at its foot opens to the player while the platform stands there; once he has ridden
+        // the platform up a storey the door sees it away and shuts, and the player back at the door calls it down again.
         [Fact]
-        public void ComplexElevatorDoorOpensToThePlayerWhileThePlatformIsDown()
+        public void ComplexElevatorDoorOpensToThePlayerWhileThePlatformIsDownAndCallsItBack()
         {
             ZoneLevelTests.ZoneLevel(12, out var player, "99");
             var door = Object.FindObjectsOfType<ElevatorDoor>().First();
@@ -59,6 +60,17 @@ namespace Game.Tests
             player.SetPosition(door.transform.position);
             Engine.RunFrames(30);
             Assert.True(clip.time > 0f);
+
+            LevelEconomyTests.EnemiesOff();
+            player.SetPosition(door.platform.transform.position + Vector3.up * 0.3f);
+            Engine.RunFrames(200);
+            Assert.False(door.elevatorIsHere);
+            Assert.Equal(0f, clip.time);
+            Assert.True(player.transform.position.y > door.transform.position.y + 5f, player.transform.position.ToString());
+            player.SetPosition(door.transform.position);
+            Engine.RunFrames(200);
+            Assert.True(door.elevatorIsHere);
+            Assert.Equal(door.transform.position.y, door.platform.transform.position.y, 2);
         }
     }
 }
