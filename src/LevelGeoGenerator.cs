@@ -735,14 +735,15 @@ protected virtual void RebuildClosingKey()
 /// <summary>
 /// One pass filling free doorways of the placed rooms with unplaced rooms, into a new stage (an
 /// empty last stage is reused), trying <paramref name="attemptsForHoles"/>(number of holes) times.
-/// True once no hole or no unplaced room is left, the last stage then empty.
+/// True once no hole or no unplaced room is left, the last stage then empty, or once 100 passes in a row placed no room:
+/// the rooms left fit no hole, and are taken out of the level as the base placement takes out its unused rooms.
 /// </summary>
 protected virtual bool FillHoles(System.Func<int, int> attemptsForHoles)
 {
     if (PlacedNodes.Count == 0 || PlacedNodes.Last().Count > 0) PlacedNodes.Add(new List<LevelNode1>());
     List<DoorWay1> holes = PlacedRooms.SelectMany(n => n.readonlyDoors).Where(d => !d.attached && d.enabled && !d.Locked).ToList();
-    if (holes.Count == 0 || NonPlacedNodes.Count == 0) return true;
-    int attempts = attemptsForHoles(holes.Count);
+    if (holes.Count == 0 || NonPlacedNodes.Count == 0) { fruitlessHoleFills = 0; return true; }
+    int attempts = attemptsForHoles(holes.Count), unplaced = NonPlacedNodes.Count;
     for (int i = 0; i < attempts && holes.Count > 0 && NonPlacedNodes.Count > 0; i++)
     {
         DoorWay1 hole = holes[LevelGenManager.Random.Next(0, holes.Count)];
@@ -754,8 +755,14 @@ protected virtual bool FillHoles(System.Func<int, int> attemptsForHoles)
         }
         holes = holes.Where(d => !d.attached).ToList();
     }
-    return false;
+    fruitlessHoleFills = NonPlacedNodes.Count < unplaced ? 0 : fruitlessHoleFills + 1;
+    if (fruitlessHoleFills < 100) return false;
+    foreach (LevelNode1 unused in NonPlacedNodes) if (unused != null) unused.gameObject.SetActive(false);
+    NonPlacedNodes.Clear();
+    fruitlessHoleFills = 0;
+    return true;
 }
+int fruitlessHoleFills;   // FillHoles passes in a row that placed no room
 
 /// <summary>
 /// Makes the generator start from a clean layout on its next pass.

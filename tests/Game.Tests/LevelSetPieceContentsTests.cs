@@ -67,11 +67,12 @@ namespace Game.Tests
         }
 
         // On level 2 the end room's door takes severed heads: its scanner hangs on the end room's wall by the doorway, and the
-        // level's key cards (raised to three) lie as the three heads, one of them the face the scanner asks for.
+        // level's key cards (raised to three) lie as the three heads, one of them the face the scanner asks for. Seed 1173479901
+        // leaves a room that fits no free doorway: the generator's hole filling takes it out rather than trying for good.
         [Fact]
         public void IcarusLevelTwosEndDoorTakesTheSeveredHeadsTheLevelPlaces()
         {
-            var manager = Run(2);
+            var manager = Run(2, "1173479901");
             var end = manager.CurrentGeoGenerator.CurrentlyPlacedNodes.First(n => n.name == "End");
             Assert.Same(end.transform.Find("Blocker").GetComponent<KeyDoor>(), KeyDoor.HeadKeyDoor);
             var scanner = Object.FindObjectOfType<Scanner>();
