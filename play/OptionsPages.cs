@@ -126,11 +126,29 @@ public static class OptionsPages
         return page;
     }
 
-    // The key binding grid's rows: the default key of each cell (RevertKeybinds' order), its action and the action's pole.
+    // The key binding grid's rows: the default key of each cell (RevertKeybinds' order), its action and the action's pole;
+    // src gives some actions by id: the hints' keys, 0 jump, 1 reload, 2 shoot, 3 alt fire, 4 action (src/DescriptionTextController.cs:205-210),
+    // and KeybindingCell's move axes 14 and 15.
     static readonly (string key, int action, Rewired.Pole pole)[] Cells = {
         ("W", 15, Rewired.Pole.Positive), ("S", 15, Rewired.Pole.Negative), ("A", 14, Rewired.Pole.Negative), ("D", 14, Rewired.Pole.Positive),
-        ("Space", 0, 0), ("E", 1, 0), ("R", 2, 0), ("Q", 3, 0), ("WheelUp", 4, Rewired.Pole.Positive), ("WheelDown", 4, Rewired.Pole.Negative),
-        ("Mouse0", 25, 0), ("Mouse1", 9, 0), ("Tab", 10, 0), ("Z", 11, 0), ("Return", 12, 0), ("LeftShift", 13, 0), ("F", 16, 0) };
+        ("Space", 0, 0), ("E", 4, 0), ("R", 1, 0), ("Q", 9, 0), ("WheelUp", 17, Rewired.Pole.Positive), ("WheelDown", 17, Rewired.Pole.Negative),
+        ("Mouse0", 2, 0), ("Mouse1", 3, 0), ("Tab", 10, 0), ("Z", 11, 0), ("Return", 12, 0), ("LeftShift", 13, 0), ("F", 16, 0) };
+    static readonly (int id, string name)[] Actions = { (0, "Jump"), (1, "Reload"), (2, "Shoot"), (3, "Secondary"), (4, "Interact"), (14, "Horizontal"), (15, "Vertical") };
+
+    // The input configuration that the Rewired input manager's prefab holds: the named actions and player 0's default
+    // keyboard and mouse maps, each cell's key on its action; maps that a save holds (loaded as first asked for) stay.
+    public static void InputConfiguration()
+    {
+        foreach (var a in Actions) if (Rewired.ReInput.mapping.GetAction(a.name) == null) Rewired.ReInput.mapping.Actions.Add(new Rewired.InputAction(a.id, a.name));
+        var maps = Rewired.ReInput.players.GetPlayer(0).controllers.maps;
+        var keyboard = maps.GetMap(Rewired.ControllerType.Keyboard, 0, 0, 0);
+        var mouse = maps.GetMap(Rewired.ControllerType.Mouse, 0, 0, 0);
+        if (System.Array.Exists(Cells, c => keyboard.GetElementMapsWithAction(c.action).Length + mouse.GetElementMapsWithAction(c.action).Length > 0)) return;
+        foreach (var c in Cells)
+            if (c.key.StartsWith("Wheel")) mouse.CreateElementMap(new Rewired.ElementAssignment(2, c.pole == 0 ? Rewired.AxisRange.Positive : Rewired.AxisRange.Negative, c.action, c.pole));
+            else if (c.key.StartsWith("Mouse")) mouse.CreateElementMap(new Rewired.ElementAssignment(3 + c.key[5] - '0', c.action, c.pole));
+            else keyboard.CreateElementMap(c.action, c.pole, (KeyCode)System.Enum.Parse(typeof(KeyCode), c.key), Rewired.ModifierKeyFlags.None);
+    }
 
     public static ControlsSubMenuController Controls(GameObject canvas)
     {

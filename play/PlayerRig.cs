@@ -102,6 +102,7 @@ public static partial class PlayerRig
         player.Translator = Placeholder("Translator", 0);
         player.RewiredInput = Placeholder("RewiredInput", 0);
         player.RewiredInput.AddComponent<Rewired.InputManager>();
+        OptionsPages.InputConfiguration();   // the input manager's configuration
         player.DoubleJumpObj = Placeholder("DoubleJump", 0);
         player.DeathSounds = player.DeathSoundsFemale = player.DeathSoundsJoby = new[] { Silence };
         camGo.AddComponent<UnityStandardAssets.ImageEffects.GlobalFog>();   // the view's fog image effect (the devil daggers darken it)

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.EventSystems;
@@ -92,6 +93,21 @@ namespace Game.Tests
             Assert.Equal(0.65f, slider.GetComponent<LoFiSlider>().SliderValue, 3);   // 0.95 down three pips
             Assert.Equal(0.6f / 0.9f, SettingsController.MusicVolume, 3);
             Assert.Equal(0.6f / 0.9f, AudioControllerStrafe.MusicVolume, 3);
+        }
+
+        // On a new save the Controls page shows each cell's default key; binding Space's cell onto E clears E's cell.
+        [Fact]
+        public void ControlsPageShowsTheDefaultKeysAndARebindClearsTheKeysOtherCell()
+        {
+            OpenOptions();
+            Click("Controls");
+            Assert.Equal(new[] { "W", "0564", "E", "0565" }, new[] { "BindWKey", "BindSpaceKey", "BindEKey", "BindMouse0Key" }.Select(Shown));
+            Click("BindSpace");
+            UnityEngine.Input.SetKey(KeyCode.E, true);
+            Engine.RunFrames(1);
+            UnityEngine.Input.SetKey(KeyCode.E, false);
+            Assert.Equal("E", Shown("BindSpaceKey"));
+            Assert.Equal("", Shown("BindEKey"));
         }
 
         // A start with German saved: every translated text takes the German pixel font, and nothing throws.
