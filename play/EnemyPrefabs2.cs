@@ -13,8 +13,8 @@ public static class EnemyPrefabs2
     public static GameObject RangedSurvivorAsset() => LevelContents.Asset("SurvivorRanged", () => Drops(SurvivorRanged(Vector3.zero, Bullet("SurvivorRangedBullet"))));
     public static GameObject AcidSurvivorAsset() => LevelContents.Asset("SurvivorAcid", () => Drops(SurvivorAcid(Vector3.zero)));
     // The coward is a scientist (Scientist_Controller's gun, grenade and events; only its spawn rules are its own), built as
-    // LevelContents.Scientist: his round and held shot, and (Launchers.Join) his grenade.
-    public static GameObject CowardAsset() => LevelContents.Asset("ScientistCoward", () => LevelContents.Shooter(EnemyPrefabs.Scientist(typeof(ScientistCoward_Controller), Vector3.zero, EnemyPrefabs.Round("ScientistBullet").gameObject)));
+    // the scientist: his round and held shot, and (Launchers.Join) his grenade.
+    public static GameObject CowardAsset() => LevelContents.Scientist("ScientistCoward", typeof(ScientistCoward_Controller));
 
     static GameObject Drops(GameObject enemy)
     {

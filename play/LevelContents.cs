@@ -269,9 +269,11 @@ public static class LevelContents
     public static GameObject Stalker2() => Asset("Stalker2", () => Shooter(EnemyPrefabs.Stalker2(Vector3.zero, EnemyPrefabs.Round("StalkerBullet").gameObject)));
     // The complex's shooters and the cave's stalker: their animator's shot, held (a bool) while they attack, calls
     // AE_OnRangedAttack, which fires their round; it fires again while a shot turned too far from the player is refused.
-    public static GameObject Scientist() => Asset("Scientist", () => Shooter(EnemyPrefabs.Scientist(typeof(Scientist_Controller), Vector3.zero, EnemyPrefabs.Round("ScientistBullet").gameObject)));
+    public static GameObject Scientist() => Scientist("Scientist", typeof(Scientist_Controller));
+    // A scientist of the given controller (the coward is one with his own spawn rules).
+    public static GameObject Scientist(string name, System.Type controller) => Asset(name, () => Shooter(EnemyPrefabs.Scientist(controller, Vector3.zero, EnemyPrefabs.Round("ScientistBullet").gameObject)));
     public static GameObject SurvivorRifle() => Asset("SurvivorRifle", () => Shooter(EnemyPrefabs.SurvivorRifle(Vector3.zero, EnemyPrefabs.Round("SurvivorBullet").gameObject)));
-    internal static GameObject Shooter(GameObject go) { EnemyPrefabs.HeldShot(go); return Scrap(go); }
+    static GameObject Shooter(GameObject go) { EnemyPrefabs.HeldShot(go); return Scrap(go); }
     public static GameObject TurretNew(Transform player) => Asset("TurretNew", () => Scrap(EnemyPrefabs.TurretNew(Vector3.zero, player)));
     public static GameObject WarMachine(Transform player) => Asset("WarMachine", () => Scrap(EnemyPrefabs.WarMachine(Vector3.zero, Quaternion.identity, player)));
 
