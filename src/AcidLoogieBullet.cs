@@ -60,7 +60,7 @@ public class AcidLoogieBullet : ReliableBullet, ITransientBulletData, IRangedEne
 
         // Hits on the firing enemy's own hierarchy are ignored so the projectile does not burst
         // inside its shooter.
-        if (hitInfo.collider.transform.root == owner) {
+        if (hitInfo.collider.transform.root.gameObject == owner) {
             return;
         }
 
@@ -92,6 +92,7 @@ public class AcidLoogieBullet : ReliableBullet, ITransientBulletData, IRangedEne
         // chunk with no health left is detached before damage is sent, so it can fly off.
         if (myHealth != null && myChunk != null) {
             if (myHealth.health > 0) {
+                myHealth.sendDamage(gameObject, myHealth, DamageMethodName, (int)this.Damage);
                 return;
             } else { // if that leaves the chunk destroyed, then break it off the parent so it can follow through and potentially hit something else
                 myChunk.DetachFromObject(true);
@@ -110,7 +111,8 @@ public class AcidLoogieBullet : ReliableBullet, ITransientBulletData, IRangedEne
 
         // The FX container is unparented before this object is destroyed, so trails can finish
         // playing and are then cleared after five seconds.
-        StartCoroutine(DeferredFXContainerDestruction());
+        FxContainer.SetParent(null, true);
+        Destroy(FxContainer.gameObject, 5f);
         Destroy(this.gameObject);
     }
     protected virtual IEnumerator DeferredFXContainerDestruction()
@@ -118,7 +120,7 @@ public class AcidLoogieBullet : ReliableBullet, ITransientBulletData, IRangedEne
         Transform fx = FxContainer;
         fx.SetParent(null, true);
         yield return new WaitForSeconds(5);
-        Destroy(fx);
+        Destroy(fx.gameObject);
     }
 
 	public override void CustomMovement() {
@@ -156,11 +158,12 @@ public class AcidLoogieBullet : ReliableBullet, ITransientBulletData, IRangedEne
         FxContainer.forward = averagedDirection;
 
         Ray ray = new Ray(transform.position, averagedDirection);
+        float stepLength = (updatedUpPos - transform.position).magnitude;
         RaycastHit raycastHit;
 
         if (BulletDiameter == 0)
         {
-            if (Physics.Raycast(ray, out raycastHit, movement, StrafeLayerMask))
+            if (Physics.Raycast(ray, out raycastHit, stepLength, StrafeLayerMask))
             {
                 if (owner != raycastHit.transform.root.gameObject)
                 {
@@ -171,7 +174,7 @@ public class AcidLoogieBullet : ReliableBullet, ITransientBulletData, IRangedEne
         }
         else if (BulletDiameter > 0 && owner != transform.root.gameObject)
         {
-            if (Physics.Raycast(ray, out raycastHit, movement, StrafeLayerMask))
+            if (Physics.Raycast(ray, out raycastHit, stepLength, StrafeLayerMask))
             {
                 if (owner != raycastHit.transform.root.gameObject)
                 {
@@ -191,7 +194,7 @@ public class AcidLoogieBullet : ReliableBullet, ITransientBulletData, IRangedEne
 			for (int i = 0; i < cols.Length; i++)
             {
                 HealthHandler h = HealthHandler.getHandler(cols[i].gameObject);
-                if (h != null)
+                if (h != null && cols[i].transform.root.gameObject != owner)
                 {
                     h.sendDamage(gameObject, h, DamageMethodName, (int)this.Damage);
                     shouldLerp = false;
