@@ -47,9 +47,9 @@ public class AcidWretchHurt : Action {
 			return BehaviorDesigner.Runtime.Tasks.TaskStatus.Failure;
 		}
 
-		// SmoothDamp only approaches zero asymptotically, so below 0.01 it is snapped to zero to
-		// let the task finish.
-		if( currentYThrottle < 0.01f ) {
+		// SmoothDamp only approaches zero asymptotically, so once its magnitude is below 0.01 it is
+		// snapped to zero to let the task finish.
+		if( Mathf.Abs( currentYThrottle ) < 0.01f ) {
 			currentYThrottle = 0;
 			acidWretchController.setMotorThrottleY(0);
 			return BehaviorDesigner.Runtime.Tasks.TaskStatus.Success;
