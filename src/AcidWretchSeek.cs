@@ -92,7 +92,7 @@ public class AcidWretchSeek : Action, OnControllerColliderHitHackFix {
 
 	public override void OnFixedUpdate()
 	{
-		if(Time.time >= timeUntilNextRepath ) {
+		if(acidWretchController != null && Time.time >= timeUntilNextRepath ) {
 			SetSeekPath();
 		}
 
