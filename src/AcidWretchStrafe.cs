@@ -129,9 +129,9 @@ public class AcidWretchStrafe : Action, OnControllerColliderHitHackFix {
 			point *= UnityEngine.Random.Range( MinDistanceFromPlayer.Value,MaxDistanceFromPlayer.Value );
 
 
-			// Overwrites y with the player midpoint plus the hover offset, so target plus point
-			// places it twice that height above ground level.
-			point.y = target.y+ UnityEngine.Random.Range( DesiredMinHeightOffset.Value, DesiredMaxHeightOffset.Value);
+			// Overwrites y with the hover offset alone, so target plus point places it that far
+			// above the player midpoint.
+			point.y = UnityEngine.Random.Range( DesiredMinHeightOffset.Value, DesiredMaxHeightOffset.Value);
 
 			// A point is accepted only when the line from the player midpoint to it is clear of
 			// layer 1.
