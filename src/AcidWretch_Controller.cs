@@ -206,7 +206,7 @@ public class AcidWretch_Controller : Enemy_Controller, IHandlesHealth, ISpawnabl
 
 		// The ceiling push-down runs only after the wake-up rotation is within 5 degrees of its
 		// end pose, so a perched rig is not dragged off its surface.
-		bool rotated = Vector3.Angle(BaseRig.localEulerAngles, new Vector3(270, 0, 0)) < 5f;
+		bool rotated = Quaternion.Angle(BaseRig.localRotation, Quaternion.Euler(270, 0, 0)) < 5f;
 		if (rotated && Physics.Raycast(transform.position, Vector3.up, distanceFromDirectCeiling, Strafe_Utils.AllLayersExcept(14, 15)))
 		{
 			m_CharacterController.Move(Vector3.down * Time.deltaTime);
