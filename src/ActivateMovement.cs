@@ -81,7 +81,7 @@ public class ActivateMovement : MonoBehaviour {
             // A second cast straight down lets a player standing on the object trigger it without
             // looking at it.
             ray = new Ray(playerCam.transform.position, Vector3.down);
-            if (Physics.Raycast(ray, out hit, activateDistance, -1820327957)) {
+            if (!active && Physics.Raycast(ray, out hit, activateDistance, -1820327957)) {
                 if (hit.collider == gameObject.GetComponent<Collider>()) {
                     if (StageActivatedCallbacks[stage] != null) {
                         StageActivatedCallbacks[stage]();
@@ -144,6 +144,8 @@ public class ActivateMovement : MonoBehaviour {
                         }
                     }
                     catch (Exception) {
+                        stage--;
+                        active = false;
                         return;
                     }
                 }
