@@ -29,6 +29,8 @@ public class AggroStickActive : MonoBehaviour
 
 	protected Transform aggroSpot;
 
+	private GameObject _anchorObj;
+
 	void Start()
 	{
 		stickControl = GetComponent<AggroStickControl>();
@@ -40,7 +42,11 @@ public class AggroStickActive : MonoBehaviour
 			return;
 
 		if (stickControl.hasFallen)
+		{
+			if (_anchorObj != null)
+				Destroy(_anchorObj);
 			return;
+		}
 		
 		// Stuck to something with health, it uses that object as the anchor. Otherwise it makes an
 		// anchor 0.5 above the ground hit within 25 units; with no ground hit there is no anchor
@@ -60,6 +66,7 @@ public class AggroStickActive : MonoBehaviour
 				if(Physics.Raycast(ray, out gHit, 25f, Strafe_Utils.OnlyTheseLayers(0)))
 				{
 					GameObject obj = new GameObject ();
+					_anchorObj = obj;
 					aggroSpot = obj.transform;
 					aggroSpot.position = gHit.point + (Vector3.up*0.5f);
 				}
@@ -101,6 +108,8 @@ public class AggroStickActive : MonoBehaviour
 			return;
 
 		stickControl.Fall();
+		if (_anchorObj != null)
+			Destroy(_anchorObj);
 		aggroSpot = null;
 		Destroy(this);
 	}

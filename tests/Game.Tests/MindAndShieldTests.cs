@@ -46,6 +46,23 @@ namespace Game.Tests
             Assert.True(Vector3.Distance(target.Value.position, stick.transform.position) < 2f);
         }
 
+        // The lure's time out, it falls and its spot goes with it: the gluttons it pulled take the player as their target again.
+        [Fact]
+        public void AggroStickThatFellTakesItsSpotAwayAndTheGluttonsGoBackToThePlayer()
+        {
+            var player = EnemyTests.Player();                      // at (0, 0, 10), looking ahead (+z)
+            var glutton = EnemyPrefabs.Glutton(typeof(Glutton2_Controller), new Vector3(6, 0, 14));
+            EnemyPrefabs.MeleeTree(glutton);
+            glutton.SetActive(true);
+            Engine.RunFrames(10);
+            var target = (SharedTransform)glutton.GetComponent<BehaviorTree>().GetVariable("Target");
+            var stick = Object.Instantiate(EnemyPrefabs3.AggroStick()).GetComponentInChildren<AggroStickControl>();
+            for (int k = 0; k < 180 && !stick.isStuck; k++) Engine.RunFrames(1);
+            Engine.RunFrames(900);                                   // its 10 s are out
+            Assert.True(stick.hasFallen);
+            Assert.Equal(player.transform, target.Value);
+        }
+
         [Fact]
         public void ShieldEnemyTurnsToThePlayerFiresAcidAtHimAndItsShieldTakesBlastsFromTheFront()
         {
