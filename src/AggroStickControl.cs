@@ -121,7 +121,7 @@ public class AggroStickControl : MonoBehaviour {
         transform.position = col.contacts[0].point + transform.forward * -0.3f;
 
         //fall off a wall
-        if (onEnemy != null || Mathf.Abs(transform.rotation.eulerAngles.x) > 20)
+        if (onEnemy != null || Mathf.Abs(Mathf.DeltaAngle(0f, transform.rotation.eulerAngles.x)) > 20)
         {
             box.enabled = false;
             onFloor = true;
