@@ -532,7 +532,7 @@ public class AltEnemy_Controller : vp_EnemyController, IEnemyStatsDescriptors
 
 		// Both fields are cleared together by Cancel/OnEnd, so either being unset means no attack
 		// is active.
-		if (currentMeleeAttackTarget == null && currentMeleeAttackType == -1)
+		if (currentMeleeAttackTarget == null || currentMeleeAttackType == -1)
 		{
 			// This can happen if for example the target dies in the middle of the attack. This exists here so that we can normally just ignore it.
 			return; 
@@ -610,7 +610,7 @@ public class AltEnemy_Controller : vp_EnemyController, IEnemyStatsDescriptors
 
 	public virtual bool AE_OnRangedAttack(int attackType)
 	{
-		if (currentRangedAttackTarget == null && currentRangedAttackType == -1)
+		if (currentRangedAttackTarget == null || currentRangedAttackType == -1)
 		{
 			// This can happen if for example the target dies in the middle of the attack. This exists here so that we can normally just ignore it.
 			return false;
@@ -789,11 +789,11 @@ public class AltEnemy_Controller : vp_EnemyController, IEnemyStatsDescriptors
 
 		RangedAttackData attack = RangedAttacks[currentRangedAttackType];
 
-		if (OnRangedAttack != null)
+		if (OnRangedAttack != null && attack.UseOnRangedAttackEnd)
 		{
 			OnRangedAttack();
 		}
-		else if (attack.UseOnRangedAttackEnd)
+		else if (OnRangedAttack == null && attack.UseOnRangedAttackEnd)
 		{
 			Debug.LogError("OnRangedAttack is null!", this);
 		}
@@ -841,8 +841,7 @@ public class AltEnemy_Controller : vp_EnemyController, IEnemyStatsDescriptors
 	{
 		if (transientBools.ContainsKey(boolName))
 		{
-			// Only an existing false entry becomes true; a missing key is created as false, so
-			// this takes two calls the first time.
+			// An existing false entry becomes true; a missing key is created as true.
 			if (!transientBools[boolName])
 			{
 				transientBools[boolName] = true;
@@ -850,7 +849,7 @@ public class AltEnemy_Controller : vp_EnemyController, IEnemyStatsDescriptors
 		}
 		else
 		{
-			transientBools.Add(boolName, false);
+			transientBools.Add(boolName, true);
 		}
 	}
 
