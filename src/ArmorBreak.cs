@@ -35,9 +35,11 @@ public class ArmorBreak : MonoBehaviour, IHandlesHealth
         {
             try
             {
-                // Throws when no proxy is set, which the catch logs, and the armour then is not
-                // destroyed.
-                myHealthProxy.revokeInterest(this);
+                // Interest is only revoked when a proxy is set.
+                if(myHealthProxy!=null)
+                {
+                    myHealthProxy.revokeInterest(this);
+                }
                 SpawnBroken();
                 UnityEngine.Object.Destroy(gameObject);
             }
