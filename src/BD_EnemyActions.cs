@@ -92,9 +92,9 @@ public class SetStrafingVector : Action
 
         directionVector.y = 0;
         directionVector.Normalize();
-        // Cross of the flat direction with up gives the horizontal perpendicular used for sideways
+        // Cross of up with the flat direction gives the horizontal perpendicular used for sideways
         // movement.
-        Vector3 rightVector = Vector3.Cross(directionVector, Vector3.up).normalized;
+        Vector3 rightVector = Vector3.Cross(Vector3.up, directionVector).normalized;
 
         // If a random direction, calculate what to do
         StrafeDirection dir = Direction;
