@@ -159,9 +159,9 @@ public class Barrel : MonoBehaviour, IHandlesHealth {
 		}
         if (hH.health <= 0)
         {
-            // This block can run again each frame until explode takes effect. The exploded flag
-            // stops repeats.
-            if (!broken.activeSelf)
+            // This block can run again each frame until explode takes effect. A pending explode
+            // is not queued again, and the exploded flag stops repeats.
+            if (!broken.activeSelf && !IsInvoking("explode"))
             {
                 float time = UnityEngine.Random.value * 2f;
                 if (!FuseDeath)
@@ -230,9 +230,9 @@ public class Barrel : MonoBehaviour, IHandlesHealth {
             transform.DetachChildren();
         else
         {
-            foreach(Transform t in transform)
+            for (int i = transform.childCount - 1; i >= 0; i--)
             {
-                t.SetParent(transform.parent, true);
+                transform.GetChild(i).SetParent(transform.parent, true);
             }
         }
 
