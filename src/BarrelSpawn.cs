@@ -86,10 +86,10 @@ public class BarrelSpawn : MonoBehaviour, ISpawnable
 
                 if (helper.didHit)
                 {
-                    // This uses the floor hit's distance, not the wall hit's. With Hit.distance 3,
-                    // the position shifts 2 units toward each wall found. That can move it past
-                    // the wall, which the second pass and the checks below then judge.
-                    float dist = Hit.distance - 1;
+                    // This uses the wall hit's distance, so the position shifts toward each wall
+                    // found until it sits 1 unit from it. The second pass and the checks below
+                    // then judge the result.
+                    float dist = helper.myHit.distance - 1;
                     newPos += dist * helper.myRay.direction;
                 }
 

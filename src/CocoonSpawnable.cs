@@ -99,9 +99,9 @@ public class CocoonSpawnable : MonoBehaviour, ISpawnable
 				}
 				if (rayCastHelper.didHit)
 				{
-					// The shift uses the ground hit's distance, not the wall ray's distance. For
-					// example, a ground distance of 1.6 moves the point 0.6 along the ray.
-					float distance = Hit.distance - 1f;
+					// The shift uses the wall ray's distance. For example, a wall distance of
+					// 1.4 moves the point 0.4 along the ray.
+					float distance = rayCastHelper.myHit.distance - 1f;
 					point2 += distance * rayCastHelper.myRay.direction;
 				}
 				// The flag is cleared so the second pass starts from false.

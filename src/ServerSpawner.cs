@@ -47,9 +47,9 @@ public class ServerSpawner : MonoBehaviour, ISpawnable {
                 }
                 if (ray.didHit)
                 {
-                    // Pushes the point by the original hit distance minus 1 along each wall
+                    // Pushes the point by the wall hit distance minus 1 along each wall
                     // direction; e.g. distance 1.3 moves it 0.3.
-                    float PushoutDist = Hit.distance - 1;
+                    float PushoutDist = ray.myHit.distance - 1;
                     np += PushoutDist * ray.myRay.direction;
                 }
 

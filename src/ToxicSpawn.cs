@@ -60,7 +60,7 @@ public class ToxicSpawn : BarrelSpawn{
 					if(raycast.didHit){
 						// Shifts the probe origin along each direction that found a wall, so phase
 						// 2 fires from the shifted point.
-						float dist = (Hit.distance - 1);
+						float dist = (raycast.myHit.distance - 1);
 						ProbePosIfChanged = ProbePosIfChanged + dist * raycast.myRay.direction;
 					}
 					// Cleared so that only the phase 2 results are counted below.

@@ -352,9 +352,9 @@ public class WoodenCrate : MonoBehaviour, ISpawnable {
 
 					if (ray1.didHit)
 					{
-						// Shifted toward each wall by the placement hit's distance minus 1, e.g.
-						// 1.6 gives 0.6.
-						float MoveBackDist = Hit.distance - 1;
+						// Shifted toward each wall by the wall hit's distance minus 1, e.g.
+						// 1.4 gives 0.4.
+						float MoveBackDist = ray1.myHit.distance - 1;
 						cornerPoint += MoveBackDist * ray1.myRay.direction;
 					}
 					ray1.didHit = false;
