@@ -142,7 +142,7 @@ public class BarrelThrow : MonoBehaviour, IHandlesHealth
 
             // Dropping: ammo and the item are removed, the previous weapon comes back, and a real
             // barrel appears 1.5 units ahead and 0.25 to the left of the camera.
-            if (Input.GetButtonDown("Secondary") && !Dropped)
+            if (Input.GetButtonDown("Secondary") && !Dropped && !_StartedThrow)
             {
                 Dropped = true;
 
@@ -168,8 +168,9 @@ public class BarrelThrow : MonoBehaviour, IHandlesHealth
                 else if (BarrelRef.MyType == BarrelRef.BarrelType.FuseBarrel)
                 {
                     createdBarrel = Instantiate(FusePrefab, StrafeMan_Controller.playerComponent.myCamera.transform.position + StrafeMan_Controller.playerComponent.myCamera.transform.forward * 1.5f - StrafeMan_Controller.playerComponent.myCamera.transform.right * 0.25f, MyBarrel.Barrel.transform.rotation) as GameObject;
-                    // The dropped fuse barrel takes over the remaining fuse time recorded at
-                    // throw.
+                    // The dropped fuse barrel takes over the remaining fuse time recorded
+                    // here.
+                    BarrelRef.mostRecentPickedUpFuseBarrelTime = MyBarrel.GetComponentInChildren<HealthHandler>().health;
                     createdBarrel.GetComponent<HealthHandler>().health = BarrelRef.mostRecentPickedUpFuseBarrelTime;
                     createdBarrel.GetComponent<FuseController>().FuseStarted = true;
 
@@ -209,7 +210,7 @@ public class BarrelThrow : MonoBehaviour, IHandlesHealth
             }
 
 
-            if (Input.GetButtonDown("Interact") && !Dropped)
+            if (Input.GetButtonDown("Interact") && !Dropped && !_StartedThrow)
             {
                 // Only fuse barrels can be attached. Interact does nothing for other types.
                 if (BarrelRef.MyType != BarrelRef.BarrelType.FuseBarrel)
@@ -254,6 +255,7 @@ public class BarrelThrow : MonoBehaviour, IHandlesHealth
                     //we want to enable the barrel and find the nearest blockade and attach it to it but at the socket
                     createdBarrel = Instantiate(FusePrefab, StrafeMan_Controller.playerComponent.myCamera.transform.position + StrafeMan_Controller.playerComponent.myCamera.transform.forward * 1.5f - StrafeMan_Controller.playerComponent.myCamera.transform.right * 0.25f, MyBarrel.Barrel.transform.rotation) as GameObject;
 
+                    BarrelRef.mostRecentPickedUpFuseBarrelTime = MyBarrel.GetComponentInChildren<HealthHandler>().health;
                     createdBarrel.GetComponent<HealthHandler>().health = BarrelRef.mostRecentPickedUpFuseBarrelTime;
                     createdBarrel.GetComponent<FuseController>().FuseStarted = true;
 
