@@ -148,7 +148,10 @@ public class Barrel_Grab : vp_Grab
 			m_Transform.GetComponent<Rigidbody>().angularDrag = Stiffness * 60;
 		}
 
-		myLayer = this.gameObject.layer; 
+		if (IsInvoking("resetLayer"))
+			CancelInvoke("resetLayer");
+		else
+			myLayer = this.gameObject.layer; 
 		// Layer 29 is also the layer given to crate rewards when they spawn.
 		this.gameObject.layer = 29; 
 
