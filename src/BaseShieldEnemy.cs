@@ -59,17 +59,19 @@ public class BaseShieldEnemy : MonoBehaviour, ISpawnable, IHandlesHealth
         ie_returning = false;
         ie_tracking = false;
         ie_firing = false;
+        CanTurn = true;
+        Aggro = false;
     }
 
     void Update()
     {
         // SimpleMove applies gravity, so a zero move still keeps the enemy falling and grounded.
         GetComponent<CharacterController>().SimpleMove(Vector3.zero);
-        if(TargetTransform == null)
+        if(TargetTransform == null && StrafeMan_Controller.playerComponent != null)
         {
             TargetTransform = StrafeMan_Controller.playerComponent.transform;
         }
-        if (TargetTransform.transform == null) return;
+        if (TargetTransform == null) return;
         hasVision = HasVision();
 
         if (hasVision)
@@ -105,10 +107,10 @@ public class BaseShieldEnemy : MonoBehaviour, ISpawnable, IHandlesHealth
 
         _CoolDownTimer = 0;
         // Turns at five times TurnSpeed until within 2 degrees, or stops early if vision returns.
-        while (Quaternion.Angle(transform.rotation, Quaternion.LookRotation(TargetDirNoY(), Vector3.up)) > 2 && !hasVision)
+        while (Quaternion.Angle(transform.rotation, defaultRot) > 2 && !hasVision)
         {
             yield return new WaitForEndOfFrame();
-            transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.LookRotation(TargetDirNoY(), Vector3.up), TurnSpeed*5f*Time.deltaTime);
+            transform.rotation = Quaternion.RotateTowards(transform.rotation, defaultRot, TurnSpeed*5f*Time.deltaTime);
         }
 
         ie_returning = false;

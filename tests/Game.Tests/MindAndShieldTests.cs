@@ -89,5 +89,27 @@ namespace Game.Tests
             own.sendDamage(front, own, "Explosion", 30f, true);
             Assert.Equal(70f, own.health);
         }
+
+        // Switched off in the middle of a volley and on again (its coroutines stopped with it), the shield enemy takes aim
+        // and fires at the player again.
+        [Fact]
+        public void ShieldEnemySwitchedOffMidVolleyFiresAgainOnceBackOn()
+        {
+            EnemyTests.Player();                                   // at (0, 0, 10)
+            var go = Object.Instantiate(EnemyPrefabs3.ShieldEnemy(), Vector3.zero, Quaternion.Euler(0, 90, 0));
+            go.SetActive(true);
+            for (int k = 0; k < 300 && !Engine.AllObjects.OfType<GameObject>().Any(g => g.name == "ShieldEnemyRound(Clone)"); k++) Engine.RunFrames(1);
+            go.SetActive(false);
+            foreach (var round in Engine.AllObjects.OfType<GameObject>().Where(g => g.name == "ShieldEnemyRound(Clone)").ToList()) Object.Destroy(round);
+            Engine.RunFrames(10);
+            go.SetActive(true);
+            int rounds = 0;
+            for (int k = 0; k < 600; k++)
+            {
+                Engine.RunFrames(1);
+                rounds = System.Math.Max(rounds, Engine.AllObjects.OfType<GameObject>().Count(g => g.name == "ShieldEnemyRound(Clone)"));
+            }
+            Assert.True(rounds > 0);
+        }
     }
 }
