@@ -60,7 +60,11 @@ public class BattleRifleShot : ReliableBullet {
         {
             // Only the queue head advances its timer, which fires shots one at a time in enable
             // order, about FireTime apart.
-            if (ShotsFired.Peek() == this)
+            while (ShotsFired.Count > 0 && ShotsFired.Peek() != this && (ShotsFired.Peek() == null || !ShotsFired.Peek().isActiveAndEnabled))
+            {
+                ShotsFired.Dequeue();
+            }
+            if (ShotsFired.Count > 0 && ShotsFired.Peek() == this)
             {
                 Life += Time.deltaTime;
                 if (Life > FireTime)
