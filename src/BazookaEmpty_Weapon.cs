@@ -48,9 +48,12 @@ public class BazookaEmpty_Weapon : PowerUpEmpty {
             // Switching after 0.05 seconds lets the discard object spawn from the model's current
             // pose first.
             Invoke("SwitchBack", 0.05f);
-            ToggleableModel.gameObject.SetActive(false);
-            GameObject scripted_death_corpse = Instantiate(Discard_Gun, ToggleableModel.position, ToggleableModel.rotation) as GameObject;
-            scripted_death_corpse.transform.rotation = ToggleableModel.rotation;
+            Transform spawnFrom = ToggleableModel != null ? ToggleableModel : transform;
+            if (ToggleableModel != null){
+                ToggleableModel.gameObject.SetActive(false);
+            }
+            GameObject scripted_death_corpse = Instantiate(Discard_Gun, spawnFrom.position, spawnFrom.rotation) as GameObject;
+            scripted_death_corpse.transform.rotation = spawnFrom.rotation;
             // Rotates -90 around z to match the discard model's axes to the held model.
             scripted_death_corpse.transform.Rotate(0, 0, -90); // fix coordinates for model
         }
