@@ -6,6 +6,6 @@ namespace BehaviorDesigner.Runtime {
     public class SharedMaterial : SharedVariable<Material>
     {
         public static implicit operator SharedMaterial(Material value) { return new SharedMaterial { mValue = value }; }
-        public override string ToString() { return mValue.ToString(); }
+        public override string ToString() { return mValue == null ? "null" : mValue.ToString(); }
     }
 }
