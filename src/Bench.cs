@@ -169,7 +169,10 @@ public class Bench : MonoBehaviour, ISpawnable
         n += 2;
     }
 
-    n += LevelGenManager.TheLevelGenManager.loops;
+    if (LevelGenManager.TheLevelGenManager != null)
+    {
+        n += LevelGenManager.TheLevelGenManager.loops;
+    }
 
     int amount = n * 1000;
     Debug.Log(amount);
@@ -670,6 +673,7 @@ public class Bench : MonoBehaviour, ISpawnable
     BenchBuildingSource.Play();
     
     Gears.fps = 24;
+    if (!Rumbling) {
     
     if (transform.parent == null) {
       startPos = this.transform.position;
@@ -678,6 +682,7 @@ public class Bench : MonoBehaviour, ISpawnable
       startPos = this.transform.localPosition;
     }
     
+    }
     StartCoroutine("Rumble");
     // The left belt stops here only if it holds nothing; otherwise it keeps running for the scrap
     // still travelling on it.
