@@ -79,10 +79,10 @@ public class BigJellyFish : JellyFish, IHandlesHealth, ISpawnable
                     newColor.a = 0;
                     // Fades alpha to zero over 1 second; the renderer is turned off 1.1 seconds
                     // later, after the tween ends.
-                    skinnedmesh.materials[i].DOColor(newColor, 1f);
+                    skinnedmesh.materials[i].DOColor(newColor, 1f).SetId(this);
                 }
 
-                vp_Timer.In(1.1f, () => { skinnedmesh.enabled = false; });
+                vp_Timer.In(1.1f, () => { if (visible == Visiblity.Invisible) skinnedmesh.enabled = false; });
             }
 
             if (nextTime < Time.time)
@@ -196,6 +196,7 @@ public class BigJellyFish : JellyFish, IHandlesHealth, ISpawnable
                 visible = Visiblity.InTransition;
 
                 skinnedmesh.enabled = true;
+                DOTween.Kill(this);
 
                 for (var i = 0; i < skinnedmesh.sharedMaterials.Length; i++)
                 {

@@ -1,4 +1,4 @@
-// Stand-in for DG.Tweening.DOTween and DOVirtual (DOTween): generic value tweens and eased values.
+// Stand-in for DG.Tweening.DOTween and DOVirtual (DOTween): generic value tweens, killing tweens by id or target, and eased values.
 using DG.Tweening.Core;
 using DG.Tweening.Core.Easing;
 using UnityEngine;
@@ -11,6 +11,11 @@ namespace DG.Tweening
         internal static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return a + (b - a) * t; }
         internal static Color Lerp(Color a, Color b, float t) { return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t); }
         internal static Color Add(Color a, Color b) { return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a); }
+
+        public static int Kill(object targetOrId, bool complete = false)
+        {
+            return TweenManager.Kill(targetOrId, complete);
+        }
 
         public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
         {

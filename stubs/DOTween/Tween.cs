@@ -301,6 +301,14 @@ namespace DG.Tweening
             return t;
         }
 
+        internal static int Kill(object targetOrId, bool complete)
+        {
+            int n = 0;
+            foreach (var t in tweens.ToArray())
+                if (t.active && (Equals(t.id, targetOrId) || Equals(t.target, targetOrId))) { t.Kill(complete); n++; }
+            return n;
+        }
+
         internal static void Update(float dt, float unscaledDt)
         {
             foreach (var t in tweens.ToArray())

@@ -12,6 +12,12 @@ namespace DG.Tweening
             return t;
         }
 
+        public static T SetId<T>(this T t, object id) where T : Tween
+        {
+            if (t != null && t.active) t.id = id;
+            return t;
+        }
+
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
         {
             if (t != null && t.active) t.onComplete = action;
