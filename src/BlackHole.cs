@@ -41,7 +41,7 @@ public class BlackHole :MonoBehaviour {
 		// After LifeTime, the hole shrinks by 10 units of scale per second until x reaches 0, and
 		// destruction is scheduled once, 0.1 s later.
 		if (Life > LifeTime) {
-            if (ConnectedToWall)
+            if (ConnectedToWall && !isDead)
             {
                 // Wall-attached holes finish every enemy inside the radius on expiry.
                 Collider[] Colliding = Physics.OverlapSphere(transform.position, Radius);
