@@ -42,9 +42,9 @@ public class BlackHoleProbe : MonoBehaviour
 
     public void OnDisable()
     {
-        // Clamped at zero because a probe disabled before its first Update never added itself to
-        // the count.
-        BlackHoleProbes--;
+        // Only a probe that has reached its first Update added itself to the count.
+        if (!firstupdate)
+            BlackHoleProbes--;
         BlackHoleProbes = Mathf.Clamp(BlackHoleProbes, 0, int.MaxValue);
     }
 
@@ -93,6 +93,8 @@ public class BlackHoleProbe : MonoBehaviour
     {
         // A second hit after gravity was turned on ends the probe: it switches to its inactive
         // look and removes only this script.
+        if (rb == null)
+            return;
         if (rb.useGravity == true)
         {
             probeLoop.Stop();
