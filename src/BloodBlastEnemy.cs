@@ -32,7 +32,7 @@ public class BloodBlastEnemy : MonoBehaviour
                 {
                     HealthHandler hand = HealthHandler.getHandler(c.gameObject);
                     if (hand != null && gameObject != null)
-                        hand.sendDamage(gameObject, hand, "Blaster", 50);
+                        hand.sendDamage(gameObject, hand, "Blaster", Damage);
                 }
             }
 
