@@ -33,7 +33,7 @@ public class BloodMapUtil
 		// The stamp ray starts one unit back along the incoming velocity, so its direction points
 		// toward the hit.
 		Vector3 intersectionBackTowardsSourceAmount = colEvent.intersection - colEvent.velocity.normalized;
-		Vector3 intersectionNormal = colEvent.colliderComponent.transform.root.TransformDirection((colEvent.intersection - intersectionBackTowardsSourceAmount).normalized);
+		Vector3 intersectionNormal = (colEvent.intersection - intersectionBackTowardsSourceAmount).normalized;
 		mat.SetRow((int)RowIndex.Forward, new Vector4(intersectionNormal.x, intersectionNormal.y, intersectionNormal.z, 1f));
 		mat.SetRow((int)RowIndex.Position, new Vector4(intersectionBackTowardsSourceAmount.x, intersectionBackTowardsSourceAmount.y, intersectionBackTowardsSourceAmount.z, 1));
 		
@@ -87,9 +87,9 @@ public class BloodMapUtil
 			}
 			
 			UnityEngine.Object.DestroyImmediate(image);
-			// The count is four times the number of images loaded, so after Splat32-1 the next
-			// load asks for Splat32-5.
-			image = Resources.Load<Texture2D>("GIBS/Splats/Splat32-" + (stamp32List.Count + 1));
+			// The count is four times the number of images loaded, so it is divided by four to
+			// get the next file number.
+			image = Resources.Load<Texture2D>("GIBS/Splats/Splat32-" + (stamp32List.Count / 4 + 1));
 		}
 		
 		image = Resources.Load<Texture2D>("GIBS/Splats/Splat64-1");
@@ -106,7 +106,7 @@ public class BloodMapUtil
 			}
 			
 			UnityEngine.Object.DestroyImmediate(image);
-			image = Resources.Load<Texture2D>("GIBS/Splats/Splat64-" + (stamp64List.Count + 1));
+			image = Resources.Load<Texture2D>("GIBS/Splats/Splat64-" + (stamp64List.Count / 4 + 1));
 		}
 		
 		image = Resources.Load<Texture2D>("GIBS/blood/LeftFootstep");
@@ -2425,13 +2425,13 @@ public class BloodMapUtil
 	{
 		byte[,] returnImage = new byte[bitmap.GetLength(0),bitmap.GetLength(1)];
 		
-		// This is a transpose iterated in reverse; it relies on square bitmaps, since it swaps x
-		// and y with the same array shape.
+		// Each pixel reads the source at (y, size - 1 - x); it relies on square bitmaps, since it
+		// swaps x and y with the same array shape.
 		for(int x = 0; x < bitmap.GetLength(0) * 8; x++)
 		{
 			for(int y= bitmap.GetLength(1)-1; y >= 0; y--)
 			{
-				SetBit(returnImage, x, y, IsBitSet(bitmap, y, x));
+				SetBit(returnImage, x, y, IsBitSet(bitmap, y, bitmap.GetLength(0) * 8 - 1 - x));
 			}
 		}
 		return returnImage;
