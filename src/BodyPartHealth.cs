@@ -120,17 +120,18 @@ public class BodyPartHealth : HealthHandler
 				gameObject.transform.parent.gameObject);
 
 			// Forcing the modifier to 1 lets the 100000 kill damage reach the parent unscaled.
-			if (ForceKill)
-				damageModifier = 1;
+			float appliedModifier = damageModifier;
+			if (ForceKill && health == 0)
+				appliedModifier = 1;
 
-			Info.Damage *= damageModifier;  //This is so the limbs can have different damages
+			Info.Damage *= appliedModifier;  //This is so the limbs can have different damages
 
 			Info.Sender = gameObject;
 
 			if (parentHealLogic != null)
 				parentHealLogic.sendDamage(ref Info);
 		}
-		catch (UnityException e)
+		catch (System.Exception e)
 		{
 			Debug.Log("Body Part health on gameobject " + this.gameObject.name + 
 				" is not set up properly" + e);
