@@ -10,7 +10,7 @@ public class BossHealthHandler : HealthHandler {
 		
 		// When JobyKilled is set, a hit that takes the remaining health to zero or below kills at
 		// once, before health is recomputed.
-		if (JobyKilled && health - Info.Damage <= 0)
+		if (JobyKilled && !hasDied && health - Info.Damage <= 0)
 		{
 			KilledBy = Info.Sender;
 			CauseOfDeath = Info.Source;

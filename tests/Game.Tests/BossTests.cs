@@ -38,5 +38,23 @@ namespace Game.Tests
             Assert.False(boss.DamageBlocker.activeSelf);
             Assert.True(boss.GetComponent<Animator>() == null);   // dead: the boss stops animating, the door opens
         }
+
+        [Fact]
+        public void BossKilledByTheJobyDiesOnceHoweverOftenItIsHitAfter()
+        {
+            var player = EnemyTests.Player();
+            var boss = EnemyPrefabs.BossArena(cogHealth: 100f, panels: 12);
+            var health = boss.GetComponent<BossHealthHandler>();
+            Engine.RunFrames(2);
+            int deaths = 0;
+            health.DiedCallbacks += () => deaths++;
+            health.JobyKilled = true;
+
+            health.sendDamage(player, health, "Joby", 1000f);
+            Engine.RunFrames(2);
+            health.sendDamage(player, health, "Bullet", 1000f);
+            Engine.RunFrames(2);
+            Assert.Equal(1, deaths);
+        }
     }
 }
