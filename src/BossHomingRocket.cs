@@ -54,7 +54,7 @@ public class BossHomingRocket : MonoBehaviour {
 		currentDeviation=0.0f;
 		// Rolls the rocket a random amount around its own forward axis so each rocket's spin
 		// starts out of phase.
-		transform.Rotate(transform.forward,360.0f*Random.value);
+		transform.Rotate(Vector3.forward,360.0f*Random.value);
         if (missleNum < 3)
         {
             missleNum++;

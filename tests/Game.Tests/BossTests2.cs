@@ -74,5 +74,23 @@ namespace Game.Tests
             Assert.Equal(2, Object.FindObjectsOfType<Rigidbody>().Count(r => r.name.StartsWith("scrapfab")));
             Assert.False(alt.enabled);
         }
+
+        // A turret's rocket launched close to the player skips its straight flight: it starts out facing him, its random
+        // roll turning it about its own nose only.
+        [Fact]
+        public void BossRocketLaunchedCloseToThePlayerStartsOutFacingHim()
+        {
+            var player = EnemyTests.Player();
+            var go = new GameObject("BossHomingRocket");
+            go.SetActive(false);
+            go.transform.position = new Vector3(4f, 3f, 5f);
+            var r = go.AddComponent<BossHomingRocket>();
+            r.myHealth = go.AddComponent<HealthHandler>(); r.exploder = go.AddComponent<Exploder>(); r.rocketTrail = go.AddComponent<AudioSource>();
+            r.Speed = 6f; r.FinalSpeed = 10f; r.MaxDeltaRotate = 360f; r.rocketRadius = 0.2f; r.Delay = 1f;
+            BossHomingRocket.missleNum = 0;
+            go.SetActive(true);
+            Engine.RunFrames(1);
+            Assert.InRange(Vector3.Angle(go.transform.forward, player.transform.position - go.transform.position), 0f, 1f);
+        }
     }
 }
