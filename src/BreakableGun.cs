@@ -40,7 +40,8 @@ public class BreakableGun : vp_Component
         // if our current weapon is this one, wielded and without ammo,
         // and we have a valid EmptyWeapon string,
         // switch to EmptyWeapon
-        if (player.CurrentWeaponName.Get() == gameObject.name
+        if (!FirstUpdate
+                && player.CurrentWeaponName.Get() == gameObject.name
                 && player.CurrentWeaponWielded.Get()
                 && (player.GetLoadedAmmo.Send(gameObject.name) == 0))
         {
