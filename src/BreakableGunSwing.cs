@@ -53,7 +53,7 @@ public class BreakableGunSwing : vp_Component
         // Dropped stops a second throw until the weapon is enabled again.
         if (Dropped == false && Input.GetButtonDown("Secondary"))
         {
-            if (Discard_Gun == null)
+            if (Discard_Gun == null || ToggleableModel == null)
                 return;
             Dropped = true;
             Invoke("SwitchBack", 0.2f);
