@@ -25,6 +25,11 @@ public class BrickAoEAttack : Action
             brickController = Controller.Value as Brick_Controller;
         }
 
+        if (brickController == null)
+        {
+            return;
+        }
+
         // This will fail if we're transitioning into idle.
         cantAoEAttack = !brickController.TryAoEAttack();
 

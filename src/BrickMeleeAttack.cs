@@ -36,6 +36,11 @@ public class BrickMeleeAttack : Action
             brickController = Controller.Value as Brick_Controller;
         }
 
+        if (brickController == null)
+        {
+            return;
+        }
+
         // This will fail if we're transitioning into idle.
         cantMeleeAttack = !brickController.TryMeleeAttack(PerformSkidBeforeAttack.Value);
 

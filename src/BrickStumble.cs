@@ -22,6 +22,11 @@ public class BrickStumble : Action
             brickController = Controller.Value as Brick_Controller;
         }
 
+        if (brickController == null)
+        {
+            return;
+        }
+
         // This will fail if we're transitioning into idle.
         cantStumble = !brickController.TryStumble();
 
