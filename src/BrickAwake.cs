@@ -24,7 +24,7 @@ public class BrickAwake : Action
         }
 
         // This will fail if we're transitioning into idle.
-        cantWakeUp = !brickController.TryWakeUp();
+        cantWakeUp = brickController != null && !brickController.TryWakeUp();
     }
 
     public override TaskStatus OnUpdate()
