@@ -39,9 +39,14 @@ public class BrickSeek : Action
             brickSeeker = brickController.GetComponent<Seeker>();
         }
 
+        if (brickController == null)
+        {
+            return;
+        }
+
         // This should still fail if we're transitioning into Idle; should only
         // start the seek task when fully in Idle.
-        cantSeek = !brickController.IsIdling || !brickController.myAnimator.IsInTransition(0);
+        cantSeek = !brickController.IsIdling || brickController.myAnimator.IsInTransition(0);
 
         // We still use this when enemy's waking up; otherwise we can wake up whenever we're this close to the enemy.
         safeDistanceFromPlayerSqr = SafeDistanceFromPlayer.Value * SafeDistanceFromPlayer.Value;
