@@ -349,18 +349,20 @@ public class Brick_Controller : Enemy_Controller, IHandlesHealth, ISpawnable
 			HealthHandler.getHandler (StrafeMan_Controller.playerGameObject).sendDamage (gameObject, HealthHandler.getHandler (StrafeMan_Controller.playerGameObject), "Brick AoE", damage);
 		}
 
-		// This hits everything in range, including the player again, whatever the distance check
-		// above found. Colliders on the same Brick are skipped by comparing its root
+		// This hits everything else in range once per HealthHandler; the player is handled by the
+		// distance check above. Colliders on the same Brick are skipped by comparing its root
 		// HealthHandler.
 		Collider[] cols = Physics.OverlapSphere(Transform.position, AoERadius);
 			
 			HealthHandler selfHealth = GetComponent<HealthHandler>();
+			HashSet<HealthHandler> hitHandlers = new HashSet<HealthHandler>();
+			hitHandlers.Add(HealthHandler.getHandler(StrafeMan_Controller.playerGameObject));
 			for (int i = 0; i < cols.Length; i++)
 			{
 				Collider col = cols[i];
 				
 				HealthHandler otherHealth = HealthHandler.getHandler(col.gameObject);
-				if (otherHealth == null)
+				if (otherHealth == null || !hitHandlers.Add(otherHealth))
 				{
 					continue;
 				}

@@ -27,6 +27,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void BrickAreaAttackHitsThePlayerOnceWithItsRangedDamage()
+        {
+            var player = EnemyTests.Player();
+            var go = Object.Instantiate(LevelContents.Brick(), new Vector3(0, 0, 8), Quaternion.identity);   // 2 m off: full damage
+            Engine.RunFrames(1);
+            var health = HealthHandler.getHandler(player);
+            float before = health.health + player.GetComponent<PkShield>().shield;
+
+            go.GetComponent<Brick_Controller>().AE_ApplyAoEDamage();
+            Assert.Equal(before - 45f, health.health + player.GetComponent<PkShield>().shield);
+        }
+
+        [Fact]
         public void RifleSoldierSeesPlayerAndFiresAProjectileAtHimWithMuzzleFlash()
         {
             var player = EnemyTests.Player();
