@@ -73,22 +73,10 @@ public class BrokenLight : MonoBehaviour, IBreakableLight {
 
     void Start()
     {
-        // The Break and SetOff calls above run before myLight and MainLight are set in this
+        // The Break and SetOff calls below run after myLight and MainLight are set in this
         // method.
         gameObject.layer = 29;
 
-        if (LightOnStart == LightTypeOnStart.Broken)
-        {
-            Break();
-        }
-        if (LightOnStart == LightTypeOnStart.Flickering)
-        {
-            SetFlicker();
-        }
-        if (LightOnStart == LightTypeOnStart.Off)
-        {
-            SetOff();
-        }
         HealthHandler.getHandler(gameObject).DiedCallbacks += Die;
 
         myLight = GetComponentsInChildren<Light>();
@@ -121,6 +109,19 @@ public class BrokenLight : MonoBehaviour, IBreakableLight {
         if (myLight.Length == 0 && MainLight == null)
         {
             Destroy(this);
+        }
+
+        if (LightOnStart == LightTypeOnStart.Broken)
+        {
+            Break();
+        }
+        if (LightOnStart == LightTypeOnStart.Flickering)
+        {
+            SetFlicker();
+        }
+        if (LightOnStart == LightTypeOnStart.Off)
+        {
+            SetOff();
         }
     }
 
@@ -187,9 +188,9 @@ public class BrokenLight : MonoBehaviour, IBreakableLight {
             {
                 foreach (Transform child2 in child)
                 {
-                    if (child.gameObject.name == "light")
+                    if (child2.gameObject.name == "light")
                     {
-                        MainLight = child.GetComponent<Renderer>();
+                        MainLight = child2.GetComponent<Renderer>();
                     }
                 }
             }
@@ -204,7 +205,8 @@ public class BrokenLight : MonoBehaviour, IBreakableLight {
         {
             myLight[i].enabled = false;
         }
-        MainLight.material.color = OffColor;
+        if (MainLight != null)
+            MainLight.material.color = OffColor;
     }
     public void TurnOnUnBroken()
     {
@@ -212,7 +214,8 @@ public class BrokenLight : MonoBehaviour, IBreakableLight {
         {
             myLight[i].enabled = true;
         }
-        MainLight.material.color = Color.white;
+        if (MainLight != null)
+            MainLight.material.color = Color.white;
     }
 
     public void TurnOffBroken()
@@ -221,7 +224,8 @@ public class BrokenLight : MonoBehaviour, IBreakableLight {
         {
             myLight[i].enabled = false;
         }
-        MainLight.material.color = OffColor;
+        if (MainLight != null)
+            MainLight.material.color = OffColor;
     }
     public void TurnOnBroken()
     {
@@ -229,7 +233,8 @@ public class BrokenLight : MonoBehaviour, IBreakableLight {
         {
             myLight[i].enabled = true;
         }
-        MainLight.material.color = Color.white;
+        if (MainLight != null)
+            MainLight.material.color = Color.white;
     }
 	
 	public bool Doorlight = false;
