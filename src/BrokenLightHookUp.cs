@@ -15,12 +15,14 @@ public class BrokenLightHookUp : MonoBehaviour {
         if (FindAndDo)
         {
             FindAndDo = false;
-            // Runs in the editor as a one-shot button: it gives every GameObject in the scene a
+            // Runs in the editor as a one-shot button: it gives every GameObject in the scene named Name a
             // BrokenLight, instances of each NewChildren prefab as hidden variants, and a
             // HealthHandler with 10 health.
             GameObject[] gameObjs = FindObjectsOfType<GameObject>();
             foreach (GameObject gameObj in gameObjs)
             {
+                if (gameObj.name != Name || gameObj == gameObject)
+                    continue;
                 BrokenLight bl = gameObj.AddComponent<BrokenLight>();
                 for (int i = 0; i < NewChildren.Length; i++)
                 {
