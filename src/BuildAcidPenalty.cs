@@ -30,7 +30,7 @@ public class BuildAcidPenalty : MonoBehaviour {
 		{
 			// Only the first material is checked, and matching is done by name, so material
 			// instances whose names contain it still count.
-			if ((r.sharedMaterials[0]).name.Contains(toxicMat.name))
+			if (r.sharedMaterials[0] != null && (r.sharedMaterials[0]).name.Contains(toxicMat.name))
 			{
 				ToxicRenderers.Add(r);
 			}
