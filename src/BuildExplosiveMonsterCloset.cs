@@ -23,9 +23,9 @@ public class BuildExplosiveMonsterCloset : MonoBehaviour {
 			var allGameObjects = GameObject.FindObjectsOfType<GameObject>();
 			foreach(var go in allGameObjects)
 			{
-				// Matches any object whose name contains "monster" in any case, and a second run
-				// adds the component again.
-				if (go.name.ToLower().Contains("monster"))
+				// Matches any object whose name contains "monster" in any case, and skips
+				// objects that already have the component.
+				if (go.name.ToLower().Contains("monster") && go.GetComponent<MonsterClosetCanyon>() == null)
 				{
 					BuildExplosiveMonsterClosetOnGO(go);
 				}
