@@ -35,11 +35,13 @@ public class BuildTrack : MonoBehaviour {
 
 			// Up to 100 tries at random door pairs, resetting the room to the origin after each
 			// failure.
+			bool placed = false;
 			for (int j = 0; j < 100; j++)
 			{
 				if (a.SnapToMyDoor(a.getRandomUnattachedDoorOfTypeUnDeterministic(1,1), node1 , node1.getRandomUnattachedDoorOfTypeUnDeterministic(1,1)))
 				{
 					GameObject.FindObjectOfType<TrackDataRider>().AddNextTrack(node1.GetComponentInChildren<TrackData>());
+					placed = true;
 					break;
 				}
 
@@ -49,9 +51,9 @@ public class BuildTrack : MonoBehaviour {
 			}
 
 
-			// The chain moves on even when every try failed, so the next room may attach to a room
-			// that was never placed.
-			a = node1 ;
+			// The chain moves on only when the room was placed.
+			if (placed)
+				a = node1 ;
 		}
 	}
 
@@ -79,8 +81,9 @@ public class BuildTrack : MonoBehaviour {
 			
 			while(door1.Count>0)
 			{
-				// d1 and d2 are picked at random without repeats; a failed d2 is dropped for good,
-				// so later d1 picks only see the doors left over.
+				// d1 and d2 are picked at random without repeats; each d1 is tried against every
+				// d2 candidate.
+				trimmedDoor2 = new List<DoorWay1>(door2);
 				DoorWay1 d1 = door1[LevelGenManager.Random.Next(0,door1.Count)];
 				
 				while(trimmedDoor2.Count>0)
