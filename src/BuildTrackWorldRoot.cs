@@ -28,8 +28,9 @@ public class BuildTrackWorldRoot : MonoBehaviour
 			GameObject newGo = (GameObject)Instantiate(prefab);
 			LevelNode1 next = newGo.GetComponent<LevelNode1>();
 			next.indexSelf();
-			// Tries up to 100 random door pairings; if none fits, the piece stays at the origin,
-			// unparented, and still becomes the next link.
+			// Tries up to 100 random door pairings; if none fits, the piece is discarded and the
+			// chain keeps its current end.
+			bool placed = false;
 			for (int i2 = 0; i2 < 100; i2++)
 			{
 			// Door type arguments (1, 1) must match on both pieces for a snap to be attempted.
@@ -37,6 +38,7 @@ public class BuildTrackWorldRoot : MonoBehaviour
 				{
                      FindObjectOfType<TrackInverseRider>().AddNextTrack(next.GetComponentInChildren<TrackData>());
 					next.transform.parent = FindObjectOfType<TrackInverseRider>().WorldRoot.transform;
+					placed = true;
 					break;
 				}
 				else
@@ -47,7 +49,7 @@ public class BuildTrackWorldRoot : MonoBehaviour
 				}
 			}
 			
-			last = next;
+			if (placed) last = next; else Destroy(newGo);
 		}
 		this.last = last;
 
@@ -144,12 +146,13 @@ public class BuildTrackWorldRoot : MonoBehaviour
 			{
 				continue;
 			}
-			// The candidate list is built once per dimension and is not refilled for the next
-			// node1 door, so a node2 door rejected once is never retried.
+			// The candidate list is refilled for each node1 door, so a node2 door rejected by one
+			// node1 door is retried with the next.
 			var tmp = new List<DoorWay1>(thisDimension2Doors);
 			while (thisDimension1Doors.Count > 0)
 			{
 				DoorWay1 selectedDoor1 = thisDimension1Doors[LevelGenManager.Random.Next(0, thisDimension1Doors.Count)];
+				tmp = new List<DoorWay1>(thisDimension2Doors);
 				while (tmp.Count > 0)
 				{
 					var selectedDoor2 = tmp[LevelGenManager.Random.Next(0, tmp.Count)];
