@@ -36,7 +36,9 @@ public class BulletBillboard : MonoBehaviour
 			transform.localScale = Vector3.one * dist * RetainedScale;
 		}
 		
-		// The X, Y and Z flags are never read, so all axes always face the camera.
-		transform.rotation = Quaternion.LookRotation (BillboardTo.transform.position - this.transform.position);
+		// Only the axes enabled by the X, Y and Z flags turn to face the camera.
+		Vector3 look = Quaternion.LookRotation (BillboardTo.transform.position - this.transform.position).eulerAngles;
+		Vector3 current = transform.rotation.eulerAngles;
+		transform.rotation = Quaternion.Euler (X ? look.x : current.x, Y ? look.y : current.y, Z ? look.z : current.z);
 	}
 }
