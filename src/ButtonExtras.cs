@@ -16,6 +16,7 @@ public class ButtonExtras : StrafeButton {
 		if (SpawnObject) 
 		{
 			// This hooks up only if SpawnObject is already set when the component is enabled.
+			onPressed -= InstantiateObject;
 			onPressed += InstantiateObject;
 		}
 	}
