@@ -63,6 +63,7 @@ public class Cannonball : MonoBehaviour
 						hand.sendDamage(gameObject, hand, "Cannonball", 1000f, true);
 						EnemyExploder.Explode();
 					}
+					else yield break;
 					// Each enemy hit raises the chance; for example, 0.2 becomes 0.25.
 					ChanceToExplode += ChanceIncrementOnEnemies;
 					MyRB.velocity *= EnemySlowdownMultiplier;
