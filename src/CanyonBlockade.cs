@@ -219,7 +219,7 @@ public class CanyonBlockade : KeyDoor, IHandlesHealth {
 		else {
 			return;
 		}
-		downRay = new Ray (this.rubble[0].transform.position + this.rubble[0].transform.forward * 7f, Vector3.down);
+		downRay = new Ray (this.rubble[0].transform.position + this.rubble[0].transform.forward * 7f + Vector3.up, Vector3.down);
 		if(Physics.Raycast(downRay,out hit,10f,Strafe_Utils.OnlyTheseLayers(new int[] { 0 }))){
 			dist2 = hit.distance;
 		}
