@@ -36,7 +36,7 @@ public class CanyonBloom : MonoBehaviour {
 		if (dist > min && dist < max && playerPosition.y > 0 ) {
 				PlayerBloom.enabled = true;
 				float range = this.startFadeOut - this.min;
-				float newDist = (this.startFadeOut - dist) + this.min;
+				float newDist = (this.startFadeOut - dist);
 				// At distance startFadeOut the blend factor is 0, giving full start bloom and no
 				// light; closer to min the bloom fades and the light rises.
 				float intensity = Mathf.Lerp(this.StartBloomIntensity, 0.0f, (newDist/range));
