@@ -337,6 +337,8 @@ public class MerchantEntrance : MonoBehaviour
 		if (InMerchant || !IcarusSongPlaying)
 		{
 			MusicController.TheMusicController.FadeTo(MusicController.Zone.Icarus, track, 1f, true, SongTime);
+			IcarusSongPlaying = true;
+			InMerchant = false;
 		}
 	}
 
