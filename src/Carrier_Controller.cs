@@ -150,7 +150,7 @@ public class Carrier_Controller : Enemy_Controller, ISpawnable {
 
     /// <summary>
     /// On a re-enable after placement succeeded, gravity is zeroed again so the body stays stuck to
-    /// its wall or ceiling until it falls off.
+    /// its wall or ceiling until it falls off; one that has already landed keeps its gravity and place.
     /// </summary>
     protected override void OnEnable()
     {
@@ -158,6 +158,10 @@ public class Carrier_Controller : Enemy_Controller, ISpawnable {
         if (RunStart)
         {
             base.Start();
+            if (HasLandedOnce)
+            {
+                return;
+            }
             Internal_Start();
             defaultGravityModifier = PhysicsGravityModifier;
             PhysicsGravityModifier = 0;
@@ -209,8 +213,11 @@ public class Carrier_Controller : Enemy_Controller, ISpawnable {
     /// false and the object is destroyed at the end.
     /// </summary>
     protected void Internal_Start() {
-        gameObject.AddComponent<AudioSource>();
         walkingLoopSource = gameObject.GetComponent<AudioSource>();
+        if (walkingLoopSource == null)
+        {
+            walkingLoopSource = gameObject.AddComponent<AudioSource>();
+        }
 
         // Set audio properties.
         walkingLoopSource.minDistance = 6;
