@@ -141,6 +141,7 @@ public class CaveLightBreakable : MonoBehaviour, IBreakableLight{
     {
         if (_broken)
             return;
+        _actuallyOff = false;
         TurnOn();
     }
 
