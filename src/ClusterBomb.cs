@@ -101,7 +101,9 @@ public class ClusterBomb : MonoBehaviour {
 				else{
 				// With no separate prefab the bomb clones itself; the clone gets root = false so
 				// it cannot split again by input.
+				root = false;
 				temp = Instantiate(this.gameObject, MyCenter.position, SpreadRot) as GameObject;
+				root = true;
 				}
 				// Each generation shrinks by scaleDecreaseDivder; with 2, a bomb of scale 1 gives
 				// bomblets of 0.5.
@@ -126,6 +128,7 @@ public class ClusterBomb : MonoBehaviour {
 						AudioSource AS=Cluster_Decompress.PlayAudioAt(transform.position,1f,15f,0f,group,true);
 						AS.spatialBlend=1f;
 					}
+					Vector3 releaseVelocity = MyRB.velocity;
 					for(int i = 0; i< childRBs.Length;i++){
 						Rigidbody rb = childRBs[i];
 						rb.detectCollisions=true;
@@ -134,7 +137,7 @@ public class ClusterBomb : MonoBehaviour {
 						rb.gameObject.layer = 29;
 						// Released children keep the bomb's velocity divided by bulletSpeedDivider
 						// plus a jitter of up to 0.5.
-						rb.velocity = MyRB.velocity/bulletSpeedDivider+UnityEngine.Random.onUnitSphere/2f;
+						rb.velocity = releaseVelocity/bulletSpeedDivider+UnityEngine.Random.onUnitSphere/2f;
 						rb.angularVelocity = UnityEngine.Random.onUnitSphere*(3f);
 					}
 				}

@@ -111,6 +111,7 @@ public class ScifiBullet : ClusterBomb
 					audioOut.spatialBlend = 1;
 				}
 
+				Vector3 releaseVelocity = MyRB.velocity;
 				for(int i = 0 ; i < childRBs.Length ; i ++)
 				{
 					Rigidbody childRB = childRBs[i];
@@ -120,7 +121,7 @@ public class ScifiBullet : ClusterBomb
 					childRB.gameObject.layer = 29;
 					// Loose child rigidbodies leave at the parent velocity divided by 1.4, plus up
 					// to 0.5 of random jitter.
-					childRB.velocity = (MyRB.velocity/1.4f) + Random.onUnitSphere/2.0f;
+					childRB.velocity = (releaseVelocity/1.4f) + Random.onUnitSphere/2.0f;
 					childRB.angularVelocity = Random.onUnitSphere*3.0f;
 				}
 			}
