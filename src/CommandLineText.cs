@@ -104,14 +104,14 @@ public class CommandLineText : MonoBehaviour {
 				}
 				lastLetter = Mathf.FloorToInt(currentLetter);
 				if(Mathf.FloorToInt(currentLetter) > 0){
-					finalText = text.text.Substring(0, Mathf.FloorToInt(currentLetter));
+					finalText = text.text.Substring(0, Mathf.Min(Mathf.FloorToInt(currentLetter), text.text.Length));
 				}else{
 					finalText = string.Empty;
 				}
 			}else{
 				// Unscaled time keeps the animation running while the game is paused.
 				if(currentLetter < targetText.text.Length){
-					currentLetter += (lettersPerSecond * Time.unscaledDeltaTime);
+					currentLetter = Mathf.Min(currentLetter + (lettersPerSecond * Time.unscaledDeltaTime), targetText.text.Length);
 				}else{
 					currentLetter = targetText.text.Length;
 				}
@@ -210,7 +210,7 @@ public class CommandLineText : MonoBehaviour {
 			for(int i = 1; i < dirInfo.Count; i++){
 				if(dirInfo[i].gameObject.activeSelf){
 					RectTransform rect = dirInfo[i];
-					AddTextLine(rect.gameObject, string.Empty, true);
+					rect = AddTextLine(rect.gameObject, string.Empty, true);
 					rect.localPosition = new Vector3(rect.localPosition.x, -588, rect.localPosition.z);
 					AddEmptyLine(1);
 				}

@@ -51,6 +51,38 @@ namespace Game.Tests
             Assert.False(line.gameObject.activeInHierarchy);
         }
     
+        // A line animated in from a hovered item, cut short by two backspaces, then another item hovered: the shorter text
+        // is erased and the new one typed in.
+        [Fact]
+        public void AHoveredLineCutByBackspacesGivesWayToTheNextHoveredOne()
+        {
+            var line = OpenTerminal();
+            var first = new GameObject("First").AddComponent<Text>();
+            first.text = "speedzone";
+            var second = new GameObject("Second").AddComponent<Text>();
+            second.text = "dir";
+            line.SetText(first);
+            Engine.RunFrames(60);
+            Assert.Equal("SPEEDZONE", line.text.text);
+            Erase(2);
+            var log = ServiceJobTests.CaptureLog(() => { line.SetText(second); Engine.RunFrames(60); });
+            Assert.DoesNotContain("Exception", log);
+            Assert.Equal("DIR", line.text.text);
+        }
+
+        // Every third answer reprints the directory listing under it: copies of its lines, the listing itself left in place.
+        [Fact]
+        public void TheThirdAnswerReprintsTheDirectoryAndLeavesTheListingInPlace()
+        {
+            var line = OpenTerminal();
+            var listing = line.dirInfo.Skip(1).Where(d => d.gameObject.activeSelf).ToArray();
+            var at = listing.Select(d => d.localPosition).ToArray();
+            Type("dir");
+            Type("dir");
+            Type("dir");
+            Assert.Equal(at, listing.Select(d => d.localPosition).ToArray());
+        }
+
         // The password counts only right after LOGIN's prompt (then AllowDebug runs); a wrong one is refused, an unknown
         // command is named back, and a mini game answers "locked" until its save counter reaches 3.
         [Fact]
