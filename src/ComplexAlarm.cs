@@ -23,11 +23,11 @@ public class ComplexAlarm : MonoBehaviour {
 		if (On && !wasOn) {
 			Renderer.sharedMaterial.mainTexture = OnTexture;
             wasOn = true;
-			Spotlight.GetComponent<Light>().enabled = false;
+			Spotlight.GetComponent<Light>().enabled = true;
 		}
 		if (!On && wasOn) {
 			Renderer.sharedMaterial.mainTexture = OffTexture;
-			Spotlight.GetComponent<Light> ().enabled = true;
+			Spotlight.GetComponent<Light> ().enabled = false;
 			wasOn = false;
 		}
 		if(!On){
