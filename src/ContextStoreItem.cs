@@ -23,9 +23,8 @@ public class ContextStoreItem : MonoBehaviour {
 		StrafeMan_Controller.Zone zone = StrafeMan_Controller.CurrentZone;
 		foreach (var i in StrafeMan_Controller.itemPool.storeItems) {
 			if (StrafeMan_Controller.SpeedzoneRoom != null) {
-				// This return leaves Start entirely, so nothing spawns in a speed zone room once
-				// one of these items is reached in the pool order.
-				if (i.name == "Steroids" || i.name == "DoubleJumpBoots") return;
+				// These items are skipped in a speed zone room; the rest of the pool is still considered.
+				if (i.name == "Steroids" || i.name == "DoubleJumpBoots") continue;
 			}
 
 			if (zone == StrafeMan_Controller.Zone.Icarus && i.CanSpawnInIcarus || zone == StrafeMan_Controller.Zone.Canyon && i.CanSpawnInCanyon || 
@@ -37,9 +36,7 @@ public class ContextStoreItem : MonoBehaviour {
 			}
 		}
 
-		// Drawn before the battery entries are pruned, so a battery picked here can still be the
-		// result; the forcing and registration below follow that.
-		ItemsPool.StoreItems item =SeededRandom.GetSeededRandom (items, MerchantItemSpawner.ItemSeedRandom.NextDouble ());
+		ItemsPool.StoreItems item;
 		
 		// Batteries appear only at zone level 3, or level 2 in a short game.
 		int desiredZoneLevel = 3;
@@ -65,6 +62,10 @@ public class ContextStoreItem : MonoBehaviour {
 				items.Remove(StrafeMan_Controller.itemPool.storeItems[18]);
 			}
 		}
+
+		// Drawn after the battery entries are pruned, so a disallowed battery cannot be the
+		// result; the forcing and registration below follow that.
+		item =SeededRandom.GetSeededRandom (items, MerchantItemSpawner.ItemSeedRandom.NextDouble ());
 
 		// If Icarus battery part found, and the battery hasn't spawned, and it is where we want it to be, then force it:
 		if (!save.teleporterParts[3] && save.teleporterParts[2] && !player.batteriesSpawned[0] && LevelGenManager.zoneLevel == desiredZoneLevel && LevelGenManager.CurrentZone == LevelGenManager.eCurrentZone.Icarus ) {
