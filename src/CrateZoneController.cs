@@ -79,6 +79,10 @@ public class CrateZoneController : MonoBehaviour
 
     private void CheckFinished()
     {
+        if (centerTextHandle == null)
+        {
+            return;
+        }
         int statSum = accuracyVal + damageVal + capacityVal + fireRateVal;
         // The progress shows as "sum/4" followed by the localized label.
         centerTextHandle.text = string.Format(centerTextStringFormat, statSum, 4) + " " + SmartLocalization.LanguageManager.Instance.GetTextValue("0238");
