@@ -62,14 +62,19 @@ public class CustomCollider : MonoBehaviour
 
     protected static bool IntersectionSpheres(SphereCollider sc1, SphereCollider sc2)
     {
-        // Compares local centers with no transform applied, so this is only meaningful for
-        // colliders that share a space.
-        float Distance = Vector3.Distance(sc1.center, sc2.center);
-        if (sc1.radius + sc2.radius > Distance)
+        // Compares world-space centers, with each radius scaled by its transform.
+        float Distance = Vector3.Distance(sc1.transform.TransformPoint(sc1.center), sc2.transform.TransformPoint(sc2.center));
+        if (WorldRadius(sc1) + WorldRadius(sc2) > Distance)
         {
             return true;
         }
         return false;
+    }
+
+    private static float WorldRadius(SphereCollider sc)
+    {
+        Vector3 s = sc.transform.lossyScale;
+        return sc.radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z));
     }
 
     public void OnDrawGizmos()
