@@ -72,9 +72,9 @@ public class DOSScreenMenuController : BaseMenuController
         MurderZoneEntryAnim.gameObject.SetActive(false);
         ConnectingBar.gameObject.SetActive(false);
         ImageProcessor.gameObject.SetActive(false);
-        // Child 1 is enabled for image 17 and is turned off here. Child 2, used by image 18, is
-        // not reset in this method.
+        // Child 1 is enabled for image 17 and child 2 for image 18; both are turned off here.
         ImageProcessor.transform.GetChild(1).gameObject.SetActive(false);
+        ImageProcessor.transform.GetChild(2).gameObject.SetActive(false);
         VideoProcessor.gameObject.SetActive(false);
 
         cameraBloom.bloomIntensity = 0.8f;
