@@ -25,9 +25,10 @@ public class DeadHiveScrap : MonoBehaviour {
 		if(UnityEngine.Random.value<DropChance)
 		{
 			int i = 0;
-			// The upper bound is drawn again on every loop pass, so the count is not fixed up
-			// front; maxScrap+1 makes maxScrap itself reachable.
-			while(i < UnityEngine.Random.Range(minScrap,maxScrap+1))
+			// The count is drawn once up front; the integer upper bound is exclusive, so
+			// maxScrap+1 makes maxScrap itself reachable.
+			int count = UnityEngine.Random.Range((int)minScrap, (int)maxScrap + 1);
+			while(i < count)
 			{
 				yield return new WaitForSeconds(UnityEngine.Random.Range(0.3f,1f));
 				GameObject go = Instantiate(Scrap, transform.position + transform.forward, Quaternion.identity) as GameObject;;
