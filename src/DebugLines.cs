@@ -407,7 +407,7 @@ public class DebugLines : MonoBehaviour
 		{
 			return;
 		}
-		if (DebugLines.m_debugLines.Count == 0 && DebugLines.m_debugQuads.Count == 0)
+		if (DebugLines.m_debugLines.Count == 0 && DebugLines.m_debugQuads.Count == 0 && !DebugLines.ShowFrameTimes)
 		{
 			return;
 		}
