@@ -5,7 +5,8 @@ public class DestroyOnDeath : MonoBehaviour {
 	protected HealthHandler Health;
 	// Use this for initialization
 	void Start () {
-		Health = transform.parent.GetComponent<HealthHandler>();
+		if(transform.parent != null)
+			Health = transform.parent.GetComponent<HealthHandler>();
 	}
 	
 	// Update is called once per frame
