@@ -56,6 +56,7 @@ public class DoomStyleWipe : MonoBehaviour {
     private bool EndOfTutorialBehaviour = false;
     private bool doing = false;
     private bool finished = false;
+    private bool completeHandled = false;
 
 
     public event System.Action OnComplete;
@@ -84,6 +85,7 @@ public class DoomStyleWipe : MonoBehaviour {
                 GetComponent<MeshRenderer>().material.color = Color.white;
             }
             else {
+                enabled = false;
                 Destroy(gameObject);
                 return;
             }
@@ -117,7 +119,7 @@ public class DoomStyleWipe : MonoBehaviour {
         // Random.Range with ints excludes the upper bound, so this first delay is 0 to
         // maxDeviation-1.
         int timer = UnityEngine.Random.Range(0, maxDeviation);
-        shards[0] = new WipeShard(FirstShard, timer, new Vector3(-0.5f, 0, 0));
+        shards[0] = new WipeShard(FirstShard, timer, new Vector3(-0.5f + (0.5f / numberOfSubDivisions), 0, 0));
         DestroyImmediate(FirstShard.GetComponent<DoomStyleWipe>());
         if (FirstShard.GetComponent<Collider>() != null) {
             DestroyImmediate(FirstShard.GetComponent<Collider>());
@@ -151,7 +153,7 @@ public class DoomStyleWipe : MonoBehaviour {
 
         // With no trigger keys configured, the wipe starts by itself three seconds after Start.
         if (keycodeToTrigger.Length == 0) {
-            Invoke("DoIt", 3);
+            Invoke("DoItDefault", 3);
         }
     }
 
@@ -191,8 +193,9 @@ public class DoomStyleWipe : MonoBehaviour {
         }
 
 
-        // This runs every frame once finished is set, until the object is destroyed.
-        if (finished&&doing) {
+        // This runs once after finished is set, until Reset allows it again.
+        if (finished&&doing&&!completeHandled) {
+            completeHandled = true;
 
 
             InputToLock.enabled = true;
@@ -250,6 +253,10 @@ public class DoomStyleWipe : MonoBehaviour {
 
     void DisableCam() {
         CameraToLock.enabled = false;
+    }
+
+    private void DoItDefault() {
+        DoIt();
     }
 
 
@@ -364,6 +371,7 @@ public class DoomStyleWipe : MonoBehaviour {
             menu_Cam.enabled = true;
         doing = false;
         finished = false;
+        completeHandled = false;
         gameObject.SetActive(true);
         //resets each slice
         foreach (WipeShard tempShard in shards) {
