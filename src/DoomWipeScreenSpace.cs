@@ -82,7 +82,7 @@ public class DoomWipeScreenSpace : MonoBehaviour {
 
         GameObject FirstShard = Instantiate(gameObject);//a clone of the original game object
         int timer = UnityEngine.Random.Range(0, maxDeviation);
-        shards[0] = new WipeShard(FirstShard, timer, new Vector3(-0.5f, 0, 0));
+        shards[0] = new WipeShard(FirstShard, timer, new Vector3(-0.5f + (0.5f / numberOfSubDivisions), 0, 0));
         DestroyImmediate(FirstShard.GetComponent<DoomWipeScreenSpace>());
         if (FirstShard.GetComponent<Collider>() != null) {
             DestroyImmediate(FirstShard.GetComponent<Collider>());
