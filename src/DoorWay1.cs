@@ -162,6 +162,7 @@ public class DoorWay1 : MonoBehaviour
                 if (!attached)
                 {
                     UnityEngine.Debug.LogError(otherDoor + " does not want to attach to " + this);
+                    attachedTo = null;
                     return false;
                 }
                 AttachPortal(otherDoor);
