@@ -12,7 +12,7 @@ public class Door_Open_Close : MonoBehaviour {
 	private AudioSource soundToPlay;
 	public AudioMixerGroup door;
 	private int playbackPos;
-	private int doorTicks = 5;
+	private int doorTicks = -1;
 	
 
 	private bool wasOpen = false;
