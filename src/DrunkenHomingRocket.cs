@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Collections.Generic;
 
 /// <summary>
 /// Homing rocket: picks the nearest enemy from the player's view, waits Delay seconds, then turns
@@ -99,13 +100,13 @@ public class DrunkenHomingRocket : MonoBehaviour {
         PlayerCam = StrafeMan_Controller.playerComponent.myCamera.transform;
         ps = GetComponentInChildren<ParticleSystem>();
         currentDeviation = 0;
-        transform.Rotate(transform.forward, 360 * UnityEngine.Random.value, Space.World);
 
         // Needs objects named "muzzle0" to "muzzle3" in the scene, or Find returns null and this
         // throws.
         Transform rot = GameObject.Find("muzzle" + missleNum).transform;
         transform.position = rot.position;
         transform.rotation = Quaternion.LookRotation(rot.forward);
+        transform.Rotate(transform.forward, 360 * UnityEngine.Random.value, Space.World);
 
         if (missleNum < 3) {
             missleNum++;
@@ -141,6 +142,7 @@ public class DrunkenHomingRocket : MonoBehaviour {
             // Aims one unit above the enemy's pivot; MaxDeltaRotate is degrees per frame, not
             // scaled by deltaTime.
             transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.LookRotation((myTarget.transform.position + Vector3.up - transform.position).normalized), MaxDeltaRotate);
+            FixedWiff = transform.position + transform.forward * 100;
             transform.Rotate(new Vector3(0, 0, drunkSpin * Time.deltaTime));
             transform.Rotate(new Vector3(0, currentDeviation * Time.deltaTime, 0)); 
         } else {
@@ -208,6 +210,7 @@ public class DrunkenHomingRocket : MonoBehaviour {
         explosionSource.y -= 1.5f;
 
         vp_FPController FPC = null;
+        HashSet<HealthHandler> damagedHandlers = new HashSet<HealthHandler>();
 
         foreach (Collider c in overlapHits)
         {
@@ -218,14 +221,15 @@ public class DrunkenHomingRocket : MonoBehaviour {
 
             float damageForce = explosionDamageRadius * explosionDamageRadius;
             // Falloff uses squared distance, so it drops faster near the centre; beyond the radius
-            // the value is negative.
-            float pctFromDamage = 1.0f - (distance / damageForce);
+            // the value is clamped to zero.
+            float pctFromDamage = Mathf.Clamp01(1.0f - (distance / damageForce));
 
             float radiusForce = explosionForceRadius * explosionForceRadius;
-            float pctFromForceRadius = 1.0f - (distance / radiusForce);
+            float pctFromForceRadius = Mathf.Clamp01(1.0f - (distance / radiusForce));
             if (h != null)
             {
-                h.sendDamage(this.gameObject, h, "Bazooka", (int)(pctFromDamage * maxDamage), false);
+                if (damagedHandlers.Add(h))
+                    h.sendDamage(this.gameObject, h, "Bazooka", (int)(pctFromDamage * maxDamage), false);
                 // FPC guards against pushing the player once per collider on the player's
                 // hierarchy.
                 if (FPC == null && c.transform.root == StrafeMan_Controller.playerGameObject.transform)

@@ -84,6 +84,29 @@ namespace Game.Tests
             Assert.Equal("Bazooka", hh.lastDamage);
         }
 
+        // A homing salvo fired at a wall whose health holds several colliders: each rocket's blast hurts it once, so the four
+        // rockets take off at most four blasts' damage.
+        [Fact]
+        public void EachHomingRocketsBlastHurtsAWallOfSeveralCollidersOnce()
+        {
+            var player = WeaponTests.Player();
+            PlayerRig.AddHomingRockets(player, "StrafeMachineGun");
+            var wall = new GameObject("Wall");
+            wall.transform.position = new Vector3(0f, 1.75f, 8f);
+            wall.AddComponent<BoxCollider>().size = new Vector3(10f, 4f, 1f);
+            for (int i = 0; i < 3; i++) new GameObject("Plate" + i).AddComponent<BoxCollider>().transform.SetParent(wall.transform, false);
+            var health = wall.AddComponent<HealthHandler>();
+            health.health = 1000f;
+            PlayerRig.Arm(player, "StrafeMachineGun");
+
+            Press("Secondary", 1);
+            Assert.Equal(4, Object.FindObjectsOfType<DrunkenHomingRocket>().Length);
+            Engine.RunFrames(120);
+            Assert.Empty(Object.FindObjectsOfType<DrunkenHomingRocket>());
+            Assert.Equal("Bazooka", health.lastDamage);
+            Assert.InRange(health.health, 1000f - 4 * 40f, 999f);
+        }
+
         [Fact]
         public void ALaunchedMineSticksToTheWallArmsAndTheNextPressSetsItOff()
         {
