@@ -86,7 +86,6 @@ public class DrunkenHomingRocketMachinegun : MonoBehaviour {
         PlayerCam = StrafeMan_Controller.playerComponent.myCamera.transform;
         ps = GetComponentInChildren<ParticleSystem>();
         currentDeviation = 0;
-        transform.Rotate(transform.forward, 360 * UnityEngine.Random.value, Space.World);
         
         Transform rot = transform;
 
@@ -104,6 +103,7 @@ public class DrunkenHomingRocketMachinegun : MonoBehaviour {
 
         transform.position = rot.position;
         transform.rotation = Quaternion.LookRotation(rot.forward);
+        transform.Rotate(transform.forward, 360 * UnityEngine.Random.value, Space.World);
     }
 
     private void FindTarget(Ray r) {
@@ -117,9 +117,9 @@ public class DrunkenHomingRocketMachinegun : MonoBehaviour {
             Plane p = new Plane(r.direction, r.origin);
 
             for (int i = 0; i < hits.Length; i++) {
-                // The side check only takes effect when useSiding is false; enemies behind the ray
+                // The side check only takes effect when useSiding is true; enemies behind the ray
                 // origin are then skipped.
-                if (!p.GetSide(hits[i].transform.position) && !useSiding)
+                if (!p.GetSide(hits[i].transform.position) && useSiding)
                     continue;
 
                 float dist = Vector3.Distance(hits[i].transform.position, r.origin);
@@ -184,6 +184,7 @@ public class DrunkenHomingRocketMachinegun : MonoBehaviour {
         if(myTarget != null && Delay < 0) {
             Speed = FinalSpeed;
             transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.LookRotation((myTarget.transform.position + Vector3.up - transform.position).normalized), MaxDeltaRotate);
+            FixedWiff = transform.position + transform.forward * 100;
             transform.Rotate(new Vector3(0, 0, drunkSpin * Time.deltaTime));
             transform.Rotate(new Vector3(0, currentDeviation * Time.deltaTime, 0)); 
         } else {
