@@ -33,7 +33,7 @@ public class DrunkenRocket : MonoBehaviour {
 		currentDeviation = 0;
 		// Random roll at launch varies the initial wobble. The rocket is then moved to the object
 		// named "muzzle", whatever its spawn position was.
-		transform.Rotate(transform.forward, 360 * Random.value);
+		transform.Rotate(Vector3.forward, 360 * Random.value);
 		transform.position = GameObject.Find("muzzle").transform.position;
 	}
 
