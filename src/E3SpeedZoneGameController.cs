@@ -158,7 +158,7 @@ public class E3SpeedZoneGameController : MonoBehaviour {
 			
 			timerText.text = min + ":" + secs.ToString("D2");
 			
-			yield return new WaitForSeconds(1f);
+			yield return new WaitForSecondsRealtime(1f);
 		}
 	}
 }
