@@ -71,7 +71,7 @@ public class ElevatorDoor : MonoBehaviour {
 	}
 
 	void OnTriggerExit (Collider other) {
-		if (elevatorIsHere == false) {
+		if (open == false) {
 			return;
 		}
 		if (other.gameObject.GetComponentInChildren<CharacterController>() != null) {

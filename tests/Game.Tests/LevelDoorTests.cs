@@ -72,5 +72,28 @@ namespace Game.Tests
             Assert.True(door.elevatorIsHere);
             Assert.Equal(door.transform.position.y, door.platform.transform.position.y, 2);
         }
+
+        // The complex elevator's door, opened to the player, shuts once he leaves it even when the platform has gone up
+        // while he stood in it.
+        [Fact]
+        public void ComplexElevatorDoorShutsBehindThePlayerWhenThePlatformHasGone()
+        {
+            ZoneLevelTests.ZoneLevel(12, out var player, "99");
+            var door = Object.FindObjectsOfType<ElevatorDoor>().First();
+            var clip = Clip(door.animToTrigger);
+            Engine.RunFrames(10);
+            player.SetPosition(door.transform.position);
+            Engine.RunFrames(30);
+            Assert.True(clip.time > 0f);
+
+            LevelEconomyTests.EnemiesOff();
+            door.platform.transform.parent.GetComponent<ScriptedMovement>().play();   // called from the top
+            for (int k = 0; k < 200 && door.elevatorIsHere; k++) Engine.RunFrames(1);
+            Assert.False(door.elevatorIsHere);
+            float open = clip.time;
+            player.SetPosition(door.transform.position + Vector3.up * 50f);
+            Engine.RunFrames(60);
+            Assert.True(clip.time < open);
+        }
     }
 }
