@@ -223,6 +223,8 @@ public class EndDoorTerminal : MonoBehaviour
 		}
 		foreach (ScriptedMovement movement in door)
 		{
+			if (movement == null)
+				continue;
 			movement.SpeedMultiplier = 2;
 			movement.play();
 		}
