@@ -26,6 +26,7 @@ public class EnemyProximityTrigger : MonoBehaviour
 		this.Event.Invoke();
 		if (!this.DisableOnTrigger)
 		{
+			yield return new WaitForSeconds(0.2f);
 			base.StartCoroutine(this.CheckForProximity());
 		}
 	}
