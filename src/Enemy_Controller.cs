@@ -654,10 +654,9 @@ public class Enemy_Controller : vp_FPController, IEnemyStatsDescriptors {
 		//for health delta
 		lastHealth = myHealth.health;
 		
-		// The capsule ends are scaled on every axis, x and z included. Only the y offset matters
-		// in the overlap check in FixedMove.
-		adjustedTop = m_CharacterController.center + ((m_CharacterController.height / 2f) * (Vector3.one * 1.35f));
-		adjustedBottom = m_CharacterController.center - ((m_CharacterController.height / 2f) * (Vector3.one * 0.50f));
+		// The capsule ends are offset along y only, for the overlap check in FixedMove.
+		adjustedTop = m_CharacterController.center + ((m_CharacterController.height / 2f) * (Vector3.up * 1.35f));
+		adjustedBottom = m_CharacterController.center - ((m_CharacterController.height / 2f) * (Vector3.up * 0.50f));
 	}
 
 	protected virtual bool CanStart_Wander() {
@@ -1851,9 +1850,8 @@ public class Enemy_Controller : vp_FPController, IEnemyStatsDescriptors {
 			return;
 		}
 
-		// Both must be unset to bail out, so a target with no attack type still indexes
-		// MeleeAttacks.
-		if (currentMeleeAttackTarget == null && currentMeleeAttackType == -1) {
+		// Bails out if either the target or the attack type is unset.
+		if (currentMeleeAttackTarget == null || currentMeleeAttackType == -1) {
 			return;
 		}
 
@@ -1924,7 +1922,7 @@ public class Enemy_Controller : vp_FPController, IEnemyStatsDescriptors {
 	public OnRangedAttackCallback OnRangedAttack;
 
 	public virtual bool AE_OnRangedAttack(int attackType) {
-		if (currentRangedAttackTarget == null && currentRangedAttackType == -1) {
+		if (currentRangedAttackTarget == null || currentRangedAttackType == -1) {
 			return false;
 		}
 
@@ -2089,10 +2087,10 @@ public class Enemy_Controller : vp_FPController, IEnemyStatsDescriptors {
 			return;
 		}
 		RangedAttackData attackData = RangedAttacks[currentRangedAttackType];
-		if (OnRangedAttack != null) {
+		if (OnRangedAttack != null && attackData.UseOnRangedAttackEnd) {
 			OnRangedAttack();
 		}
-		else if (attackData.UseOnRangedAttackEnd) {
+		else if (OnRangedAttack == null && attackData.UseOnRangedAttackEnd) {
 			Debug.LogError("OnRangedAttack is null!", this);
 		}
 	}
@@ -2148,13 +2146,13 @@ public class Enemy_Controller : vp_FPController, IEnemyStatsDescriptors {
 
 	public void AE_SetBoolIfFalse(string boolName) {
 		// When the key exists, the value only turns false to true. The first call for a new key
-		// stores false.
+		// stores true.
 		if (transientBools.ContainsKey(boolName)) {
 			if (transientBools[boolName] == false)
 				transientBools[boolName] = true;
 		}
 		else {
-			transientBools.Add(boolName, false);
+			transientBools.Add(boolName, true);
 		}
 	}
 

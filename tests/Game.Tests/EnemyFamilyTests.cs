@@ -59,6 +59,26 @@ namespace Game.Tests
             Assert.True(soldier.MuzzleFlash.activeSelf);
         }
 
+        // A shot whose attack does not wait for its end event is reported once, not again by the end event.
+        [Fact]
+        public void RifleSoldiersShotIsReportedOnceOverItsAttackAndEndEvents()
+        {
+            EnemyTests.Player();
+            var go = EnemyPrefabs.Build(typeof(SoldierRifle_Controller), new Vector3(0, 0, 2));
+            var soldier = go.GetComponent<SoldierRifle_Controller>();
+            soldier.MuzzleFlash = new GameObject("MuzzleFlash");
+            EnemyPrefabs.RangedTree(go, PlayerRig.Placeholder("RifleBullet", 0));
+            go.SetActive(true);
+            int shots = 0;
+            soldier.OnRangedAttack += () => shots++;
+
+            Engine.RunFrames(10);
+            Assert.True(soldier.CurrentlyRangedAttacking);
+            go.SendMessage("AE_OnRangedAttack", 0);
+            go.SendMessage("AE_OnRangedAttackEnd", 0);
+            Assert.Equal(1, shots);
+        }
+
         static int Count(string name) => Engine.AllObjects.OfType<GameObject>().Count(g => g.name == name);
 
         [Fact]
