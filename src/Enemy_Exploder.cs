@@ -57,8 +57,8 @@ public class Enemy_Exploder : MonoBehaviour
             {
                 if (c)
                 {
-                    // This local hides the field; damage grows with distance, so a part at twice
-                    // the radius gets 2,000,000 damage.
+                    // This local hides the field; damage falls off with distance and is zero at or
+                    // beyond the radius.
                     float explosionRadius = Vector3.Distance(c.transform.position, detonator);
                     explosionRadius = Mathf.Abs(explosionRadius);
                     float distanceNormalized = explosionRadius / this.explosionRadius;
@@ -66,11 +66,11 @@ public class Enemy_Exploder : MonoBehaviour
                     HealthHandler hh = HealthHandler.getHandler(c.gameObject);
                     if (hh != null)
                     {
-                        hh.sendDamage(gameObject, hh, "Barrel", (int)((float)maxDamage * distanceNormalized), false);
+                        hh.sendDamage(gameObject, hh, "Barrel", (int)((float)maxDamage * Mathf.Clamp01(1f - distanceNormalized)), false);
                     }
                     if (c.GetComponent<Rigidbody>() != null)
                     {
-                        c.GetComponent<Rigidbody>().AddExplosionForce(explosionForce, detonator, explosionRadius, explosionUpModifier);
+                        c.GetComponent<Rigidbody>().AddExplosionForce(explosionForce, detonator, this.explosionRadius, explosionUpModifier);
                     }
 
                 }
