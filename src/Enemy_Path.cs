@@ -268,7 +268,8 @@ public class Enemy_Path : AIPath
         // Blocks more searches until this one completes.
         canSearchAgain = false;
 
-        if (UnreachableTargetPathing && !m_TargetReachable)
+        // A random path whose end is reached is followed by a direct path again.
+        if (UnreachableTargetPathing && !m_TargetReachable && !targetReached)
         {
             path = CreatePathForUnreachableTarget();
             seeker.StartPath(path, OnCompletedPath, GraphMask);
@@ -336,8 +337,8 @@ public class Enemy_Path : AIPath
 
     protected virtual bool CurrentlyUsingUnreachablePath()
     {
-        // Only counts as running an unreachable path when no collision repath is waiting.
-        return UnreachableTargetPathing && path != null && path is RandomPath && collisionHitPoint == null;
+        // Only counts as running an unreachable path when no collision repath is waiting and its end has not been reached.
+        return UnreachableTargetPathing && path != null && path is RandomPath && collisionHitPoint == null && !targetReached;
     }
 
     #endregion
