@@ -108,14 +108,14 @@ public class ExperimentalGunGenerator : MonoBehaviour, IHandlesHealth
               var contID = contin[i];
 
               foreach(var door in contID.haveToBeOpen)
-                if(door == theirDoor)
+                if(door == myDoor)
                 {
                   haveToKillIt = true;
                   break;
                 }
 
               foreach(var door in contID.haveToBeClosed)
-                if(door == theirDoor)
+                if(door == myDoor)
                 {
                   haveToKillIt = true;
                   break;
@@ -158,10 +158,13 @@ public class ExperimentalGunGenerator : MonoBehaviour, IHandlesHealth
     {
       DoorToFakeClose.SilentCloseDoor();
 
-      // Without an enemy able to reach the wall the room is removed, though the wall setup below
-      // still runs.
+      // Without an enemy able to reach the wall the room is removed and the wall setup below is
+      // skipped.
       if(!GetDecentSpawn() && room != null)
+      {
         Destroy(room.gameObject);
+        return;
+      }
       
       DoorToFakeClose.name = "DEBUG SECRET WALL";
 
@@ -294,9 +297,9 @@ public class ExperimentalGunGenerator : MonoBehaviour, IHandlesHealth
 
     worldPosForBloodBag = DoorToFakeClose.transform.root.TransformPoint(chosenSpawn.Position);
 
-    // LookRotation of -(door - spawn) points from the spawn toward the door; only the yaw is kept
+    // LookRotation of (door - spawn) points from the spawn toward the door; only the yaw is kept
     // so the enemy stands upright.
-    var quaternionRot = Quaternion.LookRotation(-(DoorToFakeClose.transform.position - worldPosForBloodBag).normalized);
+    var quaternionRot = Quaternion.LookRotation((DoorToFakeClose.transform.position - worldPosForBloodBag).normalized);
     var euler = quaternionRot.eulerAngles;
     var bbInstant = (GameObject)Instantiate(BloodBag, worldPosForBloodBag, 
       Quaternion.Euler(0,euler.y,0));
