@@ -33,8 +33,8 @@ public class ExplodingBug : MonoBehaviour, ISpawnable {
 	void Start ()
 	{
 		// Level generation calls _internalStart through PlacedByGeneration after placement, so it
-		// only runs here when there is no generator.
-		if (!LevelGenManager.TheLevelGenManager) _internalStart();
+		// only runs here when there is no generator and the bug was not thrown.
+		if (!LevelGenManager.TheLevelGenManager && !Thrown) _internalStart();
 		myanim = gameObject.GetComponentInChildren<Animator>();
 		myHealthHandler = GetComponent<HealthHandler>();
 		myHealthHandler.DamageCallbacks += Damage;
