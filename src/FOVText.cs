@@ -10,7 +10,7 @@ public class FOVText : TranslationHook {
 	float prevFOV;
 	// Update is called once per frame
 	void Update () {	
-		if (SettingsController.NormalziedFieldOfView != prevFOV)
+		if (StrafeMan_Controller.playerComponent.myCamera.RenderingFieldOfView != prevFOV)
 		{
 			prevFOV = StrafeMan_Controller.playerComponent.myCamera.RenderingFieldOfView;
 			myText.text = Prefix+ LanguageManager.Instance.GetTextValue(Key)+Suffix + " " + StrafeMan_Controller.playerComponent.myCamera.RenderingFieldOfView;
@@ -32,6 +32,7 @@ public class FOVText : TranslationHook {
 			if (Key != string.Empty)
 			{
 				EasyTranslation.Hooks.Add(this);
+				prevFOV = StrafeMan_Controller.playerComponent.myCamera.RenderingFieldOfView;
 				
 				string txt = Prefix+ LanguageManager.Instance.GetTextValue(Key)+Suffix +" "+StrafeMan_Controller.playerComponent.myCamera.RenderingFieldOfView;
 				for (int i = 0; i < ExtraKeys.Length; i++)
