@@ -15,6 +15,7 @@ public class FadeAudio : MonoBehaviour
     {
       Debug.Log("No audiosource attached.");
       Object.Destroy(this);
+      return;
     }
 
     // The volume set in the inspector becomes the fade-in target.
