@@ -132,8 +132,8 @@ public class FlickerTargets : MonoBehaviour {
 					//prepare a starting time
 					FlickerSettings fSettings = pSettings.flickerObjects[i];
 					// The first toggle happens when Time.unscaledTime passes this value. It is an
-					// offset, not an absolute time, so it fires on the next frame.
-					fSettings.timeUntilNextState = Random.Range(pSettings.MinOffTime, pSettings.MaxOffTime);
+					// absolute time, one random off period from now.
+					fSettings.timeUntilNextState = Time.unscaledTime + Random.Range(pSettings.MinOffTime, pSettings.MaxOffTime);
 					pSettings.flickerObjects[i] = fSettings;
 				}
 			}
