@@ -56,7 +56,7 @@ public class Float_Advanced : MonoBehaviour {
 		// Non-linear movement eases along curve, while linear moves evenly.
 		if (!linear)
 		{
-			transform.position = Vector3.Slerp(startPoint,
+			transform.position = Vector3.Lerp(startPoint,
 			                               endPoint,
 			                               curve.Evaluate((float)currentStep/(float)NumberOfSteps));
 		}
