@@ -58,7 +58,7 @@ public class FloorFire : MonoBehaviour, ISpawnable {
 			}
 			Ray voidTest = new Ray(position + hit.normal*0.65f + Vector3.up*3, Vector3.down);
 			RaycastHit tester;
-			if (Physics.Raycast(voidTest, out tester, 10, Strafe_Utils.AllLayersExcept(), QueryTriggerInteraction.Ignore))
+			if (Physics.Raycast(voidTest, out tester, 10, Strafe_Utils.AllLayersExcept(), QueryTriggerInteraction.Collide))
 			{
 				if (tester.collider.isTrigger){
 					if (tester.collider.GetComponent<PainTouch>() != null) return null;
