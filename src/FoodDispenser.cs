@@ -60,7 +60,7 @@ public class FoodDispenser : MonoBehaviour, ISpawnable
 		yield return new WaitUntil(noGeneratorOrNotGenerating);
 		// Seed example: seed 100, level 3, loops 1 gives 100 + 3*2 = 106, so every dispenser on
 		// that level draws from the same sequence.
-		FastRandom newRandom = new FastRandom(LevelGenManager.TheLevelGenManager.InUseSeed + LevelGenManager.CurrentLevel * (LevelGenManager.TheLevelGenManager.loops+1));
+		FastRandom newRandom = LevelGenManager.TheLevelGenManager == null ? new FastRandom() : new FastRandom(LevelGenManager.TheLevelGenManager.InUseSeed + LevelGenManager.CurrentLevel * (LevelGenManager.TheLevelGenManager.loops+1));
 		if (startCount == -1){
 			if (StartFull){
 				startCount = 5;
