@@ -29,10 +29,12 @@ public class FuseBox : MonoBehaviour, ISpawnable {
 	public static int lastLevel;
 	
 	/// <summary>
-	/// Shared across all fuse boxes and reseeded once per level in RuntimeSpawnTest; it must be set
-	/// before waitToMaybeDestroy runs.
+	/// Shared across all fuse boxes and reseeded once per level generation in RuntimeSpawnTest; it
+	/// must be set before waitToMaybeDestroy runs.
 	/// </summary>
 	public static FastRandom myRandom;
+	
+	static bool needsReseed;
 	
 	float activateDistance = 2f;
 	// Use this for initialization
@@ -64,6 +66,7 @@ public class FuseBox : MonoBehaviour, ISpawnable {
 	
 	IEnumerator _waitToMaybeDestroy(){
 		yield return new WaitUntil(checkForLevelDoneGenerating);
+		needsReseed = true;
 		// Each loop gives a 50% chance of removal, so the survival rate is 0.5^loops; with 2
 		// loops, 25% survive.
 		for (int i = 0; i < LevelGenManager.TheLevelGenManager.loops; i++){
@@ -240,7 +243,8 @@ public class FuseBox : MonoBehaviour, ISpawnable {
 			
 			// Reseeds with the same formula as FoodDispenser so that removal rolls repeat for a
 			// given seed and level.
-			if (LevelGenManager.CurrentLevel != lastLevel || myRandom == null){
+			if (LevelGenManager.CurrentLevel != lastLevel || myRandom == null || needsReseed){
+				needsReseed = false;
 				lastLevel = LevelGenManager.CurrentLevel;
 				myRandom = new FastRandom(LevelGenManager.TheLevelGenManager.InUseSeed + LevelGenManager.CurrentLevel * (LevelGenManager.TheLevelGenManager.loops+1));
 			}
