@@ -46,10 +46,10 @@ public class FuseboxAmbiChange : MonoBehaviour
             poweredUp = true;
             var auddSource = Strafe_Utils.PlayAudioAt(poweringUp, transform.position, .9f, 10f, 180f, group);
             auddSource.dopplerLevel = 0;
-            ambience.spatialBlend = 1;
+            auddSource.spatialBlend = 1;
             var spark = Strafe_Utils.PlayAudioAt(fuseInstall, transform.position, .9f, 10f, 180f, group);
-            auddSource.dopplerLevel = 0;
-            ambience.spatialBlend = 1;
+            spark.dopplerLevel = 0;
+            spark.spatialBlend = 1;
         }
         if (poweredUp && ambience.volume < 1)
         {
