@@ -143,7 +143,7 @@ public class GameboyController : MonoBehaviour {
 
 			// If life is below blink state don't blink
 
-			if (blink == 1 && Mathf.FloorToInt (batteryCurrentLife / (batteryLife / 5)) >= 5) {
+			if (blink == 1 && Mathf.FloorToInt (batteryCurrentLife / (batteryLife / 5)) < 4) {
 				blink = 0;
 			}
 
