@@ -241,7 +241,7 @@ public class GibSpawner : MonoBehaviour
     /// </summary>
     void initializeGib()
     {
-        if (Gibs.Length < 1) { return; } //no gibs, don't do it.
+        if (Gibs.Length < 1) { pickedGib = gameObject; RemoveStuff(); return; } //no gibs, don't do it.
         // The integer Random.Range already excludes Gibs.Length, so RoundToInt has no effect and
         // the index is always valid.
         int randIndex = Mathf.RoundToInt(Random.Range(0, Gibs.Length));
@@ -253,9 +253,8 @@ public class GibSpawner : MonoBehaviour
         if (splat == null)
         {
             Rigidbody rb = pickedGib.GetComponentInChildren<Rigidbody>();
-            if(rb == null) {
-                return;
-            }
+            if (rb != null)
+            {
             splat = rb.gameObject.AddComponent<GibStampSplatter>();
             Vector3 ExplosionDir = Random.onUnitSphere;
             // Adding up and then normalizing tilts the random direction upward. For example, a
@@ -267,6 +266,7 @@ public class GibSpawner : MonoBehaviour
             SpawnForce = Random.value * 14;
             StartCoroutine(LateForceAdd(rb, ExplosionDir * SpawnForce));
             StartCoroutine(LateRotationAdd(rb, Random.onUnitSphere * Random.value * 15f));
+            }
         }
         spawnedMainGibs.Add(pickedGib);
         // Gibs and chunks go on layer 23.
@@ -350,7 +350,7 @@ public class GibSpawner : MonoBehaviour
                             splat = RandomChunk.GetComponentInChildren<GibStampSplatter>();
                             if (splat == null)
                             {
-                                splat = parentrb.gameObject.AddComponent<GibStampSplatter>();
+                                splat = gibrb.gameObject.AddComponent<GibStampSplatter>();
                             }
                         }
                     }

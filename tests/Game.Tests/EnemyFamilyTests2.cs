@@ -35,6 +35,22 @@ namespace Game.Tests
             Assert.Equal(1, Count("HarvesterPopUp(Clone)"));
         }
 
+        // A popped gib node with no gib pieces of its own lets out its plug once, not on every frame after.
+        [Fact]
+        public void HarvestersPoppedGibsLetOutOnePlugEach()
+        {
+            var player = EnemyTests.Player();
+            var go = EnemyPrefabs.Harvester(new Vector3(8, 0, -10));
+            foreach (var gib in go.GetComponentsInChildren<GibSpawner>(true)) gib.Plug.GO = PlayerRig.Placeholder("HarvesterPlug", 0);
+            go.SetActive(true);
+            Engine.RunFrames(3);
+
+            var health = HealthHandler.getHandler(go);
+            health.sendDamage(player, health, "Bullet", 200f);
+            Engine.RunFrames(10);
+            Assert.Equal(2, Count("HarvesterPlug(Clone)"));
+        }
+
         [Fact]
         public void WalkingTurretSeesThePlayerFiresAtHimWithAFlashAndBurstsIntoParts()
         {
