@@ -166,7 +166,7 @@ public class Glutton2_Controller : Enemy_Controller, IClimbableActor, ISpawnable
 
     public CollisionFlags[] Move(Vector3 motion)
     {
-        return Move(motion, -Vector3.up);
+        return Move(motion, Vector3.up);
     }
 
     /// <summary>
@@ -178,6 +178,7 @@ public class Glutton2_Controller : Enemy_Controller, IClimbableActor, ISpawnable
     {
         _lastPos = transform.position;
         _collFlags.Clear();
+        _isOnSurface = false;
 
         // do the swepts
         // use a capsulecast to find how far we can go without hitting anything
@@ -201,7 +202,7 @@ public class Glutton2_Controller : Enemy_Controller, IClimbableActor, ISpawnable
             }
             float dec = Vector3.Dot(hit.normal, (dir * -(dist - hit.distance)));
             Debug.Log(motion + " before");
-            motion += Vector3.up*dec;
+            motion += hit.normal*dec;
             Debug.Log(hit.normal * dec + "What?");
             Debug.Log(motion + "after  hit:" + hit.normal + "  dot:" + dec);
             float d = Vector3.Dot(hit.point, worldup);
@@ -728,7 +729,7 @@ public class Glutton2_Controller : Enemy_Controller, IClimbableActor, ISpawnable
                         base.PlayBulletHit(hit, sparksForArmor);
                         if (ArmorHitSFX.Length > 0)
                         {
-                            Strafe_Utils.PlayAudioAt(ArmorHitSFX[UnityEngine.Random.Range(0, ArmorHitSFX.Length - 1)], transform.position, 1, 1, 0, group, true, 0.95f, 1.05f);
+                            Strafe_Utils.PlayAudioAt(ArmorHitSFX[UnityEngine.Random.Range(0, ArmorHitSFX.Length)], transform.position, 1, 1, 0, group, true, 0.95f, 1.05f);
                         }
                     }
                     if (bph.bodyPartID == "Core" && ArmorPieces[1] != null)
@@ -740,7 +741,7 @@ public class Glutton2_Controller : Enemy_Controller, IClimbableActor, ISpawnable
                             base.PlayBulletHit(hit, sparksForArmor);
                             if (ArmorHitSFX.Length > 0)
                             {
-                                Strafe_Utils.PlayAudioAt(ArmorHitSFX[UnityEngine.Random.Range(0, ArmorHitSFX.Length - 1)], transform.position, 1, 1, 0, group, true, 0.95f, 1.05f);
+                                Strafe_Utils.PlayAudioAt(ArmorHitSFX[UnityEngine.Random.Range(0, ArmorHitSFX.Length)], transform.position, 1, 1, 0, group, true, 0.95f, 1.05f);
                             }
                         }
                     }
@@ -749,7 +750,7 @@ public class Glutton2_Controller : Enemy_Controller, IClimbableActor, ISpawnable
         }
         else
         {
-            base.PlayBulletHit(hit, prefab);
+            base.PlayBulletHit(hit, prefab, tobeParent);
         }
     }
 
@@ -965,7 +966,7 @@ public class Glutton2_Controller : Enemy_Controller, IClimbableActor, ISpawnable
             // since it may be destroyed by then.
             vp_Timer.In(0.4f, delegate ()
             {
-                Animator anim = GetComponent<Animator>();
+                Animator anim = this != null ? GetComponent<Animator>() : null;
                 if (this != null && anim != null)
                 {
                     GetComponent<Animator>().SetBool("SlideLand", false);
