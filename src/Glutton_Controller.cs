@@ -205,6 +205,7 @@ public class Glutton_Controller : Enemy_Controller, ISpawnable {
 		}
 
 		if (dead) {
+			prevHealth = myHealth.health;
 			return;
 		}
 
@@ -240,6 +241,7 @@ public class Glutton_Controller : Enemy_Controller, ISpawnable {
 
 		// MaxHealth of -99 marks a glutton that keeps pathing but never picks activities.
 		if (myHealth.MaxHealth == -99) {
+			prevHealth = myHealth.health;
 			return;
 		}
 
@@ -333,7 +335,7 @@ public class Glutton_Controller : Enemy_Controller, ISpawnable {
 					base.PlayBulletHit (hit, prefab, tobeParent);
 				}
 			}
-			if (bph.bodyPartID == "Core" && ArmorPieces [1] != null) {
+			else if (bph.bodyPartID == "Core" && ArmorPieces [1] != null) {
 				// Plane through the chest facing the part's right axis; hits on its back side
 				// count as hitting armour.
 				Plane chestPlane = new Plane (bph.transform.right, bph.transform.position);
@@ -343,6 +345,9 @@ public class Glutton_Controller : Enemy_Controller, ISpawnable {
 				} else {
 					base.PlayBulletHit (hit, prefab, tobeParent);
 				}
+			}
+			else {
+				base.PlayBulletHit (hit, prefab, tobeParent);
 			}
 
 		}
