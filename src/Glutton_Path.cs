@@ -81,11 +81,11 @@ public class Glutton_Path : Enemy_Path {
 			Vector3 normal = tr.forward;
 			Ray rightRay = new Ray (tr.position + normal * rayForwardOffset + Vector3.up * controller.height * 0.5f, normal);
 			if (Physics.Raycast (rightRay, out outInfo, rayLength, layerMask)) {
-				// Multiplied in, so repeated hits can add up to more than 45 degrees.
+				// Assigned, so repeated hits stay at 45 degrees either way.
 				if (Random.Range (0, 2) == 0) {
-					currentRotationModifier *= Quaternion.Euler (0, 45, 0);
+					currentRotationModifier = Quaternion.Euler (0, 45, 0);
 				} else
-					currentRotationModifier *= Quaternion.Euler (0, -45, 0);
+					currentRotationModifier = Quaternion.Euler (0, -45, 0);
 				
 				updateStrafeDirection = Time.time + strafeDuration;
 			} else
