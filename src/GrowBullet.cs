@@ -34,6 +34,7 @@ public class GrowBullet : ReliableBullet
     public MeshRenderer RendererToChangeColor;
     protected Material m;
     protected List<Transform> GrowParts;
+    private Dictionary<Transform, Vector3> ChildBaseScales = new Dictionary<Transform, Vector3>();
     public GameObject BloodyExplosionEffect;
 	// Use this for initialization
 	protected override void Start () {
@@ -169,7 +170,12 @@ public class GrowBullet : ReliableBullet
                 GrowParts[i].localScale = s;
 
                 for (int j = 0; j < GrowParts[i].childCount; j++)
-                    GrowParts[i].GetChild(j).localScale *= (1f / size);
+                {
+                    Transform child = GrowParts[i].GetChild(j);
+                    if (!ChildBaseScales.ContainsKey(child))
+                        ChildBaseScales[child] = child.localScale;
+                    child.localScale = ChildBaseScales[child] * (1f / size);
+                }
             }
         }
     }
@@ -203,7 +209,8 @@ public class GrowBullet : ReliableBullet
             if (GrowParts[0] != null)
             {
                 HealthHandler h = HealthHandler.getHandler(GrowParts[0].gameObject);
-                h.sendDamage(this.gameObject, h, "Growth", 50f, false);
+                if (h != null)
+                    h.sendDamage(this.gameObject, h, "Growth", 50f, false);
 
                 // GetComponentsInChildren includes the part itself, so at most the first four
                 // handlers found each take another 50.
