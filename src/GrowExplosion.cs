@@ -61,6 +61,10 @@ public class GrowExplosion : MonoBehaviour
                         // Growth rises linearly with lifetime and never drops below 1; with
                         // MaxGrow 2.5 and maxLifeTime 5, it is 1 until 2 seconds, then 1.5 at 3
                         // seconds.
+                        if (this.GrowPartChains[i][0] == null || this.GrowPartChains[i][j] == null)
+                        {
+                            continue;
+                        }
                         float growth = Mathf.Clamp(this.MaxGrow * (this.lifeTime / (float)this.maxLifeTime), 1f, this.MaxGrow);
                         Vector3 scale = Vector3.one;
                         CapsuleCollider capsule = this.GrowPartChains[i][0].GetComponent<CapsuleCollider>();
@@ -84,12 +88,15 @@ public class GrowExplosion : MonoBehaviour
                             }
                             scale *= 1.3f;
                         }
+                        Vector3 previousScale = this.GrowPartChains[i][j].localScale;
                         this.GrowPartChains[i][j].localScale = scale;
-                        // Children are scaled down by the growth factor to offset the inherited
-                        // parent scale.
+                        // Children are scaled by the inverse of the parent's scale change to offset
+                        // the inherited parent scale.
                         for (int k = 0; k < this.GrowPartChains[i][j].childCount; k++)
                         {
-                            this.GrowPartChains[i][j].GetChild(k).localScale *= 1f / growth;
+                            Vector3 childScale = this.GrowPartChains[i][j].GetChild(k).localScale;
+                            childScale.Scale(new Vector3(previousScale.x / scale.x, previousScale.y / scale.y, previousScale.z / scale.z));
+                            this.GrowPartChains[i][j].GetChild(k).localScale = childScale;
                         }
                     }
                 }
@@ -135,7 +142,10 @@ public class GrowExplosion : MonoBehaviour
                 {
                     HealthHandler healthHandler = HealthHandler.getHandler(this.GrowPartChains[i][0].gameObject);
                     // Each chain root takes 50 damage tagged "Growth".
-                    healthHandler.sendDamage(base.gameObject, healthHandler, "Growth", 50f, false);
+                    if (healthHandler != null)
+                    {
+                        healthHandler.sendDamage(base.gameObject, healthHandler, "Growth", 50f, false);
+                    }
                     HealthHandler[] componentsInChildren = this.GrowPartChains[i][0].GetComponentsInChildren<HealthHandler>();
                     // The growing sound is stopped and a burst sound played only when a blood
                     // effect is assigned.
