@@ -30,6 +30,8 @@ public class GunKeysUI : MonoBehaviour
 
     private vp_FPPlayerEventHandler player;
 
+    private bool primariesMoved;
+
     public bool HideRows;
     public bool HideImpossible;
     public bool HideIfNotPresent;
@@ -61,7 +63,10 @@ public class GunKeysUI : MonoBehaviour
         if (this.player == null )
         {
             this.player = StrafeMan_Controller.playerComponent.myEventHandler;
-            this.player.Register(this);
+            if (this.player != null)
+            {
+                this.player.Register(this);
+            }
         }
         // Keeps the HUD on the level generator's whitelist.
         if (LevelGenManager.TheLevelGenManager != null && !LevelGenManager.TheLevelGenManager.isWhiteListed(this.gameObject))
@@ -117,17 +122,21 @@ public class GunKeysUI : MonoBehaviour
         // to 3, so each of the first four keys shows one primary.
         if (LevelGenManager.CurrentMod == LevelGenManager.RunMod.AllPrimariesNothingElse)
         {
-            Transform slot0 = this.Groups[0].GetChild(0);
-            Transform slot2 = this.Groups[0].GetChild(2);
-            Transform slot3 = this.Groups[0].GetChild(3);
-            Transform slot4 = this.Groups[0].GetChild(4);
-            slot2.transform.SetAsFirstSibling();
-            slot3.transform.SetParent(this.Groups[1].transform);
-            slot3.transform.SetAsFirstSibling();
-            slot4.transform.SetParent(this.Groups[2].transform);
-            slot4.transform.SetAsFirstSibling();
-            slot0.transform.SetParent(this.Groups[3].transform);
-            slot0.transform.SetAsFirstSibling();
+            if (!this.primariesMoved)
+            {
+                Transform slot0 = this.Groups[0].GetChild(0);
+                Transform slot2 = this.Groups[0].GetChild(2);
+                Transform slot3 = this.Groups[0].GetChild(3);
+                Transform slot4 = this.Groups[0].GetChild(4);
+                slot2.transform.SetAsFirstSibling();
+                slot3.transform.SetParent(this.Groups[1].transform);
+                slot3.transform.SetAsFirstSibling();
+                slot4.transform.SetParent(this.Groups[2].transform);
+                slot4.transform.SetAsFirstSibling();
+                slot0.transform.SetParent(this.Groups[3].transform);
+                slot0.transform.SetAsFirstSibling();
+                this.primariesMoved = true;
+            }
             // Only the first name of keys 1 to 4 is mapped, to its row's first child.
             for (int j = 0; j < 4; j++)
             {
@@ -196,7 +205,7 @@ public class GunKeysUI : MonoBehaviour
         {
             while (this.Groups[i].childCount > 1)
             {
-                UnityEngine.Object.DestroyImmediate(this.Groups[i].GetChild(1));
+                UnityEngine.Object.DestroyImmediate(this.Groups[i].GetChild(1).gameObject);
             }
         }
     }
