@@ -45,9 +45,9 @@ public class GunScale : MonoBehaviour {
 	}
 	public void SetScale(float scale){//scale between 0.5f and 1f
 		CurrentScale = Mathf.Clamp(scale,.5f,1f);
-		// Uses the unclamped argument, so the model can leave the 0.5–1 range even though
-		// CurrentScale cannot.
-		transform.localScale=Vector3.one*scale*StartScale;
+		// Uses the clamped value, so the model stays in the 0.5–1 range just as
+		// CurrentScale does.
+		transform.localScale=Vector3.one*CurrentScale*StartScale;
 	}
 	public float getScale(){
 		return CurrentScale;
