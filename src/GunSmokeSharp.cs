@@ -103,6 +103,11 @@ public class GunSmokeSharp : MonoBehaviour {
 			lineMaterial.SetColor("_TintColor",thisColor);
 		}
 	}
+	void OnDestroy(){
+		if(lineMaterial!=null){
+			Destroy(lineMaterial);
+		}
+	}
 	Vector3 getSmokeVec(){
 		Vector3 temp;
 		temp.x = Random.Range(-1f,1f);
