@@ -35,6 +35,7 @@ public class HarvesterProjectile : MonoBehaviour, IRangedEnemyProjectile {
 	protected Enemy_Controller projectileOwner;
 	protected bool destroyed;
 	void Start() {
+		prevFixedPosition = transform.position;
 
 	}
 
