@@ -77,6 +77,7 @@ public class BazookaRocket : ReliableBullet {
 		pos.y -= 1.5f;
 
 		vp_FPController pc = null;
+		HashSet<HealthHandler> damagedHandlers = new HashSet<HealthHandler>();
 
 		foreach (Collider col in cols) {
 			HealthHandler health = HealthHandler.getHandler(col.gameObject);
@@ -85,14 +86,15 @@ public class BazookaRocket : ReliableBullet {
 			float radius = (explosionDamageRadius * explosionDamageRadius);
 			// Falloff is computed on squared distances. At half the radius (2 of 4), 1 − 4/16
 			// gives 75% damage. Distances measure to each collider's transform, not its surface,
-			// so percentile can go negative for large objects.
-			float percentile = 1 - (distance / radius);
+			// so percentile is held at zero for large objects.
+			float percentile = Mathf.Max(0f, 1 - (distance / radius));
 
 			float fRadius = (explosionForceRadius * explosionForceRadius);
-			float percentile2 = 1 - (distance / fRadius);
+			float percentile2 = Mathf.Max(0f, 1 - (distance / fRadius));
 
 			if (health != null) {
-				health.sendDamage(this.gameObject, health, this.DamageMethodName, (int)(percentile * maxDamage));
+				if (damagedHandlers.Add(health))
+					health.sendDamage(this.gameObject, health, this.DamageMethodName, (int)(percentile * maxDamage));
 				if (Enemy_Controller.GetEnemyController (col.gameObject) != null) {
 					Enemy_Controller e = Enemy_Controller.GetEnemyController (col.gameObject);
 					Vector3 force = (e.transform.position - pos).normalized;

@@ -115,20 +115,23 @@ public class Harvester_Bees : MonoBehaviour
         // Force points away from a centre 1.5 units below the blast, which lifts targets upward.
         center.y -= 1.5f;
         vp_FPController playerController = null;
+        System.Collections.Generic.HashSet<HealthHandler> damagedHandlers = new System.Collections.Generic.HashSet<HealthHandler>();
         foreach (Collider collider in colliders)
         {
             HealthHandler healthHandler = HealthHandler.getHandler(collider.gameObject);
             Vector3 offset = collider.gameObject.transform.position - base.transform.position;
             float sqrDistance = offset.sqrMagnitude;
             float damageRadiusSqr = this.explosionDamageRadius * this.explosionDamageRadius;
-            // Damage falls off with squared distance and goes negative past the damage radius; at
+            // Damage falls off with squared distance and is zero past the damage radius; at
             // half the radius it keeps 75 percent.
-            float damageFalloff = 1f - sqrDistance / damageRadiusSqr;
+            float damageFalloff = Mathf.Max(0f, 1f - sqrDistance / damageRadiusSqr);
             float forceRadiusSqr = this.explosionForceRadius * this.explosionForceRadius;
-            float forceFalloff = 1f - sqrDistance / forceRadiusSqr;
+            float forceFalloff = Mathf.Max(0f, 1f - sqrDistance / forceRadiusSqr);
             if (healthHandler != null)
             {
-                healthHandler.sendDamage(base.gameObject, healthHandler, "Bazooka", (float)((int)(damageFalloff * this.maxDamage)), false);
+                // A handler with several colliders in the blast takes its damage once.
+                if (damagedHandlers.Add(healthHandler))
+                    healthHandler.sendDamage(base.gameObject, healthHandler, "Bazooka", (float)((int)(damageFalloff * this.maxDamage)), false);
                 // The player is pushed only once, even when several of its colliders are in range.
                 if (playerController == null && collider.transform.root == StrafeMan_Controller.playerGameObject.transform)
                 {

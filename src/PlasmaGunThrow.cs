@@ -91,19 +91,21 @@ public class PlasmaGunThrow : MonoBehaviour {
 		explosionPos.y -= 1.5f;
 
 		vp_FPController fpControl = null;
+		System.Collections.Generic.HashSet<HealthHandler> damagedHandlers = new System.Collections.Generic.HashSet<HealthHandler>();
 		foreach (Collider col in hits) {
 			HealthHandler hh = HealthHandler.getHandler (col.gameObject);
 			Vector3 distance = col.gameObject.transform.position-this.transform.position;
 			float sqrDist = distance.sqrMagnitude;
 			float sqrdamageRadius = explosionDamageRadius*explosionDamageRadius;
 			// Falloff uses squared distance. At radius 3 and distance 1.5 the multiplier is 1 -
-			// 2.25/9 = 0.75. Beyond the radius it goes negative.
-			float damageMult = (1f-sqrDist/sqrdamageRadius);
+			// 2.25/9 = 0.75. Beyond the radius it is zero.
+			float damageMult = Mathf.Max(0f, 1f-sqrDist/sqrdamageRadius);
 
 			float sqrRange = explosionForceRadius*explosionForceRadius;
-			float forceMult = 1-sqrDist/sqrRange;
+			float forceMult = Mathf.Max(0f, 1-sqrDist/sqrRange);
 			if (hh!=null){
-				hh.sendDamage(this.gameObject, hh, "RailgunShot", (int)(damageMult* maxDamage),false);
+				if (damagedHandlers.Add(hh))
+					hh.sendDamage(this.gameObject, hh, "RailgunShot", (int)(damageMult* maxDamage),false);
 				if (Enemy_Controller.GetEnemyController (col.gameObject) != null) {
 					Enemy_Controller ec = (Enemy_Controller.GetEnemyController (col.gameObject));
 					ec.setMotorThrottle (((ec.transform.position-explosionPos).normalized)*forceMult*Force*.001f);
