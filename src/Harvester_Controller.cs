@@ -168,7 +168,7 @@ public class Harvester_Controller : Enemy_Controller, IHandlesHealth, ISpawnable
 			if (this != null && this.m_EnemyPath != null) 
 				this.m_EnemyPath.turningSpeed = 2f;
 
-			if (SeekSound) {
+			if (this != null && SeekSound) {
 				AudioSource source = GetComponent<AudioSource>();
 				if (source != null) {
 					source.loop = true;
