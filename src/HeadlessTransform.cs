@@ -21,7 +21,7 @@ public class HeadlessTransform {
 
     public HeadlessTransform() {
         position = new Vector3();
-        rotation = new Quaternion();
+        rotation = Quaternion.identity;
         steps = 100;
         requireActivation = false;
         deleteAfterUse = false;
