@@ -216,9 +216,8 @@ public class HealthHandler : MonoBehaviour {
                 KilledBy = Info.Sender;
                 CauseOfDeath = Info.Source;
                 TimeOfDeath = Time.time;
-                // This reads playerComponent without a null check, unlike the invincibility check
-                // above.
-                if (StrafeMan_Controller.playerComponent.hh == this)
+                // Like the invincibility check above, this checks playerComponent for null first.
+                if (StrafeMan_Controller.playerComponent != null && StrafeMan_Controller.playerComponent.hh == this)
                 {
                     SetupStatsDescriptionText(Info);
                 }
@@ -343,7 +342,7 @@ if(DeathSFX != null && DeathSFX.Length > 0)
             StatsDescKiller = "BOSS ROCKET";
             StatsDescCauseOfDeath = null;
         }
-        else if (killerOwner == "StrafeMan" || COD == "PlayerExplosion" || COD == "Fall Damage" || COD == "TripBomb" || COD == "RailgunShot" || killer.name == "secondary(Clone)")
+        else if (killerOwner == "StrafeMan" || COD == "PlayerExplosion" || COD == "Fall Damage" || COD == "TripBomb" || COD == "RailgunShot" || (killer != null && killer.name == "secondary(Clone)"))
         {
             StatsDescKiller = "Suicide";
             StatsDescCauseOfDeath = null;

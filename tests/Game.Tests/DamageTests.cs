@@ -53,5 +53,18 @@ namespace Game.Tests
             Assert.Equal(plays + 1, STRAFESave.GetCachedSave().TotalPlays);
             Assert.Equal("FIRE", STRAFESave.GetCachedSave().LastKilledBy);
         }
+
+        [Fact]
+        public void AnEnemyDiesWhileNoPlayerIsThere()
+        {
+            var enemy = new GameObject("Grunt").AddComponent<HealthHandler>();
+            int deaths = 0;
+            enemy.DiedCallbacks += () => deaths++;
+
+            enemy.sendDamage(new GameObject("Barrel"), enemy, "Barrel", 1000f);
+
+            Assert.Equal(0f, enemy.health);
+            Assert.Equal(1, deaths);
+        }
     }
 }
