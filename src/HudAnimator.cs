@@ -177,6 +177,7 @@ public class HudAnimator : MonoBehaviour {
 				s.spatialBlend = 0f;
 				s.panStereo = 0f;
 				// The fifth pickup wraps the bars to 0 and raises MaxHealth by 10, then heals 10.
+				StopAllCoroutines ();
 				StrafeMan_Controller.playerComponent.HealthUpgradeBars = 0;
 				StrafeMan_Controller.playerComponent.CompletedHealthUpgrades = 1;
 				myHealth.MaxHealth += 10f;
