@@ -127,9 +127,9 @@ public class HudCamera : MonoBehaviour {
 				bool mapKey = Input.GetButtonDown ("Map");
 
 				if (canUseMap && Input.GetButton ("StatsScreen")) {
-					// The stats button counts fixedDeltaTime even though this runs in Update, so
-					// the 0.4 threshold is in those units, not real seconds.
-					statsKeyCounter += Time.fixedDeltaTime;
+					// The stats button counts deltaTime, so the 0.4 threshold is in seconds of
+					// holding.
+					statsKeyCounter += Time.deltaTime;
 				} else {
 					statsKeyCounter = 0f;
 				}
@@ -182,7 +182,7 @@ public class HudCamera : MonoBehaviour {
 
 				// The map closes on its key, on pause, or when the map becomes unavailable, such
 				// as during level generation.
-				if ((helmScreen == NONE && mapKey && !paused && canUseMap) ||
+				if ((helmScreen == NONE && mapKey && !paused && canUseMap && (!inTransition || transitionTargetTransform == MapViewTarget)) ||
 					(helmScreen == MAP && (!canUseMap || mapKey || paused))) {
 					
 					// Toggle view
