@@ -79,12 +79,13 @@ public class IcarusDoorsAnimator : MonoBehaviour {
 		}
 
 		if( AcceptedCols.ContainsKey( Col ) ){
-			// The same controller can own several colliders, so it is held only once and a second
-			// collider entering changes nothing.
+			// The same controller can own several colliders, so it is held once per collider inside
+			// and a second collider entering does not restart the door.
 			if( !HoldingDoorOpen.Contains( AcceptedCols[ Col ] ) ){
 				HoldingDoorOpen.Add( AcceptedCols[ Col ] );
 			}
 			else{
+				HoldingDoorOpen.Add( AcceptedCols[ Col ] );
 				return;
 			}
 		}
@@ -114,8 +115,8 @@ public class IcarusDoorsAnimator : MonoBehaviour {
 		}
 
 		if( AcceptedCols.ContainsKey( Col ) ){
-			// A controller is dropped on the first of its colliders to exit, even when another of
-			// its colliders is still inside.
+			// One entry of the controller is dropped per collider that exits, so it stays held while
+			// another of its colliders is still inside.
 			if( HoldingDoorOpen.Contains( AcceptedCols[ Col ] ) ){
 				HoldingDoorOpen.Remove( AcceptedCols[ Col ] );
 			}
