@@ -52,6 +52,7 @@ public class IcarusServer : MonoBehaviour {
 	}
 
 	void Death(){
+		finishedSleeping = true;
 		myExploder.Explode();
 		// CheckStanding may already have destroyed the AudioSource.
 		if( myAudio != null ){
