@@ -81,7 +81,7 @@ public class InventoryItem : MonoBehaviour
 
         // Runs after Start's swap below, so the secondary text is the one that gets its NLINE
         // markers turned into line breaks.
-        if ((ItemName == "Gameboy" && StrafeMan_Controller.playerComponent.myEventHandler.GetItemCount.Send("GameboyBattery") < 1)||LevelGenManager.TheLevelGenManager.loops>0)
+        if ((ItemName == "Gameboy" && StrafeMan_Controller.playerComponent.myEventHandler.GetItemCount.Send("GameboyBattery") < 1)||(LevelGenManager.TheLevelGenManager.loops>0 && !string.IsNullOrEmpty(this.secondaryDescription)))
         {
             Description = this.secondaryDescription;
         }
