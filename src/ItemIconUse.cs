@@ -193,7 +193,7 @@ public class ItemIconUse : MonoBehaviour
 
         //stepped-cooldown animation
 
-        if (Mathf.Abs(cooldownScale-lastCooldownScale)>=1f/32f||cooldownScale==0)//if there is a fairly significant step change or it finishes
+        if (Mathf.Abs(cooldownScale-lastCooldownScale)>=1f/32f||(cooldownScale==1&&lastCooldownScale!=1))//if there is a fairly significant step change or it finishes
         {
             // Floor to 32 steps: a scale of 0.75 gives height 24/32, and the position and texture
             // offset move by 0.25 minus a quarter of that so the bar stays anchored.
