@@ -42,9 +42,9 @@ public class JoystickUtilities
         }
         prevInput = input;
 
-        // The ramp is always added as a positive amount, so for negative input it lowers the size
-        // of the result.
-        float output = (input + Mathf.Clamp(turnTime - 0.1f, 0.0f, 0.6f)) * 3.0f;
+        // The ramp is added in the direction of the input, so it raises the size
+        // of the result either way.
+        float output = (input + Mathf.Sign(input) * Mathf.Clamp(turnTime - 0.1f, 0.0f, 0.6f)) * 3.0f;
         return output;
     }
 }
