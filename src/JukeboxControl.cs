@@ -43,6 +43,7 @@ public class JukeboxControl : MonoBehaviour
     public GameObject[] ZoneSelected;
 
     int CurrentZone = 2;
+    Coroutine colorFade;
 
     public void ToggleLooping()
     {
@@ -59,7 +60,7 @@ public class JukeboxControl : MonoBehaviour
         JukeboxControl.Jukebox = this;
         Power = true;
         // Fades from CurrentZone's start value 2 to StartingZone at launch.
-        StartCoroutine(ChangeMaterialColors(CurrentZone, StartingZone));
+        colorFade = StartCoroutine(ChangeMaterialColors(CurrentZone, StartingZone));
     }
     public void StartFirstSong()
     {
@@ -87,12 +88,11 @@ public class JukeboxControl : MonoBehaviour
 
     public void ChangeSong(int Zone)
     {
-        // StopCoroutine is given a new enumerator, not the running one, so an earlier fade can
-        // keep running alongside the new one.
+        // Any earlier fade still running is stopped before the new one starts.
         if (!Power||CurrentZone != Zone)
         {
-            StopCoroutine(ChangeMaterialColors(CurrentZone, Zone));
-            StartCoroutine(ChangeMaterialColors(CurrentZone, Zone));
+            if (colorFade != null) StopCoroutine(colorFade);
+            colorFade = StartCoroutine(ChangeMaterialColors(CurrentZone, Zone));
         }
         // The old blip is cleared before zone or song change, while the indices still point at it.
         SongBlips[CurrentZone * 4 + CurrentSong].SetActive(false);
@@ -236,8 +236,8 @@ public class JukeboxControl : MonoBehaviour
         PlayNewSong();
         if (CurrentZone != prevZone)
         {
-            StopCoroutine(ChangeMaterialColors(prevZone, CurrentZone));
-            StartCoroutine(ChangeMaterialColors(prevZone, CurrentZone));
+            if (colorFade != null) StopCoroutine(colorFade);
+            colorFade = StartCoroutine(ChangeMaterialColors(prevZone, CurrentZone));
         }
     }
 }
