@@ -24,16 +24,18 @@ public class KeyDoor : MonoBehaviour
     private string roomName = "NOT SET";
     private Vector3 scannerPos = Vector3.zero;
     protected float originalValue = -1.0f;
+    private float originalMaxValue = -1.0f;
     protected SpawnTask adjustedTask = null;
 
     public void OnDisable()
     {
-        // Clears the shared head door and restores the spawn count raised in AdjustSpawnableCount.
-        HeadKeyDoor = null;
+        // Clears the shared head door if it is this one and restores the spawn count raised in AdjustSpawnableCount.
+        if (HeadKeyDoor == this)
+            HeadKeyDoor = null;
         if (this.adjustedTask != null && this.originalValue > -1.0f)
         {
             this.adjustedTask.Min = this.originalValue;
-            this.adjustedTask.Max = this.originalValue;
+            this.adjustedTask.Max = this.originalMaxValue;
         }
     }
 
@@ -208,8 +210,9 @@ public class KeyDoor : MonoBehaviour
             {
                 this.adjustedTask = task;
                 this.originalValue = task.Min;
+                this.originalMaxValue = task.Max;
                 // Every matching task gets Min and Max both set to Min + 2, so the level spawns
-                // exactly two more keycards; the original Min is kept for OnDisable.
+                // exactly two more keycards; the original Min and Max are kept for OnDisable.
                 task.Min = task.Min + 2.0f;
                 task.Max = task.Min;
             }

@@ -137,6 +137,34 @@ namespace Game.Tests
             Assert.True(leaf.transform.position.y > 2f);
         }
 
+        [Fact]
+        public void AnotherKeyDoorShutOffLeavesTheHeadDoorToOpenByItsScanner()
+        {
+            LevelRooms.Register();
+            var manager = new GameObject("LevelGenManager").AddComponent<LevelGenManager>();
+            manager.EnemySpawner = new[] { manager.gameObject.AddComponent<LevelEnemySpawning>() };
+            LevelGenManager.Random = new SharpNeat.Utility.FastRandom(3);
+            var wall = new GameObject("Wall");
+            wall.AddComponent<BoxCollider>().size = new Vector3(0.1f, 4f, 6f);
+            wall.transform.position = new Vector3(-1.05f, 2f, 2.5f);
+            var door = PropPrefabs.HeadKeyDoor(Vector3.zero);
+            var doorway = new GameObject("DoorWay");
+            doorway.transform.SetParent(new GameObject("Room").transform, false);
+            Assert.True(door.SpawnScanner(doorway.AddComponent<DoorWay1>()));
+            var scanner = Object.FindObjectOfType<Scanner>();
+            PropPrefabs.HeadKeyDoor(new Vector3(20f, 0f, 0f)).gameObject.SetActive(false);   // a door the level does not use
+            Assert.Same(door, KeyDoor.HeadKeyDoor);
+
+            var player = Player(new Vector3(scanner.transform.position.x, 0f, 1f));
+            MiniGameScenes.GiveDescriptionText(player.GetComponent<StrafeMan_Controller>());
+            PropPrefabs.Head(new Vector3(scanner.transform.position.x, 1.75f, 2f), scanner.ChosenFace);
+            Engine.RunFrames(130);
+            Press();
+            Press();
+            Engine.RunFrames(120);
+            Assert.True(door.BufferBlocker == null);
+        }
+
         static void Press()
         {
             UnityEngine.Input.SetButton("Interact", true); Engine.RunFrames(1); UnityEngine.Input.SetButton("Interact", false); Engine.RunFrames(30);
