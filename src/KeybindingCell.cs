@@ -317,7 +317,7 @@ public class KeybindingCell : MonoBehaviour {
 			{
 				// Labels are matched by their localized, upper-cased text in the duplicate check
 				// below.
-				text.text = GetKeyString(aMap.elementIdentifierName);
+				text.text = GetKeyString(mouse > 0 ? aMap.elementIdentifierName : aMap.keyCode.ToString());
 			}
 		}
 
@@ -331,14 +331,14 @@ public class KeybindingCell : MonoBehaviour {
 			{
 				menuRef.cellText [i].text = string.Empty;
 				int otherActionID = menuRef.cellInfo [i].actionID;
+				Pole otherCellPole = menuRef.cellInfo [i].pole;
 
-				// binds is reassigned here, so the reapply step below writes into the last map
-				// fetched (Keyboard, category 1) after any duplicate was found.
+				// binds is reassigned here; the reapply step below fetches its own map.
 				binds = player.controllers.maps.GetMap(ControllerType.Mouse, 0, 0, 0);
 				ActionElementMap[] temp1 = binds.GetElementMapsWithAction(otherActionID);
 				foreach (ActionElementMap aMap in temp1)
 				{
-					if (aMap.axisContribution == pole)
+					if (aMap.axisContribution == otherCellPole)
 					{
 						binds.DeleteElementMap(aMap.id);
 					}
@@ -348,7 +348,7 @@ public class KeybindingCell : MonoBehaviour {
 				ActionElementMap[] temp2 = binds.GetElementMapsWithAction(otherActionID);
 				foreach (ActionElementMap aMap in temp2)
 				{
-					if (aMap.axisContribution == pole)
+					if (aMap.axisContribution == otherCellPole)
 					{
 						binds.DeleteElementMap(aMap.id);
 					}
@@ -358,7 +358,7 @@ public class KeybindingCell : MonoBehaviour {
 				ActionElementMap[] temp3 = binds.GetElementMapsWithAction(otherActionID);
 				foreach (ActionElementMap aMap in temp3)
 				{
-					if (aMap.axisContribution == pole)
+					if (aMap.axisContribution == otherCellPole)
 					{
 						binds.DeleteElementMap(aMap.id);
 					}
@@ -368,7 +368,7 @@ public class KeybindingCell : MonoBehaviour {
 				ActionElementMap[] temp4 = binds.GetElementMapsWithAction(otherActionID);
 				foreach (ActionElementMap aMap in temp4)
 				{
-					if (aMap.axisContribution == pole)
+					if (aMap.axisContribution == otherCellPole)
 					{
 						binds.DeleteElementMap(aMap.id);
 					}
@@ -402,6 +402,18 @@ public class KeybindingCell : MonoBehaviour {
 		//Ugly Reapply
 		if (otherAction != -1)
 		{
+			foreach (ControllerType ct in new ControllerType[] { ControllerType.Mouse, ControllerType.Keyboard })
+			{
+				binds = player.controllers.maps.GetMap(ct, 0, categoryID, 0);
+				foreach (ActionElementMap aMap in binds.GetElementMapsWithAction(otherAction))
+				{
+					if (aMap.axisContribution == otherPole)
+					{
+						binds.DeleteElementMap(aMap.id);
+					}
+				}
+			}
+			binds = player.controllers.maps.GetMap(mouse > 0 ? ControllerType.Mouse : ControllerType.Keyboard, 0, categoryID, 0);
 			if (mouse == 1)
 			{
 				binds.CreateElementMap(new ElementAssignment(actionElementType, otherAction, otherPole));
@@ -417,10 +429,21 @@ public class KeybindingCell : MonoBehaviour {
 		}
 
 
-		// Adds the left-click bind for action 25 back after every rebind, since the steps above
+		// Adds the left-click bind for action 25 back when it is missing, since the steps above
 		// may have deleted it.
 		binds = player.controllers.maps.GetMap(ControllerType.Mouse, 0, 1, 0);
-		binds.CreateElementMap (new ElementAssignment (3, 25, pole)); //Left Click Always Select Something
+		bool hasLeftClick = false;
+		foreach (ActionElementMap aMap in binds.GetElementMapsWithAction(25))
+		{
+			if (aMap.elementIdentifierId == 3 && aMap.axisContribution == Pole.Positive)
+			{
+				hasLeftClick = true;
+			}
+		}
+		if (!hasLeftClick)
+		{
+			binds.CreateElementMap (new ElementAssignment (3, 25, Pole.Positive)); //Left Click Always Select Something
+		}
 
 		// Saves every change to the user data store right away.
 		ReInput.userDataStore.Save ();

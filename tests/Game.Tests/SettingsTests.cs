@@ -144,6 +144,54 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void RebindingToAKeyThatAnotherCellShowsFromTheStartTakesItFromThatCell()
+        {
+            var player = ReInput.players.GetPlayer(0);
+            var keyboard = player.controllers.maps.GetMap(ControllerType.Keyboard, 0, 0, 0);
+            keyboard.CreateElementMap(3, Pole.Positive, KeyCode.F, ModifierKeyFlags.None);             // action 3 on F
+            keyboard.CreateElementMap(4, Pole.Positive, KeyCode.LeftControl, ModifierKeyFlags.None);   // action 4 on Left Control
+
+            var events = new GameObject("EventSystem").AddComponent<EventSystem>();
+            var menuGo = new GameObject("ControlsMenu");
+            menuGo.SetActive(false);
+            var menu = menuGo.AddComponent<ControlsSubMenuController>();
+            menu.enabled = false;                // the test opens no player
+            menu.EventSystem = events;
+            menuGo.SetActive(true);
+            Transform parent = menuGo.transform;
+            for (int i = 0; i < 2; i++) { var g = new GameObject("Grid" + i); g.transform.SetParent(parent); parent = g.transform; }
+            KeybindingCell[] cells = new KeybindingCell[2];
+            for (int i = 0; i < 2; i++)
+            {
+                var row = new GameObject("Row" + i);
+                row.transform.SetParent(parent);
+                new GameObject("Back").AddComponent<Image>().transform.SetParent(row.transform);
+                var cellGo = new GameObject("Cell" + i);
+                cellGo.transform.SetParent(row.transform);
+                var text = cellGo.AddComponent<Text>();
+                var header = row.AddComponent<Header>();
+                Set(header, "ForegroundElement", text);
+                header.CurrentMenuController = menu;
+                cells[i] = cellGo.AddComponent<KeybindingCell>();
+                cells[i].actionID = 3 + i;
+                cells[i].pole = Pole.Positive;
+                menu.cellText.Add(text);
+                menu.cellInfo.Add(cells[i]);
+            }
+            Engine.RunFrames(1);
+
+            cells[0].StartKeybinding();
+            Engine.RunFrames(1);
+            UnityEngine.Input.SetKey(KeyCode.LeftControl, true);
+            Engine.RunFrames(1);
+            UnityEngine.Input.SetKey(KeyCode.LeftControl, false);
+            Assert.False(cells[0].keybinding);
+            Assert.Equal(KeybindingCell.GetKeyString("LeftControl"), menu.cellText[0].text);
+            Assert.Equal("", menu.cellText[1].text);   // the other cell on Left Control lost its bind
+            Assert.Null(KeybindingCell.GetKeyName(4));
+        }
+
+        [Fact]
         public void TranslationHookShowsTheKeyTextAndTheTextureOfTheChosenLanguage()
         {
             var go = new GameObject("Label");
