@@ -13,6 +13,8 @@ public class KickstarterSecret : MonoBehaviour
 
 	protected bool hasFoundSecret;
 
+	bool countedInTotal;
+
 
 	/// <summary>
 	/// Each secret adds itself to the level total when it starts, and the level total drops when it
@@ -28,7 +30,7 @@ public class KickstarterSecret : MonoBehaviour
 
     void OnDestroy()
     {
-        if(LevelGenManager.TheLevelGenManager.isGenerating)
+        if(LevelGenManager.TheLevelGenManager.isGenerating && countedInTotal)
         LevelGenManager.TheLevelGenManager.SecretsInThisLevel--;
     }
 
@@ -40,12 +42,16 @@ public class KickstarterSecret : MonoBehaviour
 			if (!ContingentObj.activeInHierarchy && Counts)
             {
 				LevelGenManager.TheLevelGenManager.SecretsInThisLevel++;
+				countedInTotal = true;
 			}
 		}
 		else
 		{
 			if (Counts)
+			{
 				LevelGenManager.TheLevelGenManager.SecretsInThisLevel++;
+				countedInTotal = true;
+			}
 		}
 		
 	}
