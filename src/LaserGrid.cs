@@ -156,11 +156,11 @@ public class LaserGrid : MonoBehaviour
 				}
 			}
 
-			// Hum.Length - 1 as the exclusive upper bound means the last clip is never picked, and
-			// a single clip never plays.
-			if (DoesDamage && HumSound == null && Hum != null && Hum.Length > 1)
+			// Hum.Length as the exclusive upper bound lets any clip be picked, and a single clip
+			// plays too.
+			if (DoesDamage && HumSound == null && Hum != null && Hum.Length > 0)
 			{
-				HumSound = Strafe_Utils.PlayAudioAt(Hum [Random.Range (0, Hum.Length - 1)], transform.position, 1, 1, 0, group);
+				HumSound = Strafe_Utils.PlayAudioAt(Hum [Random.Range (0, Hum.Length)], transform.position, 1, 1, 0, group);
 				HumSound.loop = true;
 			}
 
@@ -193,8 +193,8 @@ public class LaserGrid : MonoBehaviour
 					if (ec.myHealth == null)
 						continue;
 
-					// A health of zero still counts as alive here.
-					if (ec.myHealth.health >= 0)
+					// A health of zero counts as dead here.
+					if (ec.myHealth.health > 0)
 					{
 						r.origin = ec.transform.position + Vector3.up;
 						RaycastHit hit;
