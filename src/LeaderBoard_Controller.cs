@@ -220,6 +220,7 @@ public class LeaderBoard_Controller : MonoBehaviour
     /// </summary>
     void updateImproved()
     {
+        if (beenInRoom.PreviousSettings.PreviousBest == 0) { return; }
         float diff = SS.time - beenInRoom.PreviousSettings.PreviousBest;
         string displaytext = string.Empty;
         if (diff < 0)
