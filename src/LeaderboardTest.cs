@@ -50,7 +50,8 @@ public class LeaderboardTest : MonoBehaviour {
 		System.DateTime dt = new System.DateTime();
 		dt = new System.DateTime(1970, 1, 1, 0, 0, 0, 0);
 		// Server time is seconds since the Unix epoch, so 86400 gives 1970-01-02.
-		dt = dt.AddSeconds(Steamworks.SteamUtils.GetServerRealTime());
+		if(SteamManager.Initialized)
+			dt = dt.AddSeconds(Steamworks.SteamUtils.GetServerRealTime());
 		Debug.Log(dt.Date.ToString() );
 		
 
@@ -70,6 +71,8 @@ public class LeaderboardTest : MonoBehaviour {
 	private void OnFindLeaderboard( Steamworks.LeaderboardFindResult_t pCallback, bool bIOFailure )
 	{
 		Debug.Log(pCallback.m_bLeaderboardFound + "   whaas " + bIOFailure);
+		if (bIOFailure || pCallback.m_bLeaderboardFound == 0)
+			return;
 		
 		System.DateTime dt = new System.DateTime();
 		dt = new System.DateTime(1970, 1, 1, 0, 0, 0, 0);
