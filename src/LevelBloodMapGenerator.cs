@@ -151,14 +151,15 @@ public class LevelBloodMapGenerator : MonoBehaviour
 					yield return null;
 				}
 				
-				foreach( BloodMapTexture tex in bloodMapTextures )
+				for( int t = 0; t < bloodMapTextures.Length; t++ )
 				{
+					BloodMapTexture tex = bloodMapTextures[t];
 					MeshRenderer render = tex.GetComponent<MeshRenderer>();
-					if( helpers[ tex.MaterialIndex ] == null )
+					if( helpers[ t ] == null )
 					{
 						Debug.Log( helpers.Length + "   " + tex.MaterialIndex );
 					}
-					tex.SetupOptimalShader( helpers[ tex.MaterialIndex ], render.sharedMaterials[ tex.MaterialIndex ], false );
+					tex.SetupOptimalShader( helpers[ t ], render.sharedMaterials[ tex.MaterialIndex ], false );
 					if( rendererSize > 0 )
 					{
 						List<Material> materials = new List<Material>( render.sharedMaterials );
@@ -409,6 +410,7 @@ public class LevelBloodMapGenerator : MonoBehaviour
 	public GameObject AttemptSpawnCeilingDrip( Vector3 position )
 	{
 		float rand = UnityEngine.Random.value;
+		ceilingDrips.RemoveAll( d => d == null );
 		if( rand > CeilingDripRateChance || ceilingDrips.Count >= 40 )
 			return null;
 
@@ -422,6 +424,7 @@ public class LevelBloodMapGenerator : MonoBehaviour
 	#region toxic effects
 	public GameObject AttemptSpawnToxicEffect( Vector3 position )
 	{
+		toxicEffects.RemoveAll( e => e == null );
 		if(  toxicEffects.Count >= 40 )
 			return null;
 		
