@@ -78,7 +78,7 @@ public class LevelEnemySpawning : MonoBehaviour
 
         for (int index = 0; index < ToSpawnInLevel.Count; index++)
         {
-            if (!SpawnableToRebuildSet.ContainsKey(ToSpawnInLevel[index].Spawnable))
+            if (ToSpawnInLevel[index].Spawnable == null || !SpawnableToRebuildSet.ContainsKey(ToSpawnInLevel[index].Spawnable))
                 continue;
 
             List<RebuildSpawnable> arrayAtIndex = SpawnableToRebuildSet[ToSpawnInLevel[index].Spawnable];
@@ -264,7 +264,9 @@ public class LevelEnemySpawning : MonoBehaviour
 
                 if (enemyList.Count <= 0)
                 {
-                    creditLists.Remove(enemyList);
+                    int emptyIndex = creditLists.IndexOf(enemyList);
+                    creditLists.RemoveAt(emptyIndex);
+                    creditArray.RemoveAt(emptyIndex);
                     continue;
                 }
 
@@ -272,9 +274,10 @@ public class LevelEnemySpawning : MonoBehaviour
                 if (enemy == null)
                     continue;
 
-                // An enemy is added once each time it is picked, so it can appear in the list more
-                // than once and count toward drops again.
-                implenmetedenemies.Add(enemy);
+                // An enemy is added only the first time it is picked, so it counts toward drops
+                // once.
+                if (!implenmetedenemies.Contains(enemy))
+                    implenmetedenemies.Add(enemy);
             }
 
 
@@ -339,7 +342,7 @@ public class LevelEnemySpawning : MonoBehaviour
         {
             yield return null;
 
-            if (!SpawnableToRebuildSet.ContainsKey(ToSpawnInLevel[index].Spawnable))
+            if (ToSpawnInLevel[index].Spawnable == null || !SpawnableToRebuildSet.ContainsKey(ToSpawnInLevel[index].Spawnable))
                 continue;
 
             List<RebuildSpawnable> arrayAtIndex = SpawnableToRebuildSet[ToSpawnInLevel[index].Spawnable];
@@ -501,7 +504,9 @@ public class LevelEnemySpawning : MonoBehaviour
 
                 if (enemyList.Count <= 0)
                 {
-                    creditLists.Remove(enemyList);
+                    int emptyIndex = creditLists.IndexOf(enemyList);
+                    creditLists.RemoveAt(emptyIndex);
+                    creditArray.RemoveAt(emptyIndex);
                     continue;
                 }
 
@@ -509,7 +514,8 @@ public class LevelEnemySpawning : MonoBehaviour
                 if (enemy == null)
                     continue;
 
-                implenmetedenemies.Add(enemy);
+                if (!implenmetedenemies.Contains(enemy))
+                    implenmetedenemies.Add(enemy);
             }
 
             if (enemy.creditsAmount + 1 <= enemy.maxCredits)
