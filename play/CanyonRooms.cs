@@ -25,7 +25,7 @@ public static class CanyonRooms
             SceneManager.SceneBuilders[Prefix + p] = () =>
             {
                 // Named by its scene: the generator books a room's uses by its name (src/LevelNode1.cs:774), so a pass named
-                // as an Icarus room had its uses booked to that room, and level 5's draw (src/LevelGenManager.cs:2179) then
+                // as an Icarus room had its uses booked to that room, and level 5's draw (src/LevelGenManager.cs:2184) then
                 // took the passes level 4 had laid for unused ones and left out the rest.
                 var room = LevelRooms.BuildRoom(pass);
                 room.name = Prefix + pass;

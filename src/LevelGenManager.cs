@@ -667,6 +667,11 @@ public class LevelGenManager : MonoBehaviour
             && (_Time != -1f || CurrentLevel > 1)
             && DemoBuild;
 
+        if (timeToStopCountingSecretsHasComeHasItNo)
+        {
+            InactiveTimer += Time.unscaledDeltaTime;
+        }
+
         // Any key press resets the inactivity timer. Past 60 seconds, scene 0 is loaded.
         if (Input.anyKeyDown)
         {
@@ -2267,6 +2272,7 @@ public class LevelGenManager : MonoBehaviour
     /// </summary>
     public void FinishQuickRestart()
     {
+        TheLevelGenManager.DoneGenerating -= FinishQuickRestart;
         FindObjectOfType<DoomStyleWipe>().DoIt(-1);
         teleportActions action = FindObjectOfType<teleportActions>();
         action.teleport();
