@@ -51,9 +51,9 @@ public class LevelGenSpawner : MonoBehaviour {
 		if (refresh) {
 			refresh = false;
 
-			gameObject.name = ToSpawn.gameObject.name;
+			if (ToSpawn != null) gameObject.name = ToSpawn.gameObject.name;
 
-			if(!string.IsNullOrEmpty(AddedName)) gameObject.name += "-" + AddedName;
+			if(ToSpawn != null && !string.IsNullOrEmpty(AddedName)) gameObject.name += "-" + AddedName;
 
 			if (ToSpawn != null)
 				gizmosRenderer = ToSpawn.GetComponentsInChildren<MeshFilter> ();
@@ -63,6 +63,7 @@ public class LevelGenSpawner : MonoBehaviour {
 
 			Gizmos.color = Color.green;
 			Transform oldParent = transform.parent;
+			Vector3 oldScale = this.transform.localScale;
 
 			for (int i = 0; i < gizmosRenderer.Length; i++) {
 
@@ -82,8 +83,8 @@ public class LevelGenSpawner : MonoBehaviour {
 				}
 			}
 
-			this.transform.localScale = Vector3.one;
 			transform.SetParent (oldParent, true);
+			this.transform.localScale = oldScale;
 		}
 	}
 
