@@ -54,9 +54,9 @@ public class LevelGeoGeneratorCave : LevelGeoGenerator
         phase = phase%(2 * Mathf.PI);
         if (skipAhead)
         {
-            // Uniform in [-phaseRate/2, phaseRate/2) before clamping, so with phaseRate 1 and
-            // minPhaseRate 1 the result is always 1.
-            currentPhaseRate = phaseRate * UnityEngine.Random.value - phaseRate / 2;
+            // Uniform in [phaseRate - phaseRateDrift/2, phaseRate + phaseRateDrift/2) before
+            // clamping to minPhaseRate.
+            currentPhaseRate = phaseRate + phaseRateDrift * UnityEngine.Random.value - phaseRateDrift / 2;
             currentPhaseRate = Mathf.Clamp(currentPhaseRate, minPhaseRate, float.MaxValue);
         }
 
@@ -137,8 +137,8 @@ public class LevelGeoGeneratorCave : LevelGeoGenerator
             Ray ray = new Ray(disp.transform.position + Vector3.up, disp.transform.right);
             RaycastHit hit;
             
-            // A sign is created before the cast, so a prefab instance is still made when nothing
-            // is hit within 15 units.
+            // A sign is created before the cast and destroyed again when nothing is hit within
+            // 15 units.
             if (Physics.SphereCast(ray, 1f, out hit, 15f))
             {
                 
@@ -166,6 +166,10 @@ public class LevelGeoGeneratorCave : LevelGeoGenerator
                     if (topSign == CaveSign.signType.Train)
                         sign.SetSign(1, CaveSign.signType.Generator, false);
                 }
+            }
+            else
+            {
+                Destroy(go);
             }
         }
     }
@@ -241,10 +245,10 @@ public class LevelGeoGeneratorCave : LevelGeoGenerator
             PowerUpCrate puc = spa[i].ObjectToSpawn.GetComponent<PowerUpCrate>();
             if (puc != null)
             {
-                // Random.Next's upper bound is exclusive, so the last entry of the list is never
-                // chosen, and a list of one fails the bound check.
+                // Random.Next's upper bound is exclusive, so passing the count lets any entry of
+                // the list be chosen.
                 ValidSpawn spq = spa[i].spawnsBySector[0].myList
-                    [LevelGenManager.Random.Next(0, spa[i].spawnsBySector[0].myList.Count - 1)];
+                    [LevelGenManager.Random.Next(0, spa[i].spawnsBySector[0].myList.Count)];
                 Instantiate(FuseSpawnable, spq.GetPositionInRoom(), spq.GetRotationInRoom() 
                     * Quaternion.AngleAxis(-90f, Vector3.right) * 
                     Quaternion.AngleAxis(LevelGenManager.Random.Next(0,360), Vector3.forward));
