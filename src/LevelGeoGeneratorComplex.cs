@@ -100,9 +100,11 @@ public class LevelGeoGeneratorComplex : LevelGeoGenerator
             List<LevelNode1> NodesOfInterest = new List<LevelNode1>(PlacedNodes[0]);
             // Removes the rooms on either side of the merchant room. The higher index is removed
             // first, so the lower index still points at the same room. A MerchantIndex of 0 or of
-            // the last index makes one of these calls throw.
-            NodesOfInterest.RemoveAt(MerchantIndex + 1);
-            NodesOfInterest.RemoveAt(MerchantIndex - 1);
+            // the last index has only one neighbour, and the missing side is skipped.
+            if (MerchantIndex + 1 < NodesOfInterest.Count)
+                NodesOfInterest.RemoveAt(MerchantIndex + 1);
+            if (MerchantIndex - 1 >= 0)
+                NodesOfInterest.RemoveAt(MerchantIndex - 1);
             yield return MakeLaserTower(Merchant, NodesOfInterest);
         }
 
