@@ -170,8 +170,12 @@ public class LevelGeoGeneratorIcarusFour : LevelGeoGenerator
                     break;
                 }
             }
-            // If nothing is found, the search start moves one level deeper each pass, wrapping
-            // back to -1 just before the branch level.
+            // A full scan from level 0 that finds nothing ends the search. Otherwise the search
+            // start moves one level deeper each pass, wrapping back to -1 just before the branch level.
+            if (!foundBreakpoint && lastInd == -1)
+            {
+                break;
+            }
             if (!foundBreakpoint && lastInd + 1 <= indexOfKeyCardotherBranch - 1)
             {
                 lastInd++;
@@ -227,6 +231,10 @@ public class LevelGeoGeneratorIcarusFour : LevelGeoGenerator
                 {
                     break;
                 }
+            }
+            if (!foundBreakpoint2 && lastInd2 == -1)
+            {
+                break;
             }
             if (!foundBreakpoint2 && lastInd2 + 1 <= indexOfKeyCardotherBranch2 - 1)
             {
