@@ -131,9 +131,6 @@ public class LevelGeoGeneratorIcarusThree : LevelGeoGenerator
                                 req.requirementType = CardRequirement.CardRequirementType.KeyRequired;
                                 req.requiredKeyCardName = key.transform.GetChild(0).gameObject.name;
 
-                                // Also sets foundBreakpoint2, so the second door search loop is
-                                // skipped entirely.
-                                foundBreakpoint2 = true;
                                 foundBreakpoint = true;
                                 break;
                             }
@@ -141,15 +138,19 @@ public class LevelGeoGeneratorIcarusThree : LevelGeoGenerator
                         }
 
                     }
-                    if (foundBreakpoint2 == true)
+                    if (foundBreakpoint == true)
                     {
                         break;
                     }
                 }
-                if (foundBreakpoint2 == true)
+                if (foundBreakpoint == true)
                 {
                     break;
                 }
+            }
+            if (!foundBreakpoint && lastInd == -1)
+            {
+                break;
             }
             if (!foundBreakpoint && lastInd + 1 <= indexOfKeyCardotherBranch - 1)
             {
@@ -201,6 +202,10 @@ public class LevelGeoGeneratorIcarusThree : LevelGeoGenerator
                 {
                     break;
                 }
+            }
+            if (!foundBreakpoint2 && lastInd2 == -1)
+            {
+                break;
             }
             if (!foundBreakpoint2 && lastInd2 + 1 <= indexOfKeyCardotherBranch2 - 1)
             {

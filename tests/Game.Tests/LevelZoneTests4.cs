@@ -22,8 +22,8 @@ namespace Game.Tests
         }
 
         // Icarus Three lays the seeded rooms with side rooms 13 doors deep, seals a free doorway at most 4 deep behind a
-        // yellow key-card door with its key in that room, and ends the main path on a vendor room whose free doorways
-        // all ask for the yellow key.
+        // yellow key-card door with its key in that room, a second one deeper behind a red key-card door, and ends the
+        // main path on a vendor room whose free doorways all ask for the yellow key.
         [Fact]
         public void IcarusThreeSeedsItsLevelWithTheYellowKeyBranchAndVendorEnd()
         {
@@ -31,11 +31,14 @@ namespace Game.Tests
             var layout = Layout(geo);
             Assert.Equal(14, geo.PlacedNodes.Count);
             var doors = Object.FindObjectsOfType<LockedDoor>().Where(d => d.gameObject != geo.gameObject).ToList();
+            var red = Assert.Single(doors, d => d.DoorType == 2);
+            Assert.Equal("RedKeyCard", red.cardRequirement.requiredKeyCardName);
+            doors.Remove(red);
             Assert.All(doors, d => Assert.Equal((0, CardRequirement.CardRequirementType.KeyRequired, "YellowKeyCard"),
                 (d.DoorType, d.cardRequirement.requirementType, d.cardRequirement.requiredKeyCardName)));
             var vendor = Assert.IsType<LevelNodePropable>(geo.EndNode);
             Assert.Equal(vendor.readonlyDoors.Count + 1, doors.Count);
-            var key = Object.FindObjectsOfType<KeyCard>().Single();
+            var key = Object.FindObjectsOfType<KeyCard>().Single(k => k.Color == 0);
             var keyRoom = geo.PlacedNodes.Take(5).SelectMany(b => b).Single(n => n.transform.position + Vector3.up * 5 == key.transform.position);
             Assert.Contains(doors, d => keyRoom.readonlyDoors.Any(w => w.attachedTo == null && d.transform.position == w.transform.position + Vector3.up * 15 + w.transform.forward * 10));
             Engine.Reset();
