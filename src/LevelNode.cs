@@ -27,6 +27,8 @@ private List<CustomCollider> customColliders = new List<CustomCollider>();
 /// </summary>
 public void pbStart () {
 
+	customColliders.Clear();
+	clearDoors();
 	findCustomColliders ();
 	findDoors ();
 	//spawn pluggedDoors.
@@ -38,11 +40,13 @@ public void pbStart () {
 
 
 /// <summary>
-/// Start and pbStart both append to the same lists without clearing them, so running both lists
-/// each door and collider twice.
+/// Start and pbStart both clear the lists before refilling them, so running both lists
+/// each door and collider once.
 /// </summary>
 public void Start () {
 
+	customColliders.Clear();
+	clearDoors();
 	findCustomColliders ();
 	findDoors ();
 	}
@@ -307,11 +311,16 @@ public static bool snapDoorToDoor(GameObject staysStill, GameObject snaps){
 	//test for collision detection.
 		LevelNodeManager lnm = (LevelNodeManager)pivotBObj.GetComponent<LevelNode>().myManager;
 
-		// The list is expected to include the moved room itself; its overlap with itself is
-		// refused only if its narrow colliders intersect each other.
+		// The list is expected to include the moved room itself; it is skipped, since it always
+		// overlaps itself.
 		List<GameObject> tempNodes = lnm.Getnodes();
 		//go through all nodes in LNM
 		foreach (GameObject tp in tempNodes) {
+
+			if(tp == pivotBObj)
+			{
+				continue;
+			}
 
 			//Collider intersects
 		if(pivotBObj.GetComponent<Collider>().bounds.Intersects(tp.GetComponent<Collider>().bounds))
@@ -384,8 +393,8 @@ public static bool snapDoorToDoor(GameObject staysStill, GameObject snaps){
 		doorA.setAttached(true);
 
 		IDoorWay doorB =(IDoorWay)B.GetComponent(typeof(IDoorWay));
-		doorB.setAttached(true);
 		doorB.setDataObject(A);
+		doorB.setAttached(true);
 	return true ;
 
 }
