@@ -196,13 +196,13 @@ public class LevelNode1 : MonoBehaviour
 
     public virtual DoorWay1 getRandomUnattachedDoorAnyType()
     {
-        if (myDoors.Count < 1)
+        List<DoorWay1> free = myDoors.Where(d => !d.attached).ToList();
+        if (free.Count < 1)
         {
             return null;
         }
-        // Next's upper bound is exclusive, so the last door in the list is never picked; the
-        // attached flag is not checked here either, so an attached door can come back.
-        return myDoors[LevelGenManager.Random.Next(0, myDoors.Count - 1)];
+        // Any free door can be picked, the last one in the list included.
+        return free[LevelGenManager.Random.Next(0, free.Count)];
     }
 
     public virtual DoorWay1 getRandomUnattachedDoorOfType(int x, int y)
@@ -297,7 +297,7 @@ public class LevelNode1 : MonoBehaviour
             int MirrorZ = 1;
             if (x < .5 && !otherNode.gameObject.name.Contains("erchant") && !otherNode.gameObject.name.Contains("Track")
                 && !otherNode.gameObject.name.Contains("Security")
-                && otherNode.GetComponent<NoFlip>() == null)
+                && otherNode.GetComponent<NoFlip>() == null && otherNode.transform.localScale.x > 0)
             {
 
                 // MirrorZ is fixed at 1, so only the X axis is ever flipped and the inequality
@@ -414,7 +414,7 @@ public class LevelNode1 : MonoBehaviour
             var euler = otherNode.transform.eulerAngles;
             // The end node must stay level: any roll or pitch over 1 degree after snapping rejects
             // the attach and restores the old transform.
-            if (Mathf.Abs(euler.x) > 1 || Mathf.Abs(euler.z) > 1)
+            if (Mathf.Abs(Mathf.DeltaAngle(0f, euler.x)) > 1 || Mathf.Abs(Mathf.DeltaAngle(0f, euler.z)) > 1)
             {
                 otherNode.transform.rotation = oldRotation;
                 otherNode.transform.position = oldPosition;
@@ -1125,9 +1125,9 @@ public class LevelNode1 : MonoBehaviour
                         Vector3 oldPosition = otherRoom.transform.position;
                         Quaternion oldRotation = otherRoom.transform.rotation;
                         // Each room, the door's own room included, is tested against door, and
-                        // only that pair's colliders are checked. With allowMirror left on, a test
-                        // can mirror otherRoom's scale and that is not undone.
-                        if (room.SnapToMyDoor(door, otherRoom, otherDoor, new LevelNode1[] { otherRoom, room }))
+                        // only that pair's colliders are checked. Mirroring is turned off, so no
+                        // test changes otherRoom's scale.
+                        if (room.SnapToMyDoor(door, otherRoom, otherDoor, new LevelNode1[] { otherRoom, room }, false))
                         {
                             door.DoorsWeCanConnectWith.Add(otherDoor.DoorID);
                             door.DoorsConnect_List.Add(otherDoor.DoorID);
