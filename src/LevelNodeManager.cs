@@ -70,12 +70,15 @@ public class LevelNodeManager : MonoBehaviour {
 			if(relativeRateIndex.Count ==0){
 				relativeRateIndex.Add(s.relativeRate);
 			}
-			else if(s.relativeRate!=0){
+			else{
 				relativeRateIndex.Add(s.relativeRate + relativeRateIndex[relativeRateIndex.Count-1]);
 			}
 		}
 			for(int i =0;i<numberOfNodesToSpawn;i++){
 			int myIndex;
+			if(!hasSpawnableRule(relativeRateDenominator)){
+				break;
+			}
 			do{
 			
 			myIndex = getRelativeIndexfromtInt(relativeRateDenominator);
@@ -228,13 +231,13 @@ public class LevelNodeManager : MonoBehaviour {
                 if(relativeRateIndex.Count ==0){
                     relativeRateIndex.Add(s.relativeRate);
                 }
-                else if(s.relativeRate!=0){
+                else{
                     relativeRateIndex.Add(s.relativeRate + relativeRateIndex[relativeRateIndex.Count-1]);
                 }
 				// Each rule's minimum count is placed first and taken off both the rule's cap and
 				// the number of random picks still owed.
 				for(int i = 0; i< s.minSpawnRate;i++){ //based on rules instead of actual designer additions
-		                    tmpGO = (Resources.Load(SpawnPoolFolder+"/"+s.myName) as GameObject);
+		                    tmpGO = (Instantiate(Resources.Load(SpawnPoolFolder+"/"+s.myName)) as GameObject);
 		                    pb_Object[] pbObjects = tmpGO.GetComponentsInChildren<pb_Object>();
 
 
@@ -246,6 +249,9 @@ public class LevelNodeManager : MonoBehaviour {
             }
 		for(int i =0;i<numberOfNodesToSpawn;i++){ //based on numnodes to spawn
 			int myIndex;
+			if(!hasSpawnableRule(relativeRateDenominator)){
+				break;
+			}
 			do{
 			
 			myIndex = getRelativeIndexfromtInt(relativeRateDenominator);
@@ -255,7 +261,7 @@ public class LevelNodeManager : MonoBehaviour {
 				GameObject myResource = (Resources.Load(SpawnPoolFolder+"/"+NodeRules[myIndex].myName) 
             								as GameObject);
 				if(myResource!=null){
-					tmpGO = myResource;
+					tmpGO = (GameObject)Instantiate(myResource);
 				}
 				else{
 					Debug.Log(NodeRules[myIndex].myName+"     this is a problem!!!!!!!!!    RESET YOUR PLUGGED FOLDER!");
@@ -274,6 +280,9 @@ public class LevelNodeManager : MonoBehaviour {
 	/// <param name="rRI">Rri.</param>
 	protected int getRelativeIndexfromtInt(int rRI){
 		int index = -1;
+		if(rRI<=0 && relativeRateIndex.Count>0){
+			return UnityEngine.Random.Range(0,relativeRateIndex.Count);
+		}
 		int random = UnityEngine.Random.Range(0,rRI);
 		for(int i = 0;i<relativeRateIndex.Count;i++){
 			// Using <= means a draw of 0 always lands in the first bucket, giving it one extra
@@ -284,6 +293,15 @@ public class LevelNodeManager : MonoBehaviour {
 			}
 		}
 		return index;
+	}
+
+	private bool hasSpawnableRule(int relativeRateDenominator){
+		foreach(nodeSpawner s in NodeRules){
+			if(s.maxSpawnRate>0 && (relativeRateDenominator<=0 || s.relativeRate>0)){
+				return true;
+			}
+		}
+		return false;
 	}
 
 	protected void fixNodesMinMax(){
