@@ -117,6 +117,7 @@ public class DoorWay1_CanyonSpecial : DoorWay1
                 if (doorWantsToAttach == false)
                 {
                     Debug.LogError(otherDoor + " does not want to attach to " + this);
+                    attachedTo = null;
                     return false;
                 }
                 // The portal and this side's opening happen only after the other door has agreed
@@ -194,6 +195,14 @@ public class LevelGeoGeneratorCanyon : LevelGeoGenerator
     protected Seeker OurSeeker;
     protected int pathAttempted = -1;
 
+    private void ReleaseSeeker()
+    {
+        if (OurSeeker == null) return;
+        OurSeeker.pathCallback -= BeaconPathFinished;
+        Destroy(OurSeeker.gameObject);
+        OurSeeker = null;
+    }
+
     private void BeaconPathFinished(Path p)
     {
         if (p.path.Count == 0)
@@ -203,6 +212,11 @@ public class LevelGeoGeneratorCanyon : LevelGeoGenerator
             // in PlacedNodes[0].
             Debug.Log("Path Failed " + PlacedNodes[0][pathAttempted].gameObject.name);
             {
+                if (pathAttempted <= 0)
+                {
+                    ReleaseSeeker();
+                    return;
+                }
                 pathAttempted--;
                 OurSeeker.StartPath(PlacedNodes[0][0].getNeighbors[0].neighborDoor.transform.position, PlacedNodes[0][pathAttempted].getNeighbors[0].neighborDoor.transform.position);
                 return;
@@ -264,7 +278,7 @@ public class LevelGeoGeneratorCanyon : LevelGeoGenerator
 
                 myGameObjects[i].transform.rotation *= Quaternion.Euler(TiltX, TiltY, TiltZ);
             }
-            OurSeeker = null;
+            ReleaseSeeker();
             Debug.Log("Completed path " + p.path.Count);
         }
 
@@ -275,6 +289,7 @@ public class LevelGeoGeneratorCanyon : LevelGeoGenerator
         yield return new YieldInstruction();
         {
 
+            ReleaseSeeker();
             GameObject g = new GameObject("Beacon", typeof(Seeker));
             OurSeeker = g.GetComponent<Seeker>();
             Vector3 StartPath = PlacedNodes[0][0].getNeighbors[0].neighborDoor.transform.position;
@@ -334,14 +349,15 @@ public class LevelGeoGeneratorCanyon : LevelGeoGenerator
             // Both rooms need a free door of this size, or the size is skipped.
             if (getDoorsOne.Count < 1 || getDoorsTwo.Count < 1) continue; //skip...
 
-            // This candidate copy is never refilled, so once one node1 door has exhausted it, the
-            // other node1 doors of this size get no partners.
+            // This candidate copy is refilled for each node1 door, so every node1 door of this size
+            // is tried against all node2 doors of that size.
             List<DoorWay1> getDoorsTwoCopy = new List<DoorWay1>(getDoorsTwo);
 
 
             while (getDoorsOne.Count > 0)
             {
                 DoorWay1 doorToAttach = getDoorsOne[LevelGenManager.Random.Next(0, getDoorsOne.Count)];
+                getDoorsTwoCopy = new List<DoorWay1>(getDoorsTwo);
                 while (getDoorsTwoCopy.Count > 0)
                 {
                     DoorWay1 toTest = getDoorsTwoCopy[LevelGenManager.Random.Next(0, getDoorsTwoCopy.Count)];
