@@ -313,7 +313,7 @@ public class LightingSceneAdjuster : MonoBehaviour
     {
         if (CurrentDirectional != null)
         {
-            Destroy(CurrentDirectional);
+            Destroy(CurrentDirectional.gameObject);
         }
     }
 
