@@ -109,7 +109,7 @@ public class Lightning : MonoBehaviour, ISecondaryDamageUpgrades
         prevBends.Add(PlayerCamtransform.forward);
         prevBendDir = prevBends[0];
         // The beam grows at Speed units per second until the raycast hits something.
-        currentDistance += Speed * Time.fixedDeltaTime;
+        currentDistance = Mathf.Min(currentDistance + Speed * Time.fixedDeltaTime, maxDistance);
         myShooter.ShowMuzzleFlash();
 
     }
@@ -241,7 +241,7 @@ public class Lightning : MonoBehaviour, ISecondaryDamageUpgrades
             Distance = hits.distance;
 
             // Every collider up to the first hit gets damaged, so the beam pierces; the first hit
-            // can appear here as well and be damaged twice.
+            // can appear here as well but is only damaged once.
             RaycastHit[] extraHits = Physics.RaycastAll(LaserRay, Distance);
 
             HealthHandler hh = HealthHandler.getHandler(hits.collider.gameObject);
@@ -272,7 +272,7 @@ public class Lightning : MonoBehaviour, ISecondaryDamageUpgrades
                 }
 
 
-                if (ehh != null && doDamage)
+                if (ehh != null && ehh != hh && doDamage)
                 {
                     ehh.sendDamage(gameObject, ehh, "lightning", damage, false);
                 }

@@ -231,6 +231,27 @@ namespace Game.Tests
             UnityEngine.Input.SetButton("Secondary", false);
         }
 
+        // What the beam stops at (a target on the default layer, not an enemy it passes through) is hurt as much as the
+        // enemy it pierces, not twice a tick.
+        [Fact]
+        public void TheLightningBeamHurtsWhatItStopsAtOnceATick()
+        {
+            RailgunAtEnemyBeforeWall(p => PlayerRig.AddLightning(p), out var pierced);
+            UnityEngine.Input.SetButton("Secondary", true);
+            Engine.RunFrames(20);
+            UnityEngine.Input.SetButton("Secondary", false);
+            var piercedHealth = pierced.health;
+            Engine.Reset();
+
+            RailgunAtEnemyBeforeWall(p => PlayerRig.AddLightning(p), out var stopped);
+            stopped.gameObject.layer = 0;
+            UnityEngine.Input.SetButton("Secondary", true);
+            Engine.RunFrames(20);
+            UnityEngine.Input.SetButton("Secondary", false);
+            Assert.True(piercedHealth < 100f, "pierced " + piercedHealth);
+            Assert.Equal(piercedHealth, stopped.health);
+        }
+
         [Fact]
         public void TheChargedBeamFiresOnlyOnceFullyChargedAndHurtsAllAlongItForItsLife()
         {
