@@ -19,9 +19,9 @@ public class LivesCounter : MonoBehaviour {
 					transform.parent.parent = null;
 					LiveLost = false;
 
-					// Child index equals Lives, so the parent needs at least Lives+1 children.
-					transform.GetChild(Lives).gameObject.SetActive(true);
-					transform.GetChild (Lives).gameObject.GetComponent<RawImageAnimator> ().manualPlayGo = true;
+					// Child index equals Lives (0 when the count is unset), so the parent needs at least Lives+1 children.
+					transform.GetChild(Mathf.Max(Lives, 0)).gameObject.SetActive(true);
+					transform.GetChild (Mathf.Max(Lives, 0)).gameObject.GetComponent<RawImageAnimator> ().manualPlayGo = true;
 				});
 		}
 	}
