@@ -16,7 +16,7 @@ public class LoadGoingHome : MonoBehaviour {
 	{
 		// This only triggers when the player has this object selected and holds the FirewatchHands
 		// weapon.
-		if (Input.GetButtonDown ("Interact") && StrafeMan_Controller.playerComponent.selectedButton == this.gameObject && StrafeMan_Controller.playerComponent.myEventHandler.CurrentWeaponName.Get () == "FirewatchHands") 
+		if (!Interacted && Input.GetButtonDown ("Interact") && StrafeMan_Controller.playerComponent.selectedButton == this.gameObject && StrafeMan_Controller.playerComponent.myEventHandler.CurrentWeaponName.Get () == "FirewatchHands") 
 		{
 			Interacted = true;
 			FlowerPickup.EmptyHands = true;

@@ -232,6 +232,22 @@ namespace Game.Tests
             Assert.True(PauseMenuController.Paused);
         }
 
+        // Interact pressed again at the flower box while the eyes close: Going Home is still loaded once.
+        [Fact]
+        public void TheFlowerBoxPressedTwiceDuringTheFadeLoadsGoingHomeOnce()
+        {
+            var player = MiniGameTests4.Hub();
+            player.SetPosition(GameObject.Find("Flower").transform.position - new Vector3(0f, 1.75f, 1.2f));
+            Engine.RunFrames(10);
+            Press("Interact", 10);
+            player.SetPosition(GameObject.Find("FlowerBox").transform.position - new Vector3(0f, 1.75f, 1.2f));
+            Engine.RunFrames(10);
+            Press("Interact", 60);
+            Press("Interact", 5 * 60);
+            Assert.Single(Live<GoingHome>());
+            Assert.Equal(1, Enumerable.Range(0, SceneManager.sceneCount).Count(i => SceneManager.GetSceneAt(i).name == "Going Home"));
+        }
+
         [Fact]
         public void TheLuftManWinsAtLuftensteinsExitWhichGivesThePlayerBackAndOpensTheSafe()
         {
