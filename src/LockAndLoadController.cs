@@ -14,6 +14,7 @@ public class LockAndLoadController : MonoBehaviour
     protected LevelNode1 ActiveRound; // Current Node with live spawners
     protected List<Enemy_Controller> ActiveEnemies; // Alive enemies
     protected List<SectrSpawner> roundTwo;
+    protected Dictionary<LevelNode1, List<SectrSpawner>> RoundTwoInRoom; // Second wave per node
 
     public static LockAndLoadController Instance
     {
@@ -44,6 +45,7 @@ public class LockAndLoadController : MonoBehaviour
         SpawnersInRoom = new Dictionary<LevelNode1, SectrSpawner[]>();
         Locks = new List<GameObject>();
         ActiveEnemies = new List<Enemy_Controller>();
+        RoundTwoInRoom = new Dictionary<LevelNode1, List<SectrSpawner>>();
 
         foreach (LevelNode1 node in Nodes)
         {
@@ -79,8 +81,7 @@ public class LockAndLoadController : MonoBehaviour
             // Spawners with no child, a first child named with "arrier", or BrickSpawner are
             // excluded from the round.
             AllSpawners = AllSpawners.Where(n => n.transform.childCount > 0 && !n.transform.GetChild(0).name.Contains("arrier") && !n.name.Contains("BrickSpawner")).ToArray();
-            // With 60% odds this room gets a copied second wave; roundTwo is one field, so a later
-            // room overwrites an earlier room's copies.
+            // With 60% odds this room gets a copied second wave, stored per room in RoundTwoInRoom.
             if(UnityEngine.Random.value < 00.6)
             { // Double number of spawners!
 
@@ -91,6 +92,7 @@ public class LockAndLoadController : MonoBehaviour
                     copy.SetActive(true);
                     roundTwo.Add(copy.GetComponent<SectrSpawner>());
                 }
+                RoundTwoInRoom[node] = roundTwo;
             }
             Debug.Log(node.name + " with "+AllSpawners.Length);
             SpawnersInRoom.Add(node, AllSpawners);
@@ -132,6 +134,9 @@ public class LockAndLoadController : MonoBehaviour
                 SectrSpawner[] TheseNodes = SpawnersInRoom[node];
 
                 ActiveRound = node;
+                List<SectrSpawner> wave;
+                RoundTwoInRoom.TryGetValue(node, out wave);
+                roundTwo = wave;
 
                 // Turn On
                 foreach (SectrSpawner a in TheseNodes)
@@ -148,6 +153,7 @@ public class LockAndLoadController : MonoBehaviour
 
                 foreach (Enemy_Controller e in ActiveEnemies)
                 {
+                    if (e != null)
                     e.sendAudioAggro(100000000, StrafeMan_Controller.playerGameObject, "Player");
                 }
             });
