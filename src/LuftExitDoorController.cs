@@ -11,15 +11,20 @@ public class LuftExitDoorController : MonoBehaviour {
     private List<SpriteRenderer> dots = new List<SpriteRenderer>();
 
     /// <summary>
-    /// Static, changed by every pilot's OnEnable and OnDisable; reset to zero when this controller
-    /// starts.
+    /// Static, changed by every pilot's OnEnable and OnDisable; reset to zero before the first
+    /// scene loads.
     /// </summary>
     public static int currentSolCount = 0;
+
+    [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.BeforeSceneLoad)]
+    private static void ResetSolCount()
+    {
+        currentSolCount = 0;
+    }
 
 	// Use this for initialization
 	void Start () {
         dots = new List<SpriteRenderer>(gameObject.GetComponentsInChildren<SpriteRenderer>());
-        currentSolCount = 0;
     }
 	
 	// Update is called once per frame
