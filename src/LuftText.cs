@@ -16,7 +16,7 @@ public class LuftText : MonoBehaviour {
     public float SpaceBetweenLeters = 0.2f;
 
     private Vector3 StartPos;
-    protected StringBuilder stringBuilder = new StringBuilder(40,40);
+    protected StringBuilder stringBuilder = new StringBuilder(40);
 
     public System.Text.StringBuilder s;
 
@@ -141,9 +141,8 @@ public class LuftText : MonoBehaviour {
         }
         if (stringBuilder.Length > spriteRenderer.Length)
         {
-            // Creates one child per character, not just the missing ones, so it relies on the list
-            // being emptied above.
-            for (int i = 0; i < stringBuilder.Length; ++i)
+            // Creates only the missing children, placed after the existing ones.
+            for (int i = spriteRenderer.Length; i < stringBuilder.Length; ++i)
 	        {
                 GameObject l = new GameObject("_");
                 l.AddComponent(typeof(SpriteRenderer));
@@ -169,11 +168,12 @@ public class LuftText : MonoBehaviour {
                 try
                 {
                     // Characters without a mapping throw and are skipped, leaving that sprite
-                    // unchanged.
+                    // blank.
                     spriteRenderer[i].sprite = Letters[CharToIndex[stringBuilder[i]]];
                 }
                 catch
                 {
+                    spriteRenderer[i].sprite = null;
                 }
             }
 	}
