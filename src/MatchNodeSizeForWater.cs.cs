@@ -112,8 +112,12 @@ public class MatchNodeSizeForWater : MonoBehaviour {
 			MeshRenderer rend = waters [x].GetComponent<MeshRenderer>();
 			BoxCollider bc = waters [x].GetComponent<BoxCollider> ();
 
-			// Every water needs a MeshRenderer and a BoxCollider here. CheckAllHaveBC lists the
+			// Waters without a MeshRenderer or a BoxCollider are skipped. CheckAllHaveBC lists the
 			// ones that lack a collider.
+			if (rend == null || bc == null)
+			{
+				continue;
+			}
 			rend.material.mainTextureScale = new Vector2 (bc.size.x/divisor.x, bc.size.z/divisor.y);
 		}
 	}
