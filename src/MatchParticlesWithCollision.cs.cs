@@ -35,6 +35,8 @@ public class MatchParticlesWithCollision : MonoBehaviour {
 	List<int> ints = new List<int>();
 
 	void Update () {
+		if (particles.Length < PSystem.particleCount)
+			particles = new ParticleSystem.Particle[PSystem.particleCount];
 		PSystem.GetParticles (particles);
 
 		bool NotEqual = false;
@@ -52,6 +54,11 @@ public class MatchParticlesWithCollision : MonoBehaviour {
 			}
 		}
 
+		for (int x = PSystem.particleCount; x < RecievingColliders.Count; x++)
+		{
+			RecievingColliders [x].SetActive (false);
+		}
+
 		// Removal runs from the highest index down so lower indices stay valid.
 		for (int x = ints.Count; x > 0; x --) 
 		{
@@ -65,6 +72,24 @@ public class MatchParticlesWithCollision : MonoBehaviour {
 		{
 			PSystem.SetParticles (particles, PSystem.particleCount);
 		}
+	}
+
+	void OnDisable () {
+		for (int x = 0; x < RecievingColliders.Count; x++)
+		{
+			if (RecievingColliders [x] != null)
+				RecievingColliders [x].SetActive (false);
+		}
+	}
+
+	void OnDestroy () {
+		for (int x = 0; x < RecievingColliders.Count; x++)
+		{
+			if (RecievingColliders [x] != null)
+				Destroy (RecievingColliders [x]);
+		}
+		RecievingColliders.Clear ();
+		HealthHandlers.Clear ();
 	}
 
 	public void OnParticleCollision(GameObject other) {
