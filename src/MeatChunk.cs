@@ -567,7 +567,7 @@ public class MeatChunk : StickyBody {
 
                 var toTravelHitPos = travelHitPoint - transform.position;
                 dot = Vector3.Dot( toTravelHitPos, travelHitNormal );
-                if( toTravelHitPos.magnitude <= meatChunk.boxColliderRadius || dot >= 0 ) {
+                if( travelHitNormal != Vector3.zero && (toTravelHitPos.magnitude <= meatChunk.boxColliderRadius || dot >= 0) ) {
                     var travelDir = slideVelocity.normalized;
                     var newHitPoint = travelHitPoint + travelDir * meatChunk.boxColliderRadius;
                     transform.position = newHitPoint;
@@ -620,7 +620,7 @@ public class MeatChunk : StickyBody {
 
             var boxColRadiusRay = Mathf.Sqrt( radiusCheckSqr ) * 1.1f;
 
-            var checkRay = new Ray( transform.position + hitNormal * boxColRadiusRay, -hitNormal );
+            var checkRay = new Ray( position + hitNormal * boxColRadiusRay, -hitNormal );
             var checkHit = new RaycastHit();
             if( Physics.Raycast( checkRay, out checkHit, boxColRadiusRay * 2, CollideWith ) ) {
                 var uvHelper = checkHit.collider.GetComponent<BloodMapUVHelper>();
