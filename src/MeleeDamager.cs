@@ -46,7 +46,7 @@ public class MeleeDamager : MonoBehaviour {
 	private int currentHighestVelocityNdx = -1;
 
 	/// <summary>
-	/// Bit i set means point i's newest sample has been read and its coroutine may take another.
+	/// Bit i set means point i's coroutine may take another sample.
 	/// Starting at -1 sets every bit.
 	/// </summary>
 	private int previousVelocityPositionConsumed = -1;
@@ -84,7 +84,7 @@ public class MeleeDamager : MonoBehaviour {
 
 	void OnValidate() {
 		if (SoundGroups.Length != 6) {
-			MeleeHitSoundsGroup[] temp = new MeleeHitSoundsGroup[SoundGroups.Length];
+			MeleeHitSoundsGroup[] temp = new MeleeHitSoundsGroup[6];
 			// When growing, the new entries are default structs whose HitType is set from their
 			// index.
 			if (SoundGroups.Length < 6) {
@@ -102,7 +102,7 @@ public class MeleeDamager : MonoBehaviour {
 			SoundGroups = temp;
 		}
 		if (ParticleEffectsGroups.Length != 6) {
-			MeleeHitParticleEffectsGroup[] temp = new MeleeHitParticleEffectsGroup[ParticleEffectsGroups.Length];
+			MeleeHitParticleEffectsGroup[] temp = new MeleeHitParticleEffectsGroup[6];
 			if (ParticleEffectsGroups.Length < 6) {
 				for (int i = 0; i < ParticleEffectsGroups.Length; i++) {
 					temp[i] = ParticleEffectsGroups[i];
@@ -117,7 +117,7 @@ public class MeleeDamager : MonoBehaviour {
 			}
 			ParticleEffectsGroups = temp;
 		}
-		// Throws if either array is shorter than six, because temp is sized to the old length.
+		// Both arrays hold exactly six entries here.
 		for (int i = 0; i < 6; i++) {
 			ParticleEffectsGroups[i].HitType = (MeleeHitType)i;
 			SoundGroups[i].HitType = (MeleeHitType)i;
@@ -208,9 +208,9 @@ public class MeleeDamager : MonoBehaviour {
 		var nextUpdate = Time.time;
 		var shiftedNdx = 1 << velPointNdx;
 		while ((currentlyTrackingPoints & (shiftedNdx)) != 0) {
-			// Waits on the consumed bit, which this file sets only when tracking starts. After
-			// that, this loop blocks until tracking of the point ends.
-			while ((previousVelocityPositionConsumed & (shiftedNdx)) == 0)
+			// Waits on the consumed bit, which is set when tracking starts and after each
+			// interval, and stops waiting once tracking of the point ends.
+			while ((previousVelocityPositionConsumed & (shiftedNdx)) == 0 && (currentlyTrackingPoints & (shiftedNdx)) != 0)
 				yield return new WaitForEndOfFrame();
 			secondPreviousVelocityPositions[velPointNdx] = previousVelocityPositions[velPointNdx];
 			previousVelocityPositions[velPointNdx] = velocityTrackingPoints[velPointNdx].position;
@@ -218,6 +218,7 @@ public class MeleeDamager : MonoBehaviour {
 			float diff = Time.time - nextUpdate;
 			nextUpdate = Time.time + trackingRateSeconds - diff;
 			yield return new WaitForSeconds(trackingRateSeconds - diff);
+			previousVelocityPositionConsumed |= shiftedNdx;
 		}
 	}
 
@@ -314,8 +315,10 @@ public class MeleeDamager : MonoBehaviour {
 					// The cast radius is the mean of the point's world scale, so the tracking
 					// object's size sets its hit width.
 					var velPointRadius = (adjustedVelocityPoint.lossyScale.x + adjustedVelocityPoint.lossyScale.y + adjustedVelocityPoint.lossyScale.z) / 3;
-					if (Physics.SphereCast(estimateCastRay, velPointRadius, out estimateCastHit, MeleeCastDistance, Strafe_Utils.AllLayersExcept(30))) {
+					var pointCastHit = new RaycastHit();
+					if (Physics.SphereCast(estimateCastRay, velPointRadius, out pointCastHit, MeleeCastDistance, Strafe_Utils.AllLayersExcept(30))) {
 						adjustedVelocityPointNdx = i;
+						estimateCastHit = pointCastHit;
 						if (hitEnemy != null) {
 							var enemyOfNormalHitObject = estimateCastHit.collider.gameObject.GetComponentInParent<Enemy_Controller>();
 							if (enemyOfNormalHitObject != null) { //Use  the normals HitEnemy, don't override!
