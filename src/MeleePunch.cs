@@ -59,9 +59,10 @@ public class MeleePunch : vp_FPWeaponShooter
     {
         base.OnEnable();
 
-        if (LevelGenManager.CurrentMod == LevelGenManager.RunMod.PunchOut)
+        Animator punchAnimator = GetComponentInChildren<Animator>();
+        if (LevelGenManager.CurrentMod == LevelGenManager.RunMod.PunchOut && punchAnimator != null)
         {
-            GetComponentInChildren<Animator>().speed = 1.7f;
+            punchAnimator.speed = 1.7f;
         }
 
         // create crosshair object
@@ -115,6 +116,10 @@ public class MeleePunch : vp_FPWeaponShooter
         }
 
         meleeAnimator = GetComponentInChildren<Animator>();
+        if (LevelGenManager.CurrentMod == LevelGenManager.RunMod.PunchOut)
+        {
+            meleeAnimator.speed = 1.7f;
+        }
         meleeDamager = GetComponentInChildren<MeleePunchDamager>();
 
         meleeDamager.StartAttackCallbacks += OnStartAttack;
