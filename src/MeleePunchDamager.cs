@@ -26,7 +26,7 @@ public class MeleePunchDamager : MeleeDamager {
         if (NextHitIsUpperCut)
         {
             // play sound at this transform
-            Strafe_Utils.PlayAudioAt(UpperCutSound, transform.position, 1.0f, 1.0f, 0.0f, group, true, 0.85f, 1.0f);
+            Strafe_Utils.PlayAudioAt(UpperCutSound, transform.position, 1.0f, 1.0f, 0.0f, upperCutAudiogroup, true, 0.85f, 1.0f);
         }
         else
         {
