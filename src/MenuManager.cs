@@ -436,6 +436,7 @@ public class MenuManager : MonoBehaviour {
 				animState = 1;
 			} else if (animState == 1 && MenuManager.Instance.pauseMenuController.background.doneReversing) {
 	
+				animState = -1;
 				var gs = stateMachine.GetState<MMGameState>();
 				stateMachine.GoToState(gs);
 				ControllerMapManager.PopRestriction();
