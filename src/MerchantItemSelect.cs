@@ -85,8 +85,10 @@ public class MerchantItemSelect : MonoBehaviour {
 		// each early return retries next frame.
 		if(!initialized){
 			if(buyZone == null){return;}
-			// These subscriptions sit before the item check, so they repeat on every frame that
-			// still has no item.
+			// These subscriptions sit before the item check, so each is removed first to keep it
+			// from stacking on every frame that still has no item.
+			buyZone.triggerCallbacks -= AllowSelection;
+			buyZone.exitTriggerCallbacks -= DisallowSelection;
 			buyZone.triggerCallbacks += AllowSelection;
 			buyZone.exitTriggerCallbacks += DisallowSelection;
 			if(myItem == null){return;}
@@ -262,27 +264,37 @@ public class MerchantItemSelect : MonoBehaviour {
 		inSequence = true;
 		Strafe_Utils.PlayAudioAt(failSound,transform.position,1,1,0,mixer,true);
 		foreach(Light light in lights){
-			light.color = Color.red;
+			if(light != null){
+				light.color = Color.red;
+			}
 		}
 		for(int i=0;i<4;i++){
 			foreach(Light light in lights){
-				light.intensity = 0;
+				if(light != null){
+					light.intensity = 0;
+				}
 			}
 			for(int j=0;j<5;j++){
 				yield return new WaitForFixedUpdate();
 			}
 			foreach(Light light in lights){
-				light.intensity = 8;
+				if(light != null){
+					light.intensity = 8;
+				}
 			}
 			for(int j=0;j<5;j++){
 				yield return new WaitForFixedUpdate();
 			}
 		}
 		foreach(Light light in lights){
-			light.color = Color.white;
+			if(light != null){
+				light.color = Color.white;
+			}
 		}
 		foreach(Light light in lights){
-			light.intensity = 3;
+			if(light != null){
+				light.intensity = 3;
+			}
 		}
 		inSequence = false;
 		selected = false;
