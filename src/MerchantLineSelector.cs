@@ -95,7 +95,9 @@ public class MerchantLineSelector : MonoBehaviour {
 			}
 			if(!blinking){
 				Selected();
-				sel.lookingAtScreen++;
+				if(selected){
+					sel.lookingAtScreen++;
+				}
 			}
 			sel.currentSelection = myID;
 		} else if(player.selectedButton != gameObject && selected && !blinking){
