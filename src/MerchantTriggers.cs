@@ -195,8 +195,9 @@ public class MerchantTriggers : MonoBehaviour {
 
         if (Open)
         {
-            // An unhappy merchant closes the door even while the player is still close.
-            if (Dist >= 4 || (!MerchantHappy))
+            // An unhappy merchant closes the door even while the player is still close, unless
+            // the merchant was successfully robbed.
+            if (Dist >= 4 || (!MerchantHappy && !SuccessfullyRobbed))
             {
                 CloseDoor();
             }
