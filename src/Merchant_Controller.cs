@@ -26,6 +26,7 @@ public class Merchant_Controller : Enemy_Controller, IHandlesHealth
     protected override void OnEnable()
     {
         base.OnEnable();
+        activateScreenRoutine = deactivateScreenRoutine = null;   // a disable stopped them
     }
     protected Seeker mySeeker;
     public int FleeDistance = 1000;
@@ -33,6 +34,7 @@ public class Merchant_Controller : Enemy_Controller, IHandlesHealth
     public Vector3 InitialAvoidance;
     public float VerticalGrowthSpeed = 1;
     protected float holoScreenHeightScale;
+    private Coroutine activateScreenRoutine, deactivateScreenRoutine;
     public bool GunEverFaced, AngryOnStart;
     protected override void Start()
     {
@@ -55,13 +57,14 @@ public class Merchant_Controller : Enemy_Controller, IHandlesHealth
         m_animator.SetBool("GunPointed", GunFacingMe);
         m_animator.SetBool("Crouched", Crouched);
 
-        // Aim is checked only while a weapon is wielded; GunFacingMe stays as it was otherwise.
+        // Aim is checked only while a weapon is wielded; GunFacingMe is false otherwise.
+        GunFacingMe = false;
         if (StrafeMan_Controller.playerComponent.myEventHandler.CurrentWeaponWielded.Get())
         {
             Ray ray = new Ray(StrafeMan_Controller.playerComponent.myCamera.transform.position, StrafeMan_Controller.playerComponent.myCamera.transform.forward);
             RaycastHit hit;
             // The sphere cast only hits layer 14 within 25 units; a hit on some other collider
-            // leaves GunFacingMe unchanged.
+            // leaves GunFacingMe false.
             if (Physics.SphereCast(ray, 0.4f, out hit, 25, Strafe_Utils.OnlyTheseLayers(14)))
             {
 
@@ -111,6 +114,7 @@ public class Merchant_Controller : Enemy_Controller, IHandlesHealth
             if (Vector3.Distance(StrafeMan_Controller.playerComponent.transform.position, transform.position) < 7.0f)
             {
                 Crouched = false;
+                MotorAcceleration = 0.17f;
                 mySeeker.StartPath(FleePath.Construct(transform.position, StrafeMan_Controller.playerComponent.transform.position, FleeDistance, null));
                 yield return new WaitForSeconds(4.0f);
             }
@@ -140,6 +144,7 @@ public class Merchant_Controller : Enemy_Controller, IHandlesHealth
             yield return new WaitForEndOfFrame();
             StartingScale.y += Time.deltaTime * VerticalGrowthSpeed;
             float newY = Mathf.Clamp(StartingScale.y, 0, holoScreenHeightScale);
+            StartingScale.y = newY;
             HologramScreen.transform.localScale = StartingScale;
         }
 
@@ -157,10 +162,12 @@ public class Merchant_Controller : Enemy_Controller, IHandlesHealth
             yield return new WaitForEndOfFrame();
             StartingScale.y -= Time.deltaTime * VerticalGrowthSpeed;
             float newY = Mathf.Clamp(StartingScale.y, 0, holoScreenHeightScale);
+            StartingScale.y = newY;
             HologramScreen.transform.localScale = StartingScale;
         }
         HologramPrism.SetActive(false);
         HologramScreen.SetActive(false);
+        deactivateScreenRoutine = null;
     }
     protected void ExitTrigger()
     {
@@ -200,15 +207,18 @@ public class Merchant_Controller : Enemy_Controller, IHandlesHealth
             return;
         }
 
-        StartCoroutine(ActivateScreen());
-        StopCoroutine(DeactivateScreen());
+        if (activateScreenRoutine != null) StopCoroutine(activateScreenRoutine);
+        if (deactivateScreenRoutine != null) StopCoroutine(deactivateScreenRoutine);
+        deactivateScreenRoutine = null;
+        activateScreenRoutine = StartCoroutine(ActivateScreen());
     }
     public void TurnOffScreen()
     {
-        if (HologramPrism != null && HologramScreen != null)
+        // Called every frame while scared or aimed at: a shrink already running is left to finish.
+        if (HologramPrism != null && HologramScreen != null && deactivateScreenRoutine == null)
         {
-            StartCoroutine(DeactivateScreen());
-            StopCoroutine(ActivateScreen());
+            if (activateScreenRoutine != null) StopCoroutine(activateScreenRoutine);
+            deactivateScreenRoutine = StartCoroutine(DeactivateScreen());
         }
     }
 }

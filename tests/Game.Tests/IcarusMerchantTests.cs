@@ -53,5 +53,24 @@ namespace Game.Tests
             Assert.Null(GameObject.Find("UnlockTerminalScreen"));
             System.Console.WriteLine("icarus merchant: " + sw.ElapsedMilliseconds + " ms");
         }
+
+        // The hologram grown before the player, the merchant shot: it shrinks to nothing and goes out.
+        [Fact]
+        public void TheShotMerchantsHologramShrinksToNothingAndGoesOut()
+        {
+            var player = MerchantTests.ZoneLevel(2);
+            player.SetPosition(GameObject.Find("Ladder").transform.position);
+            Engine.RunFrames(30);
+            player.SetPosition(GameObject.Find("HologramArea").transform.position);
+            Engine.RunFrames(90);
+            var screen = GameObject.Find("HologramScreen");
+            Assert.True(screen.transform.localScale.y > 0.5f);
+
+            var merchant = GameObject.Find("IcarusMerchantMan");
+            merchant.GetComponent<HealthHandler>().sendDamage(player.gameObject, merchant.GetComponent<HealthHandler>(), "Bullet", 5f);
+            Engine.RunFrames(180);
+            Assert.False(screen.activeSelf);
+            Assert.Equal(0f, screen.transform.localScale.y);
+        }
     }
 }
