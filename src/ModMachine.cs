@@ -161,10 +161,10 @@ public class ModMachine : MonoBehaviour
         }
 
         // Same page-arrow rules as in SetPage, reapplied because AmountUnlocked may have changed.
-        if (Page == 0 && AmountUnlocked > 10)
+        if (Page == 0)
         {
             PageBack.SetActive(false);
-            PageForward.SetActive(true);
+            PageForward.SetActive(AmountUnlocked > 10);
         }
 
         if (Page == 1)
@@ -414,8 +414,8 @@ public class ModMachine : MonoBehaviour
 
     void ShowText(ModType modType)
     {
-        // The title choice checks OverrideDescription, not OverrideTitle.
-        if (modType.OverrideDescription == string.Empty)
+        // The title choice checks OverrideTitle.
+        if (modType.OverrideTitle == string.Empty)
         {
             TitleTranslation.Key = modType.Title;
             TitleTranslation.Refresh();
@@ -471,10 +471,10 @@ public class ModMachine : MonoBehaviour
             Pages[i].SetActive(p == i);
         }
 
-        if (Page == 0 && AmountUnlocked > 10)
+        if (Page == 0)
         {
             PageBack.SetActive(false);
-            PageForward.SetActive(true);
+            PageForward.SetActive(AmountUnlocked > 10);
         }
 
         if (Page == 1)
