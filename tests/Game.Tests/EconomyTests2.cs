@@ -103,8 +103,8 @@ namespace Game.Tests
             Assert.Equal(1, STRAFESave.GetCachedSave().BarrelsBlownUp);
         }
 
-        [Fact]
-        public void TheMatchingSeveredHeadShownToTheScannerOpensItsKeyDoor()
+        // The head key door in a level being built, its scanner spawned at a doorway before a wall.
+        static (KeyDoor door, Scanner scanner) HeadKeyDoorWithScanner()
         {
             LevelRooms.Register();
             var manager = new GameObject("LevelGenManager").AddComponent<LevelGenManager>();
@@ -118,6 +118,13 @@ namespace Game.Tests
             doorway.transform.SetParent(new GameObject("Room").transform, false);
             Assert.True(door.SpawnScanner(doorway.AddComponent<DoorWay1>()));
             var scanner = Object.FindObjectOfType<Scanner>();
+            return (door, scanner);
+        }
+
+        [Fact]
+        public void TheMatchingSeveredHeadShownToTheScannerOpensItsKeyDoor()
+        {
+            var (door, scanner) = HeadKeyDoorWithScanner();
             Assert.Same(door, KeyDoor.HeadKeyDoor);
 
             var player = Player(new Vector3(scanner.transform.position.x, 0f, 1f));
@@ -140,18 +147,7 @@ namespace Game.Tests
         [Fact]
         public void AnotherKeyDoorShutOffLeavesTheHeadDoorToOpenByItsScanner()
         {
-            LevelRooms.Register();
-            var manager = new GameObject("LevelGenManager").AddComponent<LevelGenManager>();
-            manager.EnemySpawner = new[] { manager.gameObject.AddComponent<LevelEnemySpawning>() };
-            LevelGenManager.Random = new SharpNeat.Utility.FastRandom(3);
-            var wall = new GameObject("Wall");
-            wall.AddComponent<BoxCollider>().size = new Vector3(0.1f, 4f, 6f);
-            wall.transform.position = new Vector3(-1.05f, 2f, 2.5f);
-            var door = PropPrefabs.HeadKeyDoor(Vector3.zero);
-            var doorway = new GameObject("DoorWay");
-            doorway.transform.SetParent(new GameObject("Room").transform, false);
-            Assert.True(door.SpawnScanner(doorway.AddComponent<DoorWay1>()));
-            var scanner = Object.FindObjectOfType<Scanner>();
+            var (door, scanner) = HeadKeyDoorWithScanner();
             PropPrefabs.HeadKeyDoor(new Vector3(20f, 0f, 0f)).gameObject.SetActive(false);   // a door the level does not use
             Assert.Same(door, KeyDoor.HeadKeyDoor);
 

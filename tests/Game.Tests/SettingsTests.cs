@@ -90,13 +90,13 @@ namespace Game.Tests
             Assert.Equal(VideoController.AALevels.None, VideoController.GetNextAALevel(VideoController.AALevels.Eight, true));
         }
 
-        [Fact]
-        public void RebindingACellRewritesTheRewiredMapsAndIsKeptForTheNextRun()
+        // The controls menu with two keybinding cells, for actions 3 and 4 bound on the keys given.
+        static (ControlsSubMenuController menu, KeybindingCell[] cells) ControlsMenu(KeyCode first, KeyCode second)
         {
             var player = ReInput.players.GetPlayer(0);
             var keyboard = player.controllers.maps.GetMap(ControllerType.Keyboard, 0, 0, 0);
-            keyboard.CreateElementMap(3, Pole.Positive, KeyCode.F, ModifierKeyFlags.None);   // action 3 on F
-            keyboard.CreateElementMap(4, Pole.Positive, KeyCode.G, ModifierKeyFlags.None);   // action 4 on G
+            keyboard.CreateElementMap(3, Pole.Positive, first, ModifierKeyFlags.None);
+            keyboard.CreateElementMap(4, Pole.Positive, second, ModifierKeyFlags.None);
 
             var events = new GameObject("EventSystem").AddComponent<EventSystem>();
             var menuGo = new GameObject("ControlsMenu");
@@ -125,6 +125,13 @@ namespace Game.Tests
                 menu.cellText.Add(text);
                 menu.cellInfo.Add(cells[i]);
             }
+            return (menu, cells);
+        }
+
+        [Fact]
+        public void RebindingACellRewritesTheRewiredMapsAndIsKeptForTheNextRun()
+        {
+            var (menu, cells) = ControlsMenu(KeyCode.F, KeyCode.G);
             Engine.RunFrames(1);
             Assert.Equal("F", menu.cellText[0].text);
 
@@ -146,38 +153,7 @@ namespace Game.Tests
         [Fact]
         public void RebindingToAKeyThatAnotherCellShowsFromTheStartTakesItFromThatCell()
         {
-            var player = ReInput.players.GetPlayer(0);
-            var keyboard = player.controllers.maps.GetMap(ControllerType.Keyboard, 0, 0, 0);
-            keyboard.CreateElementMap(3, Pole.Positive, KeyCode.F, ModifierKeyFlags.None);             // action 3 on F
-            keyboard.CreateElementMap(4, Pole.Positive, KeyCode.LeftControl, ModifierKeyFlags.None);   // action 4 on Left Control
-
-            var events = new GameObject("EventSystem").AddComponent<EventSystem>();
-            var menuGo = new GameObject("ControlsMenu");
-            menuGo.SetActive(false);
-            var menu = menuGo.AddComponent<ControlsSubMenuController>();
-            menu.enabled = false;                // the test opens no player
-            menu.EventSystem = events;
-            menuGo.SetActive(true);
-            Transform parent = menuGo.transform;
-            for (int i = 0; i < 2; i++) { var g = new GameObject("Grid" + i); g.transform.SetParent(parent); parent = g.transform; }
-            KeybindingCell[] cells = new KeybindingCell[2];
-            for (int i = 0; i < 2; i++)
-            {
-                var row = new GameObject("Row" + i);
-                row.transform.SetParent(parent);
-                new GameObject("Back").AddComponent<Image>().transform.SetParent(row.transform);
-                var cellGo = new GameObject("Cell" + i);
-                cellGo.transform.SetParent(row.transform);
-                var text = cellGo.AddComponent<Text>();
-                var header = row.AddComponent<Header>();
-                Set(header, "ForegroundElement", text);
-                header.CurrentMenuController = menu;
-                cells[i] = cellGo.AddComponent<KeybindingCell>();
-                cells[i].actionID = 3 + i;
-                cells[i].pole = Pole.Positive;
-                menu.cellText.Add(text);
-                menu.cellInfo.Add(cells[i]);
-            }
+            var (menu, cells) = ControlsMenu(KeyCode.F, KeyCode.LeftControl);
             Engine.RunFrames(1);
 
             cells[0].StartKeybinding();
