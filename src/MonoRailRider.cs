@@ -136,8 +136,9 @@ public class MonoRailRider : MonoBehaviour {
 					
 				foreach(RaycastHit raycast in raycasts)
 				{
-					// The hit collider needs a parent, or this line throws.
-					MonoRailRider rider = raycast.collider.transform.parent.GetComponent<MonoRailRider>();
+					// A hit collider without a parent cannot belong to this rider and is skipped.
+					Transform hitParent = raycast.collider.transform.parent;
+					MonoRailRider rider = hitParent != null ? hitParent.GetComponent<MonoRailRider>() : null;
 					if(rider != null && rider == this)
 					{
 						currentPoint = i;
@@ -283,7 +284,8 @@ public class MonoRailRider : MonoBehaviour {
 				
 				foreach(RaycastHit raycast in raycasts)
 				{
-					MonoRailRider rider = raycast.collider.transform.parent.GetComponent<MonoRailRider>();
+					Transform hitParent = raycast.collider.transform.parent;
+					MonoRailRider rider = hitParent != null ? hitParent.GetComponent<MonoRailRider>() : null;
 					if(rider != null && rider == this)
 					{
 						currentPoint = i;
@@ -293,8 +295,9 @@ public class MonoRailRider : MonoBehaviour {
 			
 			//It get a reference at set up
 			GetComponentInChildren<TestTube>().Initialize();
-		}catch
+		}catch(System.Exception e)
 		{
+			Debug.LogException(e);
 		}	
 	}
 }
