@@ -396,9 +396,9 @@ public class MonsterCloset : MonoBehaviour
 		{
 			return;
 		}
-		foreach (object obj in base.transform)
+		for (int i = base.transform.childCount - 1; i >= 0; i--)
 		{
-			Transform transform = (Transform)obj;
+			Transform transform = base.transform.GetChild(i);
 			if (!transform.gameObject.activeSelf)
 			{
 				transform.gameObject.SetActive(true);
@@ -514,7 +514,7 @@ public class MonsterCloset : MonoBehaviour
 					}
 					GameObject gameObject = transform.gameObject;
 					Renderer component = gameObject.GetComponent<Renderer>();
-					if (component != null && component.material == MonsterClosetTextureLookUp.Stalagmite)
+					if (component != null && component.sharedMaterial == MonsterClosetTextureLookUp.Stalagmite)
 					{
 						component.material = MonsterClosetTextureLookUp.SecretStalagmite;
 					}
