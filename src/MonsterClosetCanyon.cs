@@ -100,7 +100,12 @@ public class MonsterClosetCanyon : MonsterCloset
 
 	protected void ClosetExplosion()
 	{
-		foreach (object obj in base.transform)
+		Transform[] children = new Transform[base.transform.childCount];
+		for (int i = 0; i < children.Length; i++)
+		{
+			children[i] = base.transform.GetChild(i);
+		}
+		foreach (object obj in children)
 		{
 			Transform transform = (Transform)obj;
 			// Debris pieces move to layer 29, are detached and become physical before the force is
