@@ -155,7 +155,7 @@ public class MoveWithFallback : MonoBehaviour
 
             actualCenter = transform.position + localCapsuleCenter;
             Vector3 p1 = actualCenter + localCapsuleTop;
-            Vector3 p2 = actualCenter + localCapsuleTop;
+            Vector3 p2 = actualCenter + localCapsuleBottom;
 
             float castLength = MoveComponents[i].magnitude + skinWidth * 2f;
             float extra = skinWidth;
