@@ -121,7 +121,7 @@ public class MurderZoneMenuController : SubFullOptionsMenuController {
 	}
 
 	void Update () {
-		if (Input.GetKeyDown(KeyCode.Alpha4)) {
+		if (Input.GetKeyDown(KeyCode.Alpha4, false)) {
 			SettingsController.MostExposedZone = LevelGenManager.eCurrentZone.Complex;
 		}
 		BufferTimer -= Time.deltaTime;
