@@ -227,6 +227,7 @@ public class MurderzoneController : MonoBehaviour
     {
         if (StrafeMan_Controller.playerComponent != null)   // the player goes first when the scene unloads
             StrafeMan_Controller.playerComponent.myEventHandler.Unregister(this);
+        EndTrigger.triggerCallbacks -= EndGame;
         StopAllCoroutines();
     }
 
@@ -647,12 +648,19 @@ public class MurderzoneController : MonoBehaviour
     }
 
     /// <summary>
-    /// A value of -1 raises every tube. SpawnGuns(-1) passes its unlock check and then indexes
-    /// GunNodes[-1], which throws.
+    /// A value of -1 raises every tube and fills every unlocked gun node.
     /// </summary>
     public void RaiseGunTubes(int b = -1)
     {
-        SpawnGuns(b);
+        if (b == -1)
+        {
+            for (int i = 0; i < GunNodes.Length; i++)
+                SpawnGuns(i);
+        }
+        else
+        {
+            SpawnGuns(b);
+        }
 
         for (int i = 0; i < GunTubes.Length; i++)
         {
