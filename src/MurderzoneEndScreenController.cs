@@ -84,6 +84,7 @@ public class MurderzoneEndScreenController : BaseMenuController {
 		}
 		else
 		{
+			ForcedKillName = string.Empty;
 			if(StrafeMan_Controller.playerComponent.GetComponent<HealthHandler>().health > 0)
 			{
 				return;
@@ -148,10 +149,10 @@ public class MurderzoneEndScreenController : BaseMenuController {
 			// shows "02:05".
 			timeAlive = Mathf.RoundToInt(MurderzoneController.TheMurderZoneController.TimeEnded-MurderzoneController.TheMurderZoneController.TimeStarted);
 			int Hours = timeAlive/3600;
-			timeAlive = timeAlive - (Hours*3600);
-			int Minutes = timeAlive/60;
-			timeAlive = timeAlive - (Minutes*60);
-			int Seconds = timeAlive;
+			int remaining = timeAlive - (Hours*3600);
+			int Minutes = remaining/60;
+			remaining = remaining - (Minutes*60);
+			int Seconds = remaining;
 			string TimeString = string.Empty;
 			if(Hours > 0)
 			{
@@ -266,7 +267,7 @@ public class MurderzoneEndScreenController : BaseMenuController {
 		LevelGenManager.TheLevelGenManager.ResetPool();
 
 		// Uses Blood and timeAlive as captured when the screen was filled; timeAlive here is the
-		// leftover seconds after the hours and minutes were taken out.
+		// whole run length in seconds.
 		MurderZoneMenuController.Self.StartCoroutine(MurderZoneMenuController.Self.AddEXP(Blood));
 
 		MurderZoneMenuController.Self.SaveStatsData(MurderzoneController.TheMurderZoneController.CurrentRound, StrafeMan_Controller.playerComponent.myEventHandler.TotalKills.Get(), timeAlive, StrafeMan_Controller.playerComponent.MurderzoneUIElements.actualBlood);

@@ -90,6 +90,26 @@ namespace Game.Tests
             Assert.Equal(100f, player.hh.health);
         }
 
+        // A death over a minute into the run: Continue records the hub's longest time as the whole run in seconds.
+        [Fact]
+        public void MurderzoneDeathAfterAMinuteSavesTheWholeRunAsTheLongestTime()
+        {
+            var mz = EnterArena();
+            var player = StrafeMan_Controller.playerComponent;
+            PlayerRig.Arm(StrafeMan_Controller.playerGameObject, "StrafeShotgun");
+            Engine.RunSeconds(12f);
+            Kill(); Engine.RunSeconds(3f); Kill(); Engine.RunSeconds(3f);   // round 0's two waves
+            Engine.RunSeconds(60f);
+            player.hh.sendDamage(player.gameObject, player.hh, "Fire", 1000f);
+            Engine.RunSeconds(5f);
+            Assert.True(MurderzoneEndScreenController.Self.gameObject.activeInHierarchy);
+            int secs = Mathf.RoundToInt(mz.TimeEnded - mz.TimeStarted);
+            Assert.True(secs > 60, secs.ToString());
+
+            Press("Submit", 300);                                 // Continue
+            Assert.Equal(secs, STRAFESave.GetCachedSave().MurderzoneStats[0].LongestTime[0]);
+        }
+
         static void Walk(params Vector3[] path)
         {
             foreach (var at in path) { StrafeMan_Controller.playerComponent.SetPosition(at); Engine.RunFrames(10); }
