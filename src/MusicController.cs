@@ -207,8 +207,8 @@ public class MusicController : MonoBehaviour
     }
 
     /// <summary>
-    /// True while a stop comes from this class, so CheckStopped does not raise myAudioEnded for it;
-    /// only Play clears it.
+    /// True while a stop comes from this class or once a natural end has been reported, so
+    /// CheckStopped does not raise myAudioEnded for it again; only Play clears it.
     /// </summary>
     bool internalStop = true;
 
@@ -274,7 +274,7 @@ public class MusicController : MonoBehaviour
 
     private void OnDisable()
     {
-        PrimarySourceToReturn = PrimarySource;
+        PrimarySourceToReturn = (PrimarySource != null && PrimarySource.isPlaying) ? PrimarySource : null;
         if (PrimarySource != null) {
             PrimarySourcePositionToReturn = PrimarySource.timeSamples;
         }
@@ -727,12 +727,16 @@ public class MusicController : MonoBehaviour
     /// <summary>
     /// Crossfades to a free source; a null clip fades out. The primary drops linearly from its
     /// start volume by 1/secs per second, so a start volume under 1 goes negative before the end.
-    /// It fails when no source is free.
+    /// It does nothing when no source is free.
     /// </summary>
     private IEnumerator Fade(AudioClip fadeToClip, float secs, bool loop, int ForceSampleToStartAt = 0)
     {
         float timeFading = 0f;
         AudioSource alternateSource = getFreeAudioSource();
+        if (alternateSource == null)
+        {
+            yield break;
+        }
         alternateSource.clip = fadeToClip;
         alternateSource.timeSamples = ForceSampleToStartAt;
         if (alternateSource.clip != null)
@@ -743,6 +747,11 @@ public class MusicController : MonoBehaviour
         if (PrimarySource == null || PrimarySource.clip == null || !PrimarySource.isPlaying)
         {
             PrimarySource = getFreeAudioSource();
+            if (PrimarySource == null)
+            {
+                alternateSource.Stop();
+                yield break;
+            }
             PrimarySource.clip = null;
             PrimarySource.Stop();
         }
@@ -848,6 +857,7 @@ public class MusicController : MonoBehaviour
                 {
                     if (!internalStop && myAudioEnded != null)
                     {
+                        internalStop = true;
                         myAudioEnded();
                     }
                 }
