@@ -49,6 +49,11 @@ public class NeedlerBullet : ReliableBullet {
         m = RendererToChangeColor.material;
         m.SetColor("_Color", StartColor);
 	}
+    protected void OnDestroy(){
+        if (m != null){
+            Destroy(m);
+        }
+    }
     protected void OnDisable(){
         // Only when the parent itself was deactivated is the round destroyed; disabling the round
         // alone keeps it alive.
