@@ -56,9 +56,9 @@ private bool isSameRoom(GameObject go)
 	string t1 = new string(go.name.ToCharArray());
 	string t2 = new string(gameObject.name.ToCharArray());
 		
-	// Remove(6) throws if either name is shorter than six characters.
-	string n1 = t1.Remove(6);
-	string n2 = t2.Remove(6);
+	// Compares at most the first six characters of each name.
+	string n1 = t1.Length > 6 ? t1.Remove(6) : t1;
+	string n2 = t2.Length > 6 ? t2.Remove(6) : t2;
 	
 	return n1.Equals(n2);
 }
