@@ -36,6 +36,7 @@ public class OldMusicController : MonoBehaviour {
 		// out.
 		if (Exit.triggered == true && wasExit == false && wasEnter == true){
 			wasExit = true;
+			StopAllCoroutines();
 
 			if (actions != null)
 			{
