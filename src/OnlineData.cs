@@ -267,7 +267,7 @@ public class OnlineData : MonoBehaviour
         stats.accuracy = BulletsHit;
         stats.killPercent = StrafeMan_Controller.playerComponent.SpeedzoneUIElements.percentage;
 
-        StrafeMan_Controller.playerComponent.myEventHandler.CurrentLevelHeadshots.Set(0);
+        StrafeMan_Controller.playerComponent.myEventHandler.HitsThisLevel.Set(0);
         StrafeMan_Controller.playerComponent.myEventHandler.BulletsShotThisLevel.Set(0);
 
         stats.bloodSpilled = BloodMapUtil.GallonsOfBloodSpilled;
