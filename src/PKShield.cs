@@ -139,6 +139,7 @@ public class PkShield : vp_Component, IHandlesHealth {
 			lastHitDamage = emptyBars;
 		} else {
 			emptyBars = Mathf.Max (emptyBars, lastHitDamage) - lastHitDamage;
+			lastHitDamage += emptyBars;
 		}
 		info.Damage = emptyBars;
 		if (info.Damage > 1f) {
