@@ -93,7 +93,17 @@ public class PeteLoader : MonoBehaviour
         Teleporter.SetActive(true);
         LevelGenManager.RemoveFromWhiteList(Teleporter);
 
-        GameObject.Find("Directional Light").SetActive(true);
+        FindSceneObjectIncludingInactive("Directional Light").SetActive(true);
+    }
+
+    private static GameObject FindSceneObjectIncludingInactive(string objectName)
+    {
+        foreach (GameObject go in Resources.FindObjectsOfTypeAll<GameObject>())
+        {
+            if (go.name == objectName && go.scene.IsValid())
+                return go;
+        }
+        return null;
     }
 
     /// <summary>
