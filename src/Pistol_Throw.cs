@@ -64,12 +64,14 @@ public class Pistol_Throw : MonoBehaviour {
 
         // Spin below a third of the start (about 33 rad/s) switches on the detailed collider on
         // layer 29.
-        if (myRB.angularVelocity.magnitude < (startingAngularVelocity/3).magnitude ){
+        if (myRB != null && myRB.angularVelocity.magnitude < (startingAngularVelocity/3).magnitude ){
             myMeshCollider.enabled = true;
             myMeshCollider.gameObject.layer = 29;
         }
         // Every contact halves the spin, so a few bounces bring it under the threshold.
-        myRB.angularVelocity = myRB.angularVelocity/2;
+        if (myRB != null){
+            myRB.angularVelocity = myRB.angularVelocity/2;
+        }
 
         var success = HealthHandler.getHandler(c.gameObject);
 
