@@ -146,7 +146,7 @@ public class PizzaDialogue : MonoBehaviour {
 								yield return new WaitForEndOfFrame();
 							}
 							
-							if(Input.GetButton("Submit") || Input.GetButtonDown("Cancel")){
+							if(Input.GetButton("Submit") || Input.GetButton("Cancel")){
 								// Example: at speed 1, a 20-character line takes 20 s, or 4 s
 								// while the button is held.
 								StringProgress += Time.unscaledDeltaTime * this.DialogueTypeSpeed * 5;
@@ -186,7 +186,7 @@ public class PizzaDialogue : MonoBehaviour {
 									yield return new WaitForEndOfFrame();
 								}
 								
-								if(Input.GetButton("Submit") || Input.GetButtonDown("Cancel")){
+								if(Input.GetButton("Submit") || Input.GetButton("Cancel")){
 									StringProgress += Time.unscaledDeltaTime * this.DialogueTypeSpeed * 5;
 									PeterPocket.FPS = this.PeteTalkingSpeed * 2;
 									PeteTalking.pitch = 1.5f;
@@ -210,7 +210,7 @@ public class PizzaDialogue : MonoBehaviour {
 									yield return new WaitForEndOfFrame();
 								}
 								
-								if(Input.GetButton("Submit") || Input.GetButtonDown("Cancel")){
+								if(Input.GetButton("Submit") || Input.GetButton("Cancel")){
 									StringProgress += Time.unscaledDeltaTime * this.DialogueTypeSpeed * 5;
 									PeterPocket.FPS = this.PeteTalkingSpeed * 2;
 									PeteTalking.pitch = 1.5f;
@@ -255,7 +255,7 @@ public class PizzaDialogue : MonoBehaviour {
 							yield return new WaitForEndOfFrame();
 						}
 						
-						if(Input.GetButton("Submit") || Input.GetButtonDown("Cancel")){
+						if(Input.GetButton("Submit") || Input.GetButton("Cancel")){
 							timer += Time.unscaledDeltaTime * 5;
 						} else {
 							timer += Time.unscaledDeltaTime;
@@ -297,6 +297,9 @@ public class PizzaDialogue : MonoBehaviour {
 				if(PizzaManController.ThePizzaMan.Bags < 10) PizzaManController.ThePizzaMan.LoseGame();
 				else PizzaManController.ThePizzaMan.WinGame();
 			}
+		} else {
+			DialogueGroup.SetActive(false);
+			Destroy(PeteTalking);
 		}
 	}
 }
