@@ -268,10 +268,10 @@ public class PizzaEnemy : MonoBehaviour, IHandlesHealth {
 			Vector3 dir = transform.position - PizzaManController.ThePizzaMan.myCamera.mainCamera.transform.position;
 			Quaternion newDir = Quaternion.Inverse(FacingDirection) * Quaternion.LookRotation(dir.normalized);
 			
-			// eulerAngles.y lies in 0..360, so this is 202.5..562.5. The extra 22.5 centres each
+			// eulerAngles.y lies in 0..360, so this is 202.5..562.5 before wrapping into 0..360. The extra 22.5 centres each
 			// 45-degree sector. Example: y 0 gives 4.5, floor 4, so column Columns-4.
 			CurrentAngle = newDir.eulerAngles.y + 202.5f;
-			if(CurrentAngle < 0) CurrentAngle += 360f;
+			if(CurrentAngle >= 360f) CurrentAngle -= 360f;
 			
 			// The last row is never played in the loop.
 			if(CurrentFrame >= CurrentAnimation.Rows - 1) CurrentFrame = 0f;
@@ -303,7 +303,7 @@ public class PizzaEnemy : MonoBehaviour, IHandlesHealth {
 			return;
 		}
 
-		if(UsesRangedAttack && !Dead && ShouldRangedAttack && DistToPlayer >= MinRangedAttackDist) {
+		if(UsesRangedAttack && !Dead && !TakingDamage && ShouldRangedAttack && DistToPlayer >= MinRangedAttackDist) {
 			ShouldRangedAttack = false;
 			SetAnimation(RangedAnimation);
 			if(!SeededRandom.isEmptyOrNull(SFX_Ranged))
