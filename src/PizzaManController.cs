@@ -108,8 +108,11 @@ public class PizzaManController : vp_FPController, IHandlesHealth
     protected override void OnEnable()
 	{
         // Only one instance should register as ThePizzaMan; any later one destroys its own object.
-        if (ThePizzaMan != null)
+        if (ThePizzaMan != null && ThePizzaMan != this)
+        {
             Destroy(gameObject);
+            return;
+        }
 
         base.OnEnable();
 
@@ -242,15 +245,15 @@ public class PizzaManController : vp_FPController, IHandlesHealth
             // Weapon IDs are 1-based with 0 meaning none, so Wep is -1 when nothing is held.
             int Wep = Events.CurrentWeaponID.Get() - 1;
 
-            if (Input.GetKeyDown(KeyCode.Alpha1) && Wep != 1)
+            if (Input.GetKeyDown(KeyCode.Alpha1) && Wep != -1)
             {
                 Events.SetWeapon.TryStart(0);
             }
-            if (Input.GetKeyDown(KeyCode.Alpha2) && Wep != 2)
+            if (Input.GetKeyDown(KeyCode.Alpha2) && Wep != 0)
             {
                 Events.SetWeapon.TryStart(1);
             }
-            if (Input.GetKeyDown(KeyCode.Alpha3) && Wep != 3)
+            if (Input.GetKeyDown(KeyCode.Alpha3) && Wep != 1)
             {
                 Events.SetWeapon.TryStart(2);
             }
@@ -636,7 +639,7 @@ public class PizzaManController : vp_FPController, IHandlesHealth
 
             HealthHandler TargetHealth = Hits[n].collider.GetComponent<HealthHandler>();
 
-            if (TargetHealth.health <= 0)
+            if (TargetHealth != null && TargetHealth.health <= 0)
             {
                 continue;
             }
