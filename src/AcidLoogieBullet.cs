@@ -187,8 +187,8 @@ public class AcidLoogieBullet : ReliableBullet, ITransientBulletData, IRangedEne
 
         if (AutoAimDiameter != 0)
         {
-            // Anything with a HealthHandler inside the AutoAimDiameter sphere takes damage, even
-            // when no ray hit it.
+            // The first thing with a HealthHandler inside the AutoAimDiameter sphere takes damage,
+            // even when no ray hit it.
             Collider[] cols = Physics.OverlapSphere(transform.position, AutoAimDiameter, StrafeLayerMask);
 
 			for (int i = 0; i < cols.Length; i++)
@@ -200,6 +200,7 @@ public class AcidLoogieBullet : ReliableBullet, ITransientBulletData, IRangedEne
                     shouldLerp = false;
                     playImpact();
                     TryDestroy();
+                    break;
                 }
             }
         }

@@ -251,6 +251,7 @@ public class PlasmaBullet : ReliableBullet {
                         playImpact();
 
                         TryDestroy();
+                        break;
                     }
 				}
 			}

@@ -85,6 +85,7 @@ public class SineBullet : AcidLoogieBullet {
 					TryDestroy();
 				}
 				Destroy(gameObject);
+				if (h != null) break;
 			}
 		}
 		
