@@ -16,9 +16,17 @@ public class PlasmaGunEmpty_Weapon : PowerUpEmpty
 	public float RipTime = .15f;
 	protected AudioSource ripSource;
 	protected bool KeyUp = false;
+	private float startRipTime;
+	private bool ripTimeStored = false;
 	protected override void OnEnable()
 	{
 		base.OnEnable();
+		if (!ripTimeStored)
+		{
+			startRipTime = RipTime;
+			ripTimeStored = true;
+		}
+		RipTime = startRipTime;
 		fired = false;
 		KeyUp = false;
 	}
