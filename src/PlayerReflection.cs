@@ -35,8 +35,8 @@ public class PlayerReflection : MonoBehaviour {
 	transform.rotation = LookTarget.rotation;
 	// The reflection faces away from its look target, hence minus 180.
 	Quaternion TargetRotation = Quaternion.Euler(0, transform.rotation.eulerAngles.y - 180, 0);
-	// Both yaws are in 0..360 and the difference is not wrapped, so Angle spans -360 to 360.
-	Angle = TargetRotation.eulerAngles.y - StrafeMan_Controller.playerComponent.transform.rotation.eulerAngles.y;
+	// Both yaws are in 0..360 and the difference is wrapped, so Angle spans -180 to 180.
+	Angle = Mathf.DeltaAngle(StrafeMan_Controller.playerComponent.transform.rotation.eulerAngles.y, TargetRotation.eulerAngles.y);
 	if(Mathf.Abs(Angle) < 30)
 		Mesh.material.SetTexture("_MainTex", Forward[Running]);
 	else if(Angle <= -30)
