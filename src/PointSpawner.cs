@@ -51,11 +51,12 @@ public class SpawnData
 		setShouldSpawn (b);
 	}
 	/// <summary>
-	/// The offset argument is not stored; offsetP keeps its default value.
+	/// The offset argument is stored in offsetP.
 	/// </summary>
 	public SpawnData(string n,bool b,Vector3 o){
 		setName (n);
 		setShouldSpawn (b);
+		offsetP = o;
 	}
 	public string getName(){
 		return name;	
