@@ -93,9 +93,9 @@ public class PowerPunch : MonoBehaviour {
 	{
         HealthHandler h = HealthHandler.getHandler(C.gameObject);
         Rigidbody r = C.gameObject.GetComponent<Rigidbody>();
-        // Operator precedence means only the up vector is normalized and scaled by AttackForce
-        // here, unlike the bracketed sum on the rigidbody.
-        Enemy_Controller.AttemptAddForce(transform.forward + (Vector3.up * 0.6f).normalized * AttackForce, transform.position, C.transform, C);
+        // The bracketed sum is normalized and scaled by AttackForce here, matching the push
+        // on the rigidbody.
+        Enemy_Controller.AttemptAddForce((transform.forward + Vector3.up * 0.6f).normalized * AttackForce, transform.position, C.transform, C);
 
         if (r != null) //adding force for physical objects. so they could be flung towards you.
         {
