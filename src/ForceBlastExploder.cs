@@ -91,6 +91,7 @@ public class ForceBlastExploder : Exploder {
 
 								foreach(Transform  t in ec.OriginalTransforms)
 								{
+									if(t ==null)continue;
 									Collider col = t.GetComponent<Collider>();
 									if(col ==null)continue;
 

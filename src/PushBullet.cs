@@ -193,13 +193,16 @@ public class PushBullet : ReliableBullet
 					diff *= 1.3f;
 
 				}
+				Vector3 prev = GrowParts[i].localScale;
 				GrowParts[i].localScale = diff;
 
 				for (int j = 0; j < GrowParts[i].childCount; j ++ )
 				{
-					// Children are shrunk by 1/amount each frame, and that factor compounds from
-					// frame to frame.
-					GrowParts[i].GetChild(j).localScale *= 1/amount;
+					// Children are scaled by the ratio of the old to the new parent scale, so their
+					// size stays steady from frame to frame.
+					Vector3 s = GrowParts[i].GetChild(j).localScale;
+					s.Scale(new Vector3(prev.x / diff.x, prev.y / diff.y, prev.z / diff.z));
+					GrowParts[i].GetChild(j).localScale = s;
 				}
 			}
 		}
@@ -255,9 +258,8 @@ public class PushBullet : ReliableBullet
 				{
 					if (t == null)
 					{
-						// A destroyed original transform ends the whole loop, so later parts get
-						// no force and no wall listener.
-						return ;
+						// A destroyed original transform is skipped.
+						continue;
 					}
 
 					var c = t.GetComponent<Collider>();
