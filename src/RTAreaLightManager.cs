@@ -27,8 +27,10 @@ public class RTAreaLightManager : MonoBehaviour
 	
 	void Start() {
 		rtAreaLightShader = Shader.Find("CustomLights/AreaLight");
-		rtAreaLightMaterial = new Material(rtAreaLightShader);
-		rtAreaLightMaterial.hideFlags = HideFlags.HideAndDontSave;
+		if(!rtAreaLightMaterial) {
+			rtAreaLightMaterial = new Material(rtAreaLightShader);
+			rtAreaLightMaterial.hideFlags = HideFlags.HideAndDontSave;
+		}
 		sphereMesh = Resources.Load<GameObject>("Illumination-Icosphere").GetComponent<MeshFilter>().sharedMesh;
 		
 		areaLightParamsID = Shader.PropertyToID("_AreaLightParams");
@@ -81,6 +83,7 @@ public class RTAreaLightManager : MonoBehaviour
 		private float lastFov;
 		private float lastNear;
 		private float lastFar;
+		private float lastAspect;
 		
 		public CmdBufferEntry(Camera cam) {
 			// Store the camera this CmdBuffer is for, and create the CommandBuffer object.
@@ -89,15 +92,14 @@ public class RTAreaLightManager : MonoBehaviour
 			
 			// Initialize frustum planes data.
 			frustumPlanes = null;
-			lastFov = lastNear = lastFar = 0.0f;
+			lastFov = lastNear = lastFar = lastAspect = 0.0f;
 			CalculateFrustumPlanes();
 		}
 		
 		// Is a sphere culled by the camera frustum planes?
 		public bool ShouldCullSphere(Vector3 spherePosition, float sphereRadius) {
-			// Planes are rebuilt only when FOV, near or far clip change; a new aspect ratio alone
-			// does not trigger it.
-			if(lastFov != camera.fieldOfView || lastNear != camera.nearClipPlane || lastFar != camera.farClipPlane) {
+			// Planes are rebuilt when FOV, near or far clip, or aspect ratio change.
+			if(lastFov != camera.fieldOfView || lastNear != camera.nearClipPlane || lastFar != camera.farClipPlane || lastAspect != camera.aspect) {
 				CalculateFrustumPlanes();		
 			}
 			
@@ -108,7 +110,8 @@ public class RTAreaLightManager : MonoBehaviour
 			for(int i=0; i<frustumPlanes.Length; i++) {
 				Plane p = frustumPlanes[i];
 				// Signed distance from the plane; a sphere fully outside any single plane is
-				// culled.
+				// culled. The planes come from the projection matrix, in view space where z points
+				// back, while localPos has z forward; the subtraction and the > test make up for it.
 				float distToPlane = Vector3.Dot(p.normal, localPos) - p.distance;
 				if(distToPlane > sphereRadius) {
 					return true;
@@ -123,6 +126,7 @@ public class RTAreaLightManager : MonoBehaviour
 			lastFov = camera.fieldOfView;
 			lastNear = camera.nearClipPlane;
 			lastFar = camera.farClipPlane;
+			lastAspect = camera.aspect;
 			
 			// Built from the projection matrix alone, so the planes are in camera space, not world
 			// space.
