@@ -92,8 +92,8 @@ public class RailSideAnimator : MonoBehaviour
 
 		time = Mathf.Clamp(time, 0f, secondaryRail.ProjectileFiringRate);
 
-		// Divided by the primary firing rate, not the secondary one.
-		time /= railGun.ProjectileFiringRate;
+		// Divided by the secondary firing rate.
+		time /= secondaryRail.ProjectileFiringRate;
 		time = 1f - time;
 		// Empty when ammo is below the cost of one secondary shot.
 		if (StrafeMan_Controller.playerComponent.myEventHandler.CurrentWeaponAmmoCount.Get()
