@@ -128,7 +128,7 @@ public class RailgunShot : MonoBehaviour
 					c.railgunHit(exiHitinfo);
 				}
 			}
-			if (hitInfo.collider.transform.root.GetComponent<FracturedObject>() != null)
+			if (hitInfo.collider.transform.root.GetComponent<FracturedObject>() != null && hitInfo.collider.GetComponent<FracturedChunk>() != null)
 			{
 				hitInfo.collider.GetComponent<FracturedChunk>().DetachFromObject(true);
 			}
