@@ -16,6 +16,7 @@ public  class Railgunsecondary : ReliableBullet , IHandlesHealth
 	public GameObject FailEffect;
 	float baseDamage; // the damage multiplyer
 	bool released = false;  // has the player released the fire button
+	bool firePlayed = false; // has the release sound been played
 	int defaultLayer;
 	float growtime = 1.5f;
 
@@ -70,6 +71,7 @@ public  class Railgunsecondary : ReliableBullet , IHandlesHealth
 		Damage = baseDamage;
 		dead = false;
 		released = false;
+		firePlayed = false;
 		// Growth counts down from 1.5 seconds: above 0.9 it brightens, below 0.9 it takes the
 		// charged tint, at 0 it is released.
 		growtime = 1.5f;
@@ -147,7 +149,8 @@ public  class Railgunsecondary : ReliableBullet , IHandlesHealth
 
 
 		// Damage rises 20 per second of charging; after the full 1.5 seconds it is base plus 30.
-		Damage += Time.fixedDeltaTime * 20f;
+		if (!released)
+			Damage += Time.fixedDeltaTime * 20f;
 
 		//if the player lets go of this... explode at the center
 		if (!Input.GetButton("Secondary") && growtime <= 1.3f)
@@ -184,7 +187,7 @@ public  class Railgunsecondary : ReliableBullet , IHandlesHealth
 
 	protected override void LateUpdate()
 	{
-		if (released && fire != null)
+		if (released && fire != null && !firePlayed)
 		{
 
 
@@ -192,8 +195,8 @@ public  class Railgunsecondary : ReliableBullet , IHandlesHealth
 
 			AudioSource aud = Strafe_Utils.PlayAudioAt(fire, transform.position, .5f);
 			aud.outputAudioMixerGroup = gun;
-			// Clearing the clip makes the release sound play only once.
-			fire = null;
+			// Setting the flag makes the release sound play only once.
+			firePlayed = true;
 		}
 
 		if (growtime > 0 || !released)
@@ -269,9 +272,13 @@ public  class Railgunsecondary : ReliableBullet , IHandlesHealth
 			e.ExplosionMaxForceRadius = 3.0f;
 			e.ExplosionMinDamageRadius = 3.0f;
 			e.ExplosionMaxDamageRadius = 3.0f;
+			var maxDamage = e.MaxDamage;
+			var minDamage = e.MinDamage;
 			e.MaxDamage *= Damage;
 			e.MinDamage *= Damage;
 			e.Explode();
+			e.MaxDamage = maxDamage;
+			e.MinDamage = minDamage;
 		}
 
 
