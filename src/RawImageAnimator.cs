@@ -34,7 +34,7 @@ public class RawImageAnimator : MonoBehaviour {
 	public bool resetOnEnable = false;
 	private RawImage myRenderer;
 
-	//time elapsed since the animation was enabled
+	//time elapsed since the animation was enabled or last looped
 	private float startTime;
 	private bool played = false ;
 	public bool finished = false ;
@@ -179,7 +179,7 @@ public class RawImageAnimator : MonoBehaviour {
 			while ( framesToSkip.Contains ( frame % ( rows * columns ) ) )
 			{
 				frame++ ;
-				startTime += fps ;
+				startTime += 1f / Mathf.Abs(fps) ;
 			}
 		}
 
@@ -192,8 +192,13 @@ public class RawImageAnimator : MonoBehaviour {
 		//if we are looping just pick our remainder based on my width
 		if ( loop )
 		{
-			// loops rises every frame, not once per cycle.
-			loops++ ;
+			// loops rises once per cycle.
+			int cycleFrames = (rows * columns) - NumberOfFramesToCullFromEnd ;
+			if ( startTime * Mathf.Abs(fps) >= cycleFrames )
+			{
+				loops++ ;
+				startTime -= (float)cycleFrames / Mathf.Abs(fps) ;
+			}
 
 			if ( this.NumberOfFramesToCullFromEnd != -1 )
 			{
@@ -207,9 +212,8 @@ public class RawImageAnimator : MonoBehaviour {
 			
 			if ( fps < 0 )
 			{
-				// Negative fps plays the sheet backwards; frame 0 maps to rows*columns, one past
-				// the last cell.
-				frame = rows * columns - frame ;
+				// Negative fps plays the sheet backwards; frame 0 maps to the last cell.
+				frame = rows * columns - 1 - frame ;
 			}
 		}
 
