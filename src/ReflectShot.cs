@@ -207,7 +207,7 @@ public class ReflectShot : ShotgunSecondaryBullet
         RaycastHit nexthit;
         // This cast has no length limit, so the new heading comes from the first surface along the
         // old ray, which may differ from the one just hit.
-        if (Physics.Raycast(exampleray, out nexthit, StrafeLayerMask))
+        if (Physics.Raycast(exampleray, out nexthit, Mathf.Infinity, StrafeLayerMask))
         {
             transform.rotation = Quaternion.LookRotation(Vector3.Reflect(exampleray.direction, nexthit.normal)); 
             
