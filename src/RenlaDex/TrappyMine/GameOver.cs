@@ -258,8 +258,12 @@ namespace RenlaDex.TrappyMine
             }
 
             // Pads with zeros to the renderer count; 42 on five digits becomes "00042". A wider
-            // number has more characters than renderers.
+            // number shows as all nines.
             string valueString = value.ToString("D" + valueRenderers.Length);
+            if (valueString.Length > valueRenderers.Length)
+            {
+                valueString = new string('9', valueRenderers.Length);
+            }
 
             char[] valueChars = valueString.ToCharArray();
 

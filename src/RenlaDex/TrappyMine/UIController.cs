@@ -72,8 +72,10 @@ namespace RenlaDex.TrappyMine
 		public void UpdateScore(int score)
 		{
 			// The score is zero-padded to the number of digit renderers. A score with more digits
-			// than that would index past the renderer array.
+			// than that shows as all nines.
 			string sScore = score.ToString("D" + scoreDigitRenderers.Length);
+			if(sScore.Length > scoreDigitRenderers.Length)
+				sScore = new string('9', scoreDigitRenderers.Length);
 			char[] chars = sScore.ToCharArray();
 		
 			for(int i = 0; i < chars.Length; ++i)
