@@ -75,6 +75,37 @@ namespace Game.Tests
             Assert.False(TMGame.Instance.IsGameOver);
         }
 
+        // A block struck again within its 0.1 s break (a pickaxe blow, then a bomb's blast) breaks once: one block counted
+        // for the game-over stats.
+        [Fact]
+        public void ABlockStruckAgainAsItBreaksCountsOnce()
+        {
+            StartGame(1);
+            var game = TMGame.Instance;
+            Tile dirt = null;
+            foreach (var t in Object.FindObjectsOfType<BasicTile>())
+                if (t.name.StartsWith("Dirt") && t.map != null && (dirt == null || t.transform.position.y < dirt.transform.position.y)) dirt = t;
+            Assert.NotNull(dirt);
+            int blocks = game.BlocksDestroyed;
+
+            Assert.True(dirt.Damage(1, DamageType.Pickaxe));
+            dirt.Damage(10, DamageType.Explosion);
+            Engine.RunFrames(30);
+            Assert.Equal(blocks + 1, game.BlocksDestroyed);
+
+            // An explosive crate lit by a blow still blows at once when struck again after its break, before its fuse.
+            ExplodingTile crate = null;
+            foreach (var t in Object.FindObjectsOfType<ExplodingTile>())
+                if (t.name.StartsWith("ExplosiveCrate") && t.map != null) crate = t;
+            Assert.NotNull(crate);
+            crate.Damage(1, DamageType.Pickaxe);
+            Engine.RunFrames(20);
+            Assert.True(crate.gameObject.activeInHierarchy);
+            crate.Damage(1, DamageType.Pickaxe);
+            Engine.RunFrames(20);
+            Assert.True(crate == null || !crate.gameObject.activeInHierarchy);
+        }
+
         [Fact]
         public void TheGameboyPowersTheMineOnFreezesThePlayerAndGivesHimBackWhenTheBatteryDies()
         {

@@ -21,6 +21,7 @@ namespace RenlaDex.TrappyMine
 		public bool fadeIn = true;
 		private Vector3 hitScale = new Vector3 (1.125f, 1.125f, 1.125f);
 		private WaitForSeconds hitDelay = new WaitForSeconds (0.1f);
+		private bool killing = false;
 
         protected virtual void Awake()
         {
@@ -42,6 +43,7 @@ namespace RenlaDex.TrappyMine
 				spriteRenderer.color = fadeInColor;
 			}
             currentHitPoints = hitPoints;
+            killing = false;
             spriteRenderer.transform.localScale = Vector3.one;
             StartCoroutine(FadeIn());
         }
@@ -61,15 +63,17 @@ namespace RenlaDex.TrappyMine
 
 				currentHitPoints -= damage;
 
-				// Damage that drops hit points to zero or below starts the kill. Each further hit
-				// before the kill finishes starts another Kill, so OnKill overrides must tolerate
-				// repeats.
+				// Damage that drops hit points to zero or below starts the kill. Further hits
+				// before the kill finishes do not start another Kill.
 				if (currentHitPoints > 0) {
 					StartCoroutine (HitEffect ());
 					OnDamageTaken (damageType);
 					return false;
 				} else {
-					StartCoroutine (Kill (damageType));
+					if (!killing) {
+						killing = true;
+						StartCoroutine (Kill (damageType));
+					}
 					return true;
 				}
 			} else {
@@ -97,6 +101,7 @@ namespace RenlaDex.TrappyMine
             ParticleFactory.Explosion(transform.position);
             GameController.Instance.BlocksDestroyed++;
             OnKill(damageType);
+            killing = false;
         }
 
         virtual protected void OnKill(DamageType damageType)
