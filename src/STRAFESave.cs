@@ -183,12 +183,14 @@ public class STRAFESave
 
     public static void Save(STRAFESave save, string fileName = "/Save.STRAFE")
     {
-        var file = File.Create(Application.persistentDataPath + fileName);
-        var bf = new BinaryFormatter();
+        using (var file = File.Create(Application.persistentDataPath + fileName))
+        {
+            var bf = new BinaryFormatter();
 
-        bf.Serialize(file, save);
+            bf.Serialize(file, save);
 
-        file.Close();
+            file.Close();
+        }
 
     }
 
