@@ -15,8 +15,9 @@ internal class SafeAreaBackgroundCamera : MonoBehaviour {
 
 	private void OnSafeAreaRatioChanged() {
 		gameObject.SetActive(true);
-		// A new change while still visible starts a second timer, so the first timer may hide it
-		// early.
+		// A new change while still visible replaces the running timer, so the camera stays shown
+		// one second after the latest change.
+		StopAllCoroutines();
 		StartCoroutine(DelayedDisable());
 	}
 
