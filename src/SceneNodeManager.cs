@@ -49,7 +49,12 @@ using UnityEngine;
 					relativeRateIndex.Add(s.relativeRate + relativeRateIndex[relativeRateIndex.Count-1]);
 				} 
 				for(int i = 0; i< s.minSpawnRate;i++){ //based on rules instead of actual designer additions
-					tmpGO = (GameObject)Instantiate( GameObject.Find(s.myName));
+					GameObject minSource = GameObject.Find(s.myName);
+					if(minSource==null){
+						Debug.Log(s.myName+"     this is a problem!!!!!!!!!    RESET YOUR PLUGGED FOLDER!");
+						break;
+					}
+					tmpGO = (GameObject)Instantiate(minSource);
 
 					
 					pb_Object[] pbObjects = tmpGO.GetComponentsInChildren<pb_Object>();
@@ -64,6 +69,9 @@ using UnityEngine;
 			}
 			for(int i =0;i<numberOfNodesToSpawn;i++){ //based on numnodes to spawn
 				int myIndex;
+				if(!hasPickableRule(relativeRateDenominator)){
+					break;
+				}
 				do{
 					
 					myIndex = getRelativeIndexfromtInt(relativeRateDenominator);
@@ -71,11 +79,13 @@ using UnityEngine;
 				}while(NodeRules[myIndex].maxSpawnRate<=0);
 				NodeRules[myIndex].maxSpawnRate--;
 				
-				GameObject finDirect= (GameObject)Instantiate( GameObject.Find(NodeRules[myIndex].myName));				if(finDirect!=null){
+				GameObject finSource = GameObject.Find(NodeRules[myIndex].myName);
+				GameObject finDirect= finSource!=null ? (GameObject)Instantiate(finSource) : null;				if(finDirect!=null){
 					tmpGO = finDirect;
 				}
 				else{
 					Debug.Log(NodeRules[myIndex].myName+"     this is a problem!!!!!!!!!    RESET YOUR PLUGGED FOLDER!");
+					continue;
 				}
 				
 				
@@ -84,6 +94,17 @@ using UnityEngine;
 				spawnPool.Add(tmpGO);
 			}
 		}
+	}
+
+	private bool hasPickableRule(int rRI){
+		// only the rules getRelativeIndexfromtInt can return: one per entry of relativeRateIndex, whose range the draw reaches
+		for(int i = 0;i<relativeRateIndex.Count;i++){
+			int low = i==0 ? -1 : relativeRateIndex[i-1];
+			if(NodeRules[i].maxSpawnRate>0 && (rRI<=0 || low < Math.Min(relativeRateIndex[i], rRI-1))){
+				return true;
+			}
+		}
+		return false;
 	}
 
 	// Use this for initialization
