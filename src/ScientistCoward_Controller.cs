@@ -79,7 +79,7 @@ public class ScientistCoward_Controller : Scientist_Controller {
 					helper.didHit = true;
 				
 				if(helper.didHit) {
-					float realDist = Hit.distance - 1f;
+					float realDist = helper.myHit.distance - 1f;
 					movedEdge += realDist * helper.myRay.direction;
 				}
 				helper.didHit = false;

@@ -229,6 +229,12 @@ namespace Game.Tests
             }
             Assert.NotNull(At(0, 20));                                    // walls left and ahead
             Assert.Null(At(6, 15));                                       // open floor
+            // A level's bake probes the floor from above it: the spot is pushed out to 1 m from each wall by the side rays'
+            // own distances, not by the probe's height.
+            Physics.Raycast(new Vector3(0.3f, 2.5f, 20.3f), Vector3.down, out RaycastHit high, 5f);
+            var spot = go.GetComponent<ScientistCoward_Controller>().GetCorner(high.point, high, spawner.MyNode, spawner);
+            Assert.Equal(0f, spot.Position.x, 3);                         // 1 m off the left wall's face (x -1)
+            Assert.Equal(20f, spot.Position.z, 3);                        // 1 m off the wall ahead (z 21)
         }
 
         // The complex's coward scientist, as the start joins him (Launchers.Join), 4 m before the player, facing him: he
