@@ -105,7 +105,7 @@ public class ScifiBullet : ClusterBomb
 				Instantiate(SmokeEffect, MyCenter.position, Quaternion.LookRotation(transform.forward));
 
 
-				if(Cluster_Decompress != null)
+				if(Cluster_Decompress != null && ScatterSFX != null && ScatterSFX.Length > 0)
 				{
 					var audioOut = Strafe_Utils.PlayAudioAt (ScatterSFX[Random.Range(0, ScatterSFX.Length)], transform.position, 1f, 15f, 0, group);
 					audioOut.spatialBlend = 1;
