@@ -57,7 +57,8 @@ public class Scrap : MonoBehaviour {
     // Use this for initialization
     void Start()
     {
-        pickUpTrigger.triggerCallbacks += playerTrigger;
+        if (pickUpTrigger != null)
+            pickUpTrigger.triggerCallbacks += playerTrigger;
         Player = StrafeMan_Controller.playerComponent.myEventHandler;
 
         _InitialPickUpDelay = this.pickupDelay;
