@@ -27,6 +27,8 @@ public class ScrapCrate : MonoBehaviour, IHandlesHealth, ISpawnable
   protected float scrapPer;
   protected Queue<float> TimesToSpawnScrap;
   protected Queue<float> TimeToRemoveLayer;
+  protected Coroutine shakeRoutine;
+  protected Vector3 shakeRestPos;
 
   public ParticleSystem Particles;
 
@@ -136,9 +138,10 @@ public class ScrapCrate : MonoBehaviour, IHandlesHealth, ISpawnable
   {
 
     float TimeSpent = 0;
-    // Captures the position once; overlapping Shake calls each restore their own captured position
-    // at the end.
-    Vector3 pos = transform.position;
+    // Captures the resting position once; a new shake stops the previous one and restores this
+    // position before starting.
+    shakeRestPos = transform.position;
+    Vector3 pos = shakeRestPos;
 
     while (TimeSpent < SecondsToShakeDamage)
     {
@@ -150,6 +153,7 @@ public class ScrapCrate : MonoBehaviour, IHandlesHealth, ISpawnable
       yield return new WaitForSeconds(0.05f);
     }
     transform.position = pos;
+    shakeRoutine = null;
   }
 
 
@@ -194,7 +198,12 @@ public class ScrapCrate : MonoBehaviour, IHandlesHealth, ISpawnable
         TimesToSpawnScrap.Dequeue();
         return;
       }
-      StartCoroutine(Shake());
+      if (shakeRoutine != null)
+      {
+        StopCoroutine(shakeRoutine);
+        transform.position = shakeRestPos;
+      }
+      shakeRoutine = StartCoroutine(Shake());
       // Runs while the top threshold exceeds current health; a single large hit can cross several
       // thresholds and spawn several scrap pieces.
       while (TimesToSpawnScrap.Count > 0 && TimesToSpawnScrap.Peek() > damageInfo.Reciever.health)

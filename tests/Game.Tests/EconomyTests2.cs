@@ -46,6 +46,27 @@ namespace Game.Tests
             Assert.Equal(1, crate.layers.Count(l => !l.activeSelf));
         }
 
+        // Hits on the popped crate quicker than its half-second shake (automatic fire) shake it in turn, and it settles
+        // where it stood.
+        [Fact]
+        public void AScrapCrateHitAgainWhileShakingSettlesWhereItStood()
+        {
+            var player = Player(new Vector3(0f, 0f, -20f));
+            var crate = PropPrefabs.ScrapCrate(new Vector3(0f, 0.5f, 5f));
+            Engine.RunFrames(5);
+            var hh = crate.myHealth;
+            hh.sendDamage(player, hh, "Bullet", 450f);   // pops the lid; from then on each hit shakes the crate
+            Engine.RunSeconds(1f);
+            var stood = crate.transform.position;
+            for (int i = 0; i < 3; i++)
+            {
+                hh.sendDamage(player, hh, "Bullet", 10f);
+                Engine.RunFrames(9);
+            }
+            Engine.RunSeconds(1f);
+            Assert.True(Vector3.Distance(stood, crate.transform.position) < 1e-4f, crate.transform.position.ToString("F4"));
+        }
+
         [Fact]
         public void InteractingWithAMerchantTerminalBuysItsItemForCreditsAndTheHangerBringsItOut()
         {
