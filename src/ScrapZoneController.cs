@@ -16,6 +16,10 @@ public class ScrapZoneController : MonoBehaviour
 	void OnEnable()
 	{
 		centerTextHandle = CenterTextController.Instance.GetTextHandle();
+		if(playerInventory != null)
+		{
+			playerInventory.AddItemChangeListener("Scrap", OnScrapChanged);
+		}
 	}
 
 	void OnDisable()
