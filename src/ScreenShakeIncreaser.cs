@@ -20,9 +20,9 @@ public class ScreenShakeIncreaser : MonoBehaviour {
 			}
 			foreach (var shooter in secondShooters)
 			{
-				// For secondary shooters only R is touched, and it is multiplied twice, so a scale
-				// of 2 gives 4x.
-				shooter.ScreenShakeSettings.R_ShakeIntensity *= scale;
+				// For secondary shooters both P and R are multiplied once, so a scale
+				// of 2 gives 2x.
+				shooter.ScreenShakeSettings.P_ShakeIntensity *= scale;
 				shooter.ScreenShakeSettings.R_ShakeIntensity *= scale;
 			}
         }
