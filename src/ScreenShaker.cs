@@ -148,11 +148,11 @@ public class ScreenShaker : MonoBehaviour {
         // configured value.
         StartFov = SettingsController.FieldOfView;
         timer = 0;
-        // Only p_EaseIn decides the starting ease for all three effects, so rotation and zoom
-        // start at 0 when positional ease-in is on, even if their own ease-in is off.
+        // p_EaseIn decides the starting ease for position and zoom, so zoom starts at 0 when
+        // positional ease-in is on; rotation starts at 0 only when its own ease-in is on.
         if (p_EaseIn) {
             P_easePercent = 0;
-            R_easePercent = 0;
+            R_easePercent = R_EaseIn ? 0 : 1;
             Z_easePercent = 0;
         }
         else {
