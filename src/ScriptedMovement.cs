@@ -228,7 +228,7 @@ public class ScriptedMovement : MonoBehaviour {
                 }
 
 
-                playStep = 0;
+                playStep = Points[playHead].steps;
                 if (Points[playHead].requireActivation) {
 
                 }
