@@ -73,6 +73,9 @@ public class ScrollbarController : MonoBehaviour, IPointerDownHandler, IPointerU
 			// maximumSize, never below minimumSize.
 			size = maximumSize * ((float)visibleItems/totalItems);
 		}
+		if(size > maximumSize){
+			size = maximumSize;
+		}
 		if(size < minimumSize){
 			size = minimumSize;
 		}
@@ -105,14 +108,20 @@ public class ScrollbarController : MonoBehaviour, IPointerDownHandler, IPointerU
 	
 	public void Increment(float amount){
 		RecheckSizeAndPosition();
-		// One increment moves by one item's worth of travel; equal visible and total counts divide
-		// by zero.
+		// One increment moves by one item's worth of travel; nothing moves when every item is
+		// visible.
+		if(totalItems <= visibleItems)
+			return;
 		currentPos.y -= amount * ((minPos - maxPos)/(totalItems-visibleItems));
 		RecheckSizeAndPosition();
 	}
 	
 	public int UpdateScrollOffset(){
 		RecheckSizeAndPosition();
+		if(totalItems <= visibleItems){
+			incrementalPos = 0;
+			return incrementalPos;
+		}
 		incrementalPos = Mathf.RoundToInt((minPos - currentPos.y)/((minPos - maxPos)/(totalItems-visibleItems)));
 		return incrementalPos;
 	}
