@@ -31,6 +31,7 @@ public class SeekFleePath : BaseEnemyAction
 	
 	bool canSeek;
     bool seekEnded;
+    bool pathCalculated;
 
     public override void OnStart()
     {
@@ -39,6 +40,7 @@ public class SeekFleePath : BaseEnemyAction
         canSeek = m_enemyController.CanSeek();
         if (canSeek)
         {
+            pathCalculated = false;
             UpdatePath();
             m_enemyController.OnStartSeek(this.SeekType);
 
@@ -79,12 +81,13 @@ public class SeekFleePath : BaseEnemyAction
         Vector3 fleeFromPos = FleeFromTransform.Value != null ? FleeFromTransform.Value.position : FleeFromPosition.Value;
         if ((fleeFromPos - m_transform.position).sqrMagnitude > minDistanceToStopFleeingSqr)
         {
+            seekEnded = true;
             m_enemyController.OnEndSeek(SeekType, true);
             return TaskStatus.Success;
         }
 
         // Within about 1.41 units (squared 2) of the flee path's end counts as arrival.
-        if ((pathEnd - m_transform.position).sqrMagnitude < 2f)
+        if (pathCalculated && (pathEnd - m_transform.position).sqrMagnitude < 2f)
         {
             seekEnded = true;
             m_enemyController.OnEndSeek(SeekType, true);
@@ -93,6 +96,7 @@ public class SeekFleePath : BaseEnemyAction
 
         if (enemyPathing != null && enemyPathing.TargetReached)
         {
+            seekEnded = true;
             m_enemyController.OnEndSeek(SeekType, true);
             return TaskStatus.Success;
         }
@@ -135,5 +139,6 @@ public class SeekFleePath : BaseEnemyAction
     {
         if (p.vectorPath == null || p.vectorPath.Count < 1) return;
         pathEnd = p.vectorPath[p.vectorPath.Count - 1];
+        pathCalculated = true;
     }
 }
