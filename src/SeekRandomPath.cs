@@ -79,6 +79,7 @@ public class SeekRandomPath : BaseEnemyAction
 
         if (enemyPathing != null && enemyPathing.TargetReached)
         {
+            seekEnded = true;
             m_enemyController.OnEndSeek(SeekType, true);
             return TaskStatus.Success;
         }
