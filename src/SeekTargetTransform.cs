@@ -99,7 +99,9 @@ public class SeekTargetTransform : BaseEnemyAction
         if (AsyncSeek.Value == true)
         {
             // In async mode the controller's fixed update drives repathing, and OnUpdate returns
-            // Success at once.
+            // Success at once; the hook stays until OnEndSeek clears it, so it is removed first
+            // and a start before then does not add it twice.
+            m_enemyController.OnAsyncSeekFixedUpdate -= this.OnFixedUpdate;
             m_enemyController.OnAsyncSeekFixedUpdate += this.OnFixedUpdate;
         }
 
@@ -213,6 +215,8 @@ public class SeekTargetTransform : BaseEnemyAction
 
     protected void UpdatePath()
     {
+        if (TargetTransform == null || TargetTransform.Value == null) return;
+
     	// Constructing the path gives only an initial error state; most failures show up later in
     	// OnPathCalculated.
     	ABPath path = ABPath.Construct(m_transform.position, TargetTransform.Value.position, null);
