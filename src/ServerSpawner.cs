@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
+using System.Linq;
 
 public class ServerSpawner : MonoBehaviour, ISpawnable {
 
@@ -326,7 +327,7 @@ public class ServerSpawner : MonoBehaviour, ISpawnable {
         transform.position -= transform.forward * 0.4f;
 
         //sometimes theyre full
-        foreach (Transform T in transform) // makes box disappear sometimes.
+        foreach (Transform T in transform.Cast<Transform>().ToList()) // makes box disappear sometimes.
         {
             // Each child is dropped with a 50% chance; if no generator Random exists every child
             // stays.
@@ -342,8 +343,8 @@ public class ServerSpawner : MonoBehaviour, ISpawnable {
             T.GetComponent<Rigidbody>().isKinematic = false;
 
             // Gives each remaining child a random tilt of -30 to 29 degrees on two axes.
-            int leftright = LevelGenManager.Random.Next(0, 60);
-            int frontback = LevelGenManager.Random.Next(0, 60);
+            int leftright = LevelGenManager.Random != null ? LevelGenManager.Random.Next(0, 60) : UnityEngine.Random.Range(0, 60);
+            int frontback = LevelGenManager.Random != null ? LevelGenManager.Random.Next(0, 60) : UnityEngine.Random.Range(0, 60);
             leftright -= 30;
             frontback -= 30;
 
