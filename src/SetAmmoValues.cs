@@ -48,8 +48,8 @@ private Vector3 initialPos;
 	void Update () {
         currentAmmo = strafeman.myEventHandler.GetLoadedAmmo.Send(gunName);
 
-        // The first ammo reading becomes the full value used for the lerp and frame offsets.
-        if (!initialized)
+        // The first nonzero ammo reading becomes the full value used for the lerp and frame offsets.
+        if (!initialized && currentAmmo > 0)
 		{
 			initialAmmo = currentAmmo;
 			initialPos = transform.localPosition;
@@ -64,10 +64,9 @@ private Vector3 initialPos;
         {
             textMesh.text = "" + currentAmmo;
         }
-		else if(type == Type.ObjMovement)
+		else if(type == Type.ObjMovement && initialized)
 		{
-			// Moves toward objTargetPos as ammo drains; e.g. 25 initial, 10 left gives 0.6. Zero
-			// initial ammo divides by zero.
+			// Moves toward objTargetPos as ammo drains; e.g. 25 initial, 10 left gives 0.6.
 			transform.localPosition = Vector3.Lerp(initialPos, objTargetPos, ((float)initialAmmo-(float)currentAmmo)/((float)initialAmmo));
 		}
         else if (type == Type.TextureAnimator && currentAmmo <= totalFrames && currentAmmo > 0)
