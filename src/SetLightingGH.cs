@@ -18,13 +18,17 @@ public class SetLightingGH : MonoBehaviour
 		while (i < seconds)
 		{
 			yield return new WaitForSeconds(1f);
-			this.GH_SkyboxStart = RenderSettings.skybox;
-			this.SkyStart = RenderSettings.ambientSkyColor;
-			this.EquatorStart = RenderSettings.ambientEquatorColor;
-			this.GroundStart = RenderSettings.ambientGroundColor;
-			this.FogStart = RenderSettings.fogColor;
-			this.modeStart = RenderSettings.fogMode;
-			this.DensityStart = RenderSettings.fogDensity;
+			if (!this.captured)
+			{
+				this.GH_SkyboxStart = RenderSettings.skybox;
+				this.SkyStart = RenderSettings.ambientSkyColor;
+				this.EquatorStart = RenderSettings.ambientEquatorColor;
+				this.GroundStart = RenderSettings.ambientGroundColor;
+				this.FogStart = RenderSettings.fogColor;
+				this.modeStart = RenderSettings.fogMode;
+				this.DensityStart = RenderSettings.fogDensity;
+				this.captured = true;
+			}
 			RenderSettings.skybox = this.GH_Skybox;
 			RenderSettings.ambientSkyColor = this.Sky;
 			RenderSettings.ambientEquatorColor = this.Equator;
@@ -47,6 +51,10 @@ public class SetLightingGH : MonoBehaviour
 	/// </summary>
 	private void OnDisable()
 	{
+		if (!this.captured)
+		{
+			return;
+		}
 		RenderSettings.skybox = this.GH_SkyboxStart;
 		RenderSettings.ambientSkyColor = this.SkyStart;
 		RenderSettings.ambientEquatorColor = this.EquatorStart;
@@ -82,4 +90,6 @@ public class SetLightingGH : MonoBehaviour
 	protected float DensityStart;
 
 	protected FogMode modeStart;
+
+	private bool captured;
 }
