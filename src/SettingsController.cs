@@ -179,7 +179,7 @@ public class SettingsController {
       if (value && StrafeMan_Controller.playerComponent == StrafeMan_Controller.OriginalStrafeman && StrafeMan_Controller.playerComponent != null) {
         StrafeMan_Controller.playerComponent.SetLowPerf();  
       }
-      else {
+      else if (StrafeMan_Controller.playerComponent != null) {
         StrafeMan_Controller.playerComponent.ResetLowPerf();  
       }
     }
@@ -256,7 +256,7 @@ public class SettingsController {
   public static Color[] CrosshairColors = new Color[] {
     new Color(1, 1, 1, 1), //White
     new Color(255 / 255f, 107 / 255f, 0.0f),
-    new Color(0.0f, 234f, 1.0f),
+    new Color(0.0f, 234 / 255f, 1.0f),
     new Color(107 / 255f, 191 / 255f, 109 / 255f), //Green
     new Color(216 / 255f, 100 / 255f, 229 / 255f),
     new Color(255 / 255f, 223 / 255f, 109 / 255f),
