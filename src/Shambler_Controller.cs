@@ -20,9 +20,9 @@ public class Shambler_Controller : Enemy_Controller, ISpawnable
 	public override bool sendAudioAggro(float volume, GameObject target = null, string source = "Default")
 	{
 		RaycastHit raycastHit;
-		// The ray starts at the feet and aims at the player's point 0.7 up. Only layers 0 and 30
+		// The ray starts 0.7 up and aims at the player's point 0.7 up. Only layers 0 and 30
 		// can block it, and its length is the unraised distance.
-		if (Physics.Raycast(new Ray(base.transform.position, PizzaManController.ThePizzaMan.transform.position + Vector3.up * 0.7f - (base.transform.position + Vector3.up * 0.7f)), out raycastHit, Vector3.Distance(base.transform.position, PizzaManController.ThePizzaMan.transform.position), Strafe_Utils.OnlyTheseLayers(new int[]
+		if (Physics.Raycast(new Ray(base.transform.position + Vector3.up * 0.7f, PizzaManController.ThePizzaMan.transform.position + Vector3.up * 0.7f - (base.transform.position + Vector3.up * 0.7f)), out raycastHit, Vector3.Distance(base.transform.position, PizzaManController.ThePizzaMan.transform.position), Strafe_Utils.OnlyTheseLayers(new int[]
 		{
 			0,
 			30
