@@ -9,9 +9,10 @@ public class ShootHack : BaseEnemyAction {
 		base.OnUpdate();
 
 		// Starts, fires and then subscribes; the handler only runs on a later OnRangedAttack, and
-		// each run of this task adds another subscription.
+		// each run of this task replaces its earlier subscription.
 		m_enemyController.OnStartRangedAttack(0, m_enemyController.CurrentTarget);
 		m_enemyController.AE_OnRangedAttack(0);
+		m_enemyController.OnRangedAttack -= OnAttack;
 		m_enemyController.OnRangedAttack += OnAttack;
 
 
@@ -20,6 +21,7 @@ public class ShootHack : BaseEnemyAction {
 	}
 
 	void OnAttack() {
+		m_enemyController.OnRangedAttack -= OnAttack;
 		m_enemyController.OnEndRangedAttack();
 	}
 
