@@ -57,9 +57,8 @@ public class ShotgunGrenade : MonoBehaviour
         
 		myRB.angularVelocity = transform.right * XSpinForce * effectiveXSpin;
         myRB.angularVelocity += transform.up * ySpinForce * effectiveYSpin;
-        // zSpinForce is not applied here, so roll spin only ever spans 0.3 to 1 rad/s times its
-        // sign.
-        myRB.angularVelocity += transform.forward * effectiveZSpin;
+        // zSpinForce scales the roll spin the same way as the other axes.
+        myRB.angularVelocity += transform.forward * zSpinForce * effectiveZSpin;
 	}
 	protected virtual void FixedUpdate()
 	{//this is attached to grenades, but this is checking for C4 not being already destroyed too.
