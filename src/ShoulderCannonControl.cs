@@ -50,6 +50,7 @@ public class ShoulderCannonControl : MonoBehaviour {
 				// Shows the empty texture before hiding, so re-equipping does not flash a stale
 				// charge count.
 				dotsImage.material.mainTexture = dotsTextures[0];
+				prevDots = 0;
 				usingItem = false;
 				strafeman.shoulderCannon = null;
 				dotsImage.enabled = false;
