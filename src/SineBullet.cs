@@ -72,11 +72,12 @@ public class SineBullet : AcidLoogieBullet {
 		
 		if(AutoAimDiameter != 0)
 		{
-			// Any collider within the auto-aim radius destroys the bullet, with or without a
-			// HealthHandler.
+			// Any collider within the auto-aim radius, other than the owner's, destroys the bullet,
+			// with or without a HealthHandler.
 			Collider[] hitColliders = Physics.OverlapSphere(transform.position,AutoAimDiameter, StrafeLayerMask);
 			foreach (Collider c in hitColliders)
 			{
+				if (owner == c.transform.root.gameObject) continue;
 				HealthHandler h = HealthHandler.getHandler(c.gameObject);
 				if (h != null) {
 					h.sendDamage(gameObject, h, DamageMethodName, (int)Damage, false);
