@@ -262,6 +262,8 @@ public class Mitch_Controller : Enemy_Controller, ISpawnable
 					base.PlayBulletHit(hit,prefab);
 				}
 
+			} else {
+				base.PlayBulletHit(hit,prefab);
 			}
 		}else{
 			base.PlayBulletHit(hit,prefab);

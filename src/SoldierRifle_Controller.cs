@@ -145,6 +145,8 @@ public class SoldierRifle_Controller: Enemy_Controller, ISpawnable
 				{
 					base.PlayBulletHit(hit,prefab);
 				}
+			} else {
+				base.PlayBulletHit(hit,prefab);
 			}
 		}else{
 			base.PlayBulletHit(hit,prefab);
