@@ -26,12 +26,13 @@ public class SpawnManager : MonoBehaviour {
 			// min equal to max it is exactly min.
 			int n =Mathf.RoundToInt( Random.Range(thisSS.min, thisSS.max));
 			// At most 10 tries per entry, whatever the count; n is never decreased, so the loop
-			// always runs those 10 tries when n is above zero.
+			// runs those 10 tries when n is above zero and the entry has spawn references.
 			while(n >0 && trys<10)
 			{
 				trys++;
-				// Throws if the entry has no spawn references, since Random.Range(0, 0) gives 0
-				// and indexes an empty list.
+				// An entry with no spawn references has nothing to pick from, so it is skipped.
+				if(thisSS.spawnReferences.Count == 0)
+					break;
 				int whichRef = Random.Range(0, thisSS.spawnReferences.Count);
 				Spawner thisOsp =thisSS.spawnReferences[whichRef];
 				
