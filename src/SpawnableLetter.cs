@@ -37,11 +37,15 @@ public class SpawnableLetter : MonoBehaviour, ISpawnable
     }
     public void OnEnable()
     {
-        // The MainLetter counts one secret and starts fresh lists. It must enable before the
-        // others, or they return early while Letters is null or join an older list.
+        // The MainLetter counts one secret unless it is about to be destroyed, and starts fresh
+        // lists. It must enable before the others, or they return early while Letters is null or
+        // join an older list.
         if(MainLetter)
         {
-            LevelGenManager.TheLevelGenManager.SecretsInThisLevel++;
+            if(LevelGenManager.TheLevelGenManager.loops <= 0)
+            {
+                LevelGenManager.TheLevelGenManager.SecretsInThisLevel++;
+            }
             Letters = new List<SpawnableLetter>();
             orderedLetters = new List<SpawnableLetter>();
         }
