@@ -43,8 +43,8 @@ public class SpawnableOre : MonoBehaviour, ISpawnable
             }
             Ray DownRay = new Ray(Hit.point + Hit.normal, Vector3.down);
             RaycastHit DownHit;
-            // Rejects when the ground below the spot uses PizzaSauce.
-            if (Physics.Raycast(DownRay, out DownHit) && CanyonSpawnHelper.MaterialFromRayHit(DownHit) == PizzaSauce)
+            // Rejects when there is no ground below the spot or it uses PizzaSauce.
+            if (!Physics.Raycast(DownRay, out DownHit) || CanyonSpawnHelper.MaterialFromRayHit(DownHit) == PizzaSauce)
             {
                 return null;
             }
