@@ -299,7 +299,7 @@ public partial class Spawner1 : MonoBehaviour {
 	/// </summary>
 	public static bool DoesSurfaceBreakHeightVariance(Vector3 SurfaceNormal,Vector3 SurfaceCenterPoint,Vector3 firePos,float radius,float varianceThreshold){
 		Vector3 dirToStart=(SurfaceCenterPoint-firePos).normalized;
-		Quaternion localRotation = Quaternion.LookRotation (SurfaceCenterPoint,Vector3.up);
+		Quaternion localRotation = Quaternion.LookRotation (SurfaceNormal,Vector3.up);
 		Vector3 radialIndependant = localRotation *Vector3.up;
 		Vector3 radialDependant = localRotation *Vector3.left;
 		Vector3 radialReference = localRotation *Vector3.forward;
