@@ -72,9 +72,8 @@ public class SpeedRunController : MonoBehaviour
                 }
             }
         }
-        // An empty list gives 0/0, which is NaN; casting NaN to int does not give a usable
-        // percent.
-        float ratio = (float)deadCount / (float)enemies.Count;
+        // An empty list has no enemies left alive, so it counts as all dead.
+        float ratio = enemies.Count == 0 ? 1f : (float)deadCount / (float)enemies.Count;
         // Truncated toward zero, so 9 of 10 is 90 but 8.99 of 10 gives 89.
         int deadpercent = (int)(ratio * 100f);
         return deadpercent;
