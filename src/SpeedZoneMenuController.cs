@@ -330,9 +330,9 @@ public class SpeedZoneMenuController : SubFullOptionsMenuController
 
             BoardInfoSets[i].Clear();
 
-            // The loop count comes from the global download even when friends or personal entries
-            // are read, so a shorter set has entries past its end.
-            for (j = 0; j < leaderboard.DownloadedScoresGlobal.m_cEntryCount; j++)
+            // The loop count comes from the download that matches the selected board tab.
+            int entryCount = boardTab == 0 ? leaderboard.DownloadedScoresGlobal.m_cEntryCount : (boardTab == 1 ? leaderboard.DownloadedScoresFriends.m_cEntryCount : leaderboard.DownloadedScoresPersonal.m_cEntryCount);
+            for (j = 0; j < entryCount; j++)
             {
                 int[] details = new int[0];//Don't actually need this here so don't bother initializing it
                 if (boardTab == 0)
