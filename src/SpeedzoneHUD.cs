@@ -52,10 +52,11 @@ public class SpeedzoneHUD : MonoBehaviour {
 		{
 			lastTime = Mathf.FloorToInt((float)timeInSeconds.Get());
 			UpdateHUD();
+			GamePaused = false;
 		}
 		
-		// Hides all digits once when timeScale reaches zero; GamePaused stays true afterwards, so
-		// later frames keep re-entering the redraw check above.
+		// Hides all digits once when timeScale reaches zero; GamePaused stays true until the
+		// redraw check above runs again after the pause ends.
 		if(!GamePaused && Time.timeScale == 0)
 		{
 			GamePaused = true;
@@ -148,12 +149,10 @@ public class SpeedzoneHUD : MonoBehaviour {
 		
 		float timeFloat = lastTime;
 		
-		// Caps time at 99:59:59 so two hour digits are enough; 360059 s is 100 h minus 1 s...
-		// rather 99*3600 + 59*60 + 59 = 359999, so the cap still allows up to 100 hours and one
-		// minute.
-		if(timeFloat > 360059)
+		// Caps time at 99:59:59 so two hour digits are enough; 99*3600 + 59*60 + 59 = 359999.
+		if(timeFloat > 359999)
 		{
-			timeFloat = 360059;
+			timeFloat = 359999;
 		}
 		
 		// Example: 3725 s gives 1 h, then 125 s left gives 2 min, then 5 s.

@@ -47,6 +47,24 @@ namespace Game.Tests
             Assert.Equal(new[] { "thick9", "thick2", "thick10" }, new[] { hud.Percentage1, hud.Percentage2, hud.Percentage3 }.Select(r => r.sprite.name));
             Assert.Equal(Color.green, hud.Percentage1.color);
         }
+
+        // A pause hides the HUD's digits and the resume shows them again, the second pause as the first.
+        [Fact]
+        public void SpeedzoneHudHidesItsDigitsAtEachPause()
+        {
+            var hud = SpeedzoneHud();
+            Engine.RunFrames(1);
+            hud.timeInSeconds.Increment(65f);
+            for (int pause = 1; pause <= 2; pause++)
+            {
+                Time.timeScale = 0f;
+                Engine.RunFrames(1);
+                Assert.False(hud.Seconds1.enabled || hud.Minutes1.enabled || hud.Percentage1.enabled, "pause " + pause);
+                Time.timeScale = 1f;
+                Engine.RunFrames(1);
+                Assert.True(hud.Seconds1.enabled && hud.Minutes1.enabled && hud.Percentage1.enabled, "resume " + pause);
+            }
+        }
     
         // The tutorial's jump station: the first state puts the player on the station with jumping allowed and looking held; the
         // first jump completes it, names the count in the centre text and, after the station's delay, moves the tutorial to the next station.
