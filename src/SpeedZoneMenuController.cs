@@ -354,8 +354,9 @@ public class SpeedZoneMenuController : SubFullOptionsMenuController
                 OnlineData.BoardInfo info = new OnlineData.BoardInfo();
                 // Throws if the user's name is not in FoundUsers yet.
                 info.name = STRAFE_Leaderboard.TheLeaderboardController.FoundUsers[entry.m_steamIDUser.m_SteamID];
-                // Integer division turns the stored score into whole units; 83456 becomes 83.
-                info.time = entry.m_nScore / 1000;
+                // Scores are stored in milliseconds; dividing by 1000f keeps the fraction, so 83456
+                // becomes 83.456 s.
+                info.time = entry.m_nScore / 1000f;
                 BoardInfoSets[i].Add(info);
             }
             // Padding to five rows keeps every visible slot filled; the padded rows have time 0

@@ -38,14 +38,14 @@ public class SpeedzoneLeaderboardController : MonoBehaviour {
 			Stats.currentRunTime = TempSpeedZone.SpeedzoneControl.PlayTimer;
 		}
 
-		// When uploadToScoreboard is false, these thresholds check the currentRunTime that was
-		// already stored, not this run's timer.
-		if (Stats.currentRunTime < 300)
+		// These thresholds apply only when uploadToScoreboard has stored this run's timer in
+		// currentRunTime.
+		if (uploadToScoreboard && Stats.currentRunTime < 300)
 		{
 			AchievementManager.UnlockAchievement(AchievementManager.AchievementId.SUB_5);
 		}
 
-		if(Stats.currentRunTime < 180)
+		if(uploadToScoreboard && Stats.currentRunTime < 180)
 		{
 			AchievementManager.UnlockAchievement(AchievementManager.AchievementId.SUB_3);
 		}
@@ -377,9 +377,9 @@ public class SpeedzoneLeaderboardController : MonoBehaviour {
 				{
 					OnlineData.BoardInfo Info = new OnlineData.BoardInfo();
 					Info.name = TheLeaderboardController.FoundUsers[SpeedscoreEntry.m_steamIDUser.m_SteamID];
-					// Scores are stored in milliseconds; integer division drops the fraction
-					// before conversion, so 65432 becomes 65 s.
-					Info.time = SpeedscoreEntry.m_nScore/1000;
+					// Scores are stored in milliseconds; dividing by 1000f keeps the fraction,
+					// so 65432 becomes 65.432 s.
+					Info.time = SpeedscoreEntry.m_nScore/1000f;
 
 					SpeedZoneMenuController.BoardInfoSets[i].Add(Info);
 				}

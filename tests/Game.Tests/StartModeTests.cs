@@ -62,12 +62,8 @@ namespace Game.Tests
             Press("Submit", 200);
         }
 
-        // SPEEDZONE typed at the terminal opens its menu (a key past the first visit's popup), whose Enter builds this
-        // week's level with the speed zone room brought in at its end; a gun taken there lights the teleporter, which
-        // starts the run at the level's start; the start room's enemy shot, the finish line ends it on the leaderboard
-        // wall with the run's time.
-        [Fact]
-        public void TheTerminalsSpeedzoneRunsFromAGunTakenToTheFinishScreen()
+        // SPEEDZONE typed at the terminal, its menu's Enter: this week's level built with the speed zone room at its end.
+        static void EnterSpeedzone()
         {
             OpenTerminal();
             DosTerminalTests.Type("speedzone");
@@ -75,6 +71,16 @@ namespace Game.Tests
             Press(KeyCode.Space);
             GameModeTests4.Click("EnterSpeedzone");
             Engine.RunFrames(900);
+        }
+
+        // SPEEDZONE typed at the terminal opens its menu (a key past the first visit's popup), whose Enter builds this
+        // week's level with the speed zone room brought in at its end; a gun taken there lights the teleporter, which
+        // starts the run at the level's start; the start room's enemy shot, the finish line ends it on the leaderboard
+        // wall with the run's time.
+        [Fact]
+        public void TheTerminalsSpeedzoneRunsFromAGunTakenToTheFinishScreen()
+        {
+            EnterSpeedzone();
             var zone = TempSpeedZone.SpeedzoneControl;
             var player = StrafeMan_Controller.playerComponent;
             Assert.Equal(OnlineData.data.WeeklySeed(), LevelGenManager.TheLevelGenManager.Seed);
@@ -107,6 +113,33 @@ namespace Game.Tests
             Assert.Equal("1", zone.Leaderboard.AttemptsText.text);
             Assert.InRange(stats.bestTime, 2f, 10f);                                    // the run's time, on the finish screen
             Assert.Equal(zone.Leaderboard.SpeedTimeData.GetMinutes(), zone.Leaderboard.Speed.text);
+        }
+
+        // Left alive, the start room's enemy makes the finish count an attempt without a time, which unlocks none of
+        // the speed zone's time achievements (the game scene's achievements manager, which the level's unload takes
+        // in the host, put back once the level is built).
+        [Fact]
+        public void TheSpeedzoneFinishedWithItsEnemyAliveUnlocksNoTimeAchievement()
+        {
+            EnterSpeedzone();
+            if (AchievementManager.Instance == null) new GameObject("Achievements").AddComponent<AchievementManager>();
+            var zone = TempSpeedZone.SpeedzoneControl;
+            var player = StrafeMan_Controller.playerComponent;
+            player.SetPosition(GameObject.Find("PickStrafeShotgun").transform.position);
+            Engine.RunFrames(10);
+            player.SetPosition(zone.TriggerTeleporter.transform.position);
+            Engine.RunFrames(10);
+            Assert.True(zone.InGame);
+            player.SetPosition(zone.FinishLine.transform.position);
+            Engine.RunFrames(10);
+
+            Assert.False(zone.InGame);
+            var stats = OnlineData.data.GetCurretSpeedzoneStats(0);
+            Assert.Equal(1, stats.attempts);
+            Assert.Equal(0f, stats.bestTime);
+            Assert.True(AchievementManager.HasUnlockedAchievement(AchievementManager.AchievementId.SPEED_DEMON));
+            Assert.False(AchievementManager.HasUnlockedAchievement(AchievementManager.AchievementId.SUB_5));
+            Assert.False(AchievementManager.HasUnlockedAchievement(AchievementManager.AchievementId.SUB_3));
         }
 
         // MURDERZONE typed at the terminal opens its menu, whose Enter lays the arena's first hub: a gun taken on its stage
