@@ -43,9 +43,9 @@ public class SpinFusor : MonoBehaviour {
 	{
 		TrailSound.volume = Volume [0];
 		Vector3 fDir = AdjustedForward * Speed * Time.deltaTime;
-		// The cast starts one unit ahead of the disc, and its length is this frame's travel, so
+		// The cast starts at the disc, and its length is this frame's travel, so
 		// the disc never moves into a surface it would hit.
-		Ray mRay = new Ray (transform.position + AdjustedForward, AdjustedForward);
+		Ray mRay = new Ray (transform.position, AdjustedForward);
 		RaycastHit hitInfo;
 		// Layers 8, 18 and 13 are ignored by the sweep.
 		if (Physics.SphereCast (mRay,Radius,out hitInfo,Speed * Time.deltaTime,Strafe_Utils.AllLayersExcept(8,18,13))) {
