@@ -65,6 +65,7 @@ public class SpineBlaster : MonoBehaviour {
                     // High damping holds airborne enemies in place, but only grounded ones get the
                     // animation stun.
                     ec.MotorDamping = 100;
+                    stunTimer = 0.2f;
                 }
                 //hanging on a wall it
                 else
