@@ -145,8 +145,8 @@ public class Splaser : MonoBehaviour, ISecondaryDamageUpgrades
 			}
             RaycastHit[] objectsHit = Physics.RaycastAll(mRay2, Distance);
 			HealthHandler damagedEntity = HealthHandler.getHandler (currentHit2.collider.gameObject);
-            // A long frame can deal several ticks; the collider hit by the main ray gets damage
-            // both here and again if RaycastAll also returns it.
+            // A long frame can deal several ticks; the entity hit by the main ray is damaged here
+            // and skipped if RaycastAll also returns it.
             while (lifeTime > damageRate)
             {
 				if (damagedEntity != null && doDamage) 
@@ -156,18 +156,18 @@ public class Splaser : MonoBehaviour, ISecondaryDamageUpgrades
                 foreach (RaycastHit rch in objectsHit)
 				{
 					HealthHandler Health = HealthHandler.getHandler(rch.transform.gameObject);
-					if (Health != null && doDamage)
+					if (Health != null && Health != damagedEntity && doDamage)
 					{
 						Health.sendDamage(gameObject,Health,"Splazer",damage,false);
 					}
 				}
 				lifeTime -=damageRate;
 			}
-			// The sparks and the line mark are only shown when the last RaycastAll result lies on
+			// The sparks and the line mark are only shown when the main ray's hit lies on
 			// layer 0.
-			if (objectsHit [objectsHit.Length - 1].collider.gameObject.layer == 0) 
+			if (currentHit2.collider.gameObject.layer == 0) 
 			{
-				if (Vector3.Distance (objectsHit[objectsHit.Length - 1].point, PrevPoint) > 0.5f) 
+				if (Vector3.Distance (currentHit2.point, PrevPoint) > 0.5f) 
 				{
 					drawer = null;
 				}
@@ -176,13 +176,13 @@ public class Splaser : MonoBehaviour, ISecondaryDamageUpgrades
                 if (WallSparker != null)
                 {
 					if (sparker == null) {
-						sparker = Instantiate (WallSparker, objectsHit[objectsHit.Length - 1].point + objectsHit [objectsHit.Length - 1].normal * 0.1f, Quaternion.LookRotation (currentHit2.normal)) as GameObject;
+						sparker = Instantiate (WallSparker, currentHit2.point + currentHit2.normal * 0.1f, Quaternion.LookRotation (currentHit2.normal)) as GameObject;
 						sparks = sparker.GetComponentInChildren<EllipsoidParticleEmitter> ().gameObject;
 						sparks.transform.parent = null;
 					} else 
 					{
-						sparker.transform.position = objectsHit [objectsHit.Length - 1].point + objectsHit [objectsHit.Length - 1].normal * 0.1f;
-						sparker.transform.rotation = Quaternion.LookRotation (objectsHit[objectsHit.Length - 1].normal) * Quaternion.AngleAxis (UnityEngine.Random.value * 360,Vector3.forward);
+						sparker.transform.position = currentHit2.point + currentHit2.normal * 0.1f;
+						sparker.transform.rotation = Quaternion.LookRotation (currentHit2.normal) * Quaternion.AngleAxis (UnityEngine.Random.value * 360,Vector3.forward);
 						sparks.transform.position = sparker.transform.position;
 						sparks.transform.rotation = sparker.transform.rotation;
 					}
@@ -190,14 +190,14 @@ public class Splaser : MonoBehaviour, ISecondaryDamageUpgrades
 				if (drawer == null)
 				{
 					//display drawer particle
-					drawer = Instantiate(LineDrawer, objectsHit[objectsHit.Length - 1].point, Quaternion.LookRotation(currentHit2.normal)) as GameObject;
-					drawer.SendMessage("thisUpDir", Quaternion.AngleAxis(90,currentHit2.normal)*(objectsHit[objectsHit.Length - 1].point - PrevPoint).normalized);
+					drawer = Instantiate(LineDrawer, currentHit2.point, Quaternion.LookRotation(currentHit2.normal)) as GameObject;
+					drawer.SendMessage("thisUpDir", Quaternion.AngleAxis(90,currentHit2.normal)*(currentHit2.point - PrevPoint).normalized);
 				} else 	
 				{
-					drawer.SendMessage("thisUpDir", Quaternion.AngleAxis(90,currentHit2.normal)*(objectsHit[objectsHit.Length - 1].point - PrevPoint).normalized);
-					drawer.transform.position = objectsHit[objectsHit.Length - 1].point + objectsHit [objectsHit.Length - 1].normal * 0.1f;
+					drawer.SendMessage("thisUpDir", Quaternion.AngleAxis(90,currentHit2.normal)*(currentHit2.point - PrevPoint).normalized);
+					drawer.transform.position = currentHit2.point + currentHit2.normal * 0.1f;
 				}
-				PrevPoint = objectsHit[objectsHit.Length - 1].point;
+				PrevPoint = currentHit2.point;
 			}
 		} else 
 		{

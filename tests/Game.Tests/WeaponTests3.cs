@@ -276,6 +276,21 @@ namespace Game.Tests
             Assert.Equal(60f, enemy.health);                                 // four ticks of 10 in its second of life
         }
 
+        // What the charged beam stops at (a target on the default layer, not an enemy it passes through) is hurt as
+        // much as the enemy it pierces, not twice a tick.
+        [Fact]
+        public void TheChargedBeamHurtsWhatItStopsAtOnceATick()
+        {
+            RailgunAtEnemyBeforeWall(p => PlayerRig.AddChargedBeam(p), out var stopped);
+            stopped.gameObject.layer = 0;
+            UnityEngine.Input.SetButton("Secondary", true);
+            Engine.RunFrames(120);
+            UnityEngine.Input.SetButton("Secondary", false);
+            Assert.Null(Object.FindObjectOfType<Splaser>());
+            Assert.Equal("Splazer", stopped.lastDamage);
+            Assert.Equal(60f, stopped.health);                               // four ticks of 10, as the pierced enemy
+        }
+
         [Fact]
         public void AStickyBodySticksByItsNearestPointFlatOntoTheSurfaceAndRidesOnIt()
         {
