@@ -55,7 +55,7 @@ public class SplaserWeaponShooter : vp_FPWeaponShooterSecondary
             FindActivePrimary();
         }
 
-        if (Primary.isActiveAndEnabled && Primary.NextAllowedFireTime > Time.deltaTime && Input.GetButton("Shoot"))
+        if (Primary.isActiveAndEnabled && Primary.NextAllowedFireTime > Time.time && Input.GetButton("Shoot"))
         {
             resetSprings();
         }
