@@ -40,7 +40,7 @@ public class SplineRider : MonoBehaviour
 
         // Approximates spline length by summing ten chords at t = 0, 0.1 ... 1.0; speed /
         // simpleDistance turns world units per second into spline t per second.
-        for (float t = 0; t < .9; t += .1f)
+        for (float t = 0; t < .95; t += .1f)
             simpleDistance +=Vector3.Distance(spline.GetPoint(t), spline.GetPoint(t+.1f));
         
         CurrentRiders = new HashSet<Enemy_Controller>();
