@@ -16,6 +16,7 @@ public class StabAndBlast : MonoBehaviour
     public bool ImpactKills = false;
 
     private AudioSource FlyingSFX;
+    private bool listenersAttached;
 
 
     private Exploder MyExploder;
@@ -71,10 +72,13 @@ public class StabAndBlast : MonoBehaviour
             {
                 rb.AddForce((-transform.forward + Vector3.up * .4f) * Force, ForceMode.Acceleration);
 
-                // In the non-explosive branch this runs every physics tick, adding another
-                // listener to each ragdoll collider each time.
-                if (ImpactKills)
+                // In the non-explosive branch the listeners are attached only once, on the first
+                // physics tick that pushes.
+                if (ImpactKills && !listenersAttached)
+                {
+                    listenersAttached = true;
                     SetUpCollisionListener();
+                }
             }
         }
     }
