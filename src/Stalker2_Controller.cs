@@ -33,6 +33,7 @@ public class Stalker2_Controller : Enemy_Controller, ISpawnable
 
 	protected Vector3 targetReorientation = Vector3.zero;
 	private Quaternion lastRot = Quaternion.identity;
+	private SkinType appliedSkin = SkinType.Normal;
 
 	protected override void Start()
 	{
@@ -88,7 +89,10 @@ public class Stalker2_Controller : Enemy_Controller, ISpawnable
 		// Beyond 50 units nothing below runs, including the hurt check, so damage taken while far
 		// away plays no hurt sound.
 		if (DisableByDistance(50))
+		{
+			prevHealth = myHealth.health;
 			return;
+		}
 
 		base.Update();
 		// Health at zero is skipped so the killing blow plays the death sound rather than a hurt
@@ -408,6 +412,10 @@ public class Stalker2_Controller : Enemy_Controller, ISpawnable
 		if (GetComponentInChildren<SkinnedMeshRenderer>() == null)
 			return;
 
+		if (Skin == appliedSkin)
+			return;
+		appliedSkin = Skin;
+
 		var renderers = GetComponentsInChildren<SkinnedMeshRenderer>();
 		//Special handling for left-handed models
 		if (Skin == SkinType.Burbs || Skin == SkinType.Athena)
@@ -638,6 +646,8 @@ public class Stalker2_Controller : Enemy_Controller, ISpawnable
 			myHealth.health *= 2.5f;
 		}
 
+		prevHealth = myHealth.health;
+
 		if (Skin != SkinType.Normal)
 		{
 			SetSkin();
@@ -676,6 +686,7 @@ public class Stalker2_Controller : Enemy_Controller, ISpawnable
 			{
 				GetComponent<Animator>().SetBool("Sliding", false);
 				Sliding = false;
+				lastRot = Quaternion.identity;
 
 				GetComponent<Animator>().SetBool("SlideLand", true);
 				SlideLand = true;

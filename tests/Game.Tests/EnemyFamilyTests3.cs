@@ -281,6 +281,25 @@ namespace Game.Tests
             Assert.Contains(kept.GetComponent<Stalker2_Controller>(), Enemy_Controller.EnemiesInLevel);   // its start ran through
         }
 
+        // The level's generator gives a placed stalker its zone's skin before its first frame, and its start skins it again:
+        // its kill reward grows by the skin once (Athena: twice the 3 it had).
+        [Fact]
+        public void Stalker2SkinnedByTheGeneratorBeforeItsStartGrowsItsRewardOnce()
+        {
+            EnemyTests.Player();
+            var go = EnemyPrefabs.Stalker2(new Vector3(0, 0, 2), PlayerRig.Placeholder("StalkerBullet", 0));
+            go.transform.Find("RigRoot").gameObject.AddComponent<SkinnedMeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+            var s = go.GetComponent<Stalker2_Controller>();
+            s.altTextures = new Texture[] { new Texture2D(2, 2), new Texture2D(2, 2), new Texture2D(2, 2) };
+            s.MurderzoneValue = 3f;
+            go.SetActive(true);
+            s.Skin = Enemy_Controller.SkinType.Athena;
+            s.SetSkin();                                                 // as PlacedByGeneration does
+            Engine.RunFrames(10);
+            Assert.Contains(s, Enemy_Controller.EnemiesInLevel);         // its start ran through
+            Assert.Equal(6f, s.MurderzoneValue);
+        }
+
         [Fact]
         public void PathJellyChargesThePlayerWhenCloseAndBurstsOnHimWhenKilled()
         {
