@@ -122,7 +122,10 @@ public class Stalker_Controller : Enemy_Controller
 		}
 		// A max health of -99 skips all behaviour after this point.
 		if (myHealth.MaxHealth == -99f)
+		{
+			prevHealth = myHealth.health;
 			return;
+		}
 		updateAnimStates();
 		if (!EHandler.Seek.Active && !EHandler.Wander.Active)
 		{
@@ -132,7 +135,10 @@ public class Stalker_Controller : Enemy_Controller
 		if (!neverPursue && !EHandler.Seek.Active && !EHandler.Attack.Active && !EHandler.Attack2.Active)//This is in Update() because acceleration only sets to 0 when not following path in the pathing script
 		{
 			if (m_EnemyPath.target == null)
+			{
+				prevHealth = myHealth.health;
 				return;
+			}
 			if (Vector3.Distance(m_EnemyPath.target.position, gameObject.transform.position) < (visionDistance + 1) && (simpleFOVCheck() == true))
 			{
 				EHandler.Seek.TryStart();
