@@ -92,7 +92,7 @@ public class StampTest : MonoBehaviour {
 
         // Button 3 held stamps continuously every frame. Button 2 pressed builds one projected
         // patch per click.
-        if (Input.GetMouseButton(3) || Input.GetMouseButtonDown(2))
+        if (Input.GetMouseButton(3) || (Input.GetMouseButtonDown(2) && !Lock))
         {
             {
                 Ray ray = new Ray(this.transform.position, this.transform.forward);
@@ -314,9 +314,8 @@ public class StampTest : MonoBehaviour {
                 Vector3 edgeCenter = (edgeVec0 + edgeVec1) * 0.5f;
                 Vector3 edgeToCenter = triCenter - edgeCenter;
                 Vector3 edgeNormal = Vector3.Cross(edgeVec1 - edgeVec0, triNormal).normalized;
-                // The edge normal's sign is picked from the x and y components alone, so that it
-                // points toward the triangle's centre.
-                edgeNormal *= Mathf.Sign(Vector2.Dot((Vector2)edgeNormal, (Vector2)edgeToCenter));
+                // The edge normal's sign is picked so that it points toward the triangle's centre.
+                edgeNormal *= Mathf.Sign(Vector3.Dot(edgeNormal, edgeToCenter));
 
                 Vector3 linkedNormal = bloodMapBlock.NormalsPerTriangle[edgeLinkTriangleIndex];
                 Vector3 offset0 = patch.worldVec0 - edgeVec0;
