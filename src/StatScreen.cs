@@ -222,7 +222,7 @@ public class StatScreen : MonoBehaviour
         }
         Secrets_text.Text = "0%";
         Scrap_text.Text = "0";
-        Hit_text.Text = "0";
+        Hit_text.Text = "0%";
 
         // The first child of the screen gets its textures replaced with the localized set for this
         // zone.
