@@ -270,7 +270,7 @@ public class StatUpgrade : MonoBehaviour
                     foreach (Transform child in iconSpawned.transform)
                     {
                         Renderer r = child.GetComponent<Renderer>();
-                        float alpha = Mathf.Lerp(0, 1, time);
+                        float alpha = Mathf.Lerp(0, 1, time / .5f);
                         Color c = new Color(1, 1, 1, alpha);
                         r.material.SetColor("_TintColor", c);
                     }
