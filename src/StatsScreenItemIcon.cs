@@ -76,7 +76,7 @@ public class StatsScreenItemIcon : MonoBehaviour
 			}
 		}
 
-		cooldownTimer -= Time.deltaTime;
+		cooldownTimer -= Time.unscaledDeltaTime;
 		if(items == null || items.Count <= 0)
 		{
 			return;
