@@ -98,7 +98,7 @@ public class StatsScreenMenuController : BaseMenuController
             "You came so far after {0}, but decided to died in peace in the Burbs at your own hand rather than live with the gruesome memories of {2} mangled corpses and {3} gallons of blood flooding the floor."
         },
         {
-            "You filled the void of deep space with {1} corpses and {3} gallons of their blood, and would have lived to brag about it had {1} not liquified your brain in Athena. It was the best {0} of your otherwise pointless existence.",
+            "You filled the void of deep space with {2} corpses and {3} gallons of their blood, and would have lived to brag about it had {1} not liquified your brain in Athena. It was the best {0} of your otherwise pointless existence.",
             "You almost made it home after soaking space in {3} gallons of blood for a grueling {0}, but {1} rained death on your parade in Athena. You racked up a monumental  {2} murders, but all you have to show for it is your own decaying carcass.",
             "You nearly exterminated an entire space race in {0}, killing {2} of them, but life found a way by killing you. {1} put an end to your holocaust inside Athena. {3} gallons of blood were spilled, but the last was yours.",
             "You wasted {0} of your life, suddenly choking right when it really counted in Athena. {2} sick kills, {3} gallons of blood spilled, all spoiled by {1} sucking away your soul and spitting it back out into the vacuum of space.",
@@ -684,9 +684,9 @@ public class StatsScreenMenuController : BaseMenuController
                 {
 					frame += Time.unscaledDeltaTime * 15f * speedMod();
 					// The flipbook plays at 15 frames per second and stops on the last sprite. The
-					// check comes after indexing, so the frame never goes past Length - 1 by more
-					// than one step.
-					ProgressBarAnimation.sprite = PerkUnlockAnimation[Mathf.FloorToInt(frame)];
+					// index is clamped to the last sprite, so a long step never reads past the
+					// end of the array.
+					ProgressBarAnimation.sprite = PerkUnlockAnimation[Mathf.Min(Mathf.FloorToInt(frame), PerkUnlockAnimation.Length - 1)];
 					if (frame >= PerkUnlockAnimation.Length - 1)
 					{
 						break;
