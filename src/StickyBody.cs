@@ -58,6 +58,12 @@ public abstract class StickyBody : MonoBehaviour
             return;
         }
 
+        // A stuck body is kinematic: another body hitting it does not stick it again.
+        if (rigidbody.isKinematic)
+        {
+            return;
+        }
+
         //save the velocity, so we can calculate a new rotation
         beforeCollisionVelocity = rigidbody.velocity;
 
