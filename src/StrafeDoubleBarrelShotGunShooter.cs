@@ -39,8 +39,8 @@ public class StrafeDoubleBarrelShotGunShooter : StrafeShotGunShooter
                 rotation = Quaternion.Euler(0, (-7.5f * (ProjectileSpread / startSpread)), 0) * rotation;
 
 
-                // The right barrel sits BarrellDistance to the side; the left always sits one full
-                // unit to the other side.
+                // The right barrel sits BarrellDistance to the side; the left sits the same
+                // distance to the other side.
                 var go = vp_Utility.Instantiate(ProjectilePrefab, m_OperatorTransform.position + (m_OperatorTransform.right * BarrellDistance), rotation) as GameObject;
                 ReliableBullet bullet = go.GetComponent<ReliableBullet>();
                 bullet.ForcedMuzzle = muzzle1;
@@ -61,7 +61,7 @@ public class StrafeDoubleBarrelShotGunShooter : StrafeShotGunShooter
 
                 rotation = Quaternion.Euler(0, (7.5f * (ProjectileSpread / startSpread)), 0) * rotation;
 
-                var go = vp_Utility.Instantiate(ProjectilePrefab, m_OperatorTransform.position - m_OperatorTransform.right, rotation) as GameObject;
+                var go = vp_Utility.Instantiate(ProjectilePrefab, m_OperatorTransform.position - (m_OperatorTransform.right * BarrellDistance), rotation) as GameObject;
                 ReliableBullet bullet = go.GetComponent<ReliableBullet>();
                 bullet.ForcedMuzzle = muzzle2;
                 go.transform.localScale = new Vector3(ProjectileScale, ProjectileScale, ProjectileScale);
