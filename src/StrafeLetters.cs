@@ -21,6 +21,7 @@ public class StrafeLetters : MonoBehaviour
 	void OnEnable ()
 	{
 		Self = this;
+		ShowingLetter = false;
 	}
 
 	public void RemoveLetters ()
