@@ -171,8 +171,11 @@ public class StrafeManTrackRider : MonoBehaviour
             Vector3 rotation = transform.rotation.eulerAngles;
             StrafeMan_Controller.playerComponent.transform.position += diff;
 
-            StrafeMan_Controller.playerComponent.myEventHandler.CurrentWeapon.Get().useForcedVelocity = false;
-            StrafeMan_Controller.playerComponent.myEventHandler.CurrentWeapon.Get().ForcedVelocity = Vector3.zero;
+            if (StrafeMan_Controller.playerComponent.myEventHandler.CurrentWeapon.Get() != null)
+            {
+                StrafeMan_Controller.playerComponent.myEventHandler.CurrentWeapon.Get().useForcedVelocity = false;
+                StrafeMan_Controller.playerComponent.myEventHandler.CurrentWeapon.Get().ForcedVelocity = Vector3.zero;
+            }
 
             GetComponent<BoxCollider>().enabled = false;
 

@@ -356,6 +356,29 @@ namespace Game.Tests
             Assert.True(LevelGenManager.TheLevelGenManager.TimerStarted);
         }
 
+        // A player with no gun in hand rides the chute too: past its end he is let go as an armed one is.
+        [Fact]
+        public void ComplexChuteLetsAnUnarmedPlayerGoAtItsEnd()
+        {
+            var player = DamageTests.Player();
+            MiniGameScenes.BuildMusicController();
+            var track = new[] { new Vector3(0f, 1.75f, 0f), new Vector3(0f, -2f, 10f), new Vector3(0f, -6f, 20f), new Vector3(10f, -10f, 30f) };
+            SetPieces.Chute(player, new Vector3(0f, 0f, 4f), track);
+            var rider = player.GetComponentInChildren<StrafeManTrackRider>(true);
+            var man = player.GetComponent<StrafeMan_Controller>();
+            Engine.RunFrames(5);
+            Assert.Null(man.myEventHandler.CurrentWeapon.Get());
+            UnityEngine.Input.SetAxis("Vertical", 1f);
+            for (int i = 0; i < 60 && !rider.enabled; i++) Engine.RunFrames(1);
+            UnityEngine.Input.SetAxis("Vertical", 0f);
+            Assert.True(rider.enabled);
+            for (int i = 0; i < 1200 && rider.enabled; i++) Engine.RunFrames(1);
+
+            Assert.False(rider.enabled);
+            Assert.True(man.allowMovement);
+            Assert.True(man.myCamera.enabled);
+        }
+
         // Once the level is done, a room's monorail finds its rail, starts off and carries the player standing on it along
         // the rail's corners, looping back to its start.
         [Fact]
