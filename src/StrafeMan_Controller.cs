@@ -606,7 +606,7 @@ public class StrafeMan_Controller : vp_FPController, IHandlesHealth
 	private static GameObject m_rewiredInputInstance;
 
 	public GameObject Translator;
-	private GameObject m_translatorInstance;
+	private static GameObject m_translatorInstance;
 	private LanguageManager m_LanguageManager;
 
 	void OnDestroy()
@@ -985,6 +985,7 @@ public class StrafeMan_Controller : vp_FPController, IHandlesHealth
 					// deltaTime x -60. That is about -2 at 60 fps. The timer then restarts.
 					if (GroundPoundTimer >= GroundPoundBuildup)
 					{
+						GroundPounding = true;
 						setFallSpeed(GroundPoundSpeed * Time.deltaTime * -60f);
 						GroundPoundTimer = 0f;
 					}
@@ -2597,7 +2598,7 @@ public class StrafeMan_Controller : vp_FPController, IHandlesHealth
 
 			if (stepTimer >= stepTimerDelay)
 			{
-				Strafe_Utils.PlayAudioAt(sounds.waterFootsteps[Random.Range(0, sounds.waterFootsteps.Length - 1)], transform.position + Vector3.down, 1, 1, 0, sounds.group, true, 0.9f, 1.1f);
+				Strafe_Utils.PlayAudioAt(sounds.waterFootsteps[Random.Range(0, sounds.waterFootsteps.Length)], transform.position + Vector3.down, 1, 1, 0, sounds.group, true, 0.9f, 1.1f);
 				stepTimer = 0f;
 				fakeStepTimer = 0;
 			}
@@ -4003,17 +4004,17 @@ public class StrafeMan_Controller : vp_FPController, IHandlesHealth
 			return;
 		}
 
-		if (Input.GetKeyDown(KeyCode.Alpha8))
+		if (Input.GetKeyDown(KeyCode.Alpha8, false))
 		{
 			IncreaseStat(RPGSTAT.Health);
 		}
 
-		if (Input.GetKeyDown(KeyCode.Alpha9))
+		if (Input.GetKeyDown(KeyCode.Alpha9, false))
 		{
 			IncreaseStat(RPGSTAT.Jump);
 		}
 
-		if (Input.GetKeyDown(KeyCode.Alpha0))
+		if (Input.GetKeyDown(KeyCode.Alpha0, false))
 		{
 			IncreaseStat(RPGSTAT.Speed);
 		}

@@ -140,6 +140,31 @@ namespace Game.Tests
             Assert.Equal(1f, icon.GetComponent<MeshRenderer>().material.color.a, 2);
         }
 
+        // With the ground pound item, Jump held in the air for half a second pounds: landing sets off its blast once.
+        [Fact]
+        public void TheGroundPoundHeldInTheAirSetsOffItsBlastOnLanding()
+        {
+            var player = PlayerInLevel();
+            var man = player.GetComponent<StrafeMan_Controller>();
+            man.GroundPoundExplosion = PlayerRig.Placeholder("GroundPoundBlast", 0);
+            var inv = player.GetComponent<vp_SimpleInventory>();
+            inv.m_ItemTypes.Add(new vp_SimpleInventory.InventoryItemStatus { Name = "GroundPound", CanHave = 1 });
+            inv.m_ItemStatusDictionary = null;
+            Item("GroundPound", player.transform.position);
+            Engine.RunFrames(30);
+            Assert.Equal(1, man.myEventHandler.GetItemCount.Send("GroundPound"));
+
+            man.SetPosition(new Vector3(0f, 8f, 0f));
+            Engine.RunFrames(2);
+            Press("Jump", 1);                 // a fresh press in the air
+            UnityEngine.Input.SetButton("Jump", true);
+            for (int i = 0; i < 300 && !man.Grounded; i++) Engine.RunFrames(1);
+            Engine.RunFrames(2);
+            UnityEngine.Input.SetButton("Jump", false);
+            Engine.RunFrames(30);
+            Assert.Single(Object.FindObjectsOfType<Transform>(), t => t.name == "GroundPoundBlast(Clone)");
+        }
+
         [Fact]
         public void AClusterBombSplitsOnTheSecondPressIntoBombletsThatBurstOnWhatTheyStrike()
         {

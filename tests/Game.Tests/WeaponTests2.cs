@@ -123,6 +123,29 @@ namespace Game.Tests
             Engine.RunFrames(30);
             Assert.Equal("StrafePistol", events.CurrentWeaponName.Get());
         }
+
+        // Keys 8, 9 and 0 pick their weapon groups as the other number keys do; in play (debugging not allowed) they leave
+        // the player's health and movement as they were.
+        [Fact]
+        public void TheNumberKeysEightNineAndZeroLeaveThePlayersStats()
+        {
+            var player = WeaponTests.Player();
+            var man = player.GetComponent<StrafeMan_Controller>();
+            PlayerRig.Arm(player, "StrafeShotgun");
+            man.PrimaryWeapon = StrafeMan_Controller.primaryGun.Shotgun;
+            var health = HealthHandler.getHandler(player);
+            float max = health.MaxHealth, jump = man.MotorJumpForce, acceleration = man.MotorAcceleration;
+            foreach (var key in new[] { KeyCode.Alpha8, KeyCode.Alpha9, KeyCode.Alpha0 })
+            {
+                UnityEngine.Input.SetKey(key, true);
+                Engine.RunFrames(1);
+                UnityEngine.Input.SetKey(key, false);
+                Engine.RunFrames(10);
+            }
+            Assert.Equal(max, health.MaxHealth);
+            Assert.Equal(jump, man.MotorJumpForce);
+            Assert.Equal(acceleration, man.MotorAcceleration);
+        }
     
         [Fact]
         public void TheFistsPunchRightLeftThenUpperCutForDoubleAndHoldingShootPunchesOnce()
