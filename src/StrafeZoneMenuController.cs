@@ -184,8 +184,8 @@ public class StrafeZoneMenuController : SubFullOptionsMenuController {
 			STRAFE_Leaderboard.TheLeaderboardController.StartRequestingLeaderboard(dateSeed, STRAFE_Leaderboard.LeaderboardTypes.STRAFEZONE, STRAFE_Leaderboard.leaderboardRequestType.PERSONAL);
 		}
 		boardInfo.Clear();
-		// The loop bound is always the global entry count, even on the friends or personal tab.
-		for (int score = 0; score < leaderboard.DownloadedScoresGlobal.m_cEntryCount; score++) {
+		// The loop bound is the entry count of the board shown on the current tab.
+		for (int score = 0; score < (boardTab == 0 ? leaderboard.DownloadedScoresGlobal.m_cEntryCount : boardTab == 1 ? leaderboard.DownloadedScoresFriends.m_cEntryCount : leaderboard.DownloadedScoresPersonal.m_cEntryCount); score++) {
 			Steamworks.LeaderboardEntry_t entry = new Steamworks.LeaderboardEntry_t();
 			int[] details = new int[2];
 			if (boardTab == 0) {
@@ -215,7 +215,7 @@ public class StrafeZoneMenuController : SubFullOptionsMenuController {
 				leaderboardCells[i].killer.text = boardInfo[i].killer.ToUpper();
 				leaderboardCells[i].weapon.text = boardInfo[i].weapon.ToUpper();
 				// Level shown as "world-stage", e.g. level 4 gives "2-1" and level 2 gives "1-2".
-				leaderboardCells[i].level.text = ((boardInfo[i].level / 3) + 1) + "-" + ((boardInfo[i].level - 1) % 3 + 1);
+				leaderboardCells[i].level.text = (((boardInfo[i].level - 1) / 3) + 1) + "-" + ((boardInfo[i].level - 1) % 3 + 1);
 				leaderboardCells[i].credits.text = boardInfo[i].credits.ToString("n0", SettingsController.NumberFormatting);
 				// Time is stored in whole seconds, so 125 shows as 00:02:05.
 				leaderboardCells[i].time.text = new System.TimeSpan(0, 0, boardInfo[i].time).ToString();
