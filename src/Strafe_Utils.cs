@@ -747,9 +747,9 @@ public class Strafe_Utils {
 	
 	public static bool CheckEnemiesInArea(BoxCollider Area){
 		
-		// This overload uses the collider's local size and its rotation.
+		// This overload uses the collider's size scaled to world space and its rotation.
 		// HowManyEnemiesInArea(BoxCollider) below uses the world axis-aligned bounds instead.
-		int hits = Physics.OverlapBoxNonAlloc(Area.bounds.center,Area.size/2 ,_EnemyBuffer,Area.transform.rotation,
+		int hits = Physics.OverlapBoxNonAlloc(Area.bounds.center,Vector3.Scale(Area.size, Area.transform.lossyScale)/2 ,_EnemyBuffer,Area.transform.rotation,
 			Strafe_Utils.OnlyTheseLayers(new int[]{14})
 			);
 		
