@@ -32,7 +32,7 @@ public static class StrafegeonAudioManager
 
             // Trailing digits after the last underscore mark a variant, so "hit_1" and "hit_2"
             // both file under "hit". "hit2" has no underscore and keeps its name.
-            var match = Regex.Match(name, @"\d+$").Value;
+            var match = Regex.Match(name, @"_\d+$").Value;
 
             //remove number from end
 
