@@ -189,7 +189,7 @@ public class SurvivorRanged_Controller : Enemy_Controller, ISpawnable {
 	}
 
 	public override bool AE_OnRangedAttack(int attackType) {
-		if (currentRangedAttackTarget == null && currentRangedAttackType == -1) {
+		if (currentRangedAttackTarget == null || currentRangedAttackType == -1) {
 			return false;
 		}
 
