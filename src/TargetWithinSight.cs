@@ -52,8 +52,7 @@ public class TargetWithinSight : Conditional
 	public override void OnFixedUpdate (){
 		currentTaskStatus = TaskStatus.Running;
 
-		// Targets without a CharacterController leave the status Running, because the early return
-		// skips the Failure assignment.
+		// Targets without a CharacterController set the status to Failure before the early return.
 		CharacterController cc = null;
 
 		float maxSqr = MaxVisionDistance.Value * MaxVisionDistance.Value;
@@ -66,8 +65,10 @@ public class TargetWithinSight : Conditional
 		}else{
 			cc = Target.Value.GetComponent<CharacterController>();
 		}
-		if(cc == null)
+		if(cc == null){
+			currentTaskStatus = TaskStatus.Failure;
 			return;
+		}
 
 		Vector3 origin = Head.Value.position;
 		// Aims at half the CharacterController height above the target's pivot.
