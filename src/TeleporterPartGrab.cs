@@ -244,6 +244,7 @@ public class TeleporterPartGrab : vp_Interactable
     public void Reset()
     {
         grabbed = false;
+        lifeTime = 0;
         Renderer[] rends = GetComponentsInChildren<Renderer>();
         for (int i = 0; i < rends.Length; i++)
         {
