@@ -298,6 +298,7 @@ public class TeleporterShortcutControl : MonoBehaviour
                                 if(ParentAmbience != null)
                                 {
                                     ParentAmbience.clip = NoRefSFX.GetClip("ShortcutTele_FixedAmbience_Loopable");
+                                    ParentAmbience.Play();
                                 }
                                 // Each teleporter unlocks its own achievement when its hand-placed
                                 // part goes in. Canyon gives HANDYMAN, Burbs gives MR_FIX_IT and
