@@ -110,8 +110,7 @@ public class TempEndGame : MonoBehaviour
         {
             EndTheGame();
         }
-        // Unlike Update, this count has no y -100 check, so an enemy that fell out of the world
-        // still blocks the ending.
+        // Like Update, this count skips enemies below y -100, which are treated as gone.
         int count = 0;
         for(int i = 0; i < ScientistsToKill.Length; i++)
         {
@@ -120,7 +119,7 @@ public class TempEndGame : MonoBehaviour
             {
                 continue;
             }
-            if (!esc.isDead)
+            if (!esc.isDead && esc.transform.position.y > -100)
             {
                 count++;
             }
@@ -265,8 +264,8 @@ public class TempEndGame : MonoBehaviour
             ScreenToFade.material.DOColor(new Color(1, 1, 1, .4f), .5f).SetEase(Ease.OutBack);
         });
 
-        // incomplete is already false here, so this loop never runs.
-        while(incomplete)
+        // Finish easing the FOV if the camera arrived before it reached the target.
+        while(!Mathf.Approximately(playerCam.fieldOfView, targetFov))
         {
             yield return new WaitForEndOfFrame();
 
