@@ -123,9 +123,9 @@ public class TempHealthAnimator: MonoBehaviour {
     private void Update()
     {
         // The damage overlay keeps a minimum alpha as health drops: 0.3 at 30 or less, 0.45 at 20,
-        // and 0.6 at 10. Above 30 the overlay is cleared.
+        // and 0.6 at 10. On rising above 30 the leftover overlay is cleared.
         if (health.health > 30f) {
-			if(damageGUI.color.a > 0){
+			if(damageGUI.color.a > 0 && CurrentMinDamageAlpha > 0f){
 				damageGUI.color = new Color(damageGUI.color.r,damageGUI.color.g,damageGUI.color.b,0f);
 			}
 			CurrentMinDamageAlpha = 0f;

@@ -36,6 +36,23 @@ namespace Game.Tests
             Assert.Equal(86f, health.health);
         }
 
+        // A hit that leaves health above 30 flashes the damage overlay, which then fades.
+        [Fact]
+        public void AHitAboveThirtyHealthFlashesTheDamageOverlay()
+        {
+            var player = Player();
+            var health = player.GetComponent<HealthHandler>();
+            player.GetComponent<PkShield>().shield = 0f;
+            var overlay = player.GetComponent<TempHealthAnimator>().screenEffects[7];
+            Engine.RunFrames(2);
+
+            health.sendDamage(new GameObject("Grunt"), health, "Bullet", 10f);
+            Engine.RunFrames(3);
+            Assert.InRange(health.health, 31f, 99f);
+            Assert.True(overlay.enabled);
+            Assert.True(overlay.color.a > 0.5f);
+        }
+
         [Fact]
         public void DeathIsHandledOnceAndRecordsTheRunInTheSave()
         {
