@@ -108,6 +108,10 @@ public class TestAlarmColors : MonoBehaviour
         while (!Extinguished)
         {
             yield return new WaitForSeconds(0.5f);
+            if (Extinguished)
+            {
+                yield break;
+            }
             if (LevelGenManager.TheLevelGenManager != null && LevelGenManager.CurrentZone == LevelGenManager.eCurrentZone.Complex)
             {
                 Ray CheckRoom = new Ray(transform.position, Vector3.down);
@@ -142,7 +146,7 @@ public class TestAlarmColors : MonoBehaviour
                                 AudioClip firefx = fireSFX[Random.Range(0, fireSFX.Length)];
                                 if (firefx != null)
                                 {
-                                    fire = Strafe_Utils.PlayAudioAt(fireSFX[Random.Range(0, fireSFX.Length)], transform.position, 0f, 1f, 0f, StrafeMan_Controller.playerComponent.sounds.AmbienceMixer);
+                                    fire = Strafe_Utils.PlayAudioAt(firefx, transform.position, 0f, 1f, 0f, StrafeMan_Controller.playerComponent.sounds.AmbienceMixer);
                                     fire.spatialBlend = 0f;
                                     fire.loop = true;
                                 }
@@ -248,6 +252,10 @@ public class TestAlarmColors : MonoBehaviour
             }
             timeelapsed += Time.deltaTime;
         }
+        if (fire != null)
+        {
+            Object.Destroy(fire);
+        }
         foreach (FloorFire floorFire in floorFires)
         {
             if (floorFire != null)
@@ -324,12 +332,8 @@ public class TestAlarmColors : MonoBehaviour
         }
         // The siren sounds during each hold at full red, when isRed has just been flipped to
         // false.
-        if (!isRed && currentlyWaiting)
+        if (!isRed && currentlyWaiting && alarmSFX != null)
         {
-            if (alarmSFX == null)
-            {
-                return;
-            }
             if (alarm == null)
             {
                 alarm = Strafe_Utils.PlayAudioAt(alarmSFX, transform.position, 1f, 1f, 0f, StrafeMan_Controller.playerComponent.sounds.AmbienceMixer);
