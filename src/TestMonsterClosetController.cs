@@ -303,7 +303,7 @@ public class TestMonsterClosetController : MonoBehaviour
 
             if (_CleanUpBuffer[i].attachedRigidbody != null
                 && !_CleanUpBuffer[i].transform.root.gameObject.name.Contains("Ragdoll")
-                && _CleanUpBuffer[i].transform.root != node1
+                && _CleanUpBuffer[i].transform.root != node1.transform
                 && UnityEngine.Random.value < DespawnRigidbodyChance
                 )
             {
