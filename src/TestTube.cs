@@ -205,8 +205,8 @@ public class TestTube : MonoBehaviour
             }
         }
 
-        // Background props turn off Update after the first frame.
-        if (IsBackgroundProp)
+        // Background props turn off Update once no harvester is still waiting to spawn.
+        if (IsBackgroundProp && (SpawnedHarvester || CurrentDamageState != DamageState.Broken))
         {
             enabled = false;
         }
@@ -225,7 +225,10 @@ public class TestTube : MonoBehaviour
 
     private void Died()
     {
-        SetDamageState(DamageState.VeryCracked);
+        if (CurrentDamageState != DamageState.Broken)
+        {
+            SetDamageState(DamageState.VeryCracked);
+        }
     }
 
     private void SetAnimDied()

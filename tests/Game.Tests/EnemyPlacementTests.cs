@@ -86,5 +86,20 @@ namespace Game.Tests
             Engine.RunFrames(180);
             Assert.Equal("MELEE", HealthHandler.getHandler(player).lastDamage);
         }
+
+        // The broken tube shot until it dies stays shattered: its whole glass does not come back.
+        [Fact]
+        public void ComplexTestTubesBrokenTubeStaysShatteredWhenKilled()
+        {
+            EnemyTests.Player();
+            var set = TestTubes.Set(new Vector3(0f, 3f, 0f));
+            Engine.RunFrames(2);
+            var tube = set.Tubes[2];
+            var hh = HealthHandler.getHandler(tube.gameObject);
+            hh.sendDamage(StrafeMan_Controller.playerGameObject, hh, "Bullet", 100f);
+            Engine.RunFrames(2);
+            Assert.True(tube.TubeGlass[1].activeSelf);
+            Assert.False(tube.TubeGlass[0].activeSelf);
+        }
     }
 }
