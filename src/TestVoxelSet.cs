@@ -46,6 +46,8 @@ public class TestVoxelSet : MonoBehaviour {
         if(ShowCubes)
         {
             ShowCubes = false;
+            if(set == null)
+                return;
 
             cubes = new List<GameObject>();
             foreach(var c in set)
