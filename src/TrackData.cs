@@ -70,11 +70,13 @@ public class TrackData : MonoBehaviour {
                 var start = TrackPoints[0];
 
                 var path = gameObject.GetComponent<DOTweenPath>();
+                if (path == null)
+                    path = gameObject.AddComponent<DOTweenPath>();
                 path.pathType = PathType.CatmullRom;
                 path.wps = TrackPoints;
                 var dPoints = path.GetDrawPoints().ToList();
 
-                if (dPoints.Count < 20)
+                if (dPoints.Count < 21)
                     return;
                 TrackPoints = path.GetDrawPoints().ToList();
                 // Drops the first 21 draw points and puts the original first point back, so the
@@ -197,11 +199,11 @@ public class TrackData : MonoBehaviour {
                 // This is an adjacent-swap pass: when a later point is closer to testPoint, it
                 // moves earlier. After a swap, j restarts from the beginning until a full pass
                 // makes no swap.
-                for (int j = 0; j < TrackPoints.Count - 1; ++j) // Loop Thru
+                for (int j = 0; j < TrackPoints.Count; ++j) // Loop Thru
                 {
-                    if (j + 1 == TrackPoints.Count - 1 && reset)
+                    if (j + 1 == TrackPoints.Count && reset)
                         break;
-                    if (!reset && j + 1 == TrackPoints.Count - 1)
+                    if (!reset && j + 1 == TrackPoints.Count)
                     {
                         j = 0; // reset to beginning
                         reset = true;
