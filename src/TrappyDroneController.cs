@@ -75,7 +75,7 @@ public class TrappyDroneController : MonoBehaviour, ISpawnable{
 				// once, since GearingUp never rises again.
 				if(GearingUp <= 0){
 					oldPosition = transform.position;
-					transform.rotation = Quaternion.Euler(0,transform.rotation.y, 0);
+					transform.rotation = Quaternion.Euler(0,transform.eulerAngles.y, 0);
 					transform.position = new Vector3(transform.position.x, transform.position.y + 3.25f, transform.position.z);
 					middleY = transform.position.y;
 					trailRoutine = StartCoroutine(Trail());
@@ -192,9 +192,9 @@ public class TrappyDroneController : MonoBehaviour, ISpawnable{
 					StripesScroll.YScrollSpeed = ((timer - 1f)/(timeBeforeEscape - 1f))*-MaxScrollSpeed;
 				}
 				
-				// Runs on every step after the limit. Dissipating stops dashes and flashing, and
+				// Runs once, on the first step after the limit. Dissipating stops dashes and flashing, and
 				// the object is removed after 10 seconds.
-				if(timer > timeBeforeEscape){
+				if(timer > timeBeforeEscape && !Dissipating){
 					// FanBlades must hold at least two entries.
 					FanBlades[0].enabled = false;
 					FanBlades[1].enabled = false;
