@@ -153,8 +153,8 @@ public class TravelingMerchant : MonoBehaviour, IHandlesHealth, ISpawnable
     }
     bool CheckEnemies()
     {
-        // With DebugEnemiesAround off the room counts as clear at the next check.
-        if(!DebugEnemiesAround)
+        // With DebugEnemiesAround off, or with no room volume, the room counts as clear at the next check.
+        if(!DebugEnemiesAround || myBoxCollider == null)
         {
             return false;
         }
@@ -267,7 +267,7 @@ public class TravelingMerchant : MonoBehaviour, IHandlesHealth, ISpawnable
                 }
             }
             // Only unowned items allowed in boxes, and no teleporter parts. CheckAllOwned above
-            // refreshes alreadyOwned first. If nothing passes, storeItems[0] throws.
+            // refreshes alreadyOwned first. If nothing passes, only the food is offered.
             if (item.alreadyOwned == false && item.CanSpawnInBoxes == true && item.teleporterPart == 0)
             {
                 storeItems.Add(item);
@@ -278,6 +278,11 @@ public class TravelingMerchant : MonoBehaviour, IHandlesHealth, ISpawnable
         // Shuffled with the seed from PlacedByGeneration, so the same level offers the same item.
         storeItems.SeededRandomizeList(ItemSeed);
 
+        if (storeItems.Count == 0)
+        {
+            SetUpFood();
+            return;
+        }
         var itemToSpawn = storeItems[0];
 
         GameObject toSpawn = Instantiate(itemToSpawn.obj, pos, itemToSpawn.obj.transform.rotation) as GameObject; //InstantiateWithNoScaleError
@@ -317,6 +322,12 @@ public class TravelingMerchant : MonoBehaviour, IHandlesHealth, ISpawnable
         // at the hand. It needs a Renderer in the children.
         toSpawn.transform.position += toSpawn.transform.position - toSpawn.GetComponentInChildren<Renderer>().bounds.center;
 
+        SetUpFood();
+
+    }
+
+    private void SetUpFood()
+    {
         if(HealthPack != null)
         {
             // The food already sits inactive under FoodHand and is switched on here, not spawned.
@@ -328,7 +339,6 @@ public class TravelingMerchant : MonoBehaviour, IHandlesHealth, ISpawnable
                 itemTaken = true;
             };
         }
-
     }
 
     public GameObject SpawnableType

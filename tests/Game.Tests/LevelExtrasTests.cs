@@ -91,6 +91,36 @@ namespace Game.Tests
             Assert.NotNull(bud.GetComponent<EmpathyDroneControl>());
             Assert.False(player.airBud.gameObject.activeSelf);
         }
+
+        // With no store item left for him to offer, the travelling merchant still holds out his food.
+        [Fact]
+        public void TravellingMerchantWithNoItemToOfferHoldsOutHisFood()
+        {
+            var manager = Run("27");
+            var task = manager.EnemySpawner[3].ToSpawnInLevel.Single(t => t.Spawnable.GetComponent<TravelingMerchantSpawner>() != null);
+            task.Min = task.Max = 1;
+            var pool = StrafeMan_Controller.itemPool.storeItems;
+            for (int i = 0; i < pool.Length; i++) pool[i].CanSpawnInBoxes = false;
+            LevelContentsTests.Canyon(manager);
+            var spawner = Object.FindObjectsOfType<TravelingMerchantSpawner>().Single();
+            var merchant = spawner.GetComponentInChildren<TravelingMerchant>(true);
+            LevelEnemyContents.StandBefore(spawner.gameObject);
+            Engine.RunFrames(2);
+            var animator = merchant.GetComponent<Animator>();
+            var player = StrafeMan_Controller.playerComponent;
+            var stand = player.transform.position;
+            var food = merchant.FoodHand.GetComponentInChildren<FoodPickUp>(true);
+            for (int i = 0; i < 3000 && !food.gameObject.activeSelf; i++)
+            {
+                if (i % 30 == 0)
+                    foreach (var enemy in Object.FindObjectsOfType<Enemy_Controller>().Cast<Component>().Concat(Object.FindObjectsOfType<Hive1>())) Object.Destroy(enemy.gameObject);
+                player.SetPosition(stand);
+                Engine.RunFrames(1);
+            }
+            Assert.True(animator.GetBool("PlayerClose"));
+            Assert.True(food.gameObject.activeSelf);
+            Assert.Null(merchant.ItemHand.GetComponentInChildren<InventoryItem>());
+        }
     
         // The canyon's teleporter piece three (the save holds the piece before it, as the hub's shortcut enabler gives it):
         // the level places it in a room on an openable crate's spot, and the player walking into it takes the item that the
