@@ -55,7 +55,7 @@ public class TripBombExploder : MonoBehaviour
 		}
 		else
 		{
-			ColMask = int.MaxValue;
+			ColMask = ~0;
 		}
 	}
 	
