@@ -85,7 +85,7 @@ public class TripBombToss : C4 {
 	// Update is called once per frame
 	protected void Update () {
 		if (!onWall) {
-			transform.rotation = Quaternion.Euler(0, transform.rotation.y, 0);
+			transform.rotation = Quaternion.Euler(0, transform.rotation.eulerAngles.y, 0);
 		}
 
 		if (fallen) {
