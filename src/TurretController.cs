@@ -34,6 +34,7 @@ public class TurretController : MonoBehaviour, IHandlesHealth
     
 
     protected float _CurrentcoolDown;
+    private int riseCount;
 
     public float RocketJumpForce;
     public GameObject SmokeFire;
@@ -155,6 +156,7 @@ public class TurretController : MonoBehaviour, IHandlesHealth
         Up = true;
         Down = false;
         SmokeFire.SetActive(true);
+        int riseId = ++riseCount;
 
         WarningSource.Play();
     
@@ -188,7 +190,7 @@ public class TurretController : MonoBehaviour, IHandlesHealth
 
                 // Firing begins 0.7 s plus InitialTimeDelay after the rise, for example 0.7 + 0.3
                 // = 1.0 s.
-                vp_Timer.In(0.7f + pattern[currentPattern].InitialTimeDelay, delegate() { StartCoroutine(Fire()); });
+                vp_Timer.In(0.7f + pattern[currentPattern].InitialTimeDelay, delegate() { if (riseId == riseCount && activePhase && !Dead && Up) StartCoroutine(Fire()); });
             }
 
         });

@@ -152,6 +152,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void PopUpTurretLoweredBeforeItsFirstVolleyDoesNotFire()
+        {
+            var player = EnemyTests.Player();
+            var t = EnemyPrefabs.PopUpTurret(new Vector3(5, 0, 0), PlayerRig.Placeholder("PopBullet", 0), true, false, true, false);
+            t.activePhase = true;
+            t.gameObject.SetActive(true);
+            Engine.RunFrames(30);                                         // risen, its first volley due at 0.9 s
+            t.activePhase = false;
+            Engine.RunFrames(2);
+            Assert.True(t.Down);
+            Engine.RunFrames(60);
+            Assert.Empty(Engine.AllObjects.OfType<GameObject>().Where(g => g.name == "PopBullet(Clone)"));
+        }
+
+        [Fact]
         public void WarMachineAimsAtThePlayerTurnsItsBodyWhenHeIsPastItsAimAndSparksWhenHit()
         {
             var player = EnemyTests.Player();
