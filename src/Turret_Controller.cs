@@ -207,7 +207,8 @@ public class Turret_Controller : Enemy_Controller, ISpawnable
         }
 
 
-        if (prevHealth != myHealth.health)
+        bool healthChanged = prevHealth != myHealth.health;
+        if (healthChanged)
         {
             if (Hurt_Small.Count > 0)
             {
@@ -222,7 +223,7 @@ public class Turret_Controller : Enemy_Controller, ISpawnable
         // as well.
         base.FixedUpdate();
 
-        if ((dead) && (prevHealth != myHealth.health))
+        if ((dead) && (healthChanged))
         {
             prevHealth = myHealth.health;
             GetComponent<AudioSource>().clip = vp_Utility.RandomObject(Hurt_Large);
