@@ -54,7 +54,7 @@ public class UIStatsItemsController : MonoBehaviour
 				//Convert it to RectTransform
 				RectTransform newIconTransform = newIcon.GetComponent<RectTransform>();
 				//Set the icon's parent to this
-				newIconTransform.SetParent(ItemsGroupParent);
+				newIconTransform.SetParent(ItemsGroupParent, false);
 				//And set the anchoredPositions
 				newIconTransform.anchoredPosition = position;
 
