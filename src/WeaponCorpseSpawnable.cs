@@ -124,10 +124,10 @@ public class WeaponCorpseSpawnable : MonoBehaviour, ISpawnable
 		{
 			// Picks one stored entry; after StoreBakedData entries past index 0 are indices into
 			// the spawner's AllSpawns list of nearby ground corpses, used to place the legs there.
-			int index = LevelGenManager.Random.Next (0, VS.savedParams.Length);
+			// With no stored neighbour the legs stay at the corpse.
 			if (VS.savedParams.Length == 0) { return; }
-			float Value = VS.savedParams [index];
-			Vector3 Position = VS.MySpawner.AllSpawns [(int)Value].GetPositionInRoom ();
+			int index = LevelGenManager.Random.Next (1, VS.savedParams.Length);
+			Vector3 Position = index < VS.savedParams.Length ? VS.MySpawner.AllSpawns [(int)VS.savedParams [index]].GetPositionInRoom () : GroundLegs.transform.position;
 			GroundLegs.transform.position = Position;
 
             Ray toGround = new Ray(Position + Vector3.up * .5f, Vector3.down);
