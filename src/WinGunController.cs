@@ -75,6 +75,10 @@ public class WinGunController : MonoBehaviour, IHandlesHealth {
         if (!InHub)
         {
             // Re-enabled outside the hub, so skip the leave-hub animation.
+            if (GunAnimation == null)
+            {
+                GunAnimation = GetComponent<Animator>();
+            }
             GunAnimation.SetBool("LeftHub", true);
             GunAnimation.SetBool("ForceLeaveHub", true);
         }
