@@ -22,6 +22,7 @@ public class BarrelNewGrab : vp_Interactable {
 	protected override void OnEnable() {
 		base.OnEnable();
 		grabbed = false;
+		lifeTime = 0f;
 	}
 	
 	public void Update() {
