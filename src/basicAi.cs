@@ -40,7 +40,8 @@ public class basicAi : AIPath {
         //Full canMove override
         if (!canMove) { return; }
 
-        // Gravity builds up in dy every step and is only replaced by a jump.
+        // Gravity builds up in dy while airborne; a jump replaces it.
+        if (controller != null && controller.isGrounded && dy < 0) { dy = 0f; }
         dy += Physics.gravity.y * gravScale * Time.fixedDeltaTime;
 
         //Commands are: jump, walk, stop
@@ -57,7 +58,7 @@ public class basicAi : AIPath {
 
         //try to get a prev dir when not grounded
 
-        if (controller.isGrounded && requireGround)
+        if ((controller == null || controller.isGrounded) && requireGround)
         {
             vecTo = CalculateVelocity(GetFeetPosition());
         }
@@ -70,12 +71,11 @@ public class basicAi : AIPath {
             vecTo = CalculateVelocity(GetFeetPosition());
         }
 
-        // The velocity stored as prevDir includes dy, so gravity is counted again when it is
-        // reused in the air.
-        vecTo.y += dy;
-
         //Get the direction as of now (if used in the air)
         prevDir = vecTo;
+
+        // The velocity stored as prevDir excludes dy, so gravity is counted once per step.
+        vecTo.y += dy;
 
         RotateTowards(targetDirection);
 
