@@ -487,9 +487,10 @@ public class beenInRoom : MonoBehaviour
 
             vp_FPController controller = gameObject.GetComponent<vp_FPController>();
             controller.MotorAcceleration = 0;
+            if (!isDead)
+                StartCoroutine(BloodWipe());
             isDead = true;
             deathTIme = Time.time;
-            StartCoroutine(BloodWipe());
             // Two seconds after death the camera and CharacterController are disabled.
             Invoke("TurnOffCam", 2f);
             return;
