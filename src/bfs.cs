@@ -101,10 +101,10 @@ public class BFS {
         var hit = visitNeighbors(from, to);
 
         if (hit) {
-            outPath.Add(to);
-            // A direct neighbour gives the order target then start, unlike the longer case, which
-            // ends up start-first.
             outPath.Add(from);
+            // A direct neighbour gives the order start then target, matching the longer case, which
+            // ends up start-first.
+            outPath.Add(to);
             return outPath;
         }
 
@@ -113,7 +113,8 @@ public class BFS {
         }
 
         var nextNode = queue.Dequeue();
-        getNodeDistanceInternal(nextNode.node, to, ref outPath);
+        if (getNodeDistanceInternal(nextNode.node, to, ref outPath) == -1)
+            return null;
 
         // BackTrace adds parents from the target side back to the start, so reversing gives the
         // order start then intermediates, and the target is appended last.
@@ -364,7 +365,7 @@ public class BFS {
         {
             if (MaxInstructionsPerStep > 0)
             {
-                for (int i = 0; i < MaxInstructionsPerStep; i++)
+                for (int i = 0; i < MaxInstructionsPerStep && !HardFail; i++)
                 {
                     if (CubeQueue.Count > 0)
                     {
