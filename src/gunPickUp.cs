@@ -111,6 +111,7 @@ public class gunPickUp : MonoBehaviour
 		{
 			// Unsubscribes so that one trigger entry grants only once.
 			ParentTrigger.triggerCallbacks -= PickUpGun;
+			TriggerSet = false;
 		}
 		if (!PowerUp)
 		{
@@ -144,7 +145,11 @@ public class gunPickUp : MonoBehaviour
 			AudioSource src = Strafe_Utils.PlayAudioAt(pickupSFX, transform.position, 1.0f, 2f, 180f, group, true, .990f, 1.010f);
 			src.spatialBlend = 0;
 		}
-		if(PowerUp)
+		if (player.CurrentWeaponName.Get() == "PizzaHands")
+		{
+			return;
+		}
+		if(PowerUp && !ForceSwitch)
 		{
 			if(SettingsController.PickupSwitch || JumpMapController.TheController != null || SpecialGuns.Contains(gunName))
 			{
