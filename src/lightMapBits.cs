@@ -23,8 +23,8 @@ public class lightMapBits{
 
     //internal initializer
     void init(int x, int y) {
-        // x * y is an int product, so large sizes overflow before this comparison is made.
-        if((x * y) > 4000000000) {
+        // x * y is widened to long, so large sizes are compared without overflow.
+        if(((long)x * y) > 4000000000) {
             Debug.Log("WARNING nearing or passing size limit");
         }
 
