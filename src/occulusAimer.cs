@@ -43,7 +43,7 @@ public class occulusAimer : MonoBehaviour {
         float dist;
         ray = new Ray(pos, gameObject.transform.parent.forward);
         if (Physics.Raycast(ray, out hit, 50, layerMask))
-            dist = (hit.distance);
+            dist = (hit.distance - factor);
         else
             dist = 50;
 
