@@ -202,6 +202,9 @@ public class orthoHell : vp_Component {
     public void updateHeroFace() {
         // At 90 health or more the idle face randomly toggles between playing and paused.
         if(myHealth.health >= 90) {
+            if (HeroAnim.getCurrentAnim() != HeroAnim.Animations[0]) {
+                HeroAnim.SetAnimation(0);
+            }
             if(Random.value > .99) {
                 if (HeroAnim.isPlaying()) {
                     HeroAnim.Stop();
