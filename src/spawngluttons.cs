@@ -16,8 +16,12 @@ public class spawngluttons : MonoBehaviour {
 		
 		
 			RaycastHit hitFound;
-			// Index 1 needs at least two enabled cameras, or this throws.
-			Camera cameraUsed = Camera.allCameras[1]; // order of cameras in list is not deterministc, dont rely on [0]
+			// Uses the camera tagged MainCamera; the order of Camera.allCameras is not deterministic.
+			Camera cameraUsed = Camera.main;
+			if(cameraUsed == null)
+			{
+				return;
+			}
 			Ray rayToTest = new Ray(cameraUsed.transform.position,cameraUsed.transform.forward);
 			// Only reacts when the object hit within 2 units is this object's own collider.
 			if(Physics.Raycast(rayToTest,out hitFound,2) && hitFound.collider == GetComponent<Collider>())
