@@ -95,6 +95,7 @@ public class textureAnimator : MonoBehaviour {
 
     public float getProgressPercent() {
         // Fraction of the sheet played, e.g. 16 frames at 10 fps after 0.75 s: 7.5 / 15 = 0.5.
+        // startTime runs on across loops, so completed loops are already in it.
         var progress = startTime * fps;
         float ret = progress / (rows * columns - 1);
         ret += loops;
@@ -161,7 +162,6 @@ public class textureAnimator : MonoBehaviour {
 
         // ANIMATION LOOPING & OFFSETTIG
         if (loop) {
-            this.loops++;
             if (NumberOfFramesToCullFromEnd != -1) {
                 // Wraps before the culled tail, e.g. 16 frames with 2 culled plays 0..13.
                 index %= (rows * columns) - NumberOfFramesToCullFromEnd;
@@ -173,7 +173,7 @@ public class textureAnimator : MonoBehaviour {
         }
         else {
             // Past the end of a non-looping sheet, hold the last kept frame and mark finished.
-            if (startTime * fps > (rows * columns) - NumberOfFramesToCullFromEnd) {
+            if (startTime * Mathf.Abs(fps) > (rows * columns) - NumberOfFramesToCullFromEnd) {
                 if (NumberOfFramesToCullFromEnd != -1) {
                     index = (rows * columns) - NumberOfFramesToCullFromEnd;
                 } else {
