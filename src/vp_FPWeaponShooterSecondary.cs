@@ -112,7 +112,7 @@ public class vp_FPWeaponShooterSecondary : vp_Shooter
                 // The upgrade component is fetched only when a damage or duration effect is
                 // enabled.
                 if (EffectsDamagePerUpgrade || EffectDurationPerUpgrade)
-                    upgrades = ProjectilePrefab.GetComponent<ISecondaryDamageUpgrades>();
+                    upgrades = temp.GetComponent<ISecondaryDamageUpgrades>();
 
                 if (EffectsDamagePerUpgrade)
                 {
