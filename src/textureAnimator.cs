@@ -31,7 +31,6 @@ public class textureAnimator : MonoBehaviour {
 	private float startTime;
 	private bool played; // if its been playing the audio clip
     public bool finished;
-    private int loops;
 
     private void Awake() {
         if (myRenderer == null) {
@@ -43,7 +42,6 @@ public class textureAnimator : MonoBehaviour {
 
     private void OnEnable() {
         Destroying = false;
-        this.loops = 0;
         this.finished = false;
         if (myRenderer == null) {
             myRenderer = gameObject.GetComponent<Renderer>();
@@ -97,9 +95,7 @@ public class textureAnimator : MonoBehaviour {
         // Fraction of the sheet played, e.g. 16 frames at 10 fps after 0.75 s: 7.5 / 15 = 0.5.
         // startTime runs on across loops, so completed loops are already in it.
         var progress = startTime * fps;
-        float ret = progress / (rows * columns - 1);
-        ret += loops;
-        return ret;
+        return progress / (rows * columns - 1);
     }
 
     public bool ForcesON = true;
