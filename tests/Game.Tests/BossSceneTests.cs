@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class BossTests2 : SceneTest
+    public class BossSceneTests : SceneTest
     {
         // The boss's animator plays the fight: the intro clip's event raises the shield and starts the stage cycle; in the slow
         // chutes stage the tube animation's event opens chutes that slide enemies down to the floor; in the wave stage the
