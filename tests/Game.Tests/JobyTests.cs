@@ -12,7 +12,7 @@ namespace Game.Tests
         // a level's Joby (its asset) at two thirds of its health; Interact on it past its first two seconds takes it up.
         static (GameObject player, JobyInHands hands) CarryJoby()
         {
-            var player = DoorTests2.PlayerInLevel();
+            var player = ShortcutAndBarrelTests.PlayerInLevel();
             PlayerRig.AddBarrelThrow(player);
             var hands = PlayerRig.AddStrafeJoby(player);
             PlayerRig.Arm(player, "StrafeShotgun");

@@ -7,7 +7,7 @@ using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
-    public class DoorTests2 : SceneTest
+    public class ShortcutAndBarrelTests : SceneTest
     {
         // The game scene with a run started on the given seed (the game draws one from the clock when none is set): level 1
         // built and the player in its start room.
