@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class EconomyTests3 : SceneTest
+    public class MachineAndCrateTests : SceneTest
     {
         static GameObject Player(Vector3 at)
         {

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class EconomyTests2 : SceneTest
+    public class CrateAndKeyDoorTests : SceneTest
     {
         static GameObject Player(Vector3 at)
         {
