@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class EnemyFamilyTests3 : SceneTest
+    public class HiveJellyAndScientistTests : SceneTest
     {
         static int Count(string name) => Engine.AllObjects.OfType<GameObject>().Count(g => g.name == name);
 

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class EnemyFamilyTests2 : SceneTest
+    public class TurretAndDroneTests : SceneTest
     {
         static int Count(string name) => Engine.AllObjects.OfType<GameObject>().Count(g => g.name == name);
 
