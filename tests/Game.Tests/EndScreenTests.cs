@@ -106,7 +106,7 @@ namespace Game.Tests
             StartTests.Press(KeyCode.LeftArrow, 10);
             StartTests.Press(KeyCode.LeftArrow, 10);
             StartTests.Press("Submit", 60);
-            GameModeTests4.Click("Stats");
+            MurderzoneDeathAndConnectorTests.Click("Stats");
             Engine.RunFrames(30);
             var page = Object.FindObjectOfType<StatsMenuController>();
             Assert.Equal("MITCH", page.LastKilledByText.text);

@@ -48,7 +48,7 @@ namespace Game.Tests
         public void SpeedzoneRailgunReloadsFiresAndItsSecondaryFires()
         {
             NextRun.Start();
-            GameModeTests2.EnterSpeedzone();
+            SpeedzoneRunTests.EnterSpeedzone();
             var events = Take("PickStrafeRailgun");
             Assert.Equal("StrafeRailgun", events.CurrentWeaponName.Get());
             int loaded = events.CurrentWeaponAmmoCount.Get();

@@ -79,7 +79,7 @@ namespace Game.Tests
         {
             var log = Log(() =>
             {
-                Assert.NotNull(GameModeTests2.EnterSpeedzone());
+                Assert.NotNull(SpeedzoneRunTests.EnterSpeedzone());
                 SceneManager.LoadScene(0);
                 Engine.RunFrames(5);
             });

@@ -57,9 +57,9 @@ namespace Game.Tests
             ZoneLevelTests.RideExitTube(level, level.CurrentGeoGenerator.EndNode.GetComponentInChildren<ExitTube>(), player);
             Assert.Equal(2, LevelGenManager.CurrentLevel);
             StartTests.Press("Pause", 60);
-            GameModeTests4.Click("EndRun");
+            MurderzoneDeathAndConnectorTests.Click("EndRun");
             Engine.RunFrames(40);
-            GameModeTests4.Click("Yes");
+            MurderzoneDeathAndConnectorTests.Click("Yes");
             Engine.RunFrames(1);
             Assert.Equal(FirstScene.Loader, SceneManager.GetActiveScene().name);
             Assert.Empty(Object.FindObjectsOfType<ExitTube>());

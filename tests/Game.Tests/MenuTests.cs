@@ -70,7 +70,7 @@ namespace Game.Tests
             Press(KeyCode.LeftArrow, 10);
             Press(KeyCode.LeftArrow, 10);
             Press("Submit", 60);
-            GameModeTests4.Click("Video");
+            MurderzoneDeathAndConnectorTests.Click("Video");
             Engine.RunFrames(10);
             Assert.Equal("VideoFirst", Selected);
             Press("Cancel", 30);

@@ -26,7 +26,7 @@ namespace Game.Tests
             Engine.RunFrames(2);
         }
 
-        static void Click(string name) { GameModeTests4.Click(name); Engine.RunFrames(5); }
+        static void Click(string name) { MurderzoneDeathAndConnectorTests.Click(name); Engine.RunFrames(5); }
         static string Shown(string name) { return GameObject.Find(name).GetComponent<Text>().text; }
 
         // What the start prints while it runs.

@@ -193,7 +193,7 @@ namespace Game.Tests
         public void DyingInTheSpeedZoneRespawnsThePlayerAtItsStartWhole()
         {
             NextRun.Start();
-            var zone = GameModeTests2.EnterSpeedzone();
+            var zone = SpeedzoneRunTests.EnterSpeedzone();
             PlayerRig.Arm(StrafeMan_Controller.playerGameObject, "StrafeShotgun");
             StrafeMan_Controller.playerComponent.SetPosition(zone.TriggerTeleporter.transform.position);
             Engine.RunFrames(10);

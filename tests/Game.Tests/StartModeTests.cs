@@ -45,9 +45,9 @@ namespace Game.Tests
             Assert.NotNull(GameObject.Find("EndTutorialMenu"));
 
             Press("Pause", 60);   // the run ended from the pause menu: the game scene's menu comes back, time running
-            GameModeTests4.Click("EndRun");
+            MurderzoneDeathAndConnectorTests.Click("EndRun");
             Engine.RunFrames(40);
-            GameModeTests4.Click("Yes");
+            MurderzoneDeathAndConnectorTests.Click("Yes");
             Engine.RunFrames(900);
             Assert.Equal(FirstScene.Game, SceneManager.GetActiveScene().name);
             Assert.Equal(1f, Time.timeScale);
@@ -69,7 +69,7 @@ namespace Game.Tests
             DosTerminalTests.Type("speedzone");
             Engine.RunFrames(60);
             Press(KeyCode.Space);
-            GameModeTests4.Click("EnterSpeedzone");
+            MurderzoneDeathAndConnectorTests.Click("EnterSpeedzone");
             Engine.RunFrames(900);
         }
 
@@ -153,16 +153,16 @@ namespace Game.Tests
             DosTerminalTests.Type("murderzone");
             Engine.RunFrames(300);                              // its entry animation
             Press(KeyCode.Space);
-            GameModeTests4.Click("EnterMurderzone");
+            MurderzoneDeathAndConnectorTests.Click("EnterMurderzone");
             Engine.RunFrames(900);
             var mz = MurderzoneController.TheMurderZoneController;
             var player = StrafeMan_Controller.playerComponent;
             Assert.Equal(18, LevelGenManager.CurrentLevel);
             player.SetPosition(GameObject.Find("PickStrafeShotgun").transform.position);   // the stage's shotgun taken
             Engine.RunSeconds(12f);
-            GameModeTests3.Kill(1);
+            MurderzoneRoundTests.Kill(1);
             Engine.RunSeconds(4f);
-            GameModeTests3.Kill();
+            MurderzoneRoundTests.Kill();
             Engine.RunSeconds(5.2f);
             Assert.Equal(1, player.RoomCompletePos.transform.childCount);   // the round's banner
             Assert.Equal(0, mz.CurrentRound);
@@ -234,7 +234,7 @@ namespace Game.Tests
             OpenTerminal();
             DosTerminalTests.Type("strafezone");
             Engine.RunFrames(120);
-            GameModeTests4.Click("Enter");
+            MurderzoneDeathAndConnectorTests.Click("Enter");
             Engine.RunFrames(900);
             Assert.True(LevelGenManager.isStrafeZone);
             Assert.Equal(OnlineData.data.DailySeed(), LevelGenManager.TheLevelGenManager.Seed);
@@ -269,16 +269,16 @@ namespace Game.Tests
         public void QuickRestartFromThePauseMenuStartsTheSpeedzoneRunAgain()
         {
             NextRun.Start();
-            var zone = GameModeTests2.EnterSpeedzone();
+            var zone = SpeedzoneRunTests.EnterSpeedzone();
             var player = StrafeMan_Controller.playerComponent;
             player.SetPosition(GameObject.Find("PickStrafeShotgun").transform.position);
             Engine.RunFrames(10);
             player.SetPosition(zone.TriggerTeleporter.transform.position);
             Engine.RunSeconds(3f);
             Press("Pause", 40);
-            GameModeTests4.Click("QuickRestart");
+            MurderzoneDeathAndConnectorTests.Click("QuickRestart");
             Engine.RunFrames(40);
-            var log = ServiceJobTests.CaptureLog(() => { GameModeTests4.Click("Yes"); Engine.RunFrames(900); });
+            var log = ServiceJobTests.CaptureLog(() => { MurderzoneDeathAndConnectorTests.Click("Yes"); Engine.RunFrames(900); });
 
             Assert.DoesNotContain("Exception", System.Text.RegularExpressions.Regex.Replace(log, @"Exception: System.NullReferenceException.*\n   at DoomStyleWipe.Update\(\).*(\n   at .*)*", ""));
             Assert.Null(player.transform.parent);                // the level in, the player is out of the speed zone room

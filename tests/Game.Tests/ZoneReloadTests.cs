@@ -16,7 +16,7 @@ namespace Game.Tests
             System.Console.SetOut(log);
             try
             {
-                var dos = GameModeTests2.OpenTerminal();
+                var dos = SpeedzoneRunTests.OpenTerminal();
                 var menu = (MurderZoneMenuController)typeof(DOSScreenMenuController).GetField("MurderZoneController", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(dos);
                 menu.gameObject.SetActive(true);
                 Engine.RunFrames(5);

@@ -11,7 +11,7 @@ namespace Game.Tests
 {
     using Object = UnityEngine.Object;
 
-    public class GameModeTests5 : SceneTest
+    public class JumpMapAndTutorialTests : SceneTest
     {
         // The level's player in a canyon level, holding the letters (or not) and the parts for the trip to the jump map.
         static StrafeMan_Controller Level(int letters)

@@ -4,14 +4,14 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
 using static Game.Tests.StartTests;
-using static Game.Tests.GameModeTests2;
-using static Game.Tests.GameModeTests3;
+using static Game.Tests.SpeedzoneRunTests;
+using static Game.Tests.MurderzoneRoundTests;
 
 namespace Game.Tests
 {
-    public class GameModeTests4 : SceneTest
+    public class MurderzoneDeathAndConnectorTests : SceneTest
     {
-        public GameModeTests4() { NextRun.Start(); }
+        public MurderzoneDeathAndConnectorTests() { NextRun.Start(); }
 
         // What the event system does when the pointer clicks a UI object.
         internal static void Click(string name)

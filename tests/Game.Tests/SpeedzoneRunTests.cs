@@ -6,9 +6,9 @@ using static Game.Tests.StartTests;
 
 namespace Game.Tests
 {
-    public class GameModeTests2 : SceneTest
+    public class SpeedzoneRunTests : SceneTest
     {
-        public GameModeTests2() { NextRun.Start(); }
+        public SpeedzoneRunTests() { NextRun.Start(); }
 
         // The game scene with the DOS terminal opened from the main menu.
         internal static DOSScreenMenuController OpenTerminal()

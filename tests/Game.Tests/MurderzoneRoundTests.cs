@@ -3,13 +3,13 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 using static Game.Tests.StartTests;
-using static Game.Tests.GameModeTests2;
+using static Game.Tests.SpeedzoneRunTests;
 
 namespace Game.Tests
 {
-    public class GameModeTests3 : SceneTest
+    public class MurderzoneRoundTests : SceneTest
     {
-        public GameModeTests3() { NextRun.Start(); }
+        public MurderzoneRoundTests() { NextRun.Start(); }
 
         // After a finish the speed zone's level is unloaded and rebuilt from its saved layout (the same rooms in the same
         // places, the end room's scene loaded again beside the old one's kept shell), and the teleporter is on for the next run.
