@@ -6,9 +6,9 @@ using static Game.Tests.StartTests;
 
 namespace Game.Tests
 {
-    public class HudTests2 : SceneTest
+    public class ScreenAndMenuTests : SceneTest
     {
-        public HudTests2() { NextRun.Start(); }
+        public ScreenAndMenuTests() { NextRun.Start(); }
 
         // FAMILY shows the terminal's picture revealed line by line under its loading sound; TAPE plays the movie with its
         // sound track and hands back to the start-up screen by itself when the track ends.
