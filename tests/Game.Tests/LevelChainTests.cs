@@ -1,6 +1,6 @@
 using UnityEngine;
 using Xunit;
-using static Game.Tests.LevelLoaderTests3;
+using static Game.Tests.ComplexSlideTests;
 
 namespace Game.Tests
 {

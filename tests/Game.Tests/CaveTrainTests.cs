@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class LevelLoaderTests2 : SceneTest
+    public class CaveTrainTests : SceneTest
     {
         // The first cave level's end room, as the start builds it, is the train station: boarding starts the train (its doors
         // close, the end room's rails are its track, cut from the rooms behind); a little way out the level is unloaded and

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class LevelLoaderTests3 : SceneTest
+    public class ComplexSlideTests : SceneTest
     {
         internal static void RunUntil(System.Func<bool> done, int frames)
         {
