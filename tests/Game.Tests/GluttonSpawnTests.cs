@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class LevelPopulationTests2 : SceneTest
+    public class GluttonSpawnTests : SceneTest
     {
         static readonly string[] Rooms = { "Start", "End", "Hall", "Long Hall", "Corner Left", "Corner Right", "Tee", "Cross", "Big Room", "Closet" };
 
