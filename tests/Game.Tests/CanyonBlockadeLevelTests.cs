@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
-using static Game.Tests.LevelSetPieceTests2;
+using static Game.Tests.ExitTubeAndTriggerShotTests;
 
 namespace Game.Tests
 {

@@ -1,6 +1,6 @@
 using UnityEngine;
 using Xunit;
-using static Game.Tests.LevelSetPieceTests2;
+using static Game.Tests.ExitTubeAndTriggerShotTests;
 
 namespace Game.Tests
 {

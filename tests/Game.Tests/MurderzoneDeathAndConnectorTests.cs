@@ -45,7 +45,7 @@ namespace Game.Tests
             Assert.True(LevelGenManager.isStrafeZone);
             Assert.Equal(1, LevelGenManager.CurrentLevel);
             Assert.Equal(OnlineData.data.DailySeed(), LevelGenManager.TheLevelGenManager.Seed);
-            LevelSetPieceTests2.RunUntil(() => !LevelGenManager.TheLevelGenManager.isGenerating);   // steps run on a slice of real time: a loaded machine takes more frames
+            ExitTubeAndTriggerShotTests.RunUntil(() => !LevelGenManager.TheLevelGenManager.isGenerating);   // steps run on a slice of real time: a loaded machine takes more frames
             Assert.NotEmpty(LevelGenManager.TheLevelGenManager.CurrentGeoGenerator.CurrentlyPlacedNodes);
             Assert.False(dos.gameObject.activeInHierarchy);       // the terminal handed back to the game
         }

@@ -29,7 +29,7 @@ namespace Game.Tests
             var log = Capture(() => Engine.RunFrames(900));
 
             Assert.DoesNotContain("Exception", log);
-            LevelSetPieceTests2.RunUntil(() => !LevelGenManager.TheLevelGenManager.isGenerating);   // steps run on a slice of real time: a loaded machine takes more frames
+            ExitTubeAndTriggerShotTests.RunUntil(() => !LevelGenManager.TheLevelGenManager.isGenerating);   // steps run on a slice of real time: a loaded machine takes more frames
             Assert.Equal(first, Layout());
             Assert.NotNull(zone.TriggerTeleporter.triggerCallbacks);   // the teleporter is on again for the next run
         }

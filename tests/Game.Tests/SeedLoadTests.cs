@@ -39,7 +39,7 @@ namespace Game.Tests
             Engine.RunFrames(1);
             Assert.Equal(160526552, manager.InUseSeed);
             manager.GenerateLevel();
-            LevelSetPieceTests2.RunUntil(() => manager.GetCurrentStep >= 2, 600);
+            ExitTubeAndTriggerShotTests.RunUntil(() => manager.GetCurrentStep >= 2, 600);
             Assert.NotEmpty(manager.CurrentGeoGenerator.PlacedNodes[1]);
         }
 
@@ -57,7 +57,7 @@ namespace Game.Tests
             manager.mixReset = FirstScene.Snapshot("MixReset");
             Engine.RunFrames(1);
             manager.GenerateLevel();
-            LevelSetPieceTests2.RunUntil(() => !LevelGenManager.LoadQuickSave, 6000);
+            ExitTubeAndTriggerShotTests.RunUntil(() => !LevelGenManager.LoadQuickSave, 6000);
             var geo = Assert.IsType<LevelGeoGeneratorIcarusThree>(manager.CurrentGeoGenerator);
             Assert.NotNull(geo.StartNode.GetComponentInChildren<SaveTubeController>());
             Engine.RunFrames(30);

@@ -192,7 +192,7 @@ namespace Game.Tests
             Press("Cancel", 200);
             Press(KeyCode.LeftArrow, 60);
             Press("Submit", 400);
-            LevelSetPieceTests2.RunUntil(() => !LevelGenManager.TheLevelGenManager.isGenerating);
+            ExitTubeAndTriggerShotTests.RunUntil(() => !LevelGenManager.TheLevelGenManager.isGenerating);
             var player = StrafeMan_Controller.playerComponent;
             player.SetPosition(Object.FindObjectOfType<teleportActions>().transform.position);
             Engine.RunFrames(300);
@@ -238,7 +238,7 @@ namespace Game.Tests
             Engine.RunFrames(900);
             Assert.True(LevelGenManager.isStrafeZone);
             Assert.Equal(OnlineData.data.DailySeed(), LevelGenManager.TheLevelGenManager.Seed);
-            LevelSetPieceTests2.RunUntil(() => !LevelGenManager.TheLevelGenManager.isGenerating);   // steps run on a slice of real time: a loaded machine takes more frames
+            ExitTubeAndTriggerShotTests.RunUntil(() => !LevelGenManager.TheLevelGenManager.isGenerating);   // steps run on a slice of real time: a loaded machine takes more frames
         }
 
         // A quick save made in a run (F5) is there at the next start: the main menu's Play loads it straight into its level,
@@ -257,7 +257,7 @@ namespace Game.Tests
             Engine.RunFrames(300);
             Press("Submit", 900);
             Assert.Equal((saved + 1).ToString(), LevelGenManager.TheLevelGenManager.Seed);
-            LevelSetPieceTests2.RunUntil(() => !LevelGenManager.TheLevelGenManager.isGenerating);   // steps run on a slice of real time: a loaded machine takes more frames
+            ExitTubeAndTriggerShotTests.RunUntil(() => !LevelGenManager.TheLevelGenManager.isGenerating);   // steps run on a slice of real time: a loaded machine takes more frames
             Engine.RunFrames(60);
             var start = LevelGenManager.TheLevelGenManager.CurrentGeoGenerator.StartNode.GetComponent<BoxCollider>().bounds;
             Assert.True(start.Contains(StrafeMan_Controller.playerComponent.transform.position + Vector3.up));

@@ -1,7 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using static Game.Tests.LevelSetPieceTests2;
+using static Game.Tests.ExitTubeAndTriggerShotTests;
 
 namespace Game.Tests
 {

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class LevelSetPieceTests2 : SceneTest
+    public class ExitTubeAndTriggerShotTests : SceneTest
     {
         internal static LevelGenManager Level(string seed, out StrafeMan_Controller player, int level = 1)
         {
