@@ -125,7 +125,7 @@ namespace Game.Tests
         [Fact]
         public void AMeatChunkFlungAtTheFloorSplatsItsBloodMapAndComesToRest()
         {
-            var map = LevelZoneTests2.BloodFloor();
+            var map = ComplexMerchantAndBloodMapTests.BloodFloor();
 
             var go = new GameObject("MeatChunk") { layer = (int)Strafe.Layers.Gibs };   // gibs are left out of the blood map's rays
             go.SetActive(false);

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class LevelZoneTests3 : SceneTest
+    public class IcarusFourAndModTests : SceneTest
     {
         static readonly string[] Rooms = { "Start", "End", "Hall", "Long Hall", "Corner Left", "Corner Right", "Tee", "Cross", "Big Room", "Closet" };
 

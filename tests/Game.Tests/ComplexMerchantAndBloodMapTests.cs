@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class LevelZoneTests2 : SceneTest
+    public class ComplexMerchantAndBloodMapTests : SceneTest
     {
         // The complex generator builds on the base placement, then hangs the merchant's room off a free doorway of the
         // main-path room at MerchantIndex, sealing that doorway.

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class LevelZoneTests4 : SceneTest
+    public class IcarusTwoAndThreeTests : SceneTest
     {
         static List<string> Layout(LevelGeoGenerator geo) =>
             geo.PlacedNodes.SelectMany(b => b).Concat(new[] { geo.EndNode }).Where(n => n != null).Select(n => n.name + n.transform.position + n.transform.eulerAngles).ToList();

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class LevelZoneTests6 : SceneTest
+    public class CaveAndSprawlGeneratorTests : SceneTest
     {
         static List<string> Layout(LevelGeoGenerator geo) =>
             geo.PlacedNodes.SelectMany(b => b).Select(n => n.name + n.transform.position + n.transform.eulerAngles).ToList();
