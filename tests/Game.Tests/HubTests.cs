@@ -81,7 +81,7 @@ namespace Game.Tests
         // In the hub, the dungeon game's cartridge picked up (the game not yet won) and the player before its console.
         static StrafeMan_Controller CartridgeAtTheConsole()
         {
-            var player = MiniGameTests4.Hub();
+            var player = HubConsoleTests.Hub();
             STRAFESave.GetCachedSave().gungeonCompleted = false;
             player.SetPosition(GameObject.Find("GungeonCartPickup").transform.position);
             Engine.RunFrames(30);

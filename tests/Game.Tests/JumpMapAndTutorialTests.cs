@@ -16,7 +16,7 @@ namespace Game.Tests
         // The level's player in a canyon level, holding the letters (or not) and the parts for the trip to the jump map.
         static StrafeMan_Controller Level(int letters)
         {
-            var player = MiniGameTests4.Level();
+            var player = HubConsoleTests.Level();
             LevelGenManager.CurrentLevel = 5;
             JumpMap.GiveTripParts(player);
             JumpMap.GiveLetters(player.gameObject, letters);

@@ -57,7 +57,7 @@ namespace Game.Tests
         public void GoingHomesPlayerWakesWithItsHudAndItsVoiceLineIsSubtitled()
         {
             SettingsController.Subtitles = true;
-            var player = MiniGameTests4.Hub();
+            var player = HubConsoleTests.Hub();
             player.SetPosition(GameObject.Find("Flower").transform.position - new Vector3(0f, 1.75f, 1.2f));
             Engine.RunFrames(10);
             Press("Interact", 10);

@@ -192,7 +192,7 @@ namespace Game.Tests
         [Fact]
         public void TheHubsFlowerBoxTakesThePlayerWithTheHandsIntoGoingHomeWhereHePicksUpItems()
         {
-            var player = MiniGameTests4.Hub();
+            var player = HubConsoleTests.Hub();
             var box = GameObject.Find("FlowerBox");
             player.SetPosition(box.transform.position - new Vector3(0f, 1.75f, 1.2f));
             Engine.RunFrames(10);
@@ -236,7 +236,7 @@ namespace Game.Tests
         [Fact]
         public void TheFlowerBoxPressedTwiceDuringTheFadeLoadsGoingHomeOnce()
         {
-            var player = MiniGameTests4.Hub();
+            var player = HubConsoleTests.Hub();
             player.SetPosition(GameObject.Find("Flower").transform.position - new Vector3(0f, 1.75f, 1.2f));
             Engine.RunFrames(10);
             Press("Interact", 10);

@@ -13,7 +13,7 @@ namespace Game.Tests
         [Fact]
         public void ThePizzaHandsOpenPetesDoorIntoHisLevelWhosePauseExitGivesTheHubBack()
         {
-            var player = MiniGameTests4.Hub();
+            var player = HubConsoleTests.Hub();
             player.SetPosition(GameObject.Find("PizzaHandsPickup").transform.position);
             Engine.RunFrames(60);
             Assert.Equal("PizzaHands", player.myEventHandler.CurrentWeaponName.Get());
@@ -51,7 +51,7 @@ namespace Game.Tests
         [Fact]
         public void PetesExitRoomBuildsLevel27OnFromItWhoseSealedRoomsBagCheckLosesWithTooFewBags()
         {
-            var player = MiniGameTests4.Hub();
+            var player = HubConsoleTests.Hub();
             player.SetPosition(GameObject.Find("PizzaHandsPickup").transform.position);
             Engine.RunFrames(60);
             for (int i = 0; i < 5; i++) Press("Interact", 70);

@@ -47,7 +47,7 @@ namespace Game.Tests
         [Fact]
         public void TheHubsWinGunStaysLockedWithoutOwnershipOrMarkerFile()
         {
-            var player = MiniGameTests4.Hub();
+            var player = HubConsoleTests.Hub();
             var grant = UnityEngine.Object.FindObjectOfType<GrantWinGun>();
             player.SetPosition(grant.transform.position - new Vector3(0f, 1.75f, 1.2f));
             Engine.RunFrames(10);

@@ -8,12 +8,12 @@ namespace Game.Tests
 {
     using Object = UnityEngine.Object;
 
-    public class MiniGameTests5 : SceneTest
+    public class LuftensteinRoomTests : SceneTest
     {
         // From the hub, the Luftenstein cabinet's game started (not yet won) and played 14 s in.
         static StrafeMan_Controller PlayLuftenstein()
         {
-            var player = MiniGameTests4.Hub();
+            var player = HubConsoleTests.Hub();
             STRAFESave.GetCachedSave().luftCompleted = false;
             player.SetPosition(GameObject.Find("ArcadeCabinet").transform.position - new Vector3(0f, 1.75f, 1.2f));
             Engine.RunFrames(10);

@@ -9,7 +9,7 @@ namespace Game.Tests
 {
     using Object = UnityEngine.Object;
 
-    public class MiniGameTests2 : SceneTest
+    public class PizzaAndLuftmanTests : SceneTest
     {
 
         static void Floor()

@@ -11,7 +11,7 @@ namespace Game.Tests
     using Input = UnityEngine.Input;
     using Object = UnityEngine.Object;
 
-    public class MiniGameTests3 : SceneTest
+    public class TrappyMineAndLuftLootTests : SceneTest
     {
         static RenlaDex.TrappyMine.TrappyMine StartMine(int seed)
         {

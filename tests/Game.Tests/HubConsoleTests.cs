@@ -9,7 +9,7 @@ namespace Game.Tests
 {
     using Object = UnityEngine.Object;
 
-    public class MiniGameTests4 : SceneTest
+    public class HubConsoleTests : SceneTest
     {
         internal static StrafeMan_Controller Level()
         {
