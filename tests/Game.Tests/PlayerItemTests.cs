@@ -4,7 +4,7 @@ using static Game.Tests.StartTests;
 
 namespace Game.Tests
 {
-    public class PlayerTests2 : SceneTest
+    public class PlayerItemTests : SceneTest
     {
         static void Shoot(int frames)
         {
