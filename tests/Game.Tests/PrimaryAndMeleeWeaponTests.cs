@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class WeaponTests2 : SceneTest
+    public class PrimaryAndMeleeWeaponTests : SceneTest
     {
         static void Shoot(int frames)
         {

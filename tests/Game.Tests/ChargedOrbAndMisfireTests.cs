@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class WeaponTests4 : SceneTest
+    public class ChargedOrbAndMisfireTests : SceneTest
     {
         static Vector3 BeforeMuzzle(Vector3 offset = default)
         {

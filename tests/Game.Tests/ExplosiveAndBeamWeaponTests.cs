@@ -5,7 +5,7 @@ using static Game.Tests.StartTests;
 
 namespace Game.Tests
 {
-    public class WeaponTests3 : SceneTest
+    public class ExplosiveAndBeamWeaponTests : SceneTest
     {
 
         [Fact]
