@@ -4,8 +4,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // The host's gaps that kept enemies of issue 28 unplaced or harmless: the insect hive's bees, the blood bag's pather and layer.
-    public class HostGapTests : SceneTest
+    // What the host gives the hives' offspring to reach and hurt the player: the insect hive's bees, the blood bag's pather and layer.
+    public class HiveBeeAndBloodBagTests : SceneTest
     {
         // The canyon's insect hive (the asset its levels place), 8 m up a wall before the player, sees him and lets out
         // its bees; they home onto him, fly through him (his layer they cast past) and burst on the floor by him.
