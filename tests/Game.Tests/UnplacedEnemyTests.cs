@@ -6,7 +6,7 @@ using static Game.Tests.StartTests;
 
 namespace Game.Tests
 {
-    // Issue 28's classes that no level placed, where their code points: the tutorial's credits station (ScrapLord with
+    // Classes that no level places, tested where their code points: the tutorial's credits station (ScrapLord with
     // CreditsZoneController).
     public class UnplacedEnemyTests : SceneTest
     {
