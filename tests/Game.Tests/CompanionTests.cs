@@ -11,7 +11,7 @@ namespace Game.Tests
         {
             var player = EnemyTests.Player();
             var muzzle = GameObject.Find("muzzle").transform.position;
-            var bud = (GameObject)Object.Instantiate(EnemyPrefabs.TurretBuddy());
+            var bud = Object.Instantiate(EnemyPrefabs.TurretBuddy());
             Engine.RunFrames(1);
             Assert.True(Vector3.Distance(bud.transform.position, muzzle) < 0.5f);
             Engine.RunFrames(20);

@@ -97,7 +97,7 @@ namespace Game.Tests
             player.SetPosition(room.position - room.forward * 3.5f + Vector3.down);
             player.myCamera.SetRotation(new Vector2(0f, Quaternion.LookRotation(room.forward).eulerAngles.y));
             Engine.RunFrames(10);
-            var grunt = (GameObject)Object.Instantiate(LevelContents.Mitch(), room.position + Vector3.down, room.rotation);
+            var grunt = Object.Instantiate(LevelContents.Mitch(), room.position + Vector3.down, room.rotation);
             ShotAt(grunt);
         }
 
@@ -122,7 +122,7 @@ namespace Game.Tests
             player.SetPosition(from);
             player.myCamera.SetRotation(new Vector2(0f, Quaternion.LookRotation(to - from).eulerAngles.y));
             Engine.RunFrames(10);
-            var grunt = (GameObject)Object.Instantiate(LevelContents.Mitch(), to, Quaternion.LookRotation(from - to));
+            var grunt = Object.Instantiate(LevelContents.Mitch(), to, Quaternion.LookRotation(from - to));
             ShotAt(grunt);
         }
     }
