@@ -82,7 +82,7 @@ public class DoorWay1 : MonoBehaviour
     /// </summary>
     public LevelNode1 LevelNodeInstanceFabric(GameObject nodePrefab)
     {
-        GameObject go = (GameObject)Instantiate(nodePrefab, transform.position, Quaternion.LookRotation(-transform.forward));
+        GameObject go = Instantiate(nodePrefab, transform.position, Quaternion.LookRotation(-transform.forward));
         LevelNode1 node = go.GetComponent<LevelNode1>();
         if (node != null && !node.isIndexed)
         {

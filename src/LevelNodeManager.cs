@@ -261,7 +261,7 @@ public class LevelNodeManager : MonoBehaviour {
 				GameObject myResource = (Resources.Load(SpawnPoolFolder+"/"+NodeRules[myIndex].myName) 
             								as GameObject);
 				if(myResource!=null){
-					tmpGO = (GameObject)Instantiate(myResource);
+					tmpGO = Instantiate(myResource);
 				}
 				else{
 					Debug.Log(NodeRules[myIndex].myName+"     this is a problem!!!!!!!!!    RESET YOUR PLUGGED FOLDER!");

@@ -28,7 +28,7 @@ public static class UberGoreUtil
 			float speed = Random.Range(p.SpawnVelocityRange.x, p.SpawnVelocityRange.y);
 			// A random heading inside the cone of AngleSpread degrees around the forward.
 			Quaternion rotation = p.Rotation * Quaternion.AngleAxis(Random.Range(0f, 360f), Vector3.forward) * Quaternion.AngleAxis(Random.Range(0f, p.AngleSpread), Vector3.right);
-			MeatChunk chunk = Object.Instantiate(prefab, p.Position, rotation) as MeatChunk;
+			MeatChunk chunk = Object.Instantiate(prefab, p.Position, rotation);
 			if (p.ScaleRange.y > 0f)
 				chunk.transform.localScale = prefab.transform.localScale * Random.Range(p.ScaleRange.x, p.ScaleRange.y);
 			if (p.FloorSlideDecelRange.y > 0f)
