@@ -134,9 +134,7 @@ public class LockAndLoadController : MonoBehaviour
                 SectrSpawner[] TheseNodes = SpawnersInRoom[node];
 
                 ActiveRound = node;
-                List<SectrSpawner> wave;
-                RoundTwoInRoom.TryGetValue(node, out wave);
-                roundTwo = wave;
+                RoundTwoInRoom.TryGetValue(node, out roundTwo);
 
                 // Turn On
                 foreach (SectrSpawner a in TheseNodes)
