@@ -60,11 +60,11 @@ public class Exploder : MonoBehaviour, ISecondaryDamageUpgrades {
 
 	// Use this for initialization
 	public void Start () {
-		// With no excluded layers the mask is ~0, every layer.
+		// With no excluded layers the mask is Physics.AllLayers, every layer.
 		if(LayersToNotCollideWith.Length > 0){
 			ColMask = Strafe_Utils.AllLayersExcept(LayersToNotCollideWith);
 		}else{
-			ColMask = ~0;
+			ColMask = Physics.AllLayers;
 		}
 	}
 

@@ -55,7 +55,7 @@ public class TripBombExploder : MonoBehaviour
 		}
 		else
 		{
-			ColMask = ~0;
+			ColMask = Physics.AllLayers;
 		}
 	}
 	

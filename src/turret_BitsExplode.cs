@@ -59,7 +59,7 @@ public class turret_BitsExplode : MonoBehaviour
 
             // Casts 3 units down from 0.2 above the turret, so the decal only lands on ground
             // within about 2.8 units below.
-            if (Physics.Raycast(ray, out hit, 3f, Physics.DefaultRaycastLayers & ~(1 << 29))) {
+            if (Physics.Raycast(ray, out hit, 3f, Physics.DefaultRaycastLayers & ~(1 << LayerNumber.Static))) {
                 Vector3 pos = hit.point;
                 pos.y += 0.1f;
                 // Exact comparison means only perfectly flat, upward-facing floors get a decal;
