@@ -73,8 +73,8 @@ public class CustomCollider : MonoBehaviour
 
     private static float WorldRadius(SphereCollider sc)
     {
-        Vector3 s = sc.transform.lossyScale;
-        return sc.radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z));
+        Vector3 scale = sc.transform.lossyScale;
+        return sc.radius * Mathf.Max(Mathf.Abs(scale.x), Mathf.Abs(scale.y), Mathf.Abs(scale.z));
     }
 
     public void OnDrawGizmos()

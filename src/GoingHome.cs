@@ -110,9 +110,9 @@ public class GoingHome : MonoBehaviour {
 
 	// New target volumes for the three ambience beds; a negative value leaves that bed as it is.
 	public void ChangeAmbience(float ambience1, float ambience2, float ambience3) {
-		float[] v = { ambience1, ambience2, ambience3 };
-		for (int i = 0; i < v.Length; i++) {
-			if (v[i] >= 0f) ambienceTargets[i] = v[i];
+		float[] volumes = { ambience1, ambience2, ambience3 };
+		for (int i = 0; i < volumes.Length; i++) {
+			if (volumes[i] >= 0f) ambienceTargets[i] = volumes[i];
 		}
 	}
 

@@ -193,16 +193,16 @@ public class PushBullet : ReliableBullet
 					diff *= 1.3f;
 
 				}
-				Vector3 prev = GrowParts[i].localScale;
+				Vector3 previousScale = GrowParts[i].localScale;
 				GrowParts[i].localScale = diff;
 
 				for (int j = 0; j < GrowParts[i].childCount; j ++ )
 				{
 					// Children are scaled by the ratio of the old to the new parent scale, so their
 					// size stays steady from frame to frame.
-					Vector3 s = GrowParts[i].GetChild(j).localScale;
-					s.Scale(new Vector3(prev.x / diff.x, prev.y / diff.y, prev.z / diff.z));
-					GrowParts[i].GetChild(j).localScale = s;
+					Vector3 childScale = GrowParts[i].GetChild(j).localScale;
+					childScale.Scale(new Vector3(previousScale.x / diff.x, previousScale.y / diff.y, previousScale.z / diff.z));
+					GrowParts[i].GetChild(j).localScale = childScale;
 				}
 			}
 		}

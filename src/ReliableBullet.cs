@@ -208,11 +208,11 @@ public abstract class ReliableBullet : MonoBehaviour, IPoolable_STRAFE, IBulletO
 		Vector3 from = trueStartLocation;
 		if (IsPlayerShot && StrafeMan_Controller.playerComponent != null && StrafeMan_Controller.playerComponent.myCamera != null)
 			from = StrafeMan_Controller.playerComponent.myCamera.transform.position;
-		Vector3 d = transform.position - from;
-		float length = d.magnitude;
+		Vector3 toBullet = transform.position - from;
+		float length = toBullet.magnitude;
 		if (length < 0.0001f)
 			return;
-		Ray ray = new Ray(from, d / length);
+		Ray ray = new Ray(from, toBullet / length);
 		RaycastHit hitInfo;
 		if (Cast(ray, out hitInfo, length))
 			HasHit(ray, hitInfo);

@@ -96,11 +96,11 @@ using UnityEngine;
 		}
 	}
 
-	private bool hasPickableRule(int rRI){
+	private bool hasPickableRule(int relativeRateDenominator){
 		// only the rules getRelativeIndexfromtInt can return: one per entry of relativeRateIndex, whose range the draw reaches
 		for(int i = 0;i<relativeRateIndex.Count;i++){
 			int low = i==0 ? -1 : relativeRateIndex[i-1];
-			if(NodeRules[i].maxSpawnRate>0 && (rRI<=0 || low < Math.Min(relativeRateIndex[i], rRI-1))){
+			if(NodeRules[i].maxSpawnRate>0 && (relativeRateDenominator<=0 || low < Math.Min(relativeRateIndex[i], relativeRateDenominator-1))){
 				return true;
 			}
 		}
