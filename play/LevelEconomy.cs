@@ -84,7 +84,7 @@ public static class LevelEconomy
             var at = root.transform.position + new Vector3(-8f + 8f * t, 0f, 0f);
             for (int part = 0; part < 4; part++)
                 DoorPrefabs.TeleporterPiece(at + new Vector3(-1.5f + part, 1.75f, -3f), (TeleporterShortcutControl.PartID)t, part).transform.parent.SetParent(root.transform, true);
-            for (int g = t + 1; g <= 3; g++) DoorPrefabs2.ShortcutPad(at + Vector3.up, levels[t]).transform.parent.SetParent(groups[g].transform, true);
+            for (int g = t + 1; g <= 3; g++) ShortcutPadsAndFuseBarrels.ShortcutPad(at + Vector3.up, levels[t]).transform.parent.SetParent(groups[g].transform, true);
         }
         root.SetActive(true);
     }

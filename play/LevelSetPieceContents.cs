@@ -110,7 +110,7 @@ public static class LevelSetPieceContents
         holder.fusionCells = new Transform[2];
         for (int i = 0; i < 2; i++)
         {
-            var cell = DoorPrefabs2.FuseBarrel(Vector3.zero, 60f, StrafeMan_Controller.barrelThrow);
+            var cell = ShortcutPadsAndFuseBarrels.FuseBarrel(Vector3.zero, 60f, StrafeMan_Controller.barrelThrow);
             cell.transform.SetParent(holder.transform, false);
             cell.transform.localPosition = new Vector3(1.2f * i, 0.6f, 0f);
             holder.fusionCells[i] = cell.transform;

@@ -36,7 +36,7 @@ namespace Game.Tests
             var me = StartRun("5");
             var level = LevelGenManager.TheLevelGenManager;
             var cam = me.myCamera.mainCamera;
-            DoorPrefabs2.ShortcutPad(me.transform.position + new Vector3(0f, 1f, 3f), 4);
+            ShortcutPadsAndFuseBarrels.ShortcutPad(me.transform.position + new Vector3(0f, 1f, 3f), 4);
             Engine.RunFrames(2);
             UnityEngine.Input.SetAxis("Vertical", 1f);
             for (int i = 0; i < 120 && LevelGenManager.CurrentLevel != 4; i++) Engine.RunFrames(1);
@@ -83,7 +83,7 @@ namespace Game.Tests
             var crate = new GameObject("Crate");
             crate.AddComponent<BoxCollider>().size = Vector3.one;
             crate.transform.position = new Vector3(0f, 0.5f, 1.5f);
-            if (fuse > 0f) DoorPrefabs2.FuseBarrel(new Vector3(0f, 1.7f, 1.5f), fuse, thrower); else DoorPrefabs.Barrel(new Vector3(0f, 1.7f, 1.5f));
+            if (fuse > 0f) ShortcutPadsAndFuseBarrels.FuseBarrel(new Vector3(0f, 1.7f, 1.5f), fuse, thrower); else DoorPrefabs.Barrel(new Vector3(0f, 1.7f, 1.5f));
             Engine.RunFrames(140);
             Press("Interact", 30);
             Assert.Equal("BarrelThrow", player.GetComponent<vp_FPPlayerEventHandler>().CurrentWeaponName.Get());

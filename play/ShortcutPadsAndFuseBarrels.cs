@@ -1,7 +1,7 @@
 // The hub's shortcut teleporter pad as its prefab holds it, built by the host from the real classes.
 using UnityEngine;
 
-public static class DoorPrefabs2
+public static class ShortcutPadsAndFuseBarrels
 {
     // A shortcut pad in the hub: its root's box (kept through the unload), the pad's trigger with the ShortCutTeleporter to
     // the given level, full warm-up, its light and sounds, and the hub teleporter whose actions place the player after.
