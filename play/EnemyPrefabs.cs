@@ -179,7 +179,7 @@ public static class EnemyPrefabs
         field.SetValue(g, field.FieldType.IsArray ? (object)weapons.ToArray() : weapons);
         var head = BodyPart(go, "Head", new Vector3(0, 2.2f, 0));
         var glutton2 = g as Glutton2_Controller;
-        if (glutton2 != null) { glutton2.Head = head; glutton2.NormalFootsteps = new[] { Silence }; EnemyPrefabs2.GluttonPath(go); }
+        if (glutton2 != null) { glutton2.Head = head; glutton2.NormalFootsteps = new[] { Silence }; ComplexEnemies.GluttonPath(go); }
         g.GetType().GetField("meleeSounds")?.SetValue(g, new[] { Silence });
         g.Hurt_Small = new System.Collections.Generic.List<AudioClip> { Silence }; g.Hurt_Large = g.Hurt_Small;
         g.RunSpeed = 0.3f; g.WalkSpeed = 0.1f;
@@ -438,7 +438,7 @@ public static class EnemyPrefabs
         var h = go.AddComponent<Hive1>();
         h.SpawnLocation = Child(go.transform, "SpawnLocation", Vector3.forward * 1.01f);
         h.JellyFish = spawn;
-        h.DeadHive = EnemyPrefabs2.DeadHive();
+        h.DeadHive = ComplexEnemies.DeadHive();
         return h;
     }
 
@@ -556,7 +556,7 @@ public static class EnemyPrefabs
         var h = go.AddComponent<Hive>();
         h.spawnLocation = Child(go.transform, "SpawnLocation", Vector3.forward * 0.5f);
         h.jelly = jelly; h.spawnsJelly = true;
-        h.deadHive = EnemyPrefabs2.DeadHive();
+        h.deadHive = ComplexEnemies.DeadHive();
         return h;
     }
 

@@ -23,7 +23,7 @@ public static class InsectHives
         h.VisionPos = Point(go, "VisionPos", Vector3.forward * 0.5f);
         h.SpawnLocationSet = new[] { Point(go, "Spawn0", new Vector3(0f, 0.4f, 1.01f)), Point(go, "Spawn1", new Vector3(-0.4f, -0.3f, 1.01f)), Point(go, "Spawn2", new Vector3(0.4f, -0.3f, 1.01f)) };
         h.JellyFish = Bee();
-        h.DeadHive = EnemyPrefabs2.DeadHive();
+        h.DeadHive = ComplexEnemies.DeadHive();
         h.MinTimeBetweenSpawns = 3f; h.MaxTimeBetweenSpawns = 5f;
         h.maxSpawnedAtOnce = 6f; h.totalInside = 18f; h.visionDistance = 35f;
         h.warmRumbleLength = 1f; h.warmRumbleAmplitude = Vector3.one * 0.05f; h.warmRumbleFrequencyStart = 0.1f; h.warmRumbleFrequencyEnd = 0.02f;

@@ -12,7 +12,7 @@ public static class Launchers
     {
         PlayerRig.AddLaunchers(player);
         Grenadier(LevelContents.Scientist());
-        Grenadier(EnemyPrefabs2.CowardAsset());
+        Grenadier(ComplexEnemies.CowardAsset());
     }
 
     // The scientist as the level's prefab holds him (placed in the complex's rooms and under their spawners): after each

@@ -127,8 +127,8 @@ public static class LevelContents
             tasks.AddRange(new[] { new SpawnTask(Glutton(), 3, 5), new SpawnTask(Harvester(), 1, 2), new SpawnTask(Stalker2(), 1, 2) });
         else
             tasks.AddRange(new[] { new SpawnTask(Scientist(), 3, 5), new SpawnTask(SurvivorRifle(), 2, 3), new SpawnTask(TurretNew(player), 1, 1),
-                new SpawnTask(WarMachine(player), 1, 1), new SpawnTask(EnemyPrefabs2.RangedSurvivorAsset(), 1, 1),
-                new SpawnTask(EnemyPrefabs2.AcidSurvivorAsset(), 1, 2), new SpawnTask(EnemyPrefabs2.CowardAsset(), 1, 1) });
+                new SpawnTask(WarMachine(player), 1, 1), new SpawnTask(ComplexEnemies.RangedSurvivorAsset(), 1, 1),
+                new SpawnTask(ComplexEnemies.AcidSurvivorAsset(), 1, 2), new SpawnTask(ComplexEnemies.CowardAsset(), 1, 1) });
         spawning.ToSpawnInLevel.AddRange(new[] { new SpawnTask(ScrapCrate(), 1, 2), new SpawnTask(WoodenCrate(), 1, 2), new SpawnTask(Barrel(), 2, 3),
             new SpawnTask(Bench(), 1, 1), new SpawnTask(PowerUpCrate(), 1, 1), new SpawnTask(UpgradeMachine(), 1, 1) });
         if (level <= 2)   // Three lays its own cards and doors; Four's vendor room holds this card's door

@@ -20,7 +20,7 @@ namespace Game.Tests
         public void ComplexAcidSurvivorScreamsRunsAtThePlayerAndBlowsUp()
         {
             var player = EnemyTests.Player();
-            var go = Placed(EnemyPrefabs2.AcidSurvivorAsset(), new Vector3(0, 0, 0));
+            var go = Placed(ComplexEnemies.AcidSurvivorAsset(), new Vector3(0, 0, 0));
             var acid = go.GetComponent<SurvivorAcid_Controller>();
             Engine.RunFrames(60);
             Assert.Equal(0f, go.transform.position.z, 1);   // still screaming
@@ -36,7 +36,7 @@ namespace Game.Tests
         public void ComplexRangedSurvivorFocusesItsLaserThenShootsThePlayer()
         {
             var player = EnemyTests.Player();
-            var go = Placed(EnemyPrefabs2.RangedSurvivorAsset(), new Vector3(0, 0, 3));
+            var go = Placed(ComplexEnemies.RangedSurvivorAsset(), new Vector3(0, 0, 3));
             Engine.RunFrames(30);
             Assert.True(go.transform.Find("Gun/LaserSight").gameObject.activeInHierarchy);
             Assert.Equal("", HealthHandler.getHandler(player).lastDamage);

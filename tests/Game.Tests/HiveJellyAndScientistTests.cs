@@ -260,7 +260,7 @@ namespace Game.Tests
             var player = EnemyTests.Player();
             Launchers.Join(player);
             var at = new Vector3(0, 0, 6);
-            var go = Object.Instantiate(EnemyPrefabs2.CowardAsset(), at, Quaternion.LookRotation(player.transform.position - at));
+            var go = Object.Instantiate(ComplexEnemies.CowardAsset(), at, Quaternion.LookRotation(player.transform.position - at));
             var hh = HealthHandler.getHandler(player);
             bool shot = false;
             for (int i = 0; i < 400 && hh.lastDamage != "GrenadeHazmat"; i++) { Engine.RunFrames(1); shot |= Count("ScientistBullet(Clone)") > 0; }

@@ -7,7 +7,7 @@ using BehaviorDesigner.Runtime.Tasks;
 using UnityEngine;
 using static FirstScene;
 
-public static class EnemyPrefabs2
+public static class ComplexEnemies
 {
     // The level assets (one each, as LevelContents keeps them) that the complex's spawn tasks hand out.
     public static GameObject RangedSurvivorAsset() => LevelContents.Asset("SurvivorRanged", () => Drops(SurvivorRanged(Vector3.zero, Bullet("SurvivorRangedBullet"))));
