@@ -133,7 +133,7 @@ public static class LevelContents
             new SpawnTask(Bench(), 1, 1), new SpawnTask(PowerUpCrate(), 1, 1), new SpawnTask(UpgradeMachine(), 1, 1) });
         if (level <= 2)   // Three lays its own cards and doors; Four's vendor room holds this card's door
             spawning.ToSpawnInLevel.Add(new SpawnTask(KeyCard(), 1, 1));   // the card at the side branch's tail opens the end room
-        if (level == 2 || level == 3) spawning.ToSpawnInLevel.Add(new SpawnTask(EnemyPrefabs3.ShieldEnemy(), 1, 1));
+        if (level == 2 || level == 3) spawning.ToSpawnInLevel.Add(new SpawnTask(MindAndShieldPrefabs.ShieldEnemy(), 1, 1));
     }
 
     static Material s_Floor;

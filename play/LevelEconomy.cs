@@ -48,7 +48,7 @@ public static class LevelEconomy
         var items = Passives.Select((n, i) => Item(n, 30 + 10 * (i % 4), 0))
             .Concat(new[] { "Icarus", "Canyon", "Burbs" }.Select((z, i) => Item(z + "TeleporterPart1", 50, 1 + 4 * i)))
             .Concat(new[] { 4, 8, 12 }.Select(p => Item("BoosterBattery" + p, 50, p)))
-            .Concat(new[] { Consumable("StrafeTurretBuddy", 40), AirBud() }).Concat(EnemyPrefabs3.StoreItems()).ToArray();
+            .Concat(new[] { Consumable("StrafeTurretBuddy", 40), AirBud() }).Concat(MindAndShieldPrefabs.StoreItems()).ToArray();
         foreach (var n in items.Where(i => !i.consumable).Select(i => i.name).Distinct())
             if (inv.GetItemStatus(n) == null) inv.m_ItemTypes.Add(new vp_SimpleInventory.InventoryItemStatus { Name = n, CanHave = 1 });
         inv.m_ItemStatusDictionary = null;

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Issue 28's mind ball, aggro stick and shield enemy, built as the start builds them (EnemyPrefabs3).
+    // Issue 28's mind ball, aggro stick and shield enemy, built as the start builds them (MindAndShieldPrefabs).
     public class MindAndShieldTests : SceneTest
     {
         static GameObject Grunt(Vector3 at)
@@ -22,7 +22,7 @@ namespace Game.Tests
             EnemyTests.Player();                                   // at (0, 0, 10), looking ahead (+z)
             var host = Grunt(new Vector3(0, 1, 14));   // met by the ball before its seek takes it aside
             var other = Grunt(new Vector3(5, 0, 17));
-            var ball = Object.Instantiate(EnemyPrefabs3.MindBall());
+            var ball = Object.Instantiate(MindAndShieldPrefabs.MindBall());
             Engine.RunFrames(30);
             Assert.Equal(host.transform, ball.transform.parent);
             Assert.Equal(other.transform, ((SharedTransform)host.GetComponent<BehaviorTree>().GetVariable("Target")).Value);
@@ -38,7 +38,7 @@ namespace Game.Tests
             Engine.RunFrames(10);
             var target = (SharedTransform)glutton.GetComponent<BehaviorTree>().GetVariable("Target");
             Assert.Equal(player.transform, target.Value);
-            var stick = Object.Instantiate(EnemyPrefabs3.AggroStick()).GetComponentInChildren<AggroStickControl>();
+            var stick = Object.Instantiate(MindAndShieldPrefabs.AggroStick()).GetComponentInChildren<AggroStickControl>();
             for (int k = 0; k < 180 && !stick.isStuck; k++) Engine.RunFrames(1);
             Assert.True(stick.isStuck && stick.effect.activeSelf);
             Engine.RunFrames(12);
@@ -56,7 +56,7 @@ namespace Game.Tests
             glutton.SetActive(true);
             Engine.RunFrames(10);
             var target = (SharedTransform)glutton.GetComponent<BehaviorTree>().GetVariable("Target");
-            var stick = Object.Instantiate(EnemyPrefabs3.AggroStick()).GetComponentInChildren<AggroStickControl>();
+            var stick = Object.Instantiate(MindAndShieldPrefabs.AggroStick()).GetComponentInChildren<AggroStickControl>();
             for (int k = 0; k < 180 && !stick.isStuck; k++) Engine.RunFrames(1);
             Engine.RunFrames(900);                                   // its 10 s are out
             Assert.True(stick.hasFallen);
@@ -67,7 +67,7 @@ namespace Game.Tests
         public void ShieldEnemyTurnsToThePlayerFiresAcidAtHimAndItsShieldTakesBlastsFromTheFront()
         {
             var player = EnemyTests.Player();                      // at (0, 0, 10)
-            var go = Object.Instantiate(EnemyPrefabs3.ShieldEnemy(), Vector3.zero, Quaternion.Euler(0, 90, 0));
+            var go = Object.Instantiate(MindAndShieldPrefabs.ShieldEnemy(), Vector3.zero, Quaternion.Euler(0, 90, 0));
             go.SetActive(true);
             var health = HealthHandler.getHandler(player);
             var shield = player.GetComponent<PkShield>();
@@ -96,7 +96,7 @@ namespace Game.Tests
         public void ShieldEnemySwitchedOffMidVolleyFiresAgainOnceBackOn()
         {
             EnemyTests.Player();                                   // at (0, 0, 10)
-            var go = Object.Instantiate(EnemyPrefabs3.ShieldEnemy(), Vector3.zero, Quaternion.Euler(0, 90, 0));
+            var go = Object.Instantiate(MindAndShieldPrefabs.ShieldEnemy(), Vector3.zero, Quaternion.Euler(0, 90, 0));
             go.SetActive(true);
             for (int k = 0; k < 300 && !Engine.AllObjects.OfType<GameObject>().Any(g => g.name == "ShieldEnemyRound(Clone)"); k++) Engine.RunFrames(1);
             go.SetActive(false);

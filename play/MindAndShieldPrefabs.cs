@@ -7,7 +7,7 @@ using System.Linq;
 using UnityEngine;
 using static FirstScene;
 
-public static class EnemyPrefabs3
+public static class MindAndShieldPrefabs
 {
     // The two consumables as store items (21, 22, after the AirBud): never owned, so sold again; stock of the complex's
     // vendor terminals (the zone whose closets hold the gluttons the stick pulls), left out of boxes and the other shops.
@@ -125,8 +125,8 @@ public static partial class PlayerRig
     // before comes back), with their icons in the HUD's consumable row (before the row's first frame copies them).
     public static void AddMindBallAndAggroStick(GameObject player)
     {
-        Thrown(player, "StrafeMindBall", EnemyPrefabs3.MindBall());
-        Thrown(player, "StrafeAggroStick", EnemyPrefabs3.AggroStick());
+        Thrown(player, "StrafeMindBall", MindAndShieldPrefabs.MindBall());
+        Thrown(player, "StrafeAggroStick", MindAndShieldPrefabs.AggroStick());
         var icons = player.GetComponent<StrafeMan_Controller>().HudGameObject.GetComponentInChildren<ConsumableIconController>(true);
         icons.items = icons.items.Concat(new[] { Consumable("StrafeMindBall"), Consumable("StrafeAggroStick") }).ToArray();
     }
