@@ -75,7 +75,7 @@ public static class ZoneLevels
             case Zone.Canyon: JumpMap.CanyonExit(room.transform); break;
             case Zone.Cave: CaveTrain.Station(room, 9f); break;
             case Zone.Complex:
-                if (level == 13) MenuParts2.Ending(JobyBoss.Add(BossFight.Build()));
+                if (level == 13) BossEndRoom.Ending(JobyBoss.Add(BossFight.Build()));
                 else ComplexSlides.Exit(room, StrafeMan_Controller.playerGameObject);
                 break;
         }

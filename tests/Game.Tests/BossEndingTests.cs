@@ -15,7 +15,7 @@ namespace Game.Tests
             LevelContentsTests.Run(13, "31");
             var end = Object.FindObjectOfType<TempEndGame>();
             var player = StrafeMan_Controller.playerComponent;
-            Assert.True(MenuParts2.StandBefore(GameObject.Find("EndButton")));
+            Assert.True(BossEndRoom.StandBefore(GameObject.Find("EndButton")));
             Engine.RunFrames(15);
             Press("Interact", 2);
             Assert.Equal(0, STRAFESave.Load().TotalWins);
@@ -25,7 +25,7 @@ namespace Game.Tests
                 hh.sendDamage(player.gameObject, hh, "Bullet", 1000f);
             }
             Engine.RunFrames(2);
-            Assert.True(MenuParts2.StandBefore(GameObject.Find("EndButton")));
+            Assert.True(BossEndRoom.StandBefore(GameObject.Find("EndButton")));
             Engine.RunFrames(15);
             Press("Interact", 2);
             Assert.Equal(1, STRAFESave.Load().TotalWins);
@@ -48,7 +48,7 @@ namespace Game.Tests
             end.ScientistsToKill[0].transform.position = new Vector3(0f, -150f, 0f);
             Engine.RunFrames(2);
             Assert.False(end.ScientistsToKill[0].isDead);
-            Assert.True(MenuParts2.StandBefore(GameObject.Find("EndButton")));
+            Assert.True(BossEndRoom.StandBefore(GameObject.Find("EndButton")));
             Engine.RunFrames(15);
             Press("Interact", 2);
             Assert.Equal(1, STRAFESave.Load().TotalWins);

@@ -4,7 +4,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-public static class MenuParts2
+public static class BossEndRoom
 {
     // The ending room behind the door (the door's panel stands at z 12): TempEndGame counts the scientists; with all dead,
     // the button ends the game (the win saved, the camera taken home, the credits 23 s later).
