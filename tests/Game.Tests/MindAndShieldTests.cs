@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Issue 28's mind ball, aggro stick and shield enemy, built as the start builds them (MindAndShieldPrefabs).
+    // The mind ball, aggro stick and shield enemy, built as the start builds them (MindAndShieldPrefabs).
     public class MindAndShieldTests : SceneTest
     {
         static GameObject Grunt(Vector3 at)
