@@ -176,7 +176,7 @@ public static class EnemyPrefabs
         var weapons = new System.Collections.Generic.List<GameObject>();
         for (int i = 0; i < 2; i++) weapons.Add(Child(go.transform, "Cleaver" + i, new Vector3(0.5f, 1f, 0.3f)).gameObject);
         var field = g.GetType().GetField("gluttonWeapons");
-        field.SetValue(g, field.FieldType.IsArray ? (object)weapons.ToArray() : weapons);
+        field.SetValue(g, field.FieldType.IsArray ? weapons.ToArray() : weapons);
         var head = BodyPart(go, "Head", new Vector3(0, 2.2f, 0));
         var glutton2 = g as Glutton2_Controller;
         if (glutton2 != null) { glutton2.Head = head; glutton2.NormalFootsteps = new[] { Silence }; ComplexEnemies.GluttonPath(go); }

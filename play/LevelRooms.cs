@@ -75,7 +75,7 @@ public static class LevelRooms
     public static void Furnish(string room, Action<LevelNode1> furnish)
     {
         Action<LevelNode1> before;
-        Furnishings[room] = Furnishings.TryGetValue(room, out before) ? (Action<LevelNode1>)(n => { before(n); furnish(n); }) : furnish;
+        Furnishings[room] = Furnishings.TryGetValue(room, out before) ? (n => { before(n); furnish(n); }) : furnish;
     }
 
     // The end room's doors, for a zone whose end room also opens onto the next level (the canyon's: in by S, on by N).
