@@ -136,7 +136,7 @@ public class MapRoomController : MonoBehaviour
             {
                 continue;
             }
-            pb_Object pb = g.GetComponent<pb_Object>() as pb_Object;
+            pb_Object pb = g.GetComponent<pb_Object>();
             if(pb != null)
             {
                 pb.SetFaceMaterial(pb.faces, LevelNode1.MapOutlineMaterial);
@@ -251,7 +251,7 @@ public class MapRoomController : MonoBehaviour
             {
                 continue;
             }
-            MonsterCloset mc = mgr.DoorNodeRoot.GetComponent<MonsterCloset>() as MonsterCloset;
+            MonsterCloset mc = mgr.DoorNodeRoot.GetComponent<MonsterCloset>();
             //if it's a monster closet, we're going to do something completely different with it. 
             if(mc != null)
             {
@@ -263,7 +263,7 @@ public class MapRoomController : MonoBehaviour
                     foreach(MeshRenderer mr in mrs)
                     {
                         
-                        pb_Object pb = mr.GetComponent<pb_Object>() as pb_Object;
+                        pb_Object pb = mr.GetComponent<pb_Object>();
                         if(pb != null)
                         {
                             pb.SetFaceMaterial(pb.faces, LevelNode1.MapOutlineMaterial_MonsterCloset);

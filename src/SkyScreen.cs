@@ -37,7 +37,7 @@ public class SkyScreen : MonoBehaviour {
 				l.enabled = true;
 		}
 
-		MeshRenderer skyBoxRender = (MeshRenderer) GameObject.FindGameObjectWithTag("Skybox").GetComponent<MeshRenderer>();
+		MeshRenderer skyBoxRender = GameObject.FindGameObjectWithTag("Skybox").GetComponent<MeshRenderer>();
 		// Needs the object tagged Skybox with at least three materials; the third holds the cube
 		// texture.
 		Material skyBox = skyBoxRender.materials[2];
