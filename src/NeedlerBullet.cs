@@ -68,7 +68,7 @@ public class NeedlerBullet : ReliableBullet {
         lifeTime = Mathf.Clamp(lifeTime, 0, maxLifeTime);
         // The lerp factor only reaches 0.5, so the colour stops halfway to EndColor; with
         // maxLifeTime 5 and lifeTime 2.5 it is 0.25.
-        m.SetColor("_Color", Color.Lerp(StartColor, EndColor, (float)lifeTime / (float)maxLifeTime / 2f));
+        m.SetColor("_Color", Color.Lerp(StartColor, EndColor, lifeTime / (float)maxLifeTime / 2f));
 
         // Releasing Shoot, reloading or holstering latches MouseDown off; pressing again does not
         // set it back.
@@ -134,7 +134,7 @@ public class NeedlerBullet : ReliableBullet {
         lifeTime += 0.75f;
         // p can exceed 1 (up to (5 + 0.75) / 5 = 1.15), so effects can grow past their prefab
         // size.
-        float p = (float)lifeTime / (float)maxLifeTime;
+        float p = lifeTime / (float)maxLifeTime;
         foreach (GameObject g in effectsToSpawn){
             var go = Instantiate(g, transform.position - transform.forward*0.2f, transform.rotation) as GameObject;
             

@@ -243,7 +243,7 @@ public class ReflectShot : ShotgunSecondaryBullet
 
             // Range is compared against lifetime, so each bounce shortens the remaining flight
             // time by rangeImpactReduction seconds.
-            Range -= ((float)rangeImpactReduction);
+            Range -= rangeImpactReduction;
             int reflects = Mathf.Clamp(Reflects, 0, Colors.Length - 1);
             trail.material.SetColor("_TintColor", Colors[reflects]);
         }

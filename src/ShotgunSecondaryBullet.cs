@@ -114,7 +114,7 @@ public class ShotgunSecondaryBullet : ReliableBullet
         // With the default 1.25 divider, a 40 speed pellet slows to 32 and then 25.6 over two
         // bounces.
         bulletspeed /= bulletSpeedDivider;
-        Range -= ((float)rangeImpactReduction);
+        Range -= rangeImpactReduction;
         
         shouldLerp = false;
         playImpact();
