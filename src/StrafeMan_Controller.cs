@@ -1984,7 +1984,7 @@ public class StrafeMan_Controller : vp_FPController, IHandlesHealth
 			if (wow != null && wow.owner == gameObject)
 			{
 				if (SpeedzoneRoom != null)
-					damageInfo.Damage = (int)Mathf.RoundToInt(damageInfo.Damage / 4.0f);
+					damageInfo.Damage = Mathf.RoundToInt(damageInfo.Damage / 4.0f);
 				allowKnockBack = false;
 			}
 		}
