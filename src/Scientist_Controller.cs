@@ -45,7 +45,7 @@ public class Scientist_Controller: Enemy_Controller, ISpawnable
 		// EndGuns needs an entry at each of 0, 2, 3 and 4.
 		if(EndSequenceScientistType != FinalScientistType.DontUse)
 		{
-			myBehaviorTree.SetVariable("Shooter Type", (BehaviorDesigner.Runtime.SharedVariable)(BehaviorDesigner.Runtime.SharedInt)((int)EndSequenceScientistType));
+			myBehaviorTree.SetVariable("Shooter Type", (BehaviorDesigner.Runtime.SharedInt)((int)EndSequenceScientistType));
 			EndGuns[(int)EndSequenceScientistType].SetActive(true);
 		}
 	}

@@ -11,7 +11,7 @@ public class StrippedEnemyController : Enemy_Controller
         // Checks first so re-enabling the same object doesn't add a duplicate key.
         if (!enemies.ContainsKey(gameObject))
         {
-            enemies.Add(gameObject, (Enemy_Controller)this);
+            enemies.Add(gameObject, this);
         }
 
         myHealth = gameObject.GetComponentInChildren<HealthHandler>();

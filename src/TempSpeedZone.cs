@@ -393,7 +393,7 @@ public class TempSpeedZone : MonoBehaviour
 			Glutton2_Controller glut = SeededRandom.GetSeededRandom(spawners, LevelGenManager.Random.NextDouble()).GetComponentInChildren<Glutton2_Controller>(true);
 
 
-			if (glut != (UnityEngine.Object)null && glut.SetRoyale(count))
+			if (glut != null && glut.SetRoyale(count))
 			{
 				++count;
 			}
@@ -402,20 +402,20 @@ public class TempSpeedZone : MonoBehaviour
 		List<GameObject> trueEnemies = new List<GameObject>();
 		foreach (SectrSpawner spawner in spawners)
 		{
-			if (spawner == (UnityEngine.Object)null)
+			if (spawner == null)
 			{
 				continue;
 			}
 
 			Enemy_Controller controller = spawner.GetComponent<Enemy_Controller>();
 
-			if (controller == (UnityEngine.Object)null)
+			if (controller == null)
 			{
 				controller = spawner.GetComponentInChildren<Enemy_Controller>(true);
 
 			}
 
-			if (controller != (UnityEngine.Object)null)
+			if (controller != null)
 			{
 				// Disabled controllers are skipped and never counted, so they cannot block the
 				// clear percentage.
@@ -437,14 +437,14 @@ public class TempSpeedZone : MonoBehaviour
 
 		foreach (Hive1 hive in hives)
 		{
-			if (hive == (UnityEngine.Object)null)
+			if (hive == null)
 			{
 				continue;
 			}
 
 			Hive1 h = hive.GetComponentInChildren<Hive1>();
 
-			if (h != (UnityEngine.Object)null)
+			if (h != null)
 			{
 				if (init)
 				{
@@ -468,7 +468,7 @@ public class TempSpeedZone : MonoBehaviour
 			return;
 		}
 
-		if (mob != (UnityEngine.Object)null)
+		if (mob != null)
 		{
 			mob.DeathCallback -= OnMobDeath;
 

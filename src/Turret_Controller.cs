@@ -247,7 +247,7 @@ public class Turret_Controller : Enemy_Controller, ISpawnable
 
         if ((!EHandler.Seek.Active) && (!EHandler.Attack.Active) && (!EHandler.Attack2.Active))
         {
-            if ((bool)(m_EnemyPath.target != null))
+            if (m_EnemyPath.target != null)
             {
                 if (Vector3.Distance(m_EnemyPath.target.position, gameObject.transform.position) < (visionDistance + 1))
                 {

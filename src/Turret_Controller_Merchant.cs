@@ -133,7 +133,7 @@ public class Turret_Controller_Merchant : Turret_Controller, IHandlesHealth
         {
             this.MotorAcceleration = this.WalkSpeed;
         }
-        if ((double)this.MotorAcceleration > 0.001)
+        if (this.MotorAcceleration > 0.001)
         {
             myAnimator.SetBool("Moving", true);
             if (!legsAudiosource.isPlaying)
