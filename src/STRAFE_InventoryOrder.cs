@@ -93,18 +93,18 @@ public class STRAFE_InventoryOrder : IComparer {
     }
 
     /// <summary>
-    /// Returns the weapon names bound to number key num (1 to 6). Keys above 6 return null; zero or
+    /// Returns the weapon names bound to number key keyNumber (1 to 6). Keys above 6 return null; zero or
     /// negative keys throw when indexing the list.
     /// </summary>
-    public static string[] KeyToWeaponName(int num, bool ignoreExclusions = false) {
-        if (num > 6)
+    public static string[] KeyToWeaponName(int keyNumber, bool ignoreExclusions = false) {
+        if (keyNumber > 6)
             return null;
 
         List<string[]> sortedNames = new List<string[]>();
         // In this run mod keys 1 to 4 are fixed to the three primaries and fists; other keys fall
         // through to the normal table.
         if(LevelGenManager.CurrentMod == LevelGenManager.RunMod.AllPrimariesNothingElse) {
-            switch(num) {
+            switch(keyNumber) {
                 case 1:
                     return new string[] { "StrafeShotgun" };
                 case 2:
@@ -209,7 +209,7 @@ public class STRAFE_InventoryOrder : IComparer {
                                                 "StrafeGrowGunNoAmmo"});
         // Key n maps to entry n - 1; the list always holds six entries here, matching the limit of
         // 6 checked above.
-        return sortedNames[num - 1];
+        return sortedNames[keyNumber - 1];
 
     }
     protected string PrimaryGun() {
