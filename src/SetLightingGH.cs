@@ -39,8 +39,8 @@ public class SetLightingGH : MonoBehaviour
 			// density.
 			RenderSettings.fogMode = FogMode.ExponentialSquared;
 			RenderSettings.fogDensity = this.Density;
-			int num = i;
-			i = num + 1;
+			int ticksDone = i;
+			i = ticksDone + 1;
 		}
 		yield break;
 	}
