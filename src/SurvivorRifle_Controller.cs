@@ -137,35 +137,35 @@ public class SurvivorRifle_Controller : Enemy_Controller,ISpawnable
             {
                 Vector3 forward = Transform.forward;
                 Vector3 right = Transform.right;
-                Vector3 vector = (CurrentTarget.position - Transform.position).normalized;
-                Vector3 normalized = vector;
-                normalized.y = 0f;
-                normalized.Normalize();
-                bool flag = false;
-                bool flag2 = false;
-                float num = Mathf.Sign(Vector3.Dot(normalized, right));
-                if (num > 0f)
+                Vector3 toTarget = (CurrentTarget.position - Transform.position).normalized;
+                Vector3 flatDirection = toTarget;
+                flatDirection.y = 0f;
+                flatDirection.Normalize();
+                bool targetOnRight = false;
+                bool targetAtOrAbove = false;
+                float rightSign = Mathf.Sign(Vector3.Dot(flatDirection, right));
+                if (rightSign > 0f)
                 {
-                    flag = true;
+                    targetOnRight = true;
                 }
                 else
                 {
-                    flag = false;
+                    targetOnRight = false;
                 }
-                if (vector.y >= 0f)
+                if (toTarget.y >= 0f)
                 {
-                    flag2 = true;
+                    targetAtOrAbove = true;
                 }
                 // This removes the horizontal sideways part of the direction so that only its
                 // vertical tilt in the forward plane is left for the pitch angle.
-                Vector3 normalized2 = vector + (Vector3.Dot(normalized, forward) * forward - normalized);
-                normalized2.Normalize();
+                Vector3 pitchDirection = toTarget + (Vector3.Dot(flatDirection, forward) * forward - flatDirection);
+                pitchDirection.Normalize();
                 // Both angles are unsigned from Vector3.Angle and clamped to 0 to 45, then signed:
                 // positive yaw to the right, positive pitch when the target is at or above.
-                float yawDegrees = Mathf.Clamp(Vector3.Angle(new Vector3(forward.x, 0f, forward.z).normalized, normalized), 0f, 45f);
-                float pitchDegrees = Mathf.Clamp(Vector3.Angle(forward, normalized2), 0f, 45f);
-                yawDegrees *= (flag ? 1f : -1f);
-                pitchDegrees *= (flag2 ? 1f : -1f);
+                float yawDegrees = Mathf.Clamp(Vector3.Angle(new Vector3(forward.x, 0f, forward.z).normalized, flatDirection), 0f, 45f);
+                float pitchDegrees = Mathf.Clamp(Vector3.Angle(forward, pitchDirection), 0f, 45f);
+                yawDegrees *= (targetOnRight ? 1f : -1f);
+                pitchDegrees *= (targetAtOrAbove ? 1f : -1f);
                 m_animator.SetFloat(SurvivorRifle_Controller.aimPitchHash, pitchDegrees);
                 m_animator.SetFloat(SurvivorRifle_Controller.aimYawHash, yawDegrees);
             }
@@ -177,50 +177,50 @@ public class SurvivorRifle_Controller : Enemy_Controller,ISpawnable
                 // position, rather than from feet to feet.
                 Vector3 to = CurrentTarget.position + Vector3.up * 0.3f;
                 Vector3 position = Transform.position + Vector3.up * CharacterController.height * 0.5f;
-                Vector3 vector = (to - position).normalized;
-                Vector3 normalized = vector;
-                normalized.y = 0f;
-                normalized.Normalize();
+                Vector3 toTarget = (to - position).normalized;
+                Vector3 flatDirection = toTarget;
+                flatDirection.y = 0f;
+                flatDirection.Normalize();
                 // Rotating the direction so its flat part matches forward leaves only the
                 // elevation, which then becomes the pitch.
-                Vector3 normalized2 = Quaternion.FromToRotation(normalized, forward) * vector;
-                float yawDegrees = Vector3.Angle(forward, normalized);
-                float pitchDegrees = Vector3.Angle(forward, normalized2);
-                bool flag = false;
-                bool flag2 = false;
-                float num = Mathf.Sign(Vector3.Dot(normalized, right));
-                if (num > 0f)
+                Vector3 pitchDirection = Quaternion.FromToRotation(flatDirection, forward) * toTarget;
+                float yawDegrees = Vector3.Angle(forward, flatDirection);
+                float pitchDegrees = Vector3.Angle(forward, pitchDirection);
+                bool targetOnRight = false;
+                bool targetAtOrAbove = false;
+                float rightSign = Mathf.Sign(Vector3.Dot(flatDirection, right));
+                if (rightSign > 0f)
                 {
-                    flag = true;
+                    targetOnRight = true;
                 }
                 else
                 {
-                    flag = false;
+                    targetOnRight = false;
                 }
-                if (vector.y >= 0f)
+                if (toTarget.y >= 0f)
                 {
-                    flag2 = true;
+                    targetAtOrAbove = true;
                 }
-                yawDegrees *= (flag ? 1f : -1f);
-                pitchDegrees *= (flag2 ? 1f : -1f);
+                yawDegrees *= (targetOnRight ? 1f : -1f);
+                pitchDegrees *= (targetAtOrAbove ? 1f : -1f);
                 // Yaw is exaggerated by 1.2 and clamped to 44.5; for example, a 30 degree offset
                 // gives 36 and a 40 degree offset gives 44.5.
                 normalizedYaw = Mathf.Clamp(yawDegrees * 1.2f, -44.5f, 44.5f);
-                float b = Mathf.Clamp(pitchDegrees, -44.5f, 44.5f);
+                float clampedPitch = Mathf.Clamp(pitchDegrees, -44.5f, 44.5f);
                 // After the clamp to 44.5 this is never above 45, so the branch below always runs.
                 if (Mathf.Abs(normalizedYaw) > 45f)
                 {
-                    float f = m_animator.GetFloat(SurvivorRifle_Controller.aimPitchHash);
+                    float currentPitch = m_animator.GetFloat(SurvivorRifle_Controller.aimPitchHash);
                     // Pitch eases at 40 degrees per second toward its goal instead of snapping.
-                    m_animator.SetFloat(SurvivorRifle_Controller.aimPitchHash, Mathf.MoveTowards(f, 0f, 40f * Time.deltaTime));
+                    m_animator.SetFloat(SurvivorRifle_Controller.aimPitchHash, Mathf.MoveTowards(currentPitch, 0f, 40f * Time.deltaTime));
                     // Yaw is written negated and without smoothing, while LateUpdate rotates the
                     // root bone by the positive value.
                     m_animator.SetFloat(SurvivorRifle_Controller.aimYawHash, -normalizedYaw);
                 }
                 else
                 {
-                    float f2 = m_animator.GetFloat(SurvivorRifle_Controller.aimPitchHash);
-                    m_animator.SetFloat(SurvivorRifle_Controller.aimPitchHash, Mathf.MoveTowards(f2, b, 40f * Time.deltaTime));
+                    float currentPitch = m_animator.GetFloat(SurvivorRifle_Controller.aimPitchHash);
+                    m_animator.SetFloat(SurvivorRifle_Controller.aimPitchHash, Mathf.MoveTowards(currentPitch, clampedPitch, 40f * Time.deltaTime));
                     m_animator.SetFloat(SurvivorRifle_Controller.aimYawHash, -normalizedYaw);
                 }
             }
@@ -288,10 +288,10 @@ public class SurvivorRifle_Controller : Enemy_Controller,ISpawnable
     public override bool AE_OnRangedAttack(int attackType)
     {
         // Flash and smoke happen only when the base class accepts the shot.
-        bool flag = base.AE_OnRangedAttack(attackType);
-        if (!flag)
+        bool shotAccepted = base.AE_OnRangedAttack(attackType);
+        if (!shotAccepted)
         {
-            return flag;
+            return shotAccepted;
         }
         MuzzleFlash.enabled = true;
         SmokeEmitter.emit = true;
