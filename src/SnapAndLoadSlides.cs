@@ -55,9 +55,9 @@ public class SnapAndLoadSlides : MonoBehaviour
 		doneLoading = true;
 		LevelGenManager.TheLevelGenManager.DoneGenerating -= DoneLoading;
 		LevelNode1 levelNode = LevelGenManager.TheLevelGenManager.CurrentGeoGenerator.PlacedNodes[0][0];
-		StrafeMan_Controller component = StrafeMan_Controller.playerComponent;
-		StrafeManTrackRider componentInChildren = component.GetComponentInChildren<StrafeManTrackRider>();
-		Transform originalParent = componentInChildren.transform.parent;
+		StrafeMan_Controller player = StrafeMan_Controller.playerComponent;
+		StrafeManTrackRider trackRider = player.GetComponentInChildren<StrafeManTrackRider>();
+		Transform originalParent = trackRider.transform.parent;
 		// Reparents every piece under LowestSlide so snapping that one object moves the whole
 		// chain with it.
 		foreach (LevelNode1 slide in slideList)
@@ -67,32 +67,32 @@ public class SnapAndLoadSlides : MonoBehaviour
 				if (slide.gameObject != LowestSlide)
 				{
 					slide.transform.parent = LowestSlide.transform;
-					SECTR_Sector component2 = slide.GetComponent<SECTR_Sector>();
-					if (component2 != null)
+					SECTR_Sector slideSector = slide.GetComponent<SECTR_Sector>();
+					if (slideSector != null)
 					{
-						component2.ForceUpdate(true);
+						slideSector.ForceUpdate(true);
 					}
 				}
-				SECTR_Sector component3 = LowestSlide.GetComponent<SECTR_Sector>();
-				if (component3 != null)
+				SECTR_Sector lowestSector = LowestSlide.GetComponent<SECTR_Sector>();
+				if (lowestSector != null)
 				{
-					component3.ForceUpdate(true);
+					lowestSector.ForceUpdate(true);
 				}
-				componentInChildren.FirstTrack.transform.parent = LowestSlide.transform;
+				trackRider.FirstTrack.transform.parent = LowestSlide.transform;
 			}
 		}
 		// The track rider rides along with the chain during the snap and goes back to its original
 		// parent afterwards.
-		componentInChildren.transform.parent = LowestSlide.transform;
-		Vector3 position = LowestSlide.transform.InverseTransformPoint(component.transform.position);
+		trackRider.transform.parent = LowestSlide.transform;
+		Vector3 position = LowestSlide.transform.InverseTransformPoint(player.transform.position);
 		Quaternion rotation = LowestSlide.transform.rotation;
 		Debug.Log(LowestSlide.name);
 		DoorWay1 doorWay = levelNode.getRandomUnattachedDoorOfTypeUnDeterministic(1, 1);
 		levelNode.SnapToMyDoor(doorWay, LowestSlide.GetComponent<LevelNode1>(), LowestSlide.GetComponent<LevelNode1>().getRandomUnattachedDoorOfTypeUnDeterministic(1, 1));
 		RunningTrackDataTotal.TrackPoints.AddRange(GetLocalPoints(doorWay.GetComponentInParent<TrackData>()));
-		componentInChildren.transform.parent = originalParent;
-		Quaternion quaternion = rotation * Quaternion.Inverse(base.transform.rotation);
-		float y = quaternion.eulerAngles.y;
+		trackRider.transform.parent = originalParent;
+		Quaternion relativeRotation = rotation * Quaternion.Inverse(base.transform.rotation);
+		float y = relativeRotation.eulerAngles.y;
 	}
 
 	public void SetUpPlayerForSlide()
@@ -111,24 +111,24 @@ public class SnapAndLoadSlides : MonoBehaviour
 		if (!initialized)
 		{
 			initialized = true;
-			bool flag = false;
+			bool placedTriggerPiece = false;
 			// Keeps adding random pieces until one carries a PlayerTrigger; only that piece gets
 			// the callback that builds the next stretch.
-			while (!flag)
+			while (!placedTriggerPiece)
 			{
-				GameObject gameObject = CreateSlidePiece();
-				gameObject.GetComponent<LevelNode1>().indexSelf();
+				GameObject slidePiece = CreateSlidePiece();
+				slidePiece.GetComponent<LevelNode1>().indexSelf();
 				// The first piece snaps to StartDoor on the root node, later ones to the lowest piece's lower door.
-				(slideList.Count == 0 ? base.transform.root.GetComponent<LevelNode1>() : LowestSlide.GetComponent<LevelNode1>()).SnapToMyDoor(slideList.Count == 0 ? StartDoor : getDoor(LowestSlide, false), gameObject.GetComponent<LevelNode1>(), getDoor(gameObject));
-				gameObject.transform.parent = base.transform.root;
-				if (BreaksVision(gameObject))
+				(slideList.Count == 0 ? base.transform.root.GetComponent<LevelNode1>() : LowestSlide.GetComponent<LevelNode1>()).SnapToMyDoor(slideList.Count == 0 ? StartDoor : getDoor(LowestSlide, false), slidePiece.GetComponent<LevelNode1>(), getDoor(slidePiece));
+				slidePiece.transform.parent = base.transform.root;
+				if (BreaksVision(slidePiece))
 				{
-					flag = true;
-					RegisterTrigger(gameObject);
+					placedTriggerPiece = true;
+					RegisterTrigger(slidePiece);
 				}
 				// Read before LowestSlide is first replaced, so points accumulate on this chute's own TrackData.
 				if (RunningTrackDataTotal == null) RunningTrackDataTotal = LowestSlide.GetComponent<TrackData>();
-				LowestSlide = gameObject;
+				LowestSlide = slidePiece;
 				slideList.Add(LowestSlide.GetComponent<LevelNode1>());
 				RunningTrackDataTotal.TrackPoints.AddRange(GetLocalPoints(LowestSlide.GetComponent<TrackData>()));
 			}
@@ -137,14 +137,14 @@ public class SnapAndLoadSlides : MonoBehaviour
 
 	private List<Vector3> GetLocalPoints(TrackData data)
 	{
-		List<Vector3> list = new List<Vector3>();
+		List<Vector3> localPoints = new List<Vector3>();
 		for (int i = 0; i < data.TrackPoints.Count; i++)
 		{
 			// Converts each point from the piece's local space to world space and then into this
 			// object's local space, so all pieces share one frame.
-			list.Add(base.transform.InverseTransformPoint(data.transform.TransformPoint(data.TrackPoints[i])));
+			localPoints.Add(base.transform.InverseTransformPoint(data.transform.TransformPoint(data.TrackPoints[i])));
 		}
-		return list;
+		return localPoints;
 	}
 
 	private GameObject CreateSlidePiece()
@@ -176,20 +176,20 @@ public class SnapAndLoadSlides : MonoBehaviour
 		{
 			return;
 		}
-		bool flag = false;
-		while (!flag)
+		bool placedTriggerPiece = false;
+		while (!placedTriggerPiece)
 		{
-			GameObject gameObject = CreateSlidePiece();
-			gameObject.GetComponent<LevelNode1>().indexSelf();
+			GameObject slidePiece = CreateSlidePiece();
+			slidePiece.GetComponent<LevelNode1>().indexSelf();
 			// New pieces join the lower door of the current lowest piece by their own upper door.
-			LowestSlide.GetComponent<LevelNode1>().SnapToMyDoor(getDoor(LowestSlide, false), gameObject.GetComponent<LevelNode1>(), getDoor(gameObject));
-			gameObject.transform.parent = base.transform.root;
-			if (BreaksVision(gameObject))
+			LowestSlide.GetComponent<LevelNode1>().SnapToMyDoor(getDoor(LowestSlide, false), slidePiece.GetComponent<LevelNode1>(), getDoor(slidePiece));
+			slidePiece.transform.parent = base.transform.root;
+			if (BreaksVision(slidePiece))
 			{
-				flag = true;
-				RegisterTrigger(gameObject);
+				placedTriggerPiece = true;
+				RegisterTrigger(slidePiece);
 			}
-			LowestSlide = gameObject;
+			LowestSlide = slidePiece;
 			slideList.Add(LowestSlide.GetComponent<LevelNode1>());
 			RunningTrackDataTotal.TrackPoints.AddRange(GetLocalPoints(LowestSlide.GetComponent<TrackData>()));
 		}
