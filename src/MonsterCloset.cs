@@ -181,22 +181,22 @@ public class MonsterCloset : MonoBehaviour
 			// Casts 10 units down from the player to find the level node under them.
 			if (Physics.Raycast(ray, out raycastHit, 10f, Strafe_Utils.OnlyTheseLayers(new int[1])))
 			{
-				LevelNode1 component = raycastHit.collider.transform.root.GetComponent<LevelNode1>();
-				if (component != null)
+				LevelNode1 nodeUnderPlayer = raycastHit.collider.transform.root.GetComponent<LevelNode1>();
+				if (nodeUnderPlayer != null)
 				{
 					for (int i = 0; i < this.myBranchTails.Count; i++)
 					{
-						if (component == this.myBranchTails[i])
+						if (nodeUnderPlayer == this.myBranchTails[i])
 						{
 							// A keycard tail counts only once its card is taken. For a head
 							// keycard the player must also be holding the HeadKeyCards weapon.
-							if (component.isKeyCardNode)
+							if (nodeUnderPlayer.isKeyCardNode)
 							{
-								if (!component.myKeycard.PickedUp && !component.myKeycard.isHeadKeyCard)
+								if (!nodeUnderPlayer.myKeycard.PickedUp && !nodeUnderPlayer.myKeycard.isHeadKeyCard)
 								{
 									continue;
 								}
-								if (component.myKeycard.isHeadKeyCard && StrafeMan_Controller.playerComponent.myEventHandler.CurrentWeaponName.Get() != "HeadKeyCards")
+								if (nodeUnderPlayer.myKeycard.isHeadKeyCard && StrafeMan_Controller.playerComponent.myEventHandler.CurrentWeaponName.Get() != "HeadKeyCards")
 								{
 									continue;
 								}
@@ -290,8 +290,8 @@ public class MonsterCloset : MonoBehaviour
 	{
 		// Closets in a locked sector stay shut. Empty closets also never open, so a second call
 		// does nothing after myInsides is cleared.
-		SECTR_Sector component = base.transform.root.gameObject.GetComponent<SECTR_Sector>();
-		if (component != null && SECTR_CullingCamera.LockedSectr.Contains(component))
+		SECTR_Sector rootSector = base.transform.root.gameObject.GetComponent<SECTR_Sector>();
+		if (rootSector != null && SECTR_CullingCamera.LockedSectr.Contains(rootSector))
 		{
 			return;
 		}
@@ -311,10 +311,10 @@ public class MonsterCloset : MonoBehaviour
 		this.opened = true;
 		if (this.myLevelNode.MapUIOutline != null)
 		{
-			MapRoomController component2 = this.myLevelNode.MapUIOutline.GetComponent<MapRoomController>();
-			if (component2 != null)
+			MapRoomController mapRoom = this.myLevelNode.MapUIOutline.GetComponent<MapRoomController>();
+			if (mapRoom != null)
 			{
-				component2.MatchRoomState();
+				mapRoom.MatchRoomState();
 			}
 		}
 		if (this.myMovement != null)
@@ -325,13 +325,13 @@ public class MonsterCloset : MonoBehaviour
 		// Murderzone its collider is turned off 3 seconds later so the open door stops blocking.
 		if (this.myMovement == null)
 		{
-			ScriptedMovement component3 = base.GetComponent<ScriptedMovement>();
-			if (component3 != null)
+			ScriptedMovement scriptedMovement = base.GetComponent<ScriptedMovement>();
+			if (scriptedMovement != null)
 			{
-				component3.play();
+				scriptedMovement.play();
 				if (LevelGenManager.TheLevelGenManager != null && LevelGenManager.CurrentZone != LevelGenManager.eCurrentZone.Murderzone)
 				{
-					Collider collider = component3.GetComponent<Collider>();
+					Collider collider = scriptedMovement.GetComponent<Collider>();
 					if (collider != null)
 					{
 						vp_Timer.In(3f, delegate()
@@ -342,18 +342,18 @@ public class MonsterCloset : MonoBehaviour
 				}
 			}
 		}
-		foreach (GameObject gameObject in this.myInsides)
+		foreach (GameObject inside in this.myInsides)
 		{
-			gameObject.SetActive(true);
+			inside.SetActive(true);
 			// Turrets get a hearing value of 1.5 instead of being forced to aggro; every other
 			// enemy is sent straight at the player.
-			Enemy_Controller enemyController = Enemy_Controller.GetEnemyController(gameObject);
-			Turret_Controller turret_Controller = enemyController as Turret_Controller;
-			if (turret_Controller != null)
+			Enemy_Controller enemyController = Enemy_Controller.GetEnemyController(inside);
+			Turret_Controller turret = enemyController as Turret_Controller;
+			if (turret != null)
 			{
-				turret_Controller.Enemy_Hearing = 1.5f;
+				turret.Enemy_Hearing = 1.5f;
 			}
-			if (enemyController != null && turret_Controller == null)
+			if (enemyController != null && turret == null)
 			{
 				enemyController.ForceAggro(null);
 			}
@@ -398,11 +398,11 @@ public class MonsterCloset : MonoBehaviour
 		}
 		for (int i = base.transform.childCount - 1; i >= 0; i--)
 		{
-			Transform transform = base.transform.GetChild(i);
-			if (!transform.gameObject.activeSelf)
+			Transform child = base.transform.GetChild(i);
+			if (!child.gameObject.activeSelf)
 			{
-				transform.gameObject.SetActive(true);
-				transform.gameObject.transform.parent = base.transform.parent;
+				child.gameObject.SetActive(true);
+				child.gameObject.transform.parent = base.transform.parent;
 			}
 		}
 	}
@@ -412,14 +412,14 @@ public class MonsterCloset : MonoBehaviour
 		this.myBranchTails = new List<LevelNode1>();
 		// CurrentLevel counts from 1, while the generator list starts at 0.
 		LevelGeoGenerator levelGeoGenerator = LevelGenManager.TheLevelGenManager.GeoGenerator[LevelGenManager.CurrentLevel - 1];
-		ReadOnlyCollection<ReadOnlyCollection<LevelNode1>> getAllBranches = levelGeoGenerator.GetAllBranches;
-		for (int i = 0; i < getAllBranches.Count; i++)
+		ReadOnlyCollection<ReadOnlyCollection<LevelNode1>> branches = levelGeoGenerator.GetAllBranches;
+		for (int i = 0; i < branches.Count; i++)
 		{
-			if (getAllBranches[i].Contains(base.transform.root.GetComponent<LevelNode1>()))
+			if (branches[i].Contains(base.transform.root.GetComponent<LevelNode1>()))
 			{
 				// The last node of each branch holding this room is a tail, so a room on several
 				// branches gets several tails.
-				this.myBranchTails.Add(getAllBranches[i][getAllBranches[i].Count - 1]);
+				this.myBranchTails.Add(branches[i][branches[i].Count - 1]);
 			}
 		}
 	}
@@ -430,33 +430,33 @@ public class MonsterCloset : MonoBehaviour
 		{
 			return;
 		}
-		LevelNode1 component = base.transform.root.GetComponent<LevelNode1>();
+		LevelNode1 rootNode = base.transform.root.GetComponent<LevelNode1>();
 
-		if (component.RuntimeSpawnables.ContainsKey(typeof(TestKeyCard)))
+		if (rootNode.RuntimeSpawnables.ContainsKey(typeof(TestKeyCard)))
 		{
 			// If both keycards are active, the second one wins. If neither is active, null is
 			// added, and CheckExistence skips null entries.
-			TestKeyCard component2 = component.RuntimeSpawnables[typeof(TestKeyCard)][0].GetComponent<TestKeyCard>();
-			GameObject gameObject = null;
+			TestKeyCard keyCard = rootNode.RuntimeSpawnables[typeof(TestKeyCard)][0].GetComponent<TestKeyCard>();
+			GameObject activeKeyCard = null;
 
-			if (component2.KeyCards[0].activeSelf)
+			if (keyCard.KeyCards[0].activeSelf)
             {
-				gameObject = component2.KeyCards[0];
+				activeKeyCard = keyCard.KeyCards[0];
 			}
-			if (component2.KeyCards[1].activeSelf)
+			if (keyCard.KeyCards[1].activeSelf)
 			{
-				gameObject = component2.KeyCards[1];
+				activeKeyCard = keyCard.KeyCards[1];
 			}
-			this.DieOrPickup.Add(gameObject);
+			this.DieOrPickup.Add(activeKeyCard);
 		}
 
-		if (component.RuntimeSpawnables.ContainsKey(typeof(Glutton_Controller)))
+		if (rootNode.RuntimeSpawnables.ContainsKey(typeof(Glutton_Controller)))
 		{
 			// A failed lookup of the first glutton is ignored, so the closet simply doesn't watch
 			// a glutton.
 			try
 			{
-				this.DieOrPickup.Add(component.RuntimeSpawnables[typeof(Glutton_Controller)][0]);
+				this.DieOrPickup.Add(rootNode.RuntimeSpawnables[typeof(Glutton_Controller)][0]);
 			}
 			catch
 			{
@@ -486,47 +486,47 @@ public class MonsterCloset : MonoBehaviour
 			{
 				return;
 			}
-			Material[] array = new Material[meshRenderer.sharedMaterials.Length];
+			Material[] swappedMaterials = new Material[meshRenderer.sharedMaterials.Length];
 			for (int i = 0; i < meshRenderer.sharedMaterials.Length; i++)
 			{
-				array[i] = meshRenderer.sharedMaterials[i];
-				if (this.normalCeilMats != null && array[i].mainTexture == this.normalCeilMats.mainTexture)
+				swappedMaterials[i] = meshRenderer.sharedMaterials[i];
+				if (this.normalCeilMats != null && swappedMaterials[i].mainTexture == this.normalCeilMats.mainTexture)
 				{
-					array[i] = this.SecretCeilMat;
+					swappedMaterials[i] = this.SecretCeilMat;
 				}
-				else if (this.normalFloorMat != null && array[i].mainTexture == this.normalFloorMat.mainTexture)
+				else if (this.normalFloorMat != null && swappedMaterials[i].mainTexture == this.normalFloorMat.mainTexture)
 				{
-					array[i] = this.SecretFloorMat;
+					swappedMaterials[i] = this.SecretFloorMat;
 				}
-				else if (this.normalWallMats != null && array[i].mainTexture == this.normalWallMats.mainTexture)
+				else if (this.normalWallMats != null && swappedMaterials[i].mainTexture == this.normalWallMats.mainTexture)
 				{
-					array[i] = this.SecretWallMat;
+					swappedMaterials[i] = this.SecretWallMat;
 				}
 			}
 			if (LevelGenManager.CurrentZone == LevelGenManager.eCurrentZone.Canyon)
 			{
-				foreach (object obj in base.transform)
+				foreach (object childEntry in base.transform)
 				{
-					Transform transform = (Transform)obj;
-					if (transform == null)
+					Transform child = (Transform)childEntry;
+					if (child == null)
 					{
 						return;
 					}
-					GameObject gameObject = transform.gameObject;
-					Renderer component = gameObject.GetComponent<Renderer>();
-					if (component != null && component.sharedMaterial == MonsterClosetTextureLookUp.Stalagmite)
+					GameObject childObject = child.gameObject;
+					Renderer childRenderer = childObject.GetComponent<Renderer>();
+					if (childRenderer != null && childRenderer.sharedMaterial == MonsterClosetTextureLookUp.Stalagmite)
 					{
-						component.material = MonsterClosetTextureLookUp.SecretStalagmite;
+						childRenderer.material = MonsterClosetTextureLookUp.SecretStalagmite;
 					}
 				}
 			}
-			meshRenderer.sharedMaterials = array;
+			meshRenderer.sharedMaterials = swappedMaterials;
 		}
 		// Every texture swap spawns one loot object placed in this closet.
-		GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(ClosetLoot);
-		TryPlaceInCloset component2 = gameObject2.GetComponent<TryPlaceInCloset>();
-		component2.Test = this;
-		component2.SpawnLoot();
+		GameObject loot = UnityEngine.Object.Instantiate<GameObject>(ClosetLoot);
+		TryPlaceInCloset lootPlacer = loot.GetComponent<TryPlaceInCloset>();
+		lootPlacer.Test = this;
+		lootPlacer.SpawnLoot();
 
 	}
 
