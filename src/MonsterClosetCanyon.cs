@@ -58,8 +58,8 @@ public class MonsterClosetCanyon : MonsterCloset
 
 	protected override void Activate()
 	{
-		SECTR_Sector component = base.transform.root.gameObject.GetComponent<SECTR_Sector>();
-		if (component != null && SECTR_CullingCamera.LockedSectr.Contains(component))
+		SECTR_Sector rootSector = base.transform.root.gameObject.GetComponent<SECTR_Sector>();
+		if (rootSector != null && SECTR_CullingCamera.LockedSectr.Contains(rootSector))
 		{
 			return;
 		}
@@ -82,16 +82,16 @@ public class MonsterClosetCanyon : MonsterCloset
 		}
 		// The explosion destroys this object, but the loop below still runs in this same frame.
 		this.ClosetExplosion();
-		foreach (GameObject gameObject in this.myInsides)
+		foreach (GameObject inside in this.myInsides)
 		{
-			gameObject.SetActive(true);
-			Enemy_Controller enemyController = Enemy_Controller.GetEnemyController(gameObject);
-			Turret_Controller turret_Controller = enemyController as Turret_Controller;
-			if (turret_Controller != null)
+			inside.SetActive(true);
+			Enemy_Controller enemyController = Enemy_Controller.GetEnemyController(inside);
+			Turret_Controller turret = enemyController as Turret_Controller;
+			if (turret != null)
 			{
-				turret_Controller.Enemy_Hearing = 1.5f;
+				turret.Enemy_Hearing = 1.5f;
 			}
-			if (enemyController != null && turret_Controller == null)
+			if (enemyController != null && turret == null)
 			{
 				enemyController.ForceAggro(null);
 			}
@@ -105,18 +105,18 @@ public class MonsterClosetCanyon : MonsterCloset
 		{
 			children[i] = base.transform.GetChild(i);
 		}
-		foreach (object obj in children)
+		foreach (object childEntry in children)
 		{
-			Transform transform = (Transform)obj;
+			Transform child = (Transform)childEntry;
 			// Debris pieces move to layer 29, are detached and become physical before the force is
 			// applied.
-			transform.gameObject.layer = 29;
-			transform.parent = null;
-			transform.gameObject.SetActive(true);
-			MeshRenderer component = transform.GetComponent<MeshRenderer>();
-			if (component != null)
+			child.gameObject.layer = 29;
+			child.parent = null;
+			child.gameObject.SetActive(true);
+			MeshRenderer childRenderer = child.GetComponent<MeshRenderer>();
+			if (childRenderer != null)
 			{
-				Material[] materials = component.materials;
+				Material[] materials = childRenderer.materials;
 				// With three materials, the third copies the first's shader and texture, so broken
 				// pieces show the same surface.
 				if (materials.Length == 3)
@@ -127,14 +127,14 @@ public class MonsterClosetCanyon : MonsterCloset
 					}
 					materials[2].shader = materials[0].shader;
 					materials[2].mainTexture = materials[0].mainTexture;
-					component.materials = materials;
+					childRenderer.materials = materials;
 				}
 			}
-			Rigidbody component2 = transform.GetComponent<Rigidbody>();
-			if (component2 != null)
+			Rigidbody childBody = child.GetComponent<Rigidbody>();
+			if (childBody != null)
 			{
-				component2.isKinematic = false;
-				Exploder.QuickExplosionForce(component2, this.ExplosionForce, this.MinForceRadius, this.MaxForceRadius, this.ExplosionPos.position);
+				childBody.isKinematic = false;
+				Exploder.QuickExplosionForce(childBody, this.ExplosionForce, this.MinForceRadius, this.MaxForceRadius, this.ExplosionPos.position);
 			}
 		}
 		UnityEngine.Object.Destroy(base.gameObject);
