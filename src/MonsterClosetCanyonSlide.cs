@@ -48,15 +48,15 @@ public class MonsterClosetCanyonSlide : MonsterCloset
 	protected override void Activate()
 	{
 		// Gluttons are dropped from the contents and never released by this closet.
-		List<GameObject> list = new List<GameObject>();
-		foreach (GameObject gameObject in this.myInsides)
+		List<GameObject> gluttons = new List<GameObject>();
+		foreach (GameObject inside in this.myInsides)
 		{
-			if (gameObject != null && gameObject.GetComponent<Glutton_Controller>() != null)
+			if (inside != null && inside.GetComponent<Glutton_Controller>() != null)
 			{
-				list.Add(gameObject);
+				gluttons.Add(inside);
 			}
 		}
-		foreach (GameObject item in list)
+		foreach (GameObject item in gluttons)
 		{
 			this.myInsides.Remove(item);
 		}
@@ -75,18 +75,18 @@ public class MonsterClosetCanyonSlide : MonsterCloset
 		float currentStaggerTimer = 0f;
 		foreach (GameObject current in this.myInsides)
 		{
-			GameObject obj = current;
+			GameObject inside = current;
 			currentStaggerTimer += this.staggerActivationTimer;
 			vp_Timer.In(currentStaggerTimer, delegate()
 			{
-				if (obj != null)
+				if (inside != null)
 				{
-					obj.transform.position = transform.position;
+					inside.transform.position = transform.position;
 					// Random.value * 2 - 1 gives an offset from -1 to +1 along the closet's right
 					// axis.
-					obj.transform.position += UnityEngine.Random.value * 2f * transform.right - transform.right;
-					obj.SetActive(true);
-					Enemy_Controller enemyController = Enemy_Controller.GetEnemyController(obj);
+					inside.transform.position += UnityEngine.Random.value * 2f * transform.right - transform.right;
+					inside.SetActive(true);
+					Enemy_Controller enemyController = Enemy_Controller.GetEnemyController(inside);
 					if (enemyController != null)
 					{
 						enemyController.ForceAggro(null);
