@@ -24,21 +24,21 @@ public class SoftCeiling : MonoBehaviour
 		{
 			return;
 		}
-		GameObject gameObject = new GameObject();
-		gameObject.transform.position = base.gameObject.transform.position;
-		gameObject.transform.parent = base.gameObject.transform.parent;
-		BoxCollider boxCollider = gameObject.AddComponent<BoxCollider>();
-		BoxCollider boxCollider2 = base.gameObject.GetComponent<BoxCollider>();
-		boxCollider.center = boxCollider2.center;
-		boxCollider.center += Vector3.up * 20f;
-		boxCollider.size = boxCollider2.size;
-		boxCollider.size = new Vector3(boxCollider.size.x, boxCollider.size.y + 40f, boxCollider.size.z);
-		boxCollider.isTrigger = true;
-		SoftCeiling component = GetComponent<SoftCeiling>();
-		SoftCeiling softCeiling = gameObject.AddComponent<SoftCeiling>();
+		GameObject replica = new GameObject();
+		replica.transform.position = base.gameObject.transform.position;
+		replica.transform.parent = base.gameObject.transform.parent;
+		BoxCollider replicaCollider = replica.AddComponent<BoxCollider>();
+		BoxCollider ownCollider = base.gameObject.GetComponent<BoxCollider>();
+		replicaCollider.center = ownCollider.center;
+		replicaCollider.center += Vector3.up * 20f;
+		replicaCollider.size = ownCollider.size;
+		replicaCollider.size = new Vector3(replicaCollider.size.x, replicaCollider.size.y + 40f, replicaCollider.size.z);
+		replicaCollider.isTrigger = true;
+		SoftCeiling original = GetComponent<SoftCeiling>();
+		SoftCeiling softCeiling = replica.AddComponent<SoftCeiling>();
 		softCeiling.ReplicateSelf = false;
-		softCeiling.consecutivePenalty = component.consecutivePenalty;
-		softCeiling.initialPenalty = component.initialPenalty;
+		softCeiling.consecutivePenalty = original.consecutivePenalty;
+		softCeiling.initialPenalty = original.initialPenalty;
 	}
 
 	/// <summary>
