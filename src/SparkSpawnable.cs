@@ -103,9 +103,9 @@ public class SparkSpawnable : MonoBehaviour, ISpawnable
 
 	public bool RuntimeSpawnTest(ValidSpawn Spawn, GameObject G)
 	{
-		Vector3 vector = Spawn.GetRotationInRoom() * Vector3.forward;
+		Vector3 facing = Spawn.GetRotationInRoom() * Vector3.forward;
 		Vector3 positionInRoom = Spawn.GetPositionInRoom(G);
-		Ray ray = new Ray(positionInRoom + vector * 0.1f, -vector);
+		Ray ray = new Ray(positionInRoom + facing * 0.1f, -facing);
 		RaycastHit hitInfo;
 		// Probes backward along the facing to find the wall and parents the spark to it so it
 		// moves with that surface.
@@ -136,19 +136,19 @@ public class SparkSpawnable : MonoBehaviour, ISpawnable
 				Object.Destroy(base.gameObject);
 				return;
 			}
-			Quaternion quaternion = Quaternion.LookRotation(hitInfo.normal);
-			quaternion *= Quaternion.AngleAxis(Random.value * 360f, Vector3.forward);
-			MeshCollider component = hitInfo.collider.GetComponent<MeshCollider>();
+			Quaternion burnRotation = Quaternion.LookRotation(hitInfo.normal);
+			burnRotation *= Quaternion.AngleAxis(Random.value * 360f, Vector3.forward);
+			MeshCollider meshCollider = hitInfo.collider.GetComponent<MeshCollider>();
 			// Convex mesh colliders keep the spark but get no burn mark.
-			if (component != null && component.convex)
+			if (meshCollider != null && meshCollider.convex)
 			{
 				return;
 			}
 			// The burn mark sits 0.05 units off the surface and is given a random spin around the
 			// normal.
-			GameObject gameObject = Object.Instantiate(WallBurn, hitInfo.point + hitInfo.normal * 0.05f, quaternion) as GameObject;
-			gameObject.transform.localScale = Vector3.one * 2f;
-			gameObject.transform.SetParent(hitInfo.transform, true);
+			GameObject burnMark = Object.Instantiate(WallBurn, hitInfo.point + hitInfo.normal * 0.05f, burnRotation) as GameObject;
+			burnMark.transform.localScale = Vector3.one * 2f;
+			burnMark.transform.SetParent(hitInfo.transform, true);
 		}
 		else
 		{
