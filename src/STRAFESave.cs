@@ -360,15 +360,15 @@ public class STRAFESave
 
         if(save.ModUnlocks.Length < 25)
         {
-            var list = new List<bool>();
-            list.AddRange(save.ModUnlocks);
+            var modUnlocks = new List<bool>();
+            modUnlocks.AddRange(save.ModUnlocks);
 
-            while(list.Count < 25)
+            while(modUnlocks.Count < 25)
             {
-                list.Add(false);
+                modUnlocks.Add(false);
             }
 
-            save.ModUnlocks = list.ToArray();
+            save.ModUnlocks = modUnlocks.ToArray();
         }
 
         return save;
