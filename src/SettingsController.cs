@@ -363,15 +363,15 @@ public class SettingsController {
     get {
       // Indexed by Language, so this order must stay in step with the NumberFormatting array
       // below.
-      string[] array = { "en", "fr", "pt-BR" , "de", "es", "ru"};
-      return array[instance.mainSave.Language];
+      string[] languageCodes = { "en", "fr", "pt-BR" , "de", "es", "ru"};
+      return languageCodes[instance.mainSave.Language];
     }
   }
 
   public static System.Globalization.CultureInfo NumberFormatting {
     get {
-      CultureInfo[] array = { new CultureInfo("en-US"), new CultureInfo("fr-FR"), new CultureInfo("pt-BR"), new CultureInfo("de-DE"), new CultureInfo("es-ES"), new CultureInfo("ru-RU") };
-      return array[instance.mainSave.Language];
+      CultureInfo[] cultures = { new CultureInfo("en-US"), new CultureInfo("fr-FR"), new CultureInfo("pt-BR"), new CultureInfo("de-DE"), new CultureInfo("es-ES"), new CultureInfo("ru-RU") };
+      return cultures[instance.mainSave.Language];
     }
   }
   #endregion
