@@ -91,11 +91,11 @@ public class Shambler_Controller : Enemy_Controller, ISpawnable
 			{
 				typeof(Shambler_Controller)
 			};
-			float[] array = new float[]
+			float[] requiredDistances = new float[]
 			{
 				10f
 			};
-			if (!Spawn.Owner.HasSufficientSpace(positionInRoom, filter, array))
+			if (!Spawn.Owner.HasSufficientSpace(positionInRoom, filter, requiredDistances))
 			{
 				return false;
 			}
