@@ -437,10 +437,10 @@ public class TestAlarmColors : MonoBehaviour
     {
         Extinguished = true;
         StartCoroutine(PutOutFires());
-        Sprinkler[] array = Object.FindObjectsOfType<Sprinkler>();
-        for (int i = 0; i < array.Length; i++)
+        Sprinkler[] sprinklers = Object.FindObjectsOfType<Sprinkler>();
+        for (int i = 0; i < sprinklers.Length; i++)
         {
-            array[i].Activate();
+            sprinklers[i].Activate();
         }
         LightingSceneAdjuster.TheLightingSceneAdjuster.StartSwitch(LightingSceneAdjuster.TheLightingSceneAdjuster.ComplexRenderSettings, 35f);
         if (Embers != null)
