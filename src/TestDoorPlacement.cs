@@ -10,8 +10,8 @@ public class TestDoorPlacement : MonoBehaviour
 
     private void Start()
     {
-        DoorWay1[] array = Object.FindObjectsOfType<DoorWay1>();
-        foreach (DoorWay1 doorWay in array)
+        DoorWay1[] doorways = Object.FindObjectsOfType<DoorWay1>();
+        foreach (DoorWay1 doorWay in doorways)
         {
             GameObject blocker = Object.Instantiate<GameObject>(DOORBLOCKER, doorWay.transform.position + Vector3.down * 2f, doorWay.transform.rotation * Quaternion.Euler(0f, 180f, 0f));
             Debug.Log(blocker.GetComponentInChildren<KeyDoor>().SpawnScanner(doorWay), doorWay.gameObject);
