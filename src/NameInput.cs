@@ -77,13 +77,13 @@ public class NameInput : MonoBehaviour
             // saved.
             LeaderBoard_Controller.User = LeaderBoard_Controller.User + "^" + UnityEngine.Random.value;
 
-            var text = LeaderBoard_Controller.User.Split('^')[0];
+            var chosenName = LeaderBoard_Controller.User.Split('^')[0];
 
             List<string> namesList = new List<string>(names);
             // Placeholder names are not saved, so a new random one is offered next time.
-            if (!namesList.Contains(text))
+            if (!namesList.Contains(chosenName))
             {
-                beenInRoom.PreviousSettings.MyName = text;
+                beenInRoom.PreviousSettings.MyName = chosenName;
             }
             else
             {
