@@ -325,10 +325,10 @@ public class StatsScreenMenuController : BaseMenuController
 				stats[i].rectTransform.localPosition = raise;
 
 				GameObject go = GameObject.Find(stats[i].gameObject.name.Replace("Stat", "Title"));
-				Text text = go.GetComponent<Text>();
-				Vector3 raise2 = text.rectTransform.localPosition;
-				raise2.y = raise.y;
-				text.rectTransform.localPosition = raise2;
+				Text title = go.GetComponent<Text>();
+				Vector3 titleRaise = title.rectTransform.localPosition;
+				titleRaise.y = raise.y;
+				title.rectTransform.localPosition = titleRaise;
             }
         }
         StrafeMan_Controller controller = StrafeMan_Controller.playerComponent;
@@ -351,14 +351,14 @@ public class StatsScreenMenuController : BaseMenuController
 			singleSeconds -= minutes * 60;
             
 			int seconds = singleSeconds;
-			string text = string.Empty;
+			string timeText = string.Empty;
 			if (hours > 0)
 			{
-				text = text + hours + ":";
+				timeText = timeText + hours + ":";
 			}
-			text = text + minutes.ToString("00") + ":";
-			text += seconds.ToString("00");
-			TimeStatText.text = text;
+			timeText = timeText + minutes.ToString("00") + ":";
+			timeText += seconds.ToString("00");
+			TimeStatText.text = timeText;
 		}
         else
         {
