@@ -2352,9 +2352,9 @@ public class StrafeMan_Controller : vp_FPController, IHandlesHealth
 		}
 		else if (wins < 5)
 		{
-			string text = LocalizedStringManager.GetTextValue("0780");
-			text = text.Replace("X", wins.ToString());
-			playerComponent.MyDescriptionText.ShowText(text, true);
+			string winsMessage = LocalizedStringManager.GetTextValue("0780");
+			winsMessage = winsMessage.Replace("X", wins.ToString());
+			playerComponent.MyDescriptionText.ShowText(winsMessage, true);
 		}
 
 		bool shortGame = LevelGenManager.CurrentMod == LevelGenManager.RunMod.ShortGame;
