@@ -94,9 +94,9 @@ public class teleportActions : MonoBehaviour
                 {
                     var go = mods[i];
                     // Each mod needs at least four children, with a Text under the fourth.
-                    string text = go.transform.GetChild(3).GetComponentInChildren<Text>().text.ConvertFromPKHex();
+                    string hexDigits = go.transform.GetChild(3).GetComponentInChildren<Text>().text.ConvertFromPKHex();
                     
-                    hexString += text;
+                    hexString += hexDigits;
                 }
                 LevelGenManager.TheLevelGenManager.Seed = int.Parse(hexString, System.Globalization.NumberStyles.HexNumber).ToString();
                 LevelGenManager.TheLevelGenManager.SetUpSeed();
