@@ -143,8 +143,8 @@ public class MonsterCloset : MonoBehaviour
 		// MaxTriggerDistance (30) by default, so nearby closets don't all open at the same
 		// distance.
 		this.TriggerDistance = UnityEngine.Random.Range(this.MinTriggerDistance, this.MaxTriggerDistance);
-		Light[] componentsInChildren = base.GetComponentsInChildren<Light>();
-		this.Lights.AddRange(componentsInChildren);
+		Light[] childLights = base.GetComponentsInChildren<Light>();
+		this.Lights.AddRange(childLights);
 		foreach (Light light in this.Lights)
 		{
 			if (light != null)
