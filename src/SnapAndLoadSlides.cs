@@ -201,23 +201,23 @@ public class SnapAndLoadSlides : MonoBehaviour
 	/// </summary>
 	private DoorWay1 getDoor(GameObject slidePiece, bool TopDoor = true)
 	{
-		DoorWay1[] componentsInChildren = slidePiece.GetComponentsInChildren<DoorWay1>();
-		if (!TopDoor && componentsInChildren.Length == 1)
+		DoorWay1[] doors = slidePiece.GetComponentsInChildren<DoorWay1>();
+		if (!TopDoor && doors.Length == 1)
 		{
-			return componentsInChildren[0];
+			return doors[0];
 		}
-		if (componentsInChildren[0].transform.position.y > componentsInChildren[1].transform.position.y)
+		if (doors[0].transform.position.y > doors[1].transform.position.y)
 		{
 			if (TopDoor)
 			{
-				return componentsInChildren[0];
+				return doors[0];
 			}
-			return componentsInChildren[1];
+			return doors[1];
 		}
 		if (TopDoor)
 		{
-			return componentsInChildren[1];
+			return doors[1];
 		}
-		return componentsInChildren[0];
+		return doors[0];
 	}
 }
