@@ -27,7 +27,7 @@ public class BaseMenuController : MonoBehaviour
         if (!firstFramePassed && EventSystem != null)
         {
             PerformInitialSelection();
-            Header h = FirstSelected.GetComponent<Header>() as Header;
+            Header h = FirstSelected.GetComponent<Header>();
             firstFramePassed = true;
         }
         if(headers != null && headers.Length > 0)

@@ -32,10 +32,10 @@ public class CloudController : MonoBehaviour {
 		Destroy(loopableSource);
 	}
 	void Start () {
-		myLight = GetComponent<Light>() as Light;
+		myLight = GetComponent<Light>();
 		StartRadius=myLight.range;
-		myCollider = GetComponent<SphereCollider>() as SphereCollider;
-		ChaffParticles = GetComponentInChildren<ParticleSystem>() as ParticleSystem;
+		myCollider = GetComponent<SphereCollider>();
+		ChaffParticles = GetComponentInChildren<ParticleSystem>();
 		// Fade length is 15% of LifeTime; e.g. LifeTime 3 gives a 0.45 s fade.
 		lifetimepercent = LifeTime * .15f;
 		loopableSource = loopable.PlayAudioAt (transform.position, 1.0f, 8, 0, group);

@@ -29,7 +29,7 @@ public class DoubleBarrelBullet : ShotgunBullet {
 		if(HH!=null){
 			HH.sendDamage(this.gameObject,HH,DamageMethodName,(int)Damage,false);
 		}
-		FracturedChunk Frac = hitInfo.collider.GetComponent<FracturedChunk>() as FracturedChunk;
+		FracturedChunk Frac = hitInfo.collider.GetComponent<FracturedChunk>();
 		if(Frac!=null){Frac.DetachFromObject(true);}
 		if(hitInfo.collider.attachedRigidbody!=null){
 			// Force falls toward a tenth of itself as currentT grows; at currentT 0.05 the weight

@@ -15,12 +15,12 @@ public class EmptyWeaponModel : MonoBehaviour {
 	protected Animator myAnim;
 	private BreakableGunSwing Swing;
 	void OnEnable () {
-		myAnim=GetComponent<Animator>() as Animator;
+		myAnim=GetComponent<Animator>();
 		// The animator gets the stored model before WeaponModel is overwritten from the player
 		// below.
 		myAnim.SetInteger ("Primary",WeaponModel);
 		myAnim.SetTrigger("Initialize");
-		Swing=GetComponentInParent<BreakableGunSwing>()as BreakableGunSwing;
+		Swing=GetComponentInParent<BreakableGunSwing>();
 		WeaponModel = (int)StrafeMan_Controller.playerComponent.PrimaryWeapon;
 		// Clamped to 0–2 because GunRefs is indexed with it.
 		WeaponModel = Mathf.Clamp (WeaponModel, 0, 2);

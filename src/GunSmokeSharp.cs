@@ -25,7 +25,7 @@ public class GunSmokeSharp : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		tr = transform;
-		line = gameObject.GetComponent<LineRenderer>() as LineRenderer;
+		line = gameObject.GetComponent<LineRenderer>();
 		lineMaterial = line.material as Material;
 		// Each point's share of the texture, used to scroll it by one segment per update period.
 		lineSegment = 1f/numberOfPoints;

@@ -40,7 +40,7 @@ public class HeadGrab : vp_Interactable
 		// A head resting on a ScriptedMovement collider is parented to it so it rides along.
 		if(Physics.Raycast( ElevatorCheck, out Hit, 1f, Strafe_Utils.OnlyTheseLayers(new int[]{ 0 }) ))
 		{
-			ScriptedMovement Check1 = (ScriptedMovement)Hit.collider.GetComponent<ScriptedMovement>();
+			ScriptedMovement Check1 = Hit.collider.GetComponent<ScriptedMovement>();
 			if(Check1 != null)
 			{
 				transform.parent = Hit.collider.transform;
