@@ -26,7 +26,7 @@ public class AcidWretchFlee : Action
     public override void OnReset()
     {
         acidWretchController = null;
-        var enemyCon = Controller.Value as Enemy_Controller;
+        var enemyCon = Controller.Value;
         if (enemyCon is AcidWretch_Controller)
         {
             acidWretchController = Controller.Value as AcidWretch_Controller;

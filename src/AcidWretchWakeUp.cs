@@ -22,7 +22,7 @@ public class AcidWretchWakeUp : Action
     public override void OnReset()
     {
         acidWretchController = null;
-        var enemyCon = Controller.Value as Enemy_Controller;
+        var enemyCon = Controller.Value;
         if (enemyCon is AcidWretch_Controller)
         {
             acidWretchController = enemyCon as AcidWretch_Controller;

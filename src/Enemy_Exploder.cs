@@ -66,7 +66,7 @@ public class Enemy_Exploder : MonoBehaviour
                     HealthHandler hh = HealthHandler.getHandler(c.gameObject);
                     if (hh != null)
                     {
-                        hh.sendDamage(gameObject, hh, "Barrel", (int)((float)maxDamage * Mathf.Clamp01(1f - distanceNormalized)), false);
+                        hh.sendDamage(gameObject, hh, "Barrel", (int)(maxDamage * Mathf.Clamp01(1f - distanceNormalized)), false);
                     }
                     if (c.GetComponent<Rigidbody>() != null)
                     {

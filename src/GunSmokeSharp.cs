@@ -26,7 +26,7 @@ public class GunSmokeSharp : MonoBehaviour {
 	void Start () {
 		tr = transform;
 		line = gameObject.GetComponent<LineRenderer>();
-		lineMaterial = line.material as Material;
+		lineMaterial = line.material;
 		// Each point's share of the texture, used to scroll it by one segment per update period.
 		lineSegment = 1f/numberOfPoints;
 		positions = new Vector3[numberOfPoints];

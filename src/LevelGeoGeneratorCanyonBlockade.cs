@@ -172,7 +172,7 @@ public class LevelGeoGeneratorCanyonBlockade : LevelGeoGenerator
                 // Unity's integer Random.Range excludes the maximum, so roomQty lies in RoomMin up
                 // to NonPlacedNodes.Count - 1 when RoomMin is below the count.
                 roomQty = Random.Range(RoomMin, RoomMax);
-                roomQty = (int)Mathf.Clamp(roomQty, 1, NonPlacedNodes.Count);
+                roomQty = Mathf.Clamp(roomQty, 1, NonPlacedNodes.Count);
                 // Pods fall inside the last stretch of rooms: with roomQty 12 and a spread of 3,
                 // PodMax becomes 10 and PodMin 7, both held at 1 or more.
                 PodMax = Mathf.Clamp(roomQty - 2, 1, 10000);

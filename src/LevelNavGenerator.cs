@@ -447,7 +447,7 @@ public class PointGraphGen {
             writer.Write((ushort)value);
             break;
         case FieldSize.DWORD:
-            writer.Write((uint)value);
+            writer.Write(value);
             break;
         }
     }

@@ -309,7 +309,7 @@ public static bool snapDoorToDoor(GameObject staysStill, GameObject snaps){
 
 
 	//test for collision detection.
-		LevelNodeManager lnm = (LevelNodeManager)pivotBObj.GetComponent<LevelNode>().myManager;
+		LevelNodeManager lnm = pivotBObj.GetComponent<LevelNode>().myManager;
 
 		// The list is expected to include the moved room itself; it is skipped, since it always
 		// overlaps itself.

@@ -123,7 +123,7 @@ public class LevelNodeManager : MonoBehaviour {
 		}
 		// Any plugged door still unattached after generation is logged with its position so gaps
 		// in the level can be found.
-		PluggedDoor[] list = (PluggedDoor[])FindObjectsOfType <PluggedDoor>();
+		PluggedDoor[] list = FindObjectsOfType <PluggedDoor>();
 		foreach(PluggedDoor p in list){
 			if(!p.getAttached()){
 				Debug.Log(p.gameObject.transform.position +"   "+p.gameObject.name);

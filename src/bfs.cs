@@ -213,7 +213,7 @@ public class BFS {
     /// </summary>
     protected static bool visitNeighbors(LevelNode1 node, LevelNode1 target) {
         foreach (var neighborLink in node.getNeighbors) {
-            var neighbor = (LevelNode1)neighborLink.neighborNode;
+            var neighbor = neighborLink.neighborNode;
             if (!visited.Contains(neighbor)) {
                 visited.Add(neighbor);
                 var qNode = new QueueNode();
