@@ -2289,7 +2289,7 @@ public class BloodMapUtil
 		// returned.
 		if(recursionDepth > 10)
 		{
-			Debug.LogWarning("possible stack overflow avoided on " + helper + ", root " + ((Component)helper).transform.root.gameObject, helper);
+			Debug.LogWarning("possible stack overflow avoided on " + helper + ", root " + helper.transform.root.gameObject, helper);
 			return startingPosition;
 		}
 		

@@ -32,7 +32,7 @@ public class ComplexLoader : MonoBehaviour {
 
         // The root of the doorway's attached piece in the current zone's slide is whitelisted so
         // it survives the unload.
-        GameObject WhiteListObject = (((Component)((Component)((Component)slide[LevelGenManager.zoneLevel - 1]).GetComponentInChildren<DoorWay1>().attachedTo).gameObject.transform.root)).gameObject;
+        GameObject WhiteListObject = slide[LevelGenManager.zoneLevel - 1].GetComponentInChildren<DoorWay1>().attachedTo.gameObject.transform.root.gameObject;
 
         LevelGenManager.DestroyPreviousLevelEndComponent = true;
         LevelGenManager.AddToWhiteList(WhiteListObject);

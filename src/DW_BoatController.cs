@@ -12,7 +12,7 @@ public class DW_BoatController : MonoBehaviour
         vector3.x = Input.GetAxisRaw("Horizontal");
         vector3.z = Input.GetAxisRaw("Vertical");
         // Reverse input is halved: full back gives -0.5 against +1 forward.
-        var num = (double)vector3.z > 0.0 ? vector3.z : vector3.z * 0.5f;
+        var num = vector3.z > 0.0 ? vector3.z : vector3.z * 0.5f;
         // Flattening forward to horizontal keeps pitch from pushing the boat vertically.
         var force = new Vector3(transform.forward.x, 0.0f, transform.forward.z) * num * MovementSpeed;
         GetComponent<Rigidbody>().AddForce(force * Time.deltaTime, ForceMode.VelocityChange);

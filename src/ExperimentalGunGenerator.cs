@@ -306,7 +306,7 @@ public class ExperimentalGunGenerator : MonoBehaviour, IHandlesHealth
 
     var tree = bbInstant.GetComponent<BehaviorTree>();
     tree.SetVariable("WallTarget", 
-      (SharedVariable)((SharedTransform)DoorToFakeClose.transform));
+      (SharedTransform)DoorToFakeClose.transform);
 
     return true;
   }

@@ -630,7 +630,7 @@ public class Glutton2_Controller : Enemy_Controller, IClimbableActor, ISpawnable
                 // PlacedByGeneration both call it.
                 MotorAcceleration *= 1.23f;
                 myHealth.health *= 0.5f;
-                GetComponent<BehaviorTree>().SetVariable("Aggressive Run", (SharedVariable)(SharedBool)true);
+                GetComponent<BehaviorTree>().SetVariable("Aggressive Run", (SharedBool)true);
 
 
             }
