@@ -36,8 +36,8 @@ public class EndBossFlicker : MonoBehaviour
 		{
 			// Counts are fractions of the starting totals, not of what remains: 0.25 of 40 lights
 			// is 10 per stage. The loop stops early once the list is empty.
-			int num = Mathf.RoundToInt(this.PercentPerStage[i] * (float)this.totalLights);
-			for (int j = 0; j < num; j++)
+			int lightCount = Mathf.RoundToInt(this.PercentPerStage[i] * (float)this.totalLights);
+			for (int j = 0; j < lightCount; j++)
 			{
 				if (this.LightsToBreak.Count == 0)
 				{
@@ -54,8 +54,8 @@ public class EndBossFlicker : MonoBehaviour
 				}
 				this.LightsToBreak.RemoveAt(this.LightsToBreak.Count - 1);
 			}
-			int num2 = Mathf.RoundToInt(this.PercentDropPerStage[i] * (float)this.TotalPanels);
-			for (int k = 0; k < num2; k++)
+			int panelCount = Mathf.RoundToInt(this.PercentDropPerStage[i] * (float)this.TotalPanels);
+			for (int k = 0; k < panelCount; k++)
 			{
 				if (this.PanelsToDrop.Count == 0)
 				{
@@ -95,15 +95,15 @@ public class EndBossFlicker : MonoBehaviour
 			}
 			for (int n = 0; n < this.PanelsToDrop.Count; n++)
 			{
-				MeshRenderer meshRenderer2 = this.PanelsToDrop[n];
-				meshRenderer2.GetComponent<Rigidbody>().isKinematic = false;
-				for (int num3 = 0; num3 < meshRenderer2.materials.Length; num3++)
+				MeshRenderer meshRenderer = this.PanelsToDrop[n];
+				meshRenderer.GetComponent<Rigidbody>().isKinematic = false;
+				for (int materialIndex = 0; materialIndex < meshRenderer.materials.Length; materialIndex++)
 				{
-					Material[] materials2 = meshRenderer2.materials;
-					if (materials2[num3].HasProperty("_ReflectColor"))
+					Material[] materials = meshRenderer.materials;
+					if (materials[materialIndex].HasProperty("_ReflectColor"))
 					{
-						materials2[num3].SetColor("_ReflectColor", Color.black);
-						meshRenderer2.materials = materials2;
+						materials[materialIndex].SetColor("_ReflectColor", Color.black);
+						meshRenderer.materials = materials;
 						break;
 					}
 				}
