@@ -8,14 +8,14 @@ public class DW_BoatController : MonoBehaviour
 
     private void Update()
     {
-        var vector3 = Vector3.zero;
-        vector3.x = Input.GetAxisRaw("Horizontal");
-        vector3.z = Input.GetAxisRaw("Vertical");
+        var input = Vector3.zero;
+        input.x = Input.GetAxisRaw("Horizontal");
+        input.z = Input.GetAxisRaw("Vertical");
         // Reverse input is halved: full back gives -0.5 against +1 forward.
-        var num = vector3.z > 0.0 ? vector3.z : vector3.z * 0.5f;
+        var throttle = input.z > 0.0 ? input.z : input.z * 0.5f;
         // Flattening forward to horizontal keeps pitch from pushing the boat vertically.
-        var force = new Vector3(transform.forward.x, 0.0f, transform.forward.z) * num * MovementSpeed;
+        var force = new Vector3(transform.forward.x, 0.0f, transform.forward.z) * throttle * MovementSpeed;
         GetComponent<Rigidbody>().AddForce(force * Time.deltaTime, ForceMode.VelocityChange);
-        GetComponent<Rigidbody>().AddTorque(0.0f, vector3.x * RotationSpeed * Time.deltaTime, 0.0f, ForceMode.VelocityChange);
+        GetComponent<Rigidbody>().AddTorque(0.0f, input.x * RotationSpeed * Time.deltaTime, 0.0f, ForceMode.VelocityChange);
     }
 }
