@@ -304,17 +304,17 @@ public class MerchantEntrance : MonoBehaviour
 			SetColor(MerchantEntrance.Colors.Red);
 			playingScan = false;
 			playingOpen = false;
-			int num = 0;
+			int openStep = 0;
 			// Reversing a door mid-move starts the closing clip at the mirrored step, e.g. step 30
 			// open becomes 70, so the door closes from where it stopped.
 			if (myMovement.isPlaying)
 			{
-				num = Mathf.FloorToInt(myMovement.playStep);
+				openStep = Mathf.FloorToInt(myMovement.playStep);
 			}
 			myMovement.myPlayHead = 2;
 			if (myMovement.isPlaying)
 			{
-				myMovement.playStep = (float)(100 - num);
+				myMovement.playStep = (float)(100 - openStep);
 			}
 			else
 			{
