@@ -50,15 +50,15 @@ public class ElevatorButton : StrafeButton
 		// Presses are ignored while on standby or while any linked elevator is still moving.
 		if (!this.onStandby)
 		{
-			bool flag = false;
+			bool anyElevatorMoving = false;
 			for (int i = 0; i < this.elevators.Length; i++)
 			{
 				if (this.elevators[i].isPlaying)
 				{
-					flag = true;
+					anyElevatorMoving = true;
 				}
 			}
-			if (!flag)
+			if (!anyElevatorMoving)
 			{
 				if (this.clickSound != null)
 				{
