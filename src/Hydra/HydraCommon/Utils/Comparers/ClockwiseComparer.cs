@@ -41,13 +41,13 @@ namespace Hydra.HydraCommon.Utils.Comparers
 			}
 			Vector2 lhs = first - origin;
 			Vector2 rhs = second - origin;
-			float num = Mathf.Atan2(lhs.x, lhs.y);
-			float num2 = Mathf.Atan2(rhs.x, rhs.y);
-			if (num < num2)
+			float firstAngle = Mathf.Atan2(lhs.x, lhs.y);
+			float secondAngle = Mathf.Atan2(rhs.x, rhs.y);
+			if (firstAngle < secondAngle)
 			{
 				return -1;
 			}
-			if (num > num2)
+			if (firstAngle > secondAngle)
 			{
 				return 1;
 			}
