@@ -126,12 +126,12 @@ public class DebugLines : MonoBehaviour
 			// first.
 			style.alignment = TextAnchor.LowerRight;
 			GUI.Label(position, stringBuilder.ToString());
-			float num = (float)Profiler.GetMonoUsedSize();
+			float usedBytes = (float)Profiler.GetMonoUsedSize();
 			// InverseLerp clamps to 0..1. Example: min 10 MB, max 20 MB, used 15 MB gives 50%.
-			float num2 = Mathf.InverseLerp((float)this.m_cachedMemMin, (float)this.m_cachedMemMax, num);
+			float usedFraction = Mathf.InverseLerp((float)this.m_cachedMemMin, (float)this.m_cachedMemMax, usedBytes);
 			stringBuilder = new StringBuilder();
-			stringBuilder.AppendFormat("{0:0.00}MB\n", num / 1024f / 1024f);
-			stringBuilder.AppendFormat("{0:0.000}%\n", num2 * 100f);
+			stringBuilder.AppendFormat("{0:0.00}MB\n", usedBytes / 1024f / 1024f);
+			stringBuilder.AppendFormat("{0:0.000}%\n", usedFraction * 100f);
 			style.alignment = TextAnchor.LowerLeft;
 			position.x = 210f;
 			position.width = 60f;
@@ -218,35 +218,35 @@ public class DebugLines : MonoBehaviour
 	{
 		// Draws hashMarks/2 lines on each side of the diagonal. Example: 9 gives 4 + 1 + 4 lines
 		// at 1/5 steps. Offsets are in world units, sized for a 1x1 cell.
-		int num = hashMarks / 2;
-		for (int i = 1; i <= num; i++)
+		int halfMarks = hashMarks / 2;
+		for (int i = 1; i <= halfMarks; i++)
 		{
-			float num2 = (float)i / (float)(num + 1);
-			DebugLines.DrawLine(minX, maxY - num2, minX + num2, maxY, color, duration);
+			float offset = (float)i / (float)(halfMarks + 1);
+			DebugLines.DrawLine(minX, maxY - offset, minX + offset, maxY, color, duration);
 		}
 		DebugLines.DrawLine(minX, minY, maxX, maxY, color, duration);
-		for (int j = 1; j <= num; j++)
+		for (int j = 1; j <= halfMarks; j++)
 		{
-			float num3 = (float)j / (float)(num + 1);
-			DebugLines.DrawLine(minX + num3, minY, maxX, maxY - num3, color, duration);
+			float offset = (float)j / (float)(halfMarks + 1);
+			DebugLines.DrawLine(minX + offset, minY, maxX, maxY - offset, color, duration);
 		}
 	}
 
 	public static void DrawArc(Vector2 center, float dist, float startAngle, float endAngle, Color color, float duration = 0f, float segments = 10f)
 	{
-		float num = BraveMathCollege.ClampAngle180(endAngle - startAngle);
-		DebugLines.DrawArcSweepAngle(center, dist, startAngle, num, color, duration, segments);
+		float sweepAngle = BraveMathCollege.ClampAngle180(endAngle - startAngle);
+		DebugLines.DrawArcSweepAngle(center, dist, startAngle, sweepAngle, color, duration, segments);
 	}
 
 	public static void DrawArcSweepAngle(Vector2 center, float dist, float startAngle, float sweepAngle, Color color, float duration = 0f, float segments = 10f)
 	{
 		// The step divides by segments, but the loop runs (int)segments times, so the full sweep
 		// is covered only for whole-number counts.
-		float num = sweepAngle / segments;
+		float stepAngle = sweepAngle / segments;
 		Vector2 start = center + BraveMathCollege.DegreesToVector(startAngle, dist);
 		for (int i = 1; i <= (int)segments; i++)
 		{
-			Vector2 end = center + BraveMathCollege.DegreesToVector(startAngle + (float)i * num, dist);
+			Vector2 end = center + BraveMathCollege.DegreesToVector(startAngle + (float)i * stepAngle, dist);
 			DebugLines.DrawLine(start, end, color, duration, false);
 			start = end;
 		}
@@ -290,14 +290,14 @@ public class DebugLines : MonoBehaviour
 	}
 
 	/// <summary>
-	/// a is the lower-left corner, b the upper-right, vector the centre. Values outside 0..9 draw
+	/// a is the lower-left corner, b the upper-right, mid the centre. Values outside 0..9 draw
 	/// nothing.
 	/// </summary>
 	public static void DrawSingleInt(int num, float minX, float minY, float maxX, float maxY, Color color, float duration = 0f)
 	{
 		Vector2 a = new Vector2(minX, minY);
 		Vector2 b = new Vector2(maxX, maxY);
-		Vector2 vector = (a + b) / 2f;
+		Vector2 mid = (a + b) / 2f;
 		switch (num)
 		{
 		case 0:
@@ -307,61 +307,61 @@ public class DebugLines : MonoBehaviour
 			DebugLines.DrawLine(a.x, a.y, a.x, b.y, color, duration);
 			return;
 		case 1:
-			DebugLines.DrawLine(vector.x, minY, vector.x, maxY, color, duration);
+			DebugLines.DrawLine(mid.x, minY, mid.x, maxY, color, duration);
 			return;
 		case 2:
 			DebugLines.DrawLine(a.x, b.y, b.x, b.y, color, duration);
-			DebugLines.DrawLine(a.x, vector.y, b.x, vector.y, color, duration);
+			DebugLines.DrawLine(a.x, mid.y, b.x, mid.y, color, duration);
 			DebugLines.DrawLine(a.x, a.y, b.x, a.y, color, duration);
-			DebugLines.DrawLine(b.x, b.y, b.x, vector.y, color, duration);
-			DebugLines.DrawLine(a.x, vector.y, a.x, a.y, color, duration);
+			DebugLines.DrawLine(b.x, b.y, b.x, mid.y, color, duration);
+			DebugLines.DrawLine(a.x, mid.y, a.x, a.y, color, duration);
 			return;
 		case 3:
 			DebugLines.DrawLine(a.x, b.y, b.x, b.y, color, duration);
-			DebugLines.DrawLine(a.x, vector.y, b.x, vector.y, color, duration);
+			DebugLines.DrawLine(a.x, mid.y, b.x, mid.y, color, duration);
 			DebugLines.DrawLine(a.x, a.y, b.x, a.y, color, duration);
 			DebugLines.DrawLine(b.x, b.y, b.x, a.y, color, duration);
 			return;
 		case 4:
 			DebugLines.DrawLine(b.x, b.y, b.x, a.y, color, duration);
-			DebugLines.DrawLine(b.x, vector.y, a.x, vector.y, color, duration);
-			DebugLines.DrawLine(a.x, b.y, a.x, vector.y, color, duration);
+			DebugLines.DrawLine(b.x, mid.y, a.x, mid.y, color, duration);
+			DebugLines.DrawLine(a.x, b.y, a.x, mid.y, color, duration);
 			return;
 		case 5:
 			DebugLines.DrawLine(a.x, b.y, b.x, b.y, color, duration);
-			DebugLines.DrawLine(a.x, vector.y, b.x, vector.y, color, duration);
+			DebugLines.DrawLine(a.x, mid.y, b.x, mid.y, color, duration);
 			DebugLines.DrawLine(a.x, a.y, b.x, a.y, color, duration);
-			DebugLines.DrawLine(a.x, b.y, a.x, vector.y, color, duration);
-			DebugLines.DrawLine(b.x, vector.y, b.x, a.y, color, duration);
+			DebugLines.DrawLine(a.x, b.y, a.x, mid.y, color, duration);
+			DebugLines.DrawLine(b.x, mid.y, b.x, a.y, color, duration);
 			return;
 		case 6:
 			DebugLines.DrawLine(a.x, b.y, b.x, b.y, color, duration);
-			DebugLines.DrawLine(a.x, vector.y, b.x, vector.y, color, duration);
+			DebugLines.DrawLine(a.x, mid.y, b.x, mid.y, color, duration);
 			DebugLines.DrawLine(a.x, a.y, b.x, a.y, color, duration);
 			DebugLines.DrawLine(a.x, a.y, a.x, b.y, color, duration);
-			DebugLines.DrawLine(b.x, a.y, b.x, vector.y, color, duration);
+			DebugLines.DrawLine(b.x, a.y, b.x, mid.y, color, duration);
 			return;
 		case 7:
 		{
 			// The crossbar of the 7 is 40% of the glyph width, centred.
-			float num2 = (b.x - a.x) * 0.2f;
+			float crossbarHalfWidth = (b.x - a.x) * 0.2f;
 			DebugLines.DrawLine(a.x, b.y, b.x, b.y, color, duration);
-			DebugLines.DrawLine(vector.x - num2, vector.y, vector.x + num2, vector.y, color, duration);
+			DebugLines.DrawLine(mid.x - crossbarHalfWidth, mid.y, mid.x + crossbarHalfWidth, mid.y, color, duration);
 			DebugLines.DrawLine(a.x, a.y, b.x, b.y, color, duration);
 			return;
 		}
 		case 8:
 			DebugLines.DrawLine(a.x, b.y, b.x, b.y, color, duration);
-			DebugLines.DrawLine(a.x, vector.y, b.x, vector.y, color, duration);
+			DebugLines.DrawLine(a.x, mid.y, b.x, mid.y, color, duration);
 			DebugLines.DrawLine(a.x, a.y, b.x, a.y, color, duration);
 			DebugLines.DrawLine(b.x, a.y, b.x, b.y, color, duration);
 			DebugLines.DrawLine(a.x, a.y, a.x, b.y, color, duration);
 			return;
 		case 9:
 			DebugLines.DrawLine(a.x, b.y, b.x, b.y, color, duration);
-			DebugLines.DrawLine(a.x, vector.y, b.x, vector.y, color, duration);
+			DebugLines.DrawLine(a.x, mid.y, b.x, mid.y, color, duration);
 			DebugLines.DrawLine(a.x, a.y, b.x, a.y, color, duration);
-			DebugLines.DrawLine(a.x, vector.y, a.x, b.y, color, duration);
+			DebugLines.DrawLine(a.x, mid.y, a.x, b.y, color, duration);
 			DebugLines.DrawLine(b.x, a.y, b.x, b.y, color, duration);
 			return;
 		default:
@@ -412,11 +412,11 @@ public class DebugLines : MonoBehaviour
 			return;
 		}
 		// Uses Camera.main directly, not the camera cached in Update.
-		Vector3 vector = Camera.main.ViewportToWorldPoint(new Vector3(0f, 0f));
-		Vector3 vector2 = Camera.main.ViewportToWorldPoint(new Vector3(1f, 1f)) - vector;
+		Vector3 viewMin = Camera.main.ViewportToWorldPoint(new Vector3(0f, 0f));
+		Vector3 viewSize = Camera.main.ViewportToWorldPoint(new Vector3(1f, 1f)) - viewMin;
 		// Maps world positions into LoadOrtho's 0..1 space as (p - viewMin) / viewSize. Example:
 		// view min (10,5), size (20,10): point (20,10) becomes (0.5,0.5).
-		Vector3 vector3 = new Vector3(1f / vector2.x, 1f / vector2.y, 0f);
+		Vector3 viewScale = new Vector3(1f / viewSize.x, 1f / viewSize.y, 0f);
 		if (DebugLines.m_debugLines.Count > 0)
 		{
 			GL.PushMatrix();
@@ -431,8 +431,8 @@ public class DebugLines : MonoBehaviour
 				GL.Color(lineData.Color);
 				if (!lineData.ScreenSpace)
 				{
-					GL.Vertex(Vector3.Scale(lineData.Start - vector, vector3));
-					GL.Vertex(Vector3.Scale(lineData.End - vector, vector3));
+					GL.Vertex(Vector3.Scale(lineData.Start - viewMin, viewScale));
+					GL.Vertex(Vector3.Scale(lineData.End - viewMin, viewScale));
 				}
 				else
 				{
@@ -467,10 +467,10 @@ public class DebugLines : MonoBehaviour
 				GL.Color(quadData.Color);
 				if (!quadData.ScreenSpace)
 				{
-					GL.Vertex(Vector3.Scale(quadData.P0 - vector, vector3));
-					GL.Vertex(Vector3.Scale(quadData.P1 - vector, vector3));
-					GL.Vertex(Vector3.Scale(quadData.P2 - vector, vector3));
-					GL.Vertex(Vector3.Scale(quadData.P3 - vector, vector3));
+					GL.Vertex(Vector3.Scale(quadData.P0 - viewMin, viewScale));
+					GL.Vertex(Vector3.Scale(quadData.P1 - viewMin, viewScale));
+					GL.Vertex(Vector3.Scale(quadData.P2 - viewMin, viewScale));
+					GL.Vertex(Vector3.Scale(quadData.P3 - viewMin, viewScale));
 				}
 				else
 				{
@@ -508,24 +508,24 @@ public class DebugLines : MonoBehaviour
 			DebugLines.GLGraphLine(0f, 0.66f, 1f, 0.66f);
 			DebugLines.GLGraphLine(0.5f, 0f, 0.5f, 1f);
 			GL.Color(Color.blue);
-			float num = 0f;
+			float previousY = 0f;
 			// Each sample takes 1/360 of the width, so a window of 360 samples spans the box.
-			float num2 = 1f / (float)DebugLines.m_frameTimeWindow;
+			float sampleWidth = 1f / (float)DebugLines.m_frameTimeWindow;
 			for (int k = 0; k < DebugLines.m_frameTimes.Count; k++)
 			{
 				// A zero or negative frame time plots as 0 fps, so there is never a division by
 				// zero.
-				float num3 = (DebugLines.m_frameTimes[k] <= 0f) ? 0f : (1f / DebugLines.m_frameTimes[k]);
+				float fps = (DebugLines.m_frameTimes[k] <= 0f) ? 0f : (1f / DebugLines.m_frameTimes[k]);
 				// The y value is fps/60: 60 fps reaches the top of the box, 30 fps half way, and
 				// higher rates draw above it.
-				float num4 = num3 / 60f;
+				float y = fps / 60f;
 				if (k > 0)
 				{
 					// Each segment joins the previous sample to this one; the first sample has no
 					// predecessor.
-					DebugLines.GLGraphLine((float)(k - 1) * num2, num, (float)k * num2, num4);
+					DebugLines.GLGraphLine((float)(k - 1) * sampleWidth, previousY, (float)k * sampleWidth, y);
 				}
-				num = num4;
+				previousY = y;
 			}
 			GL.End();
 			GL.PopMatrix();
