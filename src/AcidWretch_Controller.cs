@@ -111,54 +111,54 @@ public class AcidWretch_Controller : Enemy_Controller, IHandlesHealth, ISpawnabl
         Vector3 forward = this.m_Transform.forward;
         Vector3 up = this.m_Transform.up;
         Ray ray = new Ray(this.m_Transform.position, -forward);
-        RaycastHit raycastHit = new RaycastHit();
-        bool flag = Physics.Raycast(ray, out raycastHit, this.SpawnCastCheckingDistance, this.LevelGeoLayers);
+        RaycastHit wallHit = new RaycastHit();
+        bool wallFound = Physics.Raycast(ray, out wallHit, this.SpawnCastCheckingDistance, this.LevelGeoLayers);
         ray.direction = up;
-        RaycastHit raycastHit2 = new RaycastHit();
-        bool flag2 = Physics.Raycast(ray, out raycastHit2, this.SpawnCastCheckingDistance, this.LevelGeoLayers);
+        RaycastHit ceilingHit = new RaycastHit();
+        bool ceilingFound = Physics.Raycast(ray, out ceilingHit, this.SpawnCastCheckingDistance, this.LevelGeoLayers);
         RaycastHit hitInfo = new RaycastHit();
         // The up cast always runs; back, forward, right and left are tried in that order only
         // while neither hit, so the first side that hits wins.
-        if (!flag && !flag2)
+        if (!wallFound && !ceilingFound)
         {
             ray.direction = forward;
-            flag = Physics.Raycast(ray, out raycastHit, this.SpawnCastCheckingDistance, this.LevelGeoLayers);
+            wallFound = Physics.Raycast(ray, out wallHit, this.SpawnCastCheckingDistance, this.LevelGeoLayers);
         }
-        if (!flag && !flag2)
+        if (!wallFound && !ceilingFound)
         {
             ray.direction = this.m_Transform.right;
-            flag = Physics.Raycast(ray, out raycastHit, this.SpawnCastCheckingDistance, this.LevelGeoLayers);
+            wallFound = Physics.Raycast(ray, out wallHit, this.SpawnCastCheckingDistance, this.LevelGeoLayers);
         }
-        if (!flag && !flag2)
+        if (!wallFound && !ceilingFound)
         {
             ray.direction = -this.m_Transform.right;
-            flag = Physics.Raycast(ray, out raycastHit, this.SpawnCastCheckingDistance, this.LevelGeoLayers);
+            wallFound = Physics.Raycast(ray, out wallHit, this.SpawnCastCheckingDistance, this.LevelGeoLayers);
         }
         // When both a side and the ceiling hit, pick one at random so that ceiling and wall
         // perches both occur.
-        if (flag && flag2)
+        if (wallFound && ceilingFound)
         {
-            int num = UnityEngine.Random.Range(0, 2);
-            if (num == 0)
+            int coinFlip = UnityEngine.Random.Range(0, 2);
+            if (coinFlip == 0)
             {
-                flag = false;
+                wallFound = false;
             }
             else
             {
-                flag2 = false;
+                ceilingFound = false;
             }
         }
-        else if (!flag && !flag2)
+        else if (!wallFound && !ceilingFound)
         {
             return false;
         }
-        if (flag)
+        if (wallFound)
         {
-            hitInfo = raycastHit;
+            hitInfo = wallHit;
         }
-        else if (flag2)
+        else if (ceilingFound)
         {
-            hitInfo = raycastHit2;
+            hitInfo = ceilingHit;
         }
 
         BaseRig.position = hitInfo.point;
