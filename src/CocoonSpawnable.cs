@@ -70,19 +70,19 @@ public class CocoonSpawnable : MonoBehaviour, ISpawnable
 	public ValidSpawn GetCorner(Vector3 Position, RaycastHit Hit, LevelNode1 Node, Spawner1 spawner)
 	{
 		Vector3 point = Hit.point;
-		Vector3 point2 = point + Vector3.up * 1.1f;
-		BarrelSpawn.RayCastHelper[] array = new BarrelSpawn.RayCastHelper[]
+		Vector3 spawnPoint = point + Vector3.up * 1.1f;
+		BarrelSpawn.RayCastHelper[] wallRays = new BarrelSpawn.RayCastHelper[]
 		{
-			new BarrelSpawn.RayCastHelper(new Ray(point2, Vector3.left)),
-			new BarrelSpawn.RayCastHelper(new Ray(point2, Vector3.right)),
-			new BarrelSpawn.RayCastHelper(new Ray(point2, Vector3.forward)),
-			new BarrelSpawn.RayCastHelper(new Ray(point2, Vector3.back))
+			new BarrelSpawn.RayCastHelper(new Ray(spawnPoint, Vector3.left)),
+			new BarrelSpawn.RayCastHelper(new Ray(spawnPoint, Vector3.right)),
+			new BarrelSpawn.RayCastHelper(new Ray(spawnPoint, Vector3.forward)),
+			new BarrelSpawn.RayCastHelper(new Ray(spawnPoint, Vector3.back))
 		};
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < wallRays.Length; i++)
 		{
-			BarrelSpawn.RayCastHelper rayCastHelper = array[i];
-			bool flag = Physics.Raycast(rayCastHelper.myRay, out rayCastHelper.myHit, 1.5f, Strafe_Utils.OnlyTheseLayers(new int[1]));
-			if (flag)
+			BarrelSpawn.RayCastHelper rayCastHelper = wallRays[i];
+			bool rayHit = Physics.Raycast(rayCastHelper.myRay, out rayCastHelper.myHit, 1.5f, Strafe_Utils.OnlyTheseLayers(new int[1]));
+			if (rayHit)
 			{
 				// Convex mesh colliders do not count as walls; other collider types do.
 				MeshCollider meshCollider = rayCastHelper.myHit.collider as MeshCollider;
@@ -102,48 +102,48 @@ public class CocoonSpawnable : MonoBehaviour, ISpawnable
 					// The shift uses the wall ray's distance. For example, a wall distance of
 					// 1.4 moves the point 0.4 along the ray.
 					float distance = rayCastHelper.myHit.distance - 1f;
-					point2 += distance * rayCastHelper.myRay.direction;
+					spawnPoint += distance * rayCastHelper.myRay.direction;
 				}
 				// The flag is cleared so the second pass starts from false.
 				rayCastHelper.didHit = false;
 			}
 		}
-		for (int j = 0; j < array.Length; j++)
+		for (int j = 0; j < wallRays.Length; j++)
 		{
-			BarrelSpawn.RayCastHelper rayCastHelper2 = array[j];
-			rayCastHelper2.myRay.origin = point2;
-			bool flag2 = Physics.Raycast(rayCastHelper2.myRay, out rayCastHelper2.myHit, 1.5f, Strafe_Utils.OnlyTheseLayers(new int[1]));
-			if (flag2)
+			BarrelSpawn.RayCastHelper rayCastHelper = wallRays[j];
+			rayCastHelper.myRay.origin = spawnPoint;
+			bool rayHit = Physics.Raycast(rayCastHelper.myRay, out rayCastHelper.myHit, 1.5f, Strafe_Utils.OnlyTheseLayers(new int[1]));
+			if (rayHit)
 			{
-				MeshCollider meshCollider2 = rayCastHelper2.myHit.collider as MeshCollider;
-				if (meshCollider2 != null)
+				MeshCollider meshCollider = rayCastHelper.myHit.collider as MeshCollider;
+				if (meshCollider != null)
 				{
-					if (!meshCollider2.convex)
+					if (!meshCollider.convex)
 					{
-						rayCastHelper2.didHit = true;
+						rayCastHelper.didHit = true;
 					}
 				}
 				else
 				{
-					rayCastHelper2.didHit = true;
+					rayCastHelper.didHit = true;
 				}
 			}
 		}
 		// A corner needs exactly one wall on the x axis and exactly one on the z axis.
-		if (array[0].didHit ^ array[1].didHit && array[2].didHit ^ array[3].didHit)
+		if (wallRays[0].didHit ^ wallRays[1].didHit && wallRays[2].didHit ^ wallRays[3].didHit)
 		{
 			// Fails if the spot is blocked, or if there is no floor within 1.4 below it.
-			bool flag3 = Physics.CheckCapsule(point2 + Vector3.up * 0.1f, point2 + Vector3.down * 0.2f, 0.3f);
-			if (flag3)
+			bool blocked = Physics.CheckCapsule(spawnPoint + Vector3.up * 0.1f, spawnPoint + Vector3.down * 0.2f, 0.3f);
+			if (blocked)
 			{
 				return null;
 			}
-			bool flag4 = Physics.Raycast(new Ray(point2, Vector3.down), 1.4f, Strafe_Utils.OnlyTheseLayers(new int[1]));
-			if (!flag4)
+			bool floorBelow = Physics.Raycast(new Ray(spawnPoint, Vector3.down), 1.4f, Strafe_Utils.OnlyTheseLayers(new int[1]));
+			if (!floorBelow)
 			{
 				return null;
 			}
-			return new ValidSpawn(this.SpawnableType, Quaternion.identity * Quaternion.AngleAxis(-90f, Vector3.right), point2, Node, spawner)
+			return new ValidSpawn(this.SpawnableType, Quaternion.identity * Quaternion.AngleAxis(-90f, Vector3.right), spawnPoint, Node, spawner)
 			{
 				savedParams = new float[]
 				{
