@@ -146,10 +146,10 @@ public class CommandLineText : MonoBehaviour {
 		for(int i = 0; i < controller.PossibleCommands.Length; i++){
 			if(command == controller.PossibleCommands[i].InputString){
 				if(controller.PossibleCommands[i].Unlocked){
-					int num;
+					int responseNumber;
 					// A numeric SuccessResponse is a localization key. The password string is not,
 					// so it is printed as it stands.
-					if(int.TryParse(controller.PossibleCommands[i].SuccessResponse,out num) && num != 910727){
+					if(int.TryParse(controller.PossibleCommands[i].SuccessResponse,out responseNumber) && responseNumber != 910727){
 						CommandResponse(SmartLocalization.LanguageManager.Instance.GetTextValue(controller.PossibleCommands[i].SuccessResponse) + " " + command.ToUpper() + "...", command);
 					}else{
 						// The password command only prints its response while a prompt from "ENTER
@@ -236,26 +236,26 @@ public class CommandLineText : MonoBehaviour {
 	/// tracked in lines so it scrolls with the rest.
 	/// </summary>
 	private RectTransform AddTextLine(GameObject obj, string text, bool header = false){
-		GameObject obj2;
-		obj2 = (GameObject)Instantiate(obj);
-		obj2.SetActive(true);
-		obj2.transform.SetParent(transform.parent.parent);
-		RectTransform rect = obj2.GetComponent<RectTransform>();
+		GameObject copy;
+		copy = (GameObject)Instantiate(obj);
+		copy.SetActive(true);
+		copy.transform.SetParent(transform.parent.parent);
+		RectTransform rect = copy.GetComponent<RectTransform>();
 		rect.position = obj.GetComponent<RectTransform>().position;
 		rect.localRotation = myRect.localRotation;
 		rect.localScale = new Vector3(0.85f, 0.85f, 1);
 		if (!header) {
-			Text[] texts = obj2.GetComponentsInChildren<Text>();
+			Text[] texts = copy.GetComponentsInChildren<Text>();
 			// The text goes into the last Text found under the copy.
 			texts[texts.Length - 1].text = text;
 		} else {
-			Header head = obj2.GetComponent<Header>();
+			Header head = copy.GetComponent<Header>();
 			if(head != null){
 				// Header copies are display-only, so their input hooks are removed.
 				head.Controllable = false;
 				head.ForceToggle(false);
 				head.OnSubmit= null;
-				Destroy(obj2.GetComponent<UnityEngine.EventSystems.EventTrigger>());
+				Destroy(copy.GetComponent<UnityEngine.EventSystems.EventTrigger>());
 			}
 		}
 		lines.Add(rect);
