@@ -12,14 +12,14 @@ public class EnsurePlayerDoesntFallThroughTheFloor : MonoBehaviour
 		if (!this.m_initialized)
 		{
 			this.m_initialized = true;
-			CharacterController component = base.transform.root.GetComponent<CharacterController>();
-			CharacterController component2 = base.GetComponent<CharacterController>();
-			component2.center = component.center;
-			component2.slopeLimit = component.slopeLimit;
-			component2.skinWidth = component.skinWidth;
-			component2.radius = component.radius;
-			component2.height = component.height;
-			component2.stepOffset = component.stepOffset;
+			CharacterController rootController = base.transform.root.GetComponent<CharacterController>();
+			CharacterController ownController = base.GetComponent<CharacterController>();
+			ownController.center = rootController.center;
+			ownController.slopeLimit = rootController.slopeLimit;
+			ownController.skinWidth = rootController.skinWidth;
+			ownController.radius = rootController.radius;
+			ownController.height = rootController.height;
+			ownController.stepOffset = rootController.stepOffset;
 			UnityEngine.Object.Destroy(this);
 		}
 	}
