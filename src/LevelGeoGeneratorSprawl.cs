@@ -121,32 +121,32 @@ public class LevelGeoGeneratorSprawl : LevelGeoGenerator
 
 	protected override bool TryExhuastAllPermutations(LevelNode1 node1, LevelNode1 node2, List<LevelNode1> RelevantRoomsForCollision = null)
 	{
-		List<DoorWay1> list = Enumerable.ToList<DoorWay1>(node1.readonlyDoors);
-		List<DoorWay1> doorWays = Enumerable.ToList<DoorWay1>(node2.readonlyDoors);
+		List<DoorWay1> node1Doors = Enumerable.ToList<DoorWay1>(node1.readonlyDoors);
+		List<DoorWay1> node2Doors = Enumerable.ToList<DoorWay1>(node2.readonlyDoors);
 		// One representative door per distinct Dimension, tried widest first; doors sized (2,3),
 		// (2,3), (4,3) give two sizes, with 4 tried before 2.
-		List<DoorWay1> Dimension = Enumerable.ToList<DoorWay1>(Enumerable.Select<IGrouping<Vector2, DoorWay1>, DoorWay1>(Enumerable.GroupBy<DoorWay1, Vector2>(list, (DoorWay1 n) => n.Dimension), (IGrouping<Vector2, DoorWay1> n) => Enumerable.First<DoorWay1>(n)));
-		Dimension = Enumerable.ToList<DoorWay1>(Enumerable.OrderByDescending<DoorWay1, float>(Dimension, (DoorWay1 d) => d.Dimension.x));
-		List<DoorWay1>.Enumerator enumerator = Dimension.GetEnumerator();
+		List<DoorWay1> doorsBySize = Enumerable.ToList<DoorWay1>(Enumerable.Select<IGrouping<Vector2, DoorWay1>, DoorWay1>(Enumerable.GroupBy<DoorWay1, Vector2>(node1Doors, (DoorWay1 n) => n.Dimension), (IGrouping<Vector2, DoorWay1> n) => Enumerable.First<DoorWay1>(n)));
+		doorsBySize = Enumerable.ToList<DoorWay1>(Enumerable.OrderByDescending<DoorWay1, float>(doorsBySize, (DoorWay1 d) => d.Dimension.x));
+		List<DoorWay1>.Enumerator enumerator = doorsBySize.GetEnumerator();
 		while (enumerator.MoveNext())
 		{
 			DoorWay1 current = enumerator.Current;
 			// Only node1's unattached doors of the current size are candidates, and likewise for
 			// node2 below.
-			List<DoorWay1> list1 = Enumerable.ToList<DoorWay1>(Enumerable.Where<DoorWay1>(list, (DoorWay1 d) => (d.Dimension != current.Dimension ? false : !d.attached)));
-			List<DoorWay1> doorWays1 = Enumerable.ToList<DoorWay1>(Enumerable.Where<DoorWay1>(doorWays, (DoorWay1 d) => (d.Dimension != current.Dimension ? false : !d.attached)));
+			List<DoorWay1> node1FreeDoors = Enumerable.ToList<DoorWay1>(Enumerable.Where<DoorWay1>(node1Doors, (DoorWay1 d) => (d.Dimension != current.Dimension ? false : !d.attached)));
+			List<DoorWay1> node2FreeDoors = Enumerable.ToList<DoorWay1>(Enumerable.Where<DoorWay1>(node2Doors, (DoorWay1 d) => (d.Dimension != current.Dimension ? false : !d.attached)));
 			// A size is skipped when either room has no free door of it.
-			if (list1.Count < 1 || doorWays1.Count < 1)
+			if (node1FreeDoors.Count < 1 || node2FreeDoors.Count < 1)
 			{
 				continue;
 			}
-			List<DoorWay1> doorWays2 = new List<DoorWay1>(doorWays1);
-			while (list1.Count > 0)
+			List<DoorWay1> node2UntriedDoors = new List<DoorWay1>(node2FreeDoors);
+			while (node1FreeDoors.Count > 0)
 			{
-				DoorWay1 item = list1[LevelGenManager.Random.Next(0, list1.Count)];
-				while (doorWays2.Count > 0)
+				DoorWay1 node1Door = node1FreeDoors[LevelGenManager.Random.Next(0, node1FreeDoors.Count)];
+				while (node2UntriedDoors.Count > 0)
 				{
-					DoorWay1 doorWay = doorWays2[LevelGenManager.Random.Next(0, doorWays2.Count)];
+					DoorWay1 node2Door = node2UntriedDoors[LevelGenManager.Random.Next(0, node2UntriedDoors.Count)];
 					if (RelevantRoomsForCollision == null)
 					{
 						RelevantRoomsForCollision = this.PlacedNodes[0];
@@ -154,17 +154,17 @@ public class LevelGeoGeneratorSprawl : LevelGeoGenerator
 					RelevantRoomsForCollision = RelevantRoomsForCollision.GetRange(0, 1);
 					// On a failed snap the node2 door is dropped so it is not tried again; the
 					// first successful snap records node1's door and ends the search.
-					if (!node1.SnapToMyDoor(item, node2, doorWay, RelevantRoomsForCollision.ToArray(), true))
+					if (!node1.SnapToMyDoor(node1Door, node2, node2Door, RelevantRoomsForCollision.ToArray(), true))
 					{
-						doorWays2.Remove(doorWay);
+						node2UntriedDoors.Remove(node2Door);
 					}
 					else
 					{
-						this.connectedDoorWays.Add(item);
+						this.connectedDoorWays.Add(node1Door);
 						return true;
 					}
 				}
-				list1.Remove(item);
+				node1FreeDoors.Remove(node1Door);
 			}
 		}
 		return false;
