@@ -44,14 +44,14 @@ public class DummySpeedzoneRoom : MonoBehaviour
             StrafeMan_Controller.SpeedzoneRoom.transform.rotation = transform.rotation;
             StrafeMan_Controller.playerComponent.transform.parent = null;
         }
-        var component = StrafeMan_Controller.SpeedzoneRoom.GetComponent<TempSpeedZone>();
-        var componentInChildren = component.Doors[StrafeMan_Controller.SpeedZone].GetComponentInChildren<SECTR_Portal>();
-        var component1 = portals[StrafeMan_Controller.SpeedZone].GetComponent<DoorWay1>();
-        var component2 = component1.attachedTo.GetComponent<SECTR_Portal>();
+        var tempSpeedZone = StrafeMan_Controller.SpeedzoneRoom.GetComponent<TempSpeedZone>();
+        var roomPortal = tempSpeedZone.Doors[StrafeMan_Controller.SpeedZone].GetComponentInChildren<SECTR_Portal>();
+        var dummyDoor = portals[StrafeMan_Controller.SpeedZone].GetComponent<DoorWay1>();
+        var levelPortal = dummyDoor.attachedTo.GetComponent<SECTR_Portal>();
         // The level's portal now leads into the real room, and the room's matching door leads
         // back; the dummy's portal is cleared.
-        component2.FrontSector = component.GetComponent<SECTR_Sector>();
-        componentInChildren.FrontSector = component2.transform.root.GetComponent<SECTR_Sector>();
+        levelPortal.FrontSector = tempSpeedZone.GetComponent<SECTR_Sector>();
+        roomPortal.FrontSector = levelPortal.transform.root.GetComponent<SECTR_Sector>();
         portals[StrafeMan_Controller.SpeedZone].FrontSector = null;
         transform.position = new Vector3(1000f, 1000f, 1000f);
     }
