@@ -25,17 +25,17 @@ public static class CanyonSpawnHelper
 	{
 		try
 		{
-			MeshRenderer component = hit.transform.gameObject.GetComponent<MeshRenderer>();
+			MeshRenderer meshRenderer = hit.transform.gameObject.GetComponent<MeshRenderer>();
 			// A renderer with exactly one material needs no triangle lookup, so this skips the
 			// submesh search.
-			if (component != null && component.sharedMaterials.Length == 1)
+			if (meshRenderer != null && meshRenderer.sharedMaterials.Length == 1)
 			{
-				return component.sharedMaterial;
+				return meshRenderer.sharedMaterial;
 			}
 		}
-		catch (Exception message)
+		catch (Exception exception)
 		{
-			Debug.LogError(message);
+			Debug.LogError(exception);
 		}
 		try
 		{
@@ -44,7 +44,7 @@ public static class CanyonSpawnHelper
 			{
 				// The hit triangle's three vertex indices, in order, are matched against each
 				// submesh's triangle list to find which material slot it belongs to.
-				int[] array = new int[]
+				int[] hitTriangle = new int[]
 				{
 					mesh.triangles[hit.triangleIndex * 3],
 					mesh.triangles[hit.triangleIndex * 3 + 1],
@@ -55,13 +55,13 @@ public static class CanyonSpawnHelper
 					int[] triangles = mesh.GetTriangles(i);
 					for (int j = 0; j < triangles.Length; j += 3)
 					{
-						if (triangles[j] == array[0] && triangles[j + 1] == array[1] && triangles[j + 2] == array[2])
+						if (triangles[j] == hitTriangle[0] && triangles[j + 1] == hitTriangle[1] && triangles[j + 2] == hitTriangle[2])
 						{
-							MeshRenderer component2 = hit.transform.gameObject.GetComponent<MeshRenderer>();
-							if (component2 != null)
+							MeshRenderer meshRenderer = hit.transform.gameObject.GetComponent<MeshRenderer>();
+							if (meshRenderer != null)
 							{
 								// Submesh index i is used directly as the material slot index.
-								return component2.sharedMaterials[i];
+								return meshRenderer.sharedMaterials[i];
 							}
 						}
 					}
@@ -69,9 +69,9 @@ public static class CanyonSpawnHelper
 				return null;
 			}
 		}
-		catch (Exception message2)
+		catch (Exception exception)
 		{
-			Debug.LogError(message2);
+			Debug.LogError(exception);
 			return null;
 		}
 		return null;
@@ -81,14 +81,14 @@ public static class CanyonSpawnHelper
 	{
 		if (go)
 		{
-			MeshFilter component = go.GetComponent<MeshFilter>();
-			if (component)
+			MeshFilter meshFilter = go.GetComponent<MeshFilter>();
+			if (meshFilter)
 			{
-				Mesh mesh = component.sharedMesh;
+				Mesh mesh = meshFilter.sharedMesh;
 				// Falls back to the instance mesh when no shared mesh is assigned.
 				if (!mesh)
 				{
-					mesh = component.mesh;
+					mesh = meshFilter.mesh;
 				}
 				if (mesh)
 				{
