@@ -5,10 +5,10 @@ public class CanyonItemThrow : MonoBehaviour {
 	public void ThrowItem(GameObject item){
 		// Spawns 1 forward, 2 up and 0.5 right, then adds physics and convex colliders so the copy
 		// can fall and collide.
-		GameObject go2 = Instantiate (item, transform.position + transform.forward + transform.up * 2.0f + transform.right * 0.5f, Quaternion.identity) as GameObject;
-		go2.GetComponentInChildren<InventoryItem>().inGlassBox = false;
-		Rigidbody rigid = go2.AddComponent <Rigidbody> ();
-		MeshRenderer[] renderers = go2.GetComponentsInChildren<MeshRenderer>();
+		GameObject thrownItem = Instantiate (item, transform.position + transform.forward + transform.up * 2.0f + transform.right * 0.5f, Quaternion.identity) as GameObject;
+		thrownItem.GetComponentInChildren<InventoryItem>().inGlassBox = false;
+		Rigidbody rigid = thrownItem.AddComponent <Rigidbody> ();
+		MeshRenderer[] renderers = thrownItem.GetComponentsInChildren<MeshRenderer>();
 		foreach(MeshRenderer rend in renderers){
 			MeshCollider temp = rend.gameObject.AddComponent<MeshCollider>();
 			temp.convex = true;
