@@ -9,28 +9,28 @@ public class EnemieSet : MonoBehaviour
 
 	public void RandomizeEnemies(List<SpawnTask> SpawnTask)
 	{
-		List<int> list = new List<int>();
+		List<int> eligibleSlots = new List<int>();
 		for (int i = 0; i < SpawnTask.Count; i++)
 		{
 			var spawnTask = SpawnTask[i];
 			if (spawnTask != null && !(spawnTask.Spawnable == null))
 			{
-				SectrSpawner component = spawnTask.Spawnable.GetComponent<SectrSpawner>();
+				SectrSpawner sectrSpawner = spawnTask.Spawnable.GetComponent<SectrSpawner>();
 				// Only spawners whose prefab has no Glutton2_Controller are eligible for
 				// replacement.
-				if (component != null && component.ToSpawn.GetComponent<Glutton2_Controller>() == null)
+				if (sectrSpawner != null && sectrSpawner.ToSpawn.GetComponent<Glutton2_Controller>() == null)
 				{
-					list.Add(i);
+					eligibleSlots.Add(i);
 				}
 			}
 		}
-		List<GameObject> list2 = this.RetrieveRandomizedEnemies(list.Count);
+		List<GameObject> replacements = this.RetrieveRandomizedEnemies(eligibleSlots.Count);
 		// Shuffling the indices makes the slots left unchanged random when there are fewer enemies
 		// than eligible slots.
-		vp_Utility.RandomizeList<int>(list);
-		for (int j = 0; j < list2.Count; j++)
+		vp_Utility.RandomizeList<int>(eligibleSlots);
+		for (int j = 0; j < replacements.Count; j++)
 		{
-			SpawnTask[list[j]].Spawnable = list2[j];
+			SpawnTask[eligibleSlots[j]].Spawnable = replacements[j];
 		}
 	}
 
