@@ -226,13 +226,13 @@ public class MerchantEntrance : MonoBehaviour
 		{
 			// Checks a 15-unit sphere centred 16 units in front of the door along -forward; an
 			// aggro'd living root-level enemy keeps the door shut.
-			Collider[] array = Physics.OverlapSphere(transform.position - transform.forward * 16f, 15f);
-			for (int i = 0; i < array.Length; i++)
+			Collider[] nearby = Physics.OverlapSphere(transform.position - transform.forward * 16f, 15f);
+			for (int i = 0; i < nearby.Length; i++)
 			{
-				if (!(array[i].transform.parent != null))
+				if (!(nearby[i].transform.parent != null))
 				{
-					Enemy_Controller component = array[i].GetComponent<Enemy_Controller>();
-					if (component != null && component.myHealth.health > 0f && component.HasBeenAudioAggrod)
+					Enemy_Controller enemy = nearby[i].GetComponent<Enemy_Controller>();
+					if (enemy != null && enemy.myHealth.health > 0f && enemy.HasBeenAudioAggrod)
 					{
 						return;
 					}
