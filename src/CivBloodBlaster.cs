@@ -72,10 +72,10 @@ public class CivBloodBlaster : MonoBehaviour, ISpawnable
 		for (int i = 0; i < this.BloodCount; i++)
 		{
 			// Each spray is placed 1.5 units above the origin and put on layer 29.
-			GameObject gameObject = UnityEngine.Object.Instantiate(this.BloodSpray, new Vector3(base.transform.position.x, base.transform.position.y + 1.5f, base.transform.position.z), UnityEngine.Random.rotation) as GameObject;
-			gameObject.SetActive(true);
-			Strafe_Utils.RecursiveSetLayer(gameObject, 29);
-			gameObject.GetComponentInChildren<ParticleSystem>().Play();
+			GameObject spray = UnityEngine.Object.Instantiate(this.BloodSpray, new Vector3(base.transform.position.x, base.transform.position.y + 1.5f, base.transform.position.z), UnityEngine.Random.rotation) as GameObject;
+			spray.SetActive(true);
+			Strafe_Utils.RecursiveSetLayer(spray, 29);
+			spray.GetComponentInChildren<ParticleSystem>().Play();
 			this.BloodSpray.transform.rotation = UnityEngine.Random.rotation;
 		}
 	}
@@ -93,8 +93,8 @@ public class CivBloodBlaster : MonoBehaviour, ISpawnable
 		{
 			return null;
 		}
-		bool flag = Physics.CheckSphere(Hit.point + new Vector3(0f, 1.7f, 0f), 1.5f);
-		if (flag)
+		bool blocked = Physics.CheckSphere(Hit.point + new Vector3(0f, 1.7f, 0f), 1.5f);
+		if (blocked)
 		{
 			return null;
 		}
