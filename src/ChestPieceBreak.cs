@@ -59,14 +59,14 @@ public class ChestPieceBreak : ArmorBreak, IHandlesHealth
 	{
 		if (this.SpawnOnBreak != null)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(this.SpawnOnBreak, base.transform.position, base.transform.rotation) as GameObject;
-			Rigidbody component = gameObject.GetComponent<Rigidbody>();
-			if (component != null)
+			GameObject debris = UnityEngine.Object.Instantiate(this.SpawnOnBreak, base.transform.position, base.transform.rotation) as GameObject;
+			Rigidbody debrisBody = debris.GetComponent<Rigidbody>();
+			if (debrisBody != null)
 			{
 				// Debris is thrown mostly along its forward axis with a random spread, scaled by
 				// addedPopOffUpForce.
-				component.velocity = (gameObject.transform.forward * 2f + UnityEngine.Random.onUnitSphere) * this.addedPopOffUpForce;
-				component.angularVelocity = UnityEngine.Random.onUnitSphere;
+				debrisBody.velocity = (debris.transform.forward * 2f + UnityEngine.Random.onUnitSphere) * this.addedPopOffUpForce;
+				debrisBody.angularVelocity = UnityEngine.Random.onUnitSphere;
 			}
 		}
 	}
