@@ -221,8 +221,8 @@ public class DescriptionTextController : MonoBehaviour {
 
 		// Height is capped at 400 and mapped linearly to Y scale: 50 gives 0.03, 400 gives 0.03 +
 		// 7 * 0.0125 = 0.1175.
-		float num = Mathf.Min( MyText.preferredHeight, 400.0f ); 
-        this.transform.localScale = new Vector3(this.transform.localScale.x, 0.03f + ((num - 50.0f) / 50.0f) * 0.0125f, this.transform.localScale.z);
+		float textHeight = Mathf.Min( MyText.preferredHeight, 400.0f ); 
+        this.transform.localScale = new Vector3(this.transform.localScale.x, 0.03f + ((textHeight - 50.0f) / 50.0f) * 0.0125f, this.transform.localScale.z);
 	}
 
 
