@@ -13,8 +13,8 @@ public class CheckBlowOutCloset : MonoBehaviour
 		if (this.Check)
 		{
 			this.Check = false;
-			MonsterClosetCanyon[] array = UnityEngine.Object.FindObjectsOfType<MonsterClosetCanyon>();
-			foreach (MonsterCloset monsterCloset in array)
+			MonsterClosetCanyon[] closets = UnityEngine.Object.FindObjectsOfType<MonsterClosetCanyon>();
+			foreach (MonsterCloset monsterCloset in closets)
 			{
 				if (monsterCloset.transform.childCount > 0)
 				{
