@@ -17,12 +17,12 @@ public static class ObjectPoolController
 
 	public static GameObject InstantiateWithoutPool(GameObject prefab)
 	{
-		return (GameObject)Object.Instantiate(prefab);
+		return Object.Instantiate(prefab);
 	}
 
 	public static GameObject InstantiateWithoutPool(GameObject prefab, Vector3 position, Quaternion quaternion)
 	{
-		return (GameObject)Object.Instantiate(prefab, position, quaternion);
+		return Object.Instantiate(prefab, position, quaternion);
 	}
 
 	public static void Destroy(GameObject obj)

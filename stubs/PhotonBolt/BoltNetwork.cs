@@ -115,7 +115,7 @@ namespace Bolt
 		public GameObject Instantiate(PrefabId prefabId, Vector3 position, Quaternion rotation)
 		{
 			GameObject prefab = LoadPrefab(prefabId);
-			return prefab == null ? null : (GameObject)UnityEngine.Object.Instantiate(prefab, position, rotation);
+			return prefab == null ? null : UnityEngine.Object.Instantiate(prefab, position, rotation);
 		}
 
 		public void Destroy(GameObject gameObject) { UnityEngine.Object.Destroy(gameObject); }
@@ -186,7 +186,7 @@ public static class BoltNetwork
 			Debug.LogError("[Bolt] Prefab " + prefab.name + " has no BoltEntity component");
 			return null;
 		}
-		return Attach((GameObject)UnityEngine.Object.Instantiate(prefab, position, rotation), template.prefabId);
+		return Attach(UnityEngine.Object.Instantiate(prefab, position, rotation), template.prefabId);
 	}
 
 	public static void Destroy(GameObject gameObject)

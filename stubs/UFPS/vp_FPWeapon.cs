@@ -46,7 +46,7 @@ public class vp_FPWeapon : vp_Weapon
 		m_Controller = Root.GetComponent<vp_FPController>();
 		if (WeaponModel == null && WeaponPrefab != null)
 		{
-			WeaponModel = (GameObject)Instantiate(WeaponPrefab);
+			WeaponModel = Instantiate(WeaponPrefab);
 			WeaponModel.transform.parent = transform;
 			WeaponModel.transform.localPosition = Vector3.zero;
 			WeaponModel.transform.localRotation = Quaternion.identity;

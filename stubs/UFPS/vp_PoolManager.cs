@@ -30,7 +30,7 @@ public class vp_PoolManager : MonoBehaviour
 	{
 		vp_PoolManager pm = m_Instance;
 		if (pm == null || !pm.enabled || pm.IgnoredPrefabs.Contains(original))
-			return (GameObject)Object.Instantiate(original, position, rotation);
+			return Object.Instantiate(original, position, rotation);
 		List<Object> list;
 		if (pm.m_AvailableObjects.TryGetValue(original.name, out list))
 		{
@@ -46,7 +46,7 @@ public class vp_PoolManager : MonoBehaviour
 				return go;
 			}
 		}
-		GameObject made = (GameObject)Object.Instantiate(original, position, rotation);
+		GameObject made = Object.Instantiate(original, position, rotation);
 		made.name = original.name;
 		List<Object> unique;
 		if (!pm.m_UniqueObjects.TryGetValue(original.name, out unique)) pm.m_UniqueObjects[original.name] = unique = new List<Object>();

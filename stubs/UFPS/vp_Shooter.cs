@@ -55,7 +55,7 @@ public class vp_Shooter : vp_Component
 		base.Start();
 		if (MuzzleFlashPrefab != null && m_MuzzleFlash == null)
 		{
-			m_MuzzleFlash = (GameObject)Instantiate(MuzzleFlashPrefab, m_OperatorTransform.position, m_OperatorTransform.rotation);
+			m_MuzzleFlash = Instantiate(MuzzleFlashPrefab, m_OperatorTransform.position, m_OperatorTransform.rotation);
 			m_MuzzleFlash.name = transform.name + "MuzzleFlash";
 			m_MuzzleFlash.transform.parent = m_OperatorTransform;
 		}
