@@ -56,7 +56,7 @@ namespace UnityEngine
                 var p = m.GetParameters();
                 var t = p.Length == 1 ? p[0].ParameterType : null;
                 object arg = t == typeof(float) ? floatParameter : t == typeof(int) ? intParameter : t == typeof(string) ? stringParameter
-                    : t == typeof(AnimationEvent) ? this : (object)objectReferenceParameter;
+                    : t == typeof(AnimationEvent) ? this : objectReferenceParameter;
                 go.SendMessage(functionName, arg, SendMessageOptions.DontRequireReceiver);
                 return;
             }

@@ -46,8 +46,8 @@ namespace UnityEngine
         {
             if (minInclusive == maxExclusive) return minInclusive;
             uint r = NextUInt();
-            if (minInclusive < maxExclusive) return (int)(minInclusive + (long)(r % (uint)((long)maxExclusive - minInclusive)));
-            return (int)(minInclusive - (long)(r % (uint)((long)minInclusive - maxExclusive)));
+            if (minInclusive < maxExclusive) return (int)(minInclusive + r % (uint)((long)maxExclusive - minInclusive));
+            return (int)(minInclusive - r % (uint)((long)minInclusive - maxExclusive));
         }
 
         public static Vector3 onUnitSphere
