@@ -51,12 +51,12 @@ namespace UnityEngine
         {
             foreach (var c in go.GetComponents<MonoBehaviour>())
             {
-                var m = Engine.FindMethod(c.GetType(), functionName, 1);
-                if (m == null) continue;
-                var p = m.GetParameters();
-                var t = p.Length == 1 ? p[0].ParameterType : null;
-                object arg = t == typeof(float) ? floatParameter : t == typeof(int) ? intParameter : t == typeof(string) ? stringParameter
-                    : t == typeof(AnimationEvent) ? this : objectReferenceParameter;
+                var method = Engine.FindMethod(c.GetType(), functionName, 1);
+                if (method == null) continue;
+                var parameters = method.GetParameters();
+                var parameterType = parameters.Length == 1 ? parameters[0].ParameterType : null;
+                object arg = parameterType == typeof(float) ? floatParameter : parameterType == typeof(int) ? intParameter : parameterType == typeof(string) ? stringParameter
+                    : parameterType == typeof(AnimationEvent) ? this : objectReferenceParameter;
                 go.SendMessage(functionName, arg, SendMessageOptions.DontRequireReceiver);
                 return;
             }

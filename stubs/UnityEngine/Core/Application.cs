@@ -14,19 +14,19 @@ namespace UnityEngine
         {
             get
             {
-                var p = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
-                if (string.IsNullOrEmpty(p))
-                    p = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local", "share", "game-scripts");
-                Directory.CreateDirectory(p);
-                return p;
+                var path = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
+                if (string.IsNullOrEmpty(path))
+                    path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local", "share", "game-scripts");
+                Directory.CreateDirectory(path);
+                return path;
             }
         }
         public static string dataPath
         {
             get
             {
-                var p = Environment.GetEnvironmentVariable("UNITY_DATA_PATH");
-                return string.IsNullOrEmpty(p) ? Path.Combine(AppContext.BaseDirectory, "Data") : p;
+                var path = Environment.GetEnvironmentVariable("UNITY_DATA_PATH");
+                return string.IsNullOrEmpty(path) ? Path.Combine(AppContext.BaseDirectory, "Data") : path;
             }
         }
         public static bool isPlaying { get { return !Engine.EditMode; } }

@@ -86,12 +86,12 @@ namespace UnityEngine
         // Calls a message such as Awake or Update on the target, as Unity does; returns whether it had one.
         public static bool Message(Object target, string name, object arg = null, bool withArg = false)
         {
-            var m = FindMethod(target.GetType(), name, withArg ? 1 : 0);
-            if (m == null) return false;
+            var method = FindMethod(target.GetType(), name, withArg ? 1 : 0);
+            if (method == null) return false;
             try
             {
-                var result = m.Invoke(target, m.GetParameters().Length == 1 ? new[] { arg } : null);
-                if (result is IEnumerator e && target is MonoBehaviour mb && m.ReturnType == typeof(IEnumerator))
+                var result = method.Invoke(target, method.GetParameters().Length == 1 ? new[] { arg } : null);
+                if (result is IEnumerator e && target is MonoBehaviour mb && method.ReturnType == typeof(IEnumerator))
                     StartCoroutine(mb, e, name);
             }
             catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException ?? ex); }

@@ -15,8 +15,8 @@ namespace UnityEngine
         {
             Func<Object> build;
             if (path == null || !HostAssets.TryGetValue(path, out build)) return null;
-            var o = build();
-            return o != null && systemTypeInstance.IsInstanceOfType(o) ? o : null;
+            var asset = build();
+            return asset != null && systemTypeInstance.IsInstanceOfType(asset) ? asset : null;
         }
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
         public static Object[] LoadAll(string path) { return new Object[0]; }

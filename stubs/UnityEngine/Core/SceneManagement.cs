@@ -110,11 +110,11 @@ namespace UnityEngine.SceneManagement
         {
             while (s_Pending.Count > 0)
             {
-                var p = s_Pending[0];
+                var request = s_Pending[0];
                 s_Pending.RemoveAt(0);
-                var scene = p.Key;
+                var scene = request.Key;
                 int previous = s_Active;
-                if (p.Value == LoadSceneMode.Single)
+                if (request.Value == LoadSceneMode.Single)
                 {
                     foreach (var h in s_Loaded.ToArray()) Unload(new Scene { m_Handle = h });
                     Time.LevelLoaded();
@@ -126,8 +126,8 @@ namespace UnityEngine.SceneManagement
                 if (first) RuntimeInitialize(RuntimeInitializeLoadType.BeforeSceneLoad);
                 if (SceneBuilders.TryGetValue(scene.name, out var build)) build();
                 else Debug.Log("Loaded scene '" + scene.name + "' (the host holds nothing for it)");
-                if (p.Value == LoadSceneMode.Additive && previous != 0) s_Active = previous;
-                sceneLoaded?.Invoke(scene, p.Value);
+                if (request.Value == LoadSceneMode.Additive && previous != 0) s_Active = previous;
+                sceneLoaded?.Invoke(scene, request.Value);
                 if (first) { s_Started = true; RuntimeInitialize(RuntimeInitializeLoadType.AfterSceneLoad); }
             }
             foreach (var op in s_PendingOps.ToArray()) { s_PendingOps.Remove(op); op.Complete(); }

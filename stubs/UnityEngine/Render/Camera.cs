@@ -58,9 +58,9 @@ namespace UnityEngine
         {
             get
             {
-                var l = s_Enabled.FindAll(c => c != null && c.isActiveAndEnabled);
-                l.Sort((a, b) => a.depth.CompareTo(b.depth));
-                return l.ToArray();
+                var cameras = s_Enabled.FindAll(c => c != null && c.isActiveAndEnabled);
+                cameras.Sort((a, b) => a.depth.CompareTo(b.depth));
+                return cameras.ToArray();
             }
         }
         public static int allCamerasCount { get { return allCameras.Length; } }

@@ -48,13 +48,13 @@ namespace UnityEngine
         public void Emit() { Emit((int)Mathf.Round(Range(minEmission, maxEmission))); }
         public void Emit(int count)
         {
-            var l = List;
+            var particles = List;
             for (int i = 0; i < count; i++)
             {
                 float e = Range(minEnergy, maxEnergy);
                 Vector3 off = SpawnOffset(Range);
                 Vector3 v = worldVelocity + transform.TransformDirection(localVelocity) + new Vector3(Range(-rndVelocity.x, rndVelocity.x), Range(-rndVelocity.y, rndVelocity.y), Range(-rndVelocity.z, rndVelocity.z));
-                l.Add(new Particle { position = useWorldSpace ? transform.TransformPoint(off) : off, velocity = v, energy = e, startEnergy = e, size = Range(minSize, maxSize), color = Color.white });
+                particles.Add(new Particle { position = useWorldSpace ? transform.TransformPoint(off) : off, velocity = v, energy = e, startEnergy = e, size = Range(minSize, maxSize), color = Color.white });
             }
         }
         public void ClearParticles() { List.Clear(); }
@@ -63,14 +63,14 @@ namespace UnityEngine
         {
             if (!enabled) return;
             float dt = Time.deltaTime;
-            var l = List;
-            for (int i = l.Count - 1; i >= 0; i--)
+            var particles = List;
+            for (int i = particles.Count - 1; i >= 0; i--)
             {
-                var p = l[i];
+                var p = particles[i];
                 p.energy -= dt;
-                if (p.energy <= 0f) { l.RemoveAt(i); continue; }
+                if (p.energy <= 0f) { particles.RemoveAt(i); continue; }
                 p.position += p.velocity * dt;
-                l[i] = p;
+                particles[i] = p;
             }
             if (!emit) return;
             m_Accumulator += Range(minEmission, maxEmission) * dt;
