@@ -83,8 +83,8 @@ using UnityEngine;
         {
             while (true)
             {
-                float v = TrySearchPath();
-                yield return new WaitForSeconds(v);
+                float wait = TrySearchPath();
+                yield return new WaitForSeconds(wait);
             }
         }
 
@@ -95,8 +95,8 @@ using UnityEngine;
                 SearchPath();
                 return repathRate;
             }
-            float v = repathRate - (Time.time - lastRepath);
-            return v < 0 ? 0 : v;
+            float remaining = repathRate - (Time.time - lastRepath);
+            return remaining < 0 ? 0 : remaining;
         }
 
         public virtual void SearchPath()

@@ -150,18 +150,18 @@ namespace BehaviorDesigner.Runtime
             object done;
             if (map.TryGetValue(o, out done)) return done;
             if (Leaf(o)) return o;
-            var t = o.GetType();
+            var type = o.GetType();
             if (o is Array a)
             {
-                var na = Array.CreateInstance(t.GetElementType(), a.Length);
-                map[o] = na;
-                for (int i = 0; i < a.Length; i++) na.SetValue(Copy(a.GetValue(i), map), i);
-                return na;
+                var arrayCopy = Array.CreateInstance(type.GetElementType(), a.Length);
+                map[o] = arrayCopy;
+                for (int i = 0; i < a.Length; i++) arrayCopy.SetValue(Copy(a.GetValue(i), map), i);
+                return arrayCopy;
             }
-            var n = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
-            if (!t.IsValueType) map[o] = n;
-            foreach (var f in AllFields(t)) f.SetValue(n, f.FieldType.IsPrimitive ? f.GetValue(o) : Copy(f.GetValue(o), map));
-            return n;
+            var copy = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+            if (!type.IsValueType) map[o] = copy;
+            foreach (var f in AllFields(type)) f.SetValue(copy, f.FieldType.IsPrimitive ? f.GetValue(o) : Copy(f.GetValue(o), map));
+            return copy;
         }
 
         public BehaviorSource GetBehaviorSource() { return mBehaviorSource; }

@@ -68,13 +68,13 @@ namespace CinemaDirector
 
         internal override void Advance(float previousTime, float runningTime, float deltaTime)
         {
-            var a = GetActor();
-            if (a == null) return;
+            var actor = GetActor();
+            if (actor == null) return;
             bool wasIn = previousTime >= firetime && previousTime < EndTime;
             bool isIn = runningTime >= firetime && runningTime < EndTime;
-            if (!wasIn && runningTime >= firetime && previousTime < EndTime) Trigger(a);
-            if (isIn) UpdateTime(a, runningTime - firetime, deltaTime);
-            if (previousTime < EndTime && runningTime >= EndTime) End(a);
+            if (!wasIn && runningTime >= firetime && previousTime < EndTime) Trigger(actor);
+            if (isIn) UpdateTime(actor, runningTime - firetime, deltaTime);
+            if (previousTime < EndTime && runningTime >= EndTime) End(actor);
         }
     }
 

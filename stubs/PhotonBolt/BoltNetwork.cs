@@ -60,17 +60,17 @@ public static class BoltLoopback
 
 	public static BoltConnection Connect()
 	{
-		var c = new BoltConnection { ConnectionId = ++s_ids };
-		BoltNetwork.Connections.Add(c);
-		foreach (GlobalEventListener l in BoltNetwork.LiveListeners()) l.Connected(c);
-		return c;
+		var connection = new BoltConnection { ConnectionId = ++s_ids };
+		BoltNetwork.Connections.Add(connection);
+		foreach (GlobalEventListener l in BoltNetwork.LiveListeners()) l.Connected(connection);
+		return connection;
 	}
 
 	public static BoltEntity Proxy(BoltConnection from, PrefabId prefabId, Vector3 position, Quaternion rotation, bool giveControl = false)
 	{
-		BoltEntity e = BoltNetwork.Arrive(from, prefabId, position, rotation, null, true);
-		if (e != null && giveControl) e.ControlGiven();
-		return e;
+		BoltEntity entity = BoltNetwork.Arrive(from, prefabId, position, rotation, null, true);
+		if (entity != null && giveControl) entity.ControlGiven();
+		return entity;
 	}
 
 	// This peer's own entity as the peer sees it: a copy that shares its state (replicated at once); the peer's listeners are not here.
