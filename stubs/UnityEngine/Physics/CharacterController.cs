@@ -58,9 +58,9 @@ namespace UnityEngine
                 Bounds me = bounds;
                 Collider blocker = null;
                 float allowed = amount;
-                foreach (var o in others)
+                foreach (var other in others)
                 {
-                    Bounds b = o.bounds;
+                    Bounds b = other.bounds;
                     if (Overlaps(me, b, -1)) continue;
                     if (!Overlaps(me, b, axis)) continue;
                     float gap = amount > 0f ? PhysicsWorld.Axis(b.min, axis) - PhysicsWorld.Axis(me.max, axis) : PhysicsWorld.Axis(b.max, axis) - PhysicsWorld.Axis(me.min, axis);
@@ -71,7 +71,7 @@ namespace UnityEngine
                         continue;
                     }
                     // stops a hair short of the blocker (a contact offset), so a cast from the resting controller still finds it
-                    allowed = gap - Math.Sign(amount) * Eps; blocker = o;
+                    allowed = gap - Math.Sign(amount) * Eps; blocker = other;
                 }
                 transform.position += PhysicsWorld.Unit(axis, allowed);
                 if (blocker != null)
