@@ -30,7 +30,7 @@ public class AcidBubbleBullet : MonoBehaviour, IBulletOwner
 
 		// A sphere 1.5x the collider radius touching layer 30 bursts the bubble and damages the
 		// player, whatever layer-30 object was touched.
-		if (Physics.CheckSphere(transform.position, My_collider.radius * 1.5f, 1 << 30))
+		if (Physics.CheckSphere(transform.position, My_collider.radius * 1.5f, 1 << LayerNumber.Player))
 		{
 			ExplodeBullet(-RB.velocity.normalized);
             HealthHandler controller = HealthHandler.getHandler(StrafeMan_Controller.playerGameObject);

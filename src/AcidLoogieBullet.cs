@@ -70,7 +70,7 @@ public class AcidLoogieBullet : ReliableBullet, ITransientBulletData, IRangedEne
         // short of it.
         transform.position = hitInfo.point;
 
-        if (hitInfo.collider.gameObject.layer == 15 || hitInfo.collider.gameObject.layer == 14) {
+        if (hitInfo.collider.gameObject.layer == LayerNumber.EnemiesFlying || hitInfo.collider.gameObject.layer == LayerNumber.Enemies) {
             Enemy_Controller c = Enemy_Controller.GetEnemyController(hitInfo.collider.gameObject);
             if (c != null)
                 c.bulletHit(hitInfo);

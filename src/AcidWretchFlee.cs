@@ -111,7 +111,7 @@ public class AcidWretchFlee : Action
 
     public override void OnControllerColliderHit(ControllerColliderHit hit)
     {
-        if (hit.collider.gameObject.layer == 0)
+        if (hit.collider.gameObject.layer == LayerNumber.World)
         {
             hittingLevelGeo = true;
         }

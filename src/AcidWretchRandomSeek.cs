@@ -99,7 +99,7 @@ public class AcidWretchRandomSeek : Action {
 	public override void OnControllerColliderHit (ControllerColliderHit hit)
 	{
 		// Layer 0 is the only layer treated as level geometry.
-		if(hit.collider.gameObject.layer == 0) {
+		if(hit.collider.gameObject.layer == LayerNumber.World) {
 			hittingLevelGeo = true;
 		}
 	}

@@ -103,7 +103,7 @@ public class AcidWretchSeek : Action, OnControllerColliderHitHackFix {
 
 	public void OnControllerColliderHitHACKFIX (ControllerColliderHit hit)
 	{
-		if(hit.collider.gameObject.layer == 0) {
+		if(hit.collider.gameObject.layer == LayerNumber.World) {
 			hittingLevelGeo = true;
 		}
 	}

@@ -110,7 +110,7 @@ public class AggroStickControl : MonoBehaviour {
     void OnCollisionEnter(Collision col)
     {
         // Layer 30 hits are ignored, and a lure sticks only once.
-        if (col.gameObject.layer == 30 || hasStuck || fallen) return;
+        if (col.gameObject.layer == LayerNumber.Player || hasStuck || fallen) return;
         hasStuck = true;
 
         onEnemy = col.transform.root.GetComponentInChildren<Enemy_Controller>();
@@ -156,10 +156,10 @@ public class AggroStickControl : MonoBehaviour {
         fallRb.velocity = -transform.right * 0.2f;   
         fallRb.mass = 100;
         box.enabled = true;
-        gameObject.layer = 29;
+        gameObject.layer = LayerNumber.Static;
         // Children switch layer too so none keeps colliding as before.
         for (int i = 0; i < transform.childCount; i++)
-            transform.GetChild(i).gameObject.layer = 29;
+            transform.GetChild(i).gameObject.layer = LayerNumber.Static;
 
         transform.parent = null;
 

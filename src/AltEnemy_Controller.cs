@@ -734,7 +734,7 @@ public class AltEnemy_Controller : vp_EnemyController, IEnemyStatsDescriptors
 
 		// Layer 0 geometry between the head and the emitter moves the spawn point 0.1 back toward
 		// the head, so projectiles don't spawn inside or behind a wall.
-		if (Physics.Raycast(ray, out hit, to.magnitude, 1 << 0))
+		if (Physics.Raycast(ray, out hit, to.magnitude, 1 << LayerNumber.World))
 		{
 			projectileSource = hit.point - to.normalized * 0.1f;
 		}
@@ -1246,7 +1246,7 @@ public class AltEnemy_Controller : vp_EnemyController, IEnemyStatsDescriptors
 
 		// Layer 29 is applied to the whole hierarchy so the corpse stops counting as a live enemy
 		// in later raycasts and layer checks.
-		Strafe_Utils.RecursiveSetLayer(gameObject, 29);
+		Strafe_Utils.RecursiveSetLayer(gameObject, LayerNumber.Static);
 		this.enabled = false;
 		m_CharacterController.enabled = false;
 
@@ -1835,7 +1835,7 @@ public class AltEnemy_Controller : vp_EnemyController, IEnemyStatsDescriptors
 		{
 			foreach(Transform child in transform)
 			{
-				if (child.gameObject.layer == 0)
+				if (child.gameObject.layer == LayerNumber.World)
 				{
 					GameObjectExtensions.SetLayerRecursivelyIf(child.gameObject, 15, 0);
 				}
@@ -2355,7 +2355,7 @@ public class AltEnemy_Controller : vp_EnemyController, IEnemyStatsDescriptors
 				if (Physics.Raycast(ray, out hitInfo, visionDistance))
 				{
 					// Layer 30 is treated as the player being seen; any other hit blocks that ray.
-					if (hitInfo.collider.gameObject.layer == 30)
+					if (hitInfo.collider.gameObject.layer == LayerNumber.Player)
 					{
 						fovReferenceTransform.rotation = priQuat;
 						return true;
@@ -2395,7 +2395,7 @@ public class AltEnemy_Controller : vp_EnemyController, IEnemyStatsDescriptors
 				
 				if (Physics.Raycast(ray, out hitInfo, visionDistance))
 				{
-					if (hitInfo.collider.gameObject.layer == 30)
+					if (hitInfo.collider.gameObject.layer == LayerNumber.Player)
 					{
 						fovReferenceTransform.rotation = priQuat;
 						return true;

@@ -72,7 +72,7 @@ public class ArcadeSafeOpen : MonoBehaviour
             // Coins start 0.275 up and 0.25 toward local -right, then are thrown along -right.
             cred.transform.position += base.transform.up * 0.275f;
             cred.transform.position += base.transform.right * -0.25f;
-            cred.layer = 29;
+            cred.layer = LayerNumber.Static;
             cred.GetComponent<Credits>().SetValue(0);
             Rigidbody rb = cred.GetComponent<Rigidbody>();
             rb.drag += this.drag;
@@ -95,7 +95,7 @@ public class ArcadeSafeOpen : MonoBehaviour
         GameObject powerup = UnityEngine.Object.Instantiate(this.chosenPowerup, base.transform.position, Quaternion.identity) as GameObject;
         powerup.transform.position += base.transform.up * 0.275f;
         powerup.transform.position += base.transform.right * -0.4f;
-        powerup.layer = 29;
+        powerup.layer = LayerNumber.Static;
         Rigidbody rbp = powerup.GetComponent<Rigidbody>();
         rbp.drag += this.drag;
         rbp.AddForce((-this.transform.right + base.transform.up * 0.75f) * this.powerupPopForce * 1f, ForceMode.VelocityChange);

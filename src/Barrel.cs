@@ -220,7 +220,7 @@ public class Barrel : MonoBehaviour, IHandlesHealth {
                 t.gameObject.SetActive(false);
                 if (t.GetComponent<BarrelNewGrab>() != null && t.GetComponent<BarrelNewGrab>().MyType == BarrelRef.BarrelType.FuseBarrel)
                 {
-                    t.gameObject.layer = 29; //prevent re-life of the barrel.
+                    t.gameObject.layer = LayerNumber.Static; //prevent re-life of the barrel.
                 }
             }
         }
@@ -306,7 +306,7 @@ public class Barrel : MonoBehaviour, IHandlesHealth {
             }
             explode();
             return;
-        } else if (gameObject.layer == 29)
+        } else if (gameObject.layer == LayerNumber.Static)
         {
             return;
         }

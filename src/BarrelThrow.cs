@@ -49,7 +49,7 @@ public class BarrelThrow : MonoBehaviour, IHandlesHealth
             MyBarrel = myAnim.GetComponent<BarrelRef>();
             // The held barrel's model is moved to layer 30, kept apart from the world's layers.
             MyBarrel.TurnOn();
-            MyBarrel.UsedBarrel.gameObject.layer = 30;
+            MyBarrel.UsedBarrel.gameObject.layer = LayerNumber.Player;
             myHealth = MyBarrel.UsedBarrel.GetComponent<HealthHandler>();
             myHealth.declareInterest(this, StrafeConstants.ResponseOrder.Late);
             if (myHealth.health == 0)

@@ -153,7 +153,7 @@ public class Barrel_Grab : vp_Grab
 		else
 			myLayer = this.gameObject.layer; 
 		// Layer 29 is also the layer given to crate rewards when they spawn.
-		this.gameObject.layer = 29; 
+		this.gameObject.layer = LayerNumber.Static; 
 
 		
 		// Lock the transform's parent to the camera

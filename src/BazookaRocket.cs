@@ -51,7 +51,7 @@ public class BazookaRocket : ReliableBullet {
 		
 		impact.transform.Translate(Vector3.forward * 0.01f);
 		transform.position = hitInfo.point;
-		if (hitInfo.collider.gameObject.layer == 15) {
+		if (hitInfo.collider.gameObject.layer == LayerNumber.EnemiesFlying) {
 			if (!EnemyRocket) {
 				StrafeMan_Controller.playerComponent.myEventHandler.HitsThisLevel.Set (StrafeMan_Controller.playerComponent.myEventHandler.HitsThisLevel.Get () + 1);
 			}

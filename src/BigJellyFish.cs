@@ -44,7 +44,7 @@ public class BigJellyFish : JellyFish, IHandlesHealth, ISpawnable
         skinnedmesh = GetComponentInChildren<SkinnedMeshRenderer>();
         OnMad += ChangeSkin;
         target = null;
-        gameObject.layer = 14;
+        gameObject.layer = LayerNumber.Enemies;
         myHealth.declareInterest(this, HealthHandler.InterestFlags.damage);
         Fart = Puff.GetComponentInChildren<ParticleSystem>();
         visible = Visiblity.Visible;

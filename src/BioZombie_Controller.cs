@@ -133,11 +133,11 @@ public class BioZombie_Controller : Enemy_Controller, ISpawnable {
 
         if (performingFakeDeath)
         {
-            gameObject.layer = 29;
+            gameObject.layer = LayerNumber.Static;
         }
         else
         {
-            gameObject.layer = 14;
+            gameObject.layer = LayerNumber.Enemies;
         }
 
         if (performingFakeDeath)

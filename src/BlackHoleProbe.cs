@@ -103,7 +103,7 @@ public class BlackHoleProbe : MonoBehaviour
             Destroy(this);
         }
         // Layers 14 and 15 deactivate the probe and make it fall instead of sticking.
-        if (Col.collider.gameObject.layer == 14 || Col.collider.gameObject.layer == 15)
+        if (Col.collider.gameObject.layer == LayerNumber.Enemies || Col.collider.gameObject.layer == LayerNumber.EnemiesFlying)
         {
             rb.useGravity = true;
             if (!alreadyPlayed)

@@ -74,7 +74,7 @@ public class BloodMapApplyer : MonoBehaviour
             if (ev.colliderComponent == null) continue;
 
             // Check and invoke particle event response if required
-            if (ev.colliderComponent.gameObject.layer == 29) //18 projectile 29 bouncy particle :D
+            if (ev.colliderComponent.gameObject.layer == LayerNumber.Static) //18 projectile 29 bouncy particle :D
             {
                 RecieveParticleCollisions rpc = ev.colliderComponent.GetComponent<RecieveParticleCollisions>();
                 if (rpc != null)

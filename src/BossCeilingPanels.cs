@@ -30,7 +30,7 @@ public class BossCeilingPanels : MonoBehaviour {
             GameObject panel = Panels[Panels.Count - 1];
             // Falling panels are moved to layer 29 before gaining a 12-mass rigidbody and being
             // detached from the ceiling.
-            panel.layer = 29;
+            panel.layer = LayerNumber.Static;
             Rigidbody rb = panel.AddComponent<Rigidbody>();
             rb.angularVelocity = UnityEngine.Random.onUnitSphere;
             rb.mass = 12;

@@ -143,8 +143,8 @@ public class BossHomingRocket : MonoBehaviour {
         // sit outside the surface.
         transform.position = hitInfo.point - transform.forward * 1.8f;
 		Speed=0;
-		if(hitInfo.collider.gameObject.layer==15
-           ||hitInfo.collider.gameObject.layer==14) {
+		if(hitInfo.collider.gameObject.layer==LayerNumber.EnemiesFlying
+           ||hitInfo.collider.gameObject.layer==LayerNumber.Enemies) {
 			var victim = Enemy_Controller.GetEnemyController(hitInfo.collider.gameObject);
 			if(victim != null) {
 				victim.rocketHit(hitInfo);

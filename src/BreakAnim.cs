@@ -26,10 +26,10 @@ public class BreakAnim : MonoBehaviour {
         if (AnimatorToInterupt.GetCurrentAnimatorClipInfo(0)[0].clip.name != "rig|bazooka_swing_1")
             return;
         // Hitting anything other than the two enemy layers cuts the swing animation short.
-        if(c.gameObject.layer != 15
-            &&c.gameObject.layer != 14)
+        if(c.gameObject.layer != LayerNumber.EnemiesFlying
+            &&c.gameObject.layer != LayerNumber.Enemies)
             AnimatorToInterupt.SetTrigger("Interupt");
-        if (c.gameObject.layer == 15)
+        if (c.gameObject.layer == LayerNumber.EnemiesFlying)
         {
             StrafeMan_Controller.playerComponent.myEventHandler.RemoveAllGunsAmmo.Try();
             HealthHandler hh = HealthHandler.getHandler(c.gameObject);

@@ -75,7 +75,7 @@ public class BrokenLight : MonoBehaviour, IBreakableLight {
     {
         // The Break and SetOff calls below run after myLight and MainLight are set in this
         // method.
-        gameObject.layer = 29;
+        gameObject.layer = LayerNumber.Static;
 
         HealthHandler.getHandler(gameObject).DiedCallbacks += Die;
 

@@ -203,7 +203,7 @@ public class CanyonBlockade : KeyDoor, IHandlesHealth {
 	}
 	protected void setLayer(){
 		foreach(GameObject rock in this.rubble){
-			rock.layer = 15;
+			rock.layer = LayerNumber.EnemiesFlying;
 		}
 	}
 	protected void AdjustRockHeights(){

@@ -21,7 +21,7 @@ public class CaveWater : MonoBehaviour {
 
     void OnEnable() {
         // The layer is set on enable and again in Start, so it holds even if changed in between.
-        this.gameObject.layer = 10;
+        this.gameObject.layer = LayerNumber.LockedDoors;
     }
 
     void Start() {
@@ -35,7 +35,7 @@ public class CaveWater : MonoBehaviour {
 
         insideColliders = new HashSet<Collider>();
         toRemove = new List<Collider>();
-        this.gameObject.layer = 10;
+        this.gameObject.layer = LayerNumber.LockedDoors;
 
 
     }

@@ -74,7 +74,7 @@ public class CivBloodBlaster : MonoBehaviour, ISpawnable
 			// Each spray is placed 1.5 units above the origin and put on layer 29.
 			GameObject spray = UnityEngine.Object.Instantiate(this.BloodSpray, new Vector3(base.transform.position.x, base.transform.position.y + 1.5f, base.transform.position.z), UnityEngine.Random.rotation) as GameObject;
 			spray.SetActive(true);
-			Strafe_Utils.RecursiveSetLayer(spray, 29);
+			Strafe_Utils.RecursiveSetLayer(spray, LayerNumber.Static);
 			spray.GetComponentInChildren<ParticleSystem>().Play();
 			this.BloodSpray.transform.rotation = UnityEngine.Random.rotation;
 		}

@@ -134,7 +134,7 @@ public class ClusterBomb : MonoBehaviour {
 						rb.detectCollisions=true;
 						rb.isKinematic = false;
 						rb.transform.parent=null;
-						rb.gameObject.layer = 29;
+						rb.gameObject.layer = LayerNumber.Static;
 						// Released children keep the bomb's velocity divided by bulletSpeedDivider
 						// plus a jitter of up to 0.5.
 						rb.velocity = releaseVelocity/bulletSpeedDivider+UnityEngine.Random.onUnitSphere/2f;

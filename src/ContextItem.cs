@@ -62,7 +62,7 @@ public class ContextItem : MonoBehaviour {
 				Rigidbody spawnBehaviour = GetComponent<Rigidbody>();
 				Rigidbody mimicry = spawn.GetComponent<Rigidbody>();
 				mimicry.velocity = spawnBehaviour.velocity;
-				spawn.layer = 29;
+				spawn.layer = LayerNumber.Static;
 			}
 			if (DestroySelf) {
 				Destroy(gameObject);

@@ -102,6 +102,6 @@ public class ContextStoreItem : MonoBehaviour {
 		if(mimicry == null) mimicry = spawn.AddComponent<Rigidbody>();
 		spawn.transform.localScale = new Vector3 (0.75F, 0.75F, 0.75F);
 		mimicry.velocity = spawnBehaviour.velocity;
-		spawn.layer = 29;
+		spawn.layer = LayerNumber.Static;
 	}
 }

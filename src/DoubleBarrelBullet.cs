@@ -8,7 +8,7 @@ public class DoubleBarrelBullet : ShotgunBullet {
 		transform.position = hitInfo.point;
 		Strafe_Utils.applyAudioAggro(transform.position,20f,3f,null,"Default",-1);
 		// Layers 14 and 15 count as hits on enemies for the level hit tally.
-		if(hitInfo.collider.gameObject.layer == 15 || hitInfo.collider.gameObject.layer == 14){
+		if(hitInfo.collider.gameObject.layer == LayerNumber.EnemiesFlying || hitInfo.collider.gameObject.layer == LayerNumber.Enemies){
 			vp_Value<int> hits = StrafeMan_Controller.playerComponent.myEventHandler.HitsThisLevel;
 			hits.Set(hits.Get()+1);
 			

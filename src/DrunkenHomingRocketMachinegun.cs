@@ -212,7 +212,7 @@ public class DrunkenHomingRocketMachinegun : MonoBehaviour {
 	private void Explode(RaycastHit hitInfo, Ray ray) {
         transform.position = hitInfo.point - transform.forward * 1.8f;
         Speed = 0;
-        if (hitInfo.collider.gameObject.layer == 15 || hitInfo.collider.gameObject.layer == 14) {
+        if (hitInfo.collider.gameObject.layer == LayerNumber.EnemiesFlying || hitInfo.collider.gameObject.layer == LayerNumber.Enemies) {
             StrafeMan_Controller.playerComponent.myEventHandler.HitsThisLevel.Set(StrafeMan_Controller.playerComponent.myEventHandler.HitsThisLevel.Get() + 1);
             Enemy_Controller enemy = Enemy_Controller.GetEnemyController(hitInfo.collider.gameObject);
             if (enemy != null) {

@@ -90,7 +90,7 @@ public class DrunkenRocket : MonoBehaviour {
 		transform.position = hitInfo.point - (transform.forward * 1.8f);
 		Speed = 0;
 
-		if (hitInfo.collider.gameObject.layer == 15 || hitInfo.collider.gameObject.layer == 14) {
+		if (hitInfo.collider.gameObject.layer == LayerNumber.EnemiesFlying || hitInfo.collider.gameObject.layer == LayerNumber.Enemies) {
 			StrafeMan_Controller.playerComponent.myEventHandler.HitsThisLevel.Set (StrafeMan_Controller.playerComponent.myEventHandler.HitsThisLevel.Get () + 1);
 			Enemy_Controller c = Enemy_Controller.GetEnemyController(hitInfo.collider.gameObject);
 			if (c != null)

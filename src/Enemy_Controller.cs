@@ -554,13 +554,13 @@ public class Enemy_Controller : vp_FPController, IEnemyStatsDescriptors {
 		}
 		if(LevelGenManager.CurrentMod == LevelGenManager.RunMod.EnemiesUpCloseOnly) {
 			foreach(Transform child in transform) {
-				if(child.gameObject.layer == 0) {
+				if(child.gameObject.layer == LayerNumber.World) {
 					// Children on layer 0 are moved to layer 15, which the movement ray mask
 					// leaves out.
-					child.gameObject.SetLayerRecursivelyIf(15, 0);
+					child.gameObject.SetLayerRecursivelyIf(LayerNumber.EnemiesFlying, LayerNumber.World);
 				}
 				else
-					child.gameObject.SetLayerRecursivelyIf(child.gameObject.layer, 0);
+					child.gameObject.SetLayerRecursivelyIf(child.gameObject.layer, LayerNumber.World);
 			}
 		}
 	}
@@ -1089,7 +1089,7 @@ public class Enemy_Controller : vp_FPController, IEnemyStatsDescriptors {
 		
 		// Layer 29 is left out of the movement masks, so the corpse no longer blocks other
 		// enemies' ground rays or overlap checks.
-		Strafe_Utils.RecursiveSetLayer(gameObject, 29);
+		Strafe_Utils.RecursiveSetLayer(gameObject, LayerNumber.Static);
 		
 		enabled = false;
 		m_CharacterController.enabled = false;
@@ -2307,7 +2307,7 @@ public class Enemy_Controller : vp_FPController, IEnemyStatsDescriptors {
 				Ray ray = new Ray(fovReferenceTransform.position, fovReferenceTransform.forward);
 				RaycastHit rayHit;
 				if (Physics.Raycast(ray, out rayHit, visionDistance)) {
-					if (rayHit.collider.gameObject.layer == 30) {
+					if (rayHit.collider.gameObject.layer == LayerNumber.Player) {
 						fovReferenceTransform.rotation = orgRot;
 						return true;
 					}
@@ -2438,7 +2438,7 @@ public class Enemy_Controller : vp_FPController, IEnemyStatsDescriptors {
 				Ray ray = new Ray(fovReferenceTransform.position, fovReferenceTransform.forward);
 				RaycastHit rayHit;
 				if (Physics.Raycast(ray, out rayHit, visionDistance)) {
-					if (rayHit.collider.gameObject.layer == 30) {
+					if (rayHit.collider.gameObject.layer == LayerNumber.Player) {
 						fovReferenceTransform.rotation = orgRot;
 						return true;
 					}

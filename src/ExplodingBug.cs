@@ -43,7 +43,7 @@ public class ExplodingBug : MonoBehaviour, ISpawnable {
 			// Launched along the camera's forward, then moved 0.4 forward and 0.2 right so it
 			// starts ahead of and beside the camera.
 			gameObject.GetComponent<Rigidbody>().velocity = StrafeMan_Controller.playerComponent.myCamera.transform.forward * ThrowForce;
-			gameObject.layer = 8;
+			gameObject.layer = LayerNumber.Bullets;
 			Vector3 vec = gameObject.transform.position;
 			vec += StrafeMan_Controller.playerComponent.myCamera.transform.forward * 0.4f;
 			vec += StrafeMan_Controller.playerComponent.myCamera.transform.right * 0.2f;

@@ -29,7 +29,7 @@ public class FoodPickUp : MonoBehaviour {
 		if (pickupDelay <= 0){
 			Collider[] cols = Physics.OverlapSphere(transform.position, PickUpRadius);
 			foreach (Collider col in cols){
-				if (col.gameObject.layer == 30){
+				if (col.gameObject.layer == LayerNumber.Player){
 					HealthHandler hh = HealthHandler.getHandler(col.gameObject);
 					if (hh != null && hh.canheal && !HasHealed){
 						HasHealed = true;

@@ -32,7 +32,7 @@ public class GibHardRocket : MonoBehaviour {
     private void OnTriggerEnter(Collider col) {
 
         // Triggers, layer 18 and anything under the StrafeMan root never set it off.
-        if (col.isTrigger || col.gameObject.layer == 18 || col.transform.root.gameObject.name == "StrafeMan") {    // Nope to these conditions
+        if (col.isTrigger || col.gameObject.layer == LayerNumber.IgnorePlayerWeapons || col.transform.root.gameObject.name == "StrafeMan") {    // Nope to these conditions
             return;
         }
 

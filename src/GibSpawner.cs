@@ -270,7 +270,7 @@ public class GibSpawner : MonoBehaviour
         }
         spawnedMainGibs.Add(pickedGib);
         // Gibs and chunks go on layer 23.
-        Strafe_Utils.RecursiveSetLayer(pickedGib, 23);
+        Strafe_Utils.RecursiveSetLayer(pickedGib, LayerNumber.Gibs);
         // The extra chunk count is a roll in 0..randomMaxGibs-1, scaled and truncated. For
         // example, with randomMaxGibs 5, a roll of 3 and a percentage of 0.5 gives 1 chunk.
         randIndex = Random.Range(0, randomMaxGibs);
@@ -298,7 +298,7 @@ public class GibSpawner : MonoBehaviour
                     // not all overlap exactly.
                     GameObject RandomChunk = vp_Utility.Instantiate(randomGibs[NextIndex], gameObject.transform.position + Random.insideUnitSphere / 4, Quaternion.identity) as GameObject;
                     spawnedRandomGibs.Add(RandomChunk);
-                    Strafe_Utils.RecursiveSetLayer(RandomChunk, 23);
+                    Strafe_Utils.RecursiveSetLayer(RandomChunk, LayerNumber.Gibs);
                     Rigidbody parentrb = gameObject.GetComponentInChildren<Rigidbody>();
                     Rigidbody nodeRB = gameObject.GetComponent<Rigidbody>();
                     Rigidbody gibrb = RandomChunk.GetComponentInChildren<Rigidbody>();

@@ -762,16 +762,16 @@ public class Glutton2_Controller : Enemy_Controller, IClimbableActor, ISpawnable
             // RoyalArmGibs need at least two entries each.
             GameObject myLeftLeg = Instantiate(RoyalArmGibs[0], RoyalArms[0].transform.position + Vector3.up * 0.5f, RoyalArms[0].transform.rotation) as GameObject;
             myLeftLeg.transform.localScale = RoyalArms[0].transform.localScale;
-            myLeftLeg.layer = 29;
+            myLeftLeg.layer = LayerNumber.Static;
             myLeftLeg.GetComponentInChildren<Rigidbody>().AddForce(Vector3.up * 200);
             GameObject myRightLeg = Instantiate(RoyalArmGibs[1], RoyalArms[1].transform.position, RoyalArms[1].transform.rotation) as GameObject;
             myRightLeg.transform.localScale = RoyalArms[1].transform.localScale;
-            myRightLeg.layer = 29;
+            myRightLeg.layer = LayerNumber.Static;
             RoyalArms[0].SetActive(false);
             RoyalArms[1].SetActive(false);
 
             GameObject _itemToSpawn = Instantiate(RoyalItems[RoyalItemToSpawn], transform.position + Vector3.up * 2, UnityEngine.Random.rotation) as GameObject;
-            _itemToSpawn.layer = 29;
+            _itemToSpawn.layer = LayerNumber.Static;
             _itemToSpawn.transform.localScale = Vector3.one * 0.75f;
             Collider _c = _itemToSpawn.GetComponentInChildren<Collider>();
             Rigidbody _rb = _c.GetComponent<Rigidbody>();
@@ -781,7 +781,7 @@ public class Glutton2_Controller : Enemy_Controller, IClimbableActor, ISpawnable
             {
                 _rb = _c.gameObject.AddComponent<Rigidbody>();
                 _rb.mass = 1000;
-                _rb.gameObject.layer = 29;
+                _rb.gameObject.layer = LayerNumber.Static;
                 _rb.collisionDetectionMode = CollisionDetectionMode.Continuous;
             }
 

@@ -69,7 +69,7 @@ public class GrowBullet : ReliableBullet
 
         // A layer 15 hit counts toward HitsThisLevel and plays an enemy impact sound. Turrets and
         // war machines also get the world sound.
-        if (hitInfo.collider.gameObject.layer == 15)
+        if (hitInfo.collider.gameObject.layer == LayerNumber.EnemiesFlying)
         {
             Strafe_Utils.PlayAudioAt(EnemyImpact[Random.Range(0,EnemyImpact.Length)], hitInfo.point, 1f, 1f, 0f, SFXMixer);
 

@@ -82,7 +82,7 @@ public class Harvester_Bees : MonoBehaviour
         base.transform.position = hitInfo.point - base.transform.forward * 1.8f;
         this.Speed = 0f;
         // A hit on layer 15 counts toward the player's hits this level and is passed to the enemy.
-        if (hitInfo.collider.gameObject.layer == 15)
+        if (hitInfo.collider.gameObject.layer == LayerNumber.EnemiesFlying)
         {
             vp_Value<int> hitsThisLevel = StrafeMan_Controller.playerComponent.myEventHandler.HitsThisLevel;
             hitsThisLevel.Set(hitsThisLevel.Get() + 1);

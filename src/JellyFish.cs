@@ -65,7 +65,7 @@ public class JellyFish : MonoBehaviour, IEnemyStatsDescriptors {
     public GameObject Deadbody;
     // Use this for initialization
     protected virtual void Start() {
-        gameObject.layer = 15;
+        gameObject.layer = LayerNumber.EnemiesFlying;
         // currentSpeed takes prevSpeed before prevSpeed is set to Speed, so movement starts from
         // prevSpeed's default of zero and ramps up through setSpeed.
         currentSpeed = prevSpeed;

@@ -23,7 +23,7 @@ public class JumpPad : MonoBehaviour
 			}
 		}
 		// Objects on layer 14 with an enemy controller are handed to the spline rider.
-		if (collision.gameObject.layer == 14)
+		if (collision.gameObject.layer == LayerNumber.Enemies)
 		{
 			Enemy_Controller enemyController = Enemy_Controller.GetEnemyController(collision.gameObject);
 			if (enemyController != null)

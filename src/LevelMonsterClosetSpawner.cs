@@ -131,7 +131,7 @@ public class LevelMonsterClosetSpawner : MonoBehaviour
 	protected void FillMonsterCloset(MonsterCloset closet)
 	{
 		// Sets the closet to layer 10.
-		closet.gameObject.layer = 10;
+		closet.gameObject.layer = LayerNumber.LockedDoors;
 		
 		GameObject contentd = PickContentsByRate();		
 

@@ -109,7 +109,7 @@ public class LevelNavGenerator : MonoBehaviour {
         foreach (KeyDoor item in locks) {
             // Layer 10 takes locked doors out of layer 0, which the raycasts here treat as level
             // geometry.
-            Strafe_Utils.RecursiveSetLayer(item.gameObject, 10);
+            Strafe_Utils.RecursiveSetLayer(item.gameObject, LayerNumber.LockedDoors);
         }
 
         Pathfinding.PointGraph pg = (AStarPath.graphs[2] as Pathfinding.PointGraph);
@@ -304,7 +304,7 @@ public class PointGraphGen {
     /// subtree, but its collider has already been added.
     /// </summary>
     public static void EncapsulateChildrenInBounds(ref Bounds mainBounds, Transform parent) {
-        if (parent.gameObject.layer != 0) { return; }
+        if (parent.gameObject.layer != LayerNumber.World) { return; }
         for (int i = 0; i < parent.childCount; i++) {
             Transform child = parent.GetChild(i);
             Collider col = child.gameObject.GetComponent<Collider>();

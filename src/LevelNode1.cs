@@ -914,7 +914,7 @@ public class LevelNode1 : MonoBehaviour
                 var newMC = go.AddComponent<MeshCollider>();
                 newMC.convex = true;
                 newMC.sharedMesh = tempC.sharedMesh;
-                go.layer = 29;
+                go.layer = LayerNumber.Static;
                 var liqLerp = go.AddComponent<LiquidColorChanger>();
                 liqLerp.FinalColor = new Color(.83f, .18f, .18f);
                 liqLerp.FinalLightColor = new Color(.68f, 0f, 0f);
@@ -996,7 +996,7 @@ public class LevelNode1 : MonoBehaviour
                 }
                 if (isSTRAFEStatic(m.gameObject))
                 {
-                    if (m.gameObject.layer == 29 || m.gameObject.layer == 13)
+                    if (m.gameObject.layer == LayerNumber.Static || m.gameObject.layer == LayerNumber.DebrisBouncer)
                     {
                         // if its already on layer static(29) is should already be right?
                         continue;
@@ -1013,7 +1013,7 @@ public class LevelNode1 : MonoBehaviour
                         var mcNew = go.AddComponent<MeshCollider>();
                         mcNew.convex = mc.convex;
                         mcNew.sharedMesh = mc.sharedMesh;
-                        go.layer = 13;
+                        go.layer = LayerNumber.DebrisBouncer;
                         go.name = "Duplicate " + m.gameObject.name;
                     }
                 }

@@ -12,7 +12,7 @@ public class LiftZoneCrushTrigger : MonoBehaviour
 
 	public void OnTriggerEnter(Collider other)
 	{
-		if(other.gameObject.layer != 30)
+		if(other.gameObject.layer != LayerNumber.Player)
 			return;
 		if(OnCrushTriggerHit != null)
 			OnCrushTriggerHit.Invoke();

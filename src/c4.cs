@@ -67,7 +67,7 @@ public class C4 : StickyBody
             // The box grows fourfold once stuck, and the charge moves to layer 29.
             biggerSelfCollider.size *= 4;
         }
-        gameObject.layer = 29;
+        gameObject.layer = LayerNumber.Static;
     }
     protected virtual void Explode()
     {
