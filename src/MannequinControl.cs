@@ -66,7 +66,7 @@ public class MannequinControl : MonoBehaviour {
 		{
 			if (MyTrans [x] != null) 
 			{
-				MyTrans[x].gameObject.layer = 29;
+				MyTrans[x].gameObject.layer = LayerNumber.Static;
 			}
 		}
 	}

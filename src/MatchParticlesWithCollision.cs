@@ -18,7 +18,7 @@ public class MatchParticlesWithCollision : MonoBehaviour {
 		for (int x = 0; x < 25; x++)
 		{
 			GameObject Go = new GameObject ();
-			Go.layer = 29;
+			Go.layer = LayerNumber.Static;
 			SphereCollider sb = Go.AddComponent<SphereCollider> ();
 			HealthHandler h = Go.AddComponent<HealthHandler> ();
 			// At 1 health a single damage hit is meant to kill the particle and its sphere.

@@ -74,7 +74,7 @@ public class Mine : C4 {
 	protected override void OnCollisionEnter(Collision col) {
 		// Hits on layers 14 and 15 are ignored, so the mine neither sticks nor plays the mount
 		// sound there.
-		if (col.gameObject.layer == 14 || col.gameObject.layer == 15)
+		if (col.gameObject.layer == LayerNumber.Enemies || col.gameObject.layer == LayerNumber.EnemiesFlying)
 			return;
 		base.OnCollisionEnter(col);
 		Strafe_Utils.PlayAudioAt(mineMount, transform.position, 1f, 8f, mixer: group, pitchRandMin: 1.0f, pitchRandMax: 1.01f);

@@ -110,7 +110,7 @@ public class MonsterClosetCanyon : MonsterCloset
 			Transform child = (Transform)childEntry;
 			// Debris pieces move to layer 29, are detached and become physical before the force is
 			// applied.
-			child.gameObject.layer = 29;
+			child.gameObject.layer = LayerNumber.Static;
 			child.parent = null;
 			child.gameObject.SetActive(true);
 			MeshRenderer childRenderer = child.GetComponent<MeshRenderer>();

@@ -165,7 +165,7 @@ public class MoveWithFallback : MonoBehaviour
 
                 // A horizontal hit, or any hit on layer 14, undoes this move and hands the whole
                 // delta to the fallback.
-                if (hit.collider.gameObject.layer == 14 || i == 0)
+                if (hit.collider.gameObject.layer == LayerNumber.Enemies || i == 0)
                 {
                     transform.position = pos;
                     noCol = 0;

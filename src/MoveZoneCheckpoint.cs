@@ -35,7 +35,7 @@ public class MoveZoneCheckpoint : MonoBehaviour
 
 	void OnTriggerEnter(Collider other)
 	{
-		if(other.gameObject.layer != 30)
+		if(other.gameObject.layer != LayerNumber.Player)
 			return;
 
 		if(CheckpointHitCallback != null)

@@ -97,7 +97,7 @@ public class NeedlerBullet : ReliableBullet {
 
 		transform.position = hitInfo.point;
         // Layers 14 and 15 count as enemies for the hit counter and hit reaction.
-        if (hitInfo.collider.gameObject.layer == 15 || hitInfo.collider.gameObject.layer == 14){ // enemy
+        if (hitInfo.collider.gameObject.layer == LayerNumber.EnemiesFlying || hitInfo.collider.gameObject.layer == LayerNumber.Enemies){ // enemy
             StrafeMan_Controller.playerComponent.myEventHandler.HitsThisLevel.Set(StrafeMan_Controller.playerComponent.myEventHandler.HitsThisLevel.Get() + 1);
             var enemy = Enemy_Controller.GetEnemyController(hitInfo.collider.gameObject);
             if (enemy != null){

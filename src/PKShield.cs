@@ -170,7 +170,7 @@ public class PkShield : vp_Component, IHandlesHealth {
         // transform.
         go.transform.parent = null;
         go.transform.position = new Vector3(.5f, .5f, 0);
-        go.layer = 0;
+        go.layer = LayerNumber.World;
     }
 	
 	protected virtual float OnValue_MaxShield{

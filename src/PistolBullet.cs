@@ -14,7 +14,7 @@ public class PistolBullet : ReliableBullet
         
         // Aggro is raised before the hit is processed, at the impact point.
         Strafe_Utils.applyAudioAggro(transform.position, 20, 3);
-        if (hitInfo.collider.gameObject.layer == 15 || hitInfo.collider.gameObject.layer == 14){ // enemy
+        if (hitInfo.collider.gameObject.layer == LayerNumber.EnemiesFlying || hitInfo.collider.gameObject.layer == LayerNumber.Enemies){ // enemy
             StrafeMan_Controller.playerComponent.myEventHandler.HitsThisLevel.Set(StrafeMan_Controller.playerComponent.myEventHandler.HitsThisLevel.Get() + 1);
             var enemy = Enemy_Controller.GetEnemyController(hitInfo.collider.gameObject);
             if (enemy != null){

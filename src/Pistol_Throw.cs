@@ -66,7 +66,7 @@ public class Pistol_Throw : MonoBehaviour {
         // layer 29.
         if (myRB != null && myRB.angularVelocity.magnitude < (startingAngularVelocity/3).magnitude ){
             myMeshCollider.enabled = true;
-            myMeshCollider.gameObject.layer = 29;
+            myMeshCollider.gameObject.layer = LayerNumber.Static;
         }
         // Every contact halves the spin, so a few bounces bring it under the threshold.
         if (myRB != null){
@@ -78,7 +78,7 @@ public class Pistol_Throw : MonoBehaviour {
         if (success != null){
             success.sendDamage(gameObject, success, "Thrown Pistol", 50);
         }
-        if (c.gameObject.layer == 15){ // Enemy
+        if (c.gameObject.layer == LayerNumber.EnemiesFlying){ // Enemy
             Enemy_Controller ec = Enemy_Controller.GetEnemyController(c.gameObject);
             GameObject bp = ec != null ? ec.getBodyPartById("Core") : null;
             if (bp != null){

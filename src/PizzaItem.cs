@@ -62,7 +62,7 @@ public class PizzaItem : MonoBehaviour, ISpawnable
                     Destroy(myRB.GetComponent<GravityModifier>());
                     Destroy(myRB);
                     Col.isTrigger = true;
-                    gameObject.layer = 0;
+                    gameObject.layer = LayerNumber.World;
                 }
                 if (!nosuck)
                     transform.position = Vector3.MoveTowards(transform.position, PizzaManController.ThePizzaMan.myCamera.mainCamera.transform.position, PickupSpeed*Time.deltaTime);

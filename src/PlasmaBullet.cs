@@ -148,7 +148,7 @@ public class PlasmaBullet : ReliableBullet {
 
 		shouldLerp = false;
         transform.position = hitInfo.point;
-        if (hitInfo.collider.gameObject.layer == 15 || hitInfo.collider.gameObject.layer == 14) {
+        if (hitInfo.collider.gameObject.layer == LayerNumber.EnemiesFlying || hitInfo.collider.gameObject.layer == LayerNumber.Enemies) {
             Enemy_Controller c = Enemy_Controller.GetEnemyController(hitInfo.collider.gameObject);
             if (c != null)
             {
@@ -179,7 +179,7 @@ public class PlasmaBullet : ReliableBullet {
             if (CantDamageEnemies)
 			{
 				// ignore dealing damage if it is an enemy && we can't damage enemies
-                if (hitInfo.collider.gameObject.layer == 14 || hitInfo.collider.gameObject.layer == 15)
+                if (hitInfo.collider.gameObject.layer == LayerNumber.Enemies || hitInfo.collider.gameObject.layer == LayerNumber.EnemiesFlying)
                 {
                     
                 }

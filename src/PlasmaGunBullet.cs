@@ -31,7 +31,7 @@ public class PlasmaGunBullet : ReliableBullet {
             // The all-surfaces impact effect sits 0.25 out from the surface along its normal.
             impact.transform.position += impact.transform.forward * 0.25f;
         }
-        if (hitInfo.collider.gameObject.layer == 15 || hitInfo.collider.gameObject.layer == 14){ // enemy
+        if (hitInfo.collider.gameObject.layer == LayerNumber.EnemiesFlying || hitInfo.collider.gameObject.layer == LayerNumber.Enemies){ // enemy
             StrafeMan_Controller.playerComponent.myEventHandler.HitsThisLevel.Set(StrafeMan_Controller.playerComponent.myEventHandler.HitsThisLevel.Get() + 1);
             var enemy = Enemy_Controller.GetEnemyController(hitInfo.collider.gameObject);
             if (enemy != null){

@@ -124,7 +124,7 @@ public class PowerUpCrate : MonoBehaviour, ISpawnable {
 		//spawn new thing
 		GameObject newSpawn = Instantiate(PowerUpToSpawn, Top.transform.position - Vector3.up*.4f, Quaternion.identity) as GameObject;
 		// Same layer 29 the carried barrel is given while held.
-		newSpawn.layer = 29;
+		newSpawn.layer = LayerNumber.Static;
 		//the melee launches with the food force
 		if(PowerUpToSpawn == MeleeSpawn){
 			// Melee reward launches with the food force; the change stays on the crate's field.

@@ -103,7 +103,7 @@ public class PushBullet : ReliableBullet
 		transform.position = hitInfo.point;
 		
 		// Only layers 14 and 15 count as hits for the level tally and the enemy reaction.
-		if (hitInfo.collider.gameObject.layer == 15 || hitInfo.collider.gameObject.layer == 14) {
+		if (hitInfo.collider.gameObject.layer == LayerNumber.EnemiesFlying || hitInfo.collider.gameObject.layer == LayerNumber.Enemies) {
 			
 			StrafeMan_Controller.playerComponent.myEventHandler.HitsThisLevel.Set(StrafeMan_Controller.playerComponent.myEventHandler.HitsThisLevel.Get() + 1);
 			

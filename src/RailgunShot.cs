@@ -108,7 +108,7 @@ public class RailgunShot : MonoBehaviour
 			{
 				health.sendDamage(gameObject, health, "RailgunShot", (int)Damage, false);
 			}
-			if (hitInfo.collider.gameObject.layer == 15)
+			if (hitInfo.collider.gameObject.layer == LayerNumber.EnemiesFlying)
 			{
 				//increment hits
 				vp_Value<int> hitCounter = StrafeMan_Controller.playerComponent.myEventHandler.HitsThisLevel;

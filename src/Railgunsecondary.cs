@@ -221,7 +221,7 @@ public  class Railgunsecondary : ReliableBullet , IHandlesHealth
 		float damageMultiplyer = Mathf.Lerp(.4F, 3f, transform.localScale.x / 1.8f);
 		Debug.Log(damageMultiplyer);
 		//increment hits
-		if (gameObject.layer == 15)
+		if (gameObject.layer == LayerNumber.EnemiesFlying)
 		{
 			vp_Value<int> hitCounter = StrafeMan_Controller.playerComponent.myEventHandler.HitsThisLevel;
 			hitCounter.Set(hitCounter.Get() + 1);

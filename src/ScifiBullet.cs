@@ -118,7 +118,7 @@ public class ScifiBullet : ClusterBomb
 					childRB.detectCollisions = true;
 					childRB.isKinematic = false;
 					childRB.transform.parent = null;
-					childRB.gameObject.layer = 29;
+					childRB.gameObject.layer = LayerNumber.Static;
 					// Loose child rigidbodies leave at the parent velocity divided by 1.4, plus up
 					// to 0.5 of random jitter.
 					childRB.velocity = (releaseVelocity/1.4f) + Random.onUnitSphere/2.0f;

@@ -359,7 +359,7 @@ public class ScriptedMovement : MonoBehaviour {
             // get to know a little bit about who we are
             if ( Points[ 1 ].position.x == 0 && Points[ 1 ].position.z == 0 && Points[1].position.y < 0 ) {
                 // we probably want to become a collideable probuilder elevator
-                gameObject.layer = 10;//real cool number here
+                gameObject.layer = LayerNumber.LockedDoors;//real cool number here
 
                 GameObject tempMesh = Instantiate( ElevatorMesh,
                                 mesh_bounds.center + Vector3.up * mesh_bounds.extents.y,

@@ -7,7 +7,7 @@ public class Shambler_Controller : Enemy_Controller, ISpawnable
 	protected override void die()
 	{
 		m_EnemyPath.enabled = false;
-		CharacterController.gameObject.layer = 29;
+		CharacterController.gameObject.layer = LayerNumber.Static;
 	}
 
 	protected override void Update()
@@ -28,7 +28,7 @@ public class Shambler_Controller : Enemy_Controller, ISpawnable
 			30
 		})))
 		{
-			if (raycastHit.collider.gameObject.layer != 0)
+			if (raycastHit.collider.gameObject.layer != LayerNumber.World)
 			{
 				return base.sendAudioAggro(volume, target, source);
 			}

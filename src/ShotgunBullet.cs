@@ -16,7 +16,7 @@ public class ShotgunBullet : ReliableBullet
     {
         transform.position = hitInfo.point;
         Strafe_Utils.applyAudioAggro(transform.position, 20f, 3f, null, "Default", -1);
-        if (hitInfo.collider.gameObject.layer == 15 || hitInfo.collider.gameObject.layer == 14)
+        if (hitInfo.collider.gameObject.layer == LayerNumber.EnemiesFlying || hitInfo.collider.gameObject.layer == LayerNumber.Enemies)
         {
 
             vp_Value<int> hitcounter = StrafeMan_Controller.playerComponent.myEventHandler.HitsThisLevel;

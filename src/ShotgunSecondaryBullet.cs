@@ -66,7 +66,7 @@ public class ShotgunSecondaryBullet : ReliableBullet
     public override void HasHit(Ray ray, RaycastHit hitInfo)
     {
         transform.position = hitInfo.point;
-        if (hitInfo.collider.gameObject.layer == 15 || hitInfo.collider.gameObject.layer == 14)
+        if (hitInfo.collider.gameObject.layer == LayerNumber.EnemiesFlying || hitInfo.collider.gameObject.layer == LayerNumber.Enemies)
         {
             vp_Value<int> hitcounter = StrafeMan_Controller.playerComponent.myEventHandler.HitsThisLevel;
             hitcounter.Set(hitcounter.Get() + 1);

@@ -61,7 +61,7 @@ public class SpinFusor : MonoBehaviour {
         transform.position = hitInfo.point;
         Speed = 0;
         ////because this one only checks for explosion impact, I just handle score and stuff here
-        if (hitInfo.collider.gameObject.layer == 15 || hitInfo.collider.gameObject.layer == 14)
+        if (hitInfo.collider.gameObject.layer == LayerNumber.EnemiesFlying || hitInfo.collider.gameObject.layer == LayerNumber.Enemies)
         {
             // Hits on layers 14 and 15 count toward hits this level and are passed to the enemy as
             // both rocket and bullet hits.

@@ -165,7 +165,7 @@ public class Splaser : MonoBehaviour, ISecondaryDamageUpgrades
 			}
 			// The sparks and the line mark are only shown when the main ray's hit lies on
 			// layer 0.
-			if (currentHit2.collider.gameObject.layer == 0) 
+			if (currentHit2.collider.gameObject.layer == LayerNumber.World) 
 			{
 				if (Vector3.Distance (currentHit2.point, PrevPoint) > 0.5f) 
 				{

@@ -338,7 +338,7 @@ public class Stalker2_Controller : Enemy_Controller, ISpawnable
 		StrafeMan_Controller.playerComponent.myEventHandler.KillsThisLevel.Set(StrafeMan_Controller.playerComponent.myEventHandler.KillsThisLevel.Get() + 1);
 
 		// Layer 29 is set after the ragdoll children have been deactivated and reactivated.
-		Strafe_Utils.RecursiveSetLayer(gameObject, 29);//Set layer after ragdoll deactivations
+		Strafe_Utils.RecursiveSetLayer(gameObject, LayerNumber.Static);//Set layer after ragdoll deactivations
 
 		enabled = false;
 		m_CharacterController.enabled = false;

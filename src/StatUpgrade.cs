@@ -53,7 +53,7 @@ public class StatUpgrade : MonoBehaviour
         // so only the trigger reacts.
         vp_Timer.In(.1f, delegate() 
         {
-            gameObject.layer = 0;
+            gameObject.layer = LayerNumber.World;
 
             Physics.IgnoreCollision(GetComponent<BoxCollider>(), StrafeMan_Controller.playerGameObject.GetComponent<Collider>());
         });

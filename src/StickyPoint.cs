@@ -21,7 +21,7 @@ public class StickyPoint : MonoBehaviour
 	{
 		// Only non-trigger Default-layer colliders that belong to neither the thrower nor the
 		// player count.
-		if (col.gameObject.layer == 0)
+		if (col.gameObject.layer == LayerNumber.World)
 		{
 			if (col.transform.root != Thrower.transform)
 			{

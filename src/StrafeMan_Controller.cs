@@ -867,7 +867,7 @@ public class StrafeMan_Controller : vp_FPController, IHandlesHealth
 							// Walks up to five parents while each parent is on layer 23, then
 							// destroys the topmost one reached. This removes the whole stack and
 							// not just the collider that was hit.
-							for (int i = 5; victim.parent != null && victim.parent.gameObject.layer == 23 && i > 0; victim = victim.parent, --i) { }
+							for (int i = 5; victim.parent != null && victim.parent.gameObject.layer == LayerNumber.Gibs && i > 0; victim = victim.parent, --i) { }
 							vp_Utility.Destroy(victim.gameObject);
 
 						}
@@ -1038,13 +1038,13 @@ public class StrafeMan_Controller : vp_FPController, IHandlesHealth
 			{
 				playerComponent.MotorFreeFly = true;
 				playerComponent.PhysicsGravityModifier = 0;
-				Physics.IgnoreLayerCollision(30, 0, true);
+				Physics.IgnoreLayerCollision(LayerNumber.Player, LayerNumber.World, true);
 			}
 			else if (args[0] == "0")
 			{
 				playerComponent.MotorFreeFly = false;
 				playerComponent.PhysicsGravityModifier = playerComponent.defaultGravMod;
-				Physics.IgnoreLayerCollision(30, 0, false);
+				Physics.IgnoreLayerCollision(LayerNumber.Player, LayerNumber.World, false);
 			}
 			else
 			{
@@ -3568,7 +3568,7 @@ public class StrafeMan_Controller : vp_FPController, IHandlesHealth
 				Collider[] cols = hit.transform.root.GetComponentsInChildren<Collider>();
 				for (int i = 0; i < cols.Length; i++)
 				{
-					cols[i].gameObject.layer = 29;
+					cols[i].gameObject.layer = LayerNumber.Static;
 				}
 			}
 		}

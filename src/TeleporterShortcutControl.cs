@@ -55,7 +55,7 @@ public class TeleporterShortcutControl : MonoBehaviour
         {
             var col = transform.parent.gameObject.AddComponent<BoxCollider>();
             col.isTrigger = true;
-            transform.parent.gameObject.layer = 12;
+            transform.parent.gameObject.layer = LayerNumber.Interactable;
         }
         rend = GetComponent<Renderer>();
         ghostMats[0] = ghostShader;

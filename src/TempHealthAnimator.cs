@@ -69,7 +69,7 @@ public class TempHealthAnimator: MonoBehaviour {
 			NewPanel.transform.parent = null;
 			NewPanel.transform.position = new Vector3(0.5f,0.5f,0);
 			if(NewPanel.tag != "DirectionalDamageIndicators"){
-				NewPanel.layer = 0;
+				NewPanel.layer = LayerNumber.World;
 			}
 		}
 		

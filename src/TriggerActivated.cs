@@ -23,7 +23,7 @@ public class TriggerActivated : MonoBehaviour
         bool prevState = triggered; 
         // Only a collider on layer 30 sets the trigger; it stays set, so the closet plays on the
         // first change from unset to set.
-        if (other.gameObject.layer == 30) {
+        if (other.gameObject.layer == LayerNumber.Player) {
             triggered = true;
         }
 

@@ -184,7 +184,7 @@ public class TripBombToss : C4 {
 	protected override void OnCollisionEnter(Collision col) {
 		// Once armed and standing, collisions are ignored; only a fallen mine reacts, after 0.1
 		// seconds, which skips the contact from its own fall.
-		if (col.gameObject.layer == 14 || col.gameObject.layer == 15 || (life > minLifeTime && !fallen) || col.transform.root.gameObject.name == "StrafeMan") {
+		if (col.gameObject.layer == LayerNumber.Enemies || col.gameObject.layer == LayerNumber.EnemiesFlying || (life > minLifeTime && !fallen) || col.transform.root.gameObject.name == "StrafeMan") {
 			return;
 		}
 		if (!fallen) {

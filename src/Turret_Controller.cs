@@ -58,7 +58,7 @@ public class Turret_Controller : Enemy_Controller, ISpawnable
         myCols = GetComponentsInChildren<Collider>();
         myMuzzleFlash.SetActive(false);
         // Forces physics layer 14 whatever the prefab's setting.
-        gameObject.layer = 14;
+        gameObject.layer = LayerNumber.Enemies;
         // Throws if the scene has no player event handler; friendly wandering centres on this
         // transform.
         player_forFriendly = FindObjectOfType<vp_FPPlayerEventHandler>().transform;

@@ -140,7 +140,7 @@ public class WoodenCrate : MonoBehaviour, ISpawnable {
 					bonus = Instantiate(BonusLoot,center,Quaternion.identity) as GameObject;
 				}else{
 					bonus = Instantiate(BonusLoot,center,UnityEngine.Random.rotation) as GameObject;
-					bonus.layer = 29;
+					bonus.layer = LayerNumber.Static;
 					Rigidbody bonusRB = bonus.GetComponentInChildren<Rigidbody>();
 					// VelocityChange ignores mass, so every loot item leaves at popForce.
 					bonusRB.AddForce(Vector3.up * popForce, ForceMode.VelocityChange);

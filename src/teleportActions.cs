@@ -45,7 +45,7 @@ public class teleportActions : MonoBehaviour
     {
         // Only colliders on layer 30 start a teleport. Anything else entering the trigger is
         // ignored.
-        if (collision.gameObject.layer != 30)
+        if (collision.gameObject.layer != LayerNumber.Player)
             return;
 
         if (teleported == true)

@@ -44,7 +44,7 @@ public class turret_BitsExplode : MonoBehaviour
 						// Every spawned prefab must carry a Rigidbody or GetComponent returns null
 						// and this throws.
 						go.GetComponent<Rigidbody> ().AddExplosionForce (explosionFo, explosionPos, explosionR,2f,ForceMode.Impulse);
-                        go.layer = 29;
+                        go.layer = LayerNumber.Static;
 
 
                 }
