@@ -38,7 +38,7 @@ public static class BossEndRoom
         end.OpenTextures = Textures("Open");
         end.HostilesRemaining = FirstScene.Child(screen, "HostilesRemaining").AddComponent<Text>();
         var button = FirstScene.Child(room, "EndButton", new Vector3(0f, 1.2f, 5f));
-        button.layer = 12;
+        button.layer = LayerNumber.Interactable;
         button.AddComponent<BoxCollider>().size = new Vector3(0.6f, 0.6f, 0.2f);
         var press = button.AddComponent<StrafeButton>();
         press.OnSelectedEvent = new UnityEngine.Events.UnityEvent();

@@ -69,7 +69,7 @@ public static class CanyonMerchant
             spawner.ItemCases[i] = glass;
             spawner.Nodes[i] = Child(shop, "ItemNode" + i, new Vector3(x, 1.75f, 0.35f));   // an item (1 m across) clear of its case
             var sign = Child(shop, "MerchantSign" + i, new Vector3(x, 0f, 0.65f));   // on the floor, its face 1.3 m up: `goto` stands on its floor, looking at its face
-            sign.layer = 12;
+            sign.layer = LayerNumber.Interactable;
             var signBox = sign.AddComponent<BoxCollider>();
             signBox.center = new Vector3(0f, 1.3f, 0f); signBox.size = new Vector3(0.9f, 1.2f, 0.1f); signBox.isTrigger = true;
             sign.AddComponent<UnityEngine.UI.Text>();

@@ -141,7 +141,7 @@ public static class DoorPrefabs
         grid.OverrideBar = Child(monitor, "OverrideBar").AddComponent<RectTransform>();
         grid.OverrideBarScreen = Child(monitor, "OverrideBarScreen");
         grid.MonitorButton = Child(monitor, "Button");
-        grid.MonitorButton.layer = 12;
+        grid.MonitorButton.layer = LayerNumber.Interactable;
         grid.MonitorButton.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.1f);
         grid.Deactivation = new[] { EnemyPrefabs.Silence };
         go.SetActive(true);
@@ -197,7 +197,7 @@ public static class DoorPrefabs
     {
         foreach (var clip in new[] { "BrokenAmbience_Loopable", "FixedAmbience_Loopable", "InstallBar_Drain", "InstallBar_Fill", "InstallBar_TransitionToDrain", "InstallBar_TransitionToInstall" })
             Resources.HostAssets["AudioClips/ShortcutTele_" + clip] = () => EnemyPrefabs.Silence;   // its sounds, loaded by name
-        var box = new GameObject("TeleporterSocket" + part) { layer = 12 };
+        var box = new GameObject("TeleporterSocket" + part) { layer = LayerNumber.Interactable };
         box.SetActive(false);
         box.transform.position = position;
         var col = box.AddComponent<BoxCollider>();

@@ -29,7 +29,7 @@ public static class EnemyPrefabs
     // An enemy of the given controller class (Enemy_Controller or a family's subclass), inactive until Spawn.
     public static GameObject Build(Type controller, Vector3 position, float health = 100f, string name = null)
     {
-        var go = new GameObject(name ?? controller.Name) { layer = 14 };
+        var go = new GameObject(name ?? controller.Name) { layer = LayerNumber.Enemies };
         go.SetActive(false);
         go.transform.position = position;
         Equip(go, controller, health);
@@ -149,7 +149,7 @@ public static class EnemyPrefabs
     // A blood bag: a rolling ball (rigidbody, sphere collider) pathed by forces, with its events, health and burst gibs.
     public static GameObject BloodBag(Vector3 position, int vision = 5)
     {
-        var go = new GameObject("BloodBag") { layer = 14 };
+        var go = new GameObject("BloodBag") { layer = LayerNumber.Enemies };
         go.SetActive(false);
         go.transform.position = position;
         go.AddComponent<SphereCollider>().radius = 0.5f;
@@ -268,7 +268,7 @@ public static class EnemyPrefabs
     // battery pack it leaves.
     public static GameObject TrappyDrone(Vector3 position)
     {
-        var go = new GameObject("TrappyDrone") { layer = 14 };
+        var go = new GameObject("TrappyDrone") { layer = LayerNumber.Enemies };
         go.SetActive(false);
         go.transform.position = position;
         go.AddComponent<BoxCollider>();
@@ -427,7 +427,7 @@ public static class EnemyPrefabs
     // jellyfish (0.5 m) leaves it clear of the wall rather than touching it and bursting (JellyFish.OnCollisionEnter).
     public static Hive1 WallHive(Vector3 position, Quaternion facing, GameObject spawn)
     {
-        var go = new GameObject("Hive1") { layer = 14 };
+        var go = new GameObject("Hive1") { layer = LayerNumber.Enemies };
         go.SetActive(false);
         go.transform.SetPositionAndRotation(position, facing);
         go.AddComponent<Animator>();
@@ -496,7 +496,7 @@ public static class EnemyPrefabs
     // sounds, and one bullet pattern (the given shots per volley around it, every half second for a second, looping).
     public static TurretController PopUpTurret(Vector3 position, GameObject projectile, params bool[] shots)
     {
-        var go = new GameObject("PopUpTurret") { layer = 14 };
+        var go = new GameObject("PopUpTurret") { layer = LayerNumber.Enemies };
         go.SetActive(false);
         go.transform.position = position;
         var hh = go.AddComponent<HealthHandler>();
@@ -545,7 +545,7 @@ public static class EnemyPrefabs
     // front of it, its jelly and blood bag prefabs and its husk.
     public static Hive OldHive(Vector3 position, GameObject jelly)
     {
-        var go = new GameObject("Hive") { layer = 14 };
+        var go = new GameObject("Hive") { layer = LayerNumber.Enemies };
         go.SetActive(false);
         go.transform.position = position;
         go.AddComponent<Animator>();
@@ -604,7 +604,7 @@ public static class EnemyPrefabs
         new GameObject("LightingSceneAdjuster").AddComponent<LightingSceneAdjuster>().BossFightSettings = new LightingSceneAdjuster.SceneRenderSettings();
         MiniGameScenes.BuildMusicController();
         new GameObject("Overheat").AddComponent<testOverheat>().lights = new Light[0];
-        var go = new GameObject("Boss") { layer = 14 };
+        var go = new GameObject("Boss") { layer = LayerNumber.Enemies };
         go.SetActive(false);
         go.AddComponent<Animator>();
         var health = go.AddComponent<BossHealthHandler>();

@@ -36,7 +36,7 @@ public static class HubMachines
 
     static StrafeButton Button(GameObject go, Vector3 size)
     {
-        go.layer = 12;
+        go.layer = LayerNumber.Interactable;
         var col = go.AddComponent<BoxCollider>();
         col.isTrigger = true; col.size = size;
         var button = go.AddComponent<StrafeButton>();

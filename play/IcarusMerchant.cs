@@ -162,7 +162,7 @@ public static class IcarusMerchant
         sel.buySound = sel.selectSound = Silence;
         sel.mixer = Group("SFX");
         sel.background = Row(canvas, "Background", -0.064f);
-        sel.background.layer = 12;   // looked at as a button
+        sel.background.layer = LayerNumber.Interactable;   // looked at as a button
         sel.background.AddComponent<Image>();
         var line = sel.background.AddComponent<MerchantLineSelector>();
         line.sel = sel;

@@ -9,7 +9,7 @@ public static class JobyBoss
 {
     public static BossController Add(BossController boss)
     {
-        var go = new GameObject("JobyHandOver") { layer = 12 };
+        var go = new GameObject("JobyHandOver") { layer = LayerNumber.Interactable };
         go.transform.SetParent(boss.transform, false);
         go.transform.localPosition = new Vector3(0f, 1f, -3f);   // before the boss's front, where its cogs face the player
         var box = go.AddComponent<BoxCollider>();

@@ -65,7 +65,7 @@ public static class MindAndShieldPrefabs
             c.effect = Off(stick, "AggroEffect");
             c.fizzleSmoke = Off(stick, "FizzleSmoke");
             var a = stick.AddComponent<AggroStickActive>();
-            a.LayerMask = 1 << 14;   // the enemies' layer
+            a.LayerMask = 1 << LayerNumber.Enemies;   // the enemies' layer
             a.AggroRadius = 20f; a.AggroTickRate = 0.1f; a.LifeTime = 10f;
         });
     }
@@ -83,9 +83,9 @@ public static class MindAndShieldPrefabs
     // it waits 3 s, then turns to him and fires volleys of two acid rounds from before the shield every 3 s.
     public static GameObject ShieldEnemy() => LevelContents.Asset("ShieldEnemy", () =>
     {
-        var go = new GameObject("ShieldEnemy") { layer = 14 };
+        var go = new GameObject("ShieldEnemy") { layer = LayerNumber.Enemies };
         go.SetActive(false);
-        var shield = new GameObject("Shield") { layer = 15 };
+        var shield = new GameObject("Shield") { layer = LayerNumber.EnemiesFlying };
         shield.transform.SetParent(go.transform, false);
         shield.transform.localPosition = new Vector3(0f, 1f, 0.7f);
         shield.AddComponent<BoxCollider>().size = new Vector3(1.4f, 2f, 0.15f);
@@ -98,7 +98,7 @@ public static class MindAndShieldPrefabs
         tip.localPosition = new Vector3(0f, 1.2f, 1.75f);   // beyond the turned shield's box (the stand-in's physics takes its bounds)
         var s = go.AddComponent<BaseShieldEnemy>();
         s.WeaponTip = tip;
-        s.VisionMask = ~((1 << 2) | (1 << 14) | (1 << 15) | (1 << LayerNumber.Bullets));   // all but Ignore Raycast, its own layers and rounds
+        s.VisionMask = ~((1 << 2) | (1 << LayerNumber.Enemies) | (1 << LayerNumber.EnemiesFlying) | (1 << LayerNumber.Bullets));   // all but Ignore Raycast, its own layers and rounds
         s.TurnSpeed = 90f;
         s.Projectile = AcidRound();
         return go;

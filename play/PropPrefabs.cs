@@ -187,7 +187,7 @@ public static class PropPrefabs
         for (int i = 0; i < names.Length; i++)
         {
             var b = Animated(go, names[i]).gameObject;
-            b.layer = 12;   // the layer the player's look selects buttons on
+            b.layer = LayerNumber.Interactable;   // the layer the player's look selects buttons on
             b.transform.localPosition = new Vector3(-0.5f, 1.5f, 0.8f - 0.4f * i);   // a row on its -X face, the side away from the wall
             b.AddComponent<BoxCollider>().size = Vector3.one * 0.3f;
             // Interact on the button looked at runs its bench call (scene data: a clone calls its own bench)

@@ -135,7 +135,7 @@ public static class SetPieces
 
 		var b = Go("ElevatorButton", null, button);
 		b.SetActive(false);
-		b.layer = 12; // the layer the player's look selects buttons on
+		b.layer = LayerNumber.Interactable; // the layer the player's look selects buttons on
 		b.AddComponent<BoxCollider>().size = Vector3.one * 0.3f;
 		var e = b.AddComponent<ElevatorButton>();
 		e.OnSelectedEvent = new UnityEngine.Events.UnityEvent();
