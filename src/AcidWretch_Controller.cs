@@ -207,13 +207,13 @@ public class AcidWretch_Controller : Enemy_Controller, IHandlesHealth, ISpawnabl
 		// The ceiling push-down runs only after the wake-up rotation is within 5 degrees of its
 		// end pose, so a perched rig is not dragged off its surface.
 		bool rotated = Quaternion.Angle(BaseRig.localRotation, Quaternion.Euler(270, 0, 0)) < 5f;
-		if (rotated && Physics.Raycast(transform.position, Vector3.up, distanceFromDirectCeiling, Strafe_Utils.AllLayersExcept(14, 15)))
+		if (rotated && Physics.Raycast(transform.position, Vector3.up, distanceFromDirectCeiling, Strafe_Utils.AllLayersExcept(LayerNumber.Enemies, LayerNumber.EnemiesFlying)))
 		{
 			m_CharacterController.Move(Vector3.down * Time.deltaTime);
 		}
 
 		// A second probe 4 units ahead sinks the body before it flies under a low ceiling.
-		if (rotated && Physics.Raycast(transform.position +  transform.forward*4, Vector3.up, distanceFromFrontCeiling, Strafe_Utils.AllLayersExcept(14, 15)))
+		if (rotated && Physics.Raycast(transform.position +  transform.forward*4, Vector3.up, distanceFromFrontCeiling, Strafe_Utils.AllLayersExcept(LayerNumber.Enemies, LayerNumber.EnemiesFlying)))
 		{
 			m_CharacterController.Move(Vector3.down * Time.deltaTime);
 		}
@@ -499,7 +499,7 @@ public class AcidWretch_Controller : Enemy_Controller, IHandlesHealth, ISpawnabl
 
         // Two fans of rays are cast from 8 units out on layer 0. More than 4 hits in either fan
         // means the space is too cluttered.
-        RaycastHit[] hitz = Spawner1.UmbrellaCollisionTest(Position + Hit.normal * 8, new Vector3(2, -1, 0), Vector3.up, 8f, 60, Strafe_Utils.OnlyTheseLayers(0));
+        RaycastHit[] hitz = Spawner1.UmbrellaCollisionTest(Position + Hit.normal * 8, new Vector3(2, -1, 0), Vector3.up, 8f, 60, Strafe_Utils.OnlyTheseLayers(LayerNumber.World));
         int j = 0;
         for (int i = 0; i < hitz.Length; i++)
         {
@@ -509,7 +509,7 @@ public class AcidWretch_Controller : Enemy_Controller, IHandlesHealth, ISpawnabl
         if (j > 4)
             return null;
 
-        hitz = Spawner1.UmbrellaCollisionTest(Position + Hit.normal * 8, new Vector3(2, 1, 0), Vector3.up, 8f, 60, Strafe_Utils.OnlyTheseLayers(0));
+        hitz = Spawner1.UmbrellaCollisionTest(Position + Hit.normal * 8, new Vector3(2, 1, 0), Vector3.up, 8f, 60, Strafe_Utils.OnlyTheseLayers(LayerNumber.World));
         j = 0;
         for (int i = 0; i < hitz.Length; i++)
         {

@@ -63,7 +63,7 @@ public class AggroStickActive : MonoBehaviour
 			{
 				Ray ray = new Ray(transform.position - transform.forward, Vector3.down);
 				RaycastHit gHit;
-				if(Physics.Raycast(ray, out gHit, 25f, Strafe_Utils.OnlyTheseLayers(0)))
+				if(Physics.Raycast(ray, out gHit, 25f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
 				{
 					GameObject obj = new GameObject ();
 					_anchorObj = obj;

@@ -1613,7 +1613,7 @@ public class AltEnemy_Controller : vp_EnemyController, IEnemyStatsDescriptors
 		setHealthHandler();
 		
 		// No layers can be grounded on except the terrain & environment
-		externalBlockersStrafe = Strafe_Utils.RemoveLayersFromMask(-1820327957, 14, 15);
+		externalBlockersStrafe = Strafe_Utils.RemoveLayersFromMask(-1820327957, LayerNumber.Enemies, LayerNumber.EnemiesFlying);
 		
 		m_NormalHeight = CharacterController.height;
 		// Capsule geometry is derived from the authored height: centre at half height, radius a
@@ -1837,11 +1837,11 @@ public class AltEnemy_Controller : vp_EnemyController, IEnemyStatsDescriptors
 			{
 				if (child.gameObject.layer == LayerNumber.World)
 				{
-					GameObjectExtensions.SetLayerRecursivelyIf(child.gameObject, 15, 0);
+					GameObjectExtensions.SetLayerRecursivelyIf(child.gameObject, LayerNumber.EnemiesFlying, LayerNumber.World);
 				}
 				else
 				{
-					GameObjectExtensions.SetLayerRecursivelyIf(child.gameObject, child.gameObject.layer, 0);
+					GameObjectExtensions.SetLayerRecursivelyIf(child.gameObject, child.gameObject.layer, LayerNumber.World);
 				}
 			}
 		}

@@ -145,7 +145,7 @@ public class Barrel : MonoBehaviour, IHandlesHealth {
             bool Collided = Physics.CheckCapsule(transform.position - transform.up * 0.7f,
                                                  transform.position + transform.up * 3f,
                                                  1.3f,
-                                                 Strafe_Utils.OnlyTheseLayers(14));
+                                                 Strafe_Utils.OnlyTheseLayers(LayerNumber.Enemies));
             if (Collided)
             {
                 explode();
@@ -293,7 +293,7 @@ public class Barrel : MonoBehaviour, IHandlesHealth {
         {
             Ray ray = new Ray(transform.position, transform.forward);
             RaycastHit hit;
-            if (Physics.Raycast(ray, out hit, 1, Strafe_Utils.OnlyTheseLayers(0)))
+            if (Physics.Raycast(ray, out hit, 1, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
             {
                 if (ExplosionToSpawn != null && !Spawner1.DoesSurfaceBreakHeightVariance(hit, ray.origin, 0.35f, 0.03f))
                 {

@@ -69,7 +69,7 @@ public class BarrelSpawn : MonoBehaviour, ISpawnable
             RayCastHelper helper = rays[i];
             // Layer 0 only. A non-convex mesh, or any collider that is not a mesh, counts as a
             // wall. Convex mesh props are ignored, so loose objects never make a corner.
-            if (Physics.Raycast(helper.myRay, out helper.myHit, 1.5f, Strafe_Utils.OnlyTheseLayers(0)))
+            if (Physics.Raycast(helper.myRay, out helper.myHit, 1.5f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
             {
                 MeshCollider mc = helper.myHit.collider as MeshCollider;
                 if (mc != null)
@@ -105,7 +105,7 @@ public class BarrelSpawn : MonoBehaviour, ISpawnable
         {
             RayCastHelper helper = rays[i];
             helper.myRay.origin = newPos;
-            if (Physics.Raycast(helper.myRay, out helper.myHit, 1.5f, Strafe_Utils.OnlyTheseLayers(0)))
+            if (Physics.Raycast(helper.myRay, out helper.myHit, 1.5f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
             {
                 MeshCollider mc = helper.myHit.collider as MeshCollider;
                 if (mc != null)
@@ -134,7 +134,7 @@ public class BarrelSpawn : MonoBehaviour, ISpawnable
 
             // Reject if the floor is not within 1.4 units below, which happens when the shift
             // pushed the spot off the floor or through a wall.
-            if (!Physics.Raycast(new Ray(newPos, Vector3.down), 1.4f, Strafe_Utils.OnlyTheseLayers(0)))
+            if (!Physics.Raycast(new Ray(newPos, Vector3.down), 1.4f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
             {
                 return null;
             }
@@ -202,7 +202,7 @@ public class BarrelSpawn : MonoBehaviour, ISpawnable
 
         Ray test = new Ray(poseur, Vector3.down);
         RaycastHit hit;
-        if (!Physics.Raycast(test, out hit, 1.4f, Strafe_Utils.OnlyTheseLayers(0)))
+        if (!Physics.Raycast(test, out hit, 1.4f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
         {
             return null;
         }
@@ -225,7 +225,7 @@ public class BarrelSpawn : MonoBehaviour, ISpawnable
         for (int i = 0; i < rays2.Length; i++)
         {
             RayCastHelper helper = rays2[i];
-            if (Physics.Raycast(helper.myRay, out helper.myHit, radius2, Strafe_Utils.OnlyTheseLayers(0)))
+            if (Physics.Raycast(helper.myRay, out helper.myHit, radius2, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
             {
                 helper.didHit = true;
             }
@@ -234,7 +234,7 @@ public class BarrelSpawn : MonoBehaviour, ISpawnable
         for (int i = 0; i < rays.Length; i++)
         {
             RayCastHelper helper = rays[i];
-            if (Physics.Raycast(helper.myRay, out helper.myHit, 2f, Strafe_Utils.OnlyTheseLayers(0)))
+            if (Physics.Raycast(helper.myRay, out helper.myHit, 2f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
             {
                 MeshCollider mc2 = helper.myHit.collider as MeshCollider;
                 // This tests the floor hit's mesh collider (mc), not mc2. mc can only be null or

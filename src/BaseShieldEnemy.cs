@@ -302,7 +302,7 @@ public class BaseShieldEnemy : MonoBehaviour, ISpawnable, IHandlesHealth
             Vector3 hitDir =(transform.position - damageInfo.Sender.transform.position).normalized;
             // The ray starts one unit behind the sender and runs 5 units against layer 15 only, so
             // the shield must lie within about 4 units of the sender.
-            if(Physics.Raycast(new Ray(damageInfo.Sender.transform.position - hitDir, hitDir), out hit, 5, Strafe_Utils.OnlyTheseLayers(new int[] { 15 }))){
+            if(Physics.Raycast(new Ray(damageInfo.Sender.transform.position - hitDir, hitDir), out hit, 5, Strafe_Utils.OnlyTheseLayers(new int[] { LayerNumber.EnemiesFlying }))){
                 if(hit.collider.transform == Shield){
                     damageInfo.Damage =0;
                 }

@@ -79,7 +79,7 @@ public class BazookaEmpty_Weapon : PowerUpEmpty {
             Ray R = new Ray(StrafeMan_Controller.playerComponent.myCamera.transform.position, StrafeMan_Controller.playerComponent.CameraForward);
             RaycastHit hit;
             // Short sphere cast of radius 0.3 and reach 1.5 from the camera, ignoring layer 30.
-            if (Physics.SphereCast(R, 0.3f, out hit, 1.5f, Strafe_Utils.AllLayersExcept(30))){
+            if (Physics.SphereCast(R, 0.3f, out hit, 1.5f, Strafe_Utils.AllLayersExcept(LayerNumber.Player))){
                 var hh = HealthHandler.getHandler(hit.collider.gameObject);
                 if (hh != null){
                     hh.sendDamage(gameObject, hh, "Swinging Gun", 75);

@@ -331,7 +331,7 @@ public class Bench : MonoBehaviour, ISpawnable
       
         // The same ray is cast once per button. The question mark and undo-gun hints are therefore
         // re-evaluated for every button each frame.
-        if (Physics.Raycast(myRay, out hit, 3f,Strafe_Utils.OnlyTheseLayers(new int[]{0,12})))
+        if (Physics.Raycast(myRay, out hit, 3f,Strafe_Utils.OnlyTheseLayers(new int[]{LayerNumber.World,LayerNumber.Interactable})))
         {
           if(hit.collider == QuestionMark){
             StrafeMan_Controller.playerComponent.MyDescriptionText.ShowText("0002",false);
@@ -1166,7 +1166,7 @@ public class Bench : MonoBehaviour, ISpawnable
       Ray wallCheckMiddle = new Ray(position + Vector3.up * 0.5f, -wallFacing);
       RaycastHit wallMiddle;
       Transform myFloor=null;
-      if(Physics.Raycast(wallCheckMiddle, out wallMiddle, 2f, Strafe_Utils.OnlyTheseLayers(new int[]{0})))
+      if(Physics.Raycast(wallCheckMiddle, out wallMiddle, 2f, Strafe_Utils.OnlyTheseLayers(new int[]{LayerNumber.World})))
       {
         if(wallMiddle.collider.gameObject.GetComponent<ScriptedMovement>())
         {
@@ -1186,7 +1186,7 @@ public class Bench : MonoBehaviour, ISpawnable
       }
       
       wallCheckMiddle = new Ray(position, Vector3.down);
-      if(Physics.Raycast(wallCheckMiddle, out wallMiddle, 2f, Strafe_Utils.OnlyTheseLayers(new int[]{0})))
+      if(Physics.Raycast(wallCheckMiddle, out wallMiddle, 2f, Strafe_Utils.OnlyTheseLayers(new int[]{LayerNumber.World})))
       {
         if(wallMiddle.collider.gameObject.GetComponent<ScriptedMovement>())
         {
@@ -1198,7 +1198,7 @@ public class Bench : MonoBehaviour, ISpawnable
       
       wallCheckMiddle = new Ray(position + Vector3.up * 0.5f + forward * 2f, -wallFacing);
       RaycastHit rightWallMiddle;
-      if(Physics.Raycast(wallCheckMiddle, out rightWallMiddle, 2f, Strafe_Utils.OnlyTheseLayers(new int[]{0})))
+      if(Physics.Raycast(wallCheckMiddle, out rightWallMiddle, 2f, Strafe_Utils.OnlyTheseLayers(new int[]{LayerNumber.World})))
       {
         if(rightWallMiddle.collider.gameObject.GetComponent<ScriptedMovement>())
         {
@@ -1221,7 +1221,7 @@ public class Bench : MonoBehaviour, ISpawnable
       
       wallCheckMiddle = new Ray(position + Vector3.up * 0.5f + forward * -2f, -wallFacing);
       RaycastHit leftWallMiddle;
-      if(Physics.Raycast(wallCheckMiddle, out leftWallMiddle, 2f, Strafe_Utils.OnlyTheseLayers(new int[]{0})))
+      if(Physics.Raycast(wallCheckMiddle, out leftWallMiddle, 2f, Strafe_Utils.OnlyTheseLayers(new int[]{LayerNumber.World})))
       {
         if(leftWallMiddle.collider.gameObject.GetComponent<ScriptedMovement>())
         {

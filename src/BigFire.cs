@@ -138,7 +138,7 @@ public class BigFire : MonoBehaviour, ISpawnable {
         // parented to that collider so it moves with it.
         Ray ray = new Ray(Position + Normal * 0.1f, -Normal);
         RaycastHit hit;
-        if (Physics.Raycast(ray, out hit, 1f, Strafe_Utils.OnlyTheseLayers(0))) {
+        if (Physics.Raycast(ray, out hit, 1f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World))) {
             G.transform.parent = hit.collider.transform;
             return true;
         }
@@ -155,7 +155,7 @@ public class BigFire : MonoBehaviour, ISpawnable {
         // was placed against.
         Ray ray = new Ray(transform.position + transform.forward * .2f, -transform.forward);
         RaycastHit hit;
-        if (Physics.Raycast(ray, out hit, .7f, Strafe_Utils.OnlyTheseLayers(0))) {
+        if (Physics.Raycast(ray, out hit, .7f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World))) {
 
             if (Spawner1.DoesSurfaceBreakHeightVariance(hit, ray.origin, 1.3f, .01f)) {
                 Destroy(gameObject);

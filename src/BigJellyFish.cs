@@ -273,12 +273,12 @@ public class BigJellyFish : JellyFish, IHandlesHealth, ISpawnable
             if (Spawn.Owner.HasSufficientSpace(pos, new[] {typeof(BigJellyFish), typeof(Turret_Controller), typeof(Hive1), typeof(BigFire)},
                     new[] {10f, 10f, 6f, 4f}) == false)
                 return false;
-        if (Physics.Raycast(new Ray(pos, Vector3.up), out hit, 50, Strafe_Utils.OnlyTheseLayers(0)))
+        if (Physics.Raycast(new Ray(pos, Vector3.up), out hit, 50, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
         {
             // Hover height is 4 to 14, capped to 4 below the ceiling when it is close: a 12-unit
             // hit gives Next(4, 8), so 4 to 7.
             float rng = LevelGenManager.Random.Next(4, Mathf.Clamp((int) hit.distance - 4, 4, 15));
-            if (!Physics.CheckSphere(pos + Vector3.up * rng, 4, Strafe_Utils.OnlyTheseLayers(0)))
+            if (!Physics.CheckSphere(pos + Vector3.up * rng, 4, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
             {
                 // The chosen height is kept for PlacedByGeneration, which reads savedParams[0].
                 Spawn.savedParams = new[] {rng};
@@ -288,7 +288,7 @@ public class BigJellyFish : JellyFish, IHandlesHealth, ISpawnable
         else
         {
             float rng = LevelGenManager.Random.Next(4, 15);
-            if (!Physics.CheckSphere(pos + Vector3.up * rng, 5, Strafe_Utils.OnlyTheseLayers(0)))
+            if (!Physics.CheckSphere(pos + Vector3.up * rng, 5, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
             {
                 Spawn.savedParams = new[] {rng};
                 return true;

@@ -28,7 +28,7 @@ public class BloodMapApplyer : MonoBehaviour
         particleSystem = GetComponent<ParticleSystem>();
         var col = particleSystem.collision;
         // The particles ignore layers 13 and 17.
-        col.collidesWith = (LayerMask)Strafe_Utils.AllLayersExcept(13, 17);//no sketchy and no specials
+        col.collidesWith = (LayerMask)Strafe_Utils.AllLayersExcept(LayerNumber.DebrisBouncer, 17);//no sketchy and no specials
     }
 
     void Update()

@@ -126,7 +126,7 @@ public class BossHomingRocket : MonoBehaviour {
         RaycastHit hit;
 		// The probe reaches twice this frame's travel, so a fast rocket catches a surface before
 		// passing through it; layers 8 and 18 are ignored.
-		if(Physics.SphereCast(ray,rocketRadius,out hit, Speed*2*Time.deltaTime,Strafe_Utils.AllLayersExcept(new int[]{8, 18})))
+		if(Physics.SphereCast(ray,rocketRadius,out hit, Speed*2*Time.deltaTime,Strafe_Utils.AllLayersExcept(new int[]{LayerNumber.Bullets, LayerNumber.IgnorePlayerWeapons})))
         {
 
             Explode(hit,ray);

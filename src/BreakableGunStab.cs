@@ -25,7 +25,7 @@ public class BreakableGunStab : BreakableGunSwing
         Ray R = new Ray(StrafeMan_Controller.playerComponent.myCameraComponent.transform.position, StrafeMan_Controller.playerComponent.CameraForward);
         RaycastHit hit;
         // Reaches 4 units with a 0.5 radius and only hits layer 14.
-        if (Physics.SphereCast(R, 0.5f, out hit, 4, Strafe_Utils.OnlyTheseLayers(new int[] { 14 })))
+        if (Physics.SphereCast(R, 0.5f, out hit, 4, Strafe_Utils.OnlyTheseLayers(new int[] { LayerNumber.Enemies })))
         {
             // The first box collider in the hit object's children is taken as the enemy's body for
             // damage, model placement and the blood effect.

@@ -109,7 +109,7 @@ public class BreakableGunSwing : vp_Component
             RaycastHit hit;
             // Layer 30 is ignored, and the cast reaches 3 units here against 1.5 for the primary
             // swing.
-            if (Physics.SphereCast(R, 0.3f, out hit, 3, Strafe_Utils.AllLayersExcept(new int[] { 30 })))
+            if (Physics.SphereCast(R, 0.3f, out hit, 3, Strafe_Utils.AllLayersExcept(new int[] { LayerNumber.Player })))
             {
                 HealthHandler hh = HealthHandler.getHandler(hit.collider.gameObject);
                 if (hh != null)
@@ -148,7 +148,7 @@ public class BreakableGunSwing : vp_Component
             return;
         Ray R = new Ray(StrafeMan_Controller.playerComponent.myCamera.transform.position, StrafeMan_Controller.playerComponent.CameraForward);
         RaycastHit hit;
-        if (Physics.SphereCast(R, 0.3f, out hit, 1.5f, Strafe_Utils.AllLayersExcept(new int[] { 30 })))
+        if (Physics.SphereCast(R, 0.3f, out hit, 1.5f, Strafe_Utils.AllLayersExcept(new int[] { LayerNumber.Player })))
         {
             HealthHandler hh = HealthHandler.getHandler(hit.collider.gameObject);
             if (hh != null)

@@ -145,7 +145,7 @@ public class Brick_Controller : Enemy_Controller, IHandlesHealth, ISpawnable
 		RaycastHit checkHit;
 		// Layer mask here is AllLayersExcept(0), while the baked test uses AllLayersExcept() with
 		// no argument.
-		if (Physics.Raycast (checkRay, out checkHit, 5f, Strafe_Utils.AllLayersExcept (0), QueryTriggerInteraction.Collide ) )
+		if (Physics.Raycast (checkRay, out checkHit, 5f, Strafe_Utils.AllLayersExcept (LayerNumber.World), QueryTriggerInteraction.Collide ) )
 		{
 			if (checkHit.collider.GetComponent<PainTouch>() != null) return false;  ///In a pain touch...
 		}

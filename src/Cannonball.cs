@@ -47,7 +47,7 @@ public class Cannonball : MonoBehaviour
 			transform.rotation = Quaternion.Euler(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y - 90f, transform.rotation.eulerAngles.z);
 			lifetime += Time.deltaTime;
 			// Only colliders on layer 15 within 0.35 units count as hits.
-			CurrentHits = Physics.OverlapSphere(transform.position, 0.35f, Strafe_Utils.OnlyTheseLayers(new int[] { 15 }));
+			CurrentHits = Physics.OverlapSphere(transform.position, 0.35f, Strafe_Utils.OnlyTheseLayers(new int[] { LayerNumber.EnemiesFlying }));
 			for (int i = 0; i < CurrentHits.Length; i++)
 			{
 				HealthHandler hand = HealthHandler.getHandler(CurrentHits[i].gameObject);

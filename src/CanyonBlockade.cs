@@ -213,14 +213,14 @@ public class CanyonBlockade : KeyDoor, IHandlesHealth {
 		RaycastHit hit;
 		// Measures ground from just above the first stage, then 7 units ahead; if either ray
 		// misses, heights are left alone.
-		if(Physics.Raycast(downRay,out hit,4f,Strafe_Utils.OnlyTheseLayers(new int[] { 0 }))){
+		if(Physics.Raycast(downRay,out hit,4f,Strafe_Utils.OnlyTheseLayers(new int[] { LayerNumber.World }))){
 			dist1 = hit.distance;
 		}
 		else {
 			return;
 		}
 		downRay = new Ray (this.rubble[0].transform.position + this.rubble[0].transform.forward * 7f + Vector3.up, Vector3.down);
-		if(Physics.Raycast(downRay,out hit,10f,Strafe_Utils.OnlyTheseLayers(new int[] { 0 }))){
+		if(Physics.Raycast(downRay,out hit,10f,Strafe_Utils.OnlyTheseLayers(new int[] { LayerNumber.World }))){
 			dist2 = hit.distance;
 		}
 		else {

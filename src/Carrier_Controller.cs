@@ -302,7 +302,7 @@ public class Carrier_Controller : Enemy_Controller, ISpawnable {
         m_EnemyPath.Rotate = false;
 
         // Mask for layer 30 only, used by the leap hit capsule.
-        playerLayer = Strafe_Utils.AddLayersToMask(0, new int[] { 30 });
+        playerLayer = Strafe_Utils.AddLayersToMask(0, new int[] { LayerNumber.Player });
 
         if (!RunStart)
         {

@@ -72,7 +72,7 @@ public class CheckForItems : MonoBehaviour
 					// The player's camera must be within 2 units, with no layer-0 geometry in
 					// between.
 					if (Vector3.Distance(transform.position, StrafeMan_Controller.playerComponent.myCamera.transform.position) > 2f) return;
-					if (Physics.Linecast(transform.position, StrafeMan_Controller.playerComponent.myCamera.transform.position, Strafe_Utils.OnlyTheseLayers(new int[] { 0 }))) return;
+					if (Physics.Linecast(transform.position, StrafeMan_Controller.playerComponent.myCamera.transform.position, Strafe_Utils.OnlyTheseLayers(new int[] { LayerNumber.World }))) return;
 					if (!CartIn)
 					{
 						if (StrafeMan_Controller.playerComponent.myEventHandler.GetItemCount.Send("GungeonCart") >= 1)

@@ -160,7 +160,7 @@ public class ClusterBomb : MonoBehaviour {
 		RaycastHit hit = new RaycastHit();
 		// Short 1-unit ray toward the contact point finds the surface the decal sits on, ignoring
 		// layers 30 and 8.
-		if(Physics.Raycast(ray,out hit,1,Strafe_Utils.AllLayersExcept (new int[]{30,8}))){
+		if(Physics.Raycast(ray,out hit,1,Strafe_Utils.AllLayersExcept (new int[]{LayerNumber.Player,LayerNumber.Bullets}))){
 			if(  !Spawner1.DoesSurfaceBreakHeightVariance(hit,ray.origin,.35f,.01f)  ){
 			Quaternion rot = Quaternion.LookRotation(hit.normal);
 			rot*=Quaternion.AngleAxis(UnityEngine.Random.value*360,Vector3.forward);

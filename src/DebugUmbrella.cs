@@ -15,7 +15,7 @@ public class DebugUmbrella : MonoBehaviour {
 		{
 			// Reset first so the test runs once per tick of the box.
 			Debug = false;
-			var things = Spawner1.UmbrellaCollisionTest(transform.position,new Vector3(left,up,0), Vector3.up, distance, 60, Strafe_Utils.OnlyTheseLayers(new int[] { 0 }));
+			var things = Spawner1.UmbrellaCollisionTest(transform.position,new Vector3(left,up,0), Vector3.up, distance, 60, Strafe_Utils.OnlyTheseLayers(new int[] { LayerNumber.World }));
 			for (int i = 0; i < things.Length; i++)
 			{
 				if (things[i].collider != null)

@@ -70,7 +70,7 @@ public class DrunkenHomingRocket : MonoBehaviour {
         // Only rocket 0 of a cycle casts; the others keep whatever target it found, even one that
         // has since been destroyed.
         if (missleNum == 0) {
-            RaycastHit[] hits = Physics.SphereCastAll(r, 8, 50, Strafe_Utils.OnlyTheseLayers(new int[] { 15 }));
+            RaycastHit[] hits = Physics.SphereCastAll(r, 8, 50, Strafe_Utils.OnlyTheseLayers(new int[] { LayerNumber.EnemiesFlying }));
             int closestTarget = 0;
             // Hits farther than 1000 units are never chosen, but with hits present index 0 is
             // still the fallback.
@@ -162,7 +162,7 @@ public class DrunkenHomingRocket : MonoBehaviour {
         RaycastHit h;
         // Looks ahead twice this frame's travel so fast rockets do not pass through thin
         // colliders.
-        if (Physics.SphereCast(r, rocketRadius, out h, Speed * 2 * Time.deltaTime, Strafe_Utils.AllLayersExcept(new int[] { 8, 18, 30 }))) {
+        if (Physics.SphereCast(r, rocketRadius, out h, Speed * 2 * Time.deltaTime, Strafe_Utils.AllLayersExcept(new int[] { LayerNumber.Bullets, LayerNumber.IgnorePlayerWeapons, LayerNumber.Player }))) {
             Explode(h, r);
         } else {
             transform.position = (transform.position + dir);

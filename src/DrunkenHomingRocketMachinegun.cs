@@ -109,7 +109,7 @@ public class DrunkenHomingRocketMachinegun : MonoBehaviour {
     private void FindTarget(Ray r) {
         if (missleNum == 0) {
             // Searches layer 14, a wider radius of 10, up to 50 units.
-            RaycastHit[] hits = Physics.SphereCastAll(r, 10, 50, Strafe_Utils.OnlyTheseLayers(new int[] { 14 }));
+            RaycastHit[] hits = Physics.SphereCastAll(r, 10, 50, Strafe_Utils.OnlyTheseLayers(new int[] { LayerNumber.Enemies }));
             int closestTarget = 0;
             float closestDist = 1000;
             bool valid = false;
@@ -134,7 +134,7 @@ public class DrunkenHomingRocketMachinegun : MonoBehaviour {
                     RaycastHit sightCheckHit;
                     // Rejects enemies with layer 0 geometry in the way; the last 2 units are left
                     // out so the enemy's own collider does not block it.
-                    if (Physics.Raycast(sightCheck, out sightCheckHit, (hits[i].transform.position - r.origin).magnitude - 2, Strafe_Utils.OnlyTheseLayers(new int[] { 0 })))
+                    if (Physics.Raycast(sightCheck, out sightCheckHit, (hits[i].transform.position - r.origin).magnitude - 2, Strafe_Utils.OnlyTheseLayers(new int[] { LayerNumber.World })))
                         continue;
                     valid = true;
                     closestDist = dist;
@@ -203,7 +203,7 @@ public class DrunkenHomingRocketMachinegun : MonoBehaviour {
         // The cast starts 1.5 units ahead of the rocket, and layer 14 is ignored here as well.
         Ray r = new Ray(transform.position + transform.forward * 1.5f, transform.forward);
         RaycastHit h;
-        if (Physics.SphereCast(r, rocketRadius, out h, Speed*2 * Time.deltaTime, Strafe_Utils.AllLayersExcept(new int[] { 8, 18, 30, 14 }))) {
+        if (Physics.SphereCast(r, rocketRadius, out h, Speed*2 * Time.deltaTime, Strafe_Utils.AllLayersExcept(new int[] { LayerNumber.Bullets, LayerNumber.IgnorePlayerWeapons, LayerNumber.Player, LayerNumber.Enemies }))) {
             Explode(h, r);
         } else {
             transform.position = (transform.position + dir);

@@ -59,7 +59,7 @@ public class DrunkenRocket : MonoBehaviour {
 		Ray r = new Ray(PlayerCam.position, PlayerCam.forward);
 
 		RaycastHit h;
-		if (Physics.Raycast(r, out h, 100, Strafe_Utils.AllLayersExcept(new int[] { 30 }))) {
+		if (Physics.Raycast(r, out h, 100, Strafe_Utils.AllLayersExcept(new int[] { LayerNumber.Player }))) {
 			transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.LookRotation((h.point - transform.position).normalized), MaxDeltaRotate);
 			transform.Rotate(new Vector3(0, 0, drunkSpin * Time.deltaTime));
 			transform.Rotate(new Vector3(0, currentDeviation * Time.deltaTime, 0));
@@ -77,7 +77,7 @@ public class DrunkenRocket : MonoBehaviour {
 		// before the rocket body reaches the surface.
 		Ray ray = new Ray(transform.position + transform.forward * 1.5f, transform.forward);
 		RaycastHit raycastHit;
-		if (Physics.SphereCast(ray, rocketRadius, out raycastHit, Speed * 2f * Time.deltaTime, Strafe_Utils.AllLayersExcept(new int[] { 8, 18 }))) {
+		if (Physics.SphereCast(ray, rocketRadius, out raycastHit, Speed * 2f * Time.deltaTime, Strafe_Utils.AllLayersExcept(new int[] { LayerNumber.Bullets, LayerNumber.IgnorePlayerWeapons }))) {
 			Explode(raycastHit, ray);
 		} else {
 			transform.position = transform.position + movement;

@@ -84,9 +84,9 @@ public class EmpathyDroneControl : MonoBehaviour
 	/// </summary>
 	private bool CheckForWalls(Vector3 pos)
 	{
-		RaycastHit[] hits = Physics.SphereCastAll(transform.position, collisionRadius*2, (pos - transform.position).normalized, Vector3.Distance(pos, transform.position), Strafe_Utils.OnlyTheseLayers(0));
+		RaycastHit[] hits = Physics.SphereCastAll(transform.position, collisionRadius*2, (pos - transform.position).normalized, Vector3.Distance(pos, transform.position), Strafe_Utils.OnlyTheseLayers(LayerNumber.World));
 		Ray myRay23 = new Ray(transform.position, (pos - transform.position).normalized);
-		if (hits.Length > 0 || Physics.Raycast(myRay23, Vector3.Distance(pos, transform.position), Strafe_Utils.OnlyTheseLayers(0)))
+		if (hits.Length > 0 || Physics.Raycast(myRay23, Vector3.Distance(pos, transform.position), Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
 		{
 			return true;
 		}
@@ -159,7 +159,7 @@ public class EmpathyDroneControl : MonoBehaviour
 			{
 				// A target inside a wall is skipped; from state 2 fall back to 1 and try again on
 				// the next repath.
-				bool tryingToGoInWall = Physics.CheckSphere(targetPos, collisionRadius, Strafe_Utils.OnlyTheseLayers(0));
+				bool tryingToGoInWall = Physics.CheckSphere(targetPos, collisionRadius, Strafe_Utils.OnlyTheseLayers(LayerNumber.World));
 				if (!tryingToGoInWall)
 				{
 					// With a clear line the old breadcrumbs are useless, so only the new target is
@@ -196,14 +196,14 @@ public class EmpathyDroneControl : MonoBehaviour
 		// not a Joby_Controller becomes the target.
 		if (targetedEnemy == null && lookingForEnemyTimer > 0.5f) //Find target.
 		{
-			foreach (Collider collider in Physics.OverlapSphere(transform.position, enemyDetectionRadius, Strafe_Utils.OnlyTheseLayers(14)))
+			foreach (Collider collider in Physics.OverlapSphere(transform.position, enemyDetectionRadius, Strafe_Utils.OnlyTheseLayers(LayerNumber.Enemies)))
 			{
 				if (collider == null)
 				{
 					continue;
 				}
 
-				if (!Physics.Linecast(transform.position, collider.gameObject.transform.position, Strafe_Utils.OnlyTheseLayers(0)))
+				if (!Physics.Linecast(transform.position, collider.gameObject.transform.position, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
 				{
 					targetedEnemy = collider.transform.root.GetComponent<Enemy_Controller>();
 					if (targetedEnemy == null)
@@ -242,7 +242,7 @@ public class EmpathyDroneControl : MonoBehaviour
 		// and rescanned for.
 		if (targetedEnemy != null && reloadTimer > reloadTime) //Shoot the enemy when the gun is reloaded and there is an enemy to shoot.
 		{
-			if (targetedEnemy.myHealth != null && targetedEnemy.myHealth.health > 0 && !Physics.Linecast(transform.position, targetedEnemy.gameObject.transform.position, Strafe_Utils.OnlyTheseLayers(0)))
+			if (targetedEnemy.myHealth != null && targetedEnemy.myHealth.health > 0 && !Physics.Linecast(transform.position, targetedEnemy.gameObject.transform.position, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
 			{
 				ShootEnemy();
 

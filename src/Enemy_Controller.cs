@@ -406,7 +406,7 @@ public class Enemy_Controller : vp_FPController, IEnemyStatsDescriptors {
 		setHealthHandler();
 		// A hard-coded collision mask with layers 14 and 15 removed, used for ground and wall
 		// probes.
-		externalBlockersStrafe = Strafe_Utils.RemoveLayersFromMask(-1820327957, new int[] { 14, 15 });
+		externalBlockersStrafe = Strafe_Utils.RemoveLayersFromMask(-1820327957, new int[] { LayerNumber.Enemies, LayerNumber.EnemiesFlying });
 		m_NormalHeight = CharacterController.height;
         // The centre is at half the height, so the pivot sits at the feet. The radius is a quarter
         // of the height, which is 0.5 for a 2m enemy.

@@ -70,7 +70,7 @@ public class ExplodingBug : MonoBehaviour, ISpawnable {
 		// cast back in up to 2 units. The hit point is the next step.
 		myRay = new Ray(transform.position - -transform.forward * 0.1f - transform.up * Speed, 
 		                -transform.forward);
-		if (Physics.Raycast(myRay, out Hit, 2, Strafe_Utils.OnlyTheseLayers(0)))
+		if (Physics.Raycast(myRay, out Hit, 2, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
 		{
 			transform.position = Hit.point;
 			if (myanim != null) myanim.SetBool("Moving", true);

@@ -267,7 +267,7 @@ public class FoodDispenser : MonoBehaviour, ISpawnable
 		Ray backRay = new Ray(Position + Forward * 0.2f + Vector3.up * 1.5f, -Forward);
 		RaycastHit backHit;
 
-		if (Physics.Raycast(backRay, out backHit, 2f, Strafe_Utils.OnlyTheseLayers(new int[]{0}))){
+		if (Physics.Raycast(backRay, out backHit, 2f, Strafe_Utils.OnlyTheseLayers(new int[]{LayerNumber.World}))){
 			if (backHit.collider.gameObject.GetComponent<ScriptedMovement>())
 				return false;
 			if (backHit.collider.GetComponentInParent<HealthHandler>() != null)
@@ -286,7 +286,7 @@ public class FoodDispenser : MonoBehaviour, ISpawnable
 		
 		// is there a wall on our left
 		backRay = new Ray(Position + Forward * 0.2f + Vector3.up * 1.5f + Right * 0.75f, -Forward);
-		if (Physics.Raycast(backRay, out backHit, 2f, Strafe_Utils.OnlyTheseLayers(new int[]{0}))){
+		if (Physics.Raycast(backRay, out backHit, 2f, Strafe_Utils.OnlyTheseLayers(new int[]{LayerNumber.World}))){
 			if (backHit.collider.gameObject.GetComponent<ScriptedMovement>())
 				return false;
 			MonsterCloset mCloset = backHit.collider.gameObject.GetComponent<MonsterCloset>();
@@ -298,7 +298,7 @@ public class FoodDispenser : MonoBehaviour, ISpawnable
 		
 		// is there a wall on our right
 		backRay = new Ray(Position + Forward * 0.2f + Vector3.up * 1.5f + - Right * 0.75f, -Forward);
-		if (Physics.Raycast(backRay, out backHit, 2f, Strafe_Utils.OnlyTheseLayers(new int[]{0}))){
+		if (Physics.Raycast(backRay, out backHit, 2f, Strafe_Utils.OnlyTheseLayers(new int[]{LayerNumber.World}))){
 			if (backHit.collider.gameObject.GetComponent<ScriptedMovement>())
 				return false;
 			MonsterCloset mCloset = backHit.collider.gameObject.GetComponent<MonsterCloset>();

@@ -196,7 +196,7 @@ public class GameboyController : MonoBehaviour {
 
 				// Removes enemies within 30 units on layer 14 that have an Enemy_Controller, so
 				// nothing attacks the frozen player.
-				Collider[] hits = Physics.OverlapSphere (StrafeMan_Controller.playerComponent.transform.position, 30, Strafe_Utils.OnlyTheseLayers (14));	// Kill nearby enemies
+				Collider[] hits = Physics.OverlapSphere (StrafeMan_Controller.playerComponent.transform.position, 30, Strafe_Utils.OnlyTheseLayers (LayerNumber.Enemies));	// Kill nearby enemies
 				for (int i = 0; i < hits.Length; i++) {
 					if (hits [i] != null && hits [i].GetComponent<Enemy_Controller> () != null) {
 						Destroy (hits [i].gameObject);

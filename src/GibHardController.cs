@@ -26,7 +26,7 @@ public class GibHardController : MonoBehaviour {
         RaycastHit hit;
         // Starts one unit ahead of the camera and skips layer 18, so the ray cannot hit what is
         // beside the camera.
-        if (Physics.Linecast(PlayerCam.position + PlayerCam.forward, PlayerCam.position + PlayerCam.forward * 100, out hit, Strafe_Utils.AllLayersExcept(18)))  {
+        if (Physics.Linecast(PlayerCam.position + PlayerCam.forward, PlayerCam.position + PlayerCam.forward * 100, out hit, Strafe_Utils.AllLayersExcept(LayerNumber.IgnorePlayerWeapons)))  {
             LaserLight.SetActive(true);
             LightPosition = hit.point;
             LightRotation = Quaternion.LookRotation(hit.normal);

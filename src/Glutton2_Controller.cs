@@ -399,7 +399,7 @@ public class Glutton2_Controller : Enemy_Controller, IClimbableActor, ISpawnable
             // match the angle of the surface it slides on.
             Ray scanDownRay = new Ray(transform.position, -transform.forward);
             RaycastHit scanDown;
-            if (Physics.Raycast(scanDownRay, out scanDown, 3, Strafe_Utils.OnlyTheseLayers(new int[] { 0 }))) {
+            if (Physics.Raycast(scanDownRay, out scanDown, 3, Strafe_Utils.OnlyTheseLayers(new int[] { LayerNumber.World }))) {
                 RigRoot.transform.rotation *= Quaternion.AngleAxis(Vector3.Angle(Vector3.down, -scanDown.normal),Vector3.right);
             }
         }

@@ -5,8 +5,8 @@ using UnityEngine;
 /// way ahead.
 /// </summary>
 public class Glutton_Path : Enemy_Path {
-	private const int CharacterControllerLayer = 14;
-	private const int CharacterRigidsLayer = 15;
+	private const int CharacterControllerLayer = LayerNumber.Enemies;
+	private const int CharacterRigidsLayer = LayerNumber.EnemiesFlying;
 
 	
 	[SerializeField]

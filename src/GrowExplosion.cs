@@ -14,7 +14,7 @@ public class GrowExplosion : MonoBehaviour
         // Only layer 14 is searched for enemies.
         Collider[] hits = Physics.OverlapSphere(base.transform.position, this.Radius, Strafe_Utils.OnlyTheseLayers(new int[]
         {
-            14
+            LayerNumber.Enemies
         }));
         for (int i = 0; i < hits.Length; i++)
         {

@@ -34,7 +34,7 @@ public class GungeonGamepad : MonoBehaviour
         {
             Collider[] nearby = Physics.OverlapSphere(StrafeMan_Controller.playerComponent.transform.position,30f,Strafe_Utils.OnlyTheseLayers(new int[]
             {
-            14
+            LayerNumber.Enemies
             }));
             for (int i = 0; i < nearby.Length; i++)
             {

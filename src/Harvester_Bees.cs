@@ -63,9 +63,9 @@ public class Harvester_Bees : MonoBehaviour
         // 18 and 30 are ignored.
         if (Physics.SphereCast(ray, this.rocketRadius, out hit, this.Speed * 2f * Time.deltaTime, Strafe_Utils.AllLayersExcept(new int[]
         {
-            8,
-            18,
-            30
+            LayerNumber.Bullets,
+            LayerNumber.IgnorePlayerWeapons,
+            LayerNumber.Player
         })))
         {
             this.Explode(hit, ray);

@@ -38,7 +38,7 @@ public class HeadGrab : vp_Interactable
 
 		ElevatorCheck.origin = transform.position;
 		// A head resting on a ScriptedMovement collider is parented to it so it rides along.
-		if(Physics.Raycast( ElevatorCheck, out Hit, 1f, Strafe_Utils.OnlyTheseLayers(new int[]{ 0 }) ))
+		if(Physics.Raycast( ElevatorCheck, out Hit, 1f, Strafe_Utils.OnlyTheseLayers(new int[]{ LayerNumber.World }) ))
 		{
 			ScriptedMovement Check1 = Hit.collider.GetComponent<ScriptedMovement>();
 			if(Check1 != null)

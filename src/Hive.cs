@@ -233,7 +233,7 @@ public class Hive : MonoBehaviour, ISpawnable {
 		
 		// Casts back into the wall from 0.1 in front, ignoring layers 18 and 19. The hive is
 		// parented to whatever it hits so it moves with that object.
-		if (Physics.Raycast(ray, out hit, 0.5f, Strafe_Utils.AllLayersExcept(new int[]{18,19}))) {
+		if (Physics.Raycast(ray, out hit, 0.5f, Strafe_Utils.AllLayersExcept(new int[]{LayerNumber.IgnorePlayerWeapons,LayerNumber.Items}))) {
 			G.transform.parent = hit.collider.transform;
 			return true;
 		} else {

@@ -137,7 +137,7 @@ public class Hive1 : MonoBehaviour, ISpawnable
         // player's position.
         Ray ray = new Ray(SpawnLocation.position + SpawnLocation.transform.forward * 1f, ((StrafeMan_Controller.playerGameObject.transform.position + Vector3.up * 1.5f) - (SpawnLocation.position + SpawnLocation.transform.forward * 1f)).normalized);
         RaycastHit hit;
-        if (Physics.Raycast(ray, out hit, this.visionDistance, Strafe_Utils.AllLayersExcept(14,15)))//Not Enemies or Projectiles
+        if (Physics.Raycast(ray, out hit, this.visionDistance, Strafe_Utils.AllLayersExcept(LayerNumber.Enemies,LayerNumber.EnemiesFlying)))//Not Enemies or Projectiles
             if (hit.collider.transform.root == StrafeMan_Controller.playerGameObject.transform)
                 return true;                                                                           //Return True
         return false;
@@ -225,7 +225,7 @@ public class Hive1 : MonoBehaviour, ISpawnable
         // attached to a surface that is not moving by script.
         Ray r = new Ray(pos + forward * 0.1f,-forward);                       //Check the direction we are going to be facing
         RaycastHit h;
-        if (Physics.Raycast(r, out h, 0.5f,Strafe_Utils.AllLayersExcept(new int[]{18,19})))                      //Not detecting other enemies or powerups
+        if (Physics.Raycast(r, out h, 0.5f,Strafe_Utils.AllLayersExcept(new int[]{LayerNumber.IgnorePlayerWeapons,LayerNumber.Items})))                      //Not detecting other enemies or powerups
         {
             if (h.collider.gameObject.GetComponent<ScriptedMovement>() == null)                               //Not detecting scripted movements....
             {

@@ -21,7 +21,7 @@ public class HomingMachinegunKill : MonoBehaviour
     {
         Ray ray = new Ray(StrafeMan_Controller.playerComponent.myCameraComponent.transform.position, StrafeMan_Controller.playerComponent.CameraForward);
         RaycastHit hit;
-        if (Physics.SphereCast(ray, 0.5f, out hit, 4f, Strafe_Utils.OnlyTheseLayers(14)))
+        if (Physics.SphereCast(ray, 0.5f, out hit, 4f, Strafe_Utils.OnlyTheseLayers(LayerNumber.Enemies)))
         {
             // The stab model is attached to the box collider, so it follows that collider. It is
             // placed even when no health handler is found.

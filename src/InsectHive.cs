@@ -140,7 +140,7 @@ public class InsectHive : Hive1, IHandlesHealth, ISpawnable {
 		// above the player's feet.
 		Ray ray = new Ray (VisionPos.position + VisionPos.transform.forward * 1.0f, ((StrafeMan_Controller.playerGameObject.transform.position + (Vector3.up * 1.5f)) - (VisionPos.position + VisionPos.transform.forward * 1.0f)).normalized );
 		RaycastHit hit;
-		if (Physics.Raycast( ray , out hit, visionDistance, Strafe_Utils.AllLayersExcept(14, 15))) {
+		if (Physics.Raycast( ray , out hit, visionDistance, Strafe_Utils.AllLayersExcept(LayerNumber.Enemies, LayerNumber.EnemiesFlying))) {
 			if( hit.collider.transform.root == StrafeMan_Controller.playerGameObject.transform ) {
 				return true;
 			}
@@ -240,7 +240,7 @@ public class InsectHive : Hive1, IHandlesHealth, ISpawnable {
 			Ray upRay = new Ray(VS.Position + (Vector3.up * 3), Vector3.up);
 			RaycastHit upHit;
 			// Checks for a blocker on layer 0 within 8 units straight above the hive's top.
-			if (Physics.Raycast(upRay, out upHit, 8.0f, Strafe_Utils.OnlyTheseLayers(0)))
+			if (Physics.Raycast(upRay, out upHit, 8.0f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
 			{
 				return null;
 			}
@@ -256,7 +256,7 @@ public class InsectHive : Hive1, IHandlesHealth, ISpawnable {
 				for (int i = 0; i < 360; i += 60)
 				{
 					forwardCast.direction = Quaternion.AngleAxis(60, Vector3.up) * forwardCast.direction;
-					if (Physics.Raycast(forwardCast, out forwardHit, 10.0f, Strafe_Utils.OnlyTheseLayers(0)))
+					if (Physics.Raycast(forwardCast, out forwardHit, 10.0f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
 					{
 						if (hasHit)
 						{
@@ -300,7 +300,7 @@ public class InsectHive : Hive1, IHandlesHealth, ISpawnable {
 		// does not count.
 		Ray ray = new Ray (Spawn.GetPositionInRoom(G) + norm * 0.1f, -norm);
 		RaycastHit hit;
-		if (Physics.Raycast (ray, out hit, 0.5f, Strafe_Utils.AllLayersExcept(18, 19))) {
+		if (Physics.Raycast (ray, out hit, 0.5f, Strafe_Utils.AllLayersExcept(LayerNumber.IgnorePlayerWeapons, LayerNumber.Items))) {
 			if(hit.collider.gameObject.GetComponent<ScriptedMovement>() == null)
 				return true;
 		}

@@ -121,7 +121,7 @@ public class InventoryItem : MonoBehaviour
         if (airBudPickedUp)
         {
             if(Physics.OverlapSphere(StrafeMan_Controller.playerComponent.airBud.transform.position, 1.5f, Strafe_Utils.AllLayersExcept
-                   (13, 30, 29, 26), QueryTriggerInteraction.Ignore).Length <= 0) //empty space?
+                   (LayerNumber.DebrisBouncer, LayerNumber.Player, LayerNumber.Static, 26), QueryTriggerInteraction.Ignore).Length <= 0) //empty space?
             {
                 GameObject newAirbud = (GameObject)Instantiate(StrafeMan_Controller.playerComponent.airBud.gameObject, StrafeMan_Controller.playerComponent.airBud.transform.position, StrafeMan_Controller.playerComponent.airBud.transform.rotation);
                 newAirbud.transform.position = StrafeMan_Controller.playerComponent.airBud.transform.position;

@@ -38,7 +38,7 @@ public class JobyBossController : MonoBehaviour
 			{
 				// Only layer 12 is hit, and triggers count, so the ray can land on the boss's
 				// trigger volumes.
-				if (Physics.Raycast(new Ray(StrafeMan_Controller.playerComponent.myCameraComponent.transform.position, StrafeMan_Controller.playerComponent.myCameraComponent.transform.forward), 5f, Strafe_Utils.OnlyTheseLayers(new int[]{12}), QueryTriggerInteraction.Collide))
+				if (Physics.Raycast(new Ray(StrafeMan_Controller.playerComponent.myCameraComponent.transform.position, StrafeMan_Controller.playerComponent.myCameraComponent.transform.forward), 5f, Strafe_Utils.OnlyTheseLayers(new int[]{LayerNumber.Interactable}), QueryTriggerInteraction.Collide))
 				{
 					// While the panel is shown the hand-over is blocked.
 					if (Panel == null || !Panel.activeInHierarchy)

@@ -86,7 +86,7 @@ public class KillPursue : MonoBehaviour
 
 		if (currentTarget == null)
 		{
-			Collider[] cols = Physics.OverlapSphere (transform.position, HomingRadius, Strafe_Utils.OnlyTheseLayers (14));
+			Collider[] cols = Physics.OverlapSphere (transform.position, HomingRadius, Strafe_Utils.OnlyTheseLayers (LayerNumber.Enemies));
 
 			for (int i = 0; i < cols.Length; i++)
 			{

@@ -178,7 +178,7 @@ public class LaserGrid : MonoBehaviour
 
 			if (LockDownNode != null)
 			{
-				int foundCount = Physics.OverlapBoxNonAlloc(LockDownNode.myBasicBounds.bounds.center, LockDownNode.myBasicBounds.bounds.extents, Strafe_Utils._EnemyBuffer, LockDownNode.transform.rotation, Strafe_Utils.OnlyTheseLayers(14));
+				int foundCount = Physics.OverlapBoxNonAlloc(LockDownNode.myBasicBounds.bounds.center, LockDownNode.myBasicBounds.bounds.extents, Strafe_Utils._EnemyBuffer, LockDownNode.transform.rotation, Strafe_Utils.OnlyTheseLayers(LayerNumber.Enemies));
 
 				Ray r = new Ray();
 				r.direction = Vector3.down;
@@ -200,7 +200,7 @@ public class LaserGrid : MonoBehaviour
 						RaycastHit hit;
 						// Counts only enemies whose ground, up to 30 units below, has this node as
 						// its root.
-						if (Physics.Raycast(r, out hit, 30, Strafe_Utils.OnlyTheseLayers(0)))
+						if (Physics.Raycast(r, out hit, 30, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
 						{
 							Transform root = hit.collider.transform.root;
 							if (root != null && root == LockDownNode.transform)

@@ -750,7 +750,7 @@ public class LevelNode1 : MonoBehaviour
             if (theQuiet != null)
             {
                 MapUIOutline = theQuiet.gameObject;
-                MapUIOutline.SetLayerRecursively(9);
+                MapUIOutline.SetLayerRecursively(LayerNumber.MapUI);
                 var burnImages = theQuiet.GetComponentsInChildren<BloodMapUVHelper>();
                 for (int x = 0; x < burnImages.Length; x++)
                 {
@@ -766,7 +766,7 @@ public class LevelNode1 : MonoBehaviour
         }
         else
         {
-            MapUIOutline.SetLayerRecursively(9);
+            MapUIOutline.SetLayerRecursively(LayerNumber.MapUI);
         }
         // Class B nodes are not recorded by name.
         if (LevelGenManager.TheLevelGenManager != null && nodeClass != LevelNode1.NodeClass.B)

@@ -237,7 +237,7 @@ public class LevelGeoGeneratorCanyon : LevelGeoGenerator
                 RaycastHit hit;
                 // A beacon is kept only if a downward ray cast from 4 units above it hits layer 0
                 // within 10 units; otherwise it is destroyed and never aimed.
-                if (Physics.Raycast(r7, out hit, 10, Strafe_Utils.OnlyTheseLayers(0)))
+                if (Physics.Raycast(r7, out hit, 10, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
                 {
                     // The beacon sinks a random depth of 0 to 0.25 units below the ground hit
                     // point.

@@ -224,11 +224,11 @@ public class Lightning : MonoBehaviour, ISecondaryDamageUpgrades
 
         // The mask excludes these layers from the main hit; the RaycastAll below uses no mask.
         if (Physics.Raycast(LaserRay, out hits, currentDistance, Strafe_Utils.AllLayersExcept(
-            14,
-            15,
+            LayerNumber.Enemies,
+            LayerNumber.EnemiesFlying,
             18, //Items
             24, //IgnoreProjectileCollision
-            29)))//LevelNodes 
+            LayerNumber.Static)))//LevelNodes 
         {
             EndPos = hits.point;
             if (WallHit == null)

@@ -58,7 +58,7 @@ public class LookZoneController : MonoBehaviour
 		RaycastHit hit;
 		// The meters only respond once the view has hit the center collider; looking at a
 		// different meter clears this again, so each new meter needs a fresh look at the center.
-		if(Physics.Raycast(ray, out hit, 20, Strafe_Utils.OnlyTheseLayers(0)))
+		if(Physics.Raycast(ray, out hit, 20, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
 		{
 			if(hit.collider == centerCollider)
 				isReady = true;

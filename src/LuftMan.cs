@@ -50,7 +50,7 @@ public class LuftMan : MonoBehaviour
             Ray poss = new Ray(transform.position + Vector3.up, transform.forward);
             RaycastHit hit;
 
-            if(Physics.Raycast(poss, out hit, 2.5f, Strafe_Utils.AllLayersExcept(30)))
+            if(Physics.Raycast(poss, out hit, 2.5f, Strafe_Utils.AllLayersExcept(LayerNumber.Player)))
             {
                 ScriptedMovement scriptedMovement = hit.collider.GetComponent<ScriptedMovement>();
                 if (scriptedMovement != null)
@@ -64,7 +64,7 @@ public class LuftMan : MonoBehaviour
 
             poss.direction = Vector3.down;
 
-            if(Physics.Raycast(poss, out hit, 2.5f, Strafe_Utils.AllLayersExcept(30)))
+            if(Physics.Raycast(poss, out hit, 2.5f, Strafe_Utils.AllLayersExcept(LayerNumber.Player)))
             {
                 ScriptedMovement scriptedMovement = hit.collider.GetComponent<ScriptedMovement>();
                 if (scriptedMovement != null)

@@ -273,7 +273,7 @@ public class LuftPilot_Controller : Enemy_Controller, IHandlesHealth
         Ray ray = new Ray();
         RaycastHit hit = new RaycastHit();
         float rayDist = 20;
-        int layerMask = Strafe_Utils.AddLayersToMask(0, 30);
+        int layerMask = Strafe_Utils.AddLayersToMask(0, LayerNumber.Player);
 
         ray = new Ray(fovReferenceTransform.position, vectorBetween);
         // Any HealthHandler hit first takes the damage, not only the player. Miss chance =

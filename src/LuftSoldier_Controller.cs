@@ -263,7 +263,7 @@ public class LuftSoldier_Controller : Enemy_Controller, IHandlesHealth {
         Ray rayMan = new Ray(fovReferenceTransform.position, rayVec);
         RaycastHit hit;
         int avoidLayers = 0;
-        avoidLayers = Strafe_Utils.AddLayersToMask(avoidLayers, 30);
+        avoidLayers = Strafe_Utils.AddLayersToMask(avoidLayers, LayerNumber.Player);
         // Any collider within 20 units is hit first, so cover blocks the shot.
         if (Physics.Raycast(rayMan, out hit, 20)) {
             

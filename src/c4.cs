@@ -98,7 +98,7 @@ public class C4 : StickyBody
         // within 2 units.
         Ray R = new Ray(StickyPoints[0].position - StickyPoints[0].forward * .2f, StickyPoints[0].forward);
         RaycastHit hit;
-        if (Physics.Raycast(R, out hit, 2, Strafe_Utils.OnlyTheseLayers(new int[] { 0 })))
+        if (Physics.Raycast(R, out hit, 2, Strafe_Utils.OnlyTheseLayers(new int[] { LayerNumber.World })))
         {
 
             // The decal is skipped on surfaces too uneven for it to sit flat.
@@ -119,7 +119,7 @@ public class C4 : StickyBody
             if (StickyPoints.Length > 1)
             {
                 R = new Ray(StickyPoints[1].position - StickyPoints[1].forward * .2f, StickyPoints[1].forward);
-                if (Physics.Raycast(R, out hit, 2, Strafe_Utils.OnlyTheseLayers(new int[] { 0 })))
+                if (Physics.Raycast(R, out hit, 2, Strafe_Utils.OnlyTheseLayers(new int[] { LayerNumber.World })))
                 {
                     if (!Spawner1.DoesSurfaceBreakHeightVariance(hit, R.origin, 0.35f, 0.01f))
                     {
