@@ -246,7 +246,7 @@ public class MeleeDamager : MonoBehaviour {
 			// caught.
 			Ray castRay = new Ray(playerCameraTransform.position - playerCameraTransform.forward, playerCameraTransform.forward);
 			RaycastHit castHit = new RaycastHit();
-			if (Physics.SphereCast(castRay, reflectRadius, out castHit, reflectDistance, Strafe_Utils.OnlyTheseLayers(8), QueryTriggerInteraction.Collide)) {
+			if (Physics.SphereCast(castRay, reflectRadius, out castHit, reflectDistance, Strafe_Utils.OnlyTheseLayers(LayerNumber.Bullets), QueryTriggerInteraction.Collide)) {
 				Debug.Log("HIT!");
 				GameObject hitObject = castHit.collider.gameObject;
 				ReliableBullet bullet = hitObject.GetComponent<ReliableBullet>();
@@ -288,7 +288,7 @@ public class MeleeDamager : MonoBehaviour {
 			var hit = false;
 			Ray castRay = new Ray(playerCameraTransform.position, playerCameraTransform.forward);
 			RaycastHit castHit = new RaycastHit();
-			if (Physics.SphereCast(castRay, MeleeCastRadius, out castHit, MeleeCastDistance, Strafe_Utils.AllLayersExcept(30))) {
+			if (Physics.SphereCast(castRay, MeleeCastRadius, out castHit, MeleeCastDistance, Strafe_Utils.AllLayersExcept(LayerNumber.Player))) {
 				var healthHandlerOfHitObject = HealthHandler.getHandler(castHit.collider.gameObject);
 				Enemy_Controller hitEnemy = castHit.collider.gameObject.GetComponentInParent<Enemy_Controller>();
 				var adjustedVelocityPointNdx = -1;
@@ -316,7 +316,7 @@ public class MeleeDamager : MonoBehaviour {
 					// object's size sets its hit width.
 					var velPointRadius = (adjustedVelocityPoint.lossyScale.x + adjustedVelocityPoint.lossyScale.y + adjustedVelocityPoint.lossyScale.z) / 3;
 					var pointCastHit = new RaycastHit();
-					if (Physics.SphereCast(estimateCastRay, velPointRadius, out pointCastHit, MeleeCastDistance, Strafe_Utils.AllLayersExcept(30))) {
+					if (Physics.SphereCast(estimateCastRay, velPointRadius, out pointCastHit, MeleeCastDistance, Strafe_Utils.AllLayersExcept(LayerNumber.Player))) {
 						adjustedVelocityPointNdx = i;
 						estimateCastHit = pointCastHit;
 						if (hitEnemy != null) {

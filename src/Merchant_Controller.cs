@@ -65,7 +65,7 @@ public class Merchant_Controller : Enemy_Controller, IHandlesHealth
             RaycastHit hit;
             // The sphere cast only hits layer 14 within 25 units; a hit on some other collider
             // leaves GunFacingMe false.
-            if (Physics.SphereCast(ray, 0.4f, out hit, 25, Strafe_Utils.OnlyTheseLayers(14)))
+            if (Physics.SphereCast(ray, 0.4f, out hit, 25, Strafe_Utils.OnlyTheseLayers(LayerNumber.Enemies)))
             {
 
                 if (hit.collider.transform == transform)

@@ -86,7 +86,7 @@ public class Mine : C4 {
 		Ray toSlimeData = new Ray(transform.position, -transform.up);
 		RaycastHit hit;
 		if (Physics.Raycast(toSlimeData, out hit,
-			1f, Strafe_Utils.OnlyTheseLayers(0))) {
+			1f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World))) {
 			if (Spawner1.DoesSurfaceBreakHeightVariance(hit, toSlimeData.origin)) {
 				// No decal when the surface below is uneven, so it does not float over an edge.
 				return;

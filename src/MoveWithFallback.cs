@@ -52,17 +52,17 @@ public class MoveWithFallback : MonoBehaviour
         if (layermask == -1)
         {
             layermask = Strafe_Utils.OnlyTheseLayers(new int[]{ 
-                0,
+                LayerNumber.World,
                 1,
                 2,
                 4,
                 5,
-                9,
-                10,
+                LayerNumber.MapUI,
+                LayerNumber.LockedDoors,
                 11,
-                12,
+                LayerNumber.Interactable,
                 31,
-                30,
+                LayerNumber.Player,
                 28,
                 27,
                 25,
@@ -70,10 +70,10 @@ public class MoveWithFallback : MonoBehaviour
                 22,
                 21,
                 20,
-                19,
-                18,
+                LayerNumber.Items,
+                LayerNumber.IgnorePlayerWeapons,
                 17,
-                14});
+                LayerNumber.Enemies});
         }
 
         myCC = GetComponent<CharacterController>();

@@ -16,7 +16,7 @@ public class OzzeApplyer : MonoBehaviour {
 
         ParticleSystem.CollisionModule col = particleSystem.collision;
         // Particles collide with every layer except 13.
-        col.collidesWith = Strafe_Utils.AllLayersExcept(new int[] { 13 });
+        col.collidesWith = Strafe_Utils.AllLayersExcept(new int[] { LayerNumber.DebrisBouncer });
     }
 
     void Update()

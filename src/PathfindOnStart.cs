@@ -38,7 +38,7 @@ public class PathfindOnStart : MonoBehaviour {
         thisGraph.rasterizeColliders = false;
         thisGraph.rasterizeTerrain = false;
         // Layer 10 is left out of rasterization.
-        thisGraph.mask = Strafe_Utils.AllLayersExcept( new int[] { 10 });
+        thisGraph.mask = Strafe_Utils.AllLayersExcept( new int[] { LayerNumber.LockedDoors });
         AstarPath.active.graphs = newNavGraphs;
         
         // The bounds span this object's position and the root's BoxCollider, so the root must have

@@ -36,7 +36,7 @@ public class PizzaBarrel : MonoBehaviour {
 			vp_Timer.In(0.15f, delegate {
 				// Only colliders on layers 14 and 24 are gathered, and trigger colliders are
 				// included.
-				var cols = Physics.OverlapSphere(transform.position, ExplosionRange, Strafe_Utils.OnlyTheseLayers(14, 24), QueryTriggerInteraction.Collide);
+				var cols = Physics.OverlapSphere(transform.position, ExplosionRange, Strafe_Utils.OnlyTheseLayers(LayerNumber.Enemies, 24), QueryTriggerInteraction.Collide);
 				for (var i = 0; i < cols.Length; i++){
 					if (cols[i] == null) continue;
 					HealthHandler ch = cols[i].GetComponentInChildren<HealthHandler>();

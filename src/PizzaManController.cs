@@ -277,7 +277,7 @@ public class PizzaManController : vp_FPController, IHandlesHealth
             buttonCheckTimer += Time.deltaTime;
             if (buttonCheckTimer >= .2f)
             {
-                checkForButtons = Physics.CheckSphere(transform.position, 40f, Strafe_Utils.OnlyTheseLayers(12), QueryTriggerInteraction.Collide);
+                checkForButtons = Physics.CheckSphere(transform.position, 40f, Strafe_Utils.OnlyTheseLayers(LayerNumber.Interactable), QueryTriggerInteraction.Collide);
                 buttonCheckTimer = 0f;
             }
 
@@ -287,16 +287,16 @@ public class PizzaManController : vp_FPController, IHandlesHealth
                 RaycastHit Hit;
                 // Casts widen from 0.05 to 0.1 to 0.2. The thinnest cast that hits wins, so a
                 // button under the crosshair beats a nearby one the wider casts would also catch.
-                bool Success = Physics.SphereCast(myCamera.transform.position, .05f, myCamera.transform.forward, out Hit, 5, Strafe_Utils.OnlyTheseLayers(12), QueryTriggerInteraction.Collide);
+                bool Success = Physics.SphereCast(myCamera.transform.position, .05f, myCamera.transform.forward, out Hit, 5, Strafe_Utils.OnlyTheseLayers(LayerNumber.Interactable), QueryTriggerInteraction.Collide);
 
                 if (!Success)
                 {
-                    Success = Physics.SphereCast(myCamera.transform.position, .1f, myCamera.transform.forward, out Hit, 5, Strafe_Utils.OnlyTheseLayers(12), QueryTriggerInteraction.Collide);
+                    Success = Physics.SphereCast(myCamera.transform.position, .1f, myCamera.transform.forward, out Hit, 5, Strafe_Utils.OnlyTheseLayers(LayerNumber.Interactable), QueryTriggerInteraction.Collide);
                 }
 
                 if (!Success)
                 {
-                    Success = Physics.SphereCast(myCamera.transform.position, .2f, myCamera.transform.forward, out Hit, 5, Strafe_Utils.OnlyTheseLayers(12), QueryTriggerInteraction.Collide);
+                    Success = Physics.SphereCast(myCamera.transform.position, .2f, myCamera.transform.forward, out Hit, 5, Strafe_Utils.OnlyTheseLayers(LayerNumber.Interactable), QueryTriggerInteraction.Collide);
                 }
 
                 if (Success)
@@ -510,7 +510,7 @@ public class PizzaManController : vp_FPController, IHandlesHealth
                 Quaternion q = Quaternion.LookRotation(myCamera.mainCamera.transform.forward);
                 q *= Quaternion.AngleAxis(xOffset, Vector3.right);
                 q *= Quaternion.AngleAxis(yOffset, Vector3.up);
-                if (Physics.Raycast(myCamera.mainCamera.transform.position, q * Vector3.forward, out Hit, WeaponRange[Wep], Strafe_Utils.OnlyTheseLayers(0)))
+                if (Physics.Raycast(myCamera.mainCamera.transform.position, q * Vector3.forward, out Hit, WeaponRange[Wep], Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
                 {
                     GameObject Decal = Instantiate(BulletDecal, Hit.point, Quaternion.identity) as GameObject;
                     Decal.transform.rotation = Quaternion.LookRotation(-Hit.normal);
@@ -617,15 +617,15 @@ public class PizzaManController : vp_FPController, IHandlesHealth
             bool MidClear = true;
             bool BottomClear = true;
 
-            if (Physics.Linecast(myCamera.mainCamera.transform.position, WorldTopPos, out RaycastHit TopHit, Strafe_Utils.OnlyTheseLayers(0), QueryTriggerInteraction.Ignore))
+            if (Physics.Linecast(myCamera.mainCamera.transform.position, WorldTopPos, out RaycastHit TopHit, Strafe_Utils.OnlyTheseLayers(LayerNumber.World), QueryTriggerInteraction.Ignore))
             {
                 TopClear = false;
             }
-            if (Physics.Linecast(myCamera.mainCamera.transform.position, WorldMidPos, out RaycastHit MidHit, Strafe_Utils.OnlyTheseLayers(0), QueryTriggerInteraction.Ignore))
+            if (Physics.Linecast(myCamera.mainCamera.transform.position, WorldMidPos, out RaycastHit MidHit, Strafe_Utils.OnlyTheseLayers(LayerNumber.World), QueryTriggerInteraction.Ignore))
             {
                 MidClear = false;
             }
-            if (Physics.Linecast(myCamera.mainCamera.transform.position, WorldBottomPos, out RaycastHit BottomHit, Strafe_Utils.OnlyTheseLayers(0), QueryTriggerInteraction.Ignore))
+            if (Physics.Linecast(myCamera.mainCamera.transform.position, WorldBottomPos, out RaycastHit BottomHit, Strafe_Utils.OnlyTheseLayers(LayerNumber.World), QueryTriggerInteraction.Ignore))
             {
                 BottomClear = false;
             }
@@ -732,7 +732,7 @@ public class PizzaManController : vp_FPController, IHandlesHealth
 
 
         RaycastHit Hit2;
-        if (Physics.Raycast(myCamera.mainCamera.transform.position, myCamera.mainCamera.transform.forward, out Hit2, WeaponRange[Wep], Strafe_Utils.OnlyTheseLayers(0)))
+        if (Physics.Raycast(myCamera.mainCamera.transform.position, myCamera.mainCamera.transform.forward, out Hit2, WeaponRange[Wep], Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
         {
             GameObject Decal = Instantiate(BulletDecal, Hit2.point, Quaternion.identity) as GameObject;
             Decal.transform.SetParent(Hit2.collider.transform, true);

@@ -32,7 +32,7 @@ public class PlaceTripMine : MonoBehaviour {
 			Ray ray = new Ray(StrafeMan_Controller.playerComponent.myCamera.transform.position, StrafeMan_Controller.playerComponent.myCamera.transform.forward);
 			RaycastHit hit;
 			// Only layer 0 within 0.75 units counts as a wall.
-			if (Physics.Raycast(ray, out hit, maxDistance, Strafe_Utils.OnlyTheseLayers(new int[] { 0 }))) {
+			if (Physics.Raycast(ray, out hit, maxDistance, Strafe_Utils.OnlyTheseLayers(new int[] { LayerNumber.World }))) {
 				timer = delay;
 				
 

@@ -68,7 +68,7 @@ public class PlantSpawner : MonoBehaviour, ISpawnable {
 		
 
 		// Requires ground on layer 0 within 0.6 below the spawn position.
-		if(!Physics.Raycast(R, 0.6f, Strafe_Utils.OnlyTheseLayers(new int[]{ 0 })))
+		if(!Physics.Raycast(R, 0.6f, Strafe_Utils.OnlyTheseLayers(new int[]{ LayerNumber.World })))
 		{
 			return false;
 		}

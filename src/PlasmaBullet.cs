@@ -119,7 +119,7 @@ public class PlasmaBullet : ReliableBullet {
 
 
 		RaycastHit h;
-		if (Physics.Raycast (r, out h, 1.0f, Strafe_Utils.AllLayersExcept(new int[] {14, 15, 8}))) {
+		if (Physics.Raycast (r, out h, 1.0f, Strafe_Utils.AllLayersExcept(new int[] {LayerNumber.Enemies, LayerNumber.EnemiesFlying, LayerNumber.Bullets}))) {
 			if (this.owner != h.transform.root.gameObject) {
 				HasHit (r, h);
 				return;
@@ -131,7 +131,7 @@ public class PlasmaBullet : ReliableBullet {
 		Ray r2 = new Ray(transform.position + (new Vector3(owner.transform.position.x, transform.position.y, owner.transform.position.z) - transform.position).normalized, (transform.position + transform.forward - new Vector3(owner.transform.position.x, transform.position.y, owner.transform.position.z)).normalized);
 
 		RaycastHit h2;
-		if (Physics.Raycast(r2, out h2, 1.3f, Strafe_Utils.AllLayersExcept(new int[] { 14, 15, 8 }))) {
+		if (Physics.Raycast(r2, out h2, 1.3f, Strafe_Utils.AllLayersExcept(new int[] { LayerNumber.Enemies, LayerNumber.EnemiesFlying, LayerNumber.Bullets }))) {
 			if (this.owner != h2.transform.root.gameObject) {
 				HasHit (r2, h2);
 				return;

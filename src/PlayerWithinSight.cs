@@ -15,7 +15,7 @@ public class PlayerWithinSight : Conditional
 
 	protected int raycastLayers;
 
-	protected static int playerLayer = 30;
+	protected static int playerLayer = LayerNumber.Player;
 	protected static string playerTag = "Player";
 
 	protected TaskStatus currentTaskStatus = TaskStatus.Running;
@@ -38,7 +38,7 @@ public class PlayerWithinSight : Conditional
 		}
 
 		// The ray can hit layer 0 or the player layer, so geometry on layer 0 blocks sight.
-		raycastLayers = Strafe_Utils.OnlyTheseLayers(new int[]{0, playerLayer});
+		raycastLayers = Strafe_Utils.OnlyTheseLayers(new int[]{LayerNumber.World, playerLayer});
 
 		OnReset();
 	}

@@ -60,7 +60,7 @@ public class PowerPunch : MonoBehaviour {
 
         // The cast starts at the camera and is limited to one trigger radius. Trigger colliders
         // are included so bullets on layer 8 can be hit.
-        if (Physics.SphereCast(ray, myTrigger.radius, out hit, myTrigger.radius, Strafe_Utils.OnlyTheseLayers(8), QueryTriggerInteraction.Collide)) //we'll only care about those at explosion, so we won't waste any time casting to other layers
+        if (Physics.SphereCast(ray, myTrigger.radius, out hit, myTrigger.radius, Strafe_Utils.OnlyTheseLayers(LayerNumber.Bullets), QueryTriggerInteraction.Collide)) //we'll only care about those at explosion, so we won't waste any time casting to other layers
         {
             GameObject o = hit.collider.gameObject;
             ReliableBullet r = o.GetComponent<ReliableBullet>();

@@ -99,7 +99,7 @@ public class RailgunShot : MonoBehaviour
 		Ray ray = new Ray(this.m_Transform.position, base.transform.forward);
 		RaycastHit hitInfo;
 		int strafelayermask =
-				Strafe_Utils.AllLayersExcept(new int[] { 14,30,8,13 });
+				Strafe_Utils.AllLayersExcept(new int[] { LayerNumber.Enemies,LayerNumber.Player,LayerNumber.Bullets,LayerNumber.DebrisBouncer });
 		// A 0.07 radius sphere cast makes the beam a little easier to land than a thin ray.
 		if (Physics.SphereCast(ray,.07f, out hitInfo, Range, strafelayermask))
 		{

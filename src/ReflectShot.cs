@@ -90,8 +90,8 @@ public class ReflectShot : ShotgunSecondaryBullet
     public override void HasHit(Ray ray, RaycastHit hitInfo)
     {
         int hitLayer = hitInfo.collider.gameObject.layer;
-        bool enemyHit = hitLayer == 15 || hitLayer == 14;
-        bool nonreflectLayer = enemyHit || hitLayer == 29 || hitLayer == 23;
+        bool enemyHit = hitLayer == LayerNumber.EnemiesFlying || hitLayer == LayerNumber.Enemies;
+        bool nonreflectLayer = enemyHit || hitLayer == LayerNumber.Static || hitLayer == LayerNumber.Gibs;
 
         bool playerhit = false;
         

@@ -129,7 +129,7 @@ using UnityEngine;
 			graphWall.rasterizeMeshes = true;
 			graphWall.rasterizeColliders = false;
 			// Layer 10 is left out of the graph mask, so geometry on that layer is not rasterized.
-			graphWall.mask = Strafe_Utils.AllLayersExcept( new int[]{10} );
+			graphWall.mask = Strafe_Utils.AllLayersExcept( new int[]{LayerNumber.LockedDoors} );
 			
 			AstarPath.active.graphs = newGraphs;
 		}

@@ -69,7 +69,7 @@ public class ScientistCoward_Controller : Scientist_Controller {
 		helpers [3] = new BarrelSpawn.RayCastHelper(new Ray(originalEdge, Vector3.back));
 		for(int i = 0; i < helpers.Length; i++) {
 			BarrelSpawn.RayCastHelper helper = helpers [i];
-			if(Physics.Raycast(helper.myRay, out helper.myHit, 1.5f, Strafe_Utils.OnlyTheseLayers(0))) {
+			if(Physics.Raycast(helper.myRay, out helper.myHit, 1.5f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World))) {
 				MeshCollider hitCollider = helper.myHit.collider as MeshCollider;
 				if(hitCollider != null) {
 					// Convex mesh colliders are not treated as walls.
@@ -88,7 +88,7 @@ public class ScientistCoward_Controller : Scientist_Controller {
 		for(int j = 0; j < helpers.Length; j++) {
 			BarrelSpawn.RayCastHelper helper = helpers [j];
 			helper.myRay.origin = movedEdge;
-			if(Physics.Raycast(helper.myRay, out helper.myHit, 1.5f, Strafe_Utils.OnlyTheseLayers(0))) {
+			if(Physics.Raycast(helper.myRay, out helper.myHit, 1.5f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World))) {
 				MeshCollider hitCollider = helper.myHit.collider as MeshCollider;
 				if(hitCollider != null) {
 					if(hitCollider.convex == false)
@@ -109,7 +109,7 @@ public class ScientistCoward_Controller : Scientist_Controller {
 			if(Physics.Raycast(
 				new Ray(movedEdge, Vector3.down),
 				1.4f,
-				Strafe_Utils.OnlyTheseLayers(0)) == false)
+				Strafe_Utils.OnlyTheseLayers(LayerNumber.World)) == false)
 				return null;
 
 			// Check space above for killer area

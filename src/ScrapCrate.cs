@@ -341,7 +341,7 @@ public class ScrapCrate : MonoBehaviour, IHandlesHealth, ISpawnable
 
     // Three backward casts, centre and 2 to each side, must all hit the wall on layer 0. Moving
     // walls and occupied closets are rejected. The crate is parented to what the centre cast hit.
-    if (Physics.Raycast(Ray, out Hit, 2f, Strafe_Utils.OnlyTheseLayers(0)))
+    if (Physics.Raycast(Ray, out Hit, 2f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
     {
       if (Hit.collider.gameObject.GetComponent<ScriptedMovement>())
       {
@@ -362,7 +362,7 @@ public class ScrapCrate : MonoBehaviour, IHandlesHealth, ISpawnable
 
     Ray = new Ray(pos + Vector3.up * 0.5f + right * 2, -forw);
 
-    if (Physics.Raycast(Ray, out Hit, 2f, Strafe_Utils.OnlyTheseLayers(0)))
+    if (Physics.Raycast(Ray, out Hit, 2f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
     {
       if (Hit.collider.gameObject.GetComponent<ScriptedMovement>())
       {
@@ -380,7 +380,7 @@ public class ScrapCrate : MonoBehaviour, IHandlesHealth, ISpawnable
     }
 
     Ray = new Ray(pos + Vector3.up * 0.5f + right * -2, -forw);
-    if (Physics.Raycast(Ray, out Hit, 2f, Strafe_Utils.OnlyTheseLayers(0)))
+    if (Physics.Raycast(Ray, out Hit, 2f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
     {
       if (Hit.collider.gameObject.GetComponent<ScriptedMovement>())
       {

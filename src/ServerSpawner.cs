@@ -32,7 +32,7 @@ public class ServerSpawner : MonoBehaviour, ISpawnable {
             BarrelSpawn.RayCastHelper ray = rays[i];
             // Only non-convex mesh colliders or non-mesh colliders count as walls; convex meshes
             // are treated as props and ignored.
-            if (Physics.Raycast(ray.myRay, out ray.myHit, 1.5f, Strafe_Utils.OnlyTheseLayers(0)))
+            if (Physics.Raycast(ray.myRay, out ray.myHit, 1.5f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
             {
                 MeshCollider thrownitencoll = ray.myHit.collider as MeshCollider;
                 if (thrownitencoll != null)
@@ -63,7 +63,7 @@ public class ServerSpawner : MonoBehaviour, ISpawnable {
         {
             BarrelSpawn.RayCastHelper ray = rays[i];
             ray.myRay.origin = np;
-            if (Physics.Raycast(ray.myRay, out ray.myHit, 1.5f, Strafe_Utils.OnlyTheseLayers(0)))
+            if (Physics.Raycast(ray.myRay, out ray.myHit, 1.5f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
             {
                 MeshCollider thrownitencoll = ray.myHit.collider as MeshCollider;
                 if (thrownitencoll != null)
@@ -94,7 +94,7 @@ public class ServerSpawner : MonoBehaviour, ISpawnable {
                 }
 
                 // Requires floor within 1.4 below, so corners over gaps are rejected.
-                if (!Physics.Raycast(new Ray(np, Vector3.down), 1.4f, Strafe_Utils.OnlyTheseLayers(0)))
+                if (!Physics.Raycast(new Ray(np, Vector3.down), 1.4f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
                 {
                     return null;
                 }
@@ -248,7 +248,7 @@ public class ServerSpawner : MonoBehaviour, ISpawnable {
 
         Transform parenttoSet;
 
-        if (Physics.Raycast(r, out Data, 2f, Strafe_Utils.OnlyTheseLayers(0)))
+        if (Physics.Raycast(r, out Data, 2f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
         {
             //don't spawn on moving platforms
             if (Data.collider.gameObject.GetComponent<ScriptedMovement>())
@@ -272,7 +272,7 @@ public class ServerSpawner : MonoBehaviour, ISpawnable {
         // Repeats the wall check 2 units to each side so the whole width has wall behind it.
         r.origin = myLocation + Vector3.up * 0.5f + myRightDirection * 2f;
 
-        if (Physics.Raycast(r, out Data, 2f, Strafe_Utils.OnlyTheseLayers(0)))
+        if (Physics.Raycast(r, out Data, 2f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
         {
             if (Data.collider.gameObject.GetComponent<ScriptedMovement>())
             {
@@ -293,7 +293,7 @@ public class ServerSpawner : MonoBehaviour, ISpawnable {
 
         r.origin = myLocation + Vector3.up * 0.5f + myRightDirection * -2f;
 
-        if (Physics.Raycast(r, out Data, 2f, Strafe_Utils.OnlyTheseLayers(0)))
+        if (Physics.Raycast(r, out Data, 2f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
         {
             if (Data.collider.gameObject.GetComponent<ScriptedMovement>())
             {

@@ -24,8 +24,8 @@ public class Shambler_Controller : Enemy_Controller, ISpawnable
 		// can block it, and its length is the unraised distance.
 		if (Physics.Raycast(new Ray(base.transform.position + Vector3.up * 0.7f, PizzaManController.ThePizzaMan.transform.position + Vector3.up * 0.7f - (base.transform.position + Vector3.up * 0.7f)), out raycastHit, Vector3.Distance(base.transform.position, PizzaManController.ThePizzaMan.transform.position), Strafe_Utils.OnlyTheseLayers(new int[]
 		{
-			0,
-			30
+			LayerNumber.World,
+			LayerNumber.Player
 		})))
 		{
 			if (raycastHit.collider.gameObject.layer != LayerNumber.World)

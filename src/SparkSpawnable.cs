@@ -109,7 +109,7 @@ public class SparkSpawnable : MonoBehaviour, ISpawnable
 		RaycastHit hitInfo;
 		// Probes backward along the facing to find the wall and parents the spark to it so it
 		// moves with that surface.
-		if (Physics.Raycast(ray, out hitInfo, 0.5f, Strafe_Utils.AllLayersExcept(14, 15)))
+		if (Physics.Raycast(ray, out hitInfo, 0.5f, Strafe_Utils.AllLayersExcept(LayerNumber.Enemies, LayerNumber.EnemiesFlying)))
 		{
 			G.transform.parent = hitInfo.collider.transform;
 			return true;

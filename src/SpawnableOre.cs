@@ -107,7 +107,7 @@ public class SpawnableOre : MonoBehaviour, ISpawnable
                 return false;
             }
             // Also needs a wall within 1 unit behind the stored spot.
-            if(!Physics.Raycast(PosCopy, RotationCopy * -transform.forward, 1f, Strafe_Utils.OnlyTheseLayers(0)))
+            if(!Physics.Raycast(PosCopy, RotationCopy * -transform.forward, 1f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
             {
                 return false;
             }

@@ -32,7 +32,7 @@ public class SpawnableShrub : MonoBehaviour, ISpawnable
         // parented to the hit object. Without a hit it stays where it spawned.
         Ray Floor = new Ray(VS.GetPositionInRoom(), Vector3.down);
         RaycastHit Hit;
-        if (Physics.Raycast(Floor, out Hit, 2f, Strafe_Utils.OnlyTheseLayers(0)))
+        if (Physics.Raycast(Floor, out Hit, 2f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
         {
             transform.position = Hit.point + Vector3.up * 1.5f;
             transform.SetParent(Hit.transform);

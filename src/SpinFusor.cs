@@ -48,7 +48,7 @@ public class SpinFusor : MonoBehaviour {
 		Ray mRay = new Ray (transform.position, AdjustedForward);
 		RaycastHit hitInfo;
 		// Layers 8, 18 and 13 are ignored by the sweep.
-		if (Physics.SphereCast (mRay,Radius,out hitInfo,Speed * Time.deltaTime,Strafe_Utils.AllLayersExcept(8,18,13))) {
+		if (Physics.SphereCast (mRay,Radius,out hitInfo,Speed * Time.deltaTime,Strafe_Utils.AllLayersExcept(LayerNumber.Bullets,LayerNumber.IgnorePlayerWeapons,LayerNumber.DebrisBouncer))) {
 			Explode (hitInfo);
 		} else {
 			transform.position = transform.position + fDir;

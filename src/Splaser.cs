@@ -126,7 +126,7 @@ public class Splaser : MonoBehaviour, ISecondaryDamageUpgrades
 		Ray mRay2 = new Ray(Muzzle.position, PlayerCamtransform.forward);
 		// The visible beam skips layers 14, 15, 18, 24 and 29, but damage then uses RaycastAll
 		// over that length with no mask, so targets on those layers in the way are hurt too.
-		if (Physics.Raycast (mRay2, out currentHit2, 100, Strafe_Utils.AllLayersExcept (14,15,18,24,29))) 
+		if (Physics.Raycast (mRay2, out currentHit2, 100, Strafe_Utils.AllLayersExcept (LayerNumber.Enemies,LayerNumber.EnemiesFlying,LayerNumber.IgnorePlayerWeapons,24,LayerNumber.Static))) 
 		{
 			EndPos = currentHit2.point;
 			Distance = currentHit2.distance;

@@ -115,7 +115,7 @@ public class Stalker2_Controller : Enemy_Controller, ISpawnable
 			Ray r = new Ray(rigRoot.position, rigRoot.up);
 			RaycastHit hit;
 			// Only default layer 0 counts as ground, within 5 units along the rig's up axis.
-			if(Physics.Raycast(r, out hit, 5, Strafe_Utils.OnlyTheseLayers(new int[] { 0 })))
+			if(Physics.Raycast(r, out hit, 5, Strafe_Utils.OnlyTheseLayers(new int[] { LayerNumber.World })))
 			{
 				// Identity marks no previous rotation yet, so the first hit starts from the rig's
 				// current rotation.

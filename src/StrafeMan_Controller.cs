@@ -2795,7 +2795,7 @@ public class StrafeMan_Controller : vp_FPController, IHandlesHealth
 		telefragTimer -= Time.deltaTime;
 		if (Input.GetButtonDown("Interact") && myEventHandler.GetItemCount.Send("GluttonTelefrag") >= 1 && telefragTimer <= 0)
 		{
-			RaycastHit[] hits = Physics.SphereCastAll(myCamera.transform.position + myCamera.transform.forward * 1, 5, myCamera.transform.forward, telefragDistance, Strafe_Utils.OnlyTheseLayers(14));
+			RaycastHit[] hits = Physics.SphereCastAll(myCamera.transform.position + myCamera.transform.forward * 1, 5, myCamera.transform.forward, telefragDistance, Strafe_Utils.OnlyTheseLayers(LayerNumber.Enemies));
 			for (int i = 0; i < hits.Length; i++)
 			{
 				Glutton2_Controller wow = hits[i].collider.transform.root.GetComponent<Glutton2_Controller>();
@@ -2817,7 +2817,7 @@ public class StrafeMan_Controller : vp_FPController, IHandlesHealth
 				{
 					Barrel wow = hits[i].collider.GetComponent<Barrel>();
 					Ray laser = new Ray(myCamera.transform.position, myCamera.transform.forward);
-					if (wow != null && Vector3.Distance(myCamera.transform.position, wow.transform.position) > 4f && !Physics.Linecast(myCamera.transform.position, wow.transform.position, Strafe_Utils.OnlyTheseLayers(0)))
+					if (wow != null && Vector3.Distance(myCamera.transform.position, wow.transform.position) > 4f && !Physics.Linecast(myCamera.transform.position, wow.transform.position, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
 					{
 						BarrelNewGrab ourGrabber = wow.GetComponentInChildren<BarrelNewGrab>();
 						if (ourGrabber != null)
@@ -2860,7 +2860,7 @@ public class StrafeMan_Controller : vp_FPController, IHandlesHealth
 		buttonCheckTimer += Time.deltaTime;
 		if (buttonCheckTimer >= 0.2f)
 		{
-			checkForButtons = Physics.CheckSphere(transform.position, 40, Strafe_Utils.OnlyTheseLayers(12), QueryTriggerInteraction.Collide);
+			checkForButtons = Physics.CheckSphere(transform.position, 40, Strafe_Utils.OnlyTheseLayers(LayerNumber.Interactable), QueryTriggerInteraction.Collide);
 			buttonCheckTimer = 0;
 		}
 
@@ -2870,14 +2870,14 @@ public class StrafeMan_Controller : vp_FPController, IHandlesHealth
 		if (checkForButtons)
 		{
 			RaycastHit hit;
-			var sanityBugCheck = Physics.SphereCast(myCamera.transform.position, 0.05f, myCamera.transform.forward, out hit, 5, Strafe_Utils.OnlyTheseLayers(12), QueryTriggerInteraction.Collide);
+			var sanityBugCheck = Physics.SphereCast(myCamera.transform.position, 0.05f, myCamera.transform.forward, out hit, 5, Strafe_Utils.OnlyTheseLayers(LayerNumber.Interactable), QueryTriggerInteraction.Collide);
 			if (!sanityBugCheck)
 			{
-				sanityBugCheck = Physics.SphereCast(myCamera.transform.position, 0.1f, myCamera.transform.forward, out hit, 5, Strafe_Utils.OnlyTheseLayers(12), QueryTriggerInteraction.Collide);
+				sanityBugCheck = Physics.SphereCast(myCamera.transform.position, 0.1f, myCamera.transform.forward, out hit, 5, Strafe_Utils.OnlyTheseLayers(LayerNumber.Interactable), QueryTriggerInteraction.Collide);
 			}
 			if (!sanityBugCheck)
 			{
-				sanityBugCheck = Physics.SphereCast(myCamera.transform.position, 0.2f, myCamera.transform.forward, out hit, 5, Strafe_Utils.OnlyTheseLayers(12), QueryTriggerInteraction.Collide);
+				sanityBugCheck = Physics.SphereCast(myCamera.transform.position, 0.2f, myCamera.transform.forward, out hit, 5, Strafe_Utils.OnlyTheseLayers(LayerNumber.Interactable), QueryTriggerInteraction.Collide);
 			}
 			if (sanityBugCheck)
 			{
@@ -2919,7 +2919,7 @@ public class StrafeMan_Controller : vp_FPController, IHandlesHealth
 		{
 			RaycastHit hit;
 			Ray ray = new Ray(playerGameObject.transform.position, Vector3.down);
-			if (Physics.Raycast(ray, out hit, 10, Strafe_Utils.OnlyTheseLayers(0)))
+			if (Physics.Raycast(ray, out hit, 10, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
 			{
 				LevelNode1 seg = hit.transform.root.GetComponent<LevelNode1>();
 				if (seg != null)
@@ -3342,7 +3342,7 @@ public class StrafeMan_Controller : vp_FPController, IHandlesHealth
 		{
 			Ray ray = new Ray(myCameraComponent.transform.position, myCameraComponent.transform.forward);
 			RaycastHit hit;
-			if (Physics.Raycast(ray, out hit, 2.5f, Strafe_Utils.AllLayersExcept(30)))
+			if (Physics.Raycast(ray, out hit, 2.5f, Strafe_Utils.AllLayersExcept(LayerNumber.Player)))
 			{
 				ScriptedMovement mov = hit.collider.GetComponent<ScriptedMovement>();
 				if (mov != null)
@@ -3356,7 +3356,7 @@ public class StrafeMan_Controller : vp_FPController, IHandlesHealth
 			}
 
 			ray.direction = Vector3.down;
-			if (Physics.Raycast(ray, out hit, 2.5f, Strafe_Utils.AllLayersExcept(30)))
+			if (Physics.Raycast(ray, out hit, 2.5f, Strafe_Utils.AllLayersExcept(LayerNumber.Player)))
 			{
 				ScriptedMovement mov = hit.collider.GetComponent<ScriptedMovement>();
 				if (mov != null)

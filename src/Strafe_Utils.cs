@@ -331,7 +331,7 @@ public class Strafe_Utils {
 		// -1 is the marker for "use the default enemy layer 14"; any other mask is passed straight
 		// through.
 		if(mask == -1){
-			count = Physics.OverlapSphereNonAlloc(pos,audioTravelDistance,_EnemyBuffer,Strafe_Utils.OnlyTheseLayers(14));
+			count = Physics.OverlapSphereNonAlloc(pos,audioTravelDistance,_EnemyBuffer,Strafe_Utils.OnlyTheseLayers(LayerNumber.Enemies));
 		}else{
 			count = Physics.OverlapSphereNonAlloc(pos,audioTravelDistance,_EnemyBuffer,mask);
 		}
@@ -441,7 +441,7 @@ public class Strafe_Utils {
 	}
 
 	public static void applyAudioAggroBox(Vector3 pos, Vector3 extents, float baseVolume, GameObject target = null, string source = "Default"){
-		int count = Physics.OverlapBoxNonAlloc(pos, extents, _EnemyBuffer, Quaternion.identity, Strafe_Utils.OnlyTheseLayers(14));
+		int count = Physics.OverlapBoxNonAlloc(pos, extents, _EnemyBuffer, Quaternion.identity, Strafe_Utils.OnlyTheseLayers(LayerNumber.Enemies));
 		
 		bool isRPG = LevelGenManager.CurrentMod == LevelGenManager.RunMod.RPG;
 		
@@ -519,7 +519,7 @@ public class Strafe_Utils {
 		
 		// Only layer-0 geometry between the point and the enemy counts as an obstruction. Every
 		// hit collider counts, up to the 25 slots of _HitBuffer.
-		int collided = Physics.RaycastNonAlloc(ray, _HitBuffer, tdis, Strafe_Utils.OnlyTheseLayers(new int[1]{0}));
+		int collided = Physics.RaycastNonAlloc(ray, _HitBuffer, tdis, Strafe_Utils.OnlyTheseLayers(new int[1]{LayerNumber.World}));
 		
 		if(collided == 0){//line of sight is good
 			return 1f;
@@ -547,7 +547,7 @@ public class Strafe_Utils {
 		
 		Debug.DrawRay(ray.origin,ray.direction,Color.magenta,100000);
 		
-		int collided = Physics.RaycastNonAlloc(ray, _HitBuffer, tdis, Strafe_Utils.OnlyTheseLayers(new int[1]{0}));
+		int collided = Physics.RaycastNonAlloc(ray, _HitBuffer, tdis, Strafe_Utils.OnlyTheseLayers(new int[1]{LayerNumber.World}));
 		
 		if(collided == 0){//line of sight is good
 			return 1f;
@@ -699,7 +699,7 @@ public class Strafe_Utils {
 	public static bool CheckEnemiesInArea(Bounds Area){
 		
 		int hits = Physics.OverlapBoxNonAlloc(Area.center,Area.extents,_EnemyBuffer,Quaternion.identity,
-			Strafe_Utils.OnlyTheseLayers(new int[]{14})
+			Strafe_Utils.OnlyTheseLayers(new int[]{LayerNumber.Enemies})
 			);
 		
 		// Only enemies with a HealthHandler and health above 0 count. Corpses still on layer 14
@@ -717,7 +717,7 @@ public class Strafe_Utils {
 	public static void GetEnemiesInArea(Bounds Area, List<Enemy_Controller> results){
 		
 		int hits = Physics.OverlapBoxNonAlloc(Area.center,Area.extents,_EnemyBuffer,Quaternion.identity,
-			Strafe_Utils.OnlyTheseLayers(new int[]{14})
+			Strafe_Utils.OnlyTheseLayers(new int[]{LayerNumber.Enemies})
 			);
 		
 		results.Clear();
@@ -733,7 +733,7 @@ public class Strafe_Utils {
 	
 	public static bool CheckEnemiesInArea(Vector3 Center, Vector3 Extents, Quaternion Rotation = new Quaternion()){
 			int hits = Physics.OverlapBoxNonAlloc(Center,Extents,_EnemyBuffer,Quaternion.identity,
-					Strafe_Utils.OnlyTheseLayers(new int[]{14})
+					Strafe_Utils.OnlyTheseLayers(new int[]{LayerNumber.Enemies})
 			);
 			for(int i = 0 ; i < hits ; i++ ){
 				Enemy_Controller curEnemy = _EnemyBuffer[i].GetComponent<Enemy_Controller>();
@@ -750,7 +750,7 @@ public class Strafe_Utils {
 		// This overload uses the collider's size scaled to world space and its rotation.
 		// HowManyEnemiesInArea(BoxCollider) below uses the world axis-aligned bounds instead.
 		int hits = Physics.OverlapBoxNonAlloc(Area.bounds.center,Vector3.Scale(Area.size, Area.transform.lossyScale)/2 ,_EnemyBuffer,Area.transform.rotation,
-			Strafe_Utils.OnlyTheseLayers(new int[]{14})
+			Strafe_Utils.OnlyTheseLayers(new int[]{LayerNumber.Enemies})
 			);
 		
 		for(int i = 0 ; i < hits ; i++){
@@ -766,7 +766,7 @@ public class Strafe_Utils {
 	
 	public static bool CheckEnemiesInArea(Vector3 Center, float Radius){
 				
-		int hits = Physics.OverlapSphereNonAlloc(Center,Radius,_EnemyBuffer,Strafe_Utils.OnlyTheseLayers(new int[]{14}));
+		int hits = Physics.OverlapSphereNonAlloc(Center,Radius,_EnemyBuffer,Strafe_Utils.OnlyTheseLayers(new int[]{LayerNumber.Enemies}));
 		for(int i = 0 ; i < hits ; i++ ){
 			Enemy_Controller curEnemy = _EnemyBuffer[i].GetComponent<Enemy_Controller>();
 			if(curEnemy == null){continue;}
@@ -780,7 +780,7 @@ public class Strafe_Utils {
 	public static int HowManyEnemiesInArea(BoxCollider Area){
 		
 		int hits = Physics.OverlapBoxNonAlloc(Area.bounds.center,Area.bounds.extents,_EnemyBuffer,Quaternion.identity,
-			Strafe_Utils.OnlyTheseLayers(new int[]{14})
+			Strafe_Utils.OnlyTheseLayers(new int[]{LayerNumber.Enemies})
 			);
 		
 		int count = 0;
@@ -798,7 +798,7 @@ public class Strafe_Utils {
 	public static int HowManyEnemiesInArea(BoxCollider Area, LevelNode1 Node){
 	
 		int hits = Physics.OverlapBoxNonAlloc(Area.bounds.center,Area.bounds.extents,_EnemyBuffer,Quaternion.identity,
-			Strafe_Utils.OnlyTheseLayers(new int[]{14})
+			Strafe_Utils.OnlyTheseLayers(new int[]{LayerNumber.Enemies})
 			);
 		
 		int count = 0;
@@ -814,7 +814,7 @@ public class Strafe_Utils {
 				// counts only if some layer-0 collider under it has Node as its root, which keeps
 				// enemies standing in neighbouring nodes out of the count.
 				ray.origin = curEnemy.transform.position + Vector3.up * 0.2f;
-				int collideCount = Physics.RaycastNonAlloc(ray , _HitBuffer, 25,Strafe_Utils.OnlyTheseLayers(new int[]{0}));//environment only dude
+				int collideCount = Physics.RaycastNonAlloc(ray , _HitBuffer, 25,Strafe_Utils.OnlyTheseLayers(new int[]{LayerNumber.World}));//environment only dude
 				
 				bool found = false;
 			
@@ -841,7 +841,7 @@ public class Strafe_Utils {
 	public static void GetEnemiesInArea(Bounds Area, LevelNode1 Node, List<Enemy_Controller> results){
 		
 		int hits = Physics.OverlapBoxNonAlloc(Area.center,Area.extents,_EnemyBuffer,Quaternion.identity,
-			Strafe_Utils.OnlyTheseLayers(new int[]{14})
+			Strafe_Utils.OnlyTheseLayers(new int[]{LayerNumber.Enemies})
 			);
 		
 		results.Clear();
@@ -854,7 +854,7 @@ public class Strafe_Utils {
 			HealthHandler hp = curEnemy.GetComponent<HealthHandler>();
 			if(hp != null && hp.health > 0){
 				ray.origin = curEnemy.transform.position + Vector3.up * 0.2f;
-				int collideCount = Physics.RaycastNonAlloc(ray , _HitBuffer, 25,Strafe_Utils.OnlyTheseLayers(new int[]{0}));
+				int collideCount = Physics.RaycastNonAlloc(ray , _HitBuffer, 25,Strafe_Utils.OnlyTheseLayers(new int[]{LayerNumber.World}));
 				
 				bool found = false;
 			
@@ -877,7 +877,7 @@ public class Strafe_Utils {
 	public static void KillEnemiesInArea(Bounds Area){
 		
 		int hits = Physics.OverlapBoxNonAlloc(Area.center,Area.extents,_EnemyBuffer,Quaternion.identity,
-			Strafe_Utils.OnlyTheseLayers(new int[]{14})
+			Strafe_Utils.OnlyTheseLayers(new int[]{LayerNumber.Enemies})
 			);
 		
 		for(int i = 0 ; i < hits ; i++ ){
@@ -895,7 +895,7 @@ public class Strafe_Utils {
 	public static void DeleteEnemiesInArea(Bounds Area){
 		
 		int hits = Physics.OverlapBoxNonAlloc(Area.center,Area.extents,_EnemyBuffer,Quaternion.identity,
-			Strafe_Utils.OnlyTheseLayers(new int[]{14})
+			Strafe_Utils.OnlyTheseLayers(new int[]{LayerNumber.Enemies})
 			);
 		
 		for(int i = 0 ; i < hits ; i++ ){

@@ -165,7 +165,7 @@ public class SurvivorRanged_Controller : Enemy_Controller, ISpawnable {
 				var ray = new Ray(lightT.position, lightNormalizedForward);
 				RaycastHit hit = new RaycastHit();
 				Vector3 localScale = lightT.localScale;
-				if (Physics.Raycast(ray, out hit, 1000f, Strafe_Utils.OnlyTheseLayers(new int[] { 0, 14, 30 }))) {
+				if (Physics.Raycast(ray, out hit, 1000f, Strafe_Utils.OnlyTheseLayers(new int[] { LayerNumber.World, LayerNumber.Enemies, LayerNumber.Player }))) {
 					// Length is divided by the root's x scale so a scaled enemy's laser still ends
 					// at the hit point.
 					localScale.z = hit.distance * (1f / transform.root.localScale.x);

@@ -39,7 +39,7 @@ public class TargetWithinSight : Conditional
 		// raycast mask.
 		int LayerMask = Target.Value.gameObject.layer;
 
-		raycastLayers = Strafe_Utils.OnlyTheseLayers(new int[]{0, LayerMask});
+		raycastLayers = Strafe_Utils.OnlyTheseLayers(new int[]{LayerNumber.World, LayerMask});
 
 		OnReset();
 	}

@@ -44,7 +44,7 @@ public class TeleporterPartGrab : vp_Interactable
         ElevatorCheck.origin = transform.position;
         // A ray 1 unit straight down, masked to layer 0, parents the part to a moving platform so
         // it rides along.
-        if(Physics.Raycast(ElevatorCheck, out Hit, 1, Strafe_Utils.OnlyTheseLayers(new int[] { 0 })))
+        if(Physics.Raycast(ElevatorCheck, out Hit, 1, Strafe_Utils.OnlyTheseLayers(new int[] { LayerNumber.World })))
         {
             ScriptedMovement platform = Hit.collider.GetComponent<ScriptedMovement>();
             if (platform != null)

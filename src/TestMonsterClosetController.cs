@@ -482,7 +482,7 @@ public class TestMonsterClosetController : MonoBehaviour
             //raycast to get room hsould be current challenge room :)
             Ray r = new Ray(StrafeMan_Controller.playerComponent.transform.position, Vector3.down);
             RaycastHit hit;
-            if ( Physics.Raycast(r, out hit, 10, Strafe_Utils.OnlyTheseLayers(0)))
+            if ( Physics.Raycast(r, out hit, 10, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
             {
                 return hit.transform.root.gameObject.GetComponent<LevelNode1>();
             }

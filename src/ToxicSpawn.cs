@@ -46,7 +46,7 @@ public class ToxicSpawn : BarrelSpawn{
 			foreach(var raycast in rayCasts){
 				// Only non-convex mesh colliders or other colliders whose surface passes the
 				// height-variance check count as a wall.
-				if(Physics.Raycast(raycast.myRay, out raycast.myHit, 1.5f, Strafe_Utils.OnlyTheseLayers(0))){
+				if(Physics.Raycast(raycast.myRay, out raycast.myHit, 1.5f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World))){
 					var meshcol = raycast.myHit.collider as MeshCollider;
 					if(meshcol != null){
 						if(!meshcol.convex && !Spawner1.DoesSurfaceBreakHeightVariance(raycast.myHit, raycast.myRay.origin, 0.2f, 0.5f)){
@@ -74,7 +74,7 @@ public class ToxicSpawn : BarrelSpawn{
 			{
 				// All four rays restart from the shifted point; hits now decide the final count.
 				raycast.myRay.origin = ProbePosIfChanged;
-				if(Physics.Raycast(raycast.myRay, out raycast.myHit, 1.5f, Strafe_Utils.OnlyTheseLayers(0))){
+				if(Physics.Raycast(raycast.myRay, out raycast.myHit, 1.5f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World))){
 					var meshcol = raycast.myHit.collider as MeshCollider;
 					if(meshcol != null){
 						if(!meshcol.convex && !Spawner1.DoesSurfaceBreakHeightVariance(raycast.myHit, raycast.myRay.origin, 0.2f, 0.5f)){
@@ -97,7 +97,7 @@ public class ToxicSpawn : BarrelSpawn{
 				}
 				
 				// Requires ground within 1.4 below, so the barrel does not float.
-				if(!Physics.Raycast(new Ray(ProbePosIfChanged, Vector3.down), 1.4f , Strafe_Utils.OnlyTheseLayers(0)))
+				if(!Physics.Raycast(new Ray(ProbePosIfChanged, Vector3.down), 1.4f , Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
 				{
 					return null;
 				}

@@ -86,7 +86,7 @@ public class TrappyDroneController : MonoBehaviour, ISpawnable{
 			if(!seenPlayer){
 				// Wakes when damaged, or when the player is within detectionDistance and a line
 				// from 1 above the drone is not blocked by layer 0.
-				if(health.health < health.MaxHealth || ((Vector3.Distance(transform.position, StrafeMan_Controller.playerComponent.transform.position) <= detectionDistance) && !(Physics.Linecast(transform.position + Vector3.up*1f, StrafeMan_Controller.playerComponent.transform.position, Strafe_Utils.OnlyTheseLayers(0))))){
+				if(health.health < health.MaxHealth || ((Vector3.Distance(transform.position, StrafeMan_Controller.playerComponent.transform.position) <= detectionDistance) && !(Physics.Linecast(transform.position + Vector3.up*1f, StrafeMan_Controller.playerComponent.transform.position, Strafe_Utils.OnlyTheseLayers(LayerNumber.World))))){
 					seenPlayer = true;
 					// Health is refilled on waking, so damage taken before waking is undone.
 					health.health = health.MaxHealth;
@@ -119,7 +119,7 @@ public class TrappyDroneController : MonoBehaviour, ISpawnable{
 					if(CheckTimer <= 0f){
 						// Needs free space out to maxDashDistance and no layer 30 object in a wide
 						// cast ahead.
-						if(!Physics.SphereCast(new Ray(transform.position, transform.forward), 0.3f, maxDashDistance) && !Physics.SphereCast(new Ray(transform.position + transform.forward*3f, transform.forward), 2.5f, 20f, Strafe_Utils.OnlyTheseLayers(30))){								
+						if(!Physics.SphereCast(new Ray(transform.position, transform.forward), 0.3f, maxDashDistance) && !Physics.SphereCast(new Ray(transform.position + transform.forward*3f, transform.forward), 2.5f, 20f, Strafe_Utils.OnlyTheseLayers(LayerNumber.Player))){								
 							NextPosition = transform.position + transform.forward*(UnityEngine.Random.Range(minDashDistance, maxDashDistance));
 						}
 						CheckTimer = 20f;
@@ -132,7 +132,7 @@ public class TrappyDroneController : MonoBehaviour, ISpawnable{
 				// Jumps instantly; the trail draws the path from oldPosition.
 				myRB.position = new Vector3(NextPosition.x, middleY , NextPosition.z);
 				
-				if(Physics.Raycast(myRB.position, Vector3.down, out hitInfo, 50f, Strafe_Utils.OnlyTheseLayers(0))){
+				if(Physics.Raycast(myRB.position, Vector3.down, out hitInfo, 50f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World))){
 					// Re-hovers 3.25 above the ground under the new spot, if ground lies within
 					// 50.
 					myRB.position = new Vector3(myRB.position.x, hitInfo.point.y + 3.25f, myRB.position.z);
@@ -293,7 +293,7 @@ public class TrappyDroneController : MonoBehaviour, ISpawnable{
 		{
 			Ray ray = new Ray(VS.GetPositionInRoom(), Vector3.down);
 			RaycastHit Hit;
-			if(Physics.Raycast(ray, out Hit, 10f, Strafe_Utils.OnlyTheseLayers(0)))
+			if(Physics.Raycast(ray, out Hit, 10f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
 			{
 				transform.position = Hit.point;
 			}

@@ -378,12 +378,12 @@ public class TravelingMerchant : MonoBehaviour, IHandlesHealth, ISpawnable
         Vector3 newPos = Spawn.GetPositionInRoom(G);
 
         // Rejects spots where a sphere about chest height hits layer 0 geometry.
-        if (Physics.CheckSphere(newPos + Vector3.up * 1.5f, 0.6f, Strafe_Utils.OnlyTheseLayers(0)))
+        if (Physics.CheckSphere(newPos + Vector3.up * 1.5f, 0.6f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
         {
             return false;
         }
         RaycastHit hitinfo;
-        if (Physics.Raycast(new Ray(newPos, Vector3.down), out hitinfo, 5f, Strafe_Utils.OnlyTheseLayers(0)))
+        if (Physics.Raycast(new Ray(newPos, Vector3.down), out hitinfo, 5f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
         {
             ScriptedMovement myScriptedMovement = hitinfo.collider.GetComponent<ScriptedMovement>();
             if (myScriptedMovement != null)
@@ -401,7 +401,7 @@ public class TravelingMerchant : MonoBehaviour, IHandlesHealth, ISpawnable
         {
             return false;
         }
-        if(Physics.Raycast(newPos, Vector3.up, 2f, Strafe_Utils.OnlyTheseLayers(0)))
+        if(Physics.Raycast(newPos, Vector3.up, 2f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
         {
             Debug.Log("didn't spawn because of low ceiling");
             return false;
@@ -418,16 +418,16 @@ public class TravelingMerchant : MonoBehaviour, IHandlesHealth, ISpawnable
         // exactly 0 distance is dropped too.
         RaycastHit[] hits = new RaycastHit[4] { new RaycastHit(), new RaycastHit(), new RaycastHit(), new RaycastHit() };
         Ray newRay = new Ray(newPos, Vector3.left);
-        Physics.Raycast(newRay, out hits[0], 10f, Strafe_Utils.OnlyTheseLayers(0, 10));
+        Physics.Raycast(newRay, out hits[0], 10f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World, LayerNumber.LockedDoors));
 
         newRay.direction = Vector3.right;
-        Physics.Raycast(newRay, out hits[1], 10f, Strafe_Utils.OnlyTheseLayers(0, 10));
+        Physics.Raycast(newRay, out hits[1], 10f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World, LayerNumber.LockedDoors));
 
         newRay.direction = Vector3.back;
-        Physics.Raycast(newRay, out hits[2], 10f, Strafe_Utils.OnlyTheseLayers(0, 10));
+        Physics.Raycast(newRay, out hits[2], 10f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World, LayerNumber.LockedDoors));
 
         newRay.direction = Vector3.forward;
-        Physics.Raycast(newRay, out hits[3], 10f, Strafe_Utils.OnlyTheseLayers(0, 10));
+        Physics.Raycast(newRay, out hits[3], 10f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World, LayerNumber.LockedDoors));
 
         RaycastHit[] hitsArray = hits.Where(n => n.distance != 0).OrderBy(n => n.distance).ToArray();
 
@@ -487,16 +487,16 @@ public class TravelingMerchant : MonoBehaviour, IHandlesHealth, ISpawnable
 
         RaycastHit[] hits = new RaycastHit[4] { new RaycastHit(), new RaycastHit(), new RaycastHit(), new RaycastHit() };
         Ray newRay = new Ray(transform.position, Vector3.left);
-        Physics.Raycast(newRay, out hits[0], 10f, Strafe_Utils.OnlyTheseLayers(0, 10));
+        Physics.Raycast(newRay, out hits[0], 10f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World, LayerNumber.LockedDoors));
 
         newRay.direction = Vector3.right;
-        Physics.Raycast(newRay, out hits[1], 10f, Strafe_Utils.OnlyTheseLayers(0, 10));
+        Physics.Raycast(newRay, out hits[1], 10f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World, LayerNumber.LockedDoors));
 
         newRay.direction = Vector3.back;
-        Physics.Raycast(newRay, out hits[2], 10f, Strafe_Utils.OnlyTheseLayers(0, 10));
+        Physics.Raycast(newRay, out hits[2], 10f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World, LayerNumber.LockedDoors));
 
         newRay.direction = Vector3.forward;
-        Physics.Raycast(newRay, out hits[3], 10f, Strafe_Utils.OnlyTheseLayers(0, 10));
+        Physics.Raycast(newRay, out hits[3], 10f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World, LayerNumber.LockedDoors));
 
         RaycastHit[] hitsArray = hits.Where(n => n.distance != 0).OrderBy(n => n.distance).ToArray();
         if (hitsArray.Length > 1)

@@ -56,7 +56,7 @@ public class TripBombToss : C4 {
 			RaycastHit hit;
 			// A surface within 2 units of the camera gets the mine mounted directly instead of
 			// thrown, so it never clips through a nearby wall.
-			if (Physics.Raycast(ray, out hit, 2, Strafe_Utils.OnlyTheseLayers(0))) {
+			if (Physics.Raycast(ray, out hit, 2, Strafe_Utils.OnlyTheseLayers(LayerNumber.World))) {
 				if (hit.transform != transform) {
 					this.Velocity = 0;
 					AngularVelocity = Vector3.zero;
@@ -142,7 +142,7 @@ public class TripBombToss : C4 {
 			if (laser > 1.5f) {
 				if (laser != 1000) {
 					RaycastHit hit;
-					if (Physics.Linecast(tripLine.transform.position+tripLine.transform.right*-1f, tripLine.transform.position+tripLine.transform.right*-1000, out hit, Strafe_Utils.OnlyTheseLayers(0))) {
+					if (Physics.Linecast(tripLine.transform.position+tripLine.transform.right*-1f, tripLine.transform.position+tripLine.transform.right*-1000, out hit, Strafe_Utils.OnlyTheseLayers(LayerNumber.World))) {
 						triggerLength = Vector3.Distance(tripLine.transform.position,hit.point);
 					} else {
 						triggerLength = 100;
@@ -159,7 +159,7 @@ public class TripBombToss : C4 {
 				}
 				Ray ray = new Ray(tripLine.transform.position, -tripLine.transform.right);
 				if (!Detonate) {
-					if (Physics.SphereCast(ray, 0.2f, triggerLength, Strafe_Utils.OnlyTheseLayers(14, 30))) {
+					if (Physics.SphereCast(ray, 0.2f, triggerLength, Strafe_Utils.OnlyTheseLayers(LayerNumber.Enemies, LayerNumber.Player))) {
 						Detonate = true;
 					} else {
 						triggerTimer = 0;
@@ -210,7 +210,7 @@ public class TripBombToss : C4 {
 		//Just the decal stuff.
 		Ray ray = new Ray(transform.position, -transform.up);
 		RaycastHit hit;
-		if (Physics.Raycast(ray, out hit, 1, Strafe_Utils.OnlyTheseLayers(0))) {
+		if (Physics.Raycast(ray, out hit, 1, Strafe_Utils.OnlyTheseLayers(LayerNumber.World))) {
 			// No scorch decal is placed on surfaces too uneven for it to lie flat.
 			if (Spawner1.DoesSurfaceBreakHeightVariance(hit, ray.origin, 0.35f, 0.01f)) {
 				return;

@@ -89,7 +89,7 @@ public class WallFire : MonoBehaviour, ISpawnable
 
         RaycastHit hit;
         // Layers 18 and 19 are ignored so those objects cannot become the parent.
-        if (Physics.Raycast(secondPlayerRay, out hit, .5f, Strafe_Utils.AllLayersExcept(18, 19)))
+        if (Physics.Raycast(secondPlayerRay, out hit, .5f, Strafe_Utils.AllLayersExcept(LayerNumber.IgnorePlayerWeapons, LayerNumber.Items)))
         {
             G.transform.parent = hit.collider.transform;
             return true;

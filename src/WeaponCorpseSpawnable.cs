@@ -107,7 +107,7 @@ public class WeaponCorpseSpawnable : MonoBehaviour, ISpawnable
             GroundTop.transform.rotation *= Quaternion.Euler(0f, LevelGenManager.Random.Next(0, 360), 0f);
             Ray toGround = new Ray(GroundTop.transform.position + Vector3.up * .3f, Vector3.down);
             RaycastHit hit;
-            if (Physics.Raycast(toGround, out hit, 1.5f, Strafe_Utils.OnlyTheseLayers(0)))
+            if (Physics.Raycast(toGround, out hit, 1.5f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
             {
                 // Tilts the body to the floor normal while keeping its yaw.
                 GroundTop.transform.rotation = Quaternion.LookRotation(GroundTop.transform.forward, hit.normal);
@@ -132,7 +132,7 @@ public class WeaponCorpseSpawnable : MonoBehaviour, ISpawnable
 
             Ray toGround = new Ray(Position + Vector3.up * .5f, Vector3.down);
             RaycastHit hit;
-            if (Physics.Raycast(toGround, out hit, 1f, Strafe_Utils.OnlyTheseLayers(0)))
+            if (Physics.Raycast(toGround, out hit, 1f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
             {
                 GroundLegs.transform.SetParent(hit.collider.transform, true);
                 GroundLegs.transform.rotation = Quaternion.LookRotation(GroundLegs.transform.forward, hit.normal);
@@ -191,7 +191,7 @@ public class WeaponCorpseSpawnable : MonoBehaviour, ISpawnable
 
 			// Wall corpses attach to the collider behind them and are refused when it carries
 			// ScriptedMovement, though they are still reparented first.
-			if (Physics.Raycast (toWall, out hit, .5f, Strafe_Utils.AllLayersExcept (18, 19))) {                
+			if (Physics.Raycast (toWall, out hit, .5f, Strafe_Utils.AllLayersExcept (LayerNumber.IgnorePlayerWeapons, LayerNumber.Items))) {                
 				G.transform.SetParent (hit.collider.transform, true);
 				if (hit.collider.gameObject.GetComponent<ScriptedMovement> () == null) {
 					return true;
@@ -202,7 +202,7 @@ public class WeaponCorpseSpawnable : MonoBehaviour, ISpawnable
         else
         {
             Ray toGround = new Ray(position + Vector3.up * .5f, Vector3.down);
-            if (Physics.Raycast(toGround, out hit, 1f, Strafe_Utils.OnlyTheseLayers(0)))
+            if (Physics.Raycast(toGround, out hit, 1f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
             {
                 G.transform.SetParent(hit.collider.transform, true);
             }

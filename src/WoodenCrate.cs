@@ -336,7 +336,7 @@ public class WoodenCrate : MonoBehaviour, ISpawnable {
 			for (int i = 0; i < rayHelperArray.Length; i++)
 			{
 				BarrelSpawn.RayCastHelper ray1 = rayHelperArray[i];
-				if (Physics.Raycast(ray1.myRay, out ray1.myHit, 1.5f, Strafe_Utils.OnlyTheseLayers(0)))
+				if (Physics.Raycast(ray1.myRay, out ray1.myHit, 1.5f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
 				{
 					MeshCollider asMesh = ray1.myHit.collider as MeshCollider;
 					if (asMesh != null)
@@ -366,7 +366,7 @@ public class WoodenCrate : MonoBehaviour, ISpawnable {
 			{
 				BarrelSpawn.RayCastHelper ray1 = rayHelperArray[i];
 				ray1.myRay.origin = cornerPoint;
-				if (Physics.Raycast(ray1.myRay, out ray1.myHit, 1.5f, Strafe_Utils.OnlyTheseLayers(0)))
+				if (Physics.Raycast(ray1.myRay, out ray1.myHit, 1.5f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
 				{
 					MeshCollider asMesh = ray1.myHit.collider as MeshCollider;
 					if (asMesh != null)
@@ -393,7 +393,7 @@ public class WoodenCrate : MonoBehaviour, ISpawnable {
 					{
 						return null;
 					}
-					if (!Physics.Raycast(new Ray(cornerPoint,Vector3.down), 1.4f, Strafe_Utils.OnlyTheseLayers(0)))
+					if (!Physics.Raycast(new Ray(cornerPoint,Vector3.down), 1.4f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
 					{
 						return null;
 					}

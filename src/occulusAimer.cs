@@ -29,7 +29,7 @@ public class occulusAimer : MonoBehaviour {
         GetComponent<Renderer>().enabled = true;
         aimerRight.GetComponent<Renderer>().enabled = true;
     }
-        int layerMask = Strafe_Utils.AllLayersExcept(new int[] { 30 });
+        int layerMask = Strafe_Utils.AllLayersExcept(new int[] { LayerNumber.Player });
 
         Ray ray;
         RaycastHit hit;

@@ -59,7 +59,7 @@ public class secondary_MachineGun : MonoBehaviour {
                 {
                     RaycastHit hit;
                     Ray rexplodeCheck = new Ray(transform.position, transform.forward);
-                    if (Physics.Raycast(rexplodeCheck, out hit, 1, Strafe_Utils.OnlyTheseLayers(0)))
+                    if (Physics.Raycast(rexplodeCheck, out hit, 1, Strafe_Utils.OnlyTheseLayers(LayerNumber.World)))
                     {
                         if (ExplosionToSpawn != null)
                         {
