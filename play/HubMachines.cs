@@ -116,7 +116,7 @@ public static class HubMachines
         var eye = player.myCamera.transform.position - player.transform.position;
         var stand = aim + front * away - (away > 2f ? Vector3.zero : eye);
         RaycastHit floor;   // on the floor below, if there is one within reach
-        if (away < 2f && Physics.Raycast(aim + front * away, Vector3.down, out floor, eye.y + 0.5f, Strafe_Utils.OnlyTheseLayers(0))) stand.y = floor.point.y;
+        if (away < 2f && Physics.Raycast(aim + front * away, Vector3.down, out floor, eye.y + 0.5f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World))) stand.y = floor.point.y;
         var look = aim - stand - eye;
         player.SetPosition(stand);
         player.myCamera.SetRotation(new Vector2(Mathf.Atan2(-look.y, new Vector2(look.x, look.z).magnitude), Mathf.Atan2(look.x, look.z)) * Mathf.Rad2Deg);

@@ -249,7 +249,7 @@ public static class IcarusMerchant
         var eye = Quaternion.LookRotation(-front) * player.transform.InverseTransformPoint(player.myCamera.transform.position);   // as he will face it
         var stand = aim + front * 1.2f - eye;
         RaycastHit floor;
-        if (Physics.Raycast(aim + front * 1.2f, Vector3.down, out floor, eye.y + 1f, Strafe_Utils.OnlyTheseLayers(0))) stand.y = floor.point.y;
+        if (Physics.Raycast(aim + front * 1.2f, Vector3.down, out floor, eye.y + 1f, Strafe_Utils.OnlyTheseLayers(LayerNumber.World))) stand.y = floor.point.y;
         var look = aim - stand - eye;
         player.SetPosition(stand);
         player.myCamera.SetRotation(new Vector2(Mathf.Atan2(-look.y, new Vector2(look.x, look.z).magnitude), Mathf.Atan2(look.x, look.z)) * Mathf.Rad2Deg);
