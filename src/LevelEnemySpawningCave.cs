@@ -12,8 +12,8 @@ public class LevelEnemySpawningCave : MonoBehaviour
 	public List<SpawnTask> ToSpawnInLevel = new List<SpawnTask>();
 	
 	/// <summary>
-	/// Clamps each range so 0 &lt;= Min &lt;= Max; entries collected in Remove are only gathered
-	/// here, and the list itself is left unchanged.
+	/// Clamps each range so 0 &lt;= Min &lt;= Max and removes the entries collected in Remove: a
+	/// missing spawnable, one without ISpawnable, or a zero Min.
 	/// </summary>
 	protected void VerifySpawnRangeIntegrity() 
 	{
@@ -29,6 +29,8 @@ public class LevelEnemySpawningCave : MonoBehaviour
 			if(st.Min==0f)
 				Remove.Add(st);
 		}
+		foreach (SpawnTask st in Remove)
+			this.ToSpawnInLevel.Remove(st);
 		return;
 	}
 	
