@@ -57,7 +57,7 @@ public class TryPlaceInCloset : MonoBehaviour {
 			if (largeOverride) {
 				small[0].SetActive(false);
 				small[1].SetActive(false);
-				large[Random.Range(0,large.Length)].SetActive(false);
+				large[Random.Range(0,large.Length)].SetActive(true);
 				transform.rotation *= Quaternion.AngleAxis(90, Vector3.up);
 			}	
 			Ray ray = new Ray(transform.position, Vector3.down);
