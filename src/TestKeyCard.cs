@@ -26,7 +26,7 @@ public class TestKeyCard : MonoBehaviour, ISpawnable
 
     /// <summary>
     /// Shared across all keycards so two cards never roll the same colour; it is reset on enable in
-    /// StandardFPS mode and cleared on disable.
+    /// StandardFPS mode outside level generation and cleared on disable.
     /// </summary>
     public static List<int> UsedColors = null;
 
@@ -36,9 +36,9 @@ public class TestKeyCard : MonoBehaviour, ISpawnable
 
     public void OnEnable()
     {
-        // In StandardFPS mode every enabled card starts a fresh list, so colours picked earlier in
-        // the same pass are forgotten.
-        if (LevelGenManager.CurrentMod == LevelGenManager.RunMod.StandardFPS)
+        // In StandardFPS mode a card enabled outside level generation starts a fresh list; the cards
+        // a pass places keep the colours picked before them.
+        if (LevelGenManager.CurrentMod == LevelGenManager.RunMod.StandardFPS && !LevelGenManager.TheLevelGenManager.isGenerating)
         {
             UsedColors = new List<int>();
         }

@@ -182,6 +182,27 @@ namespace Game.Tests
             Assert.True(door.BufferBlocker == null);
         }
 
+        // Two key cards placed in one StandardFPS pass roll two colours: the first paints Blocker, the second Blocker2.
+        [Fact]
+        public void TwoKeyCardsPlacedInOneStandardPassPaintBothKeyDoorsApart()
+        {
+            var manager = new GameObject("LevelGenManager").AddComponent<LevelGenManager>();
+            typeof(LevelGenManager).GetField("_GeneratingLevel", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(manager, true);
+            LevelGenManager.CurrentMod.addMod(LevelGenManager.RunMod.StandardFPS);
+            LevelGenManager.Random = new SharpNeat.Utility.FastRandom(3);
+            var doors = new[] { DoorPrefabs.KeyDoor("Blocker", Vector3.zero), DoorPrefabs.KeyDoor("Blocker2", new Vector3(20f, 0f, 0f)) };
+            var spawner = new GameObject("Room").AddComponent<Spawner1>();
+            spawner.MyNode = spawner.gameObject.AddComponent<LevelNode1>();
+            for (int i = 0; i < 2; i++)
+            {
+                var card = DoorPrefabs.KeyCard(new Vector3(5f * i, 0f, 5f), 0);
+                card.Laying = card.KeyCards[0];
+                card.PlacedByGeneration(new ValidSpawn(card.gameObject, Quaternion.identity, card.transform.position, spawner.MyNode, spawner) { savedParams = new float[] { 1 } });
+            }
+            Assert.NotEqual(-1, doors[1]._MyColor);
+            Assert.NotEqual(doors[0]._MyColor, doors[1]._MyColor);
+        }
+
         static void Press()
         {
             UnityEngine.Input.SetButton("Interact", true); Engine.RunFrames(1); UnityEngine.Input.SetButton("Interact", false); Engine.RunFrames(30);
