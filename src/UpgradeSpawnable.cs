@@ -471,8 +471,8 @@ public class UpgradeSpawnable : MonoBehaviour, ISpawnable
 			StrafeMan_Controller.playerComponent.myEventHandler.RemoveItem.Try(new object[] { "MeleeFists", 1 });
 			TurnOffGuns();
 		}
-		// Fists are handed over once, on the first frame after the gun is taken.
-		if (hasGun && !givenFists) {
+		// Fists are handed over once, by the machine that took the gun, on the first frame after.
+		if (hasGun && !givenFists && IncomingPrimary != -1) {
 			givenFists = true;
 			StrafeMan_Controller.playerComponent.myEventHandler.AddItem.Try(new object[] { "MeleeFists", 1 });
 			StrafeMan_Controller.playerComponent.myEventHandler.SetWeaponByName.Try("MeleeFists");

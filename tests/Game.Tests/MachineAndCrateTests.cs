@@ -56,6 +56,30 @@ namespace Game.Tests
             }).ToList();
             for (int i = 1; i < 8; i++) Assert.NotEqual(sides[i - 1], sides[i]);
         }
+        // Two machines in a level: the gun back from the first, the second takes it and hands the fists over too.
+        [Fact]
+        public void ASecondUpgradeMachineAlsoHandsTheFistsOver()
+        {
+            UpgradeSpawnable.ResetRNG();
+            LevelGenManager.Random = new SharpNeat.Utility.FastRandom(5);
+            var player = Player(new Vector3(0f, 0f, -20f));
+            var man = player.GetComponent<StrafeMan_Controller>();
+            PlayerRig.AddFists(player);
+            man.UpgradeWeaponType = PlayerRig.AddPrimaryUpgrade<StrafeDoubleBarrelShotGunShooter>(player, "StrafeShotgun", 8, "muzzle1", "muzzle2").Item1;
+            man.PrimaryWeapon = StrafeMan_Controller.primaryGun.Shotgun;
+            PlayerRig.Arm(player, "StrafeShotgun");
+            var machines = new[] { 0f, 10f }.Select(x => LevelEconomy.UpgradeMachine(PropPrefabs.UpgradeMachine(new Vector3(x, 0f, 0f)))).ToList();
+            foreach (var machine in machines)
+            {
+                machine.ManuallyPlaced();
+                man.SetPosition(machine.transform.position);
+                Engine.RunFrames(10);
+                StartTests.Press("Interact", 60);
+                Assert.Equal("MeleeFists", man.myEventHandler.CurrentWeaponName.Get());
+                Engine.RunFrames(700);
+                Assert.Equal("StrafeShotgun", man.myEventHandler.CurrentWeaponName.Get());
+            }
+        }
         [Fact]
         public void ABrokenWoodenCrateLeavesItsWreckAndSpillsPeanutsJunkAndItsRolledLoot()
         {
