@@ -246,7 +246,7 @@ public static class EnemyPrefabs
         t.RangedAttacks = new[] { new RangedAttackData { AnimatorTriggerName = "Shoot", ProjectileEmitter = t.MuzzleTransform, AngleLimit = 180f, ProjectilePrefab = t.myBullet } };
         go.GetComponent<Animator>().runtimeAnimatorController = AttackAnimator("Shoot", AnimatorControllerParameterType.Trigger, "RangedAttack0", 0.5f, "Shoot2", 0.2f);
         Tree(go, 10f, true, -1).GetVariable("Target").SetValue(target);
-        t.DeathPrefabs = new[] { PlayerRig.Placeholder("TurretNewParts", 0) };   // the parts it bursts into (its death needs one)
+        t.DeathPrefabs = new[] { PlayerRig.Placeholder("TurretNewParts", 0) };   // the parts it bursts into
         t.MerchantBullet = Round("MerchantBullet").gameObject;   // fired once the merchant is angered (TurretNew_Controller.Start)
         return go;
     }

@@ -197,19 +197,17 @@ public class TurretNew_Controller : Enemy_Controller, IHandlesHealth, ISpawnable
 						Destroy(bodies[j].gameObject, UnityEngine.Random.Range(5, 10));
 					}
 				}
-
-				// Removal from the level list and the death callback run inside the loop, so
-				// nothing happens when DeathPrefabs is empty.
-				if (EnemiesInLevel.Contains(this)) {
-					EnemiesInLevel.Remove(this);
-				}
-
-				if (!dead && DeathCallback != null) {
-					this.DeathCallback.Invoke(this);
-				}
-			
-				Destroy (gameObject);
 			}
+
+			if (EnemiesInLevel.Contains(this)) {
+				EnemiesInLevel.Remove(this);
+			}
+
+			if (!dead && DeathCallback != null) {
+				this.DeathCallback.Invoke(this);
+			}
+			
+			Destroy (gameObject);
 		}
 
 		

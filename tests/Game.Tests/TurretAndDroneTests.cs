@@ -93,6 +93,28 @@ namespace Game.Tests
             Assert.Equal(100f, health.health);
         }
 
+        // A new turret with no death parts, or with two, dies once: it reports its death once and is gone.
+        [Fact]
+        public void NewTurretDiesOnceWhateverItsDeathParts()
+        {
+            var player = EnemyTests.Player();
+            foreach (int parts in new[] { 0, 2 })
+            {
+                var go = EnemyPrefabs.TurretNew(new Vector3(10, 0, 10), player.transform);
+                var turret = go.GetComponent<TurretNew_Controller>();
+                turret.DeathPrefabs = Enumerable.Repeat(PlayerRig.Placeholder("TurretNewParts", 0), parts).ToArray();
+                int deaths = 0;
+                turret.DeathCallback = e => deaths++;
+                go.SetActive(true);
+                Engine.RunFrames(2);
+                var health = HealthHandler.getHandler(go);
+                health.sendDamage(player, health, "Bullet", 200f);
+                Engine.RunFrames(3);
+                Assert.True(go == null);
+                Assert.Equal(1, deaths);
+            }
+        }
+
         // The merchant angered (it holds for the run), the new turrets placed after wear his skin and fire his bullet.
         [Fact]
         public void NewTurretOfAnAngeredMerchantFiresHisBullet()
