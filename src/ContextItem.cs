@@ -29,21 +29,21 @@ public class ContextItem : MonoBehaviour {
 		if (StrafeMan_Controller.playerComponent.PrimaryWeapon != StrafeMan_Controller.primaryGun.UnChoosen && !_spawned && !LevelGenManager.TheLevelGenManager.isGenerating) {
 			_spawned = true;
 			if (StrafeMan_Controller.playerComponent.PrimaryWeapon == StrafeMan_Controller.primaryGun.Shotgun && ShotgunItem != null) {
-				if (!inScene0) {
+				if (!inScene1) {
 					spawn = Instantiate(ShotgunItem, transform.position, transform.rotation) as GameObject;
 				} else {
 					ShotgunItem.SetActive (true);
 				}
 			}
 			if (StrafeMan_Controller.playerComponent.PrimaryWeapon == StrafeMan_Controller.primaryGun.Machinegun && MachinegunItem != null) {	
-				if (!inScene1) {
+				if (!inScene2) {
 					spawn = Instantiate(MachinegunItem, transform.position, transform.rotation) as GameObject;
 				} else {
 					MachinegunItem.SetActive (true);
 				}
 			}
 			if (StrafeMan_Controller.playerComponent.PrimaryWeapon == StrafeMan_Controller.primaryGun.Railgun && RailgunItem != null){
-				if (!inScene2) {
+				if (!inScene0) {
 					spawn = Instantiate(RailgunItem, transform.position, transform.rotation) as GameObject;
 				} else {
 					RailgunItem.SetActive (true);
