@@ -518,11 +518,11 @@ public class ExitTube : MonoBehaviour {
 			if(f!=null)
 			{
 				f.isKinematic = false;
-			}
-			f.velocity=Vector3.zero;
-			f.angularVelocity=Vector3.zero;
+				f.velocity=Vector3.zero;
+				f.angularVelocity=Vector3.zero;
 
-			f.AddExplosionForce(15,TubeCenter.transform.position + (TubeCenter.up * 1.5f) + (TubeCenter.transform.forward * 0.2f),5,0,ForceMode.VelocityChange);
+				f.AddExplosionForce(15,TubeCenter.transform.position + (TubeCenter.up * 1.5f) + (TubeCenter.transform.forward * 0.2f),5,0,ForceMode.VelocityChange);
+			}
 		}
 		
 		if(StrafeMan_Controller.playerComponent.myInput.enabled==true)
