@@ -231,8 +231,8 @@ public class SpriteAnimation {
 			}
 
 		}
-		setPrevFrameRate();
 		FrameRate = frameRate;
+		setPrevFrameRate();
 	}
 	
 	private void HandleFrameRateChange(){

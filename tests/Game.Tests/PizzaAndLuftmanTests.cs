@@ -154,6 +154,21 @@ namespace Game.Tests
             Assert.Empty(Object.FindObjectsOfType<Credits>());
         }
 
+        // A looping sprite animation of 16 frames set to play backwards at 12 a second: a second on, it has stepped back
+        // about 12 frames from the first.
+        [Fact]
+        public void ASpriteAnimationWithANegativeFrameRatePlaysBackwards()
+        {
+            var word = Go("Word");
+            word.AddComponent<SpriteRenderer>();
+            var anim = word.AddComponent<SpriteAnimator>();
+            var frame = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+            anim.Animations.Add(new SpriteAnimation { Sprites = Enumerable.Repeat(frame, 16).ToList(), FrameRate = -12, Loop = true });
+            anim.playOnStart = true;
+            Engine.RunFrames(60);
+            Assert.InRange(anim.getCurrentAnim().getCurrentFrameIdex(), 4, 5);
+        }
+
         static HealthHandler Target(string name, Vector3 at, float health)
         {
             var g = Go(name);
