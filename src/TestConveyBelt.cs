@@ -23,7 +23,6 @@ public class TestConveyBelt : MonoBehaviour
 
     private void FixedUpdate()
     {
-        rb.MovePosition(transform.position + Dir.normalized * Speed * Time.deltaTime);
         Dist += Speed * Time.deltaTime;
         // Subtracting rather than zeroing keeps the overshoot, so the belt's cycle does not drift.
         if (Dist > ResetDist)
@@ -31,5 +30,6 @@ public class TestConveyBelt : MonoBehaviour
             Dist -= ResetDist;
             transform.position -= Dir.normalized * ResetDist;
         }
+        rb.MovePosition(transform.position + Dir.normalized * Speed * Time.deltaTime);
     }
 }
