@@ -49,11 +49,11 @@ public class PainTouch : MonoBehaviour {
                         continue;
                     HealthHandler h = HealthHandler.getHandler(t.gameObject);
                     if(null != h){
+                        if (beenDealt.Contains(h))
+                            continue;
 
 						h.sendDamage(gameObject,h,DamageName,(float)(damage),false);
                         beenDealt.Add(h);
-                        if (beenDealt.Contains(h))
-                            continue;
 					}
                 }
             }
