@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Collections.Generic;
 using System.Linq;
@@ -212,6 +214,45 @@ public class STRAFESave
         }
     }
 
+    /// <summary>
+    /// Reads back only the types that a save's own fields hold, and what those hold in turn; any
+    /// other type in the file throws before it is built, so the file counts as malformed.
+    /// </summary>
+    sealed class SaveBinder : SerializationBinder
+    {
+        static HashSet<Type> allowed;
+
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            if (allowed == null)
+            {
+                allowed = new HashSet<Type>();
+                Allow(typeof(STRAFESave));
+            }
+
+            var type = Type.GetType(typeName + ", " + assemblyName);
+            if (type == null || !allowed.Contains(type))
+                throw new SerializationException("Not a type of the save: " + typeName);
+            return type;
+        }
+
+        static void Allow(Type type)
+        {
+            if (!allowed.Add(type))
+                return;
+            if (type.IsArray)
+                Allow(type.GetElementType());
+            foreach (var argument in type.GetGenericArguments())
+                Allow(argument);
+            if (!type.IsSerializable)
+                return;
+            for (var t = type; t != null; t = t.BaseType)
+                foreach (var field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!field.IsNotSerialized)
+                        Allow(field.FieldType);
+        }
+    }
+
     public static STRAFESave Load()
     {
         STRAFESave save = null;
@@ -230,7 +271,7 @@ public class STRAFESave
 
                 using (var file = File.Open(Application.persistentDataPath + "/Save.STRAFE", FileMode.Open))
                 {
-                    var bf = new BinaryFormatter();
+                    var bf = new BinaryFormatter { Binder = new SaveBinder() };
                     save = bf.Deserialize(file) as STRAFESave;
 
                     if (save.teleporterParts == null)
@@ -294,7 +335,7 @@ public class STRAFESave
 					{
 						using (var file = File.Open(Application.persistentDataPath + "/Save_BackUp.STRAFE", FileMode.Open))
 						{
-							var bf = new BinaryFormatter();
+							var bf = new BinaryFormatter { Binder = new SaveBinder() };
 							save = bf.Deserialize(file) as STRAFESave;
 
 						}
@@ -331,7 +372,7 @@ public class STRAFESave
                 {
                     using (var file = File.Open(Application.persistentDataPath + "/Save_BackUp.STRAFE", FileMode.Open))
                     {
-                        var bf = new BinaryFormatter();
+                        var bf = new BinaryFormatter { Binder = new SaveBinder() };
                         save = bf.Deserialize(file) as STRAFESave;
 
                     }

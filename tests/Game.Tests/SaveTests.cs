@@ -1,4 +1,7 @@
+using System;
 using System.IO;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine.UI;
 using System.Reflection;
 using UnityEngine;
@@ -65,6 +68,25 @@ namespace Game.Tests
             Assert.Equal(0, fresh.TotalPlays);
             Assert.False(fresh.LoadedFromFile);
             Assert.Equal(25, fresh.ModUnlocks.Length);
+        }
+
+        [Serializable]
+        public class NotASaveType
+        {
+            public static bool Built;
+            [OnDeserializing] void Building(StreamingContext context) { Built = true; }
+        }
+
+        [Fact]
+        public void SaveHoldingATypeTheSaveDoesNotUseIsRefusedUnbuiltForTheBackup()
+        {
+            STRAFESave.Save(new STRAFESave { TotalPlays = 7 });
+            STRAFESave.GetCachedSave();      // a good load writes the backup
+            using (var file = File.Create(SaveFile)) new BinaryFormatter().Serialize(file, new NotASaveType());
+
+            NextRun.Start();
+            Assert.Equal(7, STRAFESave.GetCachedSave().TotalPlays);
+            Assert.False(NotASaveType.Built);
         }
 
         [Fact]
