@@ -456,7 +456,7 @@ public class SettingsController {
     if (dirty || force) {
       if (StrafeMan_Controller.playerComponent == null) { return; }
 
-      StrafeMan_Controller.playerComponent.WeaponScale = 0.775f;
+      StrafeMan_Controller.playerComponent.WeaponScale = mainSave.weaponScale;
       StrafeMan_Controller.playerComponent.myCamera.RenderingFieldOfView = mainSave.FOV;
 
       // Maps brightness 0..1 to a correction of -0.1..0.1; 0.5 gives 0.

@@ -90,6 +90,16 @@ namespace Game.Tests
             Assert.Equal(VideoController.AALevels.None, VideoController.GetNextAALevel(VideoController.AALevels.Eight, true));
         }
 
+        [Fact]
+        public void SavedWeaponScaleIsAppliedToThePlayer()
+        {
+            var player = PlayerRig.Build(Vector3.zero).GetComponent<StrafeMan_Controller>();
+            Engine.RunFrames(1);
+            SettingsController.WeaponScale = 0.6f;
+            SettingsController.ApplyViewSettings();
+            Assert.Equal(0.6f, player.WeaponScale);
+        }
+
         // The controls menu with two keybinding cells, for actions 3 and 4 bound on the keys given.
         static (ControlsSubMenuController menu, KeybindingCell[] cells) ControlsMenu(KeyCode first, KeyCode second)
         {
