@@ -51,6 +51,8 @@ public class TutorialMovieController : MonoBehaviour
         if (m_movie != null)
         {
             m_movie.Stop();
+            CancelInvoke("OnMovieEnd");
+            StopAllCoroutines();
         }
 
         // The movie starts in the next Update, so a later call in the same frame replaces the

@@ -449,5 +449,22 @@ namespace Game.Tests
             Engine.RunSeconds(1.25f);
             Assert.True(first.activeSelf);
         }
+
+        // A movie started over one still playing takes its place: the first one's end and fade no longer come.
+        [Fact]
+        public void AMovieStartedOverAPlayingOneOutlastsTheFirstOnesEndAndFade()
+        {
+            var player = TutorialPlayer();
+            Screens(Line("0001", 0f, 1f));
+            var first = Station("FirstStation", Vector3.zero);
+            Controller(0, null, 0f, MovieState(Movie("Intro", 2f), 1f), State(first)).gameObject.SetActive(true);
+            Engine.RunSeconds(1.25f);
+            var screen = GameObject.Find("MovieScreen").GetComponent<MeshRenderer>();
+            TutorialMovieController.PlayMovie(Movie("Next", 3f), 0f, false);
+            Engine.RunSeconds(1.5f);
+            Assert.True(screen.transform.parent.gameObject.activeSelf);
+            Assert.False(player.myInput.AllowGameplayInput);     // the tutorial stays at the movie
+            Assert.Equal(1f, screen.sharedMaterial.color.a);
+        }
     }
 }
