@@ -138,7 +138,7 @@ public static class ZoneLevels
             case Zone.Icarus: IcarusRooms.Setup(manager, level); break;
             case Zone.Canyon:
                 if (geo is LevelGeoGeneratorCanyonBlockade)   // two rooms at least before the blockade: its main branch then ends past the
-                {                                               // start room; the pods' spread as wide as the rooms, or their draw finds too few
+                {                                               // start room; the pods' spread as wide as the rooms
                     CanyonRooms.Setup(manager, 2);
                     ((LevelGeoGeneratorCanyonBlockade)geo).PodMax = 10;
                     CanyonRooms.ExitAtEnd(manager, geo);

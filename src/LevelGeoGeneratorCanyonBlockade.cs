@@ -57,8 +57,8 @@ public class LevelGeoGeneratorCanyonBlockade : LevelGeoGenerator
 
     /// <summary>
     /// Builds the room layout. The while loop only exits through the break at the end of the body
-    /// or through a yield break on a bad setting; a room that fails to connect jumps back to
-    /// termination without clearing the rooms already added this pass.
+    /// or through a yield break on a bad setting; a room that fails to connect clears the layout
+    /// and starts a new pass.
     /// </summary>
     public override IEnumerator Internal_GenerateLevelGEO()
     {
@@ -75,8 +75,8 @@ public class LevelGeoGeneratorCanyonBlockade : LevelGeoGenerator
         while (isGenerating)
         {
 
-            // Counts passes through the outer loop, but the goto termination retry does not pass
-            // through here and does not raise this count.
+            termination:
+            // Counts passes through the outer loop, the retries after a room failed to connect too.
             completeFails++;
             if (completeFails > 50)
             {
@@ -88,7 +88,6 @@ public class LevelGeoGeneratorCanyonBlockade : LevelGeoGenerator
                 RoomsToRandomlyPlace.Add(StartNode);
             }
 
-            termination:
             if (LevelGenManager.TheLevelGenManager.AttemptsAtCurrentGeneration % 5 == 0 && LevelGenManager.TheLevelGenManager.AttemptsAtCurrentGeneration != 0)
             {
                 StartOver();
@@ -177,7 +176,7 @@ public class LevelGeoGeneratorCanyonBlockade : LevelGeoGenerator
                 // PodMax becomes 10 and PodMin 7, both held at 1 or more.
                 PodMax = Mathf.Clamp(roomQty - 2, 1, 10000);
                 PodMin = Mathf.Clamp(roomQty - 2 - poddifference, 1, 10000);
-                podQty = Random.Range(PodMin, PodMax);
+                podQty = Random.Range(1, PodMax - PodMin + 1);
 
 
                 if (NonPlacedNodes.Count != 0)
@@ -198,8 +197,8 @@ public class LevelGeoGeneratorCanyonBlockade : LevelGeoGenerator
                                 break;
                             }
                         }
-                        // A room with no attached neighbours did not join the layout, so the pass
-                        // retries from termination.
+                        // A room with no attached neighbours did not join the layout, so the layout
+                        // is cleared and a new pass starts.
                         if (node.getNeighbors.Count == 0)
                         {
                             if (StrafeDeviceRunner.TheRunner.previousSaveManager.DebugText)
@@ -207,6 +206,7 @@ public class LevelGeoGeneratorCanyonBlockade : LevelGeoGenerator
                                 StrafeDeviceRunner.TheRunner.PopUp("Node " + node.name + " did not connect to the generated level!");
                             }
 
+                            Restart();
                             goto termination;
 
 
@@ -579,14 +579,15 @@ public class LevelGeoGeneratorCanyonBlockade : LevelGeoGenerator
                 continue;
             }
 
-            // The copy of node2's doors is not refilled between node1 doors, so once it is empty
-            // the remaining node1 doors of this size get no pairs.
+            // The copy of node2's doors is refilled for each node1 door, so every node1 door of this
+            // size is tried against all node2 doors of that size.
             List<DoorWay1> copyDoors2 = new List<DoorWay1>(node2Doors);
 
 
                 while (doors.Count > 0)
                 {
                     DoorWay1 doorway = doors[LevelGenManager.Random.Next(0, doors.Count)];
+                    copyDoors2 = new List<DoorWay1>(node2Doors);
 
                     while (copyDoors2.Count > 0)
                     {

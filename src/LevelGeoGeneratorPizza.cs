@@ -79,6 +79,7 @@ public class LevelGeoGeneratorPizza : LevelGeoGenerator {
         while (isGenerating)
         {
 
+            termination:
             completeFails++;
             if (completeFails > 50)
             {
@@ -90,7 +91,6 @@ public class LevelGeoGeneratorPizza : LevelGeoGenerator {
                 RoomsToRandomlyPlace.Add(StartNode);
             }
 
-            termination:
             if (LevelGenManager.TheLevelGenManager.AttemptsAtCurrentGeneration % 5 == 0 && LevelGenManager.TheLevelGenManager.AttemptsAtCurrentGeneration != 0)
             {
                 StartOver();
@@ -124,6 +124,7 @@ public class LevelGeoGeneratorPizza : LevelGeoGenerator {
                         StrafeDeviceRunner.TheRunner.PopUp("Node " + node.name + " did not connect to the generated level!");
                     }
 
+                    Restart();
                     goto termination;
 
 
@@ -182,9 +183,8 @@ public class LevelGeoGeneratorPizza : LevelGeoGenerator {
                 PlacedNodes.Add(new List<LevelNode1>());
             }
 
-            // Every room after index 0 goes to the second branch. This covers indices 1 to roomQty
-            // - 1, so the last newly added room is left out when the start room occupies index 0.
-            for (int i = 0; i < roomQty - 1; i++)
+            // Every room after index 0 goes to the second branch.
+            for (int i = 0; i < RoomsToRandomlyPlace.Count - 1; i++)
             {
                 PlacedNodes[1].Add(RoomsToRandomlyPlace[1 + i]);
 
@@ -195,9 +195,9 @@ public class LevelGeoGeneratorPizza : LevelGeoGenerator {
                 }
             }
 
-            // Removes rooms 0 to roomQty - 1. When the start room is at index 0 it must also be in
+            // Removes every room of the list. When the start room is at index 0 it must also be in
             // NonPlacedNodes, or FindIndex returns -1 and RemoveAt throws.
-            for (int i = 0; i < roomQty; i++)
+            for (int i = 0; i < RoomsToRandomlyPlace.Count; i++)
             {
                 NonPlacedNodes.RemoveAt(NonPlacedNodes.FindIndex(x => x == RoomsToRandomlyPlace[i]));
             }
@@ -330,6 +330,7 @@ public class LevelGeoGeneratorPizza : LevelGeoGenerator {
             while (doors.Count > 0)
             {
                 DoorWay1 doorway = doors[LevelGenManager.Random.Next(0, doors.Count)];
+                copyDoors2 = new List<DoorWay1>(node2Doors);
 
                 while (copyDoors2.Count > 0)
                 {

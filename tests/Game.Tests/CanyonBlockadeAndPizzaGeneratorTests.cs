@@ -71,7 +71,33 @@ namespace Game.Tests
             Assert.Equal(layout, Layout(LevelGenManager.TheLevelGenManager.CurrentGeoGenerator));
         }
 
-        // Pete's level: the pizza generator spawns Pete's rig, lays the rooms off the start room, and once the level is done
+        // Seven passes laid on Normal (two rooms at least before the blockade) with a pod spread of one: the pods drawn fit the
+        // passes they are drawn from, so the level is laid (the count was drawn from the passes' indices, and the draw never ended).
+        [Fact]
+        public void CanyonBlockadeWithANarrowPodSpreadLaysItsLevel()
+        {
+            var manager = LevelHost.NewManager("1055", 4, 4, 2, typeof(LevelGeoGeneratorCanyonBlockade));
+            var geo = CanyonRooms.Setup(manager, 2);
+            geo.PodMax = 1;
+            RunGeo(manager);
+            Assert.Equal(1, manager.GetCurrentStep);
+            Assert.Equal(geo.PlacedNodes[1][0].transform.position, geo.Blockade.transform.position);
+        }
+
+        // A pass with one doorway that fits none (8x8) joins nowhere: the pass starts over on a clear layout, and the level is
+        // laid without it, each room joined once.
+        [Fact]
+        public void CanyonBlockadeStartsOverWhenARoomJoinsNowhere()
+        {
+            LevelRooms.Furnishings["Long Hall"] = room => { Object.DestroyImmediate(room.transform.Find("Door 4x4 N").gameObject); room.transform.Find("Door 4x4 S").name = "Door 8x8 S"; };
+            var geo = Canyon("1055");
+            Assert.Equal(1, LevelGenManager.TheLevelGenManager.GetCurrentStep);
+            Assert.DoesNotContain(geo.CurrentlyPlacedNodes, n => n.name == "Canyon Long Hall");
+            Assert.Equal(geo.CurrentlyPlacedNodes.Count, geo.CurrentlyPlacedNodes.Distinct().Count());
+        }
+
+        // Pete's level: the pizza generator spawns Pete's rig, lays the rooms off the start room (each on a branch, the last
+        // one laid too), and once the level is done
         // Pete stands on the start room's "PizzaStart" marker, kept through level unloads (on seeds that each hung once).
         [Fact]
         public void PizzaGeneratorLaysTheLevelAndPutsPeteOnTheStartMarker()
@@ -85,6 +111,7 @@ namespace Game.Tests
                 Assert.Equal("Start", geo.PlacedNodes[0][0].name);
                 Assert.NotEmpty(geo.PlacedNodes[1]);
                 Assert.All(geo.PlacedNodes[1], n => Assert.NotEmpty(n.getNeighbors));
+                Assert.All(geo.CurrentlyPlacedNodes.SelectMany(n => n.getNeighbors), l => Assert.Contains(l.neighborNode, geo.CurrentlyPlacedNodes));
                 Assert.True(Vector3.Distance(geo.PlacedNodes[0][0].transform.Find("PizzaStart").position, pete.transform.position) < 0.1f);
                 Assert.False(StrafeMan_Controller.playerComponent.gameObject.activeSelf);
             }
