@@ -144,6 +144,7 @@ public class LevelGeoGeneratorSprawl : LevelGeoGenerator
 			while (node1FreeDoors.Count > 0)
 			{
 				DoorWay1 node1Door = node1FreeDoors[LevelGenManager.Random.Next(0, node1FreeDoors.Count)];
+				node2UntriedDoors = new List<DoorWay1>(node2FreeDoors);
 				while (node2UntriedDoors.Count > 0)
 				{
 					DoorWay1 node2Door = node2UntriedDoors[LevelGenManager.Random.Next(0, node2UntriedDoors.Count)];

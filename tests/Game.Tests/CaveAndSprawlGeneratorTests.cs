@@ -70,6 +70,29 @@ namespace Game.Tests
             Assert.Equal(layout, Layout(Sprawl("1003")));
         }
 
+        // A closet tried on a hall whose north doorway a big room blocks: when the north doorway is drawn first, the closet is
+        // still tried on the south one and joins there.
+        [Fact]
+        public void SprawlTriesEveryDoorwayOfTheRoomItJoinsOnto()
+        {
+            var manager = LevelHost.NewManager("1003", 1, 3, 1, typeof(LevelGeoGeneratorSprawl));
+            var tryJoin = typeof(LevelGeoGeneratorSprawl).GetMethod("TryExhuastAllPermutations", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            var blocker = LevelRooms.BuildRoom("Big Room");
+            blocker.transform.position = new Vector3(0, 0, 20);
+            blocker.indexSelf();
+            for (int i = 0; i < 6; i++)
+            {
+                var hall = LevelRooms.BuildRoom("Hall");
+                var closet = LevelRooms.BuildRoom("Closet");
+                hall.indexSelf();
+                closet.indexSelf();
+                Assert.True((bool)tryJoin.Invoke(manager.CurrentGeoGenerator, new object[] { hall, closet, new List<LevelNode1> { blocker } }));
+                Assert.True(closet.transform.position.z < -8);
+                Object.DestroyImmediate(hall.gameObject);
+                Object.DestroyImmediate(closet.gameObject);
+            }
+        }
+
         // Once the level is built the cave picks the lights of its rooms and runs them on its flicker wave (here, as a scene
         // would set it, between dark and full): a room's lamp dims below its own intensity, a lamp outside the rooms keeps it.
         [Fact]
