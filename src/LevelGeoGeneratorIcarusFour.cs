@@ -123,6 +123,7 @@ public class LevelGeoGeneratorIcarusFour : LevelGeoGenerator
 
         bool foundBreakpoint = false;
         bool foundBreakpoint2 = false;
+        List<GameObject> doorsAndKeys = new List<GameObject>();
         int lastInd = -1;
         int lastInd2 = -1;
 
@@ -147,6 +148,8 @@ public class LevelGeoGeneratorIcarusFour : LevelGeoGenerator
                                 door.GetComponentInChildren<LockedDoor>().DoorType = 0;
                                 GameObject key = Instantiate(KeyCard, PlacedNodes[i][ind].transform.position + (new Vector3(0, 5, 0)), KeyCard.transform.rotation);
                                 key.GetComponentInChildren<KeyCard>().Color = 0;
+                                doorsAndKeys.Add(door);
+                                doorsAndKeys.Add(key);
 
                                 CardRequirement req = door.transform.GetChild(0).gameObject.GetComponent<LockedDoor>().cardRequirement;
                                 req.requirementType = CardRequirement.CardRequirementType.KeyRequired;
@@ -206,6 +209,8 @@ public class LevelGeoGeneratorIcarusFour : LevelGeoGenerator
                                 // two keys do not share a spot.
                                 GameObject key = Instantiate(KeyCard2, PlacedNodes[i][ind].transform.position + (ind % 2 == 0 ? new Vector3(0, 14, 0) : dww.transform.forward * 4) + (new Vector3(0, 5, 0)), KeyCard2.transform.rotation);
                                 key.GetComponentInChildren<KeyCard>().Color = 2;
+                                doorsAndKeys.Add(door);
+                                doorsAndKeys.Add(key);
                                 // Debug line from the key to the door, visible for 1000 seconds in
                                 // the Scene view.
                                 UnityEngine.Debug.DrawLine(PlacedNodes[i][ind].transform.position + (ind % 2 == 0 ? new Vector3(0, 14, 0) : dww.transform.forward * 4) + (new Vector3(0, 8, 0)), (dww.transform.position + new Vector3(0, 8, 0)) + (dww.transform.forward * 6), new Color(1, 0, 0), 1000);
@@ -246,11 +251,15 @@ public class LevelGeoGeneratorIcarusFour : LevelGeoGenerator
             }
         }
 
-        // The whole main path is lowered by 20 units once the doors are in place. Doors and keys
-        // already spawned are not moved with it.
-        foreach (LevelNode1 n in PlacedNodes[0])
+        // The whole level is lowered by 20 units once the doors are in place, with the doors and
+        // keys already spawned.
+        foreach (LevelNode1 n in CurrentlyPlacedNodes)
         {
             n.transform.position -= Vector3.up * 20;
+        }
+        foreach (GameObject g in doorsAndKeys)
+        {
+            g.transform.position -= Vector3.up * 20;
         }
 
         bool validEnd = false;

@@ -57,6 +57,18 @@ namespace Game.Tests
             Assert.Equal(layout, Layout(IcarusFour("1234")));
         }
 
+        // The level is lowered as a whole: the key branches' rooms with the main path, so each joined doorway still meets its
+        // neighbour's, and each key over its room's floor.
+        [Fact]
+        public void IcarusFourLowersItsBranchesAndKeysWithTheMainPath()
+        {
+            var geo = IcarusFour("1234");
+            Assert.All(geo.CurrentlyPlacedNodes, n => Assert.Equal(-20, n.transform.position.y));
+            foreach (var link in geo.CurrentlyPlacedNodes.SelectMany(n => n.getNeighbors))
+                Assert.True(Vector3.Distance(link.neighborDoor.transform.position, link.neighborDoor.attachedTo.transform.position) < 0.01f);
+            Assert.All(Object.FindObjectsOfType<KeyCard>(), k => Assert.InRange(k.transform.position.y, -15.5f, -0.5f));
+        }
+
         // The complex generator yields MakeLaserTower for its merchant room from inside the "Generate Geo" step: the step
         // runs it, so the merchant room's free doorways end up sealed.
         [Fact]
