@@ -119,7 +119,7 @@ namespace Game.Tests
         {
             var manager = ClosetLevel("1055", 4, 4, 2, typeof(LevelGeoGeneratorCanyonBlockade));
             CanyonRooms.Setup(manager);
-            UnityEngine.Random.InitState(1);   // the blockade's room count is Unity's random, which the start room's merchant and the picked pods' bench and food also draw from: seed 1 lays a side branch the dead-end closet can take
+            UnityEngine.Random.InitState(2);   // the blockade's room count is Unity's random, which the start room's merchant and the picked pods' bench and food also draw from: seed 2 lays a side branch the dead-end closet can take
             JoinPlayer();
             FurnishClosets(manager, 1).Types[0].type = LevelMonsterClosetSpawner.ClosetTypes.DeadEndReturn;
             bool done = false;
