@@ -257,7 +257,7 @@ public class LevelGeoGeneratorCanyonBlockade : LevelGeoGenerator
 
                 // Without the tutorial door, the last room in the list is not removed from the
                 // unplaced pool or assigned to the second branch.
-                int roomsPlaced = FirstDoorTutorial ? roomQty : roomQty -1;
+                int roomsPlaced = FirstDoorTutorial ? RoomsToRandomlyPlace.Count : RoomsToRandomlyPlace.Count - 1;
 
                 for (int i = 0; i < roomsPlaced; i++)
                 {

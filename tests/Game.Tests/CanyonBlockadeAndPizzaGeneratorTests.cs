@@ -72,7 +72,8 @@ namespace Game.Tests
         }
 
         // Seven passes laid on Normal (two rooms at least before the blockade) with a pod spread of one: the pods drawn fit the
-        // passes they are drawn from, so the level is laid (the count was drawn from the passes' indices, and the draw never ended).
+        // passes they are drawn from, so the level is laid (the count was drawn from the passes' indices, and the draw never
+        // ended); the branches count the start room among the rooms laid.
         [Fact]
         public void CanyonBlockadeWithANarrowPodSpreadLaysItsLevel()
         {
@@ -81,6 +82,7 @@ namespace Game.Tests
             geo.PodMax = 1;
             RunGeo(manager);
             Assert.Equal(1, manager.GetCurrentStep);
+            Assert.Equal(7, geo.CurrentlyPlacedNodes.Count);   // the start room and six passes on the branches, the last pass laid left out
             Assert.Equal(geo.PlacedNodes[1][0].transform.position, geo.Blockade.transform.position);
         }
 
