@@ -183,8 +183,9 @@ public class LevelGeoGeneratorPizza : LevelGeoGenerator {
                 PlacedNodes.Add(new List<LevelNode1>());
             }
 
-            // Every room after index 0 goes to the second branch.
-            for (int i = 0; i < RoomsToRandomlyPlace.Count - 1; i++)
+            // Every room after index 0 goes to the second branch. This covers indices 1 to roomQty
+            // - 1, so the last newly added room is left out when the start room occupies index 0.
+            for (int i = 0; i < roomQty - 1; i++)
             {
                 PlacedNodes[1].Add(RoomsToRandomlyPlace[1 + i]);
 
@@ -195,9 +196,9 @@ public class LevelGeoGeneratorPizza : LevelGeoGenerator {
                 }
             }
 
-            // Removes every room of the list. When the start room is at index 0 it must also be in
+            // Removes rooms 0 to roomQty - 1. When the start room is at index 0 it must also be in
             // NonPlacedNodes, or FindIndex returns -1 and RemoveAt throws.
-            for (int i = 0; i < RoomsToRandomlyPlace.Count; i++)
+            for (int i = 0; i < roomQty; i++)
             {
                 NonPlacedNodes.RemoveAt(NonPlacedNodes.FindIndex(x => x == RoomsToRandomlyPlace[i]));
             }

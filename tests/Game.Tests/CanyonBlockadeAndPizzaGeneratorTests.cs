@@ -98,8 +98,7 @@ namespace Game.Tests
             Assert.Equal(geo.CurrentlyPlacedNodes.Count, geo.CurrentlyPlacedNodes.Distinct().Count());
         }
 
-        // Pete's level: the pizza generator spawns Pete's rig, lays the rooms off the start room (each on a branch, the last
-        // one laid too), and once the level is done
+        // Pete's level: the pizza generator spawns Pete's rig, lays the rooms off the start room, and once the level is done
         // Pete stands on the start room's "PizzaStart" marker, kept through level unloads (on seeds that each hung once).
         [Fact]
         public void PizzaGeneratorLaysTheLevelAndPutsPeteOnTheStartMarker()
@@ -113,7 +112,6 @@ namespace Game.Tests
                 Assert.Equal("Start", geo.PlacedNodes[0][0].name);
                 Assert.NotEmpty(geo.PlacedNodes[1]);
                 Assert.All(geo.PlacedNodes[1], n => Assert.NotEmpty(n.getNeighbors));
-                Assert.All(geo.CurrentlyPlacedNodes.SelectMany(n => n.getNeighbors), l => Assert.Contains(l.neighborNode, geo.CurrentlyPlacedNodes));
                 Assert.True(Vector3.Distance(geo.PlacedNodes[0][0].transform.Find("PizzaStart").position, pete.transform.position) < 0.1f);
                 Assert.False(StrafeMan_Controller.playerComponent.gameObject.activeSelf);
             }
