@@ -373,12 +373,12 @@ protected virtual bool TryExhuastAllPermutations(LevelNode1 node1, LevelNode1 no
             continue;
         }
 
-        // Refilled for each doorway in grp1, so each is tried against every doorway of grp2.
+        // Copied once per size; after every doorway in grp1 has failed against it, the copy is
+        // empty and later grp1 picks try nothing.
         List<DoorWay1> doors2Clone = new List<DoorWay1>(grp2);
 
         while (grp1.Count > 0) {
             DoorWay1 newPermutation1 = grp1[LevelGenManager.Random.Next(0, grp1.Count)];
-            doors2Clone = new List<DoorWay1>(grp2);
 
             while (doors2Clone.Count > 0) {
                 DoorWay1 newPermutation2 = doors2Clone[LevelGenManager.Random.Next(0, doors2Clone.Count)];

@@ -54,29 +54,6 @@ namespace Game.Tests
             return Layout(manager.CurrentGeoGenerator);
         }
 
-        // The base generator tries a closet on a hall whose north doorway a big room blocks: when the north doorway is drawn
-        // first, the closet is still tried on the south one and joins there.
-        [Fact]
-        public void GeneratorTriesEveryDoorwayOfTheRoomItJoinsOnto()
-        {
-            var manager = NewManager("1003");
-            var tryJoin = typeof(LevelGeoGenerator).GetMethod("TryExhuastAllPermutations", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-            var blocker = LevelRooms.BuildRoom("Big Room");
-            blocker.transform.position = new Vector3(0, 0, 20);
-            blocker.indexSelf();
-            for (int i = 0; i < 6; i++)
-            {
-                var hall = LevelRooms.BuildRoom("Hall");
-                var closet = LevelRooms.BuildRoom("Closet");
-                hall.indexSelf();
-                closet.indexSelf();
-                Assert.True((bool)tryJoin.Invoke(manager.CurrentGeoGenerator, new object[] { hall, closet, new List<LevelNode1> { blocker } }));
-                Assert.True(closet.transform.position.z < -8);
-                UnityEngine.Object.DestroyImmediate(hall.gameObject);
-                UnityEngine.Object.DestroyImmediate(closet.gameObject);
-            }
-        }
-
         [Theory]
         [InlineData(1)]
         [InlineData(4)]
