@@ -64,12 +64,12 @@ namespace Game.Tests
             Assert.NotEqual("StrafePlasmaGun", player.myEventHandler.CurrentWeaponName.Get());
         }
 
-        // The crate's generic shotgun (seed 7) fired dry breaks into its club: the spent gun is wielded, and Secondary
+        // The crate's generic shotgun (seed 10) fired dry breaks into its club: the spent gun is wielded, and Secondary
         // throws it away, back to the primary (none chosen here: no weapon).
         [Fact]
         public void EmptiedGenericShotgunBecomesAClubThatIsThrown()
         {
-            LevelContentsTests.Run(1, "7");
+            LevelContentsTests.Run(1, "10");
             var player = StrafeMan_Controller.playerComponent;
             var events = player.myEventHandler;
             var gun = OpenPowerUpCrate(player);
