@@ -240,8 +240,8 @@ public class LevelGeoGeneratorCanyonBlockade : LevelGeoGenerator
 
 
                 // The blockade index falls within Count - 5 to Count - 2 of the placed rooms,
-                // because the maximum is excluded.
-                int blockadeNumber = Random.Range(RoomsToRandomlyPlace.Count - 5, RoomsToRandomlyPlace.Count - 1);
+                // because the maximum is excluded, and is never below minDepthForBlockade.
+                int blockadeNumber = Random.Range(Mathf.Max(RoomsToRandomlyPlace.Count - 5, minDepthForBlockade), RoomsToRandomlyPlace.Count - 1);
                 
                 for (int i = 0; i < podNumbersToSpawn.Count; i++)
                 {

@@ -86,6 +86,22 @@ namespace Game.Tests
             Assert.Equal(geo.PlacedNodes[1][0].transform.position, geo.Blockade.transform.position);
         }
 
+        // On Hard only two rooms past the start are drawn (at least the two before the blockade that the start asks for): the
+        // blockade is drawn no shallower than that depth, so its index stays on the rooms laid (it fell below the first) and
+        // the level is laid, the start room on the main branch.
+        [Fact]
+        public void CanyonBlockadeOnHardWithFewRoomsKeepsItsDepth()
+        {
+            var manager = LevelHost.NewManager("1055", 4, 4, 2, typeof(LevelGeoGeneratorCanyonBlockade));
+            var geo = CanyonRooms.Setup(manager, 2);
+            manager.DifficultyOfGenerator = Difficulty.Hard;
+            UnityEngine.Random.InitState(5);
+            RunGeo(manager);
+            Assert.Equal("Start", geo.PlacedNodes[0][0].name);
+            Assert.Equal(geo.PlacedNodes[1][0].transform.position, geo.Blockade.transform.position);
+            Assert.Same(geo.PlacedNodes[0].Last(), geo.EndNode);
+        }
+
         // A pass with one doorway that fits none (8x8) joins nowhere: the pass starts over on a clear layout, and the level is
         // laid without it, each room joined once.
         [Fact]
